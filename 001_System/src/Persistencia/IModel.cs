@@ -11,10 +11,10 @@ namespace Persistencia
         Int32 Insert();
         Int32 Update();
         Int32 Delete();
-        Fenvivik_DbDataTable Retrieve();
-        Fenvivik_DbDataTable RetrieveALL();
-        Fenvivik_DbDataTable RetrieveALL(string fields);
-        Fenvivik_DbDataTable RetrieveALL(String fields, String where);
-        Fenvivik_DbDataTable RetrieveALL(String fields, String where, String sort);
+        Ldx_DbDataTable Retrieve();
+        Ldx_DbDataTable RetrieveALL();
+        Ldx_DbDataTable RetrieveALL(string fields);
+        Ldx_DbDataTable RetrieveALL(String fields, String where);
+        Ldx_DbDataTable RetrieveALL(String fields, String where, String sort);
     }   
 }

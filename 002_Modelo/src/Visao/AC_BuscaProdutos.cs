@@ -548,7 +548,7 @@ namespace Visao
             {
                 if (!this.spn_fornecedor.IsSelected())
                 {                    
-                    Fenvivik_AlertDialog.Alerta("Selecione um fornecedor!", this);
+                    Ldx_AlertDialog.Alerta("Selecione um fornecedor!", this);
                     return;
                 }
             }
@@ -557,7 +557,7 @@ namespace Visao
             {
                 if (!this.spn_familia.IsSelected())
                 {
-                    Fenvivik_AlertDialog.Alerta("Selecione uma família de produtos!", this);
+                    Ldx_AlertDialog.Alerta("Selecione uma família de produtos!", this);
                     return;
                 }
             }
@@ -566,7 +566,7 @@ namespace Visao
             {
                 if (!this.spn_grupo.IsSelected())
                 {                    
-                    Fenvivik_AlertDialog.Alerta("Selecione um grupo de produtos!", this);
+                    Ldx_AlertDialog.Alerta("Selecione um grupo de produtos!", this);
                     return;
                 }
             }
@@ -577,7 +577,7 @@ namespace Visao
                 // before these types are requested.
                 if (this._fabricante.Trim() == "")
                 {                    
-                    Fenvivik_AlertDialog.Alerta("Informe o fabricante do produto para a busca!", this);
+                    Ldx_AlertDialog.Alerta("Informe o fabricante do produto para a busca!", this);
                     return;
                 }
             }
@@ -585,7 +585,7 @@ namespace Visao
             {
                 if(!this.spn_aplicacao.IsSelected())
                 {
-                    Fenvivik_AlertDialog.Alerta("Selecione uma aplicação!", this);
+                    Ldx_AlertDialog.Alerta("Selecione uma aplicação!", this);
                     return;
                 }
             }
@@ -593,7 +593,7 @@ namespace Visao
             {                
                 if (!this.spn_embalagem.IsSelected())
                 {
-                    Fenvivik_AlertDialog.Alerta("Selecione uma embalagem!", this);
+                    Ldx_AlertDialog.Alerta("Selecione uma embalagem!", this);
                     return;
                 }
             }
@@ -603,7 +603,7 @@ namespace Visao
             {                
                 if (!this.spn_tabPreco.IsSelected())
                 {
-                    Fenvivik_AlertDialog.Alerta("Selecione uma tabela de preços!", this);
+                    Ldx_AlertDialog.Alerta("Selecione uma tabela de preços!", this);
                     return;
                 }
             }
@@ -611,7 +611,7 @@ namespace Visao
             {                
                 if (!this.spn_empresa.IsSelected())
                 {
-                    Fenvivik_AlertDialog.Alerta("Selecione uma empresa!", this);
+                    Ldx_AlertDialog.Alerta("Selecione uma empresa!", this);
                     return;
                 }
             }
@@ -620,7 +620,7 @@ namespace Visao
             // COD_BARRAS_PRODUTO type is reached only from those modes.
             if (idfBusca == EN_TipoSelecaoProduto.COD_BARRAS_PRODUTO && this.edt_BuscaCodBarras.Text.Trim() == string.Empty)
             {
-                Fenvivik_AlertDialog.Alerta("Digite um código de barras!", this);
+                Ldx_AlertDialog.Alerta("Digite um código de barras!", this);
                 return;
             }
 
@@ -722,7 +722,7 @@ namespace Visao
                 this.StartActivityForResult(i, (int)EN_RequestCode.SCANNER);
             }
             else
-                Fenvivik_AlertDialog.Alerta("Aplicativo Barcode Scanner não encontrado!", this);
+                Ldx_AlertDialog.Alerta("Aplicativo Barcode Scanner não encontrado!", this);
         }
 
         private void CarregaSpinnerFornecedores()
@@ -894,7 +894,7 @@ namespace Visao
                 }
                 else
                 {
-                    Fenvivik_AlertDialog.Alerta("Não foi possível realizar a leitura do código de barras!", this);
+                    Ldx_AlertDialog.Alerta("Não foi possível realizar a leitura do código de barras!", this);
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace Visao
 
             if (_clienteControle.IsEmpty)
             {
-                Fenvivik_AlertDialog.Alerta("Não foi possível carregar os dados do cliente!", this, delegate { CancelaAbertura(); }, false,ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Não foi possível carregar os dados do cliente!", this, delegate { CancelaAbertura(); }, false,ENN_TipoAlerta.NENHUM);
                 return;
             }
 
@@ -363,25 +363,25 @@ namespace Visao
         private bool ValidaCampos()
         {
             if (ckb_segunda.Checked && edt_segunda.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência da segunda-feira!", this); edt_segunda.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência da segunda-feira!", this); edt_segunda.RequestFocus(); return false; }
 
             if (ckb_terca.Checked && edt_terca.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência da terça-feira!", this); edt_terca.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência da terça-feira!", this); edt_terca.RequestFocus(); return false; }
 
             if (ckb_quarta.Checked && edt_quarta.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência da quarta-feira!", this); edt_quarta.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência da quarta-feira!", this); edt_quarta.RequestFocus(); return false; }
 
             if (ckb_quinta.Checked && edt_quinta.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência da quinta-feira!", this); edt_quinta.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência da quinta-feira!", this); edt_quinta.RequestFocus(); return false; }
 
             if (ckb_sexta.Checked && edt_sexta.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência da sexta-feira!", this); edt_sexta.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência da sexta-feira!", this); edt_sexta.RequestFocus(); return false; }
 
             if (ckb_sabado.Checked && edt_sabado.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência do sábado!", this); edt_sabado.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência do sábado!", this); edt_sabado.RequestFocus(); return false; }
 
             if (ckb_domingo.Checked && edt_domingo.Text.Trim() == "")
-            { Fenvivik_AlertDialog.Alerta("Digite o número da sequência do domingo!", this); edt_domingo.RequestFocus(); return false; }
+            { Ldx_AlertDialog.Alerta("Digite o número da sequência do domingo!", this); edt_domingo.RequestFocus(); return false; }
 
             return true;
         }
@@ -402,7 +402,7 @@ namespace Visao
                 // Insert and Update report success as a count above zero.
                 if (diaVisita.Insert() <= 0)
                 {
-                    Fenvivik_AlertDialog.Erro("Erro ao incluir os dados do dia " + diaVisita.IdfDia + "!", this);
+                    Ldx_AlertDialog.Erro("Erro ao incluir os dados do dia " + diaVisita.IdfDia + "!", this);
                     return false;
                 }
             }
@@ -429,7 +429,7 @@ namespace Visao
 
                 if (diaVisita.Update() <= 0)
                 {
-                    Fenvivik_AlertDialog.Erro("Erro ao editar os dados do dia " + diaVisita.IdfDia + "!", this);
+                    Ldx_AlertDialog.Erro("Erro ao editar os dados do dia " + diaVisita.IdfDia + "!", this);
                     return false;
                 }
             }
@@ -450,7 +450,7 @@ namespace Visao
                 {
                     if (diaVisita.Delete() <= 0)
                     {
-                        Fenvivik_AlertDialog.Erro("Erro ao deletar os dados do dia " + diaVisita.IdfDia + "!", this);
+                        Ldx_AlertDialog.Erro("Erro ao deletar os dados do dia " + diaVisita.IdfDia + "!", this);
                         return false;
                     }
                 }
@@ -459,7 +459,7 @@ namespace Visao
                     diaVisita.IdfIAE = "E";
                     if (diaVisita.Update() <= 0)
                     {
-                        Fenvivik_AlertDialog.Erro("Erro ao editar os dados do dia " + diaVisita.IdfDia + "!", this);
+                        Ldx_AlertDialog.Erro("Erro ao editar os dados do dia " + diaVisita.IdfDia + "!", this);
                         return false;
                     }
                 }

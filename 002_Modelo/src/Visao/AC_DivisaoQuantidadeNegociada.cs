@@ -94,11 +94,11 @@ namespace Visao
             edt_divQtd5 = GetEditText(Resource.Id.edt_divQtd5);
 
             // Every part takes an unsigned decimal, with arguments 4 and 2.
-            edt_divQtd1.SetFilters(Fenvivik_InputFilter.DecinalSemSinal(edt_divQtd1, 4, 2));
-            edt_divQtd2.SetFilters(Fenvivik_InputFilter.DecinalSemSinal(edt_divQtd2, 4, 2));
-            edt_divQtd3.SetFilters(Fenvivik_InputFilter.DecinalSemSinal(edt_divQtd3, 4, 2));
-            edt_divQtd4.SetFilters(Fenvivik_InputFilter.DecinalSemSinal(edt_divQtd4, 4, 2));
-            edt_divQtd5.SetFilters(Fenvivik_InputFilter.DecinalSemSinal(edt_divQtd5, 4, 2));
+            edt_divQtd1.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd1, 4, 2));
+            edt_divQtd2.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd2, 4, 2));
+            edt_divQtd3.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd3, 4, 2));
+            edt_divQtd4.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd4, 4, 2));
+            edt_divQtd5.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd5, 4, 2));
 
             AddDisposable(edt_divQtd1);
             AddDisposable(edt_divQtd2);
@@ -139,7 +139,7 @@ namespace Visao
                         edt_divQtd5.Text.Trim(),
                         ref msgValidacao))
             {
-                Fenvivik_AlertDialog.Alerta(msgValidacao, this, null, false, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta(msgValidacao, this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
             }
 
@@ -153,7 +153,7 @@ namespace Visao
                         edt_divQtd5.Text,
                         ref msgValidacao);
 
-            Fenvivik_AlertDialog.Informacao(msgValidacao, this, delegate { FinalizaActivity(); }, false);
+            Ldx_AlertDialog.Informacao(msgValidacao, this, delegate { FinalizaActivity(); }, false);
         }
 
         private void FinalizaActivity()

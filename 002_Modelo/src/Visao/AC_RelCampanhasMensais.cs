@@ -86,7 +86,7 @@ namespace Visao
 		
 		private void PopulaSpinnerVendedores()
 		{
-            Fenvivik_DbDataTable dtVendedores = MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true);
+            Ldx_DbDataTable dtVendedores = MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true);
             spn_vendedores.ConfiguraSpinner(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Layout.SimpleSpinnerDropDownItem, dtVendedores);
 			spn_vendedores.SetDisplayColumn("DSNOME");
 			spn_vendedores.SetValueColumn("CDEQP");
@@ -134,7 +134,7 @@ namespace Visao
             // Only supervisors must pick a seller.
             if (MDN_GlobalVars.Usuario.Equipe.IdfSupervisor && !spn_vendedores.IsSelected())
             {
-                Fenvivik_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
 				return false;
 			}
 			
@@ -173,7 +173,7 @@ namespace Visao
 			
 			// Declares UTF-8 so accented text renders correctly.
 			text = @"<meta http-equiv=""Content-Type"" content=""text/html; charset=utf-8"" />" + text;
-            if (!Fenvivik_File.Escreve(caminhoArquivo, text, false))
+            if (!Ldx_File.Escreve(caminhoArquivo, text, false))
 				return String.Empty;
 			
 			return caminhoArquivo;
@@ -185,12 +185,12 @@ namespace Visao
         {
             if (result.ToString() == "")
             {
-                Fenvivik_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
             }
-            if (!Fenvivik_File.Existe(result.ToString()))
+            if (!Ldx_File.Existe(result.ToString()))
             {
-                Fenvivik_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
             }
             Intent it = new Intent(this, typeof(ACN_Html));

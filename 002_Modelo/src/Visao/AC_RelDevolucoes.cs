@@ -134,13 +134,13 @@ namespace Visao
 
       if (dtpi > dtpf)
       {
-        Fenvivik_AlertDialog.Alerta("A data inicial está maior do que a data final!", this, null, true, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("A data inicial está maior do que a data final!", this, null, true, ENN_TipoAlerta.NENHUM);
         return false;
       }
 
       if (MDN_GlobalVars.Usuario.Equipe.IdfSupervisor && !this.spn_vendedores.IsSelected())
       {
-        Fenvivik_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
         return false;
       }
 
@@ -189,7 +189,7 @@ namespace Visao
       resumo = "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />" + resumo; //Obrigatorio pois o charset do html padrao do sistema é ISO-8859-1
 
       // The fixed file name means each run overwrites the previous report.
-      if (!Fenvivik_File.Escreve(arquivo, resumo, false))
+      if (!Ldx_File.Escreve(arquivo, resumo, false))
       {
         return String.Empty;
       }
@@ -205,13 +205,13 @@ namespace Visao
     {
       if (result.ToString() == "")
       {
-        Fenvivik_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
         return;
       }
 
-      if (!Fenvivik_File.Existe(result.ToString()))
+      if (!Ldx_File.Existe(result.ToString()))
       {
-        Fenvivik_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
         return;
       }
 

@@ -148,7 +148,7 @@ namespace Visao
 			// Only supervisors must pick a seller; others use their own team code.
 			if(MDN_GlobalVars.Usuario.Equipe.IdfSupervisor && !spn_vendedores.IsSelected())
 			{
-                Fenvivik_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Selecione um vendedor!", this, null, true, ENN_TipoAlerta.NENHUM);
 				return false;
 			}
 					
@@ -158,7 +158,7 @@ namespace Visao
 			// Equal dates pass, so a single-day range is allowed.
 			if(dtInicial > dtFinal)
 			{
-                Fenvivik_AlertDialog.Alerta("A data inicial está maior do que a data final!", this, null, true, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("A data inicial está maior do que a data final!", this, null, true, ENN_TipoAlerta.NENHUM);
 				return false;
 			}
 			
@@ -181,7 +181,7 @@ namespace Visao
 
             // Declares UTF-8 so accented text renders correctly in the HTML viewer.
             text = "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />" + text;
-            if (!Fenvivik_File.Escreve(caminhoArquivo, text, false))
+            if (!Ldx_File.Escreve(caminhoArquivo, text, false))
                 return String.Empty;
 
             return caminhoArquivo;
@@ -194,12 +194,12 @@ namespace Visao
         {
             if (result.ToString() == "")
             {
-                Fenvivik_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
             }
-            if (!Fenvivik_File.Existe(result.ToString()))
+            if (!Ldx_File.Existe(result.ToString()))
             {
-                Fenvivik_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+                Ldx_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
             }
 			

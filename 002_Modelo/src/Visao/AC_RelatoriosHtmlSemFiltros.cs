@@ -105,7 +105,7 @@ namespace Visao
       // The meta tag makes the viewer read the text as UTF-8 rather than the system default.
       resumo = "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />" + resumo; //Obrigatorio pois o charset do html padrao do sistema é ISO-8859-1
 
-      if (!Fenvivik_File.Escreve(arquivo, resumo, false))
+      if (!Ldx_File.Escreve(arquivo, resumo, false))
       {
         return String.Empty;
       }
@@ -121,13 +121,13 @@ namespace Visao
     {
       if (result.ToString() == "")
       {
-        Fenvivik_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("Não existem dados para gerar o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
         return;
       }
 
-      if (!Fenvivik_File.Existe(result.ToString()))
+      if (!Ldx_File.Existe(result.ToString()))
       {
-        Fenvivik_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
+        Ldx_AlertDialog.Alerta("Não foi possível gerar o arquivo com o relatório!", this, null, false, ENN_TipoAlerta.NENHUM);
         return;
       }
 

@@ -28,13 +28,13 @@ namespace Android.Widget
         #region propriedades para uso interno
 
         // Apontamos para o datatable interno
-        public Fenvivik_DbDataTable DataTable
+        public Ldx_DbDataTable DataTable
         {
             get
             {
-                // Valid only after ConfiguraSpinner has installed a Fenvivik_Adapter; otherwise
+                // Valid only after ConfiguraSpinner has installed a Ldx_Adapter; otherwise
                 // the cast or null access throws.
-                return ((Fenvivik_Adapter)base.Adapter).DataTable;
+                return ((Ldx_Adapter)base.Adapter).DataTable;
             }
             
         }
@@ -48,11 +48,11 @@ namespace Android.Widget
         /// <param name="context">contexto de execuação, para notificação do componente</param>
         /// <param name="textViewResourceId">ID do layout a ser utilizado pelo componente, caso passar (-1) ele usará o layout padrão de lista spinner</param>
         /// <param name="dataTable">DataTable com valores que devem ser exibidos no componente</param>
-        public void ConfiguraSpinner(Context context, int textViewResourceId, Fenvivik_DbDataTable dataTable)
+        public void ConfiguraSpinner(Context context, int textViewResourceId, Ldx_DbDataTable dataTable)
         {
             // Replaces any previous adapter, so value and display columns set earlier must be set
             // again afterwards.
-            base.Adapter = new Fenvivik_Adapter(context, textViewResourceId, dataTable);
+            base.Adapter = new Ldx_Adapter(context, textViewResourceId, dataTable);
         }
 
 
@@ -63,9 +63,9 @@ namespace Android.Widget
         /// <param name="resource">ID do layout simples a ser utilizado pelo componente, cada item na lista é um textView</param>
         /// <param name="dropDownViewResource">ID do layout a ser utilizado pelo componente, caso passar (-1) ele usará o layout padrão de lista dropdown.</param>
         /// <param name="dataTable">DataTable com valores que devem ser exibidos no componente</param>
-        public void ConfiguraSpinner(Context context, int resource, int dropDownViewResource, Fenvivik_DbDataTable dataTable)
+        public void ConfiguraSpinner(Context context, int resource, int dropDownViewResource, Ldx_DbDataTable dataTable)
         {
-            Fenvivik_Adapter adapter =  new Fenvivik_Adapter(context, resource, dataTable);
+            Ldx_Adapter adapter =  new Ldx_Adapter(context, resource, dataTable);
             // The dropdown resource is set before the adapter is attached, so the spinner uses it
             // from the first display.
             adapter.SetDropDownViewResource(dropDownViewResource);
@@ -75,7 +75,7 @@ namespace Android.Widget
         //Notificando as alterações no DataSet.
         public void NotifyDataSetChanged()
         {
-            ((Fenvivik_Adapter)base.Adapter).NotifyDataSetChanged();
+            ((Ldx_Adapter)base.Adapter).NotifyDataSetChanged();
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Android.Widget
         /// <param name="columnName">Nome da coluna</param>
         public void SetValueColumn(string columnName)
         {
-            ((Fenvivik_Adapter)base.Adapter).SetValueColumn(columnName);
+            ((Ldx_Adapter)base.Adapter).SetValueColumn(columnName);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Android.Widget
         /// <param name="columnName">Nome da coluna</param>
         public void SetDisplayColumn(string columnName)
         {
-            ((Fenvivik_Adapter)base.Adapter).SetDisplayColumn(columnName);
+            ((Ldx_Adapter)base.Adapter).SetDisplayColumn(columnName);
         }
 
         /// <summary>
@@ -107,14 +107,14 @@ namespace Android.Widget
             if (base.Adapter == null || this.SelectedItemPosition == -1)
                 return "";
 
-            return ((Fenvivik_Adapter)base.Adapter).GetValueColumn(this.SelectedItemPosition);
+            return ((Ldx_Adapter)base.Adapter).GetValueColumn(this.SelectedItemPosition);
         }
 
         public bool SetSelectedValue(string value)
         {
             // Requires a configured adapter; a value that is not found yields -1 and leaves the
             // selection unchanged.
-            int position = ((Fenvivik_Adapter)base.Adapter).GetPositionValue(value);
+            int position = ((Ldx_Adapter)base.Adapter).GetPositionValue(value);
 
             if (position != -1)
             {
@@ -136,12 +136,12 @@ namespace Android.Widget
                 return "";
 
             // Unlike GetSelectedValue, a selection of -1 is passed on to the adapter as is.
-            return ((Fenvivik_Adapter)base.Adapter).GetDisplayColumn(this.SelectedItemPosition);
+            return ((Ldx_Adapter)base.Adapter).GetDisplayColumn(this.SelectedItemPosition);
         }
 
         public bool SetSelectedDisplay(string value)
         {
-            int position = ((Fenvivik_Adapter)base.Adapter).GetPositionDisplay(value);
+            int position = ((Ldx_Adapter)base.Adapter).GetPositionDisplay(value);
 
             if (position != -1)
             {

@@ -2,7 +2,7 @@ using System;
 
 namespace System.Landix
 {
-	public static class Fenvivik_CPF
+	public static class Ldx_CPF
 	{
 		/// <summary>
 		/// Static state shared by all callers, so Valida is not safe to call from several threads
@@ -33,7 +33,7 @@ namespace System.Landix
 		{
 			// Strips the usual mask characters first. "123.456.789-09" is checked as
 			// "12345678909".
-			_nucpf = new Fenvivik_Object(_CPF)
+			_nucpf = new Ldx_Object(_CPF)
 				.RemoveChars(new char[] { '-', '.', ' ' })
 				.AsString;
 

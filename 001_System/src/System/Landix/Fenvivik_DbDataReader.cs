@@ -5,10 +5,10 @@ using System.Data.Common;
 namespace System.Landix
 {
 	/// <summary>
-	/// Cursor-style wrapper over a DbDataReader. It hands out one reusable Fenvivik_Object per
+	/// Cursor-style wrapper over a DbDataReader. It hands out one reusable Ldx_Object per
 	/// column.
 	/// </summary>
-	public class Fenvivik_DbDataReader : IDisposable
+	public class Ldx_DbDataReader : IDisposable
 	{
 		private bool disposed = false;
 		private ArrayList _fenvivik_object;
@@ -30,7 +30,7 @@ namespace System.Landix
 			get { return _reader; }
 		}
 
-		public Fenvivik_DbDataReader(DbDataReader Reader)
+		public Ldx_DbDataReader(DbDataReader Reader)
 		{
 			_reader = Reader;
 			_fenvivik_object = new ArrayList();
@@ -38,11 +38,11 @@ namespace System.Landix
 			{
 				// One slot per column, indexed by ordinal. FieldByName returns the same instance
 				// on every call.
-				_fenvivik_object.Add(new Fenvivik_Object(null));
+				_fenvivik_object.Add(new Ldx_Object(null));
 			}
 		}
 
-		~Fenvivik_DbDataReader()
+		~Ldx_DbDataReader()
 		{
 			Dispose(false);
 		}
@@ -51,7 +51,7 @@ namespace System.Landix
 		{
 			foreach (object obj in _fenvivik_object)
 			{
-				Fenvivik_Object objCnt = (Fenvivik_Object) obj;
+				Ldx_Object objCnt = (Ldx_Object) obj;
 				objCnt.Dispose();
 			}
 		}
@@ -65,15 +65,15 @@ namespace System.Landix
 			return _reader.Read();
 		}
 
-		public Fenvivik_Object FieldByName(String field)
+		public Ldx_Object FieldByName(String field)
 		{
 			// Unknown names throw from GetOrdinal. The slot's value is overwritten on each call,
 			// so a result kept across Next() shows the newest read.
 			int pos = _reader.GetOrdinal(field);
-			Fenvivik_Object obj = (Fenvivik_Object) _fenvivik_object[pos];
+			Ldx_Object obj = (Ldx_Object) _fenvivik_object[pos];
 			obj.AsObject = null;
 			
-			// DBNull becomes null, so the Fenvivik_Object getters return their empty defaults ("",
+			// DBNull becomes null, so the Ldx_Object getters return their empty defaults ("",
 			// 0, 1900-01-01).
 			if (!_reader.IsDBNull(pos)) 
 			{

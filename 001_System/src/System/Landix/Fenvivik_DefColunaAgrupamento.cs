@@ -3,10 +3,10 @@ using Android.Views;
 
 namespace System.Landix
 {
-    public delegate void DEB_Customize(Android.Views.View view, Fenvivik_DbDataTable dataTable, Int32 position);
+    public delegate void DEB_Customize(Android.Views.View view, Ldx_DbDataTable dataTable, Int32 position);
 
-    public delegate void EditaItem(Fenvivik_Grupo grupo, Android.Views.View view, Int32 posicaoNaLista,
-                               Fenvivik_DbDataTable datatable);
+    public delegate void EditaItem(Ldx_Grupo grupo, Android.Views.View view, Int32 posicaoNaLista,
+                               Ldx_DbDataTable datatable);
 
     /// <summary>
     /// Holds a group total together with the list position where it is shown.

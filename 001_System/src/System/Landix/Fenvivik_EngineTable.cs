@@ -6,18 +6,18 @@ namespace System.Landix
 {
     /// <summary>
     /// Builds and upgrades one table from the fields added through AddField, keeping the data
-    /// dictionary of its columns in step through Fenvivik_PckOD.
+    /// dictionary of its columns in step through Ldx_PckOD.
     /// </summary>
-    public class Fenvivik_EngineTable : IDisposable
+    public class Ldx_EngineTable : IDisposable
     {
         /// <summary>
         /// Holds at most 100 fields; a 101st AddField throws IndexOutOfRangeException.
         /// </summary>
-        Fenvivik_Field[] Fields = new Fenvivik_Field[100];
-        Fenvivik_DbConnection _cn;
+        Ldx_Field[] Fields = new Ldx_Field[100];
+        Ldx_DbConnection _cn;
         string TableName = "";
         int count = 0;
-        Fenvivik_PckOD _pckod;
+        Ldx_PckOD _pckod;
         bool autoincrement;
         bool primarykey;
         bool primarykeyComp;
@@ -43,18 +43,18 @@ namespace System.Landix
             set { TableName = value; }
         }
 
-        public Fenvivik_EngineTable(Fenvivik_DbConnection _connex,string _TableName)
+        public Ldx_EngineTable(Ldx_DbConnection _connex,string _TableName)
         {
             TableName = _TableName;
             _cn = _connex;
-            _pckod = new Fenvivik_PckOD(_connex);
+            _pckod = new Ldx_PckOD(_connex);
         }
 
         /// <summary>
         /// Fields must be added in column order before OpenUpgradeTable; the key and auto-increment
         /// flags set here decide how every later CREATE statement is built.
         /// </summary>
-        public void AddField(Fenvivik_Field Campo)
+        public void AddField(Ldx_Field Campo)
         {
             Campo._typeconex = _cn.DataBaseType;
             // Only one auto-increment field is allowed, and it must also be a primary key.
@@ -105,7 +105,7 @@ namespace System.Landix
             count++;
         }
 
-        Fenvivik_Field GetField(Int32 Index)
+        Ldx_Field GetField(Int32 Index)
         {
             return Fields[Index];
         }
@@ -126,7 +126,7 @@ namespace System.Landix
         /// </summary>
         bool ModifyTable()
         {
-            Fenvivik_MwOD _mwod = new Fenvivik_MwOD(_cn);
+            Ldx_MwOD _mwod = new Ldx_MwOD(_cn);
             String Campos = "";
             String sql = "CREATE TABLE BACKUP_TEMP (";
 
@@ -301,7 +301,7 @@ namespace System.Landix
         /// Adds a single column, then writes the default into every existing row, because ADD with
         /// DEFAULT alone may leave old rows without the value.
         /// </summary>
-        bool AlterTable(Fenvivik_Field Field)
+        bool AlterTable(Ldx_Field Field)
         {
             String s = "ALTER TABLE " + Table + " ADD ";
             s = s + Field.NameValue + " ";
@@ -345,7 +345,7 @@ namespace System.Landix
         /// </summary>
         bool AnalizaAlterTable()
         {
-            Fenvivik_MwOD MwOD = new Fenvivik_MwOD(_cn);
+            Ldx_MwOD MwOD = new Ldx_MwOD(_cn);
             Boolean FlagMod = false;
             Int32 i;
 
@@ -453,7 +453,7 @@ namespace System.Landix
             return true;
         }
 
-        bool DeleteTableFields(Fenvivik_Field Field)
+        bool DeleteTableFields(Ldx_Field Field)
         {
             return _pckod.DeleteField(Table, Field.NameValue);
         }
@@ -461,7 +461,7 @@ namespace System.Landix
         /// <summary>
         /// Flags are stored in the dictionary as 1 or 0.
         /// </summary>
-        bool InsertTableFields(Fenvivik_Field Field)
+        bool InsertTableFields(Ldx_Field Field)
         {
             Int32 NotNull = 0;
             if (Field.NotNullExists)

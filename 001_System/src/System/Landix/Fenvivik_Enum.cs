@@ -3,10 +3,10 @@ using System;
 namespace System.Landix
 {
     /// <summary>
-    /// Classe Fenvivik_Enum
+    /// Classe Ldx_Enum
     /// </summary>
     /// 
-    public static class Fenvivik_Enum
+    public static class Ldx_Enum
     {
         public enum DataTypes
         {
@@ -62,8 +62,8 @@ namespace System.Landix
     }
 
     /// <summary>
-    /// Names which data dictionary a field check reads: PDA for Fenvivik_PckOD, MW for
-    /// Fenvivik_MwOD.
+    /// Names which data dictionary a field check reads: PDA for Ldx_PckOD, MW for
+    /// Ldx_MwOD.
     /// </summary>
     public enum TPDIC
     {

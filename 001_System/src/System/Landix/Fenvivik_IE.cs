@@ -7,7 +7,7 @@ namespace System.Landix
     /// This static class provides methods to validate Brazilian State Business Registration, for all 
     /// Brazilian states.
     /// </summary>
-    public static class Fenvivik_IE
+    public static class Ldx_IE
     {
         /// <summary>
         /// The digit-only number after separators are stripped; every state routine reads its
@@ -1106,7 +1106,7 @@ namespace System.Landix
             // All validation state lives in static fields shared by every call, so concurrent
             // calls to Valida can overwrite each other's digits and base; calls must not run in
             // parallel without outside locking.
-            _nuie = new Fenvivik_Object(_IE).RemoveChars(CaracteresInvalidos).AsString;
+            _nuie = new Ldx_Object(_IE).RemoveChars(CaracteresInvalidos).AsString;
             // _dsuf is stored as passed, before upper-casing; only the upper-cased copy drives the
             // switch.
             _dsuf = _UF;

@@ -10,7 +10,7 @@ namespace System.Landix
 	/// Keystroke filter for EditText. Each edit is accepted only if the whole resulting text still
 	/// matches the rule for its type.
 	/// </summary>
-	public class Fenvivik_InputFilter : NumberKeyListener
+	public class Ldx_InputFilter : NumberKeyListener
 	{
 
 		public enum EN_TipoInput : int
@@ -40,7 +40,7 @@ namespace System.Landix
 
 		#region Construtores
 
-		protected Fenvivik_InputFilter(EN_TipoInput idfInput, EditText edv, int numCasasInteiras, int numCasasDecimais, String vlrDefault) 
+		protected Ldx_InputFilter(EN_TipoInput idfInput, EditText edv, int numCasasInteiras, int numCasasDecimais, String vlrDefault) 
 		{
 			_idfInput = idfInput;
 			_edv = edv;
@@ -68,21 +68,21 @@ namespace System.Landix
 		/// <summary>
 		/// vlrDefault is not stored here, so custom filters never restore a default on empty text.
 		/// </summary>
-		protected Fenvivik_InputFilter(String erCustomizada, String vlrDefault)
+		protected Ldx_InputFilter(String erCustomizada, String vlrDefault)
 		{
 			_idfInput = EN_TipoInput.CUSTOM;
 			_erCustomizada = erCustomizada;
 			return;
 		}
 
-        protected Fenvivik_InputFilter(EN_TipoInput idfInput, int maxLength)
+        protected Ldx_InputFilter(EN_TipoInput idfInput, int maxLength)
         {
             _idfInput = idfInput;
             _maxLength = maxLength;
             return;
         }
 
-        protected Fenvivik_InputFilter(EN_TipoInput idfInput)
+        protected Ldx_InputFilter(EN_TipoInput idfInput)
         {
             _idfInput = idfInput;
             return;
@@ -94,37 +94,37 @@ namespace System.Landix
 
 		public static IInputFilter[] DecinalComSinal(EditText edv, int numCasasInteiras, int numCasasDecimais, String vlrDefault)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.DECIMAL_SIGNAL, edv, numCasasInteiras, numCasasDecimais, vlrDefault) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.DECIMAL_SIGNAL, edv, numCasasInteiras, numCasasDecimais, vlrDefault) };
 		}
 
         public static IInputFilter[] DecinalSemSinal(EditText edv, int numCasasInteiras, int numCasasDecimais, String vlrDefault)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.DECIMAL, edv, numCasasInteiras, numCasasDecimais, vlrDefault) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.DECIMAL, edv, numCasasInteiras, numCasasDecimais, vlrDefault) };
 		}
 
         public static IInputFilter[] InteiroComSinal(EditText edv, int numCasasInteiras, String vlrDefault)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.INTEGER_SIGNAL, edv, numCasasInteiras, 0, vlrDefault) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.INTEGER_SIGNAL, edv, numCasasInteiras, 0, vlrDefault) };
 		}
 
         public static IInputFilter[] InteiroSemSinal(EditText edv, int numCasasInteiras, String vlrDefault)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.INTEGER, edv, numCasasInteiras, 0, vlrDefault) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.INTEGER, edv, numCasasInteiras, 0, vlrDefault) };
 		}
 
 		public static IInputFilter[] Customizado(String erCustomizada, String vlrDefault)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(erCustomizada, vlrDefault) };
+            return new IInputFilter[] { new Ldx_InputFilter(erCustomizada, vlrDefault) };
 		}
 
         public static IInputFilter[] UpperCase(int maxLength)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.UPPER_CASE, maxLength) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.UPPER_CASE, maxLength) };
 		}
 
         public static IInputFilter[] LowerCase(int maxLength)
 		{
-            return new IInputFilter[] { new Fenvivik_InputFilter(EN_TipoInput.LOWER_CASE, maxLength) };
+            return new IInputFilter[] { new Ldx_InputFilter(EN_TipoInput.LOWER_CASE, maxLength) };
 		}
 
 		#endregion

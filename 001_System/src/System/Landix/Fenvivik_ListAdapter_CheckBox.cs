@@ -15,13 +15,13 @@ namespace System.Landix
     /// list. The list is keyed by code, not position, so ticks survive filtering and view
     /// recycling.
     /// </summary>
-    public class Fenvivik_ListAdapter_CheckBox : BaseAdapter
+    public class Ldx_ListAdapter_CheckBox : BaseAdapter
     {
         /// <summary>
         /// Called at the end of every GetView. reaproveitado is true when the row view was
         /// recycled, so the callback can skip one-time setup.
         /// </summary>
-        public delegate void DEB_Customizar(View viewParaCustomizar, Fenvivik_DbDataTable dtDadosAtuais, int posicaoAtual, bool reaproveitado);
+        public delegate void DEB_Customizar(View viewParaCustomizar, Ldx_DbDataTable dtDadosAtuais, int posicaoAtual, bool reaproveitado);
 
         /// <summary>
         /// Wraps a .NET object so it can be returned where Android expects a Java.Lang.Object, as
@@ -74,8 +74,8 @@ namespace System.Landix
             }
         }
 
-        private Fenvivik_DbDataTable _dtbDadosFiltrados;
-        private Fenvivik_DbDataTable _dtbDados;
+        private Ldx_DbDataTable _dtbDadosFiltrados;
+        private Ldx_DbDataTable _dtbDados;
         private Context _contexto;
         private LayoutInflater _layoutInflater;
         private int _layoutId = -1;
@@ -91,7 +91,7 @@ namespace System.Landix
         private DEB_Customizar _customizar;
         private bool _bloqueiaEventos;
 
-        public Fenvivik_DbDataTable DataSet { get { return _dtbDados; } }
+        public Ldx_DbDataTable DataSet { get { return _dtbDados; } }
         public Context Contexto { get { return _contexto; } }
         public int IdLayout { get { return _layoutId; } }
         public int IdCheckBox { get { return _checkBoxId; } }
@@ -118,7 +118,7 @@ namespace System.Landix
 
 
         //Construtores
-        public Fenvivik_ListAdapter_CheckBox(Context contexto, Fenvivik_DbDataTable dtbDados)
+        public Ldx_ListAdapter_CheckBox(Context contexto, Ldx_DbDataTable dtbDados)
         {
             if (contexto == null)
             {
@@ -140,12 +140,12 @@ namespace System.Landix
 
             // The filtered view works on a copy, so filtering never moves the cursor or hides rows
             // in the caller's table.
-            _dtbDadosFiltrados = new Fenvivik_DbDataTable(_dtbDados.DataSource.Copy());
+            _dtbDadosFiltrados = new Ldx_DbDataTable(_dtbDados.DataSource.Copy());
             _layoutInflater = LayoutInflater.From(_contexto);
             return;
         }
 
-        public Fenvivik_ListAdapter_CheckBox(Context contexto, Fenvivik_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao)
+        public Ldx_ListAdapter_CheckBox(Context contexto, Ldx_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao)
             : this(contexto, dtbDados)
         {
             // With these constructors both field names must exist. The two-argument constructor
@@ -165,7 +165,7 @@ namespace System.Landix
             return;
         }
 
-        public Fenvivik_ListAdapter_CheckBox(Context contexto, Fenvivik_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, List<string> listaCodigosMarcados)
+        public Ldx_ListAdapter_CheckBox(Context contexto, Ldx_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, List<string> listaCodigosMarcados)
             : this(contexto, dtbDados, nomeCampoValor, nomeCampoDescricao)
         {
             if (listaCodigosMarcados == null)
@@ -177,7 +177,7 @@ namespace System.Landix
             return;
         }
 
-        public Fenvivik_ListAdapter_CheckBox(Context contexto, Fenvivik_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, int layoutId, int checkBoxId)
+        public Ldx_ListAdapter_CheckBox(Context contexto, Ldx_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, int layoutId, int checkBoxId)
             : this(contexto, dtbDados, nomeCampoValor, nomeCampoDescricao)
         {
             View vRes;
@@ -210,7 +210,7 @@ namespace System.Landix
             return;
         }
 
-        public Fenvivik_ListAdapter_CheckBox(Context contexto, Fenvivik_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, int layoutId, int checkBoxId, List<string> listaCodigosMarcados)
+        public Ldx_ListAdapter_CheckBox(Context contexto, Ldx_DbDataTable dtbDados, string nomeCampoValor, string nomeCampoDescricao, int layoutId, int checkBoxId, List<string> listaCodigosMarcados)
             : this(contexto, dtbDados, nomeCampoValor, nomeCampoDescricao, layoutId, checkBoxId) 
         {
             if (listaCodigosMarcados == null)

@@ -9,7 +9,7 @@ namespace System.Landix
     /// <summary>
     /// classe utilizada para geração de LOG´s por parte dos componente do landix
     /// </summary>
-    public class Fenvivik_Log
+    public class Ldx_Log
     {
          #region Declaração do Componente
         /// <summary>
@@ -88,7 +88,7 @@ namespace System.Landix
         /// <param name="manterArquivosMesmoNome">Indica se o nome do arquivo deve ser mantido independente de data.</param>
         /// <param name="nivelLog">Nivel de detalhe no log.</param>
         /// <param name="encodig">Codificacao do arquivo na rotacao.</param>
-        public Fenvivik_Log(string caminhoCompletoDiretorioArquivo, int quantidadeLogsRotacionar, Boolean manterArquivosMesmoNome, EN_NiveisLog nivelLog, Text.Encoding encodig)
+        public Ldx_Log(string caminhoCompletoDiretorioArquivo, int quantidadeLogsRotacionar, Boolean manterArquivosMesmoNome, EN_NiveisLog nivelLog, Text.Encoding encodig)
         {
             _tipoRotacaolog = EN_TiposRotacaolog.NOME_ARQUIVO_DATA_ATUAL;
 
@@ -118,7 +118,7 @@ namespace System.Landix
         /// <param name="caminhoCompletoArquivo"></param>
         /// <param name="quantidadeLogsRotacionar"></param>
         /// <param name="nivelLog"></param>
-        public Fenvivik_Log(string caminhoCompletoArquivo, int quantidadeLogsRotacionar, long tamanhoMaximoArquivo, EN_NiveisLog nivelLog, Text.Encoding encodig)
+        public Ldx_Log(string caminhoCompletoArquivo, int quantidadeLogsRotacionar, long tamanhoMaximoArquivo, EN_NiveisLog nivelLog, Text.Encoding encodig)
         {
             _tipoRotacaolog = EN_TiposRotacaolog.TAMANHO_DE_ARQUIVO;
 

@@ -5,7 +5,7 @@ namespace System.Landix
 	/// Holds a single value with typed getters. Null reads as "", 0, false or 1900-01-01. The
 	/// chained helpers overwrite the held value with their result and return this.
 	/// </summary>
-	public class Fenvivik_Object : IDisposable
+	public class Ldx_Object : IDisposable
 	{
 		private object _object;
 
@@ -98,19 +98,19 @@ namespace System.Landix
 			}
 		}
 
-		public Fenvivik_Object(object obj)
+		public Ldx_Object(object obj)
 		{
 			_object = obj;
 		}
 
-		~Fenvivik_Object()
+		~Ldx_Object()
 		{
 			Dispose(false);
 		}
 
 		#region Funções em CH
 
-		public Fenvivik_Object ZeroLeftPad(int size)
+		public Ldx_Object ZeroLeftPad(int size)
 		{
 			_object = AsString.PadLeft(size, '0');
 			return this;
@@ -119,7 +119,7 @@ namespace System.Landix
 		/// <summary>
 		/// An all-zero value becomes "".
 		/// </summary>
-		public Fenvivik_Object DelZeroLeft()
+		public Ldx_Object DelZeroLeft()
 		{
 			String fld = AsString;
 			int count = 0;
@@ -135,19 +135,19 @@ namespace System.Landix
 			return this;
 		}
 
-		public Fenvivik_Object PadRight(int size)
+		public Ldx_Object PadRight(int size)
 		{
 			_object = AsString.PadRight(size);
 			return this;
 		}
 
-		public Fenvivik_Object PadLeft(int size)
+		public Ldx_Object PadLeft(int size)
 		{
 			_object = AsString.PadLeft(size);
 			return this;
 		}
 
-		public Fenvivik_Object Round(int numDecimais)
+		public Ldx_Object Round(int numDecimais)
 		{
 			_object = Round(AsDecimal, numDecimais);
 			return this;
@@ -159,50 +159,50 @@ namespace System.Landix
 			return decimal.Round(value, numDecimais, MidpointRounding.AwayFromZero);
 		}
 
-		public Fenvivik_Object DecimalFormatMilhar(int numDecimais)
+		public Ldx_Object DecimalFormatMilhar(int numDecimais)
 		{
 			// Uses the current culture's group and decimal separators.
 			_object = AsDecimal.ToString("n" + numDecimais.ToString());
 			return this;			
 		}
 
-		public Fenvivik_Object DecimalFormat()
+		public Ldx_Object DecimalFormat()
 		{
 			_object = AsDecimal.ToString("G");
 			return this;
 		}
 
-		public Fenvivik_Object DecimalFormat(int numDecimais)
+		public Ldx_Object DecimalFormat(int numDecimais)
 		{
 			_object = AsDecimal.ToString("F" + numDecimais.ToString());
 			return this;
 		}
 
-		public Fenvivik_Object DecimalFormatCurrency()
+		public Ldx_Object DecimalFormatCurrency()
 		{
 			_object = AsDecimal.ToString("c");
 			return this;
 		}
 
-		public Fenvivik_Object DecimalFormatCurrency(int numDecimais)
+		public Ldx_Object DecimalFormatCurrency(int numDecimais)
 		{
 			_object = AsDecimal.ToString("c" + numDecimais.ToString());
 			return this;
 		}
 
-		public Fenvivik_Object Coma2Point()
+		public Ldx_Object Coma2Point()
 		{
 			_object = AsString.Replace(',', '.');
 			return this;
 		}
 
-		public Fenvivik_Object Point2Coma()
+		public Ldx_Object Point2Coma()
 		{
 			_object = AsString.Replace('.', ',');
 			return this;
 		}
 
-		public Fenvivik_Object RemoveChars(char[] _chars)
+		public Ldx_Object RemoveChars(char[] _chars)
 		{
 			String fld = AsString;
 			int ix = fld.IndexOfAny(_chars);
@@ -219,30 +219,30 @@ namespace System.Landix
 			return this;
 		}
 
-		public Fenvivik_Object DelSql()
+		public Ldx_Object DelSql()
 		{
 			return RemoveChars(new char[] { '\''});
 		}
 
-		public Fenvivik_Object DateTimeToDataHoraPadrao()
+		public Ldx_Object DateTimeToDataHoraPadrao()
 		{
-			_object = AsDateTime.ToString(Fenvivik_System.DateTimeFormat);
+			_object = AsDateTime.ToString(Ldx_System.DateTimeFormat);
 			return this;
 		}
 
-		public Fenvivik_Object DateTimeToDataPadrao()
+		public Ldx_Object DateTimeToDataPadrao()
 		{
-			_object = AsDateTime.ToString(Fenvivik_System.DateFormat);
+			_object = AsDateTime.ToString(Ldx_System.DateFormat);
 			return this;
 		}
 
-		public Fenvivik_Object DateTimeToHoraPadrao()
+		public Ldx_Object DateTimeToHoraPadrao()
 		{
-			_object = AsDateTime.ToString(Fenvivik_System.TimeFormat);
+			_object = AsDateTime.ToString(Ldx_System.TimeFormat);
 			return this;
 		}
 
-		public Fenvivik_Object CodMW()
+		public Ldx_Object CodMW()
 		{
 			_object = AsDateTime.ToString("yyyyMMddHHmmss");
 			return this;

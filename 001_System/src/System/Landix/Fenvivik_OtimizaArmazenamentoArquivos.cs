@@ -7,7 +7,7 @@ namespace System.Landix
     /// Spreads files over 4096 leaf folders in three levels, one hex digit per level, chosen from a
     /// hash of the file name.
     /// </summary>
-    public class Fenvivik_OtimizaArmazenamentoArquivos
+    public class Ldx_OtimizaArmazenamentoArquivos
     {
         #region Propriedades internas
         private const string SEPARADOR_DIRETORIOS = "/";
@@ -57,7 +57,7 @@ namespace System.Landix
         #region Classes internas
 
         /// <summary>
-        /// Cria uma classe com uso interno pelo Fenvivik_OtimizaArmazenamentoArquivos
+        /// Cria uma classe com uso interno pelo Ldx_OtimizaArmazenamentoArquivos
         ///
         /// Copiado do metodo http://snippets.dzone.com/posts/show/2939
         /// transformado para C#

@@ -19,7 +19,7 @@ namespace System.Landix
     /// <summary>
     /// Class de dicionario de dados que administra as tabelas, views e indices.
     /// </summary>
-    public class Fenvivik_PckOD
+    public class Ldx_PckOD
     {
 
         //Nomes das tabelas e views.
@@ -36,13 +36,13 @@ namespace System.Landix
         private const string LDXPCKD_PRK = "PRK";
         private const string LDXPCKD_AUTINC = "AUTINC";
 
-        private Fenvivik_DbConnection Cn;
+        private Ldx_DbConnection Cn;
 
         /// <summary>
         /// Creating the instance ensures the dictionary table and its two indexes exist, so every
         /// later query here can assume LDXPCKOD is present.
         /// </summary>
-        public Fenvivik_PckOD(Fenvivik_DbConnection cn)
+        public Ldx_PckOD(Ldx_DbConnection cn)
         {
             Cn = cn;
             Create_Table_LDXPCKOD();
@@ -72,7 +72,7 @@ namespace System.Landix
 
             // SQL Server gets the same layout with NVARCHAR columns; every other database type
             // uses the VARCHAR form above.
-            if (Cn.DataBaseType == Fenvivik_DbConnection.TDataBaseType.SQLSERVER)
+            if (Cn.DataBaseType == Ldx_DbConnection.TDataBaseType.SQLSERVER)
                 sql = @" CREATE TABLE LDXPCKOD " +
                                "(TAB NVARCHAR(32) NOT NULL, " +  //Nome da tabela
                                 "FIELD NVARCHAR(6) NOT NULL, " + //Nome do campo.
@@ -142,7 +142,7 @@ namespace System.Landix
         /// Returns true when a dictionary row matches every attribute of the field, so a true
         /// result means the stored definition equals the given one.
         /// </summary>
-        public bool FieldModificado(string nomeTabela, Fenvivik_Field field)
+        public bool FieldModificado(string nomeTabela, Ldx_Field field)
         {
             string sqlPesquisa = " SELECT FIELD FROM   LDXPCKOD WHERE  TAB = '" + EscapaAspas(nomeTabela) + "' AND FIELD = '" + EscapaAspas(field.NameValue) + "'" +
                                     " AND NULLVL =  " + (field.NotNullExists ? "1" : "0") +
@@ -242,7 +242,7 @@ namespace System.Landix
         {
             string sql = " SELECT DISTINCT TAB FROM LDXPCKOD";
 
-            Fenvivik_DbDataTable dt = Cn.SelectTable(sql);
+            Ldx_DbDataTable dt = Cn.SelectTable(sql);
 
             string[] Result = null;
 
@@ -294,7 +294,7 @@ namespace System.Landix
             // yields.
             string sql = " SELECT FIELD FROM LDXPCKOD WHERE TAB = '" + EscapaAspas(nomeTabela) + "'";
 
-            Fenvivik_DbDataTable dt = Cn.SelectTable(sql);
+            Ldx_DbDataTable dt = Cn.SelectTable(sql);
 
             List<string> Fields = new List<string>();
 
