@@ -40,16 +40,4 @@ namespace System.Landix
         MAX = 2,
         MIN = 3
     };
-
-    public enum ENB_Format
-    {
-        NO_ZEROS_LEFT = 0,
-        DECIMAL = 1,
-        PERCENT = 2,
-        CURRENCY = 3,
-        DATE = 4,
-        DATE_TIME = 5,
-        TIME = 6,
-        NONE = 7,
-    };
 }

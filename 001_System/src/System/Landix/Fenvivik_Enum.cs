@@ -11,6 +11,10 @@ namespace System.Landix
         public enum DataTypes
         {
             String,
+            /// <summary>
+            /// Char é o mesmo tipo texto que String (Ldx_Field o chama assim).
+            /// </summary>
+            Char = String,
             Decimal,
             Integer,
             DateTime,
@@ -59,15 +63,5 @@ namespace System.Landix
             /// </summary>
             MYSQL
         }
-    }
-
-    /// <summary>
-    /// Names which data dictionary a field check reads: PDA for Ldx_PckOD, MW for
-    /// Ldx_MwOD.
-    /// </summary>
-    public enum TPDIC
-    {
-        PDA = 0,
-        MW = 1
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
+using ENB_Format = System.Landix.Ldx_ListAdapterField.ENB_Format;
 
 namespace System.Landix
 {

@@ -1,0 +1,61 @@
+// Stand-in for the Android host (Mono.Android): Android.Views.ViewGroup, a view holding child views.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Views
+{
+    public abstract class ViewGroup : View
+    {
+        private readonly List<View> _filhos = new List<View>();
+
+        protected ViewGroup(Context context) : base(context) { }
+        protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected ViewGroup(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual int ChildCount { get { return _filhos.Count; } }
+
+        public virtual View GetChildAt(int index)
+        {
+            return index >= 0 && index < _filhos.Count ? _filhos[index] : null;
+        }
+
+        public virtual void AddView(View child)
+        {
+            if (child.Pai != null)
+                throw new Java.Lang.IllegalStateException("The specified child already has a parent.");
+            child.Pai = this;
+            _filhos.Add(child);
+        }
+
+        public virtual void RemoveView(View view)
+        {
+            if (_filhos.Remove(view))
+                view.Pai = null;
+        }
+
+        public virtual void RemoveAllViews()
+        {
+            foreach (View filho in _filhos)
+                filho.Pai = null;
+            _filhos.Clear();
+        }
+
+        // Looks the id up in this view and then depth first in its children.
+        public override View FindViewById(int id)
+        {
+            if (Id == id)
+                return this;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                View achado = GetChildAt(i).FindViewById(id);
+                if (achado != null)
+                    return achado;
+            }
+            return null;
+        }
+    }
+}

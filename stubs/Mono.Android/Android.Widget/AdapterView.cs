@@ -1,0 +1,93 @@
+// Stand-in for the Android host (Mono.Android): Android.Widget.AdapterView, a view whose children are the item
+// views that its adapter gives (asked for Count and GetView when they are read after a change).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public abstract class AdapterView : ViewGroup
+    {
+        public const int InvalidPosition = -1;
+
+        private readonly List<View> _itens = new List<View>();
+        private bool _desatualizado = true;
+
+        protected AdapterView(Context context) : base(context) { }
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        internal abstract IAdapter AdapterAtual { get; }
+
+        internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
+        {
+            if (antigo is BaseAdapter)
+                ((BaseAdapter)antigo).DadosMudaram -= Desatualiza;
+            if (novo is BaseAdapter)
+                ((BaseAdapter)novo).DadosMudaram += Desatualiza;
+            Desatualiza();
+        }
+
+        private void Desatualiza() { _desatualizado = true; }
+
+        // Builds the item views again when the adapter changed, handing the old views back to be reused.
+        private void Atualiza()
+        {
+            if (!_desatualizado)
+                return;
+            _desatualizado = false;
+            IAdapter adapter = AdapterAtual;
+            int quantidade = adapter == null ? 0 : adapter.Count;
+            for (int i = 0; i < quantidade; i++)
+            {
+                View view = adapter.GetView(i, i < _itens.Count ? _itens[i] : null, this);
+                if (i < _itens.Count)
+                    _itens[i] = view;
+                else
+                    _itens.Add(view);
+            }
+            _itens.RemoveRange(quantidade, _itens.Count - quantidade);
+        }
+
+        public override int ChildCount
+        {
+            get
+            {
+                Atualiza();
+                return _itens.Count;
+            }
+        }
+
+        public override View GetChildAt(int index)
+        {
+            Atualiza();
+            return index >= 0 && index < _itens.Count ? _itens[index] : null;
+        }
+    }
+
+    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    {
+        private T _adapter;
+
+        protected AdapterView(Context context) : base(context) { }
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        internal override IAdapter AdapterAtual { get { return _adapter; } }
+
+        public virtual T Adapter
+        {
+            get { return _adapter; }
+            set
+            {
+                TrocaAdapter(_adapter, value);
+                _adapter = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for the Android host (Mono.Android): Android.Widget.EditText, an editable text with its selection.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Widget
+{
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public EditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        public EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int SelectionStart { get; private set; }
+
+        public int SelectionEnd { get; private set; }
+
+        public void SelectAll() { SetSelection(0, Text.Length); }
+
+        public void SetSelection(int index) { SetSelection(index, index); }
+
+        public void SetSelection(int start, int stop)
+        {
+            if (start < 0 || start > Text.Length || stop < 0 || stop > Text.Length)
+                throw new Java.Lang.IndexOutOfBoundsException("setSpan (" + start + " ... " + stop + ") ends beyond length " + Text.Length);
+            SelectionStart = start;
+            SelectionEnd = stop;
+        }
+    }
+}

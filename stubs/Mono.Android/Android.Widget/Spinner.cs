@@ -1,0 +1,56 @@
+// Stand-in for the Android host (Mono.Android): Android.Widget.AbsSpinner and Spinner, a list with one selected item.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Widget
+{
+    public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
+    {
+        private int _posicao = InvalidPosition;
+
+        protected AbsSpinner(Context context) : base(context) { }
+        protected AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsSpinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        protected AbsSpinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public override ISpinnerAdapter Adapter
+        {
+            get { return base.Adapter; }
+            set
+            {
+                base.Adapter = value;
+                _posicao = InvalidPosition;
+            }
+        }
+
+        // A spinner with items always has one selected: the first, unless one was set; after
+        // the items shrink, the last.
+        public int SelectedItemPosition
+        {
+            get
+            {
+                int quantidade = Adapter == null ? 0 : Adapter.Count;
+                if (quantidade == 0)
+                    return InvalidPosition;
+                if (_posicao == InvalidPosition)
+                    return 0;
+                return Math.Min(_posicao, quantidade - 1);
+            }
+        }
+
+        public virtual void SetSelection(int position, bool animate)
+        {
+            _posicao = position;
+        }
+    }
+
+    public class Spinner : AbsSpinner
+    {
+        public Spinner(Context context) : base(context) { }
+        public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Spinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        public Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+}
