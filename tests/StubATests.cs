@@ -1,0 +1,72 @@
+using System.Data;
+using System.Landix;
+using System.Threading;
+using Android.Content;
+using Android.OS;
+using Android.Widget;
+using Xunit;
+
+namespace Tests
+{
+    public class StubATests
+    {
+        private class SomaTask : Ldx_AsyncTask<int, int, int>
+        {
+            public int Resultado = -1;
+            public Thread ThreadDoResultado;
+
+            protected override int RunInBackground(int[] @params)
+            {
+                return @params[0] + @params[1];
+            }
+
+            protected override void OnPostExecute(int result)
+            {
+                Resultado = result;
+                ThreadDoResultado = Thread.CurrentThread;
+            }
+        }
+
+        [Fact]
+        public void AsyncTask_EntregaResultadoNaThreadDaInterface()
+        {
+            var task = new SomaTask();
+            task.Execute(new[] { 2, 3 });
+
+            Assert.True(Looper.MainLooper.AguardaMensagem(5000));
+            Assert.Equal(5, task.Resultado);
+            Assert.Same(Thread.CurrentThread, task.ThreadDoResultado);
+        }
+
+        [Fact]
+        public void InputFilterDecimal_RecusaTerceiraCasaEAceitaPontoComoVirgula()
+        {
+            var edit = new EditText(new Context());
+            var filtro = Ldx_InputFilter.DecinalSemSinal(edit, 10, 2, "")[0];
+
+            var recusado = filtro.FilterFormatted(new Java.Lang.String("5"), 0, 1, new Android.Text.SpannableStringBuilder("12,34"), 5, 5);
+            var aceito = filtro.FilterFormatted(new Java.Lang.String("."), 0, 1, new Android.Text.SpannableStringBuilder("12"), 2, 2);
+
+            Assert.Equal("", recusado.ToString());
+            Assert.Equal(",", aceito.ToString());
+        }
+
+        [Fact]
+        public void Spinner_SelecionaPeloValorEDevolveODisplay()
+        {
+            var tabela = new DataTable();
+            tabela.Columns.Add("CODIGO");
+            tabela.Columns.Add("NOME");
+            tabela.Rows.Add("1", "Um");
+            tabela.Rows.Add("2", "Dois");
+            var spinner = new COB_Spinner(new Context());
+            spinner.ConfiguraSpinner(new Context(), 0, new Ldx_DbDataTable(tabela));
+            spinner.SetValueColumn("CODIGO");
+            spinner.SetDisplayColumn("NOME");
+
+            Assert.True(spinner.SetSelectedValue("2"));
+            Assert.Equal("Dois", spinner.GetSelectedDisplay());
+            Assert.False(spinner.SetSelectedValue("3"));
+        }
+    }
+}
