@@ -7,10 +7,38 @@ namespace Android.App
 {
     public class Application : Context
     {
-        public Application() { }
+        private static Application _contexto;
 
-        public Application(IntPtr javaReference, JniHandleOwnership transfer) : base() { }
+        public Application() { _contexto = this; }
+
+        public Application(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
+
+        /// <summary>
+        /// The app's context: the Application created last, or a plain one when the app made none.
+        /// </summary>
+        public static Context Context
+        {
+            get
+            {
+                if (_contexto == null)
+                    new Application();
+                return _contexto;
+            }
+        }
 
         public virtual void OnCreate() { }
+
+        public virtual void OnTrimMemory(TrimMemory level) { }
+    }
+
+    public enum TrimMemory
+    {
+        Complete = 80,
+        Moderate = 60,
+        Background = 40,
+        UiHidden = 20,
+        RunningCritical = 15,
+        RunningLow = 10,
+        RunningModerate = 5
     }
 }

@@ -1,18 +1,69 @@
-// Stand-in for the Android host (Mono.Android): Android.Content.Context, the app's environment and its services.
+// Stand-in for the Android host (Mono.Android): Android.Content.Context, the app's environment: its services,
+// preferences, package and the activities it starts.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content.PM;
+
 namespace Android.Content
 {
     public class Context : Java.Lang.Object
     {
+        public const string ActivityService = "activity";
         public const string LayoutInflaterService = "layout_inflater";
+        public const string LocationService = "location";
+        public const string TelephonyService = "phone";
+        public const string WifiService = "wifi";
+
+        private static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             switch (name)
             {
+                case ActivityService:
+                    return new ActivityManager();
                 case LayoutInflaterService:
                     return new Android.Views.LayoutInflater(this);
+                case LocationService:
+                    return Android.Locations.LocationManager.Instancia;
+                case TelephonyService:
+                    return new Android.Telephony.TelephonyManager();
+                case WifiService:
+                    return new Android.Net.Wifi.WifiManager();
             }
             return null;
         }
+
+        public Context ApplicationContext { get { return Application.Context; } }
+
+        public string PackageName { get { return PackageManager.Manifesto.Pacote; } }
+
+        public PackageManager PackageManager { get { return new PackageManager(); } }
+
+        // One preferences object a name, kept in shared_prefs/<name>.xml of the data folder.
+        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
+        {
+            lock (_preferencias)
+            {
+                ISharedPreferences preferencias;
+                if (!_preferencias.TryGetValue(name, out preferencias))
+                    _preferencias[name] = preferencias = new SharedPreferences(name);
+                return preferencias;
+            }
+        }
+
+        public virtual void StartActivity(Intent intent)
+        {
+            Activity.Inicia(intent, null, -1);
+        }
+    }
+
+    public enum FileCreationMode
+    {
+        Private = 0,
+        WorldReadable = 1,
+        WorldWriteable = 2,
+        Append = 32768
     }
 }

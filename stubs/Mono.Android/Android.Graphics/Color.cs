@@ -8,5 +8,12 @@ namespace Android.Graphics
         public Color(int argb) { _argb = argb; }
 
         public int ToArgb() { return _argb; }
+
+        public static Color Rgb(int red, int green, int blue)
+        {
+            return new Color(unchecked((int)0xFF000000) | (red & 0xFF) << 16 | (green & 0xFF) << 8 | (blue & 0xFF));
+        }
+
+        public static implicit operator int(Color color) { return color._argb; }
     }
 }

@@ -76,5 +76,28 @@ namespace Android.Runtime
             FieldInfo campo = classe == null ? null : classe.GetField(nome, BindingFlags.Public | BindingFlags.Static);
             return campo == null || campo.FieldType != typeof(int) ? 0 : (int)campo.GetValue(null);
         }
+
+        /// <summary>
+        /// The text of a resource attribute: "@string/name" is read from values/*.xml, anything else is the text itself.
+        /// </summary>
+        internal static string Texto(string valor)
+        {
+            if (valor == null || !valor.StartsWith("@string/"))
+                return valor;
+            string nome = valor.Substring("@string/".Length);
+            string pasta = Path.Combine(PastaRecursos, "values");
+            if (Directory.Exists(pasta))
+            {
+                foreach (string arquivo in Directory.GetFiles(pasta, "*.xml"))
+                {
+                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XDocument.Load(arquivo).Root.Elements("string"))
+                    {
+                        if ((string)e.Attribute("name") == nome)
+                            return e.Value;
+                    }
+                }
+            }
+            throw new Android.Content.Res.Resources.NotFoundException("String resource " + valor);
+        }
     }
 }

@@ -83,5 +83,9 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) { _recursoFundo = resid; }
 
         public void RefreshDrawableState() { }
+
+        public int MinimumWidth { get; private set; }
+
+        public void SetMinimumWidth(int minWidth) { MinimumWidth = minWidth; }
     }
 }

@@ -9,6 +9,22 @@ namespace Android.Views
 {
     public abstract class ViewGroup : View
     {
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int WrapContent = -2;
+
+            public LayoutParams(int width, int height)
+            {
+                Width = width;
+                Height = height;
+            }
+
+            public int Width { get; set; }
+
+            public int Height { get; set; }
+        }
+
         private readonly List<View> _filhos = new List<View>();
 
         protected ViewGroup(Context context) : base(context) { }

@@ -21,6 +21,33 @@ namespace Android.Widget
         protected AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; private set; }
+            public View View { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        // Calls the item click listeners, as a tap on the item does; false when there is none.
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            if (ItemClick == null)
+                return false;
+            ItemClick(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
+        }
+
         internal abstract IAdapter AdapterAtual { get; }
 
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)

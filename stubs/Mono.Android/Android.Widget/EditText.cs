@@ -19,6 +19,21 @@ namespace Android.Widget
 
         public void SelectAll() { SetSelection(0, Text.Length); }
 
+        /// <summary>
+        /// Types the text key by key at the selection, as the keyboard does (the input filters
+        /// see each key).
+        /// </summary>
+        public void Digita(string texto)
+        {
+            foreach (char tecla in texto)
+                Substitui(SelectionStart, SelectionEnd, tecla.ToString());
+        }
+
+        internal override void AposAlterar(int cursor)
+        {
+            SelectionStart = SelectionEnd = System.Math.Min(cursor, Text.Length);
+        }
+
         public void SetSelection(int index) { SetSelection(index, index); }
 
         public void SetSelection(int start, int stop)

@@ -1,4 +1,4 @@
-// Stand-in for the Android host (Mono.Android): Android.Widget.LinearLayout, a group of views in a row or column.
+// Stand-in for the Android host (Mono.Android): Android.Widget.LinearLayout (with its LayoutParams and Orientation), a group of views in a row or column.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -7,11 +7,28 @@ using Android.Views;
 
 namespace Android.Widget
 {
+    public enum Orientation
+    {
+        Horizontal = 0,
+        Vertical = 1
+    }
+
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public LinearLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Orientation Orientation { get; set; }
+
+        public new class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+
+            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+
+            public float Weight { get; set; }
+        }
     }
 }

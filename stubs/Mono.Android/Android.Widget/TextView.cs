@@ -26,16 +26,47 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
             if (attrs != null)
-                _texto = attrs.GetAttributeValue(LayoutInflater.NsAndroid, "text") ?? "";
+                _texto = Android.Runtime.ResourceIdManager.Texto(attrs.GetAttributeValue(LayoutInflater.NsAndroid, "text")) ?? "";
         }
 
         public TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        private Android.Text.IInputFilter[] _filtros = new Android.Text.IInputFilter[0];
+
         public virtual string Text
         {
             get { return _texto; }
-            set { _texto = value ?? ""; }
+            set { Substitui(0, _texto.Length, value ?? ""); }
         }
+
+        public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
+
+        public Android.Text.InputTypes InputType { get; private set; }
+
+        public void SetRawInputType(Android.Text.InputTypes type) { InputType = type; }
+
+        public void SetFilters(Android.Text.IInputFilter[] filters) { _filtros = filters; }
+
+        /// <summary>
+        /// Replaces the text from inicio to fim with fonte after each input filter has had its say,
+        /// as an edit or SetText does on Android. A filter may change the text meanwhile; the edit
+        /// then applies to the text as it stands.
+        /// </summary>
+        internal void Substitui(int inicio, int fim, string fonte)
+        {
+            foreach (Android.Text.IInputFilter filtro in _filtros)
+            {
+                Java.Lang.ICharSequence filtrado = filtro.FilterFormatted(new Java.Lang.String(fonte), 0, fonte.Length, new Android.Text.SpannableStringBuilder(_texto), inicio, fim);
+                if (filtrado != null)
+                    fonte = filtrado.ToString();
+            }
+            inicio = System.Math.Min(inicio, _texto.Length);
+            fim = System.Math.Min(System.Math.Max(fim, inicio), _texto.Length);
+            _texto = _texto.Substring(0, inicio) + fonte + _texto.Substring(fim);
+            AposAlterar(inicio + fonte.Length);
+        }
+
+        internal virtual void AposAlterar(int cursor) { }
 
         public void SetText(string text, BufferType type)
         {

@@ -9,6 +9,8 @@ namespace Java.IO
 
         public string Path { get { return _caminho; } }
 
+        public string AbsolutePath { get { return System.IO.Path.GetFullPath(_caminho); } }
+
         public bool IsDirectory { get { return System.IO.Directory.Exists(_caminho); } }
 
         public bool Exists()

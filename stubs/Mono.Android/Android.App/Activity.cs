@@ -1,0 +1,172 @@
+// Stand-in for the Android host (Mono.Android): Android.App.Activity. Activities run for real: starting one creates
+// the class that the intent names and calls OnCreate, OnStart and OnResume; Finish ends it and hands SetResult to the
+// caller's OnActivityResult. As on Android, both happen on the UI thread's queue after the current call returns.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        FirstUser = 1,
+        Ok = -1
+    }
+
+    public class Activity : Context
+    {
+        private static readonly List<Activity> _pilha = new List<Activity>();
+
+        private Activity _chamador;
+        private int _codigoRequisicao = -1;
+        private Result _resultado = Result.Canceled;
+        private Intent _dadosResultado;
+        private Window _janela;
+        private Menu _menu;
+
+        public Activity() { }
+
+        /// <summary>
+        /// The running activities, the one on screen last.
+        /// </summary>
+        public static IList<Activity> Pilha { get { lock (_pilha) return _pilha.ToArray(); } }
+
+        public Intent Intent { get; set; }
+
+        public bool IsFinishing { get; private set; }
+
+        public string Title { get; set; }
+
+        public Window Window
+        {
+            get
+            {
+                if (_janela == null)
+                    _janela = new Window(this, delegate { AbreMenu(); });
+                return _janela;
+            }
+        }
+
+        public IWindowManager WindowManager { get { return Window.WindowManager; } }
+
+        public LayoutInflater LayoutInflater { get { return LayoutInflater.From(this); } }
+
+        public MenuInflater MenuInflater { get { return new MenuInflater(this); } }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+
+        public virtual void OnBackPressed() { Finish(); }
+
+        public virtual bool OnCreateOptionsMenu(IMenu menu) { return true; }
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) { return false; }
+
+        public void SetContentView(int layoutResID) { Window.SetContentView(layoutResID); }
+
+        public void SetContentView(View view) { Window.SetContentView(view); }
+
+        public View FindViewById(int id) { return Window.FindViewById(id); }
+
+        public T FindViewById<T>(int id) where T : View { return (T)FindViewById(id); }
+
+        public void SetResult(Result resultCode) { SetResult(resultCode, null); }
+
+        public void SetResult(Result resultCode, Intent data)
+        {
+            _resultado = resultCode;
+            _dadosResultado = data;
+        }
+
+        public override void StartActivity(Intent intent) { Inicia(intent, this, -1); }
+
+        public void StartActivityForResult(Intent intent, int requestCode) { Inicia(intent, this, requestCode); }
+
+        // On the UI thread the action runs at once; from another thread it is queued.
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MyLooper() == Looper.MainLooper)
+                action();
+            else
+                new Handler(Looper.MainLooper).Post(action);
+        }
+
+        public virtual void Finish()
+        {
+            if (IsFinishing)
+                return;
+            IsFinishing = true;
+            new Handler(Looper.MainLooper).Post(Encerra);
+        }
+
+        /// <summary>
+        /// The options menu: builds it with OnCreateOptionsMenu the first time and returns it.
+        /// </summary>
+        public IMenu AbreMenu()
+        {
+            if (_menu == null)
+            {
+                _menu = new Menu(this);
+                OnCreateOptionsMenu(_menu);
+            }
+            return _menu;
+        }
+
+        internal static void Inicia(Intent intent, Activity chamador, int codigoRequisicao)
+        {
+            Type tipo = intent.Component == null ? null : TipoDaActivity(intent.Component.ClassName);
+            if (tipo == null)
+                throw new ActivityNotFoundException("No Activity found to handle " + (intent.Component == null ? intent.Action : intent.Component.ClassName));
+            new Handler(Looper.MainLooper).Post(delegate
+            {
+                var activity = (Activity)System.Activator.CreateInstance(tipo);
+                activity.Intent = intent;
+                activity._chamador = chamador;
+                activity._codigoRequisicao = codigoRequisicao;
+                if (chamador != null)
+                    chamador.OnPause();
+                lock (_pilha)
+                    _pilha.Add(activity);
+                activity.OnCreate(null);
+                if (activity.IsFinishing)
+                    return;
+                activity.OnStart();
+                activity.OnResume();
+            });
+        }
+
+        private void Encerra()
+        {
+            lock (_pilha)
+                _pilha.Remove(this);
+            OnPause();
+            OnStop();
+            OnDestroy();
+            if (_chamador != null && !_chamador.IsFinishing)
+            {
+                if (_codigoRequisicao >= 0)
+                    _chamador.OnActivityResult(_codigoRequisicao, _resultado, _dadosResultado);
+                _chamador.OnResume();
+            }
+        }
+
+        private static Type TipoDaActivity(string nome)
+        {
+            foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type tipo = assembly.IsDynamic ? null : assembly.GetType(nome);
+                if (tipo != null && typeof(Activity).IsAssignableFrom(tipo))
+                    return tipo;
+            }
+            return null;
+        }
+    }
+}

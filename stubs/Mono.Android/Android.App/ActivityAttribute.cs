@@ -1,0 +1,23 @@
+// Stand-in for the Android host (Mono.Android): the attributes that declare the app's Application and Activity
+// classes (what the manifest would list).
+using System;
+using Android.Content.PM;
+using Android.Views;
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public bool MainLauncher { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the Android host (Mono.Android): Android.App.ActivityManager; the app's one task holds the running
+// activities.
+using System.Collections.Generic;
+using Android.Content;
+
+namespace Android.App
+{
+    public class ActivityManager : Java.Lang.Object
+    {
+        public class RunningTaskInfo : Java.Lang.Object
+        {
+            public ComponentName TopActivity { get; internal set; }
+
+            public int NumActivities { get; internal set; }
+        }
+
+        public IList<RunningTaskInfo> GetRunningTasks(int maxNum)
+        {
+            var tarefas = new List<RunningTaskInfo>();
+            IList<Activity> pilha = Activity.Pilha;
+            if (maxNum > 0 && pilha.Count > 0)
+            {
+                Activity topo = pilha[pilha.Count - 1];
+                tarefas.Add(new RunningTaskInfo { TopActivity = new ComponentName(topo.PackageName, topo.GetType().FullName), NumActivities = pilha.Count });
+            }
+            return tarefas;
+        }
+    }
+}
