@@ -37,7 +37,9 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
-        public void SetContentView(int layoutResID) { _janela.SetContentView(layoutResID); }
+        public virtual void SetContentView(int layoutResID) { _janela.SetContentView(layoutResID); }
+
+        public virtual void SetContentView(View view) { _janela.SetContentView(view); }
 
         public View FindViewById(int id) { return _janela.FindViewById(id); }
 
