@@ -1,5 +1,5 @@
 using System.Linq;
-using System.Data.Sqlite.Landix;
+using Mono.Data.Sqlite;
 
 namespace Modelo
 {

@@ -1,0 +1,108 @@
+// Stand-in for Mono.Data.Sqlite (Mono's SQLite provider): SqliteCommand, handed on to Microsoft.Data.Sqlite.
+using System;
+using System.Data;
+using System.Data.Common;
+
+namespace Mono.Data.Sqlite
+{
+    public class SqliteCommand : DbCommand
+    {
+        private readonly Microsoft.Data.Sqlite.SqliteCommand _cmd = new Microsoft.Data.Sqlite.SqliteCommand();
+        private SqliteConnection _conexao;
+        private SqliteTransaction _transacao;
+
+        internal SqliteCommand(SqliteConnection conexao)
+        {
+            _conexao = conexao;
+        }
+
+        public override string CommandText
+        {
+            get { return _cmd.CommandText; }
+            set { _cmd.CommandText = value; }
+        }
+
+        public override int CommandTimeout
+        {
+            get { return _cmd.CommandTimeout; }
+            set { _cmd.CommandTimeout = value; }
+        }
+
+        public override CommandType CommandType
+        {
+            get { return _cmd.CommandType; }
+            set { _cmd.CommandType = value; }
+        }
+
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+
+        protected override DbConnection DbConnection
+        {
+            get { return _conexao; }
+            set { _conexao = (SqliteConnection)value; }
+        }
+
+        protected override DbParameterCollection DbParameterCollection => _cmd.Parameters;
+
+        protected override DbTransaction DbTransaction
+        {
+            get { return _transacao; }
+            set { _transacao = (SqliteTransaction)value; }
+        }
+
+        public override void Cancel()
+        {
+            _cmd.Cancel();
+        }
+
+        protected override DbParameter CreateDbParameter()
+        {
+            return _cmd.CreateParameter();
+        }
+
+        /// <summary>
+        /// Binds the command to the connection and to its open transaction, as Mono did without
+        /// being told (Microsoft.Data.Sqlite refuses a command without it); a null parameter value
+        /// goes as NULL, which Microsoft.Data.Sqlite also refuses.
+        /// </summary>
+        private Microsoft.Data.Sqlite.SqliteCommand Prepara()
+        {
+            _cmd.Connection = _conexao._cn;
+            _cmd.Transaction = _conexao._transacao == null ? null : _conexao._transacao._tr;
+            foreach (DbParameter p in _cmd.Parameters)
+            {
+                if (p.Value == null)
+                    p.Value = DBNull.Value;
+            }
+            return _cmd;
+        }
+
+        public override void Prepare()
+        {
+            Prepara().Prepare();
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            return Prepara().ExecuteNonQuery();
+        }
+
+        public override object ExecuteScalar()
+        {
+            return Prepara().ExecuteScalar();
+        }
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            return new SqliteDataReader(Prepara().ExecuteReader(behavior));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _cmd.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+}
