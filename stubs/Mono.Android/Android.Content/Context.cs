@@ -41,6 +41,17 @@ namespace Android.Content
 
         public PackageManager PackageManager { get { return new PackageManager(); } }
 
+        public Android.Content.Res.AssetManager Assets { get { return new Android.Content.Res.AssetManager(); } }
+
+        // The text of a string resource of the app (values/*.xml).
+        public string GetString(int resId)
+        {
+            string nome = Android.Runtime.ResourceIdManager.NomeDoId("String", resId);
+            if (nome == null)
+                throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + resId.ToString("x"));
+            return Android.Runtime.ResourceIdManager.Texto("@string/" + nome);
+        }
+
         // One preferences object a name, kept in shared_prefs/<name>.xml of the data folder.
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {

@@ -39,6 +39,10 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { Extras.PutString(name, value); return this; }
 
         public string GetStringExtra(string name) { return Extras.GetString(name); }
+
+        public Intent PutExtra(string name, int value) { Extras.PutInt(name, value); return this; }
+
+        public int GetIntExtra(string name, int defaultValue) { return Extras.GetInt(name, defaultValue); }
     }
 
     public class ComponentName : Java.Lang.Object

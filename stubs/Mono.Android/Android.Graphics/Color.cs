@@ -7,6 +7,8 @@ namespace Android.Graphics
 
         public Color(int argb) { _argb = argb; }
 
+        public Color(int r, int g, int b) { _argb = Rgb(r, g, b)._argb; }
+
         public int ToArgb() { return _argb; }
 
         public static Color Rgb(int red, int green, int blue)

@@ -11,6 +11,14 @@ namespace Android.OS
 
         public void PutString(string key, string value) { _valores[key] = value; }
 
+        public void PutInt(string key, int value) { _valores[key] = value; }
+
+        public int GetInt(string key, int defaultValue)
+        {
+            object valor;
+            return _valores.TryGetValue(key, out valor) && valor is int ? (int)valor : defaultValue;
+        }
+
         public string GetString(string key)
         {
             object valor;

@@ -86,6 +86,12 @@ namespace Android.Views
 
         public int MinimumWidth { get; private set; }
 
+        public ViewGroup.LayoutParams LayoutParameters { get; set; }
+
+        private int[] _margemInterna = new int[4];
+
+        public void SetPadding(int left, int top, int right, int bottom) { _margemInterna = new[] { left, top, right, bottom }; }
+
         public void SetMinimumWidth(int minWidth) { MinimumWidth = minWidth; }
     }
 }

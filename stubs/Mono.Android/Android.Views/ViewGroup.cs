@@ -25,6 +25,13 @@ namespace Android.Views
             public int Height { get; set; }
         }
 
+        public class MarginLayoutParams : LayoutParams
+        {
+            public MarginLayoutParams(int width, int height) : base(width, height) { }
+
+            public int TopMargin { get; set; }
+        }
+
         private readonly List<View> _filhos = new List<View>();
 
         protected ViewGroup(Context context) : base(context) { }

@@ -22,7 +22,11 @@ namespace Android.Widget
 
         public Orientation Orientation { get; set; }
 
-        public new class LayoutParams : ViewGroup.LayoutParams
+        public GravityFlags Gravidade { get; private set; }
+
+        public void SetGravity(GravityFlags gravity) { Gravidade = gravity; }
+
+        public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
 
