@@ -45,12 +45,6 @@ namespace Android.OS
             }
         }
 
-        internal void Remove(Handler alvo, Predicate<Message> criterio)
-        {
-            lock (_fila)
-                _fila.RemoveAll(item => item.Alvo == alvo && criterio(item.Mensagem));
-        }
-
         private Item ProximoVencido()
         {
             lock (_fila)
