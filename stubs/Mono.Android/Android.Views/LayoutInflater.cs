@@ -50,6 +50,10 @@ namespace Android.Views
         {
             string nome = ResourceIdManager.NomeDoId("Layout", resource);
             string arquivo = nome == null ? null : Path.Combine(ResourceIdManager.PastaRecursos, "layout", nome + ".xml");
+            // As on Android, where resource files are lower case, names that differ only in case are one file
+            // (the build copies one of them).
+            if (arquivo != null && !File.Exists(arquivo) && Directory.Exists(Path.GetDirectoryName(arquivo)))
+                arquivo = Array.Find(Directory.GetFiles(Path.GetDirectoryName(arquivo)), f => string.Equals(Path.GetFileName(f), nome + ".xml", StringComparison.OrdinalIgnoreCase)) ?? arquivo;
             if (arquivo == null || !File.Exists(arquivo))
                 throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + (nome == null ? "" : " (layout/" + nome + ")"));
             return XDocument.Load(arquivo).Root;
