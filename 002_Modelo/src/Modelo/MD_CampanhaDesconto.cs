@@ -668,7 +668,7 @@ namespace Modelo
                 #region "Imprime Elementos"
                 // The sold quantity is computed once per principal element, from the order's items
                 // that carry the element's product and derivation, and reused for every tier.
-                QtdVendidaDoElemento = ELEMENTO.QtdVendidaDoElemento(new MD_PedidoItemMD1(new MD_PedidoMD1(codPedido, "TMVSCAB"), ELEMENTO.Produto, ELEMENTO.Derivacao));
+                QtdVendidaDoElemento = ELEMENTO.QtdVendidaDoElemento(new MD_PedidoItemMD1(new MD_PedidoMD1(codPedido, "TMVSCAB"), ELEMENTO.Produto, ELEMENTO.Derivacao, false, ""), true, null);
                 DTFaixasElemento = MD_CampanhaDescontoQuantidade.SelecionaFaixas(ELEMENTO);
                 // An element with no tiers gets no output at all, not even its header.
                 if (!DTFaixasElemento.IsEmpty)
@@ -765,7 +765,7 @@ namespace Modelo
                             #region "Imprime Restritivos Referentes"
                             // Each restrictive element's sold quantity uses its own product and
                             // derivation, not those of the principal.
-                            qtdVendidaDoElementoRestritivo = RESTRITIVO.QtdVendidaDoElemento(new MD_PedidoItemMD1(new MD_PedidoMD1(codPedido, "TMVSCAB"), RESTRITIVO.Produto, RESTRITIVO.Derivacao));
+                            qtdVendidaDoElementoRestritivo = RESTRITIVO.QtdVendidaDoElemento(new MD_PedidoItemMD1(new MD_PedidoMD1(codPedido, "TMVSCAB"), RESTRITIVO.Produto, RESTRITIVO.Derivacao, false, ""), true, null);
                             DTFaixasRestritivo = MD_CampanhaDescontoQuantidade.SelecionaFaixas(RESTRITIVO);
                             if (!DTFaixasRestritivo.IsEmpty)
                             {

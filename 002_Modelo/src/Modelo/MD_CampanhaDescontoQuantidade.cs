@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Landix;
-using System.Landix.CondicoesDoPedido;
-using libZFX;
 using Persistencia;
 
 namespace Modelo

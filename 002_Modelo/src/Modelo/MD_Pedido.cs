@@ -2157,10 +2157,10 @@ namespace Modelo
         /// <returns></returns>
         public static Boolean ExisteDescarga()
         {
-            // True when at least one non-budget order still waits at DESCARREGAR.
+            // True when at least one non-budget order still waits at DESCARREGADO.
             string SQL = " SELECT CDPED " +
                   "FROM TMVSCAB " +
-                  "WHERE IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGAR).ToString() + "' AND IDORCA = '0' ";
+                  "WHERE IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGADO).ToString() + "' AND IDORCA = '0' ";
 
             return (Conexao.Connection.Select(SQL));
 
@@ -2206,11 +2206,11 @@ namespace Modelo
             string sqlAtualiza;
 
             sqlAtualiza = " UPDATE TMVSCAB" +
-                          "  SET IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGAR).ToString() + "'" +
-                          "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.FECHAR).ToString() + "'" +
+                          "  SET IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGADO).ToString() + "'" +
+                          "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.FECHADO).ToString() + "'" +
                           "    AND IDORCA = '0' ";
 
-            // Moves all non-budget orders from FECHAR to DESCARREGAR. True also when none matched.
+            // Moves all non-budget orders from FECHADO to DESCARREGADO. True also when none matched.
             return (Conexao.Connection.Execute(sqlAtualiza) >= 0);
         }
         
@@ -2242,9 +2242,9 @@ namespace Modelo
             // table exists on the device. Otherwise quotas are left untouched.
             if ((MDN_GlobalVars.ParametrosPerfil.IdfCota == true) && (MDN_GlobalVars.ParametrosPerfil.IdfPermitePedidoOrcamento == false) && (Conexao.Connection.ExistTable("TMVOCOTA")))
             {
-                // Adds the weight of every item in orders still at DESCARREGAR to each TMVOCOTA
+                // Adds the weight of every item in orders still at DESCARREGADO to each TMVOCOTA
                 // row with the same client, supplier and family. It must run while those orders
-                // are still DESCARREGAR, before their status moves on. Running it twice adds the
+                // are still DESCARREGADO, before their status moves on. Running it twice adds the
                 // same weight twice.
                 string comando = " UPDATE TMVOCOTA " +
                                  " SET VLPSRE = VLPSRE + " +
@@ -2267,7 +2267,7 @@ namespace Modelo
                                  "   AND CAB.CDCL   = TMVOCOTA.CDCL " +
                                  "   AND PRO.CDFORN = TMVOCOTA.CDFORN " +
                                  "   AND PRO.CDFAM  = TMVOCOTA.CDFAM " +
-                                 "   AND CAB.IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGAR).ToString() + "' " +
+                                 "   AND CAB.IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGADO).ToString() + "' " +
                                  "  )" +
                                     "   , 0.00 " +
                                     " )  ";
@@ -2285,22 +2285,22 @@ namespace Modelo
             // filter. IDORCA = '0' keeps budgets out. The first attach that fails returns false,
             // and tables already attached stay in the package.
             Ldx_PckEd pacote = new Ldx_PckEd(Conexao.Connection);
-            if (!pacote.ExpAnexarTabela("TMVSCAB", " WHERE IDSTS = '"+ (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0'"))
+            if (!pacote.ExpAnexarTabela("TMVSCAB", " WHERE IDSTS = '"+ (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0'"))
             {
                 return false;
             }
 
-            if (!pacote.ExpAnexarTabela("TMVSITE", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')"))
+            if (!pacote.ExpAnexarTabela("TMVSITE", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')"))
             {
                 return false;
             }
 
-            if (!pacote.ExpAnexarTabela("TMVSPRAZOS", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')"))
+            if (!pacote.ExpAnexarTabela("TMVSPRAZOS", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')"))
             {
                 return false;
             }
 
-            if (!pacote.ExpAnexarTabela("TMVSCOMBPROMPED", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')"))
+            if (!pacote.ExpAnexarTabela("TMVSCOMBPROMPED", " WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')"))
             {
                 return false;
             }
@@ -2334,21 +2334,21 @@ namespace Modelo
         {            
             // Same export sequence as the overload above, written through the given MDN_LdxZFX
             // with the "LDXED" argument on every table. The first failure returns false.
-            if (!descarga.Export_Attach_Table("TMVSCAB", "WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0'", "LDXED"))
+            if (!descarga.Export_Attach_Table("TMVSCAB", "WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0'", "LDXED"))
             {
                 return false;
             }
-            if (!descarga.Export_Attach_Table("TMVSITE", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')", "LDXED"))
-            {
-                return false;
-            }
-
-            if (!descarga.Export_Attach_Table("TMVSPRAZOS", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')", "LDXED"))
+            if (!descarga.Export_Attach_Table("TMVSITE", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')", "LDXED"))
             {
                 return false;
             }
 
-            if (!descarga.Export_Attach_Table("TMVSCOMBPROMPED", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGAR + "' AND IDORCA = '0')", "LDXED"))
+            if (!descarga.Export_Attach_Table("TMVSPRAZOS", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')", "LDXED"))
+            {
+                return false;
+            }
+
+            if (!descarga.Export_Attach_Table("TMVSCOMBPROMPED", "WHERE CDPED IN (SELECT CDPED FROM TMVSCAB WHERE IDSTS = '" + (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0')", "LDXED"))
             {
                 return false;
             }
@@ -2381,7 +2381,7 @@ namespace Modelo
         {
             string SQL;
 
-            // EXPORTANDO and MINIMIZADO both count as open minimized orders here, as in the two
+            // ABERTO and MINIMIZADO both count as open minimized orders here, as in the two
             // methods below.
             SQL = "   SELECT CAB.CDPED  AS CDPED, " +
                   "            CAB.VLPED  AS VLPED," +
@@ -2391,7 +2391,7 @@ namespace Modelo
                   "     FROM TMVSCAB CAB INNER JOIN " +
                   "           TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL)" +
                   "     WHERE CAB.IDSTS IN" +
-                  "('" + ((int)ENN_StatusPedido.EXPORTANDO ).ToString() + "', " +
+                  "('" + ((int)ENN_StatusPedido.ABERTO ).ToString() + "', " +
                    "'" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "') " +
                   " ORDER BY CAB.DTPED ";
 
@@ -2435,7 +2435,7 @@ namespace Modelo
                   "     FROM TMVSCAB CAB INNER JOIN " +
                   "           TMVOCLI CLI ON(CAB.CDCL = CLI.CDCL)" +
                   "     WHERE CAB.IDSTS IN " +
-                  "('" + ((int)ENN_StatusPedido.EXPORTANDO ).ToString() + "', " +
+                  "('" + ((int)ENN_StatusPedido.ABERTO ).ToString() + "', " +
                    "'" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "') ORDER BY CAST(CAB.CDPED AS INTEGER)";
 
             return (Conexao.Connection.SelectTable(SQL));
@@ -2455,7 +2455,7 @@ namespace Modelo
             SQL = "   SELECT CAB.CDPED " +
                   "     FROM TMVSCAB CAB " +
                   "     WHERE CAB.IDSTS IN " +
-                  "('" + ((int)ENN_StatusPedido.EXPORTANDO).ToString() + "', " +
+                  "('" + ((int)ENN_StatusPedido.ABERTO).ToString() + "', " +
                   "'" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "')";
 
             // An empty or null codPedido means no exclusion. Otherwise that order is left out so

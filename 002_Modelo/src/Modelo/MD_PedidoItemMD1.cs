@@ -351,7 +351,7 @@ namespace Modelo
             Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 {
                     VlrTabela = dr.FieldByName("PRECO").Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     VlrPrecoPadrao = dr.FieldByName("PRECO").Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
@@ -410,7 +410,7 @@ namespace Modelo
                 if (MDN_GlobalVars.ParametrosGlobais.IdfImpostoPessoaFisica && _pedido.Cliente.IdfTipoPessoa == "F")
                 {
                     VlrTabela += VlrTabela * (PercentualImpPessoaFisica / 100.00M);
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 }
 
@@ -420,14 +420,14 @@ namespace Modelo
                     if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaEncargoCondPag == "2")
                     {
                         VlrTabela = VlrTabela + VlrTabela * (percEncargoCondPgto / 100.00M);
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
 
                     if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaDescVIP == "2")
                     {
                         VlrTabela -= VlrTabela * (Pedido.PercDescontoVIP / 100.00M);
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
 
@@ -443,21 +443,21 @@ namespace Modelo
                     if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaEncargoCondPag == "1" || MDN_GlobalVars.ParametrosPerfil.IdfAplicaEncargoCondPag == "2")
                     {
                         VlrTabela = VlrTabela + VlrTabela * (percEncargoCondPgto / 100.00M);
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
                 }
                 else
                 {
                     VlrTabela += VlrTabela * (PercentualTabelaLivro / 100.00M);
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 }
 
                 if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaDescVIP == "1" || MDN_GlobalVars.ParametrosPerfil.IdfAplicaDescVIP == "2")
                 {
                     VlrTabela -= VlrTabela * (Pedido.PercDescontoVIP / 100.00M);
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 }
 
@@ -611,7 +611,7 @@ namespace Modelo
             if (MDN_GlobalVars.ParametrosGlobais.IdfImpostoPessoaFisica && _pedido.Cliente.IdfTipoPessoa == "F")
                 VlrTabela += VlrTabela * (PercentualImpPessoaFisica / 100.00M);
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
             IdfPromocao = true;
@@ -632,7 +632,7 @@ namespace Modelo
             if (ExcecaoDebitoCredito())
                 return;
 
-            if (MDN_GlobalVars.ParametrosPerfil.IdfMantemSaldoDebitoCredito == EN_TipoDebitoCredito.NAO)
+            if (MDN_GlobalVars.ParametrosPerfil.IdfMantemSaldoDebitoCredito == EN_TipoDebitoCredito.NAO_CALCULA)
                 return;
 
             bool aplicaPercAcresVlrVendaMaior = MDN_GlobalVars.ParametrosPerfil.IdfAplicaPercAcresSeVlrVendaMaiorVlrBaseDC && VlrVenda > VlrTabelaCalcDebCred;
@@ -645,7 +645,7 @@ namespace Modelo
                     if (PercDescAcres < 0)
                         VlrDebitoCredito *= MDN_GlobalVars.ParametrosPerfil.PercAcresSaldoDebCred / 100.00M;
 
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         VlrDebitoCredito = new Ldx_Object(VlrDebitoCredito).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 }
             }
@@ -660,27 +660,27 @@ namespace Modelo
                             if (PercDescAcres > PercDescontoMax)
                             {
                                 decimal vlrDescontoMax;
-                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                                     vlrDescontoMax = new Ldx_Object(VlrTabelaCalcDebCred * (PercDescontoMax / 100.00M)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                                 else
                                     vlrDescontoMax = VlrTabelaCalcDebCred * (PercDescontoMax / 100.00M);
 
                                 VlrDebitoCredito = (VlrTabelaCalcDebCred - vlrDescontoMax - VlrVenda) * QtdVenda;
-                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                                     VlrDebitoCredito = new Ldx_Object(VlrDebitoCredito).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                             }
                             else if (aplicaPercAcresVlrVendaMaior)
                             {
                                 VlrDebitoCredito = (VlrTabelaCalcDebCred - VlrVenda) * QtdVenda;
                                 VlrDebitoCredito *= MDN_GlobalVars.ParametrosPerfil.PercAcresSaldoDebCred / 100.00M;
-                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                                     VlrDebitoCredito = new Ldx_Object(VlrDebitoCredito).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                             }
                         }
                         else if (PercDescAcres < 0 || aplicaPercAcresVlrVendaMaior)
                         {
                             VlrDebitoCredito = (VlrTabelaCalcDebCred - VlrVenda) * QtdVenda * (MDN_GlobalVars.ParametrosPerfil.PercAcresSaldoDebCred / 100.00M);
-                            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                                 VlrDebitoCredito = new Ldx_Object(VlrDebitoCredito).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         }
                     }
@@ -690,7 +690,7 @@ namespace Modelo
                         if (PercDescAcres < 0 || aplicaPercAcresVlrVendaMaior)
                             VlrDebitoCredito *= MDN_GlobalVars.ParametrosPerfil.PercAcresSaldoDebCred / 100.00M;
 
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrDebitoCredito = new Ldx_Object(VlrDebitoCredito).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
                 }
@@ -709,7 +709,7 @@ namespace Modelo
                     else if (PercDescAcres > PercDescontoMax)
                     {
                         decimal vlrDescontoMax;
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             vlrDescontoMax = new Ldx_Object(VlrTabela * (PercDescontoMax / 100.00M)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         else
                             vlrDescontoMax = VlrTabela * (PercDescontoMax / 100.00M);
@@ -750,7 +750,7 @@ namespace Modelo
             if (!dr.IsEmpty)
             {
                 VlrTabelaCalcDebCred = VlrTabela - VlrTabela * (dr.FieldByName("PCDESC").AsDecimal / 100.00M);
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     VlrTabelaCalcDebCred = new Ldx_Object(VlrTabelaCalcDebCred).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
 
@@ -885,7 +885,7 @@ namespace Modelo
                 if (dr.FieldByName("PCDESC").AsDecimal > 0M)
                 {
                     PercDescontoMaxBase = dr.FieldByName("PCDESC").AsDecimal;
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
                     if (dr.FieldByName("IDAUTO").AsString == "1" && MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo != "2")
@@ -914,7 +914,7 @@ namespace Modelo
                 if (dr.FieldByName("PCDESC").AsDecimal > 0M)
                 {
                     PercDescontoMaxBase = dr.FieldByName("PCDESC").AsDecimal;
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
                     if (dr.FieldByName("IDAUTO").AsString == "1" && MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo != "2")
@@ -1030,11 +1030,11 @@ namespace Modelo
             if (!dr.IsEmpty)
             {
                 PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
                 dr.Close();
@@ -1058,10 +1058,10 @@ namespace Modelo
                 else
                     PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 dr.Close();
                 dr.Dispose();
@@ -1080,10 +1080,10 @@ namespace Modelo
             if (!dr.IsEmpty)
             {
                 PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 dr.Close();
                 dr.Dispose();
@@ -1105,10 +1105,10 @@ namespace Modelo
                 else
                     PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 dr.Close();
                 dr.Dispose();
@@ -1126,10 +1126,10 @@ namespace Modelo
             if (!dr.IsEmpty)
             {
                 PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 dr.Close();
                 dr.Dispose();
@@ -1151,10 +1151,10 @@ namespace Modelo
                 else
                     PercDescontoMaxBase = dr.FieldByName("PCDMXO").AsDecimal;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescontoMaxBase = new Ldx_Object(PercDescontoMaxBase).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercAcrescimoMax = dr.FieldByName("PCAMXO").AsDecimal;
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercAcrescimoMax = new Ldx_Object(PercAcrescimoMax).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 dr.Close();
                 dr.Dispose();
@@ -1400,7 +1400,7 @@ namespace Modelo
             VlrVenda = valorVenda;
             if (VlrTabela > 0)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescAcres = new Ldx_Object((1.0M - new Ldx_Object(VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal) * 100.0000M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 else
                     PercDescAcres = (1.0M - (VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela))) * 100.0000M;
@@ -1410,7 +1410,7 @@ namespace Modelo
                 PercDescAcres = 0M;
             }
             VlrTotal = VlrVenda * QtdVenda;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrTotal = new Ldx_Object(VlrTotal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             AtualizaValorIPI();
             AtualizaValorST();
@@ -1424,7 +1424,7 @@ namespace Modelo
             VlrVenda = valorUnitario * Produto.QtdUnitaria;
             if (VlrTabela > 0)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercDescAcres = new Ldx_Object((1.0M - (VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela))) * 100.0000M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 else
                     PercDescAcres = (1.0M - (VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela))) * 100.0000M;
@@ -1434,7 +1434,7 @@ namespace Modelo
                 PercDescAcres = 0M;
             }
             VlrTotal = VlrVenda * QtdVenda;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrTotal = new Ldx_Object(VlrTotal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             AtualizaValorIPI();
             AtualizaValorST();
@@ -1446,13 +1446,13 @@ namespace Modelo
         public void AtualizaDesconto(decimal desconto)
         {
             PercDescAcres = desconto;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrVenda =
                     new Ldx_Object(VlrTabela - new Ldx_Object(VlrTabela * (PercDescAcres / 100.0000M)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             else
                 VlrVenda = VlrTabela - (VlrTabela * (PercDescAcres / 100.0000M));
             VlrTotal = VlrVenda * QtdVenda;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrTotal = new Ldx_Object(VlrTotal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             AtualizaValorIPI();
             AtualizaValorST();
@@ -1465,7 +1465,7 @@ namespace Modelo
         {
             QtdVenda = quantidade;
             VlrTotal = VlrVenda * QtdVenda;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrTotal = new Ldx_Object(VlrTotal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             if (atualizaIPI_ST)
             {
@@ -1710,7 +1710,7 @@ namespace Modelo
                 {
                     VlrTabela = (VlrTabelaPadrao * UnidadeAlternativa.VlrFatorConversao * ( 1 - percEncargo ));
                 }
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     VlrTabela = new Ldx_Object(VlrTabela).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 PercEncUnidItem =  UnidadeAlternativa.PercEncargo;
             }
@@ -1754,7 +1754,7 @@ namespace Modelo
                     QtdVendidaUnidadePadrao = (QtdVenda/
                                                (UnidadeAlternativa.VlrFatorConversao <= 0 ? 1 : UnidadeAlternativa.VlrFatorConversao));
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     QtdVendidaUnidadePadrao = new Ldx_Object(QtdVendidaUnidadePadrao).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
         }
@@ -1845,7 +1845,7 @@ namespace Modelo
                       "       INNER JOIN TMVSCAB CAB" +
                       "          ON (CAB.CDPED = ITE.CDPED AND" +
                       "              CAB.CDCL = '" + Pedido.Cliente.Codigo + "' AND" +
-                      "              (CAB.IDSTS = '" + ( (int) EN_StatusPedido.PEDIDO_LIBERADO ) + "' OR CAB.IDSTS = '" + ( (int) EN_StatusPedido.PEDIDO_SALVO ) + "') AND" +
+                      "              (CAB.IDSTS = '" + ( (int) ENN_StatusPedido.TRANSMITIDO ) + "' OR CAB.IDSTS = '" + ( (int) ENN_StatusPedido.FECHADO ) + "') AND" +
                       "              CAB.IDORCA = '0')" +
                       "       INNER JOIN TMVOCNDPGTO CON" +
                       "          ON (CON.CDCNPG = CAB.CDCNPG AND" +
@@ -1870,7 +1870,7 @@ namespace Modelo
                   "       INNER JOIN TMVSCAB CAB" +
                   "          ON (CAB.CDPED = ITE.CDPED AND" +
                   "              CAB.CDCL = '" + Pedido.Cliente.Codigo + "' AND" +
-                  "              (CAB.IDSTS = '" + ( (int) EN_StatusPedido.PEDIDO_LIBERADO ) + "' OR CAB.IDSTS = '" + ( (int) EN_StatusPedido.PEDIDO_SALVO ) + "') AND" +
+                  "              (CAB.IDSTS = '" + ( (int) ENN_StatusPedido.TRANSMITIDO ) + "' OR CAB.IDSTS = '" + ( (int) ENN_StatusPedido.FECHADO ) + "') AND" +
                   "              CAB.IDORCA = '0')" +
                   "       INNER JOIN TMVOCNDPGTO CON" +
                   "          ON (CON.CDCNPG = CAB.CDCNPG AND" +
@@ -1986,7 +1986,7 @@ namespace Modelo
                     if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaPromocao == "0" ||
                         (MDN_GlobalVars.ParametrosPerfil.IdfAplicaPromocao != "0" && (!BuscaPrecoPromocao() || (BuscaPrecoPromocao() && MDN_GlobalVars.ParametrosGlobais.IdfDescQuantProdPromocao))))
                     {
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabela - (VlrTabela * (DescontoQuantidade.PercDesconto / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         else
                             VlrTabela = (VlrTabela - (VlrTabela * (DescontoQuantidade.PercDesconto / 100)));
@@ -1998,7 +1998,7 @@ namespace Modelo
                     if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaPromocao == "0" ||
                         (MDN_GlobalVars.ParametrosPerfil.IdfAplicaPromocao != "0" && (!BuscaPrecoPromocao() || (BuscaPrecoPromocao() && MDN_GlobalVars.ParametrosGlobais.IdfDescQuantProdPromocao))))
                     {
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabelaPadrao - (VlrTabelaPadrao * (DescontoQuantidade.PercDesconto / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         else
                             VlrTabela = (VlrTabelaPadrao - (VlrTabelaPadrao * (DescontoQuantidade.PercDesconto / 100)));
@@ -2014,7 +2014,7 @@ namespace Modelo
 
             AtualizaValorTabelaDebitoCredito();
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrVenda = new Ldx_Object(VlrTabela - (VlrTabela * (PercDescAcres / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             else
                 VlrVenda = (VlrTabela - (VlrTabela * (PercDescAcres / 100)));
@@ -2062,7 +2062,7 @@ namespace Modelo
             AplicaEncargoFrete();
             AtualizaValorTabelaDebitoCredito();
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 VlrVenda = new Ldx_Object(VlrTabela - (VlrTabela * (PercDescAcres / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             else
                 VlrVenda = (VlrTabela - (VlrTabela * (PercDescAcres / 100)));
@@ -2387,7 +2387,7 @@ namespace Modelo
                          " WHERE CAB.CDPED = ITE.CDPED " +
                          "   AND ITE.CDPROD = PRO.CDPROD " +
                          "   AND CAB.CDCL = '" + Pedido.Cliente.Codigo + "'" +
-                         "   AND CAB.IDSTS IN ('" + (int)EN_StatusPedido.PEDIDO_LIBERADO + "','" + (int)EN_StatusPedido.PEDIDO_SALVO + "')" +
+                         "   AND CAB.IDSTS IN ('" + (int)ENN_StatusPedido.TRANSMITIDO + "','" + (int)ENN_StatusPedido.FECHADO + "')" +
                          "   AND CAB.IDORCA = '0'" +
                          "   AND PRO.CDFORN = '" + Produto.Fornecedor.Codigo + "'" +
                          "   AND PRO.CDFAM = '" + Produto.Familia.CodFamilia + "'" +
@@ -2512,12 +2512,12 @@ namespace Modelo
                 var vlrMargemBruta = custoOperacional + (VlrVenda * percComissao) + (VlrVenda * percImpostos) + (VlrVenda * valorFrete) + (VlrVenda * percFrete) + (VlrVenda * percentualComissao);
                 PercMargemBruta = ((VlrVenda - vlrMargemBruta) / VlrVenda) * 100;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     PercMargemBruta = new Ldx_Object(PercMargemBruta).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
                 SomaMargemSubTotal = VlrVenda * (PercMargemBruta / 100) * QtdVenda;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     SomaMargemSubTotal = new Ldx_Object(SomaMargemSubTotal).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
 
@@ -2573,7 +2573,7 @@ namespace Modelo
             MD_CampanhaDescontoQuantidade cpQuantidade = new MD_CampanhaDescontoQuantidade();
             MD_CampanhaDescontoElemento cpElemento = new MD_CampanhaDescontoElemento(itemControle.Pedido.CampanhaDesconto, CDCNELE);
 
-            qtdTotalNoPedido = cpElemento.QtdVendidaDoElemento(itemControle,false);
+            qtdTotalNoPedido = cpElemento.QtdVendidaDoElemento(itemControle,false, null);
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaUnidAlternativas)
             {
@@ -2671,7 +2671,7 @@ namespace Modelo
         {
             msgResult = "";
 
-            if (MDN_GlobalVars.ParametrosPerfil.IdfBloqueiaInclusaoItemCaixaAberta != EN_BloqueiaInclusaoItemCaixaAberta.NAO
+            if (MDN_GlobalVars.ParametrosPerfil.IdfBloqueiaInclusaoItemCaixaAberta != EN_BloqueiaInclusaoItemCaixaAberta.NAO_BLOQUEIA
                 && Produto.QuantidadeProdutoPorCaixaFechada > 0
                 && QtdVenda % Produto.QuantidadeProdutoPorCaixaFechada != 0.00M)
             {
@@ -2711,7 +2711,7 @@ namespace Modelo
             {
                 if (Pedido.IdfTipoFrete == "0")
                 {
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         VlrTabela = new Ldx_Object(VlrTabela * (1.00M + (Pedido.Equipe.PercEncargoFrete / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     else
                         VlrTabela = (VlrTabela * (1.00M + (Pedido.Equipe.PercEncargoFrete / 100)));
@@ -2721,7 +2721,7 @@ namespace Modelo
                 {
                     if (MDN_GlobalVars.ParametrosGlobais.IdfAplicaPercentualFrete == EN_TipoAplicacaoPercentualFrente.CIF_E_FOB)
                     {
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_DecimalRound.MATEMATICO)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                             VlrTabela = new Ldx_Object(VlrTabela * (1.00M + (Pedido.Equipe.PercEncargoFrete / 100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         else
                             VlrTabela = (VlrTabela * (1.00M + (Pedido.Equipe.PercEncargoFrete / 100)));
