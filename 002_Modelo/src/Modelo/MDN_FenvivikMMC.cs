@@ -2,7 +2,7 @@ using System;
 using lmmcwrp;
 
 namespace Modelo {
-	internal class MDN_FenvivikMMC: LandixLMMC {
+	internal class MDN_LdxMMC: LandixLMMC {
 		public DEN_AtualizaMsgStatusLMMC AtualizaMsgStatus;
 		public DEN_AtualizaBarraStatusLMMC AtualizaBarraStatus;
 
