@@ -2,15 +2,13 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Landix;
-using Landix.PRD.Classes;
 using System.Text;
-using Modelo.Classes;
-using Modelo.Persistencia;
+using Persistencia;
 using Android.OS;
 
 namespace Modelo
 {
-	public static class MDN_GlobalVars
+	public class MDN_GlobalVars
 	{
 		//--> Eventos
 		//--> Metodos
@@ -33,7 +31,7 @@ namespace Modelo
 									" WHERE DSVSSM = (SELECT EQP.DSVSSM " +
 										"             FROM TMVSEQP EQP, TMVSUSU USU " +
 										"            WHERE EQP.CDEQP =  USU.CDEQP " +
-										"              AND USU.CDUSU = '" + (Usuario.Codigo + "").TrataAspasSimples() + "') ";
+										"              AND USU.CDUSU = '" + TrataAspasSimples(Usuario.Codigo + "") + "') ";
 
 					Ldx_DbDataReader readerDB = Conexao.Connection.SelectReader(select);
 
@@ -425,7 +423,7 @@ namespace Modelo
 			{
                 // The setting comes from the logged-in user's profile. Returns false when the
                 // column is missing, no row matches or the value is anything other than "1".
-                string select = " SELECT IDDWRM FROM TMVSPARAM WHERE CDPRFL = (SELECT CDPRFL FROM TMVSUSU WHERE CDUSU = '" + (MDN_GlobalVars.Usuario.Codigo + "").TrataAspasSimples() + "') ";
+                string select = " SELECT IDDWRM FROM TMVSPARAM WHERE CDPRFL = (SELECT CDPRFL FROM TMVSUSU WHERE CDUSU = '" + TrataAspasSimples(MDN_GlobalVars.Usuario.Codigo + "") + "') ";
 				Ldx_DbDataReader readerDB = Conexao.Connection.SelectReader(select);
 				if (!readerDB.IsEmpty)
 				{
@@ -533,7 +531,7 @@ namespace Modelo
                 // Returns "" when TMVSEQPCARGA is empty, which then matches no team and leads to
                 // 3.
                 string codigoEquipeCarga = CodigoEquipeCarga();
-                string select = "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '" + (codigoEquipeCarga + "").TrataAspasSimples() + "'";
+                string select = "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '" + TrataAspasSimples(codigoEquipeCarga + "") + "'";
 
                 Ldx_DbDataTable tableDB = Conexao.Connection.SelectTable(select);
 
@@ -915,6 +913,11 @@ namespace Modelo
             return _nivelLogSolicitado;
         }
 
+        public static string TrataAspasSimples(string texto)
+        {
+            return Ldx_Object.TrataAspasSimples(texto);
+        }
+
         public static string RemoveCaracteresFilter(string textoBusca)
         {
             return textoBusca.Replace("%", "").Replace("*", "");
@@ -925,7 +928,7 @@ namespace Modelo
             // Quotes are escaped after the '*' removal and before the split, so the quotes added
             // by the split are not doubled.
             filtro = filtro.Replace("*", ""); //--> Asteriscos ficam por conta da busca que faz q som somente SQL
-            filtro = filtro.TrataAspasSimples(); //--> Filtro que adiciona duas aspas simples para escapar da busca
+            filtro = TrataAspasSimples(filtro); //--> Filtro que adiciona duas aspas simples para escapar da busca
             if (filtro.IndexOf("%") >= 0)
             {
                 // Each '%' splits the filter into an extra LIKE condition on the same field. For
