@@ -1,0 +1,654 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Landix;
+using Persistencia;
+
+namespace Modelo
+{
+    /// <summary>
+    /// Cliente (TMVOCLI). IDIAE marca se o registro foi incluído, alterado ou excluído no aparelho,
+    /// o que decide o que Descarregar exporta e o que RemoveALL limpa.
+    /// </summary>
+    public class MD_Cliente : ModelBase
+    {
+        // Nomes dos campos do cadastro (CHCAMP de TMVSCTCADCAMPOS para a tabela TMVOCLI).
+        public const string DEFINE_CDCL = "CDCL";
+        public const string DEFINE_DSRAZ = "DSRAZ";
+        public const string DEFINE_DSFAN = "DSFAN";
+        public const string DEFINE_IDPFPJ = "IDPFPJ";
+        public const string DEFINE_DSCGCP = "DSCGCP";
+        public const string DEFINE_DSIERG = "DSIERG";
+        public const string DEFINE_DSORGA = "DSORGA";
+        public const string DEFINE_CDATIV = "CDATIV";
+        public const string DEFINE_CDPRAC = "CDPRAC";
+        public const string DEFINE_DSMAIL = "DSMAIL";
+        public const string DEFINE_DSMAIN = "DSMAIN";
+        public const string DEFINE_DSMAIF = "DSMAIF";
+        public const string DEFINE_DSRESF = "DSRESF";
+        public const string DEFINE_NUCGCR = "NUCGCR";
+        public const string DEFINE_CDFRM = "CDFRM";
+        public const string DEFINE_IDFRET = "IDFRET";
+        public const string DEFINE_CDROT = "CDROT";
+        public const string DEFINE_CDGRPR = "CDGRPR";
+        public const string DEFINE_CDGRCL = "CDGRCL";
+        public const string DEFINE_DSENDP = "DSENDP";
+        public const string DEFINE_DSCIDP = "DSCIDP";
+        public const string DEFINE_DSUFP = "DSUFP";
+        public const string DEFINE_DSBAIP = "DSBAIP";
+        public const string DEFINE_DSCEPP = "DSCEPP";
+        public const string DEFINE_DSTLPR = "DSTLPR";
+        public const string DEFINE_DSFAXP = "DSFAXP";
+        public const string DEFINE_NUCEL = "NUCEL";
+        public const string DEFINE_IDENDP = "IDENDP";
+        public const string DEFINE_DSENDC = "DSENDC";
+        public const string DEFINE_DSCIDC = "DSCIDC";
+        public const string DEFINE_DSUFC = "DSUFC";
+        public const string DEFINE_DSBAIC = "DSBAIC";
+        public const string DEFINE_DSCEPC = "DSCEPC";
+        public const string DEFINE_DSTLCB = "DSTLCB";
+        public const string DEFINE_DSFAXC = "DSFAXC";
+        public const string DEFINE_DSNCTT = "DSNCTT";
+        public const string DEFINE_DSACTT = "DSACTT";
+        public const string DEFINE_DSCRCT = "DSCRCT";
+        public const string DEFINE_DSTCTT = "DSTCTT";
+        public const string DEFINE_DSRML = "DSRML";
+        public const string DEFINE_IDBLQ = "IDBLQ";
+        public const string DEFINE_DSMTBL = "DSMTBL";
+        public const string DEFINE_DSOBS = "DSOBS";
+        public const string DEFINE_VLLAT = "VLLAT";
+        public const string DEFINE_VLLONG = "VLLONG";
+
+        private string _codigo = "-1";
+        private string _razaoSocial = "";
+        private string _nomeFantasia = "";
+        private string _idfTipoPessoa = "";
+        private string _numCGCCPF = "";
+        private string _numIE = "";
+        private string _desOrgaoExpedidorRG = "";
+        private string _codRamoAtividade = "";
+        private string _codPraca = "";
+        private string _email = "";
+        private string _emailNotaFiscalEletronica = "";
+        private string _emailFinanceiro = "";
+        private string _respFinanceiro = "";
+        private string _numCGCCPFRespFinanceiro = "";
+        private string _codFormaPagamento = "";
+        private string _idfTipoFreteCli = "";
+        private string _codRoteiro = "";
+        private string _codigoGrupoProduto = "";
+        private string _codGrupo = "";
+        private string _desEnderecoPrincipal = "";
+        private string _codCidadePrincipal = "";
+        private string _desCidadePrincipal = "";
+        private string _ufPrincipal = "";
+        private string _codBairroPrincipal = "";
+        private string _desBairroPrincipal = "";
+        private string _cepPrincipal = "";
+        private string _telefonePrincipal = "";
+        private string _faxPrincipal = "";
+        private string _celularPrincipal = "";
+        private bool _idfEndPadrao;
+        private string _desEnderecoCobranca = "";
+        private string _codCidadeCobranca = "";
+        private string _desCidadeCobranca = "";
+        private string _ufCobranca = "";
+        private string _codBairroCobranca = "";
+        private string _desBairroCobranca = "";
+        private string _cepCobranca = "";
+        private string _telefoneCobranca = "";
+        private string _faxCobranca = "";
+        private string _nomeContatoPrincipal = "";
+        private string _contatoApelido = "";
+        private string _contatoCargo = "";
+        private string _contatoTelefone = "";
+        private string _contatoRamal = "";
+        private bool _idfBloqueado;
+        private string _codMotivoBloqueio = "";
+        private string _desMotivoBloqueio = "";
+        private string _observacao = "";
+        private string _observacaoObrigatoria = "";
+        private decimal _latitude;
+        private decimal _longitude;
+        private string _codCondicaoPagamento = "";
+        private string _codCondicaoComercial = "";
+        private string _codTabelaPreco = "";
+        private string _codRegiao = "";
+        private string _codRegiaoFrete = "";
+        private string _codCanalVendas = "";
+        private string _codGrupoTributst = "";
+        private string _idfDesconto = "";
+        private bool _idfAplicDespAcessoria;
+        private bool _idfCalculaST;
+        private string _idfTipoRegimeST = "";
+        private string _idfTitulosVencidos = "";
+        private string _idfLimiteCreditoEstourado = "";
+        private decimal _vlrCredito;
+        private int _numDiasInadimplencia;
+        private bool _idfClienteVIP;
+        private decimal _percDescontoVIP;
+        private string _codigoCliProspeccao = "";
+        private string _codigoUnico = "";
+        private bool _idfInclusaoCadFinalizada;
+        private string _idfIAE = "";
+
+        private MD_Praca _praca;
+        private MD_CadRamoAtividade _ramoAtividade;
+        private MD_CondicaoComercial _condicaoComercial;
+        private MD_CondicaoPagamento _condicaoPagamento;
+        private MD_FormaPagamento _formaPagamento;
+        private MD_Roteiro _roteiro;
+        private MD_CadMotivoBloqueio _motivoBloqueio;
+        private MD_FreteRegiao _regiaoFrete;
+        private MD_Cidade _cidadePrincipal;
+        private MD_Cidade _cidadeCobranca;
+        private MD_Bairro _bairroPrincipal;
+        private MD_Bairro _bairroCobranca;
+
+        public MD_Cliente() : base(Conexao.Connection)
+        {
+            MappingTable = new MappingTable("TMVOCLI");
+            MappingTable.AddField("CDCL", "_codigo", true, true);
+            MappingTable.AddField("DSRAZ", "_razaoSocial", false, false);
+            MappingTable.AddField("DSFAN", "_nomeFantasia", false, false);
+            MappingTable.AddField("IDPFPJ", "_idfTipoPessoa", false, false);
+            MappingTable.AddField("DSCGCP", "_numCGCCPF", false, false);
+            MappingTable.AddField("DSIERG", "_numIE", false, false);
+            MappingTable.AddField("DSORGA", "_desOrgaoExpedidorRG", false, false);
+            MappingTable.AddField("CDATIV", "_codRamoAtividade", false, false);
+            MappingTable.AddField("CDPRAC", "_codPraca", false, false);
+            MappingTable.AddField("DSMAIL", "_email", false, false);
+            MappingTable.AddField("DSMAIN", "_emailNotaFiscalEletronica", false, false);
+            MappingTable.AddField("DSMAIF", "_emailFinanceiro", false, false);
+            MappingTable.AddField("DSRESF", "_respFinanceiro", false, false);
+            MappingTable.AddField("NUCGCR", "_numCGCCPFRespFinanceiro", false, false);
+            MappingTable.AddField("CDFRM", "_codFormaPagamento", false, false);
+            MappingTable.AddField("IDFRET", "_idfTipoFreteCli", false, false);
+            MappingTable.AddField("CDROT", "_codRoteiro", false, false);
+            MappingTable.AddField("CDGRPR", "_codigoGrupoProduto", false, false);
+            MappingTable.AddField("CDGRCL", "_codGrupo", false, false);
+            MappingTable.AddField("DSENDP", "_desEnderecoPrincipal", false, false);
+            MappingTable.AddField("CDCIDP", "_codCidadePrincipal", false, false);
+            MappingTable.AddField("DSCIDP", "_desCidadePrincipal", false, false);
+            MappingTable.AddField("DSUFP", "_ufPrincipal", false, false);
+            MappingTable.AddField("CDBAIP", "_codBairroPrincipal", false, false);
+            MappingTable.AddField("DSBAIP", "_desBairroPrincipal", false, false);
+            MappingTable.AddField("DSCEPP", "_cepPrincipal", false, false);
+            MappingTable.AddField("DSTLPR", "_telefonePrincipal", false, false);
+            MappingTable.AddField("DSFAXP", "_faxPrincipal", false, false);
+            MappingTable.AddField("NUCEL", "_celularPrincipal", false, false);
+            MappingTable.AddField("IDENDP", "_idfEndPadrao", false, false);
+            MappingTable.AddField("DSENDC", "_desEnderecoCobranca", false, false);
+            MappingTable.AddField("CDCIDC", "_codCidadeCobranca", false, false);
+            MappingTable.AddField("DSCIDC", "_desCidadeCobranca", false, false);
+            MappingTable.AddField("DSUFC", "_ufCobranca", false, false);
+            MappingTable.AddField("CDBAIC", "_codBairroCobranca", false, false);
+            MappingTable.AddField("DSBAIC", "_desBairroCobranca", false, false);
+            MappingTable.AddField("DSCEPC", "_cepCobranca", false, false);
+            MappingTable.AddField("DSTLCB", "_telefoneCobranca", false, false);
+            MappingTable.AddField("DSFAXC", "_faxCobranca", false, false);
+            MappingTable.AddField("DSNCTT", "_nomeContatoPrincipal", false, false);
+            MappingTable.AddField("DSACTT", "_contatoApelido", false, false);
+            MappingTable.AddField("DSCRCT", "_contatoCargo", false, false);
+            MappingTable.AddField("DSTCTT", "_contatoTelefone", false, false);
+            MappingTable.AddField("DSRML", "_contatoRamal", false, false);
+            MappingTable.AddField("IDBLQ", "_idfBloqueado", false, false);
+            MappingTable.AddField("CDBLOQ", "_codMotivoBloqueio", false, false);
+            MappingTable.AddField("DSMTBL", "_desMotivoBloqueio", false, false);
+            MappingTable.AddField("DSOBS", "_observacao", false, false);
+            MappingTable.AddField("DSOBSO", "_observacaoObrigatoria", false, false);
+            MappingTable.AddField("VLLAT", "_latitude", false, false);
+            MappingTable.AddField("VLLONG", "_longitude", false, false);
+            MappingTable.AddField("CDCNPG", "_codCondicaoPagamento", false, false);
+            MappingTable.AddField("CDCNCO", "_codCondicaoComercial", false, false);
+            MappingTable.AddField("CDTAB", "_codTabelaPreco", false, false);
+            MappingTable.AddField("CDREG", "_codRegiao", false, false);
+            MappingTable.AddField("CDRGFR", "_codRegiaoFrete", false, false);
+            MappingTable.AddField("CDCANV", "_codCanalVendas", false, false);
+            MappingTable.AddField("CDGRST", "_codGrupoTributst", false, false);
+            MappingTable.AddField("IDTPCL", "_idfDesconto", false, false);
+            MappingTable.AddField("IDAPDA", "_idfAplicDespAcessoria", false, false);
+            MappingTable.AddField("IDCAST", "_idfCalculaST", false, false);
+            MappingTable.AddField("IDTRST", "_idfTipoRegimeST", false, false);
+            MappingTable.AddField("IDTITV", "_idfTitulosVencidos", false, false);
+            MappingTable.AddField("IDLCES", "_idfLimiteCreditoEstourado", false, false);
+            MappingTable.AddField("VLCRED", "_vlrCredito", false, false);
+            MappingTable.AddField("NUDINA", "_numDiasInadimplencia", false, false);
+            MappingTable.AddField("IDVIP", "_idfClienteVIP", false, false);
+            MappingTable.AddField("PCDVIP", "_percDescontoVIP", false, false);
+            MappingTable.AddField("CDCLPR", "_codigoCliProspeccao", false, false);
+            MappingTable.AddField("DSCDUN", "_codigoUnico", false, false);
+            MappingTable.AddField("IDCADF", "_idfInclusaoCadFinalizada", false, false);
+            MappingTable.AddField("IDIAE", "_idfIAE", false, false);
+        }
+
+        /// <summary>
+        /// Define a chave antes do Load, que lê o registro pelos campos chave.
+        /// </summary>
+        public MD_Cliente(string codigo) : this()
+        {
+            _codigo = codigo;
+            Load();
+        }
+
+        // Marca o campo para que entre no UPDATE/INSERT da persistência.
+        private void MarcaCampo(string atributo)
+        {
+            MappingTable.Fields.Find(p => p.Atributo == atributo).IncField = true;
+        }
+
+        #region Propriedades
+
+        public string Codigo { get { return _codigo; } set { _codigo = value; MarcaCampo("_codigo"); } }
+        public string RazaoSocial { get { return _razaoSocial; } set { _razaoSocial = value; MarcaCampo("_razaoSocial"); } }
+        public string NomeFantasia { get { return _nomeFantasia; } set { _nomeFantasia = value; MarcaCampo("_nomeFantasia"); } }
+        public string IdfTipoPessoa { get { return _idfTipoPessoa; } set { _idfTipoPessoa = value; MarcaCampo("_idfTipoPessoa"); } }
+        public string NumCGCCPF { get { return _numCGCCPF; } set { _numCGCCPF = value; MarcaCampo("_numCGCCPF"); } }
+        public string NumIE { get { return _numIE; } set { _numIE = value; MarcaCampo("_numIE"); } }
+        public string DesOrgaoExpedidorRG { get { return _desOrgaoExpedidorRG; } set { _desOrgaoExpedidorRG = value; MarcaCampo("_desOrgaoExpedidorRG"); } }
+        public string Email { get { return _email; } set { _email = value; MarcaCampo("_email"); } }
+        public string EmailNotaFiscalEletronica { get { return _emailNotaFiscalEletronica; } set { _emailNotaFiscalEletronica = value; MarcaCampo("_emailNotaFiscalEletronica"); } }
+        public string EmailFinanceiro { get { return _emailFinanceiro; } set { _emailFinanceiro = value; MarcaCampo("_emailFinanceiro"); } }
+        public string RespFinanceiro { get { return _respFinanceiro; } set { _respFinanceiro = value; MarcaCampo("_respFinanceiro"); } }
+        public string NumCGCCPFRespFinanceiro { get { return _numCGCCPFRespFinanceiro; } set { _numCGCCPFRespFinanceiro = value; MarcaCampo("_numCGCCPFRespFinanceiro"); } }
+        public string IdfTipoFreteCli { get { return _idfTipoFreteCli; } set { _idfTipoFreteCli = value; MarcaCampo("_idfTipoFreteCli"); } }
+        public string CodigoGrupoProduto { get { return _codigoGrupoProduto; } set { _codigoGrupoProduto = value; MarcaCampo("_codigoGrupoProduto"); } }
+        public string CodGrupo { get { return _codGrupo; } set { _codGrupo = value; MarcaCampo("_codGrupo"); } }
+        public string DesEnderecoPrincipal { get { return _desEnderecoPrincipal; } set { _desEnderecoPrincipal = value; MarcaCampo("_desEnderecoPrincipal"); } }
+        public string CodCidadePrincipal { get { return _codCidadePrincipal; } }
+        public string DesCidadePrincipal { get { return _desCidadePrincipal; } set { _desCidadePrincipal = value; MarcaCampo("_desCidadePrincipal"); } }
+        public string UfPrincipal { get { return _ufPrincipal; } set { _ufPrincipal = value; MarcaCampo("_ufPrincipal"); } }
+        public string DesBairroPrincipal { get { return _desBairroPrincipal; } set { _desBairroPrincipal = value; MarcaCampo("_desBairroPrincipal"); } }
+        public string CepPrincipal { get { return _cepPrincipal; } set { _cepPrincipal = value; MarcaCampo("_cepPrincipal"); } }
+        public string TelefonePrincipal { get { return _telefonePrincipal; } set { _telefonePrincipal = value; MarcaCampo("_telefonePrincipal"); } }
+        public string FaxPrincipal { get { return _faxPrincipal; } set { _faxPrincipal = value; MarcaCampo("_faxPrincipal"); } }
+        public string CelularPrincipal { get { return _celularPrincipal; } set { _celularPrincipal = value; MarcaCampo("_celularPrincipal"); } }
+        public bool IdfEndPadrao { get { return _idfEndPadrao; } set { _idfEndPadrao = value; MarcaCampo("_idfEndPadrao"); } }
+        public string DesEnderecoCobranca { get { return _desEnderecoCobranca; } set { _desEnderecoCobranca = value; MarcaCampo("_desEnderecoCobranca"); } }
+        public string CodCidadeCobranca { get { return _codCidadeCobranca; } }
+        public string DesCidadeCobranca { get { return _desCidadeCobranca; } set { _desCidadeCobranca = value; MarcaCampo("_desCidadeCobranca"); } }
+        public string UfCobranca { get { return _ufCobranca; } set { _ufCobranca = value; MarcaCampo("_ufCobranca"); } }
+        public string DesBairroCobranca { get { return _desBairroCobranca; } set { _desBairroCobranca = value; MarcaCampo("_desBairroCobranca"); } }
+        public string CepCobranca { get { return _cepCobranca; } set { _cepCobranca = value; MarcaCampo("_cepCobranca"); } }
+        public string TelefoneCobranca { get { return _telefoneCobranca; } set { _telefoneCobranca = value; MarcaCampo("_telefoneCobranca"); } }
+        public string FaxCobranca { get { return _faxCobranca; } set { _faxCobranca = value; MarcaCampo("_faxCobranca"); } }
+        public string NomeContatoPrincipal { get { return _nomeContatoPrincipal; } set { _nomeContatoPrincipal = value; MarcaCampo("_nomeContatoPrincipal"); } }
+        public string ContatoApelido { get { return _contatoApelido; } set { _contatoApelido = value; MarcaCampo("_contatoApelido"); } }
+        public string ContatoCargo { get { return _contatoCargo; } set { _contatoCargo = value; MarcaCampo("_contatoCargo"); } }
+        public string ContatoTelefone { get { return _contatoTelefone; } set { _contatoTelefone = value; MarcaCampo("_contatoTelefone"); } }
+        public string ContatoRamal { get { return _contatoRamal; } set { _contatoRamal = value; MarcaCampo("_contatoRamal"); } }
+        public bool IdfBloqueado { get { return _idfBloqueado; } set { _idfBloqueado = value; MarcaCampo("_idfBloqueado"); } }
+        public string DesMotivoBloqueio { get { return _desMotivoBloqueio; } set { _desMotivoBloqueio = value; MarcaCampo("_desMotivoBloqueio"); } }
+        public string Observacao { get { return _observacao; } set { _observacao = value; MarcaCampo("_observacao"); } }
+        public string ObservacaoObrigatoria { get { return _observacaoObrigatoria; } }
+        public decimal Latitude { get { return _latitude; } set { _latitude = value; MarcaCampo("_latitude"); } }
+        public decimal Longitude { get { return _longitude; } set { _longitude = value; MarcaCampo("_longitude"); } }
+        public string CodTabelaPreco { get { return _codTabelaPreco; } }
+        public string CodRegiao { get { return _codRegiao; } }
+        public string CodCanalVendas { get { return _codCanalVendas; } }
+        public string CodGrupoTributst { get { return _codGrupoTributst; } }
+        public string IdfDesconto { get { return _idfDesconto; } }
+        public bool IdfAplicDespAcessoria { get { return _idfAplicDespAcessoria; } }
+        public bool IdfCalculaST { get { return _idfCalculaST; } set { _idfCalculaST = value; MarcaCampo("_idfCalculaST"); } }
+        public string IdfTipoRegimeST { get { return _idfTipoRegimeST; } set { _idfTipoRegimeST = value; MarcaCampo("_idfTipoRegimeST"); } }
+        public string IdfTitulosVencidos { get { return _idfTitulosVencidos; } }
+        public string IdfLimiteCreditoEstourado { get { return _idfLimiteCreditoEstourado; } }
+        public decimal VlrCredito { get { return _vlrCredito; } }
+        public string CodigoCliProspeccao { get { return _codigoCliProspeccao; } set { _codigoCliProspeccao = value; MarcaCampo("_codigoCliProspeccao"); } }
+        public string CodigoUnico { get { return _codigoUnico; } set { _codigoUnico = value; MarcaCampo("_codigoUnico"); } }
+        public bool IdfInclusaoCadFinalizada { get { return _idfInclusaoCadFinalizada; } set { _idfInclusaoCadFinalizada = value; MarcaCampo("_idfInclusaoCadFinalizada"); } }
+        public string IdfIAE { get { return _idfIAE; } set { _idfIAE = value; MarcaCampo("_idfIAE"); } }
+
+        public MD_Praca Praca
+        {
+            get
+            {
+                if (_praca == null || _praca.Codigo != _codPraca)
+                    _praca = new MD_Praca(_codPraca);
+                return _praca;
+            }
+            set { _praca = value; _codPraca = value.Codigo; MarcaCampo("_codPraca"); }
+        }
+
+        public MD_CadRamoAtividade RamoAtividade
+        {
+            get
+            {
+                if (_ramoAtividade == null || _ramoAtividade.Codigo != _codRamoAtividade)
+                    _ramoAtividade = new MD_CadRamoAtividade(_codRamoAtividade);
+                return _ramoAtividade;
+            }
+            set { _ramoAtividade = value; _codRamoAtividade = value.Codigo; MarcaCampo("_codRamoAtividade"); }
+        }
+
+        public MD_FormaPagamento FormaPagamento
+        {
+            get
+            {
+                if (_formaPagamento == null || _formaPagamento.Codigo != _codFormaPagamento)
+                    _formaPagamento = new MD_FormaPagamento(_codFormaPagamento);
+                return _formaPagamento;
+            }
+            set { _formaPagamento = value; _codFormaPagamento = value.Codigo; MarcaCampo("_codFormaPagamento"); }
+        }
+
+        public MD_Roteiro Roteiro
+        {
+            get
+            {
+                if (_roteiro == null || _roteiro.Codigo != _codRoteiro)
+                    _roteiro = new MD_Roteiro(_codRoteiro);
+                return _roteiro;
+            }
+            set { _roteiro = value; _codRoteiro = value.Codigo; MarcaCampo("_codRoteiro"); }
+        }
+
+        public MD_CadMotivoBloqueio MotivoBloqueio
+        {
+            get
+            {
+                if (_motivoBloqueio == null || _motivoBloqueio.Codigo != _codMotivoBloqueio)
+                    _motivoBloqueio = new MD_CadMotivoBloqueio(_codMotivoBloqueio);
+                return _motivoBloqueio;
+            }
+            set { _motivoBloqueio = value; _codMotivoBloqueio = value.Codigo; MarcaCampo("_codMotivoBloqueio"); }
+        }
+
+        public MD_CondicaoPagamento CondicaoPagamento
+        {
+            get
+            {
+                if (_condicaoPagamento == null || _condicaoPagamento.Codigo != _codCondicaoPagamento)
+                    _condicaoPagamento = new MD_CondicaoPagamento(_codCondicaoPagamento);
+                return _condicaoPagamento;
+            }
+        }
+
+        public MD_CondicaoComercial CondicaoComercial
+        {
+            get
+            {
+                if (_condicaoComercial == null || _condicaoComercial.Codigo != _codCondicaoComercial)
+                    _condicaoComercial = new MD_CondicaoComercial(_codCondicaoComercial);
+                return _condicaoComercial;
+            }
+        }
+
+        public MD_FreteRegiao RegiaoFrete
+        {
+            get
+            {
+                if (_regiaoFrete == null || _regiaoFrete.Codigo != _codRegiaoFrete)
+                    _regiaoFrete = new MD_FreteRegiao(_codRegiaoFrete);
+                return _regiaoFrete;
+            }
+        }
+
+        public MD_Cidade CidadePrincipal
+        {
+            get
+            {
+                if (_cidadePrincipal == null || _cidadePrincipal.Codigo != _codCidadePrincipal || _cidadePrincipal.UF != _ufPrincipal)
+                    _cidadePrincipal = new MD_Cidade(_codCidadePrincipal, _ufPrincipal);
+                return _cidadePrincipal;
+            }
+            set
+            {
+                // Cidade e estado vêm juntos do cadastro de cidades.
+                _cidadePrincipal = value;
+                _codCidadePrincipal = value.Codigo;
+                _ufPrincipal = value.UF;
+                _desCidadePrincipal = value.Descricao;
+                MarcaCampo("_codCidadePrincipal");
+                MarcaCampo("_ufPrincipal");
+                MarcaCampo("_desCidadePrincipal");
+            }
+        }
+
+        public MD_Cidade CidadeCobranca
+        {
+            get
+            {
+                if (_cidadeCobranca == null || _cidadeCobranca.Codigo != _codCidadeCobranca || _cidadeCobranca.UF != _ufCobranca)
+                    _cidadeCobranca = new MD_Cidade(_codCidadeCobranca, _ufCobranca);
+                return _cidadeCobranca;
+            }
+            set
+            {
+                _cidadeCobranca = value;
+                _codCidadeCobranca = value.Codigo;
+                _ufCobranca = value.UF;
+                _desCidadeCobranca = value.Descricao;
+                MarcaCampo("_codCidadeCobranca");
+                MarcaCampo("_ufCobranca");
+                MarcaCampo("_desCidadeCobranca");
+            }
+        }
+
+        public MD_Bairro BairroPrincipal
+        {
+            get
+            {
+                if (_bairroPrincipal == null || _bairroPrincipal.Codigo != _codBairroPrincipal)
+                    _bairroPrincipal = new MD_Bairro(_codBairroPrincipal, _codCidadePrincipal, _ufPrincipal);
+                return _bairroPrincipal;
+            }
+            set
+            {
+                _bairroPrincipal = value;
+                _codBairroPrincipal = value.Codigo;
+                _desBairroPrincipal = value.Descricao;
+                MarcaCampo("_codBairroPrincipal");
+                MarcaCampo("_desBairroPrincipal");
+            }
+        }
+
+        public MD_Bairro BairroCobranca
+        {
+            get
+            {
+                if (_bairroCobranca == null || _bairroCobranca.Codigo != _codBairroCobranca)
+                    _bairroCobranca = new MD_Bairro(_codBairroCobranca, _codCidadeCobranca, _ufCobranca);
+                return _bairroCobranca;
+            }
+            set
+            {
+                _bairroCobranca = value;
+                _codBairroCobranca = value.Codigo;
+                _desBairroCobranca = value.Descricao;
+                MarcaCampo("_codBairroCobranca");
+                MarcaCampo("_desBairroCobranca");
+            }
+        }
+
+        #endregion
+
+        #region Persistência
+
+        public override int Insert()
+        {
+            IdfIAE = "I";
+            return base.Insert();
+        }
+
+        public override int Update()
+        {
+            // Um cliente novo continua INCLUIDO até ser descarregado.
+            if (_idfIAE != "I")
+                IdfIAE = "A";
+            return base.Update();
+        }
+
+        public override int Delete()
+        {
+            // Cliente criado no aparelho é apagado; os demais ficam marcados para a descarga.
+            if (_idfIAE == "I")
+                return ExecutaSql("DELETE FROM TMVOCLI WHERE CDCL = :p0", _codigo);
+
+            IdfIAE = "E";
+            return base.Update();
+        }
+
+        public string GeraNovoCodigo()
+        {
+            return "INC" + new MDN_Generator(EN_Generator.INC_TMVOCLI.ToString()).NextVal().ToString();
+        }
+
+        // Monta um comando com os valores passados como parâmetros :p0, :p1...
+        private static DbCommand ComandoSql(string sql, object[] valores)
+        {
+            DbCommand cmd = Conexao.Connection.Connection.CreateCommand();
+            cmd.CommandText = sql;
+            cmd.Transaction = Conexao.Connection.Transaction as DbTransaction;
+            for (int i = 0; i < valores.Length; i++)
+            {
+                DbParameter par = cmd.CreateParameter();
+                par.ParameterName = "p" + i;
+                par.Value = valores[i] ?? DBNull.Value;
+                cmd.Parameters.Add(par);
+            }
+            return cmd;
+        }
+
+        private static int ExecutaSql(string sql, params object[] valores)
+        {
+            using (DbCommand cmd = ComandoSql(sql, valores))
+                return cmd.ExecuteNonQuery();
+        }
+
+        private static Ldx_DbDataTable SelecionaSql(string sql, params object[] valores)
+        {
+            using (DbCommand cmd = ComandoSql(sql, valores))
+            using (DbDataReader leitor = cmd.ExecuteReader())
+            {
+                DataTable tabela = new DataTable();
+                tabela.Load(leitor);
+                return new Ldx_DbDataTable(tabela);
+            }
+        }
+
+        private static object ValorSql(string sql, params object[] valores)
+        {
+            using (DbCommand cmd = ComandoSql(sql, valores))
+            {
+                object valor = cmd.ExecuteScalar();
+                return valor == DBNull.Value ? null : valor;
+            }
+        }
+
+        public static bool ExisteDescarga()
+        {
+            return Conexao.Connection.Select("SELECT 1 FROM TMVOCLI WHERE IDIAE IN ('I', 'A', 'E') ");
+        }
+
+        public static bool Descarregar(ref MDN_LdxZFX descarga)
+        {
+            return descarga.Export_Attach_Table("TMVOCLI", "WHERE IDIAE IN ('I', 'A', 'E') ", "LDXED");
+        }
+
+        /// <summary>
+        /// Depois da descarga, os incluídos e excluídos saem (a carga os traz de volta) e os
+        /// alterados voltam a ficar sem marca.
+        /// </summary>
+        public static bool RemoveALL()
+        {
+            if (Conexao.Connection.Execute(" DELETE FROM TMVOCLI WHERE IDIAE IN ('I', 'E') ") >= 0)
+                return Conexao.Connection.Execute(" UPDATE TMVOCLI SET IDIAE = '' WHERE IDIAE = 'A' ") >= 0;
+            return false;
+        }
+
+        #endregion
+
+        #region Regras
+
+        /// <summary>
+        /// E-mails cadastrados para o estado do cliente, separados por ";".
+        /// </summary>
+        public static string EmailsDoEstado(string codCliente)
+        {
+            Ldx_DbDataTable dt = SelecionaSql(" SELECT EML.DSMAIL AS DSMAIL FROM TMVOEMAILUF EML " +
+                                              " INNER JOIN TMVOCLI CLI ON (CLI.DSUFP = EML.DSUF) " +
+                                              " WHERE CLI.CDCL = :p0 ", codCliente);
+            string emails = "";
+            if (!dt.IsEmpty)
+            {
+                do
+                {
+                    if (dt.FieldByName("DSMAIL").AsString.Trim() != "")
+                        emails += (emails != "" ? ";" : "") + dt.FieldByName("DSMAIL").AsString.Trim();
+                } while (dt.Next());
+            }
+            dt.Dispose();
+            return emails;
+        }
+
+        public bool Bloqueado()
+        {
+            return _idfBloqueado || _codMotivoBloqueio.Trim() != "";
+        }
+
+        public string DescricaoMotivoBloqueio()
+        {
+            return _desMotivoBloqueio;
+        }
+
+        /// <summary>
+        /// Soma dos títulos em aberto do cliente (TMVOTIT).
+        /// </summary>
+        public decimal ValorTitulosAbertos()
+        {
+            object valor = ValorSql(" SELECT SUM(CAST(VLTIT AS FLOAT)) FROM TMVOTIT WHERE CDCL = :p0 ", _codigo);
+            return valor == null ? 0 : Convert.ToDecimal(valor);
+        }
+
+        /// <summary>
+        /// Soma dos pedidos de venda fechados no aparelho e ainda não faturados.
+        /// </summary>
+        public decimal ValorPedidosVenda()
+        {
+            object valor = ValorSql(" SELECT SUM(CAST(VLPED AS FLOAT)) FROM TMVSCAB WHERE CDCL = :p0 AND IDSTS IN (:p1, :p2) ",
+                                    _codigo, ((int)ENN_StatusPedido.FECHADO).ToString(), ((int)ENN_StatusPedido.TRANSMITIDO).ToString());
+            return valor == null ? 0 : Convert.ToDecimal(valor);
+        }
+
+        /// <summary>
+        /// Saldo de crédito: o crédito menos os títulos em aberto e os pedidos; negativo quando
+        /// o limite foi estourado.
+        /// </summary>
+        public decimal LimiteCredito()
+        {
+            return _vlrCredito - ValorTitulosAbertos() - ValorPedidosVenda();
+        }
+
+        /// <summary>
+        /// Títulos vencidos há mais dias que a tolerância do cliente, que volta em tolerancia.
+        /// </summary>
+        public int QtdeTitulosVencidos(out int tolerancia)
+        {
+            tolerancia = _numDiasInadimplencia;
+            object valor = ValorSql(" SELECT COUNT(*) FROM TMVOTIT WHERE CDCL = :p0 AND DTVENC < :p1 ",
+                                    _codigo, Convert.ToInt64(Math.Floor((DateTime.Now.Date.AddDays(-tolerancia) - new DateTime(1970, 1, 1)).TotalSeconds)));
+            return valor == null ? 0 : Convert.ToInt32(valor);
+        }
+
+        /// <summary>
+        /// Se o cliente tem visita marcada no dia da semana da data (IDDIA = dia da semana + 1).
+        /// </summary>
+        public bool PossuiVisita(DateTime data)
+        {
+            return ValorSql(" SELECT 1 FROM TMVOVIS WHERE CDCL = :p0 AND IDDIA = :p1 AND IDIAE <> 'E' ",
+                            _codigo, ((int)data.DayOfWeek + 1).ToString()) != null;
+        }
+
+        /// <summary>
+        /// Desconto VIP do cliente; com parâmetro de desconto VIP desligado não há desconto.
+        /// </summary>
+        public void CalculaDescontoVip(string codFilial, ref decimal percDescontoVIP, ref bool idfClienteVIP)
+        {
+            idfClienteVIP = _idfClienteVIP && MDN_GlobalVars.ParametrosPerfil.IdfAplicaDescVIP != "0";
+            percDescontoVIP = idfClienteVIP ? _percDescontoVIP : 0;
+        }
+
+        #endregion
+    }
+}
