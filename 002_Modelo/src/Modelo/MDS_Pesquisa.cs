@@ -1,7 +1,6 @@
 using Persistencia;
 using System;
 using System.Text;
-using System.Landix.Components;
 using System.Landix;
 
 namespace Modelo
@@ -300,31 +299,31 @@ namespace Modelo
             tb.Append();
             // These states are built in code with fixed descriptions, and only the required state
             // has IDOBR set to 1.
-            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisa.FINALIZADA;
+            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisas.PESQUISA_FINALIZADA;
             tb.FieldByName("DSEST").AsString = "Pesquisa Finalizada";
             tb.FieldByName("IDOBR").AsInteger = 0;
             tb.Post();
 
             tb.Append();
-            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisa.INICIADA;
+            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisas.PESQUISA_INICIADA;
             tb.FieldByName("DSEST").AsString = "Pesquisa Iniciada";
             tb.FieldByName("IDOBR").AsInteger = 0;
             tb.Post();
 
             tb.Append();
-            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisa.NAO_PESQUISA;
+            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisas.PESQUISA_MOTIVO_NAO_PESQUISA;
             tb.FieldByName("DSEST").AsString = "Motivo de Não Pesquisa";
             tb.FieldByName("IDOBR").AsInteger = 0;
             tb.Post();
 
             tb.Append();
-            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisa.PENDENTE;
+            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisas.PESQUISA_PENDENTE;
             tb.FieldByName("DSEST").AsString = "Pesquisa Pendente";
             tb.FieldByName("IDOBR").AsInteger = 0;
             tb.Post();
 
             tb.Append();
-            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisa.OBRIGATORIA;
+            tb.FieldByName("CDEST").AsInteger = (int)EN_EstadoPesquisas.PESQUISA_OBRIGATORIA;
             tb.FieldByName("DSEST").AsString = "Pesquisa Obrigatória";
             tb.FieldByName("IDOBR").AsInteger = 1;
             tb.Post();

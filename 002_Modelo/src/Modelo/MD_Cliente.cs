@@ -494,7 +494,8 @@ namespace Modelo
             return "INC" + new MDN_Generator(EN_Generator.INC_TMVOCLI.ToString()).NextVal().ToString();
         }
 
-        // Monta um comando com os valores passados como parâmetros :p0, :p1...
+        // Monta um comando com os valores passados como parâmetros :p0, :p1... (também usado por
+        // outros modelos para SQL novo)
         private static DbCommand ComandoSql(string sql, object[] valores)
         {
             DbCommand cmd = Conexao.Connection.Connection.CreateCommand();
@@ -510,13 +511,13 @@ namespace Modelo
             return cmd;
         }
 
-        private static int ExecutaSql(string sql, params object[] valores)
+        internal static int ExecutaSql(string sql, params object[] valores)
         {
             using (DbCommand cmd = ComandoSql(sql, valores))
                 return cmd.ExecuteNonQuery();
         }
 
-        private static Ldx_DbDataTable SelecionaSql(string sql, params object[] valores)
+        internal static Ldx_DbDataTable SelecionaSql(string sql, params object[] valores)
         {
             using (DbCommand cmd = ComandoSql(sql, valores))
             using (DbDataReader leitor = cmd.ExecuteReader())
@@ -527,7 +528,7 @@ namespace Modelo
             }
         }
 
-        private static object ValorSql(string sql, params object[] valores)
+        internal static object ValorSql(string sql, params object[] valores)
         {
             using (DbCommand cmd = ComandoSql(sql, valores))
             {

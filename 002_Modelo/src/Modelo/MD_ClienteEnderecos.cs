@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Landix;
-using libZFX;
 using Persistencia;
 
 namespace Modelo

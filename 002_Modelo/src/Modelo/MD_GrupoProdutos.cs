@@ -1,7 +1,6 @@
 using Persistencia;
 using System;
 using System.Landix;
-using System.Landix.Enumerator;
 using System.Linq;
 
 namespace Modelo

@@ -148,7 +148,7 @@ namespace Modelo
                 "    CAB.IDORCA = '0' AND " +
                 "    CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "    CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "    CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE CAB.CDEQP = '" + TrataAspas(codEquipe) + "'" +
                 "   AND ITE.IDPROM = '0' " +
                 "   AND ITE.CDPOCO = '0' ";
@@ -208,7 +208,7 @@ namespace Modelo
                 "    ON (CAB.CDPED  = ITE.CDPED AND " +
                 "    CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "    CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "    CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE CAB.CDEQP = '" + TrataAspas(codEquipe) + "'" +
                 "   AND ITE.IDPROM = '0' " +
                 "   AND ITE.CDPOCO = '0' ";
@@ -280,7 +280,7 @@ namespace Modelo
                 "              CAB.IDORCA = '0' AND " +
                 "              CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "             CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "             CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE ITE.IDPROM = '0' " +
                 "       AND ITE.CDPOCO = '0' ";
 
@@ -327,7 +327,7 @@ namespace Modelo
                 "         ON (CAB.CDPED  = ITE.CDPED AND " +
                 "              CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "             CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "             CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE ITE.IDPROM = '0' " +
                 "       AND ITE.CDPOCO = '0' ";
 
