@@ -9,16 +9,6 @@ namespace Modelo
     public partial class MD_Equipe : ModelBase
     {
         /// <summary>
-        /// Doubles each single quote so that the value can be placed inside a quoted SQL literal
-        /// without ending it, for example O'Neil becomes O''Neil. A null value becomes the empty
-        /// string, so the query then compares against ''.
-        /// </summary>
-        private static string TextoSql(string valor)
-        {
-            return valor == null ? "" : valor.Replace("'", "''");
-        }
-
-        /// <summary>
         /// Writes one header table per product group and, under each header, calls the product
         /// level for that group. The result is a three-level report: groups, then products, then
         /// variants. tipoProdutos 1 lists groups with sales in the period and 2 lists groups with

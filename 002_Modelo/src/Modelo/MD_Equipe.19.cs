@@ -493,10 +493,5 @@ namespace Modelo
                 return true;
             }
         }
-
-        private static string EscapaAspas(string valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
-        }
     }
 }

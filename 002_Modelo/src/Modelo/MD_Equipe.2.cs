@@ -3,7 +3,7 @@ using System.Landix;
 
 namespace Modelo
 {
-    public class MD_Equipe : Persistencia.ModelBase
+    public partial class MD_Equipe : Persistencia.ModelBase
     {
         /// <summary>
         /// Checks that the text is a comma-separated list of literals before it is spliced into the
