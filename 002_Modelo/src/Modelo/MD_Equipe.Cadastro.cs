@@ -42,7 +42,7 @@ namespace Modelo
 
         #region Construtores
         public MD_Equipe()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSEQP");
 
@@ -267,7 +267,7 @@ namespace Modelo
         #region Métodos
         public static bool CriaTabela(out string nome_tabela)
         {
-            Ldx_EngineTable engineTable = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSEQP");
+            Ldx_EngineTable engineTable = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSEQP");
             engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
             engineTable.AddField(new Ldx_Field("DSNOME", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
             engineTable.AddField(new Ldx_Field("CDPAI", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
@@ -441,7 +441,7 @@ namespace Modelo
         /// </summary>
         private static object ExecutaEscalar(string sql, params object[] valores)
         {
-            using (DbCommand cmd = Conexao.Connection.CreateCommand())
+            using (DbCommand cmd = Persistencia.Conexao.Connection.CreateCommand())
             {
                 cmd.CommandText = sql;
                 for (int i = 0; i < valores.Length; i++)
