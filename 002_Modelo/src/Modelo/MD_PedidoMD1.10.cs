@@ -1,6 +1,5 @@
 using System;
 using System.Landix;
-using Log;
 using System.Data;
 using Persistencia;
 
@@ -36,16 +35,6 @@ namespace Modelo
             return base.Insert();            
         }
 
-        /// <summary>
-        /// Doubles each single quote so a value can sit inside a '...' SQL literal, e.g. O'Brien
-        /// becomes O''Brien. A null value goes through Convert.ToString, which gives an empty
-        /// string.
-        /// </summary>
-        private static string TextoSql(object valor)
-        {
-            return Convert.ToString(valor).Replace("'", "''");
-        }
-
         //PMO-1534_opção-para-vendedores-realizarem-pedido-para-cliente-fora-da-visita-e-da-rota
         public static bool ValidaQuantidadeMaxPedCliForaVisita(MD_Cliente cliente)
         {
@@ -61,8 +50,8 @@ namespace Modelo
                          "        WHERE " +
                          "            IDFORT = '2' AND " +
                          "            IDORCA = '0' AND " +
-                         "            DTPED BETWEEN " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + 
-                         "                 AND " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date.AddHours(23).AddMinutes(59).AddSeconds(59)) +
+                         "            DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + 
+                         "                 AND " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date.AddHours(23).AddMinutes(59).AddSeconds(59)) +
                          " AND " +
                          "            CDCL <> '" + TextoSql(cliente.Codigo) + "'" +
                          "        UNION" +
@@ -91,7 +80,7 @@ namespace Modelo
             // customer already served off-route today therefore does not count against the limit
             // twice. UNION also removes duplicates, so a customer that shows up in both halves is
             // counted once.
-            int quantidadeCliNaoRota = Conexao.Connection.SelectTable(sql).FieldByName("TOTAL").AsInteger;
+            int quantidadeCliNaoRota = Persistencia.Conexao.Connection.SelectTable(sql).FieldByName("TOTAL").AsInteger;
 
             // A maximum of 0 means no limit. Otherwise the check passes only while fewer than the
             // maximum other customers are already counted, e.g. max 3 with 2 counted passes and
@@ -127,13 +116,13 @@ namespace Modelo
             validacao = ValidaAberturaPedidoClienteBloqueado(ref msg);
             // The checks run in order: blocked customer, then overdue titles, then credit limit.
             // The first result that is not Ok is returned, and msg holds that check's text.
-            if (validacao != EN_ResultadoValidacao.Ok)
+            if (validacao != EN_ResultadoValidacao.VALIDADO)
                 return validacao;
 
             //Retornar se o pedido pode ser inserido por existir título vencido, parametro(EN_ResultadoValidacao.RealizarPedidoRestricoes)
             validacao = ValidaAberturaPedidoTitulosVencidos(ref msg);
             // Overdue titles are checked only after the blocked-customer check has passed.
-            if (validacao != EN_ResultadoValidacao.Ok)
+            if (validacao != EN_ResultadoValidacao.VALIDADO)
                 return validacao;
 
             //Retornar se o pedido pode ser inserido, por ultrapassar o limite de crédito do cliente, parametro(EN_ResultadoValidacao.RealizarPedidoRestricoes)
@@ -205,7 +194,7 @@ namespace Modelo
              decimal margemMinimaPrecificacao = 0.000M;
             string sql = "";
             //Verifica se a consulta buscará da tabela 'TMVOMARGEMMIN' ou 'PERCENTUAL MÍNIMO' na tabela 'TMVOPRACA'
-            if (MDN_GlobalVars.ParametrosPerfil.IdfFormaObtencaoMargemMinima == EN_FormaObtencaoMargemMinimaPrecificacao.PorValorPedido)
+            if (MDN_GlobalVars.ParametrosPerfil.IdfFormaObtencaoMargemMinima == EN_MargemMinima.TABELA_MARGEM_MIN)
             {
                  // When ranges overlap and several contain the order value, the highest minimum
                  // wins because of ORDER BY PCMINP DESC with LIMIT 1.
@@ -750,7 +739,7 @@ namespace Modelo
                            @"                    <td align=""left"" width=""" + larguraColunas[6].ToString() + @"%""> " +
                            @"                        Qtde. " +
                            @"                    </td> " +
-                         (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_CalculaST.NaoCalcula && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
+                         (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
                           ? @"                    <td align=""left"" width=""" + larguraColunas[10].ToString() + @"%""> " +
                             @"                        Classif " +
                             @"                    </td> " +
@@ -833,7 +822,7 @@ namespace Modelo
                @"        " + dtItens.FieldByName("QTDVND").AsString + 
                (string.IsNullOrEmpty(dtItens.FieldByName("DSDQTD").AsString) ? "" : " (" + dtItens.FieldByName("DSDQTD").AsString + ")") +
                @"    </td> " +
-                    (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_CalculaST.NaoCalcula && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
+                    (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
                      ? @"    <td align=""left"" width=""" + larguraColunas[10].ToString() + @"%""> " +
                        @"        " + dtItens.FieldByName("CDTFPR").AsString + @" " +
                        @"    </td> " +
@@ -931,7 +920,7 @@ namespace Modelo
                            @"                       " + new Ldx_Object(VlrPedido).DecimalFormatMilhar(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString +
                            @"                </td> " +
                            @"            </tr> " +
-                        (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_CalculaST.NaoCalcula && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
+                        (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO && !MDN_GlobalVars.ParametrosGlobais.IdfOcultaImpostoEmail
                          ? @"            <tr> " +
                            @"                <td align=""left"" colspan=""2"" width=""30%""> " +
                            @"                    Valor ST: " +

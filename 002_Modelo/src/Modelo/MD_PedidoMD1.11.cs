@@ -164,7 +164,7 @@ namespace Modelo
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
                 nCol++;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_IdfCalculaST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
                 nCol++;
             if (MDN_GlobalVars.ParametrosGlobais.IdfRatearDescPePedido)
                 nCol++;

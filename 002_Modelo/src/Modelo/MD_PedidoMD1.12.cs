@@ -17,14 +17,8 @@ using Android.Util;
 
 namespace Modelo
 {
-    public class MD_PedidoMD1 : MD_Pedido
+    public partial class MD_PedidoMD1 : MD_Pedido
     {
-
-        private bool flag_relCasasDecimais;
-        private String largCol;
-        private String largura;
-
-        private String _fonteSizeHTML;
 
         /// <summary>
         /// This appends the item section of the approval summary to builderResumo, one

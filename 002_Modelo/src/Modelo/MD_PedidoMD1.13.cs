@@ -1,5 +1,4 @@
 using System;
-using SSM;
 using System.Linq;
 using System.Text;
 using System.Landix;
@@ -93,7 +92,7 @@ namespace Modelo
             }
 
             //Apresenta se calcular IPI ou calcular ST
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != MDN_ST.NAO || MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO || MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
             {
                 //Identifica parametro cálculo de ipi
                 if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
@@ -107,7 +106,7 @@ namespace Modelo
                 }
 
                 //Identifica parametro de substituição tributaria
-                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != MDN_ST.NAO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
                 {
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"width:" + (exibeColunaImagem ? larguraComImagem : largura) + "; font-family:Tahoma; font-size:" + _fonteSizeHTML + "; background-color: #0b3a48; color: #FFFFFF;\">");
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
@@ -307,9 +306,9 @@ namespace Modelo
             //Verifica se a regra de desconto por quantidade está ligada e se está definido o parametro para mostrar a mensagem.
             if (MDN_GlobalVars.ParametrosGlobais.IdfRegraDescontoQuantidade == "1" && MDN_GlobalVars.ParametrosPerfil.IdfExibeMsgResumoDescQuantFechamento)
             {
-                // The message and the item filter come from the base class; true is returned even
-                // if the message it builds is empty.
-                retorno = base.MensagemResumoDescontoQuantidade(ref itensFiltro);
+                // The message and the item filter come from MensagemResumoDescontoQuantidade; true
+                // is returned even if the message it builds is empty.
+                retorno = MensagemResumoDescontoQuantidade(ref itensFiltro);
                 return true;
             }
             return false;

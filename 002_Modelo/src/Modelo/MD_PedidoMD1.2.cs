@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Landix;
 namespace Modelo
 {
-    public class MD_PedidoMD1 : MD_Pedido
+    public partial class MD_PedidoMD1 : MD_Pedido
     {
         public Ldx_DbDataTable SelecionaProdutos(string txtBusca, EN_TipoSelecaoProduto tipoSelecao, bool resumoPedido, bool catalogo, EN_EstadoAplicacao estado)
         {
@@ -631,7 +631,7 @@ namespace Modelo
             }
             sql3 = sql3 + " AND PRO.IDINTV <> '1' ";
 
-            if (estado != EN_EstadoAplicacao.Nenhum)
+            if (estado != EN_EstadoAplicacao.NONE)
             {
                 sql3 = sql3 + Equipe.CondicaoEstadoProduto(estado, true);
             }

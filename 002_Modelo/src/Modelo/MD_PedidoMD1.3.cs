@@ -4,7 +4,7 @@ using Persistencia;
 
 namespace Modelo
 {
-	public class MD_PedidoMD1 : MD_Pedido
+	public partial class MD_PedidoMD1 : MD_Pedido
 	{
 		public Ldx_DbDataTable SelecionaListaProdutos(string txtBusca, EN_TipoSelecaoProduto tipoSelecao, EN_EstadoAplicacao estado)
 		{

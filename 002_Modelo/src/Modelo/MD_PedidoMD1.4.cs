@@ -191,17 +191,17 @@ namespace Modelo
 				// Clearing or creating and then refilling the auxiliary table runs inside one
 				// transaction. The main query below inner-joins TMVOFILIPRODAUX under the same
 				// three flags, so that table must exist and be filled before the query runs.
-				DbTransaction transacao = Conexao.Connection.StartTransaction();
+				DbTransaction transacao = Persistencia.Conexao.Connection.StartTransaction();
 
-				if (Conexao.Connection.ExistTable("TMVOFILIPRODAUX"))
+				if (Persistencia.Conexao.Connection.ExistTable("TMVOFILIPRODAUX"))
 				{
-					Conexao.Connection.Execute(" DELETE FROM TMVOFILIPRODAUX ");
+					Persistencia.Conexao.Connection.Execute(" DELETE FROM TMVOFILIPRODAUX ");
 				}
 				else
 				{
 					// The table is created only the first time it is needed. On later runs its old
 					// rows are deleted instead, so the stock sums never mix with earlier runs.
-					Conexao.Connection.Execute(" CREATE TABLE TMVOFILIPRODAUX ( " +
+					Persistencia.Conexao.Connection.Execute(" CREATE TABLE TMVOFILIPRODAUX ( " +
 											   "    CDPROD VARCHAR(25) NOT NULL, " +
 											   "    CDDRV VARCHAR(25) NOT NULL, " +
 											   "    SOMAQTDEST DOUBLE(16,4), " +
@@ -222,7 +222,7 @@ namespace Modelo
 											  (MDN_GlobalVars.ParametrosGlobais.IdfFiltroProdutosVendedorGrupos && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ? " WHERE  FILPROD.CDEQP  = '" + EscapaAspasSql(MDN_GlobalVars.Usuario.Equipe.Codigo) + "' " : "") +
 											  " GROUP BY FILPROD.CDPROD, FILPROD.CDDRV ";
 
-				Conexao.Connection.Execute(textoSqlAtualizarFilProdAux);
+				Persistencia.Conexao.Connection.Execute(textoSqlAtualizarFilProdAux);
 
 				transacao.Commit();
 			}
@@ -326,8 +326,8 @@ namespace Modelo
 			textoTabelaDependente += " LEFT JOIN " +
 									" (SELECT BRINDE.CDPROD, BRINDE.CDDRV, COUNT(BRINDE.CDPRBR) AS TOTBRINDE " +
 									"    FROM TMVOBRINDE BRINDE " +
-									"    WHERE BRINDE.DTINIC <= " + Conexao.Connection.DateNowDataBase() +
-									"     AND BRINDE.DTFIM >= " + Conexao.Connection.DateNowDataBase() + ") TMP_BRINDE " +
+									"    WHERE BRINDE.DTINIC <= " + Persistencia.Conexao.Connection.DateNowDataBase() +
+									"     AND BRINDE.DTFIM >= " + Persistencia.Conexao.Connection.DateNowDataBase() + ") TMP_BRINDE " +
 									" ON (TMP_BRINDE.CDPROD = PRO.CDPROD " +
 									" AND TMP_BRINDE.CDDRV = PRO.CDDRV) ";
 
@@ -382,7 +382,7 @@ namespace Modelo
 
 			sqlPrincipal = sqlPrincipal + textoTabelaDependente + textoCondicaoSelect + textoCondicaoGroup + textoCondicaoOrder;
 
-			return Conexao.Connection.SelectTable(sqlPrincipal, "TMVOPROD");
+			return Persistencia.Conexao.Connection.SelectTable(sqlPrincipal, "TMVOPROD");
 		}
 
 		/// <summary> Seleciona os produtos 

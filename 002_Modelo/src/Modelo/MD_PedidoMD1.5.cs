@@ -205,7 +205,7 @@ namespace Modelo
                                         // The policy limit is enforced only when
                                         // BuscaPercDescontoMaxPO finds one and the profile forbids
                                         // going over the item maximum.
-                                        if (item.PoliticaComercial.BuscaPercDescontoMaxPO(item.Produto, ref percDescontoMaxPolitica) && item.PercDescAcres > percDescontoMaxPolitica && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                        if (item.PoliticaComercial.BuscaPercDescontoMaxPO(item.Produto, ref percDescontoMaxPolitica) && item.PercDescAcres > percDescontoMaxPolitica && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                             ZeraDescontos(item);
                                     }
                                     else if (!item.CampanhaDesconto.IsEmpty)
@@ -222,10 +222,10 @@ namespace Modelo
                                         if (!faixaQuantidade.IsEmpty)
                                             percDescontoMaxCampanha = faixaQuantidade.PercDescMax;
 
-                                        if (item.PercDescAcres > percDescontoMaxCampanha && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                        if (item.PercDescAcres > percDescontoMaxCampanha && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                             ZeraDescontos(item);
                                     }
-                                    else if (item.PercDescAcres > item.PercDescontoMax && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                    else if (item.PercDescAcres > item.PercDescontoMax && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                     {
                                         ZeraDescontos(item);
                                     }
@@ -613,7 +613,7 @@ namespace Modelo
                 {
                     decimal teste = 0.00m;
 
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     {
                         teste = dr.FieldByName("TOTAL").DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
@@ -625,7 +625,7 @@ namespace Modelo
                     VlrMaxBonificacao = (teste) * (MDN_GlobalVars.ParametrosPerfil.PercMaxBonificacao / 100.00m);
 
 
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     {
                         VlrMaxBonificacao = new Ldx_Object(VlrMaxBonificacao)
                                             .Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais)
@@ -738,7 +738,7 @@ namespace Modelo
 
             if (somaVlTabela > 0.0m)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     return Math.Round((((somaVlTabela - somaVlVenda) / somaVlTabela) * 100), MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
                 else
                     return (((somaVlTabela - somaVlVenda) / somaVlTabela) * 100);
@@ -910,7 +910,7 @@ namespace Modelo
             dr = Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     _vlrMaxPermitido = new Ldx_Object((dr.FieldByName("VALOR").AsDecimal * PoliticaComercial.PercMaxNRest / 100m)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 else
                     _vlrMaxPermitido = dr.FieldByName("VALOR").AsDecimal * PoliticaComercial.PercMaxNRest / 100m;

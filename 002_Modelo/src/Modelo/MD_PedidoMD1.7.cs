@@ -5,10 +5,8 @@ using System.Landix;
 
 namespace Modelo
 {
-    public class MD_PedidoMD1 : MD_Pedido
+    public partial class MD_PedidoMD1 : MD_Pedido
     {
-        public static string NomeArquivoImpressao;
-
         //
         // verifica se pergunta ao usuario se inicia selecao na tela de pedido ou 
         // na tela de itens com as vendas anteriores do cliente
@@ -26,12 +24,6 @@ namespace Modelo
                 return MDN_GlobalVars.ParametrosGlobais.IdfExibeVendasAnterioresCli == "1" ||
                        MDN_GlobalVars.ParametrosGlobais.IdfExibeVendasAnterioresCli == "2";
             }
-        }
-
-        // duplica apostrofos de valores inseridos em comandos SQL
-        private static string EscapaSql(string valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
         }
 
         //
@@ -665,7 +657,7 @@ namespace Modelo
             }
             else if (!ComboPromocional.IsEmpty)
             {
-                vDtCombos.AddCollumn("CDCBPR", Ldx_Enum.DataTypes.Varchar, "");
+                vDtCombos.AddCollumn("CDCBPR", Ldx_Enum.DataTypes.String, "");
                 vDtCombos.Append();
                 vDtCombos.FieldByName("CDCBPR").AsString = ComboPromocional.Codigo;
                 vDtCombos.Post();
@@ -760,7 +752,7 @@ namespace Modelo
 
             MDN_EscPosPrinter Printer = new MDN_EscPosPrinter(ENN_ModeloImpressora.Datecs, ENN_Codificacao.WESTERN_1252, NomeArquivoImpressao);
 
-            if (Printer.TipoImpressao == MDN_EscPosPrinter.ENN_TipoImpressao.StreameFile)
+            if (Printer.TipoImpressao == MDN_EscPosPrinter.ENN_TipoImpressao.TextDevice_Arquivo)
             {
                 if (!Printer.IniciarImpressao(ref mensagemErro))
                 {

@@ -22,7 +22,7 @@ namespace Modelo
             decimal percDescPePed = 0;
             if (MDN_GlobalVars.ParametrosGlobais.IdfRatearDescPePedido)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == ENN_IdfModoArredondamento.ARREDONDAR)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 {
                     // Rounding here uses NumCasasDecimais, so with 2 places a ratio of 3.3333
                     // percent becomes 3.33, and that rounded percentage is what each item's share
@@ -132,7 +132,7 @@ namespace Modelo
             {
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "                  <td align=\u0022center\u0022 style=\u0022color: #105c73; width: " + largCol + ";\u0022>" + (MD_GlobalVars.WidthInDp < 500 ? "IPI" : "Valor IPI") + "</td>");
             }
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != ENN_IdfCalculaST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "                  <td align=\u0022center\u0022 style=\u0022color: #105c73; width: " + largCol + ";\u0022>" + (MD_GlobalVars.WidthInDp < 500 ? "ST" : "Valor ST") + "</td>");
             }
@@ -256,7 +256,7 @@ namespace Modelo
                 }
                 if (MDN_GlobalVars.ParametrosGlobais.IdfRatearDescPePedido)
                 {
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == ENN_IdfModoArredondamento.ARREDONDAR)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     {
                         // The item's share of the order discount is its unit sale price times the
                         // order percentage. Example: a price of 20.00 at 5 percent gives 1.00.
@@ -296,7 +296,7 @@ namespace Modelo
                 {
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "                      <td align=\u0022center\u0022 style=\u0022background-color: #def3fa; color: " + corTable + "; width: " + largCol + "\u0022>" + tDados.FieldByName("VLIPI").DecimalFormatMilhar(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString + "</td>");
                 }
-                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != ENN_IdfCalculaST.NAO_CALCULA)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
                 {
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "                      <td align=\u0022center\u0022 style=\u0022background-color: #def3fa; color: " + corTable + "; width: " + largCol + "\u0022>" + tDados.FieldByName("VLST").DecimalFormatMilhar(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString + "</td>");
                 }

@@ -117,7 +117,7 @@ namespace Modelo
             // The summary has two forms. When ST or IPI is calculated, it shows the tax lines plus
             // totals with and without taxes. Otherwise it shows only one order total, which is
             // VlrFinal.
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_CalculaST.NaoCalcula || MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO || MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
             {
                 if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI)
                 {
@@ -130,7 +130,7 @@ namespace Modelo
                 }
 
                 // ST is printed for any calculation mode other than NaoCalcula.
-                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_CalculaST.NaoCalcula)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
                 {
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"width:" + (this.exibeColunaImagem ? this.larguraComImagem : this.largura) + "; font-family:Tahoma; font-size:" + _fonteSizeHTML + "; background-color: #0b3a48; color: #FFFFFF;\">");
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");

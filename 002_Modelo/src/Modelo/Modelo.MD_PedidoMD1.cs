@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Landix;
 using System.Data;
 using Persistencia;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 
 namespace Modelo
 {
@@ -561,7 +561,7 @@ namespace Modelo
                         // 170 gives 15%.
                         decimal percDesconto = ((dt.FieldByName("VLTAB").AsDecimal - dt.FieldByName("VLVEND").AsDecimal) / dt.FieldByName("VLTAB").AsDecimal * 100);
 
-                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.COMERCIAL)
+                        if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                         {
                             percDesconto = new Ldx_Object(percDesconto).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                         }
@@ -594,7 +594,7 @@ namespace Modelo
             decimal vlrVenda = 0;
             decimal vlrTabela = 0;
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_IdfTipoValidacaoDescMaximoPedido.PERFIL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_TipoValidacaoDescontoMaximoPedido.PERFIL_VENDEDOR)
             {
                 string strSelect = @" SELECT ROUND(SUM((VLTAB - (VLTAB * (PCDSAC / 100.0))) * QTDVND), 4) AS VLRVENDA,
                                          SUM(VLTAB * QTDVND) AS VLRTABELA
@@ -644,7 +644,7 @@ namespace Modelo
                 }
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.COMERCIAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 return new Ldx_Object(descontoMedio).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
@@ -656,7 +656,7 @@ namespace Modelo
         {
             decimal percDescontoMaximo = 0;
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_IdfTipoValidacaoDescMaximoPedido.PERFIL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_TipoValidacaoDescontoMaximoPedido.PERFIL_VENDEDOR)
             {
                 percDescontoMaximo = MDN_GlobalVars.ParametrosPerfil.PercDescMaxPedido;
             }
@@ -694,7 +694,7 @@ namespace Modelo
                 dr.Dispose();
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.COMERCIAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 return new Ldx_Object(percDescontoMaximo).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
@@ -833,7 +833,7 @@ namespace Modelo
             {
                 decimal percDescontoNoPedido;
 
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.COMERCIAL)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 {
                     // The current footer discount as a share of the order value. A zero order
                     // value raises a divide-by-zero error here.
@@ -873,7 +873,7 @@ namespace Modelo
                 percMaxPermitido = percMaxPermitido + dpv.PercDesconto;
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.COMERCIAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 return new Ldx_Object(percMaxPermitido).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
