@@ -275,14 +275,14 @@ namespace Modelo
                          " WHERE CDPED = '" + SqlTexto(Codigo) + "' " +
                          " ORDER BY NUPRPC ";
 
-            return Conexao.Connection.SelectTable(sql, "TMVSPRAZOS");
+            return Persistencia.Conexao.Connection.SelectTable(sql, "TMVSPRAZOS");
         }
 
         public Boolean RemoveTodosPrazos()
         {
             // Any non-negative affected-row count counts as success, so deleting zero terms still
             // returns true.
-            return (Conexao.Connection.Execute("DELETE FROM TMVSPRAZOS WHERE CDPED = '" + SqlTexto(Codigo) + "' ") >= 0);
+            return (Persistencia.Conexao.Connection.Execute("DELETE FROM TMVSPRAZOS WHERE CDPED = '" + SqlTexto(Codigo) + "' ") >= 0);
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace Modelo
                          "  FROM TMVSPRAZOS " +
                          "  WHERE CDPED = '" + SqlTexto(Codigo) + "' ";
 
-            Ldx_DbDataReader DR = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader DR = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!DR.IsEmpty)
             {
@@ -365,7 +365,7 @@ namespace Modelo
                   " WHERE NUPRMD >= " + mediaPrazo + " " +
                   " ORDER BY NUPRMD ASC ";
 
-            DR = Conexao.Connection.SelectReader(sql);
+            DR = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!DR.IsEmpty)
             {
@@ -382,7 +382,7 @@ namespace Modelo
                       " FROM TMVOPRZPRC " +
                       " ORDER BY NUPRMD DESC ";
 
-                DR = Conexao.Connection.SelectReader(sql);
+                DR = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!DR.IsEmpty)
                 {
@@ -406,16 +406,16 @@ namespace Modelo
         /// </summary>
         public bool ValidaExecutaManutencaoOrcamento(ref Ldx_DbDataTable DT, ref String msgErro)
         {
-            if (Conexao.Connection.InTransaction)
+            if (Persistencia.Conexao.Connection.InTransaction)
             {
-                Conexao.Connection.Commit();
+                Persistencia.Conexao.Connection.Commit();
             }
 
-            Conexao.Connection.StartInicaTransaction();
+            Persistencia.Conexao.Connection.StartInicaTransaction();
 
             if (!RemoveBrindes())
             {
-                Conexao.Connection.Rollback();
+                Persistencia.Conexao.Connection.Rollback();
                 msgErro = "Não foi possível remover os brindes do pedido!";
                 return false;
             }
@@ -426,7 +426,7 @@ namespace Modelo
 
             if (!AtualizaBrindes())
             {
-                Conexao.Connection.Rollback();
+                Persistencia.Conexao.Connection.Rollback();
                 msgErro = "Não foi possível atualizar o(s) brinde(s) do pedido!";
                 return false;
             }
@@ -436,18 +436,18 @@ namespace Modelo
             Ldx_DbDataTable DTBONUS = new Ldx_DbDataTable(new DataTable());
             if (!AvaliaItens(ref msgErro, true, false, ref DTBONUS))
             {
-                Conexao.Connection.Rollback();
+                Persistencia.Conexao.Connection.Rollback();
                 return false;
             }
 
             if (!AtualizaTotalizacoes())
             {
-                Conexao.Connection.Rollback();
+                Persistencia.Conexao.Connection.Rollback();
                 msgErro = "Não foi possível atualizar as totalizações do pedido!";
                 return false;
             }
 
-            Conexao.Connection.Commit();
+            Persistencia.Conexao.Connection.Commit();
             return true;
         }
 
@@ -586,7 +586,7 @@ namespace Modelo
 
             sql += " ORDER BY DSITEM ";
 
-            DT = Conexao.Connection.SelectTable(sql, "TMVSITE");
+            DT = Persistencia.Conexao.Connection.SelectTable(sql, "TMVSITE");
 
             if (DT.RecordCount > 0)
             {
@@ -683,7 +683,7 @@ namespace Modelo
 
             do
             {
-                Conexao.Connection.Execute(" DELETE FROM TMVSITE " +
+                Persistencia.Conexao.Connection.Execute(" DELETE FROM TMVSITE " +
                                              " WHERE CDPED  = '" + SqlTexto(Codigo) + "' " +
                                              "   AND CDPROD = '" + SqlTexto(DT.FieldByName("CDPROD").AsString) + "' " +
                                              "   AND CDDRV  = '" + SqlTexto(DT.FieldByName("CDDRV").AsString) + "' ");
@@ -700,7 +700,7 @@ namespace Modelo
                          " WHERE CDPED = '" + SqlTexto(Codigo) + "' " +
                          "   AND VLVEND = 0 ";
 
-            return Conexao.Connection.Execute(sql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sql) >= 0;
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace Modelo
 
             // The database is written first and the in-memory table code is set afterwards. If
             // Execute throws, CodTabelaPreco keeps its old value.
-            Conexao.Connection.Execute(sql);
+            Persistencia.Conexao.Connection.Execute(sql);
             CodTabelaPreco = codTabela;
         }
 
@@ -179,7 +179,7 @@ namespace Modelo
                          " WHERE IT.CDPED = " + Codigo;
             // The INNER JOIN drops any item whose product/derivation is missing from TMVOPROD.
             // Such items are absent from the quote lines and from the item count.
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
        
         //Regra R38
@@ -200,7 +200,7 @@ namespace Modelo
                  // wins because of ORDER BY PCMINP DESC with LIMIT 1.
                  sql = "   SELECT PCMINP " +
                               "     FROM TMVOMARGEMMIN " +
-                              "    WHERE " + Conexao.Connection.DecimalToPadrao(VlrPedido) + " BETWEEN VLRINI AND VLRFIN " +
+                              "    WHERE " + Persistencia.Conexao.Connection.DecimalToPadrao(VlrPedido) + " BETWEEN VLRINI AND VLRFIN " +
                               " ORDER BY PCMINP DESC " +
                               "    LIMIT 1";
             }
@@ -213,7 +213,7 @@ namespace Modelo
             }
 
             //obtem dados sobre a margem minima
-            Ldx_DbDataReader drMargemPrecificacao = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader drMargemPrecificacao = Persistencia.Conexao.Connection.SelectReader(sql);
 
             // The reader is closed and disposed only inside this branch, when it returned a row.
             if (!drMargemPrecificacao.IsEmpty)

@@ -38,7 +38,7 @@ namespace Modelo
                                  "                                  AND ITE.CDDRV = PRO.CDDRV) " +
                                  " WHERE ITE.CDPED = '" + EscaparSql(Codigo) + "'";
 
-            Ldx_DbDataTable ldxTPedidos = Conexao.Connection.SelectTable(listaPedidos);
+            Ldx_DbDataTable ldxTPedidos = Persistencia.Conexao.Connection.SelectTable(listaPedidos);
             // The outer do/while also reads before testing, so an order without items skips it.
             if (ldxTPedidos.RecordCount > 0)
             {
@@ -67,13 +67,13 @@ namespace Modelo
                                 "   AND CDDRV   = '" + EscaparSql(pedItem.Produto.CodDerivacao) + "' " +
                                 "   AND (CDREG  = '" + EscaparSql(pedItem.Pedido.Cliente.CodRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
                                 "   AND (CDPRAC = '" + EscaparSql(pedItem.Pedido.Cliente.Praca.Codigo) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
-                                "   AND DTININ <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
-                                "   AND DTFIM  >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                                "   AND DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                                "   AND DTFIM  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
                                 "   AND TPDESC IN ('A', 'F', 'O') " +
                                 " ORDER BY PCDESC, NRININ, NRFIIN DESC ";
 
 
-                    Ldx_DbDataTable query2 = Conexao.Connection.SelectTable(sql);
+                    Ldx_DbDataTable query2 = Persistencia.Conexao.Connection.SelectTable(sql);
 
                     // The do/while below reads a row before testing, so it must not run on an
                     // empty result.
@@ -170,12 +170,12 @@ namespace Modelo
                                  "   AND QTAGRM   = '" + pedItem.Produto.AgrupMinimo + "' " +
                                  "   AND (CDREG  = '" + EscaparSql(pedItem.Pedido.Cliente.CodRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
                                  "   AND (CDPRAC = '" + EscaparSql(pedItem.Pedido.Cliente.Praca.Codigo) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
-                                 "   AND DTININ <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
-                                 "   AND DTFIM  >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                                 "   AND DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                                 "   AND DTFIM  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
                                  "   AND TPDESC IN ('A', 'F', 'O') " +
                                  " ORDER BY PCDESC, NRININ, NRFIIN DESC ";
 
-                      query2 = Conexao.Connection.SelectTable(sql);
+                      query2 = Persistencia.Conexao.Connection.SelectTable(sql);
 
                     if (!query2.IsEmpty)
                     {
@@ -259,12 +259,12 @@ namespace Modelo
                          "   AND QTAGRM   = 0 " +
                          "   AND (CDREG  = '" + EscaparSql(pedItem.Pedido.Cliente.CodRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
                          "   AND (CDPRAC = '" + EscaparSql(pedItem.Pedido.Cliente.Praca.Codigo) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
-                         "   AND DTININ <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
-                         "   AND DTFIM  >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                         "   AND DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+                         "   AND DTFIM  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
                          "   AND TPDESC IN ('A', 'F', 'O') " +
                          " ORDER BY PCDESC, NRININ, NRFIIN DESC ";
 
-                    query2 = Conexao.Connection.SelectTable(sql);
+                    query2 = Persistencia.Conexao.Connection.SelectTable(sql);
 
                     if (!query2.IsEmpty)
                     {

@@ -76,8 +76,8 @@ namespace Modelo
 										"                      WHERE " +
 										"                          BRINDE.CDPROD = PRO.CDPROD AND " +
 										"                          BRINDE.CDDRV = PRO.CDDRV AND " +
-										"                          BRINDE.DTINIC <= " + Conexao.Connection.DateNowDataBase() + " AND " +
-										"                          BRINDE.DTFIM >= " + Conexao.Connection.DateNowDataBase() + ") > 0 THEN '1' " +
+										"                          BRINDE.DTINIC <= " + Persistencia.Conexao.Connection.DateNowDataBase() + " AND " +
+										"                          BRINDE.DTFIM >= " + Persistencia.Conexao.Connection.DateNowDataBase() + ") > 0 THEN '1' " +
 										"                ELSE '0' " +
 										"           END) AS IDF_GBRINDE, " +
 
@@ -107,8 +107,8 @@ namespace Modelo
 										"          (CASE WHEN (SELECT COUNT(CAMPANHADS.CDCAMP) " +
 										"                         FROM TMVOCAMPANHADS   CAMPANHADS INNER JOIN " +
 										"                             TMVOCAMPANHADSEL CAMPANHAEL ON(CAMPANHAEL.CDCAMP = CAMPANHADS.CDCAMP) " +
-										"                       WHERE CAMPANHADS.DTINI   <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
-										"                         AND CAMPANHADS.DTFIM   >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+										"                       WHERE CAMPANHADS.DTINI   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+										"                         AND CAMPANHADS.DTFIM   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
 										"                         AND ((CAMPANHADS.CDCL   = '" + Cliente.Codigo + "' OR ((TRIM(CAMPANHADS.CDCL)   = '' OR TRIM(CAMPANHADS.CDCL)   IS NULL)))" +
 										"                           AND  (CAMPANHADS.CDGRCL = '" + Cliente.CodGrupo + "' OR ((TRIM(CAMPANHADS.CDGRCL) = '' OR TRIM(CAMPANHADS.CDGRCL) IS NULL)))" +
 										"                           AND  (CAMPANHADS.CDCANV = '" + Cliente.CodCanalVendas + "' OR ((TRIM(CAMPANHADS.CDCANV) = '' OR TRIM(CAMPANHADS.CDCANV) IS NULL))))" +
@@ -169,8 +169,8 @@ namespace Modelo
 										"          WHERE (QNT.CDREG  = '" + Cliente.CodRegiao + "' OR QNT.CDREG  = '' OR QNT.CDREG  IS NULL) AND" +
 										"                (QNT.CDPRAC = '" + Cliente.Praca.Codigo + "' OR QNT.CDPRAC = '' OR QNT.CDPRAC IS NULL) AND" +
 										"                QNT.TPDESC IN ('A', 'F', 'O') AND" +
-										"                QNT.DTININ <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND" +
-										"                QNT.DTFIM  >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
+										"                QNT.DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND" +
+										"                QNT.DTFIM  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
 										"      GROUP BY QNT.CDPROD, QNT.CDDRV) TMP_DESCQTD ON (TMP_DESCQTD.CDPROD = PRO.CDPROD AND TMP_DESCQTD.CDDRV = PRO.CDDRV) " +
 
 										" " + ((tipoSelecao == EN_TipoSelecaoProduto.DESEJADOS_CATALOGO) ? " INNER " : " LEFT ") +
@@ -512,7 +512,7 @@ namespace Modelo
 			else if (tipoSelecao == EN_TipoSelecaoProduto.NOVO_NO_ESTOQUE)
 			{
 				comandoSQLWhere += " AND PRO.DTENPR >= "
-								+ Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date.AddDays(-MDN_GlobalVars.ParametrosGlobais.NumDiasNovaEntrada));
+								+ Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date.AddDays(-MDN_GlobalVars.ParametrosGlobais.NumDiasNovaEntrada));
 			}
 			else if (tipoSelecao == EN_TipoSelecaoProduto.APRESENTADO_NA_ABERTURA)
 			{
@@ -632,7 +632,7 @@ namespace Modelo
 			comandoSQL = comandoSQLSelect + comandoSQLFrom + comandoSQLWhere + comandoSQLGroupBy + comandoSQLOrderBy;
 
 
-			return Conexao.Connection.SelectTable(comandoSQL, "TMVOPROD");
+			return Persistencia.Conexao.Connection.SelectTable(comandoSQL, "TMVOPROD");
 		}
 	}
 }

@@ -171,7 +171,7 @@ namespace Modelo
 			// The order follows TMP.INDICE, the index column returned by this query.
 			sql += " ORDER BY TMP.INDICE ";
 
-			reader = Conexao.Connection.SelectReader(sql);
+			reader = Persistencia.Conexao.Connection.SelectReader(sql);
 		}
 
 		/// <summary> Seleciona Produtos para a inicialização </summary>                                                                         
@@ -413,8 +413,8 @@ namespace Modelo
 								   "      (CASE WHEN (SELECT COUNT(CAMPANHADS.CDCAMP) " +
 								   "                        FROM TMVOCAMPANHADS   CAMPANHADS INNER JOIN " +
 								   "                             TMVOCAMPANHADSEL CAMPANHAEL ON(CAMPANHAEL.CDCAMP = CAMPANHADS.CDCAMP) " +
-								   "                       WHERE CAMPANHADS.DTINI   <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
-								   "                         AND CAMPANHADS.DTFIM   >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+								   "                       WHERE CAMPANHADS.DTINI   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+								   "                         AND CAMPANHADS.DTFIM   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
 								   "                         AND ((CAMPANHADS.CDCL   = '" + EscapaAspasSql(Cliente.Codigo) + "' OR ((TRIM(CAMPANHADS.CDCL)   = '' OR TRIM(CAMPANHADS.CDCL)   IS NULL)))" +
 								   "                           AND  (CAMPANHADS.CDGRCL = '" + EscapaAspasSql(Cliente.CodGrupo) + "' OR ((TRIM(CAMPANHADS.CDGRCL) = '' OR TRIM(CAMPANHADS.CDGRCL) IS NULL)))" +
 								   "                           AND  (CAMPANHADS.CDCANV = '" + EscapaAspasSql(Cliente.CodCanalVendas) + "' OR ((TRIM(CAMPANHADS.CDCANV) = '' OR TRIM(CAMPANHADS.CDCANV) IS NULL))))" +
@@ -451,8 +451,8 @@ namespace Modelo
 									 "                            QNT.CDPROD = '" + codProd + "' AND " +
 									 "                           (QNT.CDREG  = '" + EscapaAspasSql(Cliente.CodRegiao) + "' OR QNT.CDREG  = '' OR QNT.CDREG  IS NULL) AND " +
 									 "                           (QNT.CDPRAC = '" + EscapaAspasSql(Cliente.Praca.Codigo) + "' OR QNT.CDPRAC = '' OR QNT.CDPRAC IS NULL) AND " +
-									 "                            QNT.DTININ <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND " +
-									 "                            QNT.DTFIM  >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND " +
+									 "                            QNT.DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND " +
+									 "                            QNT.DTFIM  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) + " AND " +
 									 "                            QNT.TPDESC IN ('A', 'F', 'O')) ";
 
 			textoCondicaoWhere += "  WHERE PRO.CDPROD = '" + codProd + "' ";
@@ -485,7 +485,7 @@ namespace Modelo
 			sqlPrincipal = sqlPrincipal + textoCondicaoSelect + textoTabelaDependente + textoCondicaoWhere + textoCondicaoGroup;
 
 
-			reader = Conexao.Connection.SelectReader(sqlPrincipal);
+			reader = Persistencia.Conexao.Connection.SelectReader(sqlPrincipal);
 		}
 
 		/// <summary> Seleciona Flag Sem estoque para o produto informado </summary>
@@ -532,7 +532,7 @@ namespace Modelo
 				sqlPrincipal += " GROUP BY PRO.CDPROD ";
 			}
 
-			Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sqlPrincipal);
+			Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sqlPrincipal);
 
 			// An empty result leaves the flag false, meaning the product is treated as in stock.
 			if (!reader.IsEmpty)
@@ -574,7 +574,7 @@ namespace Modelo
 				sqlPrincipal += " GROUP BY PRO.CDPROD ";
 			}
 
-			return Conexao.Connection.SelectReader(sqlPrincipal);
+			return Persistencia.Conexao.Connection.SelectReader(sqlPrincipal);
 		}
 
 		/// <summary> Seleciona flag restricao de politica comercial para o produto informado </summary> 
@@ -592,7 +592,7 @@ namespace Modelo
 						   "   WHERE POCOMERCIAL.CDPOCO = '" + codPolitica + "'" +
 						   "     AND RESTRICAO.CDPROD =  '" + codProd + "' ";
 
-			Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sqlPrincipal);
+			Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sqlPrincipal);
 
 			// Any matching row means the product is restricted under this policy, and no rows
 			// means it is not.
@@ -631,7 +631,7 @@ namespace Modelo
 						" GROUP BY " +
 						"   ITE.CDGRPR, DSGRPR ";
 
-			return Conexao.Connection.SelectTable(sqlPrincipal);
+			return Persistencia.Conexao.Connection.SelectTable(sqlPrincipal);
 		}
 
 		public Ldx_DbDataTable SelecionaInformacoesPorEmpresa()
@@ -656,7 +656,7 @@ namespace Modelo
 						" GROUP BY " +
 						"   PROD.CDEMPR ";
 
-			return Conexao.Connection.SelectTable(sqlPrincipal);
+			return Persistencia.Conexao.Connection.SelectTable(sqlPrincipal);
 		}
 
 		/// <summary> Duplica as aspas simples de um valor usado em texto SQL </summary>

@@ -34,7 +34,7 @@ namespace Modelo
             string sql  = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG " +
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             // An order without items skips the loop and the Dispose call. It still reaches
             // AtualizaTotalizacoes, which then records zero totals.
@@ -284,7 +284,7 @@ namespace Modelo
             string sql  = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG " +
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (itensTable.RecordCount > 0)
             {
@@ -324,7 +324,7 @@ namespace Modelo
             string sql = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG "+
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-           Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+           Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (itensTable.RecordCount > 0)
             {
@@ -419,7 +419,7 @@ namespace Modelo
                           "        WHERE PR.CDPROD = '" + TextoSql(codProduto) + "' " +
                           "          AND PR.CDDRV  = '" + TextoSql(codDerivacao) + "' " +
                           "    ) GR ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -449,7 +449,7 @@ namespace Modelo
                          "        COUNT(IT.CDPROD)            AS ITTOTAL " +
                          " FROM TMVSITE IT " +
                          " WHERE IT.CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
             
 			// Aggregate queries return one row even when there are no matching rows, so in
 			// practice the else branch does not run for an empty order.
@@ -539,7 +539,7 @@ namespace Modelo
             string sql = " SELECT SUM(VLST) AS VLST "+
                           " FROM TMVSITE "+
                          " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             // SUM over no rows yields null; how AsDecimal converts that is decided by the field
             // class.
@@ -561,7 +561,7 @@ namespace Modelo
             string sql = " SELECT SUM(VLIPI) AS VLIPI " +
                           " FROM TMVSITE " +
                          " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -607,7 +607,7 @@ namespace Modelo
                 if (MDN_GlobalVars.ParametrosPerfil.IdfBonificacaoAmarradaVenda == "1")
                     sql = sql + " AND IT.CDPED = '" + TextoSql(CodPedidoOrigem) + "' ";
 
-                Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!dr.IsEmpty)
                 {
@@ -651,7 +651,7 @@ namespace Modelo
                           " FROM TMVSCAB "+
                          " WHERE CDPEBR = '" + TextoSql(Codigo) + "' " +
                          "   AND IDCTPE = '0' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -675,7 +675,7 @@ namespace Modelo
                           " FROM TMVSCAB "+
                          " WHERE CDPDOR = '" + TextoSql(Codigo) + "' "+
                          "   AND IDCTPE = '0' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -699,11 +699,11 @@ namespace Modelo
 
             // Zero items deleted still counts as success. The header delete must remove at least
             // one row to return true.
-            if (Conexao.Connection.Execute(sql) >= 0)
+            if (Persistencia.Conexao.Connection.Execute(sql) >= 0)
             {
                 sql = " DELETE FROM TMVSCAB "+
                        " WHERE CDPDOR = '" + TextoSql(Codigo) + "' ";
-                return Conexao.Connection.Execute(sql) > 0;
+                return Persistencia.Conexao.Connection.Execute(sql) > 0;
             }
             return false;
         }
@@ -722,7 +722,7 @@ namespace Modelo
                           " INNER JOIN TMVOCNFS CNF " +
                           "   ON (CNF.CDNF = INF.CDNF AND " +
                           "       CNF.CDCL = '" + TextoSql(Cliente.Codigo) + "') ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -733,8 +733,8 @@ namespace Modelo
         {
             string sql  = "SELECT SUM(VLTAB*QTDVND) AS SOMA FROM TMVSITE WHERE CDPED = '" + TextoSql(Codigo) + "' ";
             string sql2 = "SELECT SUM(VLVEND*QTDVND) AS SOMA FROM TMVSITE WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            decimal somaVlTabela = Conexao.Connection.SelectTable(sql).FieldByName("SOMA").AsDecimal;
-            decimal somaVlVenda  = Conexao.Connection.SelectTable(sql2).FieldByName("SOMA").AsDecimal;
+            decimal somaVlTabela = Persistencia.Conexao.Connection.SelectTable(sql).FieldByName("SOMA").AsDecimal;
+            decimal somaVlVenda  = Persistencia.Conexao.Connection.SelectTable(sql2).FieldByName("SOMA").AsDecimal;
 
             if (somaVlTabela > 0.0m)
             {
@@ -756,7 +756,7 @@ namespace Modelo
                          "    AND CDPOCO <> '0' " +
                          "    AND IDSTPC = '0' ";
             // Zero rows updated still counts as success.
-            return Conexao.Connection.Execute(sql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sql) >= 0;
         }
 
         public bool ExistePoliticaRelacionadaPedido()
@@ -765,7 +765,7 @@ namespace Modelo
                           " FROM TMVSITE ITE " +
                          " WHERE ITE.CDPED = '" + TextoSql(Codigo) + "' "+
                          "      AND ITE.CDPOCO <> '0' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace Modelo
                          "  WHERE ITE.CDPED  =  '" + TextoSql(Codigo) + "' " +
                          "    AND ITE.CDPOCO <> '0' " +
                          "    AND POC.IDTPPC =  '1' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         public bool ExistePoliticaRelacionadaCondPgto()
@@ -795,7 +795,7 @@ namespace Modelo
                          " WHERE POCOMERCIAL.IDTDCO = '0' " +
                          "    AND POCOMERCIALCOND.CDCNPG = '" + TextoSql(CondicaoPagamento.Codigo) + "' "+
                          "    AND ITE.CDPED = '" + TextoSql(Codigo) + "' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -819,7 +819,7 @@ namespace Modelo
             List<string>     fornecedoresPolitica = PoliticaComercial.FornecedoresPolitica;
             List<MD_Familia> familiasPolitica     = PoliticaComercial.FamiliasPolitica;
 
-            Ldx_DbDataTable dt = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable dt = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (!dt.IsEmpty)
             {
@@ -883,7 +883,7 @@ namespace Modelo
                          " WHERE ITE.CDPED = '" +  TextoSql(_codigo) + "' " +
                          "   AND ITE.CDPOCO = '" + TextoSql(PoliticaComercial.Codigo) + "' ";
 
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -907,7 +907,7 @@ namespace Modelo
 
             // The first reader is closed before it is replaced by the second query.
             dr.Close();
-            dr = Conexao.Connection.SelectReader(sql);
+            dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
                 if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
