@@ -628,7 +628,7 @@ namespace Modelo
         {
             tolerancia = _numDiasInadimplencia;
             object valor = ValorSql(" SELECT COUNT(*) FROM TMVOTIT WHERE CDCL = :p0 AND DTVENC < :p1 ",
-                                    _codigo, Convert.ToInt64(Math.Floor((DateTime.Now.Date.AddDays(-tolerancia) - new DateTime(1970, 1, 1)).TotalSeconds)));
+                                    _codigo, DataUnix(DateTime.Now.Date.AddDays(-tolerancia)));
             return valor == null ? 0 : Convert.ToInt32(valor);
         }
 
@@ -648,6 +648,217 @@ namespace Modelo
         {
             idfClienteVIP = _idfClienteVIP && MDN_GlobalVars.ParametrosPerfil.IdfAplicaDescVIP != "0";
             percDescontoVIP = idfClienteVIP ? _percDescontoVIP : 0;
+        }
+
+        #endregion
+
+        #region Consultas das telas
+
+        /// <summary>
+        /// Se o cliente tem pedido ainda não descarregado; com incluiOrcamento, os orçamentos
+        /// também contam.
+        /// </summary>
+        public bool PossuiPedido(bool incluiOrcamento)
+        {
+            return ValorSql(" SELECT 1 FROM TMVSCAB WHERE CDCL = :p0 AND IDSTS <> :p1 " +
+                            (incluiOrcamento ? "" : " AND IDORCA = '0' "),
+                            _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString()) != null;
+        }
+
+        /// <summary>
+        /// Se o cliente tem pedido de um dos tipos (lista como "'B'" ou "'N', 'G'"), fora o pedido
+        /// codPedido; com apenasNaoDescarregados, os já descarregados não contam.
+        /// </summary>
+        public bool PossuiTipoPedido(string tiposPedido, bool apenasNaoDescarregados, string codPedido)
+        {
+            string[] tipos = tiposPedido.Split(',');
+            object[] valores = new object[tipos.Length + 3];
+            string lista = "";
+            for (int i = 0; i < tipos.Length; i++)
+            {
+                lista += (i > 0 ? ", " : "") + ":p" + (i + 3);
+                valores[i + 3] = tipos[i].Trim().Trim('\'');
+            }
+            valores[0] = _codigo;
+            valores[1] = codPedido ?? "";
+            valores[2] = ((int)ENN_StatusPedido.DESCARREGADO).ToString();
+            return ValorSql(" SELECT 1 FROM TMVSCAB WHERE CDCL = :p0 AND CDPED <> :p1 AND IDTPPE IN (" + lista + ") " +
+                            (apenasNaoDescarregados ? " AND IDSTS <> :p2 " : ""), valores) != null;
+        }
+
+        public int QtdePedidosManutencao()
+        {
+            object valor = ValorSql(" SELECT COUNT(*) FROM TMVSCAB WHERE CDCL = :p0 AND IDSTS <> :p1 ",
+                                    _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString());
+            return valor == null ? 0 : Convert.ToInt32(valor);
+        }
+
+        /// <summary>
+        /// Pedido que não seja codPedido com o mesmo número de ordem de compra invalida o número.
+        /// </summary>
+        public bool ValidaNumeroOrdemCompra(string numOrdemCompra, string codPedido)
+        {
+            if (string.IsNullOrEmpty(numOrdemCompra))
+                return true;
+            return ValorSql(" SELECT 1 FROM TMVSCAB WHERE CDCL = :p0 AND NRORCP = :p1 AND CDPED <> :p2 ",
+                            _codigo, numOrdemCompra, codPedido ?? "") == null;
+        }
+
+        public Ldx_DbDataTable SelecionaTitulos()
+        {
+            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
+                                " FROM TMVOTIT WHERE CDCL = :p0 ORDER BY DTVENC ", _codigo);
+        }
+
+        /// <summary>
+        /// Títulos vencidos que ainda estão dentro dos dias de inadimplência do cliente.
+        /// </summary>
+        public Ldx_DbDataTable BuscaTitVencPeriodoInadimplencia()
+        {
+            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
+                                " FROM TMVOTIT WHERE CDCL = :p0 AND DTVENC < :p1 AND DTVENC >= :p2 ORDER BY DTVENC ",
+                                _codigo, DataUnix(DateTime.Now.Date), DataUnix(DateTime.Now.Date.AddDays(-_numDiasInadimplencia)));
+        }
+
+        public Ldx_DbDataTable SelecionaTitulosVencidosGrupo()
+        {
+            return SelecionaSql(" SELECT TIT.NUTIT AS NUTIT, CLI.DSRAZ AS DSRAZ, TIT.VLTIT AS VLTIT " +
+                                " FROM TMVOTIT TIT INNER JOIN TMVOCLI CLI ON (CLI.CDCL = TIT.CDCL) " +
+                                " WHERE CLI.CDGRCL = :p0 AND TIT.DTVENC < :p1 ORDER BY CLI.DSRAZ, TIT.NUTIT ",
+                                _codGrupo, DataUnix(DateTime.Now.Date));
+        }
+
+        public Ldx_DbDataTable SelecionaClientesBloqueadosGrupo()
+        {
+            return SelecionaSql(" SELECT CDCL, DSRAZ FROM TMVOCLI " +
+                                " WHERE CDGRCL = :p0 AND (IDBLQ = '1' OR TRIM(IFNULL(CDBLOQ, '')) <> '') ORDER BY DSRAZ ", _codGrupo);
+        }
+
+        /// <summary>
+        /// Pendências dos clientes do mesmo grupo: títulos vencidos primeiro, depois bloqueio.
+        /// </summary>
+        public EN_PendenciaGrupo VerificaPendenciasGrupo()
+        {
+            if (_codGrupo.Trim() == "")
+                return EN_PendenciaGrupo.NENHUMA;
+            if (!SelecionaTitulosVencidosGrupo().IsEmpty)
+                return EN_PendenciaGrupo.TITULO_VENCIDO;
+            if (!SelecionaClientesBloqueadosGrupo().IsEmpty)
+                return EN_PendenciaGrupo.CLIENTE_BLOQUEADO;
+            return EN_PendenciaGrupo.NENHUMA;
+        }
+
+        /// <summary>
+        /// Código do motivo de não venda do cliente ainda não descarregado (IDSTS '0'); 0 quando não há.
+        /// </summary>
+        public int MotivoNaoVendaNaoDescarregado()
+        {
+            object valor = ValorSql(" SELECT MAX(CDINC) FROM TMVSMNVCL WHERE CDCL = :p0 AND IDSTS = '0' ", _codigo);
+            return valor == null ? 0 : Convert.ToInt32(valor);
+        }
+
+        public int UltimoMotivoNaoVenda()
+        {
+            object valor = ValorSql(" SELECT CDINC FROM TMVSMNVCL WHERE CDCL = :p0 ORDER BY DTMNV DESC, CDINC DESC LIMIT 1 ", _codigo);
+            return valor == null ? 0 : Convert.ToInt32(valor);
+        }
+
+        public string NomeEstado(string uf)
+        {
+            switch ((uf ?? "").ToUpper())
+            {
+                case "AC": return "Acre";
+                case "AL": return "Alagoas";
+                case "AP": return "Amapá";
+                case "AM": return "Amazonas";
+                case "BA": return "Bahia";
+                case "CE": return "Ceará";
+                case "DF": return "Distrito Federal";
+                case "ES": return "Espírito Santo";
+                case "GO": return "Goiás";
+                case "MA": return "Maranhão";
+                case "MT": return "Mato Grosso";
+                case "MS": return "Mato Grosso do Sul";
+                case "MG": return "Minas Gerais";
+                case "PA": return "Pará";
+                case "PB": return "Paraíba";
+                case "PR": return "Paraná";
+                case "PE": return "Pernambuco";
+                case "PI": return "Piauí";
+                case "RJ": return "Rio de Janeiro";
+                case "RN": return "Rio Grande do Norte";
+                case "RS": return "Rio Grande do Sul";
+                case "RO": return "Rondônia";
+                case "RR": return "Roraima";
+                case "SC": return "Santa Catarina";
+                case "SP": return "São Paulo";
+                case "SE": return "Sergipe";
+                case "TO": return "Tocantins";
+            }
+            return uf;
+        }
+
+        public bool ValidarEmail(string emails)
+        {
+            // Vários endereços podem vir separados por ";".
+            foreach (string email in emails.Split(';'))
+                if (!ValidacaoEmail(email.Trim()))
+                    return false;
+            return true;
+        }
+
+        public static bool ValidacaoEmail(string email)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(email ?? "", @"^[^@\s;]+@[^@\s;]+\.[^@\s;]+$");
+        }
+
+        /// <summary>
+        /// Telefone só com dígitos (espaços, parênteses e hífen são ignorados) e não todo igual.
+        /// </summary>
+        public static bool ValidacaoTelefone(string telefone)
+        {
+            string digitos = System.Text.RegularExpressions.Regex.Replace(telefone ?? "", @"[\s()\-]", "");
+            return digitos.Length > 0 && System.Text.RegularExpressions.Regex.IsMatch(digitos, @"^\d+$") && digitos.Trim(digitos[0]) != "";
+        }
+
+        public static Ldx_DbDataTable SelecionaGrupoClientes(bool linhaVazia, bool linhaTodos)
+        {
+            return Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDGRCL, '' AS DSGRCL, 0 AS ORDEM UNION " : "") +
+                                                  (linhaTodos ? " SELECT '-1' AS CDGRCL, '<Todos os Grupos>' AS DSGRCL, 1 AS ORDEM UNION " : "") +
+                                                  " SELECT CDGRCL, DSGRCL, 2 AS ORDEM FROM TMVOGRCLI ORDER BY ORDEM, DSGRCL ");
+        }
+
+        public Ldx_DbDataTable SelecionaTodosClientes(bool linhaVazia, bool linhaTodos)
+        {
+            return Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+                                                  (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
+                                                  " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE IDIAE <> 'E' ORDER BY ORDEM, DSRAZ ");
+        }
+
+        /// <summary>
+        /// Clientes incluídos no aparelho cujo cadastro não foi finalizado.
+        /// </summary>
+        public static Ldx_DbDataTable SelecionaClientesComCadastroNaoFinalizado()
+        {
+            return Conexao.Connection.SelectTable(" SELECT CDCL, DSRAZ FROM TMVOCLI WHERE IDIAE = 'I' AND IFNULL(IDCADF, '0') <> '1' ");
+        }
+
+        public static bool ApagaEnderecosCliente(string codCliente)
+        {
+            return ExecutaSql(" DELETE FROM TMVOENDCLI WHERE CDCL = :p0 ", codCliente) >= 0;
+        }
+
+        /// <summary>
+        /// Passa os endereços do código provisório para o código definitivo do cliente.
+        /// </summary>
+        public static bool AtualizaEnderecosCliente(string codAnterior, string codNovo)
+        {
+            return ExecutaSql(" UPDATE TMVOENDCLI SET CDCL = :p1 WHERE CDCL = :p0 ", codAnterior, codNovo) >= 0;
+        }
+
+        private static long DataUnix(DateTime data)
+        {
+            return Convert.ToInt64(Math.Floor((data - new DateTime(1970, 1, 1)).TotalSeconds));
         }
 
         #endregion
