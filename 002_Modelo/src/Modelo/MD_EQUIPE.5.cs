@@ -47,8 +47,8 @@ namespace Modelo
                       (MDN_GlobalVars.ParametrosGlobais.IdfFiltroProdutosVendedorGrupos && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ? "   AND PVN.CDPROD = PRD.CDPROD " +
                       "   AND PVN.CDDRV  = PRD.CDDRV " +
                       "    AND PVN.CDEQP  = '" + equipeSql + "' " : "") +
-                      "    AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                      "    AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                      "    AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                      "    AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                       "    AND CNF.CDEQP  = '" + equipeSql + "' " +
                       (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ? "  AND EXISTS ( SELECT 1 " +
                       "                FROM TMVOPRODPASTA PRODPASTA, TMVOEQPPASTA EQPPASTA " +
@@ -73,8 +73,8 @@ namespace Modelo
                       "                INNER JOIN TMVOCNFS CAB " +
                       "                   ON (CAB.CDNF = ITE.CDNF AND " +
                       "                       CAB.CDEQP = '" + equipeSql + "' AND " +
-                      "                       CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
-                      "                       CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                      "                       CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
+                      "                       CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                       "           WHERE ITE.CDPROD = PRO.CDPROD " +
                       "             AND ITE.CDDRV  = PRO.CDDRV) AS IDFNEG " +
                       " FROM TMVOPROD PRO " +
@@ -101,7 +101,7 @@ namespace Modelo
             // The groups query and the product query must use the same joins and filters.
             // Otherwise a group header can appear with no products under it, or a group with
             // products can be left out.
-            Ldx_DbDataTable tabelaGruposProdutos = Conexao.Connection.SelectTable(SQL);
+            Ldx_DbDataTable tabelaGruposProdutos = Persistencia.Conexao.Connection.SelectTable(SQL);
             // An empty result writes nothing. The do/while reads the current row first and calls
             // Next only after it, so the first row is not skipped.
             if (tabelaGruposProdutos.IsEmpty == false)
@@ -167,8 +167,8 @@ namespace Modelo
                       "                      PRD.CDPROD = PRODPASTA.CDPROD AND " +
                       "                      PRD.CDDRV = PRODPASTA.CDDRV AND " +
                       "                      EQPPASTA.CDEQP = '" + equipeSql + "') " : " ") +
-                      "    AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                      "    AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                      "    AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                      "    AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                       "    AND CNF.CDEQP  = '" + equipeSql + "' " +
                       "    AND GRP.CDGRPR = '" + grupoProdutoSql + "' " +
                       " GROUP BY PRD.CDPROD " +
@@ -188,8 +188,8 @@ namespace Modelo
                       "                INNER JOIN TMVOCNFS CAB " +
                       "                   ON (CAB.CDNF = ITE.CDNF AND " +
                       "                       CAB.CDEQP = '" + equipeSql + "' AND " +
-                      "                       CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
-                      "                       CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                      "                       CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
+                      "                       CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                       "           WHERE ITE.CDPROD = PRO.CDPROD " +
                       "             AND ITE.CDDRV  = PRO.CDDRV) AS IDFNEG " +
                       " FROM TMVOPROD PRO " +
@@ -215,7 +215,7 @@ namespace Modelo
 
             // An empty result writes nothing for this group, but the group header has already been
             // written by the caller.
-            Ldx_DbDataTable tabelaProdutos = Conexao.Connection.SelectTable(SQL);
+            Ldx_DbDataTable tabelaProdutos = Persistencia.Conexao.Connection.SelectTable(SQL);
             if (tabelaProdutos.IsEmpty == false)
             {
                 do
@@ -283,8 +283,8 @@ namespace Modelo
                       "                      PRD.CDPROD = PRODPASTA.CDPROD AND " +
                       "                      PRD.CDDRV = PRODPASTA.CDDRV AND " +
                       "                      EQPPASTA.CDEQP = '" + equipeSql + "') " : " ") +
-                      "    AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                      "    AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                      "    AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                      "    AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                       "    AND CNF.CDEQP  = '" + equipeSql + "' " +
                       "    AND GRP.CDGRPR = '" + grupoProdutoSql + "' " +
                       "    AND PRD.CDPROD = '" + produtoSql + "' " +
@@ -304,8 +304,8 @@ namespace Modelo
                       "                INNER JOIN TMVOCNFS CAB " +
                       "                   ON (CAB.CDNF = ITE.CDNF AND " +
                       "                       CAB.CDEQP = '" + equipeSql + "' AND " +
-                      "                       CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
-                      "                       CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                      "                       CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
+                      "                       CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                       "           WHERE ITE.CDPROD = PRO.CDPROD " +
                       "             AND ITE.CDDRV  = PRO.CDDRV) AS IDFNEG " +
                       " FROM TMVOPROD PRO " +
@@ -332,7 +332,7 @@ namespace Modelo
 
             // Each variant is written as a plain row with no further nesting. This is the deepest
             // level of the report.
-            Ldx_DbDataTable positivacaoDerivacoes = Conexao.Connection.SelectTable(SQL);
+            Ldx_DbDataTable positivacaoDerivacoes = Persistencia.Conexao.Connection.SelectTable(SQL);
 
             if (positivacaoDerivacoes.IsEmpty == false)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Landix;
 using System.Drawing;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 
 namespace Modelo
 {

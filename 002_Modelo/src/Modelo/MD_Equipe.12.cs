@@ -98,7 +98,7 @@ namespace Modelo
 
             // SelectTable returns a cursor positioned on the first row, so the do/while pattern
             // needs the IsEmpty check before it. Dispose runs whether or not any rows came back.
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 do
@@ -136,7 +136,7 @@ namespace Modelo
                          " GROUP BY DSCAMP " +
                          " ORDER BY DSCAMP ";
 
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 do
@@ -173,7 +173,7 @@ namespace Modelo
                          "   AND DSCAMP = '" + EscapaTextoSql(campanha) + "' " +
                          " ORDER BY DSSGCP ";
 
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 do
@@ -237,7 +237,7 @@ namespace Modelo
                          " ORDER BY EQP.DSNOME ";
 
 
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 retorno = true;
@@ -288,7 +288,7 @@ namespace Modelo
                          " GROUP BY DSFILI " +
                          " ORDER BY DSFILI ";
 
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 do
@@ -313,8 +313,8 @@ namespace Modelo
         private void Rel_SinteseVendasMontaCorpo(ref StringBuilder builderResumo, ref IntPtr handle, string codEquipe, string codFilial)
         {
             // DTINI and DTFIM are stored as Unix time and are converted in SQL before formatting.
-            string sql = " SELECT " + Conexao.Connection.DateTimeUnixToDateTime("DTINI") + " AS DTINI, " +
-                         Conexao.Connection.DateTimeUnixToDateTime("DTFIM") + " AS DTFIM, " +
+            string sql = " SELECT " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTINI") + " AS DTINI, " +
+                         Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTFIM") + " AS DTFIM, " +
                          "\t\t   IFNULL(VLCOMI, 0.0000) AS VLCOMI, " +
                          "\t\t   IFNULL(VLMETA, 0.0000) AS VLMETA, " +
                          "\t\t   IFNULL(VLATME, 0.0000) AS VLATME, " +
@@ -332,7 +332,7 @@ namespace Modelo
 
                          " ORDER BY DTINI" + " ";
 
-            var temp = Conexao.Connection.SelectTable(sql);
+            var temp = Persistencia.Conexao.Connection.SelectTable(sql);
             if (temp.IsEmpty == false)
             {
                 do
@@ -439,7 +439,7 @@ namespace Modelo
                   "        CAST((CASE WHEN MNV.VLLAT  IS NULL OR MNV.VLLAT  = '' THEN 0 ELSE MNV.VLLAT  END) AS FLOAT(14,6)) AS VLLAT, " +
                   "        CAST((CASE WHEN MNV.VLLONG IS NULL OR MNV.VLLONG = '' THEN 0 ELSE MNV.VLLONG END) AS FLOAT(14,6)) AS VLLONG, " +
                   "        'Vendedor\n'   || EQP.DSNOME                || '\n\nCliente\n' || CLI.DSRAZ  || " +
-                  "        '\n\nMotivo\n' || COALESCE(MTV.DSMOT, '-')  || '\n\nData\n'    || " + Conexao.Connection.DateTimeUnixToDateTimePadrao("MNV.DTMNV") + " AS DESCRICAO " +
+                  "        '\n\nMotivo\n' || COALESCE(MTV.DSMOT, '-')  || '\n\nData\n'    || " + Persistencia.Conexao.Connection.DateTimeUnixToDateTimePadrao("MNV.DTMNV") + " AS DESCRICAO " +
                   "   FROM TMVOHISTMNV   MNV LEFT JOIN " +
                   "        TMVOMOTNVENDA MTV ON (MTV.CDMOT = MNV.CDMOT) INNER JOIN " +
                   "        TMVSEQP       EQP ON (EQP.CDEQP = MNV.CDEQP) INNER JOIN " +
@@ -456,8 +456,8 @@ namespace Modelo
             // Both bounds use .Date, so each one is midnight of its day. A record from later in
             // dataFim's day is later than the upper bound and drops out; if dataFim equals
             // dataInicio, only records stamped exactly at midnight match.
-            sql = sql + " AND MNV.DTMNV >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                        " AND MNV.DTMNV <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+            sql = sql + " AND MNV.DTMNV >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                        " AND MNV.DTMNV <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                         " AND (MNV.VLLAT  <> '' OR MNV.VLLAT  <> NULL) " +
                         " AND (MNV.VLLONG <> '' OR MNV.VLLONG <> NULL) " +
                         " ORDER BY DSMOT ";

@@ -2,9 +2,7 @@ using System;
 using System.Text;
 
 using Persistencia;
-using Persistencia.Conexao;
-using Persistencia.Seguranca;
-using MDN_Utils.TabelaEmMemoria;
+using static Persistencia.Conexao;
 
 namespace Modelo
 {

@@ -1,6 +1,6 @@
 using Android.Database.Sqlite;
 using Persistencia;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 using System;
 using System.Landix;
 using System.Text;

@@ -3,8 +3,6 @@ using System.Landix;
 using System.Text;
 using Modelo;
 using Persistencia;
-using NSJSON.Models;
-using NSJSON.Dao;
 using Android.Util;
 
 namespace Modelo
@@ -63,8 +61,8 @@ namespace Modelo
                               " AND TIT.CDCL IN (" + (cliente == "-1" ? " SELECT CDCL FROM TMVOCLI " : cliente) + ") ";       
                     }
                     sqlText = sqlText +
-                              "   AND TIT.DTVENC >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND TIT.DTVENC <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND TIT.DTVENC >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND TIT.DTVENC <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2 ORDER BY  2";
                     break;
                 case EN_TipoRelatorio.REL_PEDIDOS_A_FATURAR:
@@ -111,8 +109,8 @@ namespace Modelo
                               " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + tipoOperacao + ")) ";
                         }
                     sqlText = sqlText +
-                              "   AND CAB.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND CAB.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND CAB.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2 ORDER BY 2";                    
                     break;
                 case EN_TipoRelatorio.REL_PEDIDOS_FATURADOS:
@@ -159,8 +157,8 @@ namespace Modelo
                               " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + tipoOperacao + ")) ";
                     }
                     sqlText = sqlText +
-                              "   AND CAB.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND CAB.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND CAB.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2 ORDER BY 2";                                   
                     break;
                 case EN_TipoRelatorio.ADMIN_VENDA_CRTCA_PED_SG:
@@ -215,8 +213,8 @@ namespace Modelo
                               " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + tipoOperacao + ")) ";
                         }
                     sqlText = sqlText +
-                              "   AND CAB.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND CAB.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND CAB.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2";
                     sqlText = sqlText +
                               " UNION ";
@@ -265,8 +263,8 @@ namespace Modelo
                               " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + tipoOperacao + ")) ";
                     }
                     sqlText = sqlText +
-                              "   AND CAB.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND CAB.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND CAB.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2 ";
                     sqlText = sqlText +
                               " ) AS TMP " +
@@ -325,8 +323,8 @@ namespace Modelo
                               " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + tipoOperacao + ")) ";
                     }
                     sqlText = sqlText +
-                              "   AND CAB.DTPED >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                              "   AND CAB.DTPED <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                              "   AND CAB.DTPED >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                              "   AND CAB.DTPED <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2 ";
                     sqlText = sqlText +
                               " ) AS TMP " +
@@ -334,7 +332,7 @@ namespace Modelo
                               " ORDER BY TMP.DSCID";
                     break;
             }
-            Ldx_DbDataTable vDataTable = Conexao.Connection.SelectTable(sqlText);
+            Ldx_DbDataTable vDataTable = Persistencia.Conexao.Connection.SelectTable(sqlText);
               if (!vDataTable.IsEmpty)
               {
                 do
@@ -451,11 +449,11 @@ namespace Modelo
                               " AND TIT.CDCL IN (" + (cliente == "-1" ? " SELECT CDCL FROM TMVOCLI " : cliente) + ") ";       
             }            
             sqlText = sqlText +
-                      "   AND TIT.DTVENC >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                      "   AND TIT.DTVENC <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                      "   AND TIT.DTVENC >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                      "   AND TIT.DTVENC <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                       " GROUP BY 1 " +
                       " ORDER BY  2";
-            Ldx_DbDataTable vDataTable = Conexao.Connection.SelectTable(sqlText);
+            Ldx_DbDataTable vDataTable = Persistencia.Conexao.Connection.SelectTable(sqlText);
             if (!vDataTable.IsEmpty)
             {
                 do

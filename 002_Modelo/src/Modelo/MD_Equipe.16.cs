@@ -1,5 +1,5 @@
 using Persistencia;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 using System;
 using System.Landix;
 using System.Text;

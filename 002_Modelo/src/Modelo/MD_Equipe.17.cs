@@ -86,8 +86,8 @@ namespace Modelo
             // Both bounds are truncated to midnight and compared inclusively. If DTDEV holds a
             // time of day, returns after 00:00 on dataFim fall outside the range. For example,
             // with dataFim at 10 May 14:00, a return at 10 May 09:00 is excluded.
-            string FILTRO_DATA = " WHERE DEV.DTDEV >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                                    "   AND DEV.DTDEV <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
+            string FILTRO_DATA = " WHERE DEV.DTDEV >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                                    "   AND DEV.DTDEV <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
 
             // The inner join drops returns whose team code has no row in TMVSEQP, so those returns
             // appear in no block.
@@ -101,7 +101,7 @@ namespace Modelo
                                 " GROUP BY DEV.CDEQP " +
                                 " ORDER BY EQP.DSNOME ";
 
-            Landix.Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(strCommand);
+            Landix.Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(strCommand);
 
             // The do/while reads the current row before calling Next, so it depends on a non-empty
             // table starting on its first row. An empty result writes nothing for any team, not
@@ -141,7 +141,7 @@ namespace Modelo
                                 "        DEV.DSMTDV AS DSMTDV, " +
                                 "        DEV.DSTPOC AS DSTPOC, " +
                                 "	       IFNULL(DEV.VLDEV, 0) AS VLDEV, " +
-                                          Conexao.Connection.DateTimeUnixToDateTime("DEV.DTDEV") + " AS DATA " +
+                                          Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DEV.DTDEV") + " AS DATA " +
                                 " FROM TMVODEV DEV " +
                                 "      INNER JOIN TMVSEQP EQP " +
                                 "         ON (EQP.CDEQP = DEV.CDEQP) " +
@@ -149,7 +149,7 @@ namespace Modelo
                                 "   AND DEV.CDEQP = '" + TrataTextoSql(codEquipe) + "' " +
                                 " ORDER BY DEV.DTDEV DESC ";
 
-            Landix.Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(strCommand, "TMVODEV", AfterFillData_DATA);
+            Landix.Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(strCommand, "TMVODEV", AfterFillData_DATA);
 
             if (!tbl.IsEmpty)
             {
@@ -256,14 +256,14 @@ namespace Modelo
             // to the detail method.
             if (MDN_GlobalVars.ParametrosGlobais.IdfFiltroDataDemonstrativoPgto == "0")
             {
-                FILTRO_DATA = " WHERE DEM.DTREF >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                                        "   AND DEM.DTREF <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
+                FILTRO_DATA = " WHERE DEM.DTREF >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                                        "   AND DEM.DTREF <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
             }
             else {
                 // In month mode only dataInicio's month number is used. The year and dataFim are
                 // ignored, so a dataInicio of 15 March 2020 matches every DTREF in any March. This
                 // clause also starts with WHERE, which the detail query relies on.
-                FILTRO_DATA = " WHERE CAST(STRFTIME('%m', " + Conexao.Connection.DateTimeUnixToDate("DTREF") + ") AS INTEGER) = " + dataInicio.Month.ToString() + " ";
+                FILTRO_DATA = " WHERE CAST(STRFTIME('%m', " + Persistencia.Conexao.Connection.DateTimeUnixToDate("DTREF") + ") AS INTEGER) = " + dataInicio.Month.ToString() + " ";
             }
 
             // As in the returns report, "-1" selects all teams. The team filter is appended after
@@ -281,7 +281,7 @@ namespace Modelo
                                           FILTRO_VENDEDOR +
                                 " GROUP BY DEM.CDEQP " +
                                 " ORDER BY EQP.DSNOME ";
-            Landix.Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(strCommand);
+            Landix.Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(strCommand);
 
             if (!tbl.IsEmpty)
             {
@@ -316,8 +316,8 @@ namespace Modelo
             decimal VLTOTAL = 0;
 
             string strCommand = " SELECT DEM.DSLANC AS DSLANC, " +
-                                Conexao.Connection.DateTimeUnixToDateTime("DEM.DTLANC") + " AS DTLANC, " +
-                                Conexao.Connection.DateTimeUnixToDateTime("DEM.DTREF") + " AS DTREF, " +
+                                Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DEM.DTLANC") + " AS DTLANC, " +
+                                Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DEM.DTREF") + " AS DTREF, " +
                                 "	       IFNULL(DEM.VLLANC, 0) AS VLLANC " +
                                 " FROM TMVODEMONSPGTO DEM " +
                                 "      INNER JOIN TMVSEQP EQP " +
@@ -327,7 +327,7 @@ namespace Modelo
                                 "       DEM.CDEQP = '" + TrataTextoSql(codEquipe) + "' " +
                                 " ORDER BY DEM.DTLANC ";
 
-            Landix.Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(strCommand, "TMVODEMONSPGTO", AfterFillData_DATA);
+            Landix.Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(strCommand, "TMVODEMONSPGTO", AfterFillData_DATA);
 
             if (!tbl.IsEmpty)
             {
@@ -440,7 +440,7 @@ namespace Modelo
                                   ( MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ? " WHERE EQP.CDEQP IN (SELECT CDSUP FROM TMVSEQPSUP WHERE CDEQP = '" + TrataTextoSql(MDN_GlobalVars.Usuario.Equipe.Codigo) + "') " : " WHERE EQP.CDEQP = '" + TrataTextoSql(MDN_GlobalVars.Usuario.Equipe.Codigo) + "' ") + 
                                 " GROUP BY EQP.CDEQP ";
 
-            Landix.Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(strCommand);
+            Landix.Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(strCommand);
 
             if (!tbl.IsEmpty)
             {

@@ -47,7 +47,7 @@ namespace Modelo
             // code used when no description exists.
             sql += " ORDER BY DSITEM, DSDRV ";
 
-            return Conexao.Connection.SelectTable(sql, "TMVOITNFS");
+            return Persistencia.Conexao.Connection.SelectTable(sql, "TMVOITNFS");
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Modelo
             // Lists approval headers. The price gets an 'R$' prefix as text, and a header with no
             // matching user still appears, with '-' as its name.
             string sql = "SELECT CAB.CDPED AS CDPED, " +
-                            Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTPED") + " AS DTPED, " +
+                            Persistencia.Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTPED") + " AS DTPED, " +
                         "        CAB.CDCL AS CDCL, " +
                         "        'R$'|| CAB.VLFINA AS VLFINA, " +
                         "       RES.DSRAZ AS DSRAZ, " +
@@ -82,7 +82,7 @@ namespace Modelo
 
             // For an APROVADOR_SUPERVISOR user, the extra INNER JOIN keeps only orders whose CDEQP
             // is linked to that user in TMVSEQPSUP; any other approver type sees every header.
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace Modelo
             if (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao)
                 sql += ", REM.CDDRV";
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         public static bool DescarregarPedidosAprovacoes(ref MDN_LdxZFX descarga)
@@ -153,12 +153,12 @@ namespace Modelo
 
         public static bool ExisteAprovacaoReprovacaoParaTransmissao()
         {
-            return Conexao.Connection.Select("SELECT CDPED FROM TMVSCABAPRPED WHERE IDSTAP IN ('2','3')");
+            return Persistencia.Conexao.Connection.Select("SELECT CDPED FROM TMVSCABAPRPED WHERE IDSTAP IN ('2','3')");
         }
 
         public static bool ExistePedidoParaAprovacao()
         {
-            return Conexao.Connection.Select("SELECT CDPED FROM TMVSCABAPRPED");
+            return Persistencia.Conexao.Connection.Select("SELECT CDPED FROM TMVSCABAPRPED");
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Modelo
             // this code exists.
             string sql = "UPDATE TMVSCABAPRPED SET IDSTAP = '" + (int)status + "',     DSMGAP = '" + mensagem + "' WHERE CDPED = '" + codPedido + "' ";
 
-            return (Conexao.Connection.Execute(sql) > 0);
+            return (Persistencia.Conexao.Connection.Execute(sql) > 0);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Modelo
                              "   FROM TMVSITEAPRPED " +
                              "  WHERE CDPED = '" + codPedido + "' ";
 
-                Ldx_DbDataReader tbl = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader tbl = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!tbl.IsEmpty)
                 {
@@ -272,7 +272,7 @@ namespace Modelo
                              "   FROM TMVSITEAPRPED " +
                              "  WHERE CDPED = '" + codPedido + "' ";
 
-                Ldx_DbDataReader tbl = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader tbl = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!tbl.IsEmpty)
                 {
@@ -306,7 +306,7 @@ namespace Modelo
             // The filter is the current user as CDEQP and the seller as CDSUP, the same direction
             // as the supervisor join in SelecionaPedidosAprovacao.
             string sql = "SELECT CDEQP FROM TMVSEQPSUP WHERE CDEQP = '" + EscapaAspas(MDN_GlobalVars.Usuario.Equipe.Codigo) + "' AND CDSUP = '" + codVendedor + "'";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace Modelo
             string sql = "SELECT IDSTAP FROM TMVSCABAPRPED WHERE CDPED = '" + EscapaAspas(codPedido) + "'";
             // Reads the first row; what happens when no header matches depends on SelectTable and
             // FieldByName.
-            return (EN_StatusAprovacaoSuperior)Conexao.Connection.SelectTable(sql).FieldByName("IDSTAP").AsInteger;
+            return (EN_StatusAprovacaoSuperior)Persistencia.Conexao.Connection.SelectTable(sql).FieldByName("IDSTAP").AsInteger;
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace Modelo
                    "   ITE.CDGRPR, " +
                    "   DSGRPR ";
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         public static Ldx_DbDataTable SelecionaCabecalhoPedidosAprovarResumo(string codPedido)
@@ -367,8 +367,8 @@ namespace Modelo
             codPedido = EscapaAspas(codPedido);
 
             string sql = "SELECT CAB.CDPED AS CDPED, " +
-                          Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTPED") + " AS DTPED, " +
-                          Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTFAT") + " AS DTFAT, " +
+                          Persistencia.Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTPED") + " AS DTPED, " +
+                          Persistencia.Conexao.Connection.DateTimeUnixToDateTimePadrao("CAB.DTFAT") + " AS DTFAT, " +
                         "        REM.DSRAZ AS DSRAZ," +
                         "        REM.DSCNPG AS DSCNPG," +
                         "        REM.DSFRM AS DSFRM," +
@@ -391,7 +391,7 @@ namespace Modelo
                         "     TMVSRESUMOCAB REM ON (REM.CDPED = CAB.CDPED)" +
                         "WHERE " +
                         "                    CAB.CDPED = '" + codPedido + "'";
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         public static decimal PesoTotalPedidoAprovacao(string codPedido)
@@ -419,7 +419,7 @@ namespace Modelo
                          "             UN.DSUNID = IT.DSUNID)" +
                          "  WHERE IT.CDPED  = '" + codPedido + "' ";
 
-            Ldx_DbDataTable tbl = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable tbl = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (!tbl.IsEmpty)
             {
@@ -445,7 +445,7 @@ namespace Modelo
 
         public static bool CriaTabelaResumoCab()
         {
-            Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, "TMVSRESUMOCAB");
+            Ldx_EngineTable table = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSRESUMOCAB");
 
             // CDPED is the key field of the header summary table, and each order has at most one
             // summary row.
@@ -470,7 +470,7 @@ namespace Modelo
 
         public static bool CriaTabelaResumoIte()
         {
-            Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, "TMVSRESUMOITE");
+            Ldx_EngineTable table = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSRESUMOITE");
 
             // CDPED, CDPROD and CDDRV are the key fields, giving one summary row per order,
             // product and derivation.

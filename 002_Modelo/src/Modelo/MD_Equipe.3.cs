@@ -29,7 +29,7 @@ namespace Modelo
             {
                 // Only teams that have order headers are listed, so teams with no orders never get
                 // a block in the union.
-                Ldx_DbDataTable vTDirEq = Conexao.Connection.SelectTable(
+                Ldx_DbDataTable vTDirEq = Persistencia.Conexao.Connection.SelectTable(
                     @"SELECT DISTINCT E.CDEQP AS CDEQP 
                     FROM TMVSEQP E 
                         INNER JOIN TMVOCNFS C 
@@ -88,8 +88,8 @@ namespace Modelo
                                                                                                                                                         "   AND PVN.CDDRV  = PRD.CDDRV  " +
                                                                                                                                                         "   AND PVN.CDEQP  = " + vendedor + " " : "") + @"
                                 AND CNF.CDEQP  = " + vendedor + @" 
-                                AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" 
-                                AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                                AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" 
+                                AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                                 ((MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor) ? "  AND EXISTS ( SELECT 1 " +
                                                                                                                                             "               FROM TMVOPRODPASTA PRODPASTA, TMVOEQPPASTA EQPPASTA " +
                                                                                                                                             "               WHERE PRODPASTA.CDPST = EQPPASTA.CDPST AND " +
@@ -98,7 +98,7 @@ namespace Modelo
                                                                                                                                             "                     EQPPASTA.CDEQP = " + vendedor + ") " : " ") +
                             " GROUP BY PRD.CDPROD, PRD.CDDRV ";
 
-                    Ldx_DbDataTable vTRetorno = Conexao.Connection.SelectTable(vSql);
+                    Ldx_DbDataTable vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                     if (!vTRetorno.IsEmpty)
                     {
                         // RecordCount of the grouped result is the number of distinct products
@@ -174,8 +174,8 @@ namespace Modelo
                                                                                                                                                        "   AND PVN.CDDRV  = PRD.CDDRV  " +
                                                                                                                                                        "   AND PVN.CDEQP  = " + vendedor + " " : "") + @"
 
-                                AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @"
-                                AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + @"
+                                AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @"
+                                AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + @"
                                 AND CNF.CDEQP  = " + vendedor +
                                 ((MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor) ? "  AND EXISTS ( SELECT 1 " +
                                                                                                                                             "               FROM TMVOPRODPASTA PRODPASTA, TMVOEQPPASTA EQPPASTA " +
@@ -220,10 +220,10 @@ namespace Modelo
                                    INNER JOIN TMVOCNFS CAB 
                                       ON (CAB.CDNF   = ITE.CDNF AND 
                                           CAB.CDEQP  = " + vendedor + @" AND 
-                                          CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
-                                          CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") ";
+                                          CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
+                                          CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") ";
 
-                    Ldx_DbDataTable vTRetorno = Conexao.Connection.SelectTable(vSql);
+                    Ldx_DbDataTable vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                     // This is the number of products not ordered, which is what the tipo 2 report
                     // measures as TOTPRODPOS.
                     totalProdPos = vTRetorno.RecordCount;
@@ -253,7 +253,7 @@ namespace Modelo
                         vSql = @" SELECT COUNT(CDPROD) AS TOTAL
                                   FROM TMVOPROD ";
                     }
-                    vTRetorno = Conexao.Connection.SelectTable(vSql);
+                    vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                     // If no row comes back, totalProd stays 0.
                     if (!vTRetorno.IsEmpty)
                     {
@@ -323,14 +323,14 @@ namespace Modelo
                                    INNER JOIN TMVOCNFS CAB 
                                       ON (CAB.CDNF = ITE.CDNF AND 
                                           CAB.CDEQP = " + vendedor + @" AND 
-                                          CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
-                                          CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                                          CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
+                                          CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                             " GROUP BY DSNOME, GRP.DSGRPR, PRO.DSITEM " + (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao ? ", PRO.DSDRV " : "") + @"
                               ORDER BY DSNOME, GRP.DSGRPR, PRO.DSITEM " + (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao ? ", PRO.DSDRV " : "") + "";
                 }
             }
             // Runs whichever query was built and returns the table to the caller.
-            return Conexao.Connection.SelectTable(vSql);
+            return Persistencia.Conexao.Connection.SelectTable(vSql);
            }
 
 
@@ -365,8 +365,8 @@ namespace Modelo
                                                                                                                                                     "   AND PVN.CDDRV  = PRD.CDDRV  " +
                                                                                                                                                     "   AND PVN.CDEQP  = " + vendedor + " " : "") + @"
                                 AND CNF.CDEQP  = " + vendedor + @" 
-                                AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" 
-                                AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                                AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" 
+                                AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                             ((MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor) ? "  AND EXISTS ( SELECT 1 " +
                                                                                                                                         "               FROM TMVOPRODPASTA PRODPASTA, TMVOEQPPASTA EQPPASTA " +
                                                                                                                                         "               WHERE PRODPASTA.CDPST = EQPPASTA.CDPST AND " +
@@ -375,7 +375,7 @@ namespace Modelo
                                                                                                                                         "                     EQPPASTA.CDEQP = " + vendedor + ") " : " ") +
                         " GROUP BY PRD.CDPROD, PRD.CDDRV ";
 
-                Ldx_DbDataTable vTRetorno = Conexao.Connection.SelectTable(vSql);
+                Ldx_DbDataTable vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                 if (!vTRetorno.IsEmpty)
                 {
                     // RecordCount is the ordered product count. It is embedded as a literal in the
@@ -443,8 +443,8 @@ namespace Modelo
                                                                                                                                             "   AND PVN.CDDRV  = PRD.CDDRV  " +
                                                                                                                                             "   AND PVN.CDEQP  = " + vendedor + " " : "") + @"
 
-                                AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @"
-                                AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + @"
+                                AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @"
+                                AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + @"
                                 AND CNF.CDEQP  = " + vendedor +
                      ((MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor) ? "  AND EXISTS ( SELECT 1 " +
                                                                                                                                  "               FROM TMVOPRODPASTA PRODPASTA, TMVOEQPPASTA EQPPASTA " +
@@ -487,10 +487,10 @@ namespace Modelo
                                    INNER JOIN TMVOCNFS CAB 
                                       ON (CAB.CDNF   = ITE.CDNF AND 
                                           CAB.CDEQP  = " + vendedor + @" AND 
-                                          CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
-                                          CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") ";
+                                          CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
+                                          CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") ";
 
-                Ldx_DbDataTable vTRetorno = Conexao.Connection.SelectTable(vSql);
+                Ldx_DbDataTable vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                 // The unordered product count becomes TOTPRODPOS for this team.
                 totalProdPos = vTRetorno.RecordCount;
                 vTRetorno.Dispose();
@@ -518,7 +518,7 @@ namespace Modelo
                     vSql = @" SELECT COUNT(CDPROD) AS TOTAL
                                   FROM TMVOPROD ";
                 }
-                vTRetorno = Conexao.Connection.SelectTable(vSql);
+                vTRetorno = Persistencia.Conexao.Connection.SelectTable(vSql);
                 if (!vTRetorno.IsEmpty)
                 {
                     totalProd = vTRetorno.FieldByName("TOTAL").AsDecimal;
@@ -586,8 +586,8 @@ namespace Modelo
                                    INNER JOIN TMVOCNFS CAB 
                                       ON (CAB.CDNF = ITE.CDNF AND 
                                           CAB.CDEQP = " + vendedor + @" AND 
-                                          CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
-                                          CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                                          CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + @" AND 
+                                          CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                        " GROUP BY DSNOME, GRP.DSGRPR, PRO.DSITEM " + (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao ? ", PRO.DSDRV " : "") + @"";
             }
 

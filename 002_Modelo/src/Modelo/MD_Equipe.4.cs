@@ -27,8 +27,8 @@ namespace Modelo
                        "                           AND NF.CDCL    = VD.CDCL " +
                        "                           AND NF.CDCNPG  = CND.CDCNPG " +
                        "                           AND CND.IDTPCN NOT IN('B','T') " +
-                       "                           AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                       "                           AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                       "                           AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                       "                           AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                        "                           AND VD.CDEQP   = " + vendedor + ")";  // Considera se o vendedor está vinculado na rota do cliente.
 
                 if (pedNaoFaturados)
@@ -42,8 +42,8 @@ namespace Modelo
                            "             AND HT.CDCL    = VD.CDCL" +
                            "             AND HT.CDCNPG  = CND.CDCNPG" +
                            "             AND CND.IDTPCN NOT IN('B','T')" +
-                           "             AND HT.DTEMIS  >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                           "             AND HT.DTEMIS  <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                           "             AND HT.DTEMIS  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                           "             AND HT.DTEMIS  <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                            "             AND VD.CDEQP   =   " + vendedor + "" +   // Considera se o vendedor está vinculado na rota do cliente.
                            "           ) " +
                            " OR CDCL IN (SELECT CB.CDCL " +
@@ -55,8 +55,8 @@ namespace Modelo
                            "             AND CB.CDCL    = VD.CDCL " +
                            "             AND CB.CDCNPG  = CND.CDCNPG" +
                            "             AND CND.IDTPCN NOT IN('B','T')" +
-                           "             AND CB.DTFAT   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                           "             AND CB.DTFAT   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                           "             AND CB.DTFAT   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                           "             AND CB.DTFAT   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                            "             AND CB.IDORCA  = '0'" +
                            "             AND VD.CDEQP   = " + vendedor + "" +     // Considera se o vendedor está vinculado na rota do cliente.
                            "           ) ";
@@ -72,8 +72,8 @@ namespace Modelo
                        "                                TMVOVDCL VD " +
                        "                          WHERE NF.CDEQP  =  " + vendedor + " " + // Considera apenas o código do vendedor quando na emissão da nf ou do orçamento.
                        "                            AND NF.CDCL   = VD.CDCL " +
-                       "                            AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                       "                            AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                       "                            AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                       "                            AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                        "                            AND VD.CDEQP  = " + vendedor + ")"; // Considera se o vendedor está vinculado na rota do cliente.
 
                 if (pedNaoFaturados)
@@ -83,16 +83,16 @@ namespace Modelo
                            "               FROM TMVOCBHISTPED HT, TMVOVDCL VD " +
                            "              WHERE HT.CDEQP   = " + vendedor + " " + // Considera apenas o código do vendedor quando na emissão do orçamento.
                            "                AND HT.CDCL    = VD.CDCL " +
-                           "                AND HT.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                           "                AND HT.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                           "                AND HT.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                           "                AND HT.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                            "                AND VD.CDEQP   = " + vendedor + "" + // Considera se o vendedor está vinculado na rota do cliente.
                            "             ) " +
                            " OR CDCL IN (SELECT CB.CDCL " +
                            "               FROM TMVSCAB CB, TMVOVDCL VD " +
                            "              WHERE CB.CDEQP  = " + vendedor + " " + // Considera apenas o código do vendedor quando na emissão do pedido.
                            "                AND CB.CDCL   = VD.CDCL " +
-                           "                AND CB.DTFAT >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                           "                AND CB.DTFAT <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
+                           "                AND CB.DTFAT >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                           "                AND CB.DTFAT <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) + " " +
                            "                AND CB.IDORCA = '0' " +
                            "                AND VD.CDEQP  = " + vendedor + "" + // Considera se o vendedor está vinculado na rota do cliente.
                            "             ) ";
@@ -109,7 +109,7 @@ namespace Modelo
                    " ) AS TOTCLI  FROM TMVOCLI " +
                    " GROUP BY TOTPOS ";
 
-            Ldx_DbDataReader rderTotPos = Conexao.Connection.SelectReader(sSQL);
+            Ldx_DbDataReader rderTotPos = Persistencia.Conexao.Connection.SelectReader(sSQL);
             if (!rderTotPos.IsEmpty)
             {
                 totalCadastrados = rderTotPos.FieldByName("TOTCLI").AsDecimal;
@@ -139,8 +139,8 @@ namespace Modelo
                               : ""
                           ) +
                           "   AND CNF.CDEQP  IN( " + vendedor + ") " +
-                          "   AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
-                          "   AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) +
+                          "   AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtInicio.Date) + " " +
+                          "   AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtFim.Date) +
                           ((
                               (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta) && (MDN_GlobalVars.Usuario.Equipe.IdfSupervisor)) ?
                               "  AND EXISTS " +
@@ -155,7 +155,7 @@ namespace Modelo
                           " GROUP BY PRD.CDPROD, PRD.CDDRV ";
 
 
-            Ldx_DbDataTable dtblPositivados = Conexao.Connection.SelectTable(sSQL);
+            Ldx_DbDataTable dtblPositivados = Persistencia.Conexao.Connection.SelectTable(sSQL);
             if (!dtblPositivados.IsEmpty)
             {
                 totalPositivados = dtblPositivados.RecordCount;
@@ -184,7 +184,7 @@ namespace Modelo
                 sSQL = " SELECT COUNT(CDPROD) AS TOTAL FROM TMVOPROD ";
             }
 
-            dtblPositivados = Conexao.Connection.SelectTable(sSQL);
+            dtblPositivados = Persistencia.Conexao.Connection.SelectTable(sSQL);
             if (!dtblPositivados.IsEmpty)
             {
                 totalCadastrados = dtblPositivados.FieldByName("TOTAL").AsDecimal;
@@ -230,8 +230,8 @@ namespace Modelo
                               : ""
                        ) +
                        "   AND CNF.CDEQP  IN(" + equipe + ") " +
-                       "   AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
-                       "   AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                       "   AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
+                       "   AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               ((
                                   (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta) && (MDN_GlobalVars.Usuario.Equipe.IdfSupervisor)) ?
                               "  AND EXISTS " +
@@ -245,7 +245,7 @@ namespace Modelo
                               ) +
                        " GROUP BY PRD.CDPROD, PRD.CDDRV ";
                 
-                Ldx_DbDataTable dtbTotPos = Conexao.Connection.SelectTable(sSQL);
+                Ldx_DbDataTable dtbTotPos = Persistencia.Conexao.Connection.SelectTable(sSQL);
                 if (!dtbTotPos.IsEmpty)
                 {
                     numProdutosPositivados = dtbTotPos.RecordCount;
@@ -283,8 +283,8 @@ namespace Modelo
                        +
                        "   WHERE INF.CDNF    = CNF.CDNF " +
                        "     AND CNF.CDEQP  = EQP.CDEQP " + // considera apenas o código do vendedor quando na emissão da nf ou do orçamento
-                       "   AND CNF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
-                       "   AND CNF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + " " +
+                       "   AND CNF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
+                       "   AND CNF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + " " +
                        "   AND CNF.CDEQP IN(" + equipe + ")" +//Filtra o código do vendedor.
                        " GROUP BY EQP.CDEQP " +
                        " ORDER BY EQP.DSNOME ";
@@ -316,10 +316,10 @@ namespace Modelo
                        "      INNER JOIN TMVOCNFS CAB " +
                        "         ON (CAB.CDNF   = ITE.CDNF AND " +
                        "             CAB.CDEQP  IN(" + equipe + ") AND " +
-                       "             CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
-                       "             CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ")"; // Considera apenas o código do vendedor quando na emissão da nf ou do orçamento.
+                       "             CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
+                       "             CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ")"; // Considera apenas o código do vendedor quando na emissão da nf ou do orçamento.
 
-                Ldx_DbDataTable dtbPositivados = Conexao.Connection.SelectTable(sSQL);
+                Ldx_DbDataTable dtbPositivados = Persistencia.Conexao.Connection.SelectTable(sSQL);
                 numProdutosCadastrados = dtbPositivados.RecordCount;
                 dtbPositivados.Dispose();
 
@@ -344,7 +344,7 @@ namespace Modelo
                 {
                     sSQL = " SELECT COUNT(CDPROD) AS TOTAL FROM TMVOPROD ";
                 }
-                dtbPositivados = Conexao.Connection.SelectTable(sSQL);
+                dtbPositivados = Persistencia.Conexao.Connection.SelectTable(sSQL);
                 if (!dtbPositivados.IsEmpty)
                 {
                     numProdutosPositivados = dtbPositivados.FieldByName("TOTAL").AsDecimal;
@@ -401,8 +401,8 @@ namespace Modelo
                        "      INNER JOIN TMVOCNFS CAB " +
                        "         ON (CAB.CDNF   = ITE.CDNF AND " +
                        "             CAB.CDEQP  IN(" + equipe + ") AND " +
-                       "             CAB.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
-                       "             CAB.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
+                       "             CAB.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND " +
+                       "             CAB.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) + ") " +
                        "      INNER JOIN TMVSEQP EQP " +
                        "         ON (EQP.CDEQP = CAB.CDEQP) " +
                        // Agrupa o resultado para não duplicar.
@@ -411,7 +411,7 @@ namespace Modelo
             }
 
 
-            Ldx_DbDataTable dtbResumo = Conexao.Connection.SelectTable(sSQL);
+            Ldx_DbDataTable dtbResumo = Persistencia.Conexao.Connection.SelectTable(sSQL);
             if (!dtbResumo.IsEmpty)
             {
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"background-color: #0288D1; color: #FFFFFF; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");

@@ -35,8 +35,8 @@ namespace Modelo
               "            AND NF.CDEQP   = EQ.CDEQP " +
               "            AND NF.CDCNPG  = CND.CDCNPG " +
               "            AND CND.IDTPCN NOT IN('B','T') " +
-              "            AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "            AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "            AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "            AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "        ) AS QTDPED, " +
 
               "        SUM((SELECT SUM(NF.VLNF) " +
@@ -46,8 +46,8 @@ namespace Modelo
               "                AND NF.CDEQP   = EQ.CDEQP " +
               "                AND NF.CDCNPG  = CND.CDCNPG " +
               "                AND CND.IDTPCN NOT IN('B','T') " +
-              "                AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "        )) AS TOTAL, " +
 
               "        (CAST( " +
@@ -58,8 +58,8 @@ namespace Modelo
               "                  AND NF.CDEQP   = EQ.CDEQP " +
               "                  AND NF.CDCNPG  = CND.CDCNPG " +
               "                  AND CND.IDTPCN NOT IN('B','T') " +
-              "                  AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                 AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                  AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                 AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "              ) " +
               "          AS FLOAT) / " +
               "              (SELECT COUNT (CL.CDCL) FROM TMVOCLI CL, TMVOVDCL VD WHERE CL.CDCL = VD.CDCL AND VD.CDEQP = EQ.CDEQP " +
@@ -82,16 +82,16 @@ namespace Modelo
               "           FROM TMVOCNFS NF " +
               "          WHERE NF.CDCL = CL.CDCL " +
               "            AND NF.CDEQP = EQ.CDEQP " +
-              "            AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "            AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "            AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "            AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "         )AS QTDPED, " +
 
               "         SUM((SELECT SUM(NF.VLNF) " +
               "               FROM TMVOCNFS NF " +
               "              WHERE NF.CDCL = CL.CDCL " +
               "                AND NF.CDEQP = EQ.CDEQP " +
-              "                AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "         ))AS TOTAL, " +
 
               "         (CAST( " +
@@ -99,8 +99,8 @@ namespace Modelo
               "                 FROM TMVOCNFS NF " +
               "                WHERE NF.CDCL IN (SELECT CL.CDCL FROM TMVOCLI CL, TMVOVDCL VD WHERE CL.CDCL = VD.CDCL AND VD.CDEQP = EQ.CDEQP) " +
               "                  AND NF.CDEQP = EQ.CDEQP " +
-              "                  AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                 AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                  AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                 AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "              ) " +
               "          AS FLOAT) / " +
               "              (SELECT COUNT (CL.CDCL) FROM TMVOCLI CL, TMVOVDCL VD WHERE CL.CDCL = VD.CDCL AND VD.CDEQP = EQ.CDEQP " +
@@ -132,8 +132,8 @@ namespace Modelo
               "              AND NF.CDEQP   = EQ.CDEQP " +
               "              AND NF.CDCNPG  = CND.CDCNPG " +
               "              AND CND.IDTPCN NOT IN('B','T') " +
-              "              AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -146,8 +146,8 @@ namespace Modelo
               "              AND CB.IDORCA  = '0' " +
               "              AND CB.CDCNPG  = CND.CDCNPG " +
               "              AND CND.IDTPCN NOT IN('B','T') " +
-              "              AND CB.DTFAT   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND CB.DTFAT   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND CB.DTFAT   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND CB.DTFAT   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -159,8 +159,8 @@ namespace Modelo
               "              AND HP.CDEQP   = EQ.CDEQP " +
               "              AND HP.CDCNPG  = CND.CDCNPG " +
               "              AND CND.IDTPCN NOT IN('B','T') " +
-              "              AND HP.DTEMIS  >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND HP.DTEMIS  <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND HP.DTEMIS  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND HP.DTEMIS  <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
               "         )AS QTDPED, " +
 
@@ -172,8 +172,8 @@ namespace Modelo
               "              AND NF.CDEQP   = EQ.CDEQP " +
               "              AND NF.CDCNPG  = CND.CDCNPG " +
               "              AND CND.IDTPCN NOT IN('B','T') " +
-              "              AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -186,8 +186,8 @@ namespace Modelo
               "               AND CB.IDORCA  = '0' " +
               "               AND CB.CDCNPG  = CND.CDCNPG " +
               "               AND CND.IDTPCN NOT IN('B','T') " +
-              "               AND CB.DTFAT   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "               AND CB.DTFAT   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "               AND CB.DTFAT   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "               AND CB.DTFAT   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -199,8 +199,8 @@ namespace Modelo
               "               AND HP.CDEQP   = EQ.CDEQP " +
               "               AND HP.CDCNPG  = CND.CDCNPG " +
               "               AND CND.IDTPCN NOT IN('B','T') " +
-              "               AND HP.DTEMIS  >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "               AND HP.DTEMIS  <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "               AND HP.DTEMIS  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "               AND HP.DTEMIS  <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
               "         )) AS TOTAL, " +
 
@@ -216,8 +216,8 @@ namespace Modelo
               "                          AND CB.IDORCA  = '0' " +
               "                          AND CB.CDCNPG  = CND.CDCNPG " +
               "                          AND CND.IDTPCN NOT IN('B','T') " +
-              "                          AND CB.DTFAT   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                          AND CB.DTFAT   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                          AND CB.DTFAT   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                          AND CB.DTFAT   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) + " +
               "                       (SELECT COUNT(NF.CDCL) " +
               "                          FROM TMVOCNFS    NF, " +
@@ -226,8 +226,8 @@ namespace Modelo
               "                           AND NF.CDEQP   = EQ.CDEQP " +
               "                           AND NF.CDCNPG  = CND.CDCNPG " +
               "                           AND CND.IDTPCN NOT IN('B','T') " +
-              "                           AND NF.DTNEG   >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                           AND NF.DTNEG   <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                           AND NF.DTNEG   >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                           AND NF.DTNEG   <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) + " +
               "                       (SELECT COUNT(HP.CDCL) " +
               "                          FROM TMVOCBHISTPED HP, " +
@@ -236,8 +236,8 @@ namespace Modelo
               "                           AND HP.CDEQP   = EQ.CDEQP " +
               "                           AND HP.CDCNPG  = CND.CDCNPG " +
               "                           AND CND.IDTPCN NOT IN('B','T') " +
-              "                           AND HP.DTEMIS  >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                           AND HP.DTEMIS  <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                           AND HP.DTEMIS  >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                           AND HP.DTEMIS  <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) " +
               "                      ) > 0 " +
               "              ) " +
@@ -265,8 +265,8 @@ namespace Modelo
               "             FROM TMVOCNFS NF " +
               "            WHERE NF.CDCL = CL.CDCL " +
               "              AND NF.CDEQP = EQ.CDEQP " +
-              "              AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -276,8 +276,8 @@ namespace Modelo
               "            WHERE CB.CDCL = CL.CDCL " +
               "              AND CB.CDEQP = EQ.CDEQP " +
               "              AND CB.IDORCA = '0' " +     
-              "              AND CB.DTFAT >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND CB.DTFAT <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND CB.DTFAT >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND CB.DTFAT <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -286,8 +286,8 @@ namespace Modelo
               "             FROM TMVOCBHISTPED HP " +
               "            WHERE HP.CDCL = CL.CDCL " +
               "              AND HP.CDEQP = EQ.CDEQP " +
-              "              AND HP.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "              AND HP.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "              AND HP.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "              AND HP.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
               "         )AS QTDPED, " +
 
@@ -296,8 +296,8 @@ namespace Modelo
               "              FROM TMVOCNFS NF " +
               "             WHERE NF.CDCL = CL.CDCL " +
               "               AND NF.CDEQP = EQ.CDEQP " +
-              "               AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "               AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "               AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "               AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -307,8 +307,8 @@ namespace Modelo
               "             WHERE CB.CDCL = CL.CDCL " +
               "               AND CB.CDEQP = EQ.CDEQP " +
               "               AND CB.IDORCA = '0' " +   
-              "               AND CB.DTFAT >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "               AND CB.DTFAT <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "               AND CB.DTFAT >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "               AND CB.DTFAT <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
 
               "           + " +
@@ -317,8 +317,8 @@ namespace Modelo
               "              FROM TMVOCBHISTPED HP " +
               "             WHERE HP.CDCL = CL.CDCL " +
               "               AND HP.CDEQP = EQ.CDEQP " +
-              "               AND HP.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "               AND HP.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "               AND HP.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "               AND HP.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "           ) " +
               "         )) AS TOTAL, " +
 
@@ -331,22 +331,22 @@ namespace Modelo
               "                        WHERE CB.CDCL = CL.CDCL " +
               "                          AND CB.CDEQP = EQ.CDEQP " +
               "                          AND CB.IDORCA = '0' " +
-              "                          AND CB.DTFAT >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                          AND CB.DTFAT <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                          AND CB.DTFAT >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                          AND CB.DTFAT <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) + " +
               "                       (SELECT COUNT(NF.CDCL) " +
               "                          FROM TMVOCNFS NF " +
               "                         WHERE NF.CDCL = CL.CDCL " +
               "                           AND NF.CDEQP = EQ.CDEQP " +
-              "                           AND NF.DTNEG >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                           AND NF.DTNEG <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                           AND NF.DTNEG >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                           AND NF.DTNEG <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) + " +
               "                       (SELECT COUNT(HP.CDCL) " +
               "                          FROM TMVOCBHISTPED HP " +
               "                         WHERE HP.CDCL = CL.CDCL " +
               "                           AND HP.CDEQP = EQ.CDEQP " +
-              "                           AND HP.DTEMIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-              "                           AND HP.DTEMIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+              "                           AND HP.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+              "                           AND HP.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
               "                       ) " +
               "                      ) > 0 " +
               "              ) " +
@@ -366,7 +366,7 @@ namespace Modelo
     }
    }
 
-   System.Landix.Ldx_DbDataTable dsEquipe = Conexao.Connection.SelectTable(select);
+   System.Landix.Ldx_DbDataTable dsEquipe = Persistencia.Conexao.Connection.SelectTable(select);
 
    if (!dsEquipe.IsEmpty)
    {

@@ -229,11 +229,11 @@ namespace Modelo
             "          EQP.DSNOME AS DSNOME " +
             "     FROM TMVOESTATISTICA EST INNER JOIN " +
             "          TMVSEQP         EQP ON (EQP.CDEQP = EST.CDEQP) " +
-            "    WHERE EST.DTVIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(MD_GlobalVars.DataDiaVisita.Date.AddDays(-7)) +
+            "    WHERE EST.DTVIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(MD_GlobalVars.DataDiaVisita.Date.AddDays(-7)) +
             " GROUP BY EST.CDEQP " +
             " ORDER BY EQP.DSNOME ";
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         private Ldx_DbDataTable SelecionaEstatisticasVendedor(string codVendedor)
@@ -242,12 +242,12 @@ namespace Modelo
             "   SELECT EST.QTDCL  AS QTDCL, " +
             "           EST.QTDPED AS QTDPED, " +
             "          EST.QTDCNV AS QTDCNV, " +
-            Conexao.Connection.DateTimeUnixToDateTime("EST.DTVIS") + " AS DATA " +
+            Persistencia.Conexao.Connection.DateTimeUnixToDateTime("EST.DTVIS") + " AS DATA " +
             "     FROM TMVOESTATISTICA EST " +
             "    WHERE EST.CDEQP = '" + (codVendedor ?? "").Replace("'", "''") + "' " +
-            "      AND EST.DTVIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(MD_GlobalVars.DataDiaVisita.Date.AddDays(-7)) +
+            "      AND EST.DTVIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(MD_GlobalVars.DataDiaVisita.Date.AddDays(-7)) +
             " ORDER BY EST.DTVIS ";
-            return Conexao.Connection.SelectTable(sql, "", this.AfterFillData_DATA);
+            return Persistencia.Conexao.Connection.SelectTable(sql, "", this.AfterFillData_DATA);
         }
 
         /// <summary>
@@ -365,11 +365,11 @@ namespace Modelo
             // Both bounds are taken from the date part only, so dataFim compares against midnight
             // of the end day with <=. If DTVIS carries a time of day, rows later on that day fall
             // outside the range.
-            sql += " AND EST.DTVIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND EST.DTVIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+            sql += " AND EST.DTVIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND EST.DTVIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                    " GROUP BY EST.CDEQP " +
                    " ORDER BY EQP.DSNOME ";
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         private Ldx_DbDataTable SelecionaEstatisticasVendedorDesempenhoVisita(DateTime dataInicio, DateTime dataFim, string equipe)
@@ -378,13 +378,13 @@ namespace Modelo
             "SELECT EST.QTDCL  AS QTDCL, " +
             "       EST.QTDPED AS QTDPED, " +
             "       EST.QTDCNV AS QTDCNV, " +
-            Conexao.Connection.DateTimeUnixToDateTime("EST.DTVIS") + " AS DATA " +
+            Persistencia.Conexao.Connection.DateTimeUnixToDateTime("EST.DTVIS") + " AS DATA " +
             "  FROM TMVOESTATISTICA EST " +
             " WHERE EST.CDEQP = '" + (equipe ?? "").Replace("'", "''") + "' " +
-            "   AND EST.DTVIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
-            "   AND EST.DTVIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+            "   AND EST.DTVIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " " +
+            "   AND EST.DTVIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
             " ORDER BY EST.DTVIS ";
-            return Conexao.Connection.SelectTable(sql, "", this.AfterFillData_DATA);
+            return Persistencia.Conexao.Connection.SelectTable(sql, "", this.AfterFillData_DATA);
         }
 
         public void CalculaEstatisticasVendedorDesempenhoVisitaGerarGrafico(ref int totalClientes, ref int totalClientesVisitados, ref int totalClientesNaoVisitados, DateTime dataInicio, DateTime dataFim, string equipe)
@@ -396,9 +396,9 @@ namespace Modelo
             // This uses the same team filter and the same inclusive date bounds as the period
             // report. That keeps the chart totals matching the sellers listed there.
             sql += " WHERE EST.CDEQP IN (" + ((equipe == "-1") ? " SELECT CDEQP FROM TMVSEQP " : MontaListaEquipes(equipe)) + ") ";
-            sql += "   AND EST.DTVIS >= " + Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
-                   "   AND EST.DTVIS <= " + Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
-            Ldx_DbDataTable dt = Conexao.Connection.SelectTable(sql);
+            sql += "   AND EST.DTVIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) +
+                   "   AND EST.DTVIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date);
+            Ldx_DbDataTable dt = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if(!dt.IsEmpty)
             {

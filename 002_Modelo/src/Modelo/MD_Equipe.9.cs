@@ -1,13 +1,8 @@
 using System;
 using System.Text;
 using System.Landix;
-using System.Landix.Seguranca;
 using System.Drawing;
-using Modelo.Constantes;
 using Persistencia;
-using Persistencia.ConstGenerico;
-using Modelo.Repositorio;
-using MDN_Landix;
 
 namespace Modelo
 {

@@ -28,7 +28,7 @@ namespace Modelo
             // dtfim is counted whatever its time. Example: dtini = dtfim = 10/03 selects DTPED >=
             // 10/03 00:00 and < 11/03 00:00.
             string sql = "   SELECT TMVODBCRED.CDPED AS CDPED," +
-                         "          TMVOCLI.DSRAZ AS DSRAZ, " + Conexao.Connection.DateTimeUnixToDateTime("TMVODBCRED.DTPED") + " AS DTPED," +
+                         "          TMVOCLI.DSRAZ AS DSRAZ, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("TMVODBCRED.DTPED") + " AS DTPED," +
                          "          TMVODBCRED.VLVEND AS VLVEND, " +
                          "          TMVODBCRED.VLTAB  AS VLTAB, " +
                          "          TMVODBCRED.VLDIF  AS VLDIF, " +
@@ -37,13 +37,13 @@ namespace Modelo
                          "          TMVOCLI" +
                          "     WHERE TMVODBCRED.CDCL   = TMVOCLI.CDCL" +
                          "       AND TMVODBCRED.CDEQP  = '" + (cdeqp ?? "").Replace("'", "''") + "'" +
-                         "       AND TMVODBCRED.DTPED >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtini.Date) +
-                         "      AND TMVODBCRED.DTPED <  " + Conexao.Connection.DateTimeToDateTimeUnix(dtfim.Date.AddDays(1)) +
+                         "       AND TMVODBCRED.DTPED >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtini.Date) +
+                         "      AND TMVODBCRED.DTPED <  " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtfim.Date.AddDays(1)) +
                          " ORDER BY TMVODBCRED.CDEQP, " +
                          "          TMVODBCRED.DTPED DESC, " +
                          "          TMVOCLI.DSRAZ";
 
-            Ldx_DbDataTable Tabela = Conexao.Connection.SelectTable(sql, "TMVODBCRED", AfterFillData_TMVODBCRED);
+            Ldx_DbDataTable Tabela = Persistencia.Conexao.Connection.SelectTable(sql, "TMVODBCRED", AfterFillData_TMVODBCRED);
 
             // With no rows the loop is skipped. The team total block is still written, with zeros
             // in every field.
@@ -143,15 +143,15 @@ namespace Modelo
         public Ldx_DbDataTable ListaDebitoCredito(DateTime dtini, DateTime dtfim, String cdeqp)
         {
             string sql = "   SELECT TMVODBCRED.CDPED AS CDPED," +
-                         "          TMVOCLI.DSRAZ AS DSRAZ, " + Conexao.Connection.DateTimeUnixToDateTime("TMVODBCRED.DTPED") + " AS DTPED," +
+                         "          TMVOCLI.DSRAZ AS DSRAZ, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("TMVODBCRED.DTPED") + " AS DTPED," +
                          "          TMVODBCRED.VLVEND AS VLVEND, " +
                          "          TMVODBCRED.VLTAB AS VLTAB, " +
                          "          TMVODBCRED.VLDIF AS VLDIF, " +
                          "          ROUND(((( TMVODBCRED.VLVEND / TMVODBCRED.VLTAB ) -1 ) * 100 ),2 ) || '%' AS PCDIF" +
                          "      FROM TMVODBCRED," +
                          "          TMVOCLI" +
-                         "     WHERE TMVODBCRED.DTPED >= " + Conexao.Connection.DateTimeToDateTimeUnix(dtini.Date) +
-                         "      AND TMVODBCRED.DTPED <  " + Conexao.Connection.DateTimeToDateTimeUnix(dtfim.Date.AddDays(1)) +
+                         "     WHERE TMVODBCRED.DTPED >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtini.Date) +
+                         "      AND TMVODBCRED.DTPED <  " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dtfim.Date.AddDays(1)) +
                          "      AND TMVODBCRED.CDCL = TMVOCLI.CDCL ";
 
             // The code "-1" means every team, so no team filter is added. A null cdeqp is not
@@ -166,7 +166,7 @@ namespace Modelo
                        "          TMVODBCRED.DTPED DESC, " +
                        "          TMVOCLI.DSRAZ";
 
-            return Conexao.Connection.SelectTable(sql, "TMVODBCRED", AfterFillData_TMVODBCRED);
+            return Persistencia.Conexao.Connection.SelectTable(sql, "TMVODBCRED", AfterFillData_TMVODBCRED);
         }
         
         public Ldx_DbDataTable CarregaObjetivos()
@@ -176,7 +176,7 @@ namespace Modelo
             // not a parameter.
             string sql = "SELECT CDEQP, VLOBJE, VLREAL, VLAFAT, VLPSFT, VLPSAF, VLBONU, VLDEVO, VLPRMD, VLCCOR, (VLREAL / VLOBJE) * 100 AS COB FROM TMVOOBJETIVOS WHERE CDEQP = '" + (_codigo ?? "").Replace("'", "''") + "'";
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         public Ldx_DbDataTable LoadPriceTables(bool justSellerTables)
@@ -204,7 +204,7 @@ namespace Modelo
                                 FROM TMVOLIVRO LIVRO
                                      LEFT JOIN TMVOTABPRECO TABPRECO ON (LIVRO.CDTAB = TABPRECO.CDTAB)" + extraSql;
 
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
     }

@@ -1,6 +1,6 @@
 using System.Text;
 using System.Landix;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 
 namespace Modelo
 {

@@ -2,9 +2,7 @@ using System;
 using System.Landix;
 using Persistencia;
 using System.Net.Mail;
-using System.Data.SqlClient;
 using System.Security.Cryptography;
-using Modelo.Classes;
 using System.IO.Compression;
 
 namespace Modelo
@@ -171,7 +169,7 @@ namespace Modelo
         /// because the mapping refers to fields by string; renaming a field without updating its
         /// AddField call breaks the load.
         /// </summary>
-        public MD_ParametrosGlobais():base(Conexao.Connection)
+        public MD_ParametrosGlobais():base(Persistencia.Conexao.Connection)
 		{
             
 			MappingTable = new MappingTable("TMVSPARAMGL");
