@@ -176,14 +176,14 @@ namespace Modelo
             // The out parameter is assigned inline, so the caller receives the table name even
             // when creation fails.
             Ldx_EngineTable engtb = new Ldx_EngineTable(Conexao.Connection, nomeTabela = "TPGPSPESQ");
-            engtb.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.StringType, 36, 0, true, "", true, false));
-            engtb.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.StringType, 36, 0, true, "", true, false));
+            engtb.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.String, 36, 0, true, "", true, false));
+            engtb.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.String, 36, 0, true, "", true, false));
             // Latitude and longitude are stored with 15 digits and 4 decimals, so finer coordinate
             // precision is lost on save.
-            engtb.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.Float, 15, 4, false, "0", false, false));
-            engtb.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.Float, 15, 4, false, "0", false, false));
-            engtb.AddField(new Ldx_Field("DTCGPS", Ldx_Enum.DataTypes.Date, 10, 0, true, "0", false, false));
-            engtb.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.StringType, 1, 0, true, "0", false, false));
+            engtb.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
+            engtb.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
+            engtb.AddField(new Ldx_Field("DTCGPS", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            engtb.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
             // The engine is disposed on both paths; a false return means the table could not be
             // opened or upgraded.
             if(!engtb.OpenUpgradeTable()){ engtb.Dispose(); return false;}

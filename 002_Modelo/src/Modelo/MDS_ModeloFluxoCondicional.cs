@@ -182,15 +182,15 @@ namespace Modelo
             {
                 switch (Conexao.IdfBanco)
                 {
-                    case Ldx_Enum.BANCO.POSTGRE:
+                    case Ldx_Enum.BANCO.POSTGRESQL:
                     case Ldx_Enum.BANCO.MYSQL:
                         {
                             // PostgreSQL and MySQL receive a real null in CDPERS.
                             CodProximaPergunta = null;
                         }break;
-                    case Ldx_Enum.BANCO.INTERBASE:
+                    case Ldx_Enum.BANCO.FIREBIRD:
                         {
-                            // InterBase receives an empty string instead of null; any other
+                            // Firebird receives an empty string instead of null; any other
                             // database keeps the value unchanged.
                             CodProximaPergunta = "";
                         }break;

@@ -339,8 +339,8 @@ namespace Modelo
         /// </summary>
         private void AfterFillDataSetFluxo(Ldx_DbDataTable DT)
         {
-            DT.AddCollumn("VLMIN", Ldx_Enum.DataTypes.Date_Time, DateTime.Now);
-            DT.AddCollumn("VLMAX", Ldx_Enum.DataTypes.Date_Time, DateTime.Now);
+            DT.AddCollumn("VLMIN", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+            DT.AddCollumn("VLMAX", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>

@@ -135,9 +135,9 @@ namespace Modelo
                         + "        PER.CDTPDD AS CDTPDD, ";
             
             // Compatibilidade multiplataforma de banco de dados
-            if (Conexao.IdfBanco == Ldx_Enum.BANCO.ADVANTAGE)
+            if (Conexao.IdfBanco == Ldx_Enum.BANCO.SQLITE)
             {
-                // Advantage gets the || operator directly; other databases use the %$CONCAT%
+                // SQLite gets the || operator directly; other databases use the %$CONCAT%
                 // token. The label adds " +" when the question has flows and " *" when it is
                 // required.
                 sCmd += "         ((CASE "

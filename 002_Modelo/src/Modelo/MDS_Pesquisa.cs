@@ -292,9 +292,9 @@ namespace Modelo
         public static Ldx_DbDataTable SelecionaEstadosPesquisa()
         {
             Ldx_DbDataTable tb = new Ldx_DbDataTable();
-            tb.AddCollumn("CDEST", Ldx_Enum.DataTypes.Int, 0);
+            tb.AddCollumn("CDEST", Ldx_Enum.DataTypes.Integer, 0);
             tb.AddCollumn("DSEST", Ldx_Enum.DataTypes.String, "");
-            tb.AddCollumn("IDOBR", Ldx_Enum.DataTypes.Int, 0);
+            tb.AddCollumn("IDOBR", Ldx_Enum.DataTypes.Integer, 0);
 
             tb.Append();
             // These states are built in code with fixed descriptions, and only the required state
@@ -334,10 +334,10 @@ namespace Modelo
         public Ldx_DbDataTable SelecionaEstruturaPerguntas()
         {
             string subSql = "";
-            // Access and the other databases use different concatenation syntax. The other branch
+            // SQLite and the other databases use different concatenation syntax. The other branch
             // keeps a %$CONCAT% placeholder, which has to be replaced before the query runs. A "+"
             // marks a question that has conditional flows, and a "*" marks a required one.
-            if (Persistencia.Conexao.IdfBanco == Ldx_Enum.BANCO.ACCESS)
+            if (Persistencia.Conexao.IdfBanco == Ldx_Enum.BANCO.SQLITE)
                 subSql = "            ((CASE " +
 	                    "                  WHEN ((SELECT COUNT(CDPER) FROM TPFLUXOCOND WHERE CDPER = PER.CDPER) > 0) THEN (PER.DSPER || ' +') " +
 	                    "                 ELSE PER.DSPER" +
@@ -542,7 +542,7 @@ namespace Modelo
 
             string strSql = string.Empty;
             // For any other survey type strSql stays empty and is still passed to SelectTable.
-            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FORMULARIO)    
+            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS)    
             {
                 // A form goes back through the answer sequence rather than the question order,
                 // because conditional flows can skip questions. The highest NUSQRS below seqAtual
@@ -582,7 +582,7 @@ namespace Modelo
             // survey and also when no question follows the current one in order.
             string codPergunta = "-1";
 
-            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FORMULARIO)
+            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS)
             {
                 Ldx_DbDataTable tbFluxo = respAtual.Pergunta.SelecionaFluxosCondicionais();
 
@@ -822,7 +822,7 @@ namespace Modelo
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
                     // A form numbers each answer by the sequence in which it was given. A question
                     // list numbers by question order plus one, so order 0 is shown as 1.
-                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td style=\"font-weight:bold; width:100%;\">" + (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FORMULARIO ? resposta.NumSequencia : resposta.Pergunta.NumOrdem + 1) + " - " + resposta.Pergunta.Descricao + "</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td style=\"font-weight:bold; width:100%;\">" + (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS ? resposta.NumSequencia : resposta.Pergunta.NumOrdem + 1) + " - " + resposta.Pergunta.Descricao + "</td>");
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
                     if (resposta.Pergunta.TipoDado == EN_TipoDadoPergunta.LISTA)
                     {

@@ -198,9 +198,9 @@ namespace Modelo
             // Built in memory, not read from the database; codes 1 to 3 are fixed here and IDOBR 1
             // marks only the mandatory-question state.
             Ldx_DbDataTable DT = new Ldx_DbDataTable();
-            DT.AddCollumn("CDEST", Ldx_Enum.DataTypes.INTEGER, 0);
-            DT.AddCollumn("DSEST", Ldx_Enum.DataTypes.STRING, "");
-            DT.AddCollumn("IDOBR", Ldx_Enum.DataTypes.INTEGER, 0);
+            DT.AddCollumn("CDEST", Ldx_Enum.DataTypes.Integer, 0);
+            DT.AddCollumn("DSEST", Ldx_Enum.DataTypes.String, "");
+            DT.AddCollumn("IDOBR", Ldx_Enum.DataTypes.Integer, 0);
             
             DT.Append();
             DT.FieldByName("CDEST").AsInteger = 1;
@@ -268,8 +268,8 @@ namespace Modelo
         public static void AjustaDatasPesquisa(Ldx_DbDataTable DT)
         {
             // DateTime.Now is only the column default for rows without a value.
-            DT.AddCollumn ("DTINIC", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
-            DT.AddCollumn ("DTFIM", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
+            DT.AddCollumn ("DTINIC", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+            DT.AddCollumn ("DTFIM", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }//Fim AjustaDatasPesquisa
 
         #endregion

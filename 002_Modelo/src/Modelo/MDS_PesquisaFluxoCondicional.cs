@@ -437,7 +437,7 @@ namespace Modelo
                         break;
 
                     // No caso do MSSQL, utiliza qualquer um dos dois métodos anteriores
-                    case Ldx_Enum.BANCO.MSSQL:
+                    case Ldx_Enum.BANCO.SQL_SERVER:
                         CodProximaPergunta = null;
                         break;
                 }              

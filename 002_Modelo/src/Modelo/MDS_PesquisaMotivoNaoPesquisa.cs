@@ -160,14 +160,14 @@ namespace Modelo
             nomeTabela = "TPMNPPESQ";
             
             Ldx_EngineTable et = new Ldx_EngineTable(Persistencia.Conexao.Connection, nomeTabela);
-            et.AddField(new Ldx_Field("CDMNPQ", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", true, false));
-            et.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDMNPE", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDROTE", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDMNPQ", Ldx_Enum.DataTypes.String, 36, 0, true, "", true, false));
+            et.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDMNPE", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDROTE", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
             et.AddField(new Ldx_Field("DTGRMN", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.VarChar, 1, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.String, 36, 0, true, "0", false, false));
             if (!et.OpenUpgradeTable()) {
                 et.Dispose();
                 return false;

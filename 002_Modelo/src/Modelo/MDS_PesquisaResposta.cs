@@ -313,20 +313,20 @@ namespace Modelo
             nomeTabela = "TPRESPPERG";
             
             Ldx_EngineTable et = new Ldx_EngineTable(Persistencia.Conexao.Connection, nomeTabela);
-            et.AddField(new Ldx_Field("CDRESP", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", true, false));
-            et.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDPER", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDROTE", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.VarChar, 36, 0, true, "", false, false));
-            et.AddField(new Ldx_Field("CDITLS", Ldx_Enum.DataTypes.VarChar, 36, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("CDRESP", Ldx_Enum.DataTypes.String, 36, 0, true, "", true, false));
+            et.AddField(new Ldx_Field("CDPESQ", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDPER", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDROTE", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDAMOS", Ldx_Enum.DataTypes.String, 36, 0, true, "", false, false));
+            et.AddField(new Ldx_Field("CDITLS", Ldx_Enum.DataTypes.String, 36, 0, false, "", false, false));
             // Numeric answers are stored as Float with 25 digits, 10 of them decimal places.
-            et.AddField(new Ldx_Field("VLRESP", Ldx_Enum.DataTypes.Float, 25, 10, false, "0", false, false));
-            et.AddField(new Ldx_Field("DSRESP", Ldx_Enum.DataTypes.VarChar, 256, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("VLRESP", Ldx_Enum.DataTypes.Decimal, 25, 10, false, "0", false, false));
+            et.AddField(new Ldx_Field("DSRESP", Ldx_Enum.DataTypes.String, 256, 0, false, "", false, false));
             et.AddField(new Ldx_Field("DTRESP", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
             et.AddField(new Ldx_Field("DTGRRP", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.VarChar, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
             et.AddField(new Ldx_Field("NUSQRS", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDFIN", Ldx_Enum.DataTypes.VarChar, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDFIN", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
             if (!et.OpenUpgradeTable())
             {
                 et.Dispose();

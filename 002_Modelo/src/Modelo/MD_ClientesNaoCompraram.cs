@@ -168,11 +168,11 @@ namespace Modelo
         {
             Ldx_EngineTable ldxeng;
             ldxeng = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSCLNCP");
-            ldxeng.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.INTEGER, 10, 0, true, "0", true, false));
-            ldxeng.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.STRING, 25, 0, true, "0", false, false));
-            ldxeng.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.STRING, 25, 0, true, "0", false, false));
-            ldxeng.AddField(new Ldx_Field("DTNCO", Ldx_Enum.DataTypes.DATE, 10, 0, true, "0", false, false));
-            ldxeng.AddField(new Ldx_Field("IDDIA", Ldx_Enum.DataTypes.INTEGER, 10, 0, true, "0", false, false));
+            ldxeng.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", true, false));
+            ldxeng.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            ldxeng.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            ldxeng.AddField(new Ldx_Field("DTNCO", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            ldxeng.AddField(new Ldx_Field("IDDIA", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
             // The engine is disposed on both branches; only the result of OpenUpgradeTable decides
             // the return value.
             if (!ldxeng.OpenUpgradeTable())

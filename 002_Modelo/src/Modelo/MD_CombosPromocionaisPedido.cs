@@ -78,8 +78,8 @@ namespace Modelo
             // when creation fails.
             Ldx_EngineTable objTabela = new Ldx_EngineTable( Conexao.Connection, nomeTabela = "TMVSCOMBPROMPED" );
 
-            objTabela.AddField( new Ldx_Field( "CDPED", Ldx_Enum.DataTypes.dtString, 25, 0, true, "0", true, false ) );
-            objTabela.AddField( new Ldx_Field( "CDCBPR", Ldx_Enum.DataTypes.dtString, 25, 0, true, "0", true, false ) );
+            objTabela.AddField( new Ldx_Field( "CDPED", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false ) );
+            objTabela.AddField( new Ldx_Field( "CDCBPR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false ) );
 
             // The engine is disposed on both paths.
             if ( !objTabela.OpenUpgradeTable() )

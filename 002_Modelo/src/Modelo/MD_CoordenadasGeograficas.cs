@@ -194,18 +194,18 @@ namespace Modelo
         {
             Ldx_EngineTable objTabela = new Ldx_EngineTable(Conexao.Connection, nomeTabela = "TMVSEQPGPS");
 
-            objTabela.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.dtString, 25, 0, true, "", true, false));
+            objTabela.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
             // CDINC allows 36 characters while CDEQP allows 25.
-            objTabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.dtString, 36, 0, true, "0", true, false));
-            objTabela.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.dtString, 25, 0, false, "", false, false));
-            objTabela.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.dtString, 25, 0, false, "", false, false));
+            objTabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.String, 36, 0, true, "0", true, false));
+            objTabela.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            objTabela.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
             // Stored as a date of length 10, so only the day may be kept; the time part of
             // DataColeta may not survive.
-            objTabela.AddField(new Ldx_Field("DTCLTA", Ldx_Enum.DataTypes.dtDate, 10, 0, true, "0", false, false));
+            objTabela.AddField(new Ldx_Field("DTCLTA", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
             // Distance holds up to 15 digits with 4 decimals.
-            objTabela.AddField(new Ldx_Field("VLDIST", Ldx_Enum.DataTypes.dtFloat, 15, 4, true, "0", false, false));
-            objTabela.AddField(new Ldx_Field("IDMTCA", Ldx_Enum.DataTypes.dtString, 1, 0, false, "", false, false));
-            objTabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.dtString, 1, 0, true, "0", false, false));
+            objTabela.AddField(new Ldx_Field("VLDIST", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            objTabela.AddField(new Ldx_Field("IDMTCA", Ldx_Enum.DataTypes.String, 1, 0, false, "", false, false));
+            objTabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
 
             if (!objTabela.OpenUpgradeTable())
             {

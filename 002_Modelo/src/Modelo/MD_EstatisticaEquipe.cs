@@ -128,7 +128,7 @@ namespace Modelo
             estatistica.QtdClientesNaoCompraram = (int)MDN_GlobalVars.Usuario.Equipe.QuantidadeClientesDiaVisitaNaoCompraram();
             estatistica.QtdPedidosDia = MDN_GlobalVars.Usuario.Equipe.QuantidadePedidoDescarga(true, false);
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.LDX_ARR_M_VENDA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 // In sales rounding mode, the index is formatted to the configured number of
                 // decimals.
@@ -177,14 +177,14 @@ namespace Modelo
             // name, even when the upgrade fails.
             Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSESTATISTICA");
 
-            table.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.INTEGER, 0, 0, true, "0", true, false));
-            table.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.VCHAR, 25, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DTVIS", Ldx_Enum.DataTypes.DATE, 0, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("QTDCL", Ldx_Enum.DataTypes.INTEGER, 0, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("QTDPED", Ldx_Enum.DataTypes.INTEGER, 0, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("QTDCNV", Ldx_Enum.DataTypes.INTEGER, 0, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("INATEN", Ldx_Enum.DataTypes.DECIMAL, 15, 4, true, "0", false, false));
-            table.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.VCHAR, 1, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 0, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DTVIS", Ldx_Enum.DataTypes.DateTime, 0, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("QTDCL", Ldx_Enum.DataTypes.Integer, 0, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("QTDPED", Ldx_Enum.DataTypes.Integer, 0, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("QTDCNV", Ldx_Enum.DataTypes.Integer, 0, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("INATEN", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            table.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
 
             if (!table.OpenUpgradeTable())
             {

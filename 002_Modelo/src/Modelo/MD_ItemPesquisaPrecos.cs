@@ -276,18 +276,18 @@ namespace Modelo
             // the upgrade fails.
             Ldx_EngineTable eg = new Ldx_EngineTable(Conexao.Connection, nomeTabela = "TMVSCLPESQ");
 
-            eg.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.TYPE_INTEGER, 10, 0, true, "0", true, false));
-            eg.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("CDITE", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("CDDRIT", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("DTPESQ", Ldx_Enum.DataTypes.TYPE_DATE, 10, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("VLITE", Ldx_Enum.DataTypes.TYPE_FLOAT, 15, 4, true, "0", false, false));
-            eg.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.TYPE_VARCHAR, 1, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("CDMARC", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, true, "0", false, false));
-            eg.AddField(new Ldx_Field("VLCOMP", Ldx_Enum.DataTypes.TYPE_FLOAT, 15, 4, true, "0", false, false));
-            eg.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, false, "", false, false));
-            eg.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.TYPE_VARCHAR, 25, 0, false, "", false, false));
+            eg.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", true, false));
+            eg.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("CDITE", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("CDDRIT", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("DTPESQ", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("VLITE", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            eg.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("CDMARC", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            eg.AddField(new Ldx_Field("VLCOMP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            eg.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            eg.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
 
             // Creates the table or adds missing columns. The engine is disposed on both paths.
             if (!eg.OpenUpgradeTable())

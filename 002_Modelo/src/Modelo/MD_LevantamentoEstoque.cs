@@ -413,17 +413,17 @@ namespace Modelo
             // field is added.
             Ldx_EngineTable et = new Ldx_EngineTable(Conexao.Connection, nomeTabela =  "TMVSLVCL");
 
-            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.db_Integer, 10, 0, true, "0", true, false));
-            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDPR", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDDRV", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", true, false));
+            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDPR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDDRV", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             // The date column is built with a "0" default, like the code columns.
-            et.AddField(new Ldx_Field("DTLEV", Ldx_Enum.DataTypes.db_DateTime, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("QTDEST", Ldx_Enum.DataTypes.db_Integer, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.db_Char, 1, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.db_Char, 25, 0, false, "", false, false));
-            et.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.db_Char, 25, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("DTLEV", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("QTDEST", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
 
             // Returns false when opening or upgrading fails, and the caller gets the table name
             // either way.

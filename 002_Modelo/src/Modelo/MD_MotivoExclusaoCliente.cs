@@ -146,12 +146,12 @@ namespace Modelo
 
             // CDINC is the only key column and is integer. The other codes are strings up to 25
             // characters.
-            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.db_Integer, 10, 0, true, "0", true, false));
-            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDMOT", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("DTMEXC", Ldx_Enum.DataTypes.db_DateTime, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.db_Char, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", true, false));
+            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDMOT", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("DTMEXC", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
 
             if (!et.OpenUpgradeTable())
             {

@@ -238,17 +238,17 @@ namespace Modelo
         public static bool CriaTabela(out string nomeTabela)
         {
             Ldx_EngineTable et = new Ldx_EngineTable(Conexao.Connection, nomeTabela =  "TMVSMNVCL");
-            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.db_Integer, 10, 0, true, "0", true, false));
-            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDMOT", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.db_Char, 25, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("DTMNV", Ldx_Enum.DataTypes.db_DateTime, 10, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.db_Char, 1, 0, true, "0", false, false));
-            et.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.db_Char, 25, 0, false, "", false, false));
-            et.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.db_Char, 25, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", true, false));
+            et.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDMOT", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("DTMNV", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            et.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
             // Observation holds up to 128 characters. Longer text is kept only if the engine
             // allows it.
-            et.AddField(new Ldx_Field("DSOBS", Ldx_Enum.DataTypes.db_Char, 128, 0, false, "", false, false));
+            et.AddField(new Ldx_Field("DSOBS", Ldx_Enum.DataTypes.String, 128, 0, false, "", false, false));
 
             if (!et.OpenUpgradeTable())
             {

@@ -66,9 +66,9 @@ namespace Modelo
         public static bool CriaTabela(out string nomeTabela)
         {
             Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, nomeTabela = "TMVSPRAZOS");
-            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.STRING, 25, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             // The day count is stored as REAL although the model holds an int.
-            table.AddField(new Ldx_Field("NUPRPC", Ldx_Enum.DataTypes.REAL, 10, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("NUPRPC", Ldx_Enum.DataTypes.Decimal, 10, 0, true, "0", true, false));
             if (table.OpenUpgradeTable() == false)
             {
                 // The table is disposed on both the failure and success paths.

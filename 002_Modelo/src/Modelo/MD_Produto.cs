@@ -1042,7 +1042,7 @@ namespace Modelo
             DR.Close();
             DR.Dispose();
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_IdfModoArredondamento.APENAS_EXIBICAO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.APENAS_EXIBICAO)
             {
                 return new Ldx_Object(vlrPreco).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }

@@ -255,7 +255,7 @@ namespace Modelo
                         : ") ");
             }
             
-            if (idfBusca == EN_TipoSelecaoProduto.COD_PRODUTO)
+            if (idfBusca == EN_TipoSelecaoProduto.CODIGO)
             {
                 if (MDN_GlobalVars.ParametrosGlobais.IdfRetiraZerosEsquerda)
                     cmdSql = cmdSql + " WHERE (CAST(ITE.CDPROD AS INTEGER)) = '" + txtBusca + "' ";

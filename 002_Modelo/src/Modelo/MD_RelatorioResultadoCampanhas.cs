@@ -138,10 +138,10 @@ namespace Modelo
         public static void AjustaDataType(Ldx_DbDataTable DT)
         {
             // Data início
-            DT.AddCollumn("DTINIC", Ldx_Enum.DataTypes.DTM_DateTime, DateTime.Now);
+            DT.AddCollumn("DTINIC", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
 
             // Data fim
-            DT.AddCollumn("DTFIM", Ldx_Enum.DataTypes.DTM_DateTime, DateTime.Now);
+            DT.AddCollumn("DTFIM", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
     }
 }

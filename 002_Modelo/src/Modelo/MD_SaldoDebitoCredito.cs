@@ -545,9 +545,9 @@ namespace Modelo
         {
             Ldx_EngineTable engineTable = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSSALDO");
             // Balance columns are Decimal(15,4) defaulting to "0"; CDEQP is the key.
-            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             engineTable.AddField(new Ldx_Field("SALDO", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
-            engineTable.AddField(new Ldx_Field("DATA", Ldx_Enum.DataTypes.Date, 10, 0, false, "0", false, false));
+            engineTable.AddField(new Ldx_Field("DATA", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "0", false, false));
 
             engineTable.AddField(new Ldx_Field("OFICIAL", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
             engineTable.AddField(new Ldx_Field("PREVISTO", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));

@@ -172,9 +172,9 @@ namespace Modelo
         public static bool CriaTabela(out string nome_tabela)
         {
             Ldx_EngineTable engineTable = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSSALDOSPOT");
-            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             // Unlike TMVSSALDO, every column here has the fifth flag true.
-            engineTable.AddField(new Ldx_Field("DTATUA", Ldx_Enum.DataTypes.Date, 10, 0, true, "0", false, false));
+            engineTable.AddField(new Ldx_Field("DTATUA", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
             engineTable.AddField(new Ldx_Field("VLSLIN", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             engineTable.AddField(new Ldx_Field("VLSLAT", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             engineTable.AddField(new Ldx_Field("VLSLVE", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));

@@ -292,10 +292,10 @@ namespace Modelo
             if (codEstadoOrigem != string.Empty)
             {
                 // The same argument fills a different column depending on the type: the origin
-                // state for ICMSST, the tax group for every other type.
+                // state for ESTADO_ORIGEM, the tax group for every other type.
                 switch (tipo)
                 {
-                    case EN_TipoSubstituicao.ICMSST: CodEstadoOrigem = codEstadoOrigem; break;
+                    case EN_TipoSubstituicao.ESTADO_ORIGEM: CodEstadoOrigem = codEstadoOrigem; break;
                     default: CodGrupoTributst = codEstadoOrigem; break;
                 }                
             }
