@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Landix;
 using Android.App;
 using Android.Content;
@@ -159,6 +160,57 @@ namespace Modelo
             {
                 ParametrosGlobais = new MD_ParametrosGlobais();
             }
+        }
+
+        /// <summary>
+        /// Lê o arquivo CSV (uma linha por item: código do produto;quantidade) e inclui os itens no pedido.
+        /// itensInvalidos conta as linhas de produto inexistente ou quantidade que não é número maior que zero;
+        /// ao atingir a quantidade máxima de itens do pedido a leitura para com qtdeMaxExcedida.
+        /// </summary>
+        public static bool LerArquivoCsvImportaPedido(string arquivo, MD_PedidoMD1 pedido, ref string msgErro, ref int itensInvalidos, ref bool qtdeMaxExcedida)
+        {
+            string[] linhas;
+            try
+            {
+                linhas = File.ReadAllLines(arquivo);
+            }
+            catch (Exception ex)
+            {
+                msgErro = ex.Message;
+                return false;
+            }
+
+            foreach (string linha in linhas)
+            {
+                if (linha.Trim() == "")
+                {
+                    continue;
+                }
+
+                string[] colunas = linha.Split(';');
+                decimal quantidade;
+                if (colunas.Length < 2 || !decimal.TryParse(colunas[1].Trim().Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out quantidade) || quantidade <= 0 ||
+                    new MD_Produto(colunas[0].Trim()).IsEmpty)
+                {
+                    itensInvalidos++;
+                    continue;
+                }
+
+                if (ParametrosGlobais.QtdMaxItensPedido > 0 && pedido.QtdItensNegociados() >= ParametrosGlobais.QtdMaxItensPedido)
+                {
+                    qtdeMaxExcedida = true;
+                    break;
+                }
+
+                MD_PedidoItemMD1 item = new MD_PedidoItemMD1(pedido, colunas[0].Trim(), "0", false, pedido.CondicaoPagamento.Codigo);
+                item.AtualizaQuantidade(quantidade, true);
+                if ((item.IsEmpty ? item.Insert() : item.Update()) <= 0)
+                {
+                    msgErro = " Não foi possível gravar o item " + colunas[0].Trim() + ".";
+                    return false;
+                }
+            }
+            return true;
         }
 
         public static void SetaDelegateQuantidadeDadosDescarregarLog()
