@@ -441,9 +441,10 @@ namespace Modelo
         /// </summary>
         private static object ExecutaEscalar(string sql, params object[] valores)
         {
-            using (DbCommand cmd = Persistencia.Conexao.Connection.CreateCommand())
+            using (DbCommand cmd = Persistencia.Conexao.Connection.Connection.CreateCommand())
             {
                 cmd.CommandText = sql;
+                cmd.Transaction = Persistencia.Conexao.Connection.Transaction;
                 for (int i = 0; i < valores.Length; i++)
                 {
                     if (sql.IndexOf("@p" + i) < 0)

@@ -128,13 +128,16 @@ namespace Modelo
         /// </summary>
         public static bool ValidaItemQuantidadeZero(string codPedido)
         {
-            var cmd = Conexao.Connection.CreateCommand();
-            cmd.CommandText = "SELECT COUNT(*) FROM TMVSITE WHERE CDPED = @CDPED AND QTDVND <= 0";
-            var parametro = cmd.CreateParameter();
-            parametro.ParameterName = "@CDPED";
-            parametro.Value = codPedido;
-            cmd.Parameters.Add(parametro);
-            return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            using (var cmd = Conexao.Connection.Connection.CreateCommand())
+            {
+                cmd.CommandText = "SELECT COUNT(*) FROM TMVSITE WHERE CDPED = @CDPED AND QTDVND <= 0";
+                cmd.Transaction = Conexao.Connection.Transaction;
+                var parametro = cmd.CreateParameter();
+                parametro.ParameterName = "@CDPED";
+                parametro.Value = codPedido;
+                cmd.Parameters.Add(parametro);
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
         }
 
         /// <summary>
