@@ -984,7 +984,7 @@ namespace Modelo
 		{
 			// The CRC is reduced to 0..9999 and compared as an unpadded decimal string. So a CRC
 			// ending in 0042 matches "42", not "0042".
-			uint crc = (Ldx_Crc32.StrCRC32(str) % 10000);
+			uint crc = (new lmmcwrp.Ldx_LandixUtil().StrCRC32(str) % 10000);
 
 			return senha.Equals(crc.ToString());
 		}

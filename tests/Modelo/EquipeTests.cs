@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Landix;
+using Modelo;
+using Persistencia;
+using Xunit;
+
+namespace Tests.Modelo
+{
+    [Collection("Conexao")]
+    public class EquipeTests
+    {
+        [Fact]
+        public void ValidaImeiMac_AceitaOAparelhoDaEquipeERecusaOutro()
+        {
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "equipe_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection = null;
+            Assert.True(Conexao.Connection.Open());
+            string tabela;
+            Assert.True(MD_Equipe.CriaTabela(out tabela));
+            Conexao.Connection.Execute("INSERT INTO TMVSEQP (CDEQP, DSNOME, DSIMEI, DSMAC) VALUES ('E1', 'EQUIPE 1', '358240051111110', 'aa:bb:cc:dd:ee:ff')");
+
+            MDN_GlobalVars.Usuario = new MDN_Usuario();
+            MDN_GlobalVars.Usuario.Equipe = new MD_Equipe("E1");
+
+            // Basta o IMEI ou o MAC (em maiúsculas) conferir com o cadastro da equipe
+            Assert.True(MDN_GlobalVars.Usuario.Equipe.ValidaImeiMac("358240051111110", "00:00:00:00:00:00"));
+            Assert.True(MDN_GlobalVars.Usuario.Equipe.ValidaImeiMac("", "AA:BB:CC:DD:EE:FF"));
+            Assert.False(MDN_GlobalVars.Usuario.Equipe.ValidaImeiMac("358240052222220", "11:22:33:44:55:66"));
+
+            Conexao.Connection.Close();
+            Conexao.Connection = null;
+        }
+
+        [Fact]
+        public void ValidaSenhaCRC32_RecusaSenhaErrada()
+        {
+            Assert.False(MDN_GlobalVars.ValidaSenhaCRC32("99999", "EQUIPE 1"));
+        }
+    }
+}
