@@ -36,7 +36,7 @@ namespace Tests.Modelo
         [Fact]
         public void ValidaSenhaCRC32_RecusaSenhaErrada()
         {
-            Assert.False(MDN_GlobalVars.ValidaSenhaCRC32("99999", "EQUIPE 1"));
+            Assert.False(MDN_GlobalVars.ValidaSenhaCRC32("1234", "EQUIPE 1"));
         }
     }
 }
