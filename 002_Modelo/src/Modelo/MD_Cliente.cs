@@ -145,7 +145,7 @@ namespace Modelo
         private MD_Bairro _bairroPrincipal;
         private MD_Bairro _bairroCobranca;
 
-        public MD_Cliente() : base(Conexao.Connection)
+        public MD_Cliente() : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOCLI");
             MappingTable.AddField("CDCL", "_codigo", true, true);
@@ -498,9 +498,9 @@ namespace Modelo
         // outros modelos para SQL novo)
         private static DbCommand ComandoSql(string sql, object[] valores)
         {
-            DbCommand cmd = Conexao.Connection.Connection.CreateCommand();
+            DbCommand cmd = Persistencia.Conexao.Connection.Connection.CreateCommand();
             cmd.CommandText = sql;
-            cmd.Transaction = Conexao.Connection.Transaction as DbTransaction;
+            cmd.Transaction = Persistencia.Conexao.Connection.Transaction as DbTransaction;
             for (int i = 0; i < valores.Length; i++)
             {
                 DbParameter par = cmd.CreateParameter();
@@ -539,7 +539,7 @@ namespace Modelo
 
         public static bool ExisteDescarga()
         {
-            return Conexao.Connection.Select("SELECT 1 FROM TMVOCLI WHERE IDIAE IN ('I', 'A', 'E') ");
+            return Persistencia.Conexao.Connection.Select("SELECT 1 FROM TMVOCLI WHERE IDIAE IN ('I', 'A', 'E') ");
         }
 
         public static bool Descarregar(ref MDN_LdxZFX descarga)
@@ -553,8 +553,8 @@ namespace Modelo
         /// </summary>
         public static bool RemoveALL()
         {
-            if (Conexao.Connection.Execute(" DELETE FROM TMVOCLI WHERE IDIAE IN ('I', 'E') ") >= 0)
-                return Conexao.Connection.Execute(" UPDATE TMVOCLI SET IDIAE = '' WHERE IDIAE = 'A' ") >= 0;
+            if (Persistencia.Conexao.Connection.Execute(" DELETE FROM TMVOCLI WHERE IDIAE IN ('I', 'E') ") >= 0)
+                return Persistencia.Conexao.Connection.Execute(" UPDATE TMVOCLI SET IDIAE = '' WHERE IDIAE = 'A' ") >= 0;
             return false;
         }
 
@@ -706,7 +706,7 @@ namespace Modelo
 
         public Ldx_DbDataTable SelecionaTitulos()
         {
-            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
+            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
                                 " FROM TMVOTIT WHERE CDCL = :p0 ORDER BY DTVENC ", _codigo);
         }
 
@@ -715,7 +715,7 @@ namespace Modelo
         /// </summary>
         public Ldx_DbDataTable BuscaTitVencPeriodoInadimplencia()
         {
-            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
+            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
                                 " FROM TMVOTIT WHERE CDCL = :p0 AND DTVENC < :p1 AND DTVENC >= :p2 ORDER BY DTVENC ",
                                 _codigo, DataUnix(DateTime.Now.Date), DataUnix(DateTime.Now.Date.AddDays(-_numDiasInadimplencia)));
         }
@@ -823,14 +823,14 @@ namespace Modelo
 
         public static Ldx_DbDataTable SelecionaGrupoClientes(bool linhaVazia, bool linhaTodos)
         {
-            return Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDGRCL, '' AS DSGRCL, 0 AS ORDEM UNION " : "") +
+            return Persistencia.Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDGRCL, '' AS DSGRCL, 0 AS ORDEM UNION " : "") +
                                                   (linhaTodos ? " SELECT '-1' AS CDGRCL, '<Todos os Grupos>' AS DSGRCL, 1 AS ORDEM UNION " : "") +
                                                   " SELECT CDGRCL, DSGRCL, 2 AS ORDEM FROM TMVOGRCLI ORDER BY ORDEM, DSGRCL ");
         }
 
         public Ldx_DbDataTable SelecionaTodosClientes(bool linhaVazia, bool linhaTodos)
         {
-            return Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+            return Persistencia.Conexao.Connection.SelectTable((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
                                                   (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
                                                   " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE IDIAE <> 'E' ORDER BY ORDEM, DSRAZ ");
         }
@@ -840,7 +840,7 @@ namespace Modelo
         /// </summary>
         public static Ldx_DbDataTable SelecionaClientesComCadastroNaoFinalizado()
         {
-            return Conexao.Connection.SelectTable(" SELECT CDCL, DSRAZ FROM TMVOCLI WHERE IDIAE = 'I' AND IFNULL(IDCADF, '0') <> '1' ");
+            return Persistencia.Conexao.Connection.SelectTable(" SELECT CDCL, DSRAZ FROM TMVOCLI WHERE IDIAE = 'I' AND IFNULL(IDCADF, '0') <> '1' ");
         }
 
         public static bool ApagaEnderecosCliente(string codCliente)

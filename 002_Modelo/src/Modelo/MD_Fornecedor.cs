@@ -12,7 +12,7 @@ namespace Modelo
         private string _codigo = "";
         private string _descricao = "";
 
-        public MD_Fornecedor() : base(Conexao.Connection)
+        public MD_Fornecedor() : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOFORNECEDOR");
             MappingTable.AddField("CDFORN", "_codigo", true, true);
