@@ -7,7 +7,6 @@ using Android.Text;
 using Persistencia;
 using System.Text;
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
 using Android.OS;
 using Android.Provider;
