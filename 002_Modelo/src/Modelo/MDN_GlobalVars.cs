@@ -268,7 +268,7 @@ namespace Modelo
         /// <returns>Encapsula resultado da operação em um valor booleano do type <b>bool</b></returns>
 		public static bool RealizaBackupBancoDados(string _path)
         {
-            EscreveLogGeral("MDN_GlobalVars.RealizaBackupBancoDados(string _path)",Ldx_Log.EN_NiveisLog.ELN_DEBUG);
+            EscreveLogGeral("MDN_GlobalVars.RealizaBackupBancoDados(string _path)",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             GravaStatusBancoLog();
 
@@ -335,7 +335,7 @@ namespace Modelo
             // while it is copied.
             if (Conexao.Connection.IsOpen)
             {
-                EscreveLogGeral("Desconecta do banco de dados para fazer backup do mesmo",Ldx_Log.EN_NiveisLog.ELN_INFO);
+                EscreveLogGeral("Desconecta do banco de dados para fazer backup do mesmo",Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 Conexao.Connection.Close();
                 GravaStatusBancoLog();
             }
@@ -343,7 +343,7 @@ namespace Modelo
             // The caller has to reopen it.
             if (!Ldx_File.Copia(MDN_Diretorios.DirDados + NomeDataBase, DirBack + "pckdb.bk1", true))
             {
-                EscreveLogGeral("Falha ao realizar backup do banco de dados", Ldx_Log.EN_NiveisLog.ELN_FATAL);
+                EscreveLogGeral("Falha ao realizar backup do banco de dados", Ldx_Log.EN_NiveisLog.ERRO);
                 GravaStatusBancoLog();
                 return false;
             }
@@ -352,7 +352,7 @@ namespace Modelo
             // Open().
             if (!Conexao.Connection.IsOpen)
             {
-                EscreveLogGeral("Tentará novamente abrir uma conexão ao banco de dados", Ldx_Log.EN_NiveisLog.ELN_INFO);
+                EscreveLogGeral("Tentará novamente abrir uma conexão ao banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 bool retorno = Conexao.Connection.Open();
                 GravaStatusBancoLog();
                 return retorno;
@@ -791,7 +791,7 @@ namespace Modelo
         }
 
         public const string NOME_ARQUIVO_LOG = "log_landix.log";
-        private static Ldx_Log.EN_NiveisLog _nivelLogSolicitado = Ldx_Log.EN_NiveisLog.ELN_TODOS; //Nível de log geral para gravar no log do arquivo (configurar aqui para atualizar em todos os locais do sistema)
+        private static Ldx_Log.EN_NiveisLog _nivelLogSolicitado = Ldx_Log.EN_NiveisLog.DETALHADO; //Nível de log geral para gravar no log do arquivo (configurar aqui para atualizar em todos os locais do sistema)
         public static Ldx_Log _logGeral = null;
         /// <summary>
         /// Escreve o log geral para identificação de erros no sistema
@@ -807,7 +807,7 @@ namespace Modelo
                 // null so the next write rebuilds it with the new level. This construction is
                 // outside the try below, so it can still throw.
                 MDN_GlobalVars._logGeral = new Ldx_Log(MDN_Diretorios.DirLog + NOME_ARQUIVO_LOG, 20, 1024, _nivelLogSolicitado, Encoding.Default);
-                MDN_GlobalVars._logGeral.EscreveLog("Instanciou o componente de log", Ldx_Log.EN_NiveisLog.ELN_INFO);
+                MDN_GlobalVars._logGeral.EscreveLog("Instanciou o componente de log", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             }
             //--> Escreve o log apenas com try / catch para garantir que nunca irá quebrar os fluxos de negócio por estar escrevendo log
             try
@@ -848,7 +848,7 @@ namespace Modelo
                             "; DataBaseType=" + Conexao.Connection.DataBaseType.ToString() +
                             "; MDN_Diretorios.DirDados" + MDN_Diretorios.DirDados;
             }
-            EscreveLogGeral("Status Banco Dados: " + conexao, Ldx_Log.EN_NiveisLog.ELN_INFO);
+            EscreveLogGeral("Status Banco Dados: " + conexao, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
         }
 
         public static MDN_GlobalVars.DEN_VoidSemParametros _GravaTotaisDadosBanco = null;

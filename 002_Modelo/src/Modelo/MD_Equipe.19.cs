@@ -221,7 +221,7 @@ namespace Modelo
 
             // The limit is rounded only in sales rounding mode, and the computed percentage is
             // always rounded, so both sides match in scale in that mode.
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.LDX_ARR_M_VENDA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 perParam = new Ldx_Object(perParam).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
@@ -286,7 +286,7 @@ namespace Modelo
                     descMedio = (1 - vlrVenda / vlrTabela) * 100;
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.LDX_ARR_M_VENDA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 return new Ldx_Object(descMedio).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             }
@@ -449,11 +449,11 @@ namespace Modelo
 
             // CDPED is the key field of the header summary table, and each order has at most one
             // summary row.
-            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.VCHAR, 25, 0, true, "0", true, false));
-            table.AddField(new Ldx_Field("DSRAZ", Ldx_Enum.DataTypes.VCHAR, 40, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DSCNPG", Ldx_Enum.DataTypes.VCHAR, 50, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DSFRM", Ldx_Enum.DataTypes.VCHAR, 30, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DSTPPD", Ldx_Enum.DataTypes.VCHAR, 30, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("DSRAZ", Ldx_Enum.DataTypes.Char, 40, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DSCNPG", Ldx_Enum.DataTypes.Char, 50, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DSFRM", Ldx_Enum.DataTypes.Char, 30, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DSTPPD", Ldx_Enum.DataTypes.Char, 30, 0, true, "0", false, false));
 
             // Whatever the result, the engine table is disposed before returning.
             if (!table.OpenUpgradeTable())
@@ -474,13 +474,13 @@ namespace Modelo
 
             // CDPED, CDPROD and CDDRV are the key fields, giving one summary row per order,
             // product and derivation.
-            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.VCHAR, 25, 0, true, "0", true, false));
-            table.AddField(new Ldx_Field("CDPROD", Ldx_Enum.DataTypes.VCHAR, 25, 0, true, "0", true, false));
-            table.AddField(new Ldx_Field("CDDRV", Ldx_Enum.DataTypes.VCHAR, 25, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("CDPROD", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            table.AddField(new Ldx_Field("CDDRV", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
 
-            table.AddField(new Ldx_Field("CDSKU", Ldx_Enum.DataTypes.VCHAR, 40, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DSITEM", Ldx_Enum.DataTypes.VCHAR, 50, 0, true, "0", false, false));
-            table.AddField(new Ldx_Field("DSDRV", Ldx_Enum.DataTypes.VCHAR, 50, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("CDSKU", Ldx_Enum.DataTypes.Char, 40, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DSITEM", Ldx_Enum.DataTypes.Char, 50, 0, true, "0", false, false));
+            table.AddField(new Ldx_Field("DSDRV", Ldx_Enum.DataTypes.Char, 50, 0, true, "0", false, false));
 
             if (!table.OpenUpgradeTable())
             {

@@ -229,7 +229,7 @@ namespace Modelo
             }
             EscreveLogGeral("Pedidos a descarregar: " + Usuario.Equipe.QuantidadePedidoDescarga(false, true) +
                             "; Motivos de não venda: " + Usuario.Equipe.QuantidadeMotivosNaoVenda() +
-                            "; Pesquisas: " + Usuario.Equipe.QuantidadePesquisaDescarga(), Ldx_Log.EN_NiveisLog.ELN_INFO);
+                            "; Pesquisas: " + Usuario.Equipe.QuantidadePesquisaDescarga(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
         }
     }
 }

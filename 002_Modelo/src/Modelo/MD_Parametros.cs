@@ -1627,9 +1627,9 @@ namespace Modelo {
                 // The object then keeps every field at its declared default, as if the row held
                 // those values. Callers cannot tell that this happened.
                 if (MDN_GlobalVars.VersaoCargaDiferente) {
-                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é diferente da versão do sistema. O sistema continuará a execução", System.Landix.Ldx_Log.EN_NiveisLog.DEBUG_AVANCADO);
+                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é diferente da versão do sistema. O sistema continuará a execução", System.Landix.Ldx_Log.EN_NiveisLog.DETALHADO);
                 } else {
-                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é igual à versão do sistema. Será lançada uma excessão", System.Landix.Ldx_Log.EN_NiveisLog.DEBUG_AVANCADO);
+                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é igual à versão do sistema. Será lançada uma excessão", System.Landix.Ldx_Log.EN_NiveisLog.DETALHADO);
                     // A bare throw rethrows the original exception with its stack trace intact, so
                     // the caller sees the real Load() failure rather than one raised here.
                     throw;

@@ -321,7 +321,7 @@ namespace Modelo
             }
             catch (Exception e)
             {
-                MDN_GlobalVars.EscreveLogGeral("Erro ao carregar os parâmetros globais: "+e.Message, Ldx_Log.EN_NiveisLog.AVISO_IMPORTANTE);
+                MDN_GlobalVars.EscreveLogGeral("Erro ao carregar os parâmetros globais: "+e.Message, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 // A failed load is tolerated only when the loaded data version differs from the
                 // app version. In that case the instance keeps the field initializer defaults, for
                 // example "0" for most flags, "1" for _idfSemana, _idfDescQuantProdPromocao,
@@ -329,14 +329,14 @@ namespace Modelo
                 // _numCasasDecimais.
                 if (MDN_GlobalVars.VersaoCargaDiferente)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é diferente da versão do sistema. O sistema continuará a execução", Ldx_Log.EN_NiveisLog.ERRO_RECUPERAVEL);                    
+                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é diferente da versão do sistema. O sistema continuará a execução", Ldx_Log.EN_NiveisLog.ERRO);                    
                 }
                 else
                 {
                     // With matching versions the original exception is rethrown with "throw;",
                     // which keeps its stack trace, so the caller sees construction fail after both
                     // log entries have been written.
-                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é igual à versão do sistema. Será lançada uma exceção", Ldx_Log.EN_NiveisLog.ERRO_RECUPERAVEL);
+                    MDN_GlobalVars.EscreveLogGeral("A versão da carga é igual à versão do sistema. Será lançada uma exceção", Ldx_Log.EN_NiveisLog.ERRO);
                     throw;
                 }
             }
