@@ -437,6 +437,19 @@ namespace Modelo
         }
 
         /// <summary>
+        /// A coluna DATA vem do SQL já convertida de data Unix; é declarada de novo como data-hora
+        /// </summary>
+        private void AfterFillData_DATA(Ldx_DbDataTable DT)
+        {
+            DT.AddCollumn("DATA", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+        }
+
+        private void AfterFillData_TMVODBCRED(Ldx_DbDataTable DT)
+        {
+            DT.AddCollumn("DTPED", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+        }
+
+        /// <summary>
         /// Executa um SELECT de um valor, com os valores como parâmetros @p0, @p1...
         /// </summary>
         private static object ExecutaEscalar(string sql, params object[] valores)
