@@ -19,6 +19,10 @@ namespace Modelo
     /// </summary>
     public class MD_Bairro : ModelBase
     {
+        // Colunas das consultas de bairros.
+        public const string DEFINE_CDBAIR = "CDBAIR";
+        public const string DEFINE_DSBAIR = "DSBAIR";
+
         //Atributos de controle interno
         string _codigo = "-1";
         string _uf = "";

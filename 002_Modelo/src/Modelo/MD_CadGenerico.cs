@@ -10,6 +10,8 @@ namespace Modelo
 	/// </summary>
 	public class MD_CadGenerico : ModelBase
 	{
+		// Coluna de campo obrigatório em DTCAMPOS.
+		public const string DEFINE_IDOBRI = "IDOBRI";
 		public System.Landix.Ldx_DbDataTable DTCAMPOS;
 		public ENN_AcaoDireito Acao;
 		string _nomeTabela = "";

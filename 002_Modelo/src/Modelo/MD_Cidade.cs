@@ -3,6 +3,12 @@ using System.Landix;
 using Persistencia;
 
 namespace Modelo { public class MD_Cidade : Persistencia.ModelBase {
+		// Colunas das consultas de cidades.
+		public const string DEFINE_CDCID = "CDCID";
+		public const string DEFINE_DSCID = "DSCID";
+		public const string DEFINE_DSUF = "DSUF";
+		public const string DEFINE_CDCIDUF = "CDCIDUF";
+
 public string Codigo {
 			get { return _codigo; }
 			set {

@@ -11,6 +11,9 @@ namespace Modelo
     /// </summary>
     public class MD_ClienteEnderecos : ModelBase
     {
+        // Campo do cadastro (CHCAMP) do endereço principal.
+        public const string DEFINE_DSENDP = "DSENDP";
+
         #region Fields
         /// <summary>
         /// A customer code of "0" marks an address not yet tied to a customer;
