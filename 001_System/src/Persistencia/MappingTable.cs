@@ -30,8 +30,9 @@ namespace Persistencia
 		/// <summary>
 		/// IncField starts false, so it must be set afterwards on the returned entry for the column
 		/// to take part in DELETE, UPDATE SET or key-less loads.
+		/// Sem key a coluna não é chave; sem notnull vale true, o padrão de TableField.
 		/// </summary>
-		public void AddField(String field, String atributo, Boolean key, Boolean notnull)
+		public void AddField(String field, String atributo, Boolean key = false, Boolean notnull = true)
 		{
 			Fields.Add(new TableField(field, atributo, key, notnull));
 		}

@@ -84,7 +84,7 @@ namespace Modelo
         /// Maps this model to table TMVOCAMPANHADS. The attribute names given here must match the
         /// private field names exactly, because the setters look them up by string.
         /// </summary>
-        public MD_CampanhaDesconto() : base(Conexao.Connection)
+        public MD_CampanhaDesconto() : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOCAMPANHADS");
             MappingTable.AddField("CDCAMP", "_codigo", true, true);
@@ -122,8 +122,8 @@ namespace Modelo
                                 @"  AND        IDSTCA = '1' ";
             // Every existing row gets STATUS "A" as the default. The loop below turns the matched
             // rows to "F".
-            DTCAMPANHADESC.AddCollumn("STATUS", Ldx_Enum.DataTypes.STRING, "A");
-            Ldx_DbDataReader DRCAMPANHADESC = Conexao.Connection.SelectReader(sqlSelect);
+            DTCAMPANHADESC.AddCollumn("STATUS", Ldx_Enum.DataTypes.String, "A");
+            Ldx_DbDataReader DRCAMPANHADESC = Persistencia.Conexao.Connection.SelectReader(sqlSelect);
             if (!DRCAMPANHADESC.IsEmpty)
             {
                 do
@@ -160,17 +160,17 @@ namespace Modelo
                                @"                       CAMPANHADS.NMCAMP AS NMCAMP, " +
                                @"                       CAMPANHADS.DSDTCA AS DSDTCA, " +
                                @"                       CAMPANHADS.CDCL   AS CDCL, " +
-                               @"                       CAMPANHADS.CDGRCL AS CDGRCL, " + Conexao.Connection.DateTimeUnixToDateTime("CAMPANHADS.DTINI") + @" AS DTINI, " + Conexao.Connection.DateTimeUnixToDateTime("CAMPANHADS.DTFIM") + @" AS DTFIM " +
+                               @"                       CAMPANHADS.CDGRCL AS CDGRCL, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAMPANHADS.DTINI") + @" AS DTINI, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAMPANHADS.DTFIM") + @" AS DTFIM " +
                                @"  FROM TMVOCAMPANHADS CAMPANHADS " +
-                               @"  WHERE CAMPANHADS.DTINI <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
-                               @"        CAMPANHADS.DTFIM >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                               @"  WHERE CAMPANHADS.DTINI <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                               @"        CAMPANHADS.DTFIM >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
                                @"        ( (CAMPANHADS.CDCL = '" + EscapaSql(cliente.Codigo) + "' OR ((TRIM(CAMPANHADS.CDCL) = '' OR TRIM(CAMPANHADS.CDCL) IS NULL)) ) AND " +
                                @"          (CAMPANHADS.CDGRCL = '" + EscapaSql(cliente.CodGrupo) + "' OR ((TRIM(CAMPANHADS.CDGRCL) = '' OR TRIM(CAMPANHADS.CDGRCL) IS NULL))) AND " +
                                @"          (CAMPANHADS.CDCANV = '" + EscapaSql(cliente.CodCanalVendas) + "' OR ((TRIM(CAMPANHADS.CDCANV) = '' OR TRIM(CAMPANHADS.CDCANV) IS NULL))) ) " + condicaoFiltro +
                                @"  ORDER BY NMCAMP ";
             // The after-fill callback supplies typed DTINI and DTFIM columns, because the query
             // returns those dates converted from the stored numeric form.
-            return Conexao.Connection.SelectTable(sqlSelect, "TMVOCAMPANHADS", new Ldx_DbConnection.AfterFillData(ConfiguraColunaDatasCampanha));
+            return Persistencia.Conexao.Connection.SelectTable(sqlSelect, "TMVOCAMPANHADS", new Ldx_DbConnection.AfterFillData(ConfiguraColunaDatasCampanha));
         }
         /// <summary>
         /// Declares DTINI and DTFIM as DATETIME columns so that readers of the table get dates
@@ -178,8 +178,8 @@ namespace Modelo
         /// </summary>
         static void ConfiguraColunaDatasCampanha(Ldx_DbDataTable DT)
         {
-            DT.AddCollumn("DTINI", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
-            DT.AddCollumn("DTFIM", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
+            DT.AddCollumn("DTINI", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+            DT.AddCollumn("DTFIM", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Modelo
                                @"     CDDIME " +
                                @"   FROM   TMVOCAMPANHADSEL " +
                                @"  WHERE CDCAMP = '" + EscapaSql(codCampanha) + "'" + (codElemento == "" ? " " : " AND CDELEM = '" + EscapaSql(codElemento) + "' ");
-            Ldx_DbDataReader DRELEMENTOS = Conexao.Connection.SelectReader(sqlSelect);
+            Ldx_DbDataReader DRELEMENTOS = Persistencia.Conexao.Connection.SelectReader(sqlSelect);
             bool primeiraVez = true;
             if (!DRELEMENTOS.IsEmpty)
             {
@@ -339,7 +339,7 @@ namespace Modelo
         {
             string sqlSelect = @"SELECT DISTINCT CDCAMP " +
                                @" FROM TMVOCAMPANHADS ";
-            Ldx_DbDataReader DRCAMPANHAS = Conexao.Connection.SelectReader(sqlSelect);
+            Ldx_DbDataReader DRCAMPANHAS = Persistencia.Conexao.Connection.SelectReader(sqlSelect);
             string Existe = string.Empty;
             string Filtro = string.Empty;
             string CampanhasQueProdutoParticipa = string.Empty;
@@ -364,7 +364,7 @@ namespace Modelo
                            @"                     WHERE PRO.CDPROD = '" + EscapaSql(produto.Codigo) + "' AND PRO.CDDRV = '" + EscapaSql(produto.CodDerivacao) + "' " + Filtro + @"
                    ) ";
                         Ldx_DbDataReader DREXISTE;
-                        DREXISTE = DREXISTE = Conexao.Connection.SelectReader(Existe);
+                        DREXISTE = DREXISTE = Persistencia.Conexao.Connection.SelectReader(Existe);
                         if (!DREXISTE.IsEmpty)
                         {
                             // Each hit is appended as " 'CODE', ". The trailing comma and space
@@ -399,7 +399,7 @@ namespace Modelo
                                @"  FROM TMVSITE " +
                                @"  WHERE CDPED = '" + EscapaSql(codPedido) + "'" +
                                @"       AND CDCAMP  = '" + EscapaSql(_codigo) + "'";
-            Ldx_DbDataTable DTPEDELE = Conexao.Connection.SelectTable(sqlSelect);
+            Ldx_DbDataTable DTPEDELE = Persistencia.Conexao.Connection.SelectTable(sqlSelect);
             // The IsEmpty guard is needed because the do/while reads the current row before it
             // checks for more rows.
             if (!DTPEDELE.IsEmpty)
@@ -424,7 +424,7 @@ namespace Modelo
                                @"  FROM TMVOCAMPANHADSEL " +
                                @"  WHERE CDCAMP  = '" + EscapaSql(_codigo) + "'" +
                                @"     AND (CDELEP IS NULL OR CDELEP = '' )";
-            Ldx_DbDataTable DTCAMPELE = Conexao.Connection.SelectTable(sqlSelect);
+            Ldx_DbDataTable DTCAMPELE = Persistencia.Conexao.Connection.SelectTable(sqlSelect);
             if (!DTCAMPELE.IsEmpty)
             {
                 do
@@ -447,7 +447,7 @@ namespace Modelo
                                 @"  FROM TMVOCAMPANHADSEL " +
                                 @"  WHERE CDCAMP  = '" + EscapaSql(_codigo) + "'" +
                                 @"     AND CDELEP = '" + EscapaSql(codigoElementoPrincipal) + "' ";
-            Ldx_DbDataTable DTCAMPELE = Conexao.Connection.SelectTable(sqlSelect);
+            Ldx_DbDataTable DTCAMPELE = Persistencia.Conexao.Connection.SelectTable(sqlSelect);
             if (!DTCAMPELE.IsEmpty)
             {
                 do
@@ -468,7 +468,7 @@ namespace Modelo
             string sqlSelect = @" SELECT           CDDRV " +
                                 @"  FROM TMVOPROD " +
                                 @"  WHERE CDPROD  = '" + EscapaSql(codProduto) + "'";
-            Ldx_DbDataTable DTELE = Conexao.Connection.SelectTable(sqlSelect);
+            Ldx_DbDataTable DTELE = Persistencia.Conexao.Connection.SelectTable(sqlSelect);
             if (!DTELE.IsEmpty)
             {
                 do
@@ -478,7 +478,7 @@ namespace Modelo
                                 @"  FROM TMVOCAMPANHADSEL " +
                                 @"  WHERE CDCAMP  = '" + EscapaSql(_codigo) + "'" +
                                 @"       AND CDELEM IN ( " + MD_CampanhaDescontoElemento.ElementosProdutoPertence(new MD_Produto(codProduto, DTELE.FieldByName("CDDRV").AsString), this) + ")";
-                    Ldx_DbDataTable DTCAMPELE = Conexao.Connection.SelectTable(sqlSelect);
+                    Ldx_DbDataTable DTCAMPELE = Persistencia.Conexao.Connection.SelectTable(sqlSelect);
                     if (!DTCAMPELE.IsEmpty)
                     {
                         do
@@ -504,7 +504,7 @@ namespace Modelo
                         @"         SET IDVIEW = NULL " +
                         @"  WHERE CDMODL = '" + 1039 + @"' " +
                         @"        AND CDPRFL = '" + EscapaSql(MDN_GlobalVars.ParametrosPerfil.Perfil.Codigo) + @"' ";
-            Conexao.Connection.Execute(sqlSelect);
+            Persistencia.Conexao.Connection.Execute(sqlSelect);
             MDN_GlobalVars.ParametrosGlobais.LoadSemChave();
         }
         /// <summary>
@@ -521,7 +521,7 @@ namespace Modelo
                                @" UNION " +
                                @"  SELECT '9999' AS CDFORN, '<Todos os Fornecedores>' AS DSFORN, '0' AS ORDEM " +
                                @"  ORDER BY ORDEM, DSFORN ";
-            return Conexao.Connection.SelectTable(sqlSelect);
+            return Persistencia.Conexao.Connection.SelectTable(sqlSelect);
         }
         /// <summary>
         /// codForn "9999" is the "all suppliers" row from SelecionaFornecedores, and it skips the
@@ -541,7 +541,7 @@ namespace Modelo
                          @" UNION " +
                          @"  SELECT '-1' AS CDFAM, '<Todos as Famílias>' AS DSFAM, '0' AS ORDEM " +
                          @"  ORDER BY ORDEM, DSFAM ";
-            return Conexao.Connection.SelectTable(sqlSelect);
+            return Persistencia.Conexao.Connection.SelectTable(sqlSelect);
         }
         /// <summary>
         /// Builds the whole summary in memory. The handle starts at zero and is only passed through

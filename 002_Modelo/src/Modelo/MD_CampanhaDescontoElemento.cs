@@ -166,7 +166,7 @@ namespace Modelo
 
 
         public MD_CampanhaDescontoElemento()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOCAMPANHADSEL");
             MappingTable.AddField("CDCAMP", "_codCampanhaDesconto", true, true);
@@ -233,7 +233,7 @@ namespace Modelo
             // become a decimal. SUM over no rows yields NULL, and its conversion depends on the
             // reader.
             decimal qtd = (decimal)0.0000;
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 qtd = reader.FieldByName("QTD").AsInteger;
@@ -284,7 +284,7 @@ namespace Modelo
                   "       AND (EL.CDDRV  = '0' OR EL.CDDRV  = '" + TextoSql(produto.CodDerivacao) + "') " +
                   "  ORDER BY CDELEP, IDPRIO, EL.CDELEM  ";
 
-            tableElementos = Conexao.Connection.SelectTable(sql);
+            tableElementos = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!tableElementos.IsEmpty)
             {
                 // A single match is returned directly without any priority or PCDESC resolution.
@@ -301,7 +301,7 @@ namespace Modelo
                                   "        FROM TMVOCAMPANHADSEL "+
                                   "        WHERE CDELEM = '" + TextoSql(tableElementos.FieldByName("CDELEP").AsString.Trim()) + "' "+
                                   "        AND CDCAMP = '" + TextoSql(campanhaDesconto.Codigo) + "' ";
-                            readerElementosRestritivos = Conexao.Connection.SelectReader(sql);
+                            readerElementosRestritivos = Persistencia.Conexao.Connection.SelectReader(sql);
                             if (!elementosEncontrados.Exists(x=> x.Codigo == readerElementosRestritivos.FieldByName("CDELEM").AsString.Trim()))
                             {
                                 elementosEncontrados.Add(new MD_CampanhaDescontoElemento(campanhaDesconto, readerElementosRestritivos.FieldByName("CDELEM").AsString));
@@ -359,7 +359,7 @@ namespace Modelo
                                   "       AND (EL.CDPROD = '0' OR EL.CDPROD = '" + TextoSql(produto.Codigo) + "')" +
                                   "       AND (EL.CDDRV  = '0' OR EL.CDDRV  = '" + TextoSql(produto.CodDerivacao) + "') ";
 
-                            tableRestritivo = Conexao.Connection.SelectTable(sql);
+                            tableRestritivo = Persistencia.Conexao.Connection.SelectTable(sql);
                             if (!tableRestritivo.IsEmpty)
                             {
                                 // The minimum search is seeded with the first child's priority,
@@ -402,7 +402,7 @@ namespace Modelo
                                           "        AND CDCAMP = '" + TextoSql(campanhaDesconto.Codigo) + "'" +
                                           "      ORDER BY PCDESC LIMIT 1 ";
 
-                                    Ldx_DbDataReader readerElRestritivosPrio = Conexao.Connection.SelectReader(sql);
+                                    Ldx_DbDataReader readerElRestritivosPrio = Persistencia.Conexao.Connection.SelectReader(sql);
                                     while (elementosEncontradosRestritivos.FindAll(x => x.ElementoPrincipal == tableRestritivo.FieldByName("CDELEP").AsString && x.Codigo != readerElRestritivosPrio.FieldByName("CDELEM").AsString).Count > 0)
                                     {
                                         elementosEncontradosRestritivos.Remove(elementosEncontradosRestritivos.Find(x => x.ElementoPrincipal == tableRestritivo.FieldByName("CDELEP").AsString && x.Codigo != readerElRestritivosPrio.FieldByName("CDELEM").AsString));
@@ -445,7 +445,7 @@ namespace Modelo
                           "        AND CDCAMP = '" + TextoSql(campanhaDesconto.Codigo) + "'" +
                           "      ORDER BY PCDESC LIMIT 1";
 
-                    readerElementos = Conexao.Connection.SelectReader(sql);
+                    readerElementos = Persistencia.Conexao.Connection.SelectReader(sql);
                     if (!readerElementos.IsEmpty)
                     {
                         codEleEscolhido = readerElementos.FieldByName("CDELEM").AsString;
@@ -491,7 +491,7 @@ namespace Modelo
                       "       AND (EL.CDPROD = '0' OR EL.CDPROD = '" + TextoSql(produto.Codigo) + "')" +
                       "       AND (EL.CDDRV  = '0' OR EL.CDDRV  = '" + TextoSql(produto.CodDerivacao) + "') ";
             
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 do

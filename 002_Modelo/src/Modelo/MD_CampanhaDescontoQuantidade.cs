@@ -93,7 +93,7 @@ namespace Modelo
         #endregion
 
         #region Constructors
-        public MD_CampanhaDescontoQuantidade() : base(Conexao.Connection)
+        public MD_CampanhaDescontoQuantidade() : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVOCAMPANHADSQTD");
 
@@ -135,7 +135,7 @@ namespace Modelo
                 "                      WHERE CDCAMP = '"+EscapaSql(elementoCampanha.CampanhaDesconto.Codigo) +"'" +         
                 "           AND CDELEM = '"+EscapaSql(elementoCampanha.Codigo)+"'" +      
                 "        ORDER BY QTDMFD ";
-            return Conexao.Connection.SelectTable(sql);
+            return Persistencia.Conexao.Connection.SelectTable(sql);
         }
 
         /// <summary>
@@ -149,11 +149,11 @@ namespace Modelo
                 "                       FROM TMVOCAMPANHADSQTD" +
                 "                      WHERE CDCAMP = '" + EscapaSql(codCampanha) + "'" +
                 "           AND CDELEM = '" + EscapaSql(codElementoCampanha) + "'" +
-                "           AND QTDMFD <= "+Conexao.Connection.DecimalToPadrao(qtdeVendidaDoElemento)  +
+                "           AND QTDMFD <= "+Persistencia.Conexao.Connection.DecimalToPadrao(qtdeVendidaDoElemento)  +
                 "    ORDER BY QTDMFD DESC LIMIT 1 " +
                 "     ";
 
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -167,12 +167,12 @@ namespace Modelo
                     "                               FROM TMVOCAMPANHADSQTD" +
                     "                      WHERE CDCAMP = '" + EscapaSql(codCampanha) + "'" +
                     "           AND CDELEM = '" + EscapaSql(codElementoCampanha) + "'" +
-                    "           AND QTDMFD <= " + Conexao.Connection.DecimalToPadrao(qtdeVendidaDoElemento) + "" +
+                    "           AND QTDMFD <= " + Persistencia.Conexao.Connection.DecimalToPadrao(qtdeVendidaDoElemento) + "" +
                     "    ORDER BY QTDMFD DESC LIMIT 1 " +
                     "";
             // MinusOne marks "no tier reached", because a real tier minimum can be zero.
             decimal qtde = decimal.MinusOne;
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 qtde = reader.FieldByName("QTDMFD").AsDecimal;
@@ -207,10 +207,10 @@ namespace Modelo
             "                               FROM TMVOCAMPANHADSQTD" +
             "                      WHERE CDCAMP = '" + EscapaSql(elementoCampanha.CampanhaDesconto.Codigo) + "'" +
             "           AND CDELEM = '" + EscapaSql(elementoCampanha.Codigo) + "'" +
-            "           AND QTDMFD <= " + Conexao.Connection.DecimalToPadrao(qtdFaixaDoElemento) + "" +
+            "           AND QTDMFD <= " + Persistencia.Conexao.Connection.DecimalToPadrao(qtdFaixaDoElemento) + "" +
             "    ORDER BY QTDMFD DESC LIMIT 1 " +
             "";
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 camp = new MD_CampanhaDescontoQuantidade(reader.FieldByName("CDDQTD").AsString);
@@ -235,7 +235,7 @@ namespace Modelo
                     "        ORDER BY QTDMFD DESC LIMIT 1 " +
                     "";
             decimal qtde = decimal.Zero;
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 qtde = reader.FieldByName("QTDMFD").AsDecimal;
@@ -258,7 +258,7 @@ namespace Modelo
                     "        ORDER BY QTDMFD LIMIT 1 " +
                     "";
             decimal qtde = decimal.Zero;
-            var reader = Conexao.Connection.SelectReader(sql);
+            var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 qtde = reader.FieldByName("QTDMFD").AsDecimal;

@@ -1737,7 +1737,7 @@ namespace Modelo
         /// 
         /// </summary>        
         protected MD_Pedido()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             // Each AddField ties a column to a private field by its name as text. Renaming a field
             // without updating this text breaks the mapping, and the property setters' Find then
@@ -1879,22 +1879,22 @@ namespace Modelo
             // Child deletes accept zero affected rows (">= 0") because an order may have no items,
             // terms, wish-list rows or combo rows. Only a negative result stops the chain.
             // Children go first so that no item rows remain without their header.
-            if (Conexao.Connection.Execute(comandoExclusao) >= 0)
+            if (Persistencia.Conexao.Connection.Execute(comandoExclusao) >= 0)
             {
                 comandoExclusao = " DELETE FROM TMVSPRAZOS " +
                                   " WHERE CDPED = '" + EscapaSql(this._codigo) + "' ";
 
-                if (Conexao.Connection.Execute(comandoExclusao) >= 0)
+                if (Persistencia.Conexao.Connection.Execute(comandoExclusao) >= 0)
                 {
                     comandoExclusao = " DELETE FROM TMVSITEDESEJO " +
                                       " WHERE CDPED = '" + EscapaSql(this._codigo) + "' ";
 
-                    if (Conexao.Connection.Execute(comandoExclusao) >= 0)
+                    if (Persistencia.Conexao.Connection.Execute(comandoExclusao) >= 0)
                     {
                         comandoExclusao = " DELETE FROM TMVSCOMBPROMPED " +
                                           " WHERE CDPED = '" + EscapaSql(this._codigo) + "' ";
 
-                        if (Conexao.Connection.Execute(comandoExclusao) >= 0)
+                        if (Persistencia.Conexao.Connection.Execute(comandoExclusao) >= 0)
                         {
                             comandoExclusao = " DELETE FROM TMVSCAB " +
                                               " WHERE CDPED = '" + EscapaSql(this._codigo) + "' ";
@@ -1903,7 +1903,7 @@ namespace Modelo
                             // TMVSCAB row with this code really existed and is now gone. If it was
                             // already missing, the method returns false even though the child
                             // deletes ran.
-                            if (Conexao.Connection.Execute(comandoExclusao) > 0)
+                            if (Persistencia.Conexao.Connection.Execute(comandoExclusao) > 0)
                             {
                                 // Marks this instance as no longer backed by a row, so callers can
                                 // tell the order was removed.
@@ -1932,7 +1932,7 @@ namespace Modelo
                   " FROM TMVSITE " +
                   " WHERE CDPED = '" + EscapaSql(this.Codigo) + "' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
 
         /// <summary>
@@ -1948,7 +1948,7 @@ namespace Modelo
                       " WHERE ITE.CDPED = '" + EscapaSql(this.Codigo) + "' " +
                       "       AND CNDPGTO.IDBLT = '0' ";
             
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
 
         /// <summary>
@@ -1978,7 +1978,7 @@ namespace Modelo
                          "                          ) " +
                          "              )";
 
-            Ldx_DbDataReader DR = (Conexao.Connection.SelectReader(SQL));
+            Ldx_DbDataReader DR = (Persistencia.Conexao.Connection.SelectReader(SQL));
 
             //se qtdItensLib da query  == qtd total de itens nagociados do pedido
             if (DR.FieldByName("NROITELIB").AsInteger == this.QtdItensNegociados())
@@ -2019,7 +2019,7 @@ namespace Modelo
                          "                          ) " +
                          "             )";
 
-            Ldx_DbDataReader DR = (Conexao.Connection.SelectReader(SQL));
+            Ldx_DbDataReader DR = (Persistencia.Conexao.Connection.SelectReader(SQL));
 
             //se qtdItensLib da query  == qtd total de itens nagociados do pedido
             if (DR.FieldByName("NROITEDISP").AsInteger == this.QtdItensNegociados())
@@ -2050,7 +2050,7 @@ namespace Modelo
                   "    AND ITE.CDPED  = '" + EscapaSql(this.Codigo) + "'" +
                   "    AND PRO.DSTPMR = 'CI' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
 
         /// <summary>
@@ -2075,7 +2075,7 @@ namespace Modelo
                   "    AND EQP.CDDRV  = ITE.CDDRV  " +
                   "    AND EQP.CDEQP  = '" + EscapaSql(codVendedor) + "' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
 
         /// <summary>
@@ -2091,7 +2091,7 @@ namespace Modelo
                   "  WHERE CDPED = '" + EscapaSql(this._codigo) + "' ";
 
             // When the reader has no row the count stays 0.
-            Ldx_DbDataReader DR = (Conexao.Connection.SelectReader(SQL));
+            Ldx_DbDataReader DR = (Persistencia.Conexao.Connection.SelectReader(SQL));
             if (DR.IsEmpty == false)
             {
                 result = DR.FieldByName("QTD").AsInteger;
@@ -2122,7 +2122,7 @@ namespace Modelo
                   " FROM TMVOPRODVEND " +
                   " WHERE CDEQP = '" + EscapaSql(codVendedorNovo) + "' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
 
         /// <summary>
@@ -2145,7 +2145,7 @@ namespace Modelo
                   " WHERE PRODPASTA.CDPST = EQPPASTA.CDPST AND\t" +
                   "       EQPPASTA.CDEQP = '" + EscapaSql(codVendedorNovo) + "' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
         }
         #endregion Métodos Públicos
 
@@ -2162,7 +2162,7 @@ namespace Modelo
                   "FROM TMVSCAB " +
                   "WHERE IDSTS = '" + ((int)ENN_StatusPedido.DESCARREGADO).ToString() + "' AND IDORCA = '0' ";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
 
         }
 
@@ -2193,7 +2193,7 @@ namespace Modelo
 
             // Returns true even when no order had oldStatus, since zero affected rows counts as
             // success. Budgets (IDORCA = '1') are never changed.
-            return (Conexao.Connection.Execute(sqlAtualiza) >= 0);
+            return (Persistencia.Conexao.Connection.Execute(sqlAtualiza) >= 0);
         }
 
         /// <summary>
@@ -2211,7 +2211,7 @@ namespace Modelo
                           "    AND IDORCA = '0' ";
 
             // Moves all non-budget orders from FECHADO to DESCARREGADO. True also when none matched.
-            return (Conexao.Connection.Execute(sqlAtualiza) >= 0);
+            return (Persistencia.Conexao.Connection.Execute(sqlAtualiza) >= 0);
         }
         
         /// <summary>
@@ -2230,7 +2230,7 @@ namespace Modelo
 
             // The SQL writes newStatus only to the database row for this code, and the result is
             // true even if no row matched.
-            return (Conexao.Connection.Execute(sqlAtualiza) >= 0);
+            return (Persistencia.Conexao.Connection.Execute(sqlAtualiza) >= 0);
         }
 
         /// <summary>
@@ -2240,7 +2240,7 @@ namespace Modelo
         {
             // Runs only when the profile uses quotas, does not allow budget orders, and the quota
             // table exists on the device. Otherwise quotas are left untouched.
-            if ((MDN_GlobalVars.ParametrosPerfil.IdfCota == true) && (MDN_GlobalVars.ParametrosPerfil.IdfPermitePedidoOrcamento == false) && (Conexao.Connection.ExistTable("TMVOCOTA")))
+            if ((MDN_GlobalVars.ParametrosPerfil.IdfCota == true) && (MDN_GlobalVars.ParametrosPerfil.IdfPermitePedidoOrcamento == false) && (Persistencia.Conexao.Connection.ExistTable("TMVOCOTA")))
             {
                 // Adds the weight of every item in orders still at DESCARREGADO to each TMVOCOTA
                 // row with the same client, supplier and family. It must run while those orders
@@ -2272,7 +2272,7 @@ namespace Modelo
                                     "   , 0.00 " +
                                     " )  ";
 
-                Conexao.Connection.Execute(comando);
+                Persistencia.Conexao.Connection.Execute(comando);
             }
         }
 
@@ -2284,7 +2284,7 @@ namespace Modelo
             // Header rows are attached first, then each child table selected by the same header
             // filter. IDORCA = '0' keeps budgets out. The first attach that fails returns false,
             // and tables already attached stay in the package.
-            Ldx_PckEd pacote = new Ldx_PckEd(Conexao.Connection);
+            Ldx_PckEd pacote = new Ldx_PckEd(Persistencia.Conexao.Connection);
             if (!pacote.ExpAnexarTabela("TMVSCAB", " WHERE IDSTS = '"+ (int)ENN_StatusPedido.DESCARREGADO + "' AND IDORCA = '0'"))
             {
                 return false;
@@ -2312,17 +2312,17 @@ namespace Modelo
         {
             // Log level is raised to TRACE just for these lines and then set to OFF, not restored
             // to a previous level.
-            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.TRACE);
-            MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.TRACE);
-            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Inicio Equipe Descarga", Ldx_Log.EN_NiveisLog.TRACE);
-            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Grava código da equipe de descarga: " + MDN_GlobalVars.Usuario.Equipe.Codigo, Ldx_Log.EN_NiveisLog.TRACE);
+            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.DETALHADO);
+            MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.DETALHADO);
+            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Inicio Equipe Descarga", Ldx_Log.EN_NiveisLog.DETALHADO);
+            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Grava código da equipe de descarga: " + MDN_GlobalVars.Usuario.Equipe.Codigo, Ldx_Log.EN_NiveisLog.DETALHADO);
             // Every insert stamps the current user's team as the unload team and the device IMEI,
             // overwriting any values set before. Both are set before base.Insert so they are
             // written with the row.
             this.CodEqpDescPedido = MDN_GlobalVars.Usuario.Equipe.Codigo;
-            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Código da equipe de descarga a ser gravado: " + this.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.TRACE);
-            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.TRACE);
-            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.OFF);
+            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Código da equipe de descarga a ser gravado: " + this.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.DETALHADO);
+            MDN_GlobalVars.EscreveLogGeral("MD_Pedido.Insert() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.DETALHADO);
+            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.NENHUM);
             this.Imei = MD_GlobalVars.ObtemImeiEquipamento();
             return base.Insert();            
         }
@@ -2369,7 +2369,7 @@ namespace Modelo
                   " FROM TMVSCAB" +
                   " WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "'";
 
-            return (Conexao.Connection.Select(SQL));
+            return (Persistencia.Conexao.Connection.Select(SQL));
 
         }
 
@@ -2387,7 +2387,7 @@ namespace Modelo
                   "            CAB.VLPED  AS VLPED," +
                   "            CAB.VLFINA AS VLFINA," +
                   "           CLI.DSRAZ  AS DSRAZ, " +
-                         Conexao.Connection.DateTimeUnixToDateTime("CAB.DTPED")  + " AS DTPED " +
+                         Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTPED")  + " AS DTPED " +
                   "     FROM TMVSCAB CAB INNER JOIN " +
                   "           TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL)" +
                   "     WHERE CAB.IDSTS IN" +
@@ -2397,7 +2397,7 @@ namespace Modelo
 
             // The callback receives the table so the DTPED column can be declared as DT_DATE,
             // defaulting to now.
-            return (Conexao.Connection.SelectTable(SQL, "TMVSCAB", ConfiguraColunaDataPedido));
+            return (Persistencia.Conexao.Connection.SelectTable(SQL, "TMVSCAB", ConfiguraColunaDataPedido));
         }
 
         /// <summary>
@@ -2406,7 +2406,7 @@ namespace Modelo
         /// <param name="DT"></param>
         private static void ConfiguraColunaDataPedido(Ldx_DbDataTable DT)
         {
-            DT.AddCollumn("DTPED", Ldx_Enum.DataTypes.DT_DATE, DateTime.Now);
+            DT.AddCollumn("DTPED", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>
@@ -2438,7 +2438,7 @@ namespace Modelo
                   "('" + ((int)ENN_StatusPedido.ABERTO ).ToString() + "', " +
                    "'" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "') ORDER BY CAST(CAB.CDPED AS INTEGER)";
 
-            return (Conexao.Connection.SelectTable(SQL));
+            return (Persistencia.Conexao.Connection.SelectTable(SQL));
         }
 
         /// <summary>
@@ -2472,7 +2472,7 @@ namespace Modelo
             // The ref parameter is cleared before the query. On return it holds the first matching
             // code, or "" when none is found.
             codPedido = "";
-            Ldx_DbDataTable DT = Conexao.Connection.SelectTable(SQL);
+            Ldx_DbDataTable DT = Persistencia.Conexao.Connection.SelectTable(SQL);
             if (!DT.IsEmpty)
             {
                 codPedido = DT.FieldByName("CDPED").AsString;
@@ -2493,7 +2493,7 @@ namespace Modelo
         public static void ExecutaManutencaoPedidoMinimizado()
         {
             //Verifica se possui tabela tmvscab no dispositivo
-            if (Conexao.Connection.ExistTable("TMVSCAB"))
+            if (Persistencia.Conexao.Connection.ExistTable("TMVSCAB"))
             {
                 //Faz a exlusão caso o cliente nao esteja mais na tmvocli
                 string SQL = " DELETE FROM TMVSITE " +
@@ -2503,7 +2503,7 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDCL NOT IN" +
                       "(SELECT CDCL FROM TMVOCLI))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSPRAZOS " +
                       " WHERE CDPED IN" +
@@ -2512,7 +2512,7 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDCL NOT IN" +
                       "(SELECT CDCL FROM TMVOCLI))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSITEDESEJO " +
                       " WHERE CDPED IN" +
@@ -2521,13 +2521,13 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDCL NOT IN" +
                       "(SELECT CDCL FROM TMVOCLI))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSCAB" +
                        " WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                        "  AND CDCL NOT IN" +
                        "(SELECT CDCL FROM TMVOCLI)";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 //Faz a exlusão caso a equipe nao esteja mais na tmvseqp
                 SQL = " DELETE FROM TMVSITE " +
@@ -2537,7 +2537,7 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDEQP NOT IN" +
                       "(SELECT CDEQP FROM TMVSEQP))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSPRAZOS " +
                       " WHERE CDPED IN" +
@@ -2546,7 +2546,7 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDEQP NOT IN" +
                       "(SELECT CDEQP FROM TMVSEQP))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSITEDESEJO " +
                       " WHERE CDPED IN" +
@@ -2555,7 +2555,7 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDEQP NOT IN" +
                       "(SELECT CDEQP FROM TMVSEQP))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
                 
                 SQL = " DELETE FROM TMVSCOMBPROMPED " +
                       " WHERE CDPED IN" +
@@ -2564,13 +2564,13 @@ namespace Modelo
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "   AND CDEQP NOT IN" +
                       "(SELECT CDEQP FROM TMVSEQP))";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
                 SQL = " DELETE FROM TMVSCAB" +
                       " WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " +
                       "  AND CDEQP NOT IN" +
                       "(SELECT CDEQP FROM TMVSEQP)";
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
 
 
                 // Every MINIMIZADO order that survived the cleanup is flagged IDATCB = '1', which
@@ -2578,7 +2578,7 @@ namespace Modelo
                 SQL = " UPDATE TMVSCAB" +
                       "    SET IDATCB = '1'" +
                       "  WHERE IDSTS = '" + ((int)ENN_StatusPedido.MINIMIZADO).ToString() + "' " ;
-                Conexao.Connection.Execute(SQL);
+                Persistencia.Conexao.Connection.Execute(SQL);
             }
         }
 
@@ -2591,92 +2591,92 @@ namespace Modelo
         {
             // Field order and types define the table. OpenUpgradeTable creates it or brings an
             // existing one to this layout.
-            Ldx_EngineTable TAB = new Ldx_EngineTable(Conexao.Connection, nomeTabela);
+            Ldx_EngineTable TAB = new Ldx_EngineTable(Persistencia.Conexao.Connection, nomeTabela);
 
-            TAB.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", true, false));
-            TAB.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDFRM", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCNPG", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DTPED", Ldx_Enum.DataTypes.DT_DATE, 10, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DTDESE", Ldx_Enum.DataTypes.DT_DATE, 10, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DTFAT", Ldx_Enum.DataTypes.DT_DATE, 10, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLPED", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDORVE", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCANA", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDSET", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDINCO", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDLIST", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDESVE", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDGRPC", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDTPDO", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCEN", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCLRE", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDTPPE", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDFTDE", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDEMP", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDFILI", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDPRIO", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DSOBSI", Ldx_Enum.DataTypes.DT_CHAR, 256, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("DSOBSN", Ldx_Enum.DataTypes.DT_CHAR, 100, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("NRORCP", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDPDOR", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDFRET", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("QTITPD", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDTPPD", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDTAB", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.DT_CHAR, 39, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLDSPP", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCP1", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCP2", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCP3", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCP4", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCP5", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLFRPD", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDORCA", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLFINA", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            TAB.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDFRM", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCNPG", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DTPED", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DTDESE", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DTFAT", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLPED", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDORVE", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCANA", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDSET", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDINCO", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDLIST", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDESVE", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDGRPC", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDTPDO", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCEN", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCLRE", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDTPPE", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDFTDE", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDEMP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDFILI", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDPRIO", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSOBSI", Ldx_Enum.DataTypes.Char, 256, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("DSOBSN", Ldx_Enum.DataTypes.Char, 100, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("NRORCP", Ldx_Enum.DataTypes.Char, 25, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDPDOR", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDFRET", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("QTITPD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDTPPD", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDTAB", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.Char, 1, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.Char, 39, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLDSPP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCP1", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCP2", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCP3", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCP4", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCP5", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLFRPD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDORCA", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLFINA", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             // CDCLPR defaults to "1", matching NumColunaPrecos' fallback.
-            TAB.AddField(new Ldx_Field("CDCLPR", Ldx_Enum.DataTypes.DT_DOUBLE, 10, 0, true, "1", false, false));
-            TAB.AddField(new Ldx_Field("DSOBS2", Ldx_Enum.DataTypes.DT_CHAR, 100, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDTRAN", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDCOIN", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCBPR", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDCTPE", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDPEBR", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDFORT", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DTFECH", Ldx_Enum.DataTypes.DT_DATE, 10, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDSCA", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDCNPR", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLINCE", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, false, "0", false, false));
-            TAB.AddField(new Ldx_Field("DSEMPD", Ldx_Enum.DataTypes.DT_CHAR, 50, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDEENT", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDMTTP", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCCMVD", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDSCS", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLDSCS", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDENDE", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDPREP", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "0", false, false));
-            TAB.AddField(new Ldx_Field("DSIMEI", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("CDEQPD", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("VLMGPD", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DSEMOR", Ldx_Enum.DataTypes.DT_CHAR, 50, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("VLCMVP", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDATCB", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));            
-            TAB.AddField(new Ldx_Field("VLDSGL", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDROT", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCLPR", Ldx_Enum.DataTypes.Decimal, 10, 0, true, "1", false, false));
+            TAB.AddField(new Ldx_Field("DSOBS2", Ldx_Enum.DataTypes.Char, 100, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDTRAN", Ldx_Enum.DataTypes.Char, 25, 0, false, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDCOIN", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCBPR", Ldx_Enum.DataTypes.Char, 25, 0, false, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDCTPE", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDPEBR", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDFORT", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DTFECH", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDSCA", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDCNPR", Ldx_Enum.DataTypes.Char, 25, 0, false, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLINCE", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSEMPD", Ldx_Enum.DataTypes.Char, 50, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDEENT", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDMTTP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCCMVD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDSCS", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLDSCS", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLLAT", Ldx_Enum.DataTypes.Char, 25, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("VLLONG", Ldx_Enum.DataTypes.Char, 25, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDENDE", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDPREP", Ldx_Enum.DataTypes.Char, 25, 0, false, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSIMEI", Ldx_Enum.DataTypes.Char, 25, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("CDEQPD", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("VLMGPD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSEMOR", Ldx_Enum.DataTypes.Char, 50, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("VLCMVP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDATCB", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));            
+            TAB.AddField(new Ldx_Field("VLDSGL", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDROT", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
             //Email para os pedidos
-            TAB.AddField(new Ldx_Field("DSEMPP", Ldx_Enum.DataTypes.DT_CHAR, 500, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("DSEMPO", Ldx_Enum.DataTypes.DT_CHAR, 500, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("IDCOMP", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCMD", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("CDMOFR", Ldx_Enum.DataTypes.DT_CHAR, 25, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("IDSTAP", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("DSMGAP", Ldx_Enum.DataTypes.DT_CHAR, 300, 0, false, "", false, false));
-            TAB.AddField(new Ldx_Field("IDDSAP", Ldx_Enum.DataTypes.DT_CHAR, 1, 0, true, "0", false, false));
-            TAB.AddField(new Ldx_Field("PCDCAP", Ldx_Enum.DataTypes.DT_FLOAT, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSEMPP", Ldx_Enum.DataTypes.Char, 500, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("DSEMPO", Ldx_Enum.DataTypes.Char, 500, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("IDCOMP", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCMD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("CDMOFR", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("IDSTAP", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("DSMGAP", Ldx_Enum.DataTypes.Char, 300, 0, false, "", false, false));
+            TAB.AddField(new Ldx_Field("IDDSAP", Ldx_Enum.DataTypes.Char, 1, 0, true, "0", false, false));
+            TAB.AddField(new Ldx_Field("PCDCAP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             
 
 

@@ -773,7 +773,7 @@ namespace Modelo
         /// The third argument is true only for CDPED, CDPROD and CDDRV, the same three columns
         /// CriaTabela creates as the key.
         /// </summary>
-        protected MD_PedidoItem() : base(Conexao.Connection)
+        protected MD_PedidoItem() : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSITE");
             this.MappingTable.AddField("CDPED", "_codPedido", true, true);
@@ -904,7 +904,7 @@ namespace Modelo
             // Execute returns the affected row count. Only when at least one row went does the
             // object drop its quantity to zero and mark itself empty. When no row matched, the
             // in-memory state is left untouched and false is returned.
-            if (Conexao.Connection.Execute(sql) > 0)
+            if (Persistencia.Conexao.Connection.Execute(sql) > 0)
             {
                 this.QtdVenda = 0;
                 this.IsEmpty = true;
@@ -926,7 +926,7 @@ namespace Modelo
                          " WHERE CDPRBR = '" + ValorSql(this.Produto.Codigo) + "'" +
                          " AND CDDRBR = '" + ValorSql(this.Produto.CodDerivacao) + "'";
 
-            return Conexao.Connection.Execute(sql) < 0;
+            return Persistencia.Conexao.Connection.Execute(sql) < 0;
         }
 
         /// <summary>
@@ -973,69 +973,69 @@ namespace Modelo
             Tabela.AddField(new Ldx_Field("CDDRV", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             // Numbers are declared with 15 digits and 4 decimals, so quantities and values keep
             // four decimal places, for example 1.2345.
-            Tabela.AddField(new Ldx_Field("QTDVND", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLTAB", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLVEND", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDSAC", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDCI1", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDCI2", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDCI3", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDCI4", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDCI5", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLTOT", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("QTDVND", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLTAB", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLVEND", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDSAC", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDCI1", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDCI2", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDCI3", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDCI4", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDCI5", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLTOT", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("DSUNID", Ldx_Enum.DataTypes.String, 10, 0, false, "", false, false));
             Tabela.AddField(new Ldx_Field("CDGRPR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDGRMA", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDMTTR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDEMP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDFILI", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDSMX", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCACMX", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLTBDC", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDSMX", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCACMX", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLTBDC", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             // One-character flag columns (IDPROM, IDDCQT, IDSTPC, IDSTCA) store the "0"/"1" style
             // text written by the properties.
             Tabela.AddField(new Ldx_Field("IDPROM", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDDRPR", Ldx_Enum.DataTypes.String, 25, 0, false, "0", false, false));
             // The date column is declared with "0" as its default text, while the model itself
             // defaults the field to the creation date.
-            Tabela.AddField(new Ldx_Field("DTFABR", Ldx_Enum.DataTypes.Date, 10, 0, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLST", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLIPI", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("QTDSUG", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLDBCD", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("DTFABR", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLST", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLIPI", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("QTDSUG", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLDBCD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDPRBR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDDRBR", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("DSITEM", Ldx_Enum.DataTypes.String, 100, 0, false, "", false, false));
             Tabela.AddField(new Ldx_Field("DSDRV", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            Tabela.AddField(new Ldx_Field("VLTABF", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLTABP", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLTABF", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLTABP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("IDDCQT", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("NRININ", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("NRFIIN", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("NRININ", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("NRFIIN", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDTAB", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDPOCO", Ldx_Enum.DataTypes.String, 25, 0, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("IDSTPC", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDSBA", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCDSSG", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCMARG", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLSBMG", Ldx_Enum.DataTypes.Number, 15, 4, false, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDSBA", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCDSSG", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCMARG", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLSBMG", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDCNPG", Ldx_Enum.DataTypes.String, 25, 0, false, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLDPAC", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLDPAC", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDCAMP", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
              Tabela.AddField(new Ldx_Field("IDSTCA", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-              Tabela.AddField(new Ldx_Field("QTDVUP", Ldx_Enum.DataTypes.Number, 15, 4, false, "0", false, false));
+              Tabela.AddField(new Ldx_Field("QTDVUP", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
              
              Tabela.AddField(new Ldx_Field("DSNOT1", Ldx_Enum.DataTypes.String, 20, 0, false, "", false, false));
              Tabela.AddField(new Ldx_Field("DSNOT2", Ldx_Enum.DataTypes.String, 20, 0, false, "", false, false));
-            Tabela.AddField(new Ldx_Field("VRFRIT", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("PCUNAL", Ldx_Enum.DataTypes.Number, 15, 4, false, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VRFRIT", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("PCUNAL", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
             Tabela.AddField(new Ldx_Field("CDELEM", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
             // Declared with the fifth argument true and an empty default, unlike the other text
             // columns given an empty default.
             Tabela.AddField(new Ldx_Field("DSDQTD", Ldx_Enum.DataTypes.String, 40, 0, true, "", false, false));
-            Tabela.AddField(new Ldx_Field("VLIMP", Ldx_Enum.DataTypes.Number, 15, 4, false, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLIMP", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
             Tabela.AddField(new Ldx_Field("NRSQIT", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
-            Tabela.AddField(new Ldx_Field("VLPRPD", Ldx_Enum.DataTypes.Number, 15, 4, true, "0", false, false));
+            Tabela.AddField(new Ldx_Field("VLPRPD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
             
             // If the upgrade fails, the table is still disposed before returning, so the
             // connection is not left holding it.

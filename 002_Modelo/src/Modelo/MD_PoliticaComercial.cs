@@ -235,7 +235,7 @@ namespace Modelo
         /// Maps the class to TMVOPOCOMERCIAL with CDPOCO as the first mapped field. The attribute
         /// names here are the ones the setters look up.
         /// </summary>
-        public MD_PoliticaComercial() : base(Conexao.Connection)
+        public MD_PoliticaComercial() : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIAL");
             MappingTable.AddField("CDPOCO", "_codigo", true, true);
@@ -313,8 +313,8 @@ namespace Modelo
             string sql = " SELECT       POCOMERCIAL.CDPOCO  AS CDPOCO, " +
                          "       POCOMERCIAL.DSPOCO AS DSPOCO, " +
                          "       POCOMERCIAL.DSPCDT AS DSPCDT, " +   
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +                 
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +                 
                          "       CASE WHEN IDTPPC = '0' THEN 'Normal' " +
                          "            WHEN IDTPPC = '1' THEN 'Brinde' " +
                          "            WHEN IDTPPC = '2' THEN 'Restritiva' " +
@@ -324,8 +324,8 @@ namespace Modelo
                          " WHERE POCOMERCIAL.IDTDCL = '0'  AND " +
                          "       POCOMERCIALCLI.CDCL = '" + EscapaSql(codCliente) + "' AND " +
                          "       POCOMERCIAL.IDTDCO = '1'  AND " +
-                         "        POCOMERCIAL.DTINI <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
-                         "        POCOMERCIAL.DTFIM >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+                         "        POCOMERCIAL.DTINI <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                         "        POCOMERCIAL.DTFIM >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
                            (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ?
                                 " AND ( POCOMERCIAL.IDTDPS = '1' OR " +
                                 "        (POCOMERCIAL.IDTDPS = '0' " +
@@ -338,8 +338,8 @@ namespace Modelo
                          "  SELECT       POCOMERCIAL.CDPOCO  AS CDPOCO, " +
                          "       POCOMERCIAL.DSPOCO AS DSPOCO, " +
                          "       POCOMERCIAL.DSPCDT AS DSPCDT, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
                          "       CASE WHEN IDTPPC = '0' THEN 'Normal' " +
                          "            WHEN IDTPPC = '1' THEN 'Brinde' " +
                          "            WHEN IDTPPC = '2' THEN 'Restritiva' " +
@@ -352,8 +352,8 @@ namespace Modelo
                          "       POCOMERCIALCLI.CDCL = '" + EscapaSql(codCliente) + "' AND " +
                          "       POCOMERCIAL.IDTDCO = '0'  AND " +
                          "       POCOMERCIALCOND.CDCNPG  = '" + EscapaSql(codCondPgto) + "' AND " +
-                         "       POCOMERCIAL.DTINI <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
-                         "        POCOMERCIAL.DTFIM >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+                         "       POCOMERCIAL.DTINI <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                         "        POCOMERCIAL.DTFIM >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
                              (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ?
                                     " AND ( POCOMERCIAL.IDTDPS = '1' OR " +
                                     "        (POCOMERCIAL.IDTDPS = '0' " +
@@ -366,8 +366,8 @@ namespace Modelo
                          "  SELECT       POCOMERCIAL.CDPOCO  AS CDPOCO, " +
                          "       POCOMERCIAL.DSPOCO AS DSPOCO, " +
                          "       POCOMERCIAL.DSPCDT AS DSPCDT, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
                          "       CASE WHEN IDTPPC = '0' THEN 'Normal' " +
                          "            WHEN IDTPPC = '1' THEN 'Brinde' " +
                          "            WHEN IDTPPC = '2' THEN 'Restritiva' " +
@@ -375,8 +375,8 @@ namespace Modelo
                          "  FROM TMVOPOCOMERCIAL POCOMERCIAL " +
                          " WHERE POCOMERCIAL.IDTDCL = '1'  AND " +
                          "        POCOMERCIAL.IDTDCO = '1'  AND " +
-                         "        POCOMERCIAL.DTINI <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
-                         "        POCOMERCIAL.DTFIM >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+                         "        POCOMERCIAL.DTINI <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                         "        POCOMERCIAL.DTFIM >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
                                (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ?
                                   " AND ( POCOMERCIAL.IDTDPS = '1' OR " +
                                   "        (POCOMERCIAL.IDTDPS = '0' " +
@@ -389,8 +389,8 @@ namespace Modelo
                          "  SELECT       POCOMERCIAL.CDPOCO  AS CDPOCO, " +
                          "       POCOMERCIAL.DSPOCO AS DSPOCO, " +
                          "       POCOMERCIAL.DSPCDT AS DSPCDT, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
-                              Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTINI") + " AS DTINI, " +
+                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("POCOMERCIAL.DTFIM") + " AS DTFIM, " +
                          "       CASE WHEN IDTPPC = '0' THEN 'Normal' " +
                          "            WHEN IDTPPC = '1' THEN 'Brinde' " +
                          "            WHEN IDTPPC = '2' THEN 'Restritiva' " +
@@ -400,8 +400,8 @@ namespace Modelo
                          " WHERE POCOMERCIAL.IDTDCO = '0'  AND " +
                          "       POCOMERCIALCOND.CDCNPG  = '" + EscapaSql(codCondPgto) + "' AND " +
                          "       POCOMERCIAL.IDTDCL = '1'  AND " +
-                         "        POCOMERCIAL.DTINI <= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
-                         "        POCOMERCIAL.DTFIM >= " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
+                         "        POCOMERCIAL.DTINI <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) + " AND " +
+                         "        POCOMERCIAL.DTFIM >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today) +
                                (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoPasta && MDN_GlobalVars.Usuario.Equipe.IdfSupervisor ?
                                   " AND ( POCOMERCIAL.IDTDPS = '1' OR " +
                                   "        (POCOMERCIAL.IDTDPS = '0' " +
@@ -414,7 +414,7 @@ namespace Modelo
 
             // The callback runs after the fill and declares DTINI and DTFIM as DateTime columns,
             // so they are not left in the form the database returns them.
-            Ldx_DbDataTable DtPoliticas = Conexao.Connection.SelectTable(sql, "TMVOPOCOMERCIAL", new Ldx_DbConnection.AfterFillData(ConfiguraColunaDatasPolitica));
+            Ldx_DbDataTable DtPoliticas = Persistencia.Conexao.Connection.SelectTable(sql, "TMVOPOCOMERCIAL", new Ldx_DbConnection.AfterFillData(ConfiguraColunaDatasPolitica));
             return DtPoliticas;
         }
         private static void ConfiguraColunaDatasPolitica(Ldx_DbDataTable DT)
@@ -439,7 +439,7 @@ namespace Modelo
                          "  WHERE CDPOCO = '" + EscapaSql(this._codigo) + "' " +
                          "      AND IDTIPO = '0' ORDER BY CDTPEL ";
 
-            Ldx_DbDataTable DTElmLocal = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable DTElmLocal = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!DTElmLocal.IsEmpty)
             {
                 do
@@ -470,7 +470,7 @@ namespace Modelo
                          "  WHERE CDPOCO = '" + EscapaSql(_codigo) + "' " +
                          "      AND IDTIPO = '1' ORDER BY CDTPEL ";
 
-            Ldx_DbDataTable DTElmLocal = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable DTElmLocal = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!DTElmLocal.IsEmpty)
             {
                 do
@@ -497,7 +497,7 @@ namespace Modelo
                          "  WHERE CDPOCO = '" + EscapaSql(_codigo) + "' " +
                          "      AND IDTIPO = '2' ORDER BY CDTPEL ";
 
-            Ldx_DbDataTable DTElmLocal = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable DTElmLocal = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!DTElmLocal.IsEmpty)
             {
                 do
@@ -525,7 +525,7 @@ namespace Modelo
                          "  WHERE CDPOCO = '" + EscapaSql(this._codigo) + "' " +
                          "      AND IDTIPO = '3' ORDER BY CDTPEL ";
 
-            Ldx_DbDataTable DTElmLocal = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable DTElmLocal = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!DTElmLocal.IsEmpty)
             {
                 do
@@ -553,22 +553,22 @@ namespace Modelo
                   "  WHERE CDMODL = '" + 1039 + "' " +
                   "        AND CDPRFL = '" + EscapaSql(MDN_GlobalVars.ParametrosPerfil.Perfil.Codigo) + "' ";
 
-            Conexao.Connection.Execute(sql);
+            Persistencia.Conexao.Connection.Execute(sql);
 
             sql = " UPDATE TMVSPARAMGL " +
                    "        SET IDDPQT = '0' ";
 
-            Conexao.Connection.Execute(sql);
+            Persistencia.Conexao.Connection.Execute(sql);
 
             sql = " UPDATE TMVSPARAMGL " +
                    "        SET IDUNAL = '0' ";
 
-            Conexao.Connection.Execute(sql);
+            Persistencia.Conexao.Connection.Execute(sql);
 
             sql = " UPDATE TMVSPARAM " +
                   "        SET IDSLCP = '0' ";
 
-            Conexao.Connection.Execute(sql);
+            Persistencia.Conexao.Connection.Execute(sql);
 
             // Must come after the updates. Reloading earlier would leave ParametrosGlobais with
             // the old values.
@@ -590,7 +590,7 @@ namespace Modelo
                          " WHERE CDPOCO  = '" + EscapaSql(this._codigo) + "'" +
                          " ORDER BY CDPOCO  ";
 
-            Ldx_DbDataTable DTElmLocal = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable DTElmLocal = Persistencia.Conexao.Connection.SelectTable(sql);
             if (!DTElmLocal.IsEmpty)
             {
                 do
@@ -659,13 +659,13 @@ namespace Modelo
 
                 // Select is used only to test whether the restriction query returns rows. The same
                 // query then runs again through SelectReader.
-                if (Conexao.Connection.Select(sqlRestritivo))
+                if (Persistencia.Conexao.Connection.Select(sqlRestritivo))
                 {
                     sql = sqlRestritivo;
                 }
             }
 
-            Ldx_DbDataReader DrElmLocal = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader DrElmLocal = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!DrElmLocal.IsEmpty)
             {
                 // Only the current row is read. If the restriction table holds more than one row

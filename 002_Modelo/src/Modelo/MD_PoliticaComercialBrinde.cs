@@ -74,7 +74,7 @@ namespace Modelo
         }
 
         public MD_PoliticaComercialBrinde()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIALBRINDE");
             MappingTable.AddField("CDPOCO", "_codPoliticaComercial", true, true);

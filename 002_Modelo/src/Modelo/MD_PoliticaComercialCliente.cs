@@ -53,7 +53,7 @@ namespace Modelo
             }
         }
         public MD_PoliticaComercialCliente()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIALCLI");
             MappingTable.AddField("CDPOCO", "_codPoliticaComercial", true, true);

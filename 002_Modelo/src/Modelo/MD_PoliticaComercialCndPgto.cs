@@ -53,7 +53,7 @@ namespace Modelo
             }
         }
         public MD_PoliticaComercialCndPgto()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIALCOND");
             MappingTable.AddField("CDPOCO", "_codPoliticaComercial", true, true);

@@ -248,7 +248,7 @@ namespace Modelo
                           "        AND CDFAM = '" + EscapaSql(FamiliaForn) + "' ";
                 }
                 // Executa SQL
-                Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
                 // No matching row leaves the name empty instead of failing.
                 if (!dr.IsEmpty)
                 {
@@ -262,7 +262,7 @@ namespace Modelo
         }
 
         public MD_PoliticaComercialElemento()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIALELEM");
             MappingTable.AddField("CDPOCO", "_codPoliticaComercial", true);
@@ -357,7 +357,7 @@ namespace Modelo
             }
             // Executa SQL
             int nro = 0;
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
                 nro = dr.FieldByName("NRO").AsInteger;
@@ -386,7 +386,7 @@ namespace Modelo
             "AND PROD.CDFAM = '" + EscapaSql(this.FamiliaForn) + "' " : "");
             // Executa SQL
             int nro = 0;
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
                 nro = dr.FieldByName("NRO").AsInteger;
@@ -413,7 +413,7 @@ namespace Modelo
             "AND PROD.CDFAM = '" + EscapaSql(this.FamiliaForn) + "' " : "");
             // Executa SQL
             int nro = 0;
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
                 nro = dr.FieldByName("NRO").AsInteger;
@@ -485,7 +485,7 @@ namespace Modelo
             }
             // Executa SQL
             int qtd = 0;
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
                 // With no lines SUM gives no value; qtd then stays 0 only if the reader reports

@@ -80,7 +80,7 @@ namespace Modelo
 
       
         public MD_PoliticaComercialRestricao()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVOPOCOMERCIALRESTRICAO");
             MappingTable.AddField("CDPOCO", "_codPoliticaComercial", true);

@@ -159,6 +159,14 @@ namespace System.Landix
 			return decimal.Round(value, numDecimais, MidpointRounding.AwayFromZero);
 		}
 
+		public Ldx_Object Truncate(int numDecimais)
+		{
+			// Corta as casas além de numDecimais sem arredondar: 2.349 com 2 casas dá 2.34.
+			decimal fator = (decimal)Math.Pow(10, numDecimais);
+			_object = decimal.Truncate(AsDecimal * fator) / fator;
+			return this;
+		}
+
 		public Ldx_Object DecimalFormatMilhar(int numDecimais)
 		{
 			// Uses the current culture's group and decimal separators.
