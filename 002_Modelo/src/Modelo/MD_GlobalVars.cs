@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Landix;
 using Android.App;
 using Android.Content;
@@ -127,13 +128,16 @@ namespace Modelo
         /// </summary>
         public static bool ValidaItemQuantidadeZero(string codPedido)
         {
-            var cmd = Conexao.Connection.CreateCommand();
-            cmd.CommandText = "SELECT COUNT(*) FROM TMVSITE WHERE CDPED = @CDPED AND QTDVND <= 0";
-            var parametro = cmd.CreateParameter();
-            parametro.ParameterName = "@CDPED";
-            parametro.Value = codPedido;
-            cmd.Parameters.Add(parametro);
-            return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            using (var cmd = Conexao.Connection.Connection.CreateCommand())
+            {
+                cmd.CommandText = "SELECT COUNT(*) FROM TMVSITE WHERE CDPED = @CDPED AND QTDVND <= 0";
+                cmd.Transaction = Conexao.Connection.Transaction;
+                var parametro = cmd.CreateParameter();
+                parametro.ParameterName = "@CDPED";
+                parametro.Value = codPedido;
+                cmd.Parameters.Add(parametro);
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
         }
 
         /// <summary>
@@ -161,6 +165,57 @@ namespace Modelo
             }
         }
 
+        /// <summary>
+        /// Lê o arquivo CSV (uma linha por item: código do produto;quantidade) e inclui os itens no pedido.
+        /// itensInvalidos conta as linhas de produto inexistente ou quantidade que não é número maior que zero;
+        /// ao atingir a quantidade máxima de itens do pedido a leitura para com qtdeMaxExcedida.
+        /// </summary>
+        public static bool LerArquivoCsvImportaPedido(string arquivo, MD_PedidoMD1 pedido, ref string msgErro, ref int itensInvalidos, ref bool qtdeMaxExcedida)
+        {
+            string[] linhas;
+            try
+            {
+                linhas = File.ReadAllLines(arquivo);
+            }
+            catch (Exception ex)
+            {
+                msgErro = ex.Message;
+                return false;
+            }
+
+            foreach (string linha in linhas)
+            {
+                if (linha.Trim() == "")
+                {
+                    continue;
+                }
+
+                string[] colunas = linha.Split(';');
+                decimal quantidade;
+                if (colunas.Length < 2 || !decimal.TryParse(colunas[1].Trim().Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out quantidade) || quantidade <= 0 ||
+                    new MD_Produto(colunas[0].Trim()).IsEmpty)
+                {
+                    itensInvalidos++;
+                    continue;
+                }
+
+                if (ParametrosGlobais.QtdMaxItensPedido > 0 && pedido.QtdItensNegociados() >= ParametrosGlobais.QtdMaxItensPedido)
+                {
+                    qtdeMaxExcedida = true;
+                    break;
+                }
+
+                MD_PedidoItemMD1 item = new MD_PedidoItemMD1(pedido, colunas[0].Trim(), "0", false, pedido.CondicaoPagamento.Codigo);
+                item.AtualizaQuantidade(quantidade, true);
+                if ((item.IsEmpty ? item.Insert() : item.Update()) <= 0)
+                {
+                    msgErro = " Não foi possível gravar o item " + colunas[0].Trim() + ".";
+                    return false;
+                }
+            }
+            return true;
+        }
+
         public static void SetaDelegateQuantidadeDadosDescarregarLog()
         {
             _GravaTotaisDadosBanco = GravaTotaisDadosBanco;
@@ -174,7 +229,7 @@ namespace Modelo
             }
             EscreveLogGeral("Pedidos a descarregar: " + Usuario.Equipe.QuantidadePedidoDescarga(false, true) +
                             "; Motivos de não venda: " + Usuario.Equipe.QuantidadeMotivosNaoVenda() +
-                            "; Pesquisas: " + Usuario.Equipe.QuantidadePesquisaDescarga(), Ldx_Log.EN_NiveisLog.ELN_INFO);
+                            "; Pesquisas: " + Usuario.Equipe.QuantidadePesquisaDescarga(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
         }
     }
 }

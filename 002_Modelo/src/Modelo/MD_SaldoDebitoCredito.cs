@@ -148,7 +148,7 @@ namespace Modelo
                 "    CAB.IDORCA = '0' AND " +
                 "    CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "    CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "    CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE CAB.CDEQP = '" + TrataAspas(codEquipe) + "'" +
                 "   AND ITE.IDPROM = '0' " +
                 "   AND ITE.CDPOCO = '0' ";
@@ -208,7 +208,7 @@ namespace Modelo
                 "    ON (CAB.CDPED  = ITE.CDPED AND " +
                 "    CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "    CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "    CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE CAB.CDEQP = '" + TrataAspas(codEquipe) + "'" +
                 "   AND ITE.IDPROM = '0' " +
                 "   AND ITE.CDPOCO = '0' ";
@@ -280,7 +280,7 @@ namespace Modelo
                 "              CAB.IDORCA = '0' AND " +
                 "              CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "             CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "             CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE ITE.IDPROM = '0' " +
                 "       AND ITE.CDPOCO = '0' ";
 
@@ -327,7 +327,7 @@ namespace Modelo
                 "         ON (CAB.CDPED  = ITE.CDPED AND " +
                 "              CAB.IDCTPE = '0' AND " +
                 (codPedido != "" ? " CAB.CDPED = '" + TrataAspas(codPedido) + "' AND " : "") +
-                "             CAB.IDSTS IN ('" + (int)EN_StatusPedido.Congelado + "', '" + (int)EN_StatusPedido.Digitacao + "')) " +
+                "             CAB.IDSTS IN ('" + (int)ENN_StatusPedido.MINIMIZADO + "', '" + (int)ENN_StatusPedido.ABERTO + "')) " +
                 " WHERE ITE.IDPROM = '0' " +
                 "       AND ITE.CDPOCO = '0' ";
 
@@ -545,9 +545,9 @@ namespace Modelo
         {
             Ldx_EngineTable engineTable = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSSALDO");
             // Balance columns are Decimal(15,4) defaulting to "0"; CDEQP is the key.
-            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.Char, 25, 0, true, "0", true, false));
+            engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             engineTable.AddField(new Ldx_Field("SALDO", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
-            engineTable.AddField(new Ldx_Field("DATA", Ldx_Enum.DataTypes.Date, 10, 0, false, "0", false, false));
+            engineTable.AddField(new Ldx_Field("DATA", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "0", false, false));
 
             engineTable.AddField(new Ldx_Field("OFICIAL", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
             engineTable.AddField(new Ldx_Field("PREVISTO", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
