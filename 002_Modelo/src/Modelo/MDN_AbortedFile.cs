@@ -6,17 +6,12 @@ using Android.Content.PM;
 using Android.Content;
 using Android.Text;
 using Android.Widget;
-using Emdn;
 using Persistencia;
 using System.IO;
-using Android.Media;
 using Android.Net;
-using Android.Telephony.Gsm;
 using Android.Database.Sqlite;
 using Java.IO;
-using Org.Json;
 using Android.Graphics;
-using Java.Security;
 using Android.Util;
 
 namespace Modelo

@@ -24,17 +24,17 @@ namespace Modelo
 
         public static string Gerar()
         {
-            MDN_GlobalVars.EscreveLogGeral("MDN_Backup.Gerar()", Ldx_Log.EN_NiveisLog.Normal);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Backup.Gerar()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             // Stays empty when there is no export file, and the caller gets that empty string
             // back.
             string arqbkp = "";
-            MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][5] Verifica se existe o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.Intensificado);
+            MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][5] Verifica se existe o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.DETALHADO);
             if (Ldx_File.Existe(MDN_Diretorios.DirExportacao + "87654321.zfx"))
             {
                 // The name begins with yyyyMMdd, which Revisar parses back into a date; sorting by
                 // name also sorts by time.
                 arqbkp = DateTime.Now.ToString("yyyyMMddHHmmss") + ".zfx";
-                MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][6] Copia de '" + MDN_Diretorios.DirExportacao + "87654321.zfx' para '" + MDN_Diretorios.DirBackup + arqbkp + "'", Ldx_Log.EN_NiveisLog.Intensificado);
+                MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][6] Copia de '" + MDN_Diretorios.DirExportacao + "87654321.zfx' para '" + MDN_Diretorios.DirBackup + arqbkp + "'", Ldx_Log.EN_NiveisLog.DETALHADO);
                 Ldx_File.Copia(MDN_Diretorios.DirExportacao + "87654321.zfx", MDN_Diretorios.DirBackup + arqbkp, true);
             }
             

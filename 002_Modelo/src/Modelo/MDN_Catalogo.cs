@@ -15,7 +15,7 @@ namespace Modelo
         public String CodPedido;
 
         public MDN_Catalogo(string codPedido)
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             CodPedido = codPedido;
         }
@@ -98,7 +98,7 @@ namespace Modelo
         {
             // A null CodPedido becomes an empty code, and quotes are doubled so the value stays
             // inside the SQL literal.
-            Conexao.Connection.Execute("DELETE FROM TMVSITEDESEJO WHERE CDPED = '" + (CodPedido ?? "").Replace("'", "''") + "'");
+            Persistencia.Conexao.Connection.Execute("DELETE FROM TMVSITEDESEJO WHERE CDPED = '" + (CodPedido ?? "").Replace("'", "''") + "'");
         }
     }
 }

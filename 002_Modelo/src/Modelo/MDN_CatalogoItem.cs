@@ -146,7 +146,7 @@ namespace Modelo
         // *************************************************************************************
         // Configura MappingTable
         // *************************************************************************************
-        public MDN_CatalogoItem() : base(Conexao.Connection)
+        public MDN_CatalogoItem() : base(Persistencia.Conexao.Connection)
         {
             // The first three fields, order, product and derivation, form the key; Load and Delete
             // depend on them.
@@ -187,7 +187,7 @@ namespace Modelo
             et.AddField(new System.Landix.Ldx_Field("CDDRV", System.Landix.Ldx_Enum.DataTypes.String, 25, 0, true, "0", true, false));
             et.AddField(new System.Landix.Ldx_Field("IDNEG", System.Landix.Ldx_Enum.DataTypes.String, 1, 0, false, "0", false, false));
             et.AddField(new System.Landix.Ldx_Field("IDPROM", System.Landix.Ldx_Enum.DataTypes.String, 1, 0, false, "0", false, false));
-            et.AddField(new System.Landix.Ldx_Field("QTDDES", System.Landix.Ldx_Enum.DataTypes.Float, 15, 4, false, "", false, false));
+            et.AddField(new System.Landix.Ldx_Field("QTDDES", System.Landix.Ldx_Enum.DataTypes.Decimal, 15, 4, false, "", false, false));
             et.AddField(new System.Landix.Ldx_Field("DSUNID", System.Landix.Ldx_Enum.DataTypes.String, 10, 0, false, "", false, false));
             // 36 characters holds the GUID set in AdicionaRemoveDesejado.
             et.AddField(new System.Landix.Ldx_Field("CDMW", System.Landix.Ldx_Enum.DataTypes.String, 36, 0, false, "", false, false));

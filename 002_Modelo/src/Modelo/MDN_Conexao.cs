@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Landix;
-using Mono.Data.Sqlite;
 using Persistencia;
 
 namespace Modelo
@@ -205,12 +204,12 @@ namespace Modelo
 
         public bool AtualizaDownLoadFatia(string idfDownloadFatia)
         {
-            SqliteCommand cmd = Persistencia.Conexao.Connection.Connection.CreateCommand() as SqliteCommand;
-            cmd.CommandText = "UPDATE TMVSPARAMGL SET IDDWFT = :IDDWFT";
-            cmd.Transaction = Persistencia.Conexao.Connection.Transaction as SqliteTransaction;
+            DbCommand cmd = Persistencia.Conexao.Connection.Connection.CreateCommand();
+            cmd.CommandText = "UPDATE TMVSPARAMGL SET IDDWFT = @IDDWFT";
+            cmd.Transaction = Persistencia.Conexao.Connection.Transaction;
 
             DbParameter para = cmd.CreateParameter();
-            para.ParameterName = "IDDWFT";
+            para.ParameterName = "@IDDWFT";
             para.Value = idfDownloadFatia;
             cmd.Parameters.Add(para);
 

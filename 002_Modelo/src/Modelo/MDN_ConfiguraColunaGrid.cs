@@ -19,7 +19,7 @@ namespace Modelo
         /// Runs a query at construction, so DTCAMPOS is filled once the object exists.
         /// </summary>
         public MDN_ConfiguraColunaGrid(string nomeTabela)
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             _nomeTabela = nomeTabela;
             CarregaCamposCadastro();
@@ -41,7 +41,7 @@ namespace Modelo
                   " ORDER BY NRORD";
 
             // Rows come in NRORD order, which is the column display order.
-            DTCAMPOS =  Conexao.Connection.SelectTable(sSql);
+            DTCAMPOS =  Persistencia.Conexao.Connection.SelectTable(sSql);
         }
 
         // Descrição:   Verifica se existe colunas configuradas para tabela.
@@ -53,7 +53,7 @@ namespace Modelo
                   "  WHERE DSTAB = '" + TextoSql(nomeTabela) + "' ";
 
             // True when at least one row exists for the table name.
-            return Conexao.Connection.Select(sSql);
+            return Persistencia.Conexao.Connection.Select(sSql);
         }
 
         // Descrição: Insere Dados na Tabela de Config
@@ -65,7 +65,7 @@ namespace Modelo
                   " ('" + TextoSql(nomeTabela) + "', '" + TextoSql(nomeCampo) + "', " + vlrLargura + ", " + posColuna + ")";
                   
             // True whenever Execute returns zero or more, including when no row was written.
-            return Conexao.Connection.Execute(sSql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sSql) >= 0;
         }
 
         // Descrição: Deletar Configuração de Coluna Grid
@@ -74,7 +74,7 @@ namespace Modelo
             string sSql = " DELETE FROM TMVSCFGCOL " +
                         " WHERE DSTAB = '" + TextoSql(nomeTabela) + "'";
 
-            return Conexao.Connection.Execute(sSql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sSql) >= 0;
         }
 
         // Atualiza a configuração da coluna grid
@@ -87,7 +87,7 @@ namespace Modelo
                   " VALUES " +
                   " ('" + TextoSql(nomeTabela) + "', '" + TextoSql(nomeCampo) + "', " + vlrLargura + ", " + posColuna + ")";
 
-            return Conexao.Connection.Execute(sSql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sSql) >= 0;
         }
 
         // Protege o valor texto antes de colocá-lo no comando SQL
@@ -108,7 +108,7 @@ namespace Modelo
 
         public static bool CriaTabela(out string nome_tabela)
         {
-            Ldx_EngineTable et = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSCFGCOL");
+            Ldx_EngineTable et = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSCFGCOL");
 
             // The key is DSTAB plus DSCOL, both limited to 25 characters.
             et.AddField(new Ldx_Field("DSTAB", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));

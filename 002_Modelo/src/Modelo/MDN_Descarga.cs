@@ -216,7 +216,7 @@ namespace Modelo
         /// Start Construtor
         /// </summary>
         public MDN_Descarga()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             // Each AddField maps a table column to the private field of the same meaning by name,
             // so renaming a field here without changing the string in its setter makes Find return
@@ -260,15 +260,15 @@ namespace Modelo
         {
             // The assignment inside the argument list sets the out parameter and passes the same
             // name to the engine, so callers get the table name even when the upgrade fails.
-            Ldx_EngineTable dbetabela = new Ldx_EngineTable(Conexao.Connection,nome_tabela ="TMVSDESCARGA");
+            Ldx_EngineTable dbetabela = new Ldx_EngineTable(Persistencia.Conexao.Connection,nome_tabela ="TMVSDESCARGA");
             {
                 dbetabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, true, "", true, false));
                 dbetabela.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
                 dbetabela.AddField(new Ldx_Field("DSLMMS", Ldx_Enum.DataTypes.String, 16, 0, false, "", false, false));
-                dbetabela.AddField(new Ldx_Field("DTDSG", Ldx_Enum.DataTypes.Date, 10, 0, false, "", false, false));
+                dbetabela.AddField(new Ldx_Field("DTDSG", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
                 dbetabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.Integer, 10, 0, false, "", false, false));
                 dbetabela.AddField(new Ldx_Field("NUVERS", Ldx_Enum.DataTypes.String, 8, 0, false, "", false, false));
-                dbetabela.AddField(new Ldx_Field("DTULRT", Ldx_Enum.DataTypes.Date, 10, 0, false, "", false, false));
+                dbetabela.AddField(new Ldx_Field("DTULRT", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
                 // The customer and order counters default to "0" for rows written before these
                 // columns existed; QTPESQ has no default.
                 dbetabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
@@ -292,9 +292,9 @@ namespace Modelo
             string sql = "CREATE INDEX TMVSDESCARGACDEQP ON TMVSDESCARGA (CDEQP)";
             // The existence check keeps CREATE INDEX from failing when CriaTabela runs again on
             // every start or upgrade.
-            if (!Conexao.Connection.ExistIndex("TMVSDESCARGACDEQP"))
+            if (!Persistencia.Conexao.Connection.ExistIndex("TMVSDESCARGACDEQP"))
             {
-                Conexao.Connection.Execute(sql);
+                Persistencia.Conexao.Connection.Execute(sql);
             }
 
             return true;
@@ -311,11 +311,11 @@ namespace Modelo
             // Today's date is the fallback when neither table has rows.
             DateTime dtret = DateTime.Now.Date;
             string sql = " SELECT " +
-                      "     MAX(" + Conexao.Connection.DateTimeUnixToDateTime("DTPROC") + ") AS DTPROC," +
+                      "     MAX(" + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTPROC") + ") AS DTPROC," +
                       "     COUNT(1) AS LINHAS " +
                       " FROM " +
                       "     TMVSCBPEDRETORNOFIX ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
             // COUNT(1) is read with MAX because MAX over an empty table still yields one row, so
             // IsEmpty alone would not tell that no data exists.
             if(!dr.IsEmpty && dr.FieldByName("LINHAS").AsInteger > 0)
@@ -329,12 +329,12 @@ namespace Modelo
                 dr.Close();
                 dr.Dispose();
                 sql = " SELECT " +
-                       "     MAX(" + Conexao.Connection.DateTimeUnixToDateTime("DTULRT") + ") AS DTULRT," +
+                       "     MAX(" + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTULRT") + ") AS DTULRT," +
                        "     COUNT(1) AS LINHAS " +
                        " FROM " +
                        "     TMVSDESCARGA ";
 
-                dr = Conexao.Connection.SelectReader(sql);
+                dr = Persistencia.Conexao.Connection.SelectReader(sql);
                 if (!dr.IsEmpty && dr.FieldByName("LINHAS").AsInteger > 0)
                 {
                     dtret = dr.FieldByName("DTULRT").AsDateTime;
@@ -361,7 +361,7 @@ namespace Modelo
         public static bool Descarregar()
         {
 
-            Ldx_PckEd pckexp = new Ldx_PckEd(Conexao.Connection);
+            Ldx_PckEd pckexp = new Ldx_PckEd(Persistencia.Conexao.Connection);
 
             // The table is attached whole, so the export contains exactly the single row left by
             // Gravar.
@@ -386,17 +386,17 @@ namespace Modelo
         public bool Gravar()
         {
 
-            MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar()", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             
             // If a transaction is already open, the caller owns it and this method neither commits
             // nor rolls back, leaving that to the outer code.
-            bool fezinicia = Conexao.Connection.InTransaction;
+            bool fezinicia = Persistencia.Conexao.Connection.InTransaction;
 
             if (!fezinicia)
             {
-                Conexao.Connection.StartInicaTransaction();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Iniciou transação", Ldx_Log.EN_NiveisLog.INFO);
+                Persistencia.Conexao.Connection.StartInicaTransaction();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Iniciou transação", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             }
 
             // Returns are removed before the date is read, and GetDataUltRetorno queries the
@@ -416,8 +416,8 @@ namespace Modelo
                 {
                     if (!fezinicia)
                     {
-                        Conexao.Connection.Commit();
-                        MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Commit", Ldx_Log.EN_NiveisLog.INFO);
+                        Persistencia.Conexao.Connection.Commit();
+                        MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Commit", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     }
                     return true;
                 }
@@ -425,8 +425,8 @@ namespace Modelo
 
             if (!fezinicia)
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Rollback", Ldx_Log.EN_NiveisLog.INFO);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Descarga.Gravar Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             }
             
 
@@ -441,7 +441,7 @@ namespace Modelo
 
             // Execute returns the affected row count, so an empty table, with 0 deleted, still
             // counts as success; only a negative result fails.
-            return Conexao.Connection.Execute("DELETE FROM TMVSDESCARGA") >= 0;
+            return Persistencia.Conexao.Connection.Execute("DELETE FROM TMVSDESCARGA") >= 0;
 
         }
 
@@ -451,7 +451,7 @@ namespace Modelo
         public static bool ExisteTabelaQuantidadePedidoEquipeTreinamento()
         {
 
-            return Conexao.Connection.ExistTable("TMVSQTDPEDEQP");
+            return Persistencia.Conexao.Connection.ExistTable("TMVSQTDPEDEQP");
 
         }
 

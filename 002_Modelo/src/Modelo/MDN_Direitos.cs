@@ -128,7 +128,7 @@ namespace Modelo
         /// <summary>
         /// Start Construtor
         /// </summary>
-        public MDN_Direitos() : base(Conexao.Connection)
+        public MDN_Direitos() : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSDIR");
             this.MappingTable.AddField("CDPRFL", "_cod_perfil", true, true);
@@ -201,7 +201,7 @@ namespace Modelo
         {
             // Both key columns are created as not required, unlike CDINC and CDEQP in the download
             // table.
-            System.Landix.Ldx_EngineTable dbetabela = new System.Landix.Ldx_EngineTable(Conexao.Connection, "TMVSDIR");
+            System.Landix.Ldx_EngineTable dbetabela = new System.Landix.Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSDIR");
             {
                 dbetabela.AddField(new System.Landix.Ldx_Field("CDMODL", System.Landix.Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
                 dbetabela.AddField(new System.Landix.Ldx_Field("CDPRFL", System.Landix.Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Landix;
-using Java.Security;
-using Java.Math;
 using Android.Webkit;
 using Android.Content;
 using Android.Net;

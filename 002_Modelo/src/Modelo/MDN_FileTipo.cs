@@ -67,7 +67,7 @@ namespace Modelo
         /// Construtor
         /// </summary>
         public MDN_FileTipo()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSTIPFILE");
             this.MappingTable.AddField("CDTIPO", "_codigo", true, true);
@@ -110,7 +110,7 @@ namespace Modelo
                              " FROM TMVSTIPFILE " +
                              " WHERE DSEXT = '" + extensao.Replace(".", "").Replace("'", "''").ToLower(CultureInfo.InvariantCulture) + "'";
 
-                Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!reader.IsEmpty)
                 {
@@ -146,7 +146,7 @@ namespace Modelo
                          "        DSNOME " +
                          " FROM TMVSTIPFILE " +
                          " WHERE DSNOME = '" + mimeType.Replace("'", "''") + "'";
-            Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!reader.IsEmpty)
             {
@@ -169,7 +169,7 @@ namespace Modelo
                          " WHERE DSEXT IS NOT NULL " +
                          " ORDER BY DSNOME";
 
-            Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!reader.IsEmpty)
             {
@@ -276,7 +276,7 @@ namespace Modelo
                   " FROM TMVSTIPFILE " +
                   " WHERE LOWER(DSEXT) = '" + extensao.Replace("'", "''") + "' ";
 
-            if (Conexao.Connection.SelectTable(sql).RecordCount > 0)
+            if (Persistencia.Conexao.Connection.SelectTable(sql).RecordCount > 0)
             {
                 return true;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Landix;
-using System.Landix.Ldx_Enum;
 
 using Persistencia;
 
@@ -112,7 +111,7 @@ namespace Modelo
 
 		
 		
-		public MDN_Log() : base(Conexao.Connection)
+		public MDN_Log() : base(Persistencia.Conexao.Connection)
 		{
 			MappingTable	        = new MappingTable("TMVSLOG");
 			MappingTable.AddField   ("CDRGLG", "_codigo"    , true,  true);
@@ -142,13 +141,13 @@ namespace Modelo
 
         public static bool CriaTabela()
         {
-            Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, "TMVSLOG");
-            table.AddField(new Ldx_Field("CDRGLG", Ldx_Enum.DataTypes.Alphanumeric, 25, 0, true, "", true, false));
-			table.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.Alphanumeric, 25, 0, true, "", false, false));
-			table.AddField(new Ldx_Field("CDMODL", Ldx_Enum.DataTypes.Alphanumeric, 25, 0, true, "", false, false));
+            Ldx_EngineTable table = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSLOG");
+            table.AddField(new Ldx_Field("CDRGLG", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+			table.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
+			table.AddField(new Ldx_Field("CDMODL", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
 			table.AddField(new Ldx_Field("DTHRLG", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "0", false, false));
-			table.AddField(new Ldx_Field("DSACAO", Ldx_Enum.DataTypes.Alphanumeric, 50, 0, false, "", false, false));
-			table.AddField(new Ldx_Field("DSMSLG", Ldx_Enum.DataTypes.Alphanumeric, 256, 0, false, "", false, false));
+			table.AddField(new Ldx_Field("DSACAO", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+			table.AddField(new Ldx_Field("DSMSLG", Ldx_Enum.DataTypes.String, 256, 0, false, "", false, false));
             if (!table.OpenUpgradeTable())
             {
                 table.Dispose();
@@ -161,7 +160,7 @@ namespace Modelo
 
         public static bool Descarregar()
         {
-            Ldx_PckEd export = new Ldx_PckEd(Conexao.Connection);
+            Ldx_PckEd export = new Ldx_PckEd(Persistencia.Conexao.Connection);
             return export.ExpAnexarTabela("TMVSLOG");
         }
 
@@ -173,7 +172,7 @@ namespace Modelo
         public static bool ExisteDescarga()
         {
             string sCmd = " SELECT CDMODL FROM TMVSLOG";
-            return Conexao.Connection.Select(sCmd);
+            return Persistencia.Conexao.Connection.Select(sCmd);
         }
 		
         public bool GravaLog(ENN_AcaoDireito acao)
@@ -230,7 +229,7 @@ namespace Modelo
 
         public static bool RemoveALL()
         {
-            return Conexao.Connection.Execute("DELETE FROM TMVSLOG") >= 0;
+            return Persistencia.Conexao.Connection.Execute("DELETE FROM TMVSLOG") >= 0;
         }
         #endregion
 

@@ -8,7 +8,7 @@ using System.Landix;
 using lmmcwrp;
 
 using Persistencia;
-using System.Landix.Ldx_Enum;
+using static System.Landix.Ldx_Enum;
 using EN_NiveisLog = System.Landix.Ldx_Log.EN_NiveisLog;
 
 namespace Modelo
@@ -114,13 +114,13 @@ namespace Modelo
 
 		public bool ApagarBanco(ref String MensagemErro)
 		{
-			MDN_GlobalVars.EscreveLogGeral("MDN_Manutencao.ApagarBanco(ref string MensagemErro)", EN_NiveisLog.L400);
+			MDN_GlobalVars.EscreveLogGeral("MDN_Manutencao.ApagarBanco(ref string MensagemErro)", EN_NiveisLog.SEQUENCIA_METODOS);
 
 			if(Conexao.Connection != null && Conexao.Connection.IsOpen)
 			{
 				try
 				{
-					MDN_GlobalVars.EscreveLogGeral("O sistema iá desconectar do banco de dados para apagá-lo", EN_NiveisLog.L600);
+					MDN_GlobalVars.EscreveLogGeral("O sistema iá desconectar do banco de dados para apagá-lo", EN_NiveisLog.DETALHADO);
 					Conexao.Connection.Close();
 				}
 				catch
@@ -134,12 +134,12 @@ namespace Modelo
 
 			if(ApagarArquivo(MDN_Diretorios.DirDados + "pckdb.db3", ref MensagemErro))
 			{
-				MDN_GlobalVars.EscreveLogGeral("Banco de dados apagado com sucesso", EN_NiveisLog.L600);
+				MDN_GlobalVars.EscreveLogGeral("Banco de dados apagado com sucesso", EN_NiveisLog.DETALHADO);
 				return true;
 			}
 			else
 			{
-				MDN_GlobalVars.EscreveLogGeral("Erro ao apagar banco de dados. Erro.: " + MensagemErro, EN_NiveisLog.L600);
+				MDN_GlobalVars.EscreveLogGeral("Erro ao apagar banco de dados. Erro.: " + MensagemErro, EN_NiveisLog.DETALHADO);
 				MensagemErro = "Não foi possível apagar o banco de dados." + MensagemErro;
 				return false;
 			}
@@ -186,11 +186,11 @@ namespace Modelo
 		
 		private bool ConectarBancoDeDados(ref String MensagemErro)
 		{
-			MDN_GlobalVars.EscreveLogGeral("O sistema vai verificar se está conectado ao banco de dados através da manutenção", EN_NiveisLog.L600);
+			MDN_GlobalVars.EscreveLogGeral("O sistema vai verificar se está conectado ao banco de dados através da manutenção", EN_NiveisLog.DETALHADO);
 
 			if(Conexao.Connection == null || (Conexao.Connection != null && !Conexao.Connection.IsOpen))
 			{
-				MDN_GlobalVars.EscreveLogGeral("Não está conectado. Tentará a conexao", EN_NiveisLog.L600);
+				MDN_GlobalVars.EscreveLogGeral("Não está conectado. Tentará a conexao", EN_NiveisLog.DETALHADO);
 				Conexao.IdfBanco = BANCO.SQLITE;
 				Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                 Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";
@@ -200,25 +200,25 @@ namespace Modelo
 					if(!Conexao.Connection.Open())
 					{
 						MensagemErro = "Erro ao abrir conexão com o banco de dados!";
-						MDN_GlobalVars.EscreveLogGeral(MensagemErro, EN_NiveisLog.L600);
+						MDN_GlobalVars.EscreveLogGeral(MensagemErro, EN_NiveisLog.DETALHADO);
 						return false;
 					}
 					else
 					{
-						MDN_GlobalVars.EscreveLogGeral("Conexão estabelecida", EN_NiveisLog.L600);
+						MDN_GlobalVars.EscreveLogGeral("Conexão estabelecida", EN_NiveisLog.DETALHADO);
 						return true;
 					}
 				}
 				catch(Exception Erro)
 				{
 					MensagemErro = "Não foi possível conectar co banco de dados. Erro.: " + Erro.Message;
-					MDN_GlobalVars.EscreveLogGeral(MensagemErro, EN_NiveisLog.L600);
+					MDN_GlobalVars.EscreveLogGeral(MensagemErro, EN_NiveisLog.DETALHADO);
 					return false;
 				}
 			}
 			else
 			{
-				MDN_GlobalVars.EscreveLogGeral("Já estava conectado", EN_NiveisLog.L600);
+				MDN_GlobalVars.EscreveLogGeral("Já estava conectado", EN_NiveisLog.DETALHADO);
 				return true;
 			}
 		}

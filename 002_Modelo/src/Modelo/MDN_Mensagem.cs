@@ -27,7 +27,7 @@ namespace Modelo
         public const string NomeSlotType = "TYPE";
 
         public MDN_Mensagem()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSMSG");
 
@@ -288,13 +288,13 @@ namespace Modelo
         {
             Ldx_EngineTable tb_def = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSMSG");
 
-            tb_def.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.DFT_CHAR, 25, 0, true, "", true, false));
-            tb_def.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.DFT_CHAR, 25, 0, true, "", false, false));
-            tb_def.AddField(new Ldx_Field("DSASST", Ldx_Enum.DataTypes.DFT_CHAR, 300, 0, false, "", false, false));
-            tb_def.AddField(new Ldx_Field("DTMSG", Ldx_Enum.DataTypes.DFT_DATE, 10, 0, false, "", false, false));
-            tb_def.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.DFT_CHAR, 2048, 0, false, "", false, false));
-            tb_def.AddField(new Ldx_Field("DTVIGE", Ldx_Enum.DataTypes.DFT_DATE, 10, 0, false, "", false, false));
-            tb_def.AddField(new Ldx_Field("IDENV", Ldx_Enum.DataTypes.DFT_CHAR, 1, 0, false, "0", false, false));
+            tb_def.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tb_def.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
+            tb_def.AddField(new Ldx_Field("DSASST", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tb_def.AddField(new Ldx_Field("DTMSG", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
+            tb_def.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 2048, 0, false, "", false, false));
+            tb_def.AddField(new Ldx_Field("DTVIGE", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
+            tb_def.AddField(new Ldx_Field("IDENV", Ldx_Enum.DataTypes.String, 1, 0, false, "0", false, false));
 
             if (!tb_def.OpenUpgradeTable())
             {
@@ -1155,7 +1155,7 @@ namespace Modelo
                          " WHERE CDUSU = '" + MDN_GlobalVars.Usuario.Codigo.Replace("'", "''") + "' AND " +
                          "       IDENV = '0'";
 
-            Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 do 
@@ -1194,7 +1194,7 @@ namespace Modelo
                          " WHERE CDUSU = '" + MDN_GlobalVars.Usuario.Codigo.Replace("'", "''") + "' AND " +
                          "       IDENV = '0'"; 
 
-            Ldx_DbDataReader reader = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
                 do
@@ -1282,7 +1282,7 @@ namespace Modelo
                 (listaClientes.Length > 0 ? " AND CDCL IN(" + listaClientes + ") " : "") +
                 "ORDER BY TMVOCLI.DSRAZ";
 
-            return Conexao.Connection.SelectTable(selectListaClientes, "TMVOCLI");
+            return Persistencia.Conexao.Connection.SelectTable(selectListaClientes, "TMVOCLI");
         }
 
         public static long ObtemCotaEmUsoParaMidia()
@@ -1512,11 +1512,11 @@ namespace Modelo
         /// </summary>
         public bool Incluir(bool deveCriarEnvelope)
         {
-            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir(bool deveCriarEnvelope)", Ldx_Log.EN_NiveisLog.NIVEL3);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir(bool deveCriarEnvelope)", Ldx_Log.EN_NiveisLog.CHAMADA_BANCO);
             MDN_GlobalVars.GravaStatusBancoLog();
 
-            Conexao.Connection.StartInicaTransaction();
-            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Iniciou transacao", Ldx_Log.EN_NiveisLog.NIVEL2);
+            Persistencia.Conexao.Connection.StartInicaTransaction();
+            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Iniciou transacao", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             MDN_Generator geradorCodigoMensagem = new MDN_Generator(ENN_Generator.INC_TMVSMSG.ToString());
             // The setter flags CDMSG for inclusion. Children created earlier hold a reference to
@@ -1525,41 +1525,41 @@ namespace Modelo
 
             if (!this.Banco_GravaCabecalho())
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.NIVEL2);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
             if (!this.Banco_GravaUsuarios())
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.NIVEL2);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
             if (!this.Banco_GravaClientes())
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.NIVEL2);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
             if (!this.Banco_GravaArquivos())
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.NIVEL2);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
             if (!this.Banco_GravaModulos())
             {
-                Conexao.Connection.Rollback();
-                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.NIVEL2);
+                Persistencia.Conexao.Connection.Rollback();
+                MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Rollback", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
-            Conexao.Connection.Commit();
-            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Commit", Ldx_Log.EN_NiveisLog.NIVEL2);
+            Persistencia.Conexao.Connection.Commit();
+            MDN_GlobalVars.EscreveLogGeral("MDN_Mensagem.Incluir Commit", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if (!deveCriarEnvelope)
             {

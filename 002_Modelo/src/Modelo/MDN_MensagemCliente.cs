@@ -18,7 +18,7 @@ namespace Modelo
         private MD_Cliente _cliente;
 
         public MDN_MensagemCliente()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSASSMSGCLI");
             MappingTable.AddField("CDMSG", "_cod_mensagem", true, true);
@@ -89,7 +89,7 @@ namespace Modelo
 
             // The out parameter is set inside the constructor call, so callers get the table name
             // even when the upgrade fails.
-            tabela = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSASSMSGCLI");
+            tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSASSMSGCLI");
             tabela.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
             tabela.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
 
@@ -117,7 +117,7 @@ namespace Modelo
            " FROM TMVSASSMSGCLI "+
            " WHERE CDCL = '" + (cliente.Codigo ?? "").Replace("'", "''") + "'";
 
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(strSQL);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(strSQL);
 
             // The reader already sits on the first row when not empty, so the do-while reads it
             // before calling Next.

@@ -14,7 +14,7 @@ namespace Modelo
         private MDN_Mensagem _mensagem;
         private MDN_File _file;
 
-        public MDN_MensagemFile() : base(Conexao.Connection)
+        public MDN_MensagemFile() : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSASSMSGARQ");
             MappingTable.AddField("CDMSG", "_cod_mensagem", true, true);
@@ -88,7 +88,7 @@ namespace Modelo
         {
             Ldx_EngineTable tabela;
 
-            tabela = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSASSMSGARQ");
+            tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSASSMSGARQ");
             tabela.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
             tabela.AddField(new Ldx_Field("CDFILE", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
 

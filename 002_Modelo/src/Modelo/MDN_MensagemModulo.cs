@@ -15,7 +15,7 @@ namespace Modelo
         private MDN_Modulo _modulo;
 
         public MDN_MensagemModulo()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSASSMSGMOD");
             MappingTable.AddField("CDMSG", "_cod_mensagem", true, true);
@@ -96,7 +96,7 @@ namespace Modelo
         {
             Ldx_EngineTable tabela;
 
-            tabela = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSASSMSGMOD");
+            tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSASSMSGMOD");
             // Both columns form the key, so the same message-module pair can be stored only once.
             tabela.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
             tabela.AddField(new Ldx_Field("CDMODL", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));

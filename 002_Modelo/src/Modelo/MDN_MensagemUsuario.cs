@@ -24,7 +24,7 @@ namespace Modelo
 
         #region Construtores
         public MDN_MensagemUsuario()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSASSMSGUSU");
             MappingTable.AddField("CDMSG", "_cod_mensagem", true, true);
@@ -171,7 +171,7 @@ namespace Modelo
         {
             Ldx_EngineTable tabela;
 
-            tabela = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSASSMSGUSU");
+            tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSASSMSGUSU");
             // Unlike the other link tables, both key columns here are created with the fifth
             // argument set to true.
             tabela.AddField(new Ldx_Field("CDMSG", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
@@ -197,9 +197,9 @@ namespace Modelo
             string strSQL = "CREATE INDEX TMVSASSMSGUSU_X1 ON TMVSASSMSGUSU (CDUSU,DTPLMS)";
             // The index is created once; the existence check keeps reruns from failing on a
             // duplicate name.
-            if (!Conexao.Connection.ExistIndex("TMVSASSMSGUSU_X1"))
+            if (!Persistencia.Conexao.Connection.ExistIndex("TMVSASSMSGUSU_X1"))
             {
-                Conexao.Connection.Execute(strSQL);
+                Persistencia.Conexao.Connection.Execute(strSQL);
             }
             return true;
         }

@@ -82,7 +82,7 @@ namespace Modelo
 
         #region Construtores
         public MDN_Modulo()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSMOD");
             MappingTable.AddField("CDMODL", "_codigo", true, true);
@@ -121,7 +121,7 @@ namespace Modelo
         public static bool CriaTabela()
         {
 
-            Ldx_EngineTable tabela = new Ldx_EngineTable(Conexao.Connection, "TMVSMOD");
+            Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSMOD");
 
             tabela.AddField(new Ldx_Field("CDMODL", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
             tabela.AddField(new Ldx_Field("DSMODL", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
@@ -157,7 +157,7 @@ namespace Modelo
 
             // Returns whether the query yields a row, meaning the module has at least one help
             // entry.
-            return Conexao.Connection.Select(strSQL);
+            return Persistencia.Conexao.Connection.Select(strSQL);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Modelo
                             "WHERE CDMODL = '" + (this._codigo ?? "").Replace("'", "''") + "' " +
                             "ORDER BY DSNOME";
 
-            return Conexao.Connection.SelectTable(strSQL, "TMVSHELP");
+            return Persistencia.Conexao.Connection.SelectTable(strSQL, "TMVSHELP");
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Modelo
             // the rest.
             strSQL += "ORDER BY 2";
 
-            return Conexao.Connection.SelectTable(strSQL, "TMVSMOD");
+            return Persistencia.Conexao.Connection.SelectTable(strSQL, "TMVSMOD");
         }
         #endregion
     }

@@ -70,7 +70,7 @@ namespace Modelo
         /// 
         /// </summary>
         public MDN_Perfil()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             MappingTable = new MappingTable("TMVSPERFIL");
             MappingTable.AddField("CDPRFL", "_codigo", true, true);
@@ -106,7 +106,7 @@ namespace Modelo
                            " INNER JOIN TMVSPARAM PR ON ( PF.CDPRFL = PR.CDPRFL) WHERE PR.IDPERF = '" + (int)_tpsystem + "'" +
                            " ORDER BY DSPRFL";
 
-            return Conexao.Connection.SelectTable(strSQL, "TMVSPERFIL");
+            return Persistencia.Conexao.Connection.SelectTable(strSQL, "TMVSPERFIL");
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Modelo
                             "   AND ((USU.IDSTAT = '1' AND (PARAM.IDPERF = '0' OR PARAM.IDPERF = '2')) OR ( PARAM.IDPERF = '1') OR ( PARAM.IDPERF = '3')) " +
                             "    ORDER BY USU.DSNOME ";
 
-            return Conexao.Connection.SelectTable(strSQL);
+            return Persistencia.Conexao.Connection.SelectTable(strSQL);
         }
 
 
@@ -132,7 +132,7 @@ namespace Modelo
         /// </summary>
         public static bool CreateTable()
         {
-            Ldx_EngineTable tb = new Ldx_EngineTable(Conexao.Connection, "TMVSPERFIL");
+            Ldx_EngineTable tb = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSPERFIL");
 
             // Only code and description are created here, while the mapping also reads IDREST.
             tb.AddField(new Ldx_Field("CDPRFL", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));

@@ -17,7 +17,7 @@ namespace Modelo
         /// </summary>
         static void AfterFillDataSetPedidosRet(Ldx_DbDataTable _DT)
         {
-            _DT.AddCollumn("DTPED", Ldx_Enum.DataTypes.ftDateTime, DateTime.Now);
+            _DT.AddCollumn("DTPED", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>
@@ -37,18 +37,18 @@ namespace Modelo
         {
             Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSCBPEDRETORNOFIX");
 
-            tabela.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", false, false));
-            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", false, false));
-            tabela.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.ftString, 39, 0, true, "", false, false));
-            tabela.AddField(new Ldx_Field("DTPED", Ldx_Enum.DataTypes.ftDateTime, 10, 0, true, "", false, false));
-            tabela.AddField(new Ldx_Field("VLPED", Ldx_Enum.DataTypes.ftCurrency, 15, 4, true, "0", false, false));
-            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.ftDateTime, 10, 0, true, "", false, false));
-            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("DSRAZ", Ldx_Enum.DataTypes.ftString, 50, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("IDREAT", Ldx_Enum.DataTypes.ftString, 1, 0, true, "0", false, false));
-            tabela.AddField(new Ldx_Field("IDEDIT", Ldx_Enum.DataTypes.ftString, 1, 0, true, "0", false, false));
-            tabela.AddField(new Ldx_Field("NUNOTA", Ldx_Enum.DataTypes.ftString, 25, 0, false, null, false, false));
+            tabela.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("CDCL", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
+            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.String, 25, 0, true, "", false, false));
+            tabela.AddField(new Ldx_Field("CDMW", Ldx_Enum.DataTypes.String, 39, 0, true, "", false, false));
+            tabela.AddField(new Ldx_Field("DTPED", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "", false, false));
+            tabela.AddField(new Ldx_Field("VLPED", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.DateTime, 10, 0, true, "", false, false));
+            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("DSRAZ", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("IDREAT", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            tabela.AddField(new Ldx_Field("IDEDIT", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
+            tabela.AddField(new Ldx_Field("NUNOTA", Ldx_Enum.DataTypes.String, 25, 0, false, null, false, false));
 
             // The engine table is disposed on both paths before any index work, because the
             // indexes are created through the shared connection and not through this object.
@@ -97,16 +97,16 @@ namespace Modelo
         {
             Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSITPEDRETORNOFIX");
 
-            tabela.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.ftString, 51, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("CDPROD", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("CDPR", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("DSITEM", Ldx_Enum.DataTypes.ftString, 150, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTDVND", Ldx_Enum.DataTypes.ftCurrency, 15, 4, true, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTDATE", Ldx_Enum.DataTypes.ftCurrency, 15, 4, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTFALT", Ldx_Enum.DataTypes.ftCurrency, 15, 4, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("DSINF", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("IDTPPD", Ldx_Enum.DataTypes.ftString, 1, 0, false, "0", true, false));
+            tabela.AddField(new Ldx_Field("CDPED", Ldx_Enum.DataTypes.String, 51, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("CDPROD", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("CDPR", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("DSITEM", Ldx_Enum.DataTypes.String, 150, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTDVND", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTDATE", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTFALT", Ldx_Enum.DataTypes.Decimal, 15, 4, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("DSINF", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("IDTPPD", Ldx_Enum.DataTypes.String, 1, 0, false, "0", true, false));
 
             if (!tabela.OpenUpgradeTable())
             {
@@ -137,18 +137,18 @@ namespace Modelo
         {
             Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSSTSRETORNO");
             
-            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.ftString, 1, 0, false, "", false, false));                        
-            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));            
-            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.ftString, 50, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.ftDateTime, 10, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, false, "", false, false));                        
+            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));            
+            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
             
             if (!tabela.OpenUpgradeTable())
             {
@@ -179,19 +179,19 @@ namespace Modelo
         {
             Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSSTSRETORNOFIX");
 
-            tabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "", true, false));
-            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.ftString, 25, 0, true, "", true, false));
-            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.ftString, 1, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.ftString, 50, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.ftDateTime, 10, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, false, "", true, false));
+            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.String, 25, 0, true, "", true, false));
+            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
 
             if (!tabela.OpenUpgradeTable())
             {
@@ -307,19 +307,19 @@ namespace Modelo
         {
             Ldx_EngineTable tabela = new Ldx_EngineTable(Persistencia.Conexao.Connection, nomeTabela = "TMVSSTSRETORNOFIX");
 
-            tabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "", true, false));
-            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.ftString, 1, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.ftString, 300, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.ftString, 50, 0, false, "", false, false));
-            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.ftDateTime, 10, 0, false, "0", false, false));
-            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.ftInteger, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("CDINC", Ldx_Enum.DataTypes.Integer, 10, 0, false, "", true, false));
+            tabela.AddField(new Ldx_Field("CDRET", Ldx_Enum.DataTypes.Integer, 10, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("IDSTS", Ldx_Enum.DataTypes.String, 1, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("DSMSG", Ldx_Enum.DataTypes.String, 300, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("NUHASH", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            tabela.AddField(new Ldx_Field("QTPED", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLAL", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTCLEX", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTPECN", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTMNV", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("DTPROC", Ldx_Enum.DataTypes.DateTime, 10, 0, false, "0", false, false));
+            tabela.AddField(new Ldx_Field("QTPESQ", Ldx_Enum.DataTypes.Integer, 10, 0, false, "0", false, false));
 
             if (!tabela.OpenUpgradeTable())
             {
@@ -560,7 +560,7 @@ namespace Modelo
         /// </summary>
         static void AfterFillDataSetRetorno(Ldx_DbDataTable _DT)
         {
-            _DT.AddCollumn("DTPROC", Ldx_Enum.DataTypes.ftDateTime, DateTime.Now);
+            _DT.AddCollumn("DTPROC", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace Modelo
         /// </summary>
         public static void AjustaDataType(Ldx_DbDataTable _dt)
         {
-            _dt.AddCollumn("DTPED", Ldx_Enum.DataTypes.ftDateTime, DateTime.Now);
+            _dt.AddCollumn("DTPED", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         public static Ldx_DbDataTable SelecionaPedidos(ENN_TipoFiltroRetorno busca, string texto, DateTime datainicial, DateTime datafinal, bool filtrardata)
@@ -655,11 +655,11 @@ namespace Modelo
         /// </summary>
         public static bool AtualizarTabelaStatusRetorno()
         {
-            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelaStatusRetorno()", Ldx_Log.EN_NiveisLog.ENN_LOG_COMUNICACAO);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelaStatusRetorno()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if (!Persistencia.Conexao.Connection.ExistTable("TMVSSTSRETORNOFIX"))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de retorno cancelada pois a tabela \"TMVSSTSRETORNOFIX\" não existe", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de retorno cancelada pois a tabela \"TMVSSTSRETORNOFIX\" não existe", Ldx_Log.EN_NiveisLog.ERRO);
                 
                 return false;
             }
@@ -668,7 +668,7 @@ namespace Modelo
 
             if (!Persistencia.Conexao.Connection.Select(strsql))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de retorno cancelada pois não existem dados na tabela \"TMVSSTSRETORNO\"", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de retorno cancelada pois não existem dados na tabela \"TMVSSTSRETORNO\"", Ldx_Log.EN_NiveisLog.ERRO);
 
                 return false;
             }
@@ -678,7 +678,7 @@ namespace Modelo
             // value can be consumed without a row using it.
             string genNextVal = new MDN_Generator("TMVSSTSRETORNOFIX").NextVal().ToString();
 
-            MDN_GlobalVars.EscreveLogGeral("Incremental obtido para a tabela \"TMVSSTSRETORNOFIX\": " + genNextVal, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Incremental obtido para a tabela \"TMVSSTSRETORNOFIX\": " + genNextVal, Ldx_Log.EN_NiveisLog.ERRO);
 
             // The status table holds a single batch, so one CDINC value is enough; NUHASH NOT IN
             // skips a batch already copied, and only then does the code fall through to the
@@ -718,17 +718,17 @@ namespace Modelo
                                     "SELECT NUHASH FROM TMVSSTSRETORNOFIX " +
                                     ") ";
 
-            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ERRO);
 
             int rowsAffects = Persistencia.Conexao.Connection.Execute(strsql);
 
             if (rowsAffects > 0)
             {
-                MDN_GlobalVars.EscreveLogGeral("O comando foi executado com sucesso e mais de uma linha foi afetada.", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("O comando foi executado com sucesso e mais de uma linha foi afetada.", Ldx_Log.EN_NiveisLog.ERRO);
                 return true;
             }
 
-            MDN_GlobalVars.EscreveLogGeral("O comando foi executado, porém não afetou nenhum registro. Isso indica que o hash já exista na tabela \"TMVSSTSRETORNOFIX\"", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("O comando foi executado, porém não afetou nenhum registro. Isso indica que o hash já exista na tabela \"TMVSSTSRETORNOFIX\"", Ldx_Log.EN_NiveisLog.ERRO);
 
             // Reached only when the first insert added nothing, meaning the hash is already
             // stored; this copy has no hash filter and writes zero counts, so a repeated batch is
@@ -765,11 +765,11 @@ namespace Modelo
                                 " 0 AS QTPESQ " +
                         " FROM TMVSSTSRETORNO ";
 
-            MDN_GlobalVars.EscreveLogGeral("Executa o seguinte comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Executa o seguinte comando: " + strsql, Ldx_Log.EN_NiveisLog.ERRO);
 
             rowsAffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-            MDN_GlobalVars.EscreveLogGeral("Quantidade de registros afetados: " + rowsAffects, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Quantidade de registros afetados: " + rowsAffects, Ldx_Log.EN_NiveisLog.ERRO);
 
             return rowsAffects > 0;
 
@@ -782,18 +782,18 @@ namespace Modelo
         /// </summary>
         public static bool AtualizarTabelaVersoes()
         {
-            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelaVersoes()", Ldx_Log.EN_NiveisLog.ENN_LOG_COMUNICACAO);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelaVersoes()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if (!Persistencia.Conexao.Connection.ExistTable("TMVSVERSOES"))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização da tabela de versões cancelada pois a tabela \"TMVSVERSOES\" não existe", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização da tabela de versões cancelada pois a tabela \"TMVSVERSOES\" não existe", Ldx_Log.EN_NiveisLog.ERRO);
   
                 return false;
             }
 
             if (!Persistencia.Conexao.Connection.ExistTable("TMVSVERSOESTMP"))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização da tabela de versões cancelada pois a tabela tempóraria \"TMVSVERSOESTMP\" não existe", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização da tabela de versões cancelada pois a tabela tempóraria \"TMVSVERSOESTMP\" não existe", Ldx_Log.EN_NiveisLog.ERRO);
 
                 return false;
             }
@@ -802,7 +802,7 @@ namespace Modelo
 
             if (!Persistencia.Conexao.Connection.Select(strSql))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de versões cancelada pois não existem dados na tabela tempóraria \"TMVSVERSOESTMP\"", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização das tabelas de versões cancelada pois não existem dados na tabela tempóraria \"TMVSVERSOESTMP\"", Ldx_Log.EN_NiveisLog.ERRO);
                
                 return false;
             }
@@ -813,7 +813,7 @@ namespace Modelo
 
             using (var dr = Persistencia.Conexao.Connection.SelectReader(strSql))
             {
-                MDN_GlobalVars.EscreveLogGeral("Executa o select para verificar se existem versões correspondentes à versão da equipe: " + strSql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Executa o select para verificar se existem versões correspondentes à versão da equipe: " + strSql, Ldx_Log.EN_NiveisLog.ERRO);
 
                 // Delete then insert with no transaction in between, so a failure after the delete
                 // leaves the version table empty.
@@ -822,11 +822,11 @@ namespace Modelo
                     // apagando as versões
                     strSql = "DELETE FROM TMVSVERSOES";
 
-                    MDN_GlobalVars.EscreveLogGeral("Executa o comando para apagar as versões: " + strSql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                    MDN_GlobalVars.EscreveLogGeral("Executa o comando para apagar as versões: " + strSql, Ldx_Log.EN_NiveisLog.ERRO);
 
                     Persistencia.Conexao.Connection.Execute(strSql);
 
-                    MDN_GlobalVars.EscreveLogGeral("Comando para apagar as versões executado com sucesso.", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                    MDN_GlobalVars.EscreveLogGeral("Comando para apagar as versões executado com sucesso.", Ldx_Log.EN_NiveisLog.ERRO);
 
                     // inserindo as novas versões
                     strSql = " INSERT INTO TMVSVERSOES " +
@@ -840,11 +840,11 @@ namespace Modelo
 		                                        "        DSCDSG " +
 	                                    "    FROM TMVSVERSOESTMP ";
 
-                    MDN_GlobalVars.EscreveLogGeral("Executa o comando para inserir as novas versões: " + strSql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                    MDN_GlobalVars.EscreveLogGeral("Executa o comando para inserir as novas versões: " + strSql, Ldx_Log.EN_NiveisLog.ERRO);
 
                     Persistencia.Conexao.Connection.Execute(strSql);
 
-                    MDN_GlobalVars.EscreveLogGeral("Comando para inserir as novas versões executado com sucesso.", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                    MDN_GlobalVars.EscreveLogGeral("Comando para inserir as novas versões executado com sucesso.", Ldx_Log.EN_NiveisLog.ERRO);
                 }
 
                 dr.Close();
@@ -877,18 +877,18 @@ namespace Modelo
         /// </summary>
         public static bool AtualizarTabelasRetorno()
         {
-            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelasRetorno()", Ldx_Log.EN_NiveisLog.ENN_LOG_COMUNICACAO);
+            MDN_GlobalVars.EscreveLogGeral("MDN_Retorno.AtualizarTabelasRetorno()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if (!Persistencia.Conexao.Connection.ExistTable("TMVSCBPEDRETORNO"))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização de retorno abortada pois a tabela \"TMVSCBPEDRETORNO\" não existe", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização de retorno abortada pois a tabela \"TMVSCBPEDRETORNO\" não existe", Ldx_Log.EN_NiveisLog.ERRO);
 
                 return false;
             }
 
             if (!Persistencia.Conexao.Connection.ExistTable("TMVSITPEDRETORNO"))
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualização de retorno abortada pois a tabela \"TMVSITPEDRETORNO\" não existe", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Atualização de retorno abortada pois a tabela \"TMVSITPEDRETORNO\" não existe", Ldx_Log.EN_NiveisLog.ERRO);
 
                 return false;                
             }
@@ -903,11 +903,11 @@ namespace Modelo
                                                   " OR  CDPED " +
                                                   " IN(SELECT CDPED FROM TMVSCBPEDRETORNO)) )";
 
-            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql , Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql , Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             int rowsaffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-            MDN_GlobalVars.EscreveLogGeral("Comando executado com sucesso. Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Comando executado com sucesso. Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ERRO);
 
             // removendo os cabeçalhos de pedidos de retorno caso eles já estejam presentes na tabela de cabeçalho de retorno
 
@@ -919,11 +919,11 @@ namespace Modelo
                                     "  OR  CDPED " +
                                     "  IN(SELECT CDPED FROM TMVSCBPEDRETORNO))";
 
-                MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+                MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 rowsaffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-                MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+                MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ERRO);
 
             }
 
@@ -931,11 +931,11 @@ namespace Modelo
             strsql = "UPDATE TMVSCBPEDRETORNOFIX " +
                             "SET     IDREAT = '0' ";
 
-            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             rowsaffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-            MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ERRO);
 
             // inserindo os pedidos de retorno que ainda não estejam presentes na tabela de cabeçalho de retorno
 
@@ -966,11 +966,11 @@ namespace Modelo
                                     " NUNOTA " +
                                 " FROM TMVSCBPEDRETORNO ";
 
-            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+            MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             rowsaffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-            MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_CRITICO);
+            MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ERRO);
 
             // Items are copied only when at least one header was inserted; an empty header batch
             // leaves the item staging table uncopied and returns false.
@@ -1002,16 +1002,16 @@ namespace Modelo
                                         " IDTPPD " +
                                     " FROM TMVSITPEDRETORNO ";
 
-                MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+                MDN_GlobalVars.EscreveLogGeral("Executa o comando: " + strsql, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 rowsaffects = Persistencia.Conexao.Connection.Execute(strsql);
 
-                MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_ALTO);
+                MDN_GlobalVars.EscreveLogGeral("Quantidade de linhas afetadas: " + rowsaffects.ToString(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 return rowsaffects > 0;
             }
 
-            MDN_GlobalVars.EscreveLogGeral("Não foi possível atualizar nenhuma das tabelas de retorno", Ldx_Log.EN_NiveisLog.ENN_LOG_CAUSO_MEDIO);
+            MDN_GlobalVars.EscreveLogGeral("Não foi possível atualizar nenhuma das tabelas de retorno", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             return false;
 

@@ -15,7 +15,7 @@ namespace Modelo
         {
             #region Log.EscreveLog
 
-            MDN_GlobalVars.EscreveLogGeral("Tentará gerar o retorno", Ldx_Log.EN_NiveisLog.COMPLETO);
+            MDN_GlobalVars.EscreveLogGeral("Tentará gerar o retorno", Ldx_Log.EN_NiveisLog.DETALHADO);
 
             #endregion
 
@@ -43,7 +43,7 @@ namespace Modelo
 
             #region Log.EscreveLog
 
-            MDN_GlobalVars.EscreveLogGeral("Tentará gravar o arquivo de descarga", Ldx_Log.EN_NiveisLog.COMPLETO);
+            MDN_GlobalVars.EscreveLogGeral("Tentará gravar o arquivo de descarga", Ldx_Log.EN_NiveisLog.DETALHADO);
 
             #endregion
 
@@ -56,7 +56,7 @@ namespace Modelo
 
                 #region Log.EscreveLog
 
-                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 #endregion
 
@@ -80,7 +80,7 @@ namespace Modelo
 
             #region Log.EscreveLog
 
-            MDN_GlobalVars.EscreveLogGeral("Realiza o commit de uma transação", Ldx_Log.EN_NiveisLog.COMPLETO);
+            MDN_GlobalVars.EscreveLogGeral("Realiza o commit de uma transação", Ldx_Log.EN_NiveisLog.DETALHADO);
 
             #endregion
 
@@ -92,7 +92,7 @@ namespace Modelo
 
             #region Log.EscreveLog
 
-            MDN_GlobalVars.EscreveLogGeral("Vai tentar fechar a conexão com o banco", Ldx_Log.EN_NiveisLog.COMPLETO);
+            MDN_GlobalVars.EscreveLogGeral("Vai tentar fechar a conexão com o banco", Ldx_Log.EN_NiveisLog.DETALHADO);
 
             #endregion
 
@@ -104,7 +104,7 @@ namespace Modelo
 
                 #region Log.EscreveLog
 
-                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 #endregion
 
@@ -124,7 +124,7 @@ namespace Modelo
 
                 #region Log.EscreveLog
 
-                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 #endregion
             }
@@ -138,7 +138,7 @@ namespace Modelo
 
                     #region Log.EscreveLog
 
-                    MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                    MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                     #endregion
 
@@ -150,7 +150,7 @@ namespace Modelo
 
                     #region Log.EscreveLog
 
-                    MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                    MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                     #endregion
 
@@ -165,7 +165,7 @@ namespace Modelo
                     System.IO.FileInfo _arq = new System.IO.FileInfo(MDN_Diretorios.DirExportacao + "87654321.zfx");
 
                     #region Log.EscreveLog
-                    MDN_GlobalVars.EscreveLogGeral("Vai verificar se o arquivo de input do LMMS não está vazio", Ldx_Log.EN_NiveisLog.COMPLETO);
+                    MDN_GlobalVars.EscreveLogGeral("Vai verificar se o arquivo de input do LMMS não está vazio", Ldx_Log.EN_NiveisLog.DETALHADO);
                     #endregion
 
                     // A file that fails identification or has zero length is treated as empty and
@@ -177,14 +177,14 @@ namespace Modelo
                         msgErro = "Não existem informações na descarga para atualização dos retornos!\n\nO arquivo foi removido!";
 
                         #region Log.EscreveLog
-                        MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.RESUMIDO);
+                        MDN_GlobalVars.EscreveLogGeral(msgErro, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         #endregion
                     }
                     else
                     {
                         #region Log.EscreveLog
 
-                        MDN_GlobalVars.EscreveLogGeral("Vai iniciar a conexão com o banco de dados", Ldx_Log.EN_NiveisLog.COMPLETO);
+                        MDN_GlobalVars.EscreveLogGeral("Vai iniciar a conexão com o banco de dados", Ldx_Log.EN_NiveisLog.DETALHADO);
 
                         #endregion
 
@@ -198,7 +198,7 @@ namespace Modelo
                         {
                             #region Log.EscreveLog
 
-                            MDN_GlobalVars.EscreveLogGeral("Conexao iniciada com sucesso", Ldx_Log.EN_NiveisLog.COMPLETO);
+                            MDN_GlobalVars.EscreveLogGeral("Conexao iniciada com sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
 
                             #endregion
 

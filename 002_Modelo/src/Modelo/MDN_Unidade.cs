@@ -12,7 +12,7 @@ namespace Modelo
         /// Maps to table TMVSUNID. CDUNID is the key.
         /// </summary>
         public MDN_Unidade()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSUNID");
             

@@ -16,7 +16,7 @@ namespace Modelo
         /// not declare.
         /// </summary>
         public MDN_Usuario()
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             this.MappingTable = new MappingTable("TMVSUSU");
 
@@ -60,8 +60,8 @@ namespace Modelo
         {
             // Adds DTMSG and DTVIGE as date columns filled with the current time to every message
             // table returned.
-            _DT.AddCollumn("DTMSG", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
-            _DT.AddCollumn("DTVIGE", Ldx_Enum.DataTypes.DATETIME, DateTime.Now);
+            _DT.AddCollumn("DTMSG", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
+            _DT.AddCollumn("DTVIGE", Ldx_Enum.DataTypes.DateTime, DateTime.Now);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Modelo
                            FROM      TMVSMSG MSG
                               INNER JOIN TMVSASSMSGUSU USU ON (MSG.CDMSG = USU.CDMSG AND 
                                          USU.CDUSU = '" + EscapaSql(this.Codigo) + @"' AND 
-                                         USU.DTPLMS <= " + Conexao.Connection.DateTimeToDateTimeUnix(new DateTime(1970,1,1)) + @"
+                                         USU.DTPLMS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(new DateTime(1970,1,1)) + @"
                                        ) " + 
                                        (modulo != null? "       LEFT JOIN TMVSASSMSGMOD MSMOD ON (MSG.CDMSG = MSMOD.CDMSG) " : "");  
 
@@ -135,7 +135,7 @@ namespace Modelo
 
             }
 
-            return Conexao.Connection.Select(SQL);
+            return Persistencia.Conexao.Connection.Select(SQL);
         }
               
         /// <summary>
@@ -146,7 +146,7 @@ namespace Modelo
         {
             // Checks for the table first, so a fresh database without TMVSUSU gives false instead
             // of an error.
-            return Conexao.Connection.ExistTable("TMVSUSU") && Conexao.Connection.Select("SELECT CDUSU FROM TMVSUSU");
+            return Persistencia.Conexao.Connection.ExistTable("TMVSUSU") && Persistencia.Conexao.Connection.Select("SELECT CDUSU FROM TMVSUSU");
         }
 
         /// <summary>
@@ -169,8 +169,8 @@ namespace Modelo
                 SQL = @" SELECT MSG.CDMSG, 
                             DSASST,
                             DSMSG, "
-                            + Conexao.Connection.DateTimeUnixToDateTime("DTMSG") + " AS DTMSG, " 
-                            + Conexao.Connection.DateTimeUnixToDateTime("DTVIGE") + @" AS DTVIGE, 
+                            + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTMSG") + " AS DTMSG, " 
+                            + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTVIGE") + @" AS DTVIGE, 
                             (CASE WHEN 
                             ( SELECT 
                                 GROUP_CONCAT_SEP(DSNOME, ';')
@@ -276,9 +276,9 @@ namespace Modelo
                                 ) 
                                 ELSE 
                                 'Usuário(s) não encontrado(s)' END) AS DE, "
-                           + Conexao.Connection.DateTimeUnixToDate("DTMSG") + " AS DTMSG, "
-                           + Conexao.Connection.DateTimeUnixToDate("DTVIGE") + @" AS DTVIGE,
-                            (CASE WHEN USU.DTPLMS > " + Conexao.Connection.DateTimeToDateTimeUnix(new DateTime(1970,1,1)) + @" THEN '1' ELSE '0' END) AS LIDA,
+                           + Persistencia.Conexao.Connection.DateTimeUnixToDate("DTMSG") + " AS DTMSG, "
+                           + Persistencia.Conexao.Connection.DateTimeUnixToDate("DTVIGE") + @" AS DTVIGE,
+                            (CASE WHEN USU.DTPLMS > " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(new DateTime(1970,1,1)) + @" THEN '1' ELSE '0' END) AS LIDA,
                             (CASE WHEN (SELECT COUNT(CDFILE)
                                         FROM TMVSASSMSGARQ 
                                         WHERE CDMSG = MSG.CDMSG) > 0 THEN '1' ELSE '0' END) AS ANEXO
@@ -287,7 +287,7 @@ namespace Modelo
                         WHERE
                             MSG.CDMSG = USU.CDMSG
                             AND MSG.CDMSG IN (" + CDMSGLIMIT + @")
-                            AND MSG.DTVIGE >= " + Conexao.Connection.DateNowDataBase() + @"
+                            AND MSG.DTVIGE >= " + Persistencia.Conexao.Connection.DateNowDataBase() + @"
                         ORDER BY 
                             LIDA ASC, DTMSG DESC ";
             }
@@ -306,7 +306,7 @@ namespace Modelo
 
                 // The recipient list is built per database dialect. Any other database leaves no
                 // PARA column in the result.
-                switch(Conexao.IdfBanco)
+                switch(Persistencia.Conexao.IdfBanco)
                 {
                     #region Access
                 
@@ -358,7 +358,7 @@ namespace Modelo
 
                 #region execução da busca
 
-            return Conexao.Connection.SelectTable(SQL, "TMVSMSG", AfterFillDataSetMSG);
+            return Persistencia.Conexao.Connection.SelectTable(SQL, "TMVSMSG", AfterFillDataSetMSG);
 
             #endregion
         }
@@ -382,7 +382,7 @@ namespace Modelo
                         INNER JOIN TMVSEQPCARGA EQPC ON(EQP.CDEQP = EQPC.CDEQP)
                      WHERE DSLOGN = '" + EscapaSql(_login) + "' ";
 
-            Ldx_DbDataReader _reader = Conexao.Connection.SelectReader(SQL);
+            Ldx_DbDataReader _reader = Persistencia.Conexao.Connection.SelectReader(SQL);
             if (!_reader.IsEmpty)
             {
                 _codigo = _reader.FieldByName("CDUSU").AsString;
@@ -414,7 +414,7 @@ namespace Modelo
                          TMVSUSU PAI ON (PAI.CDEQP = EQP.CDPAI)
                    WHERE USU.DSLOGN = '" + EscapaSql(_login) + "' ";
 
-            Ldx_DbDataReader _reader = Conexao.Connection.SelectReader(SQL);
+            Ldx_DbDataReader _reader = Persistencia.Conexao.Connection.SelectReader(SQL);
             if (!_reader.IsEmpty)
             {
                 _codigo = _reader.FieldByName("CDUSUPAI").AsString;
@@ -440,7 +440,7 @@ namespace Modelo
                      WHERE CDEQP = '" + EscapaSql(codEquipe) + "' ";
 
 
-            Ldx_DbDataReader _reader = Conexao.Connection.SelectReader(SQL);
+            Ldx_DbDataReader _reader = Persistencia.Conexao.Connection.SelectReader(SQL);
             if (!_reader.IsEmpty)
             {
                 _nome = _reader.FieldByName("DSNOME").AsString.Trim();
@@ -463,7 +463,7 @@ namespace Modelo
                                 TMVSEQP EQP ON (USU.CDEQP = EQP.CDEQP)
                           WHERE DSLOGN     = '" + EscapaSql(login) + @"'
                             AND EQP.IDPREP = '1'";
-            return Conexao.Connection.Select(SQL);
+            return Persistencia.Conexao.Connection.Select(SQL);
         }
 
         /// <summary>
@@ -474,16 +474,16 @@ namespace Modelo
         {
             // Creates or upgrades TMVSUSU. DSSNSA and IDSTAT are not in the mapping above. IDSTAT
             // defaults to "0". The table is disposed on both paths.
-            Ldx_EngineTable table = new Ldx_EngineTable(Conexao.Connection, "TMVSUSU");
-            table.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.STRING, 25, 0, false, "", true, false));
-            table.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.STRING, 25, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("DSNOME", Ldx_Enum.DataTypes.STRING, 50, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("DSLOGN", Ldx_Enum.DataTypes.STRING, 50, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("DSSENH", Ldx_Enum.DataTypes.STRING, 50, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("DSEML", Ldx_Enum.DataTypes.STRING, 50, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("CDPRFL", Ldx_Enum.DataTypes.STRING, 25, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("DSSNSA", Ldx_Enum.DataTypes.STRING, 50, 0, false, "", false, false));
-            table.AddField(new Ldx_Field("IDSTAT", Ldx_Enum.DataTypes.STRING, 1, 0, true, "0", false, false));
+            Ldx_EngineTable table = new Ldx_EngineTable(Persistencia.Conexao.Connection, "TMVSUSU");
+            table.AddField(new Ldx_Field("CDUSU", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
+            table.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("DSNOME", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("DSLOGN", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("DSSENH", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("DSEML", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("CDPRFL", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("DSSNSA", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
+            table.AddField(new Ldx_Field("IDSTAT", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
            
             if (!table.OpenUpgradeTable())
             {
@@ -503,7 +503,7 @@ namespace Modelo
         /// <returns></returns>
         public bool VerificaCampoExiste(string tabela, string field)
         {
-            return Conexao.Connection.ExisteField(tabela, field);
+            return Persistencia.Conexao.Connection.ExisteField(tabela, field);
         }
 
         /// <summary>

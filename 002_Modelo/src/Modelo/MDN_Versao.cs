@@ -2,9 +2,6 @@ using System;
 using Persistencia;
 using System.Landix;
 using Java.Net;
-using Emdn;
-using Android.Telephony.Gsm;
-using Visao;
 using Android.Locations;
 using Android.Net;
 using Android.Net.Wifi;
@@ -12,11 +9,8 @@ using Android.Graphics;
 using System.Net.Sockets;
 using Android.Provider;
 using Android.Database;
-using Android.Media;
 using Android.Telephony;
-using Java.Security;
 using Android.Content.Res;
-using Android.Hardware;
 namespace Modelo
 {
     /// <summary>
@@ -69,7 +63,7 @@ namespace Modelo
         private string _descricao = "00.00.00";
         private string _apelidoCmdDescarga = "-";
 
-        public MDN_Versao() : base(Conexao.Connection)
+        public MDN_Versao() : base(Persistencia.Conexao.Connection)
         {
             base.MappingTable = new MappingTable("TMVSVERSOES");
 

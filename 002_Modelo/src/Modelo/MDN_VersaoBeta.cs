@@ -23,7 +23,7 @@ namespace Modelo
 
         private string _idf_beta = "0";
 
-        public MDN_VersaoBeta() : base(Conexao.Connection)
+        public MDN_VersaoBeta() : base(Persistencia.Conexao.Connection)
         {
             base.MappingTable = new MappingTable("TMVSBETA");
 
@@ -38,9 +38,9 @@ namespace Modelo
         public static bool CriaTabela(out string nome_tabela)
         {
             const bool apaga = true;
-            Ldx_EngineTable engine = new Ldx_EngineTable(Conexao.Connection, nome_tabela = "TMVSBETA");
+            Ldx_EngineTable engine = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSBETA");
 
-            Ldx_DbConnection connBase = Conexao.Connection;
+            Ldx_DbConnection connBase = Persistencia.Conexao.Connection;
             Ldx_PckOD odBase = new Ldx_PckOD(connBase);
 
             if (odBase.ExistsTable(nome_tabela) || !connBase.ExistTable(nome_tabela))
@@ -73,7 +73,7 @@ namespace Modelo
         {
             string comando = " DELETE FROM TMVSBETA ";
 
-            Conexao.Connection.Execute(comando);
+            Persistencia.Conexao.Connection.Execute(comando);
         }
     }
 }

@@ -5,7 +5,6 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using Android.Locations;
-using Org.Xml.Sax;
 
 using Android.Content;
 using Android.Database;
@@ -13,7 +12,7 @@ using Android.Runtime;
 using Android.Database.Sqlite;
 using Android.Content.Res;
 
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 using Landix = System.Landix;
 
     namespace DORTATIX.Modelo

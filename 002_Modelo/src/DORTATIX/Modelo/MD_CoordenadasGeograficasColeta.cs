@@ -7,7 +7,7 @@ using Android.App;
 using Android.Content;
 
 using Modelo;
-using Persistencia.Conexao;
+using static Persistencia.Conexao;
 using Landix = System.Landix;
 
 namespace DORTATIX.Modelo
@@ -74,8 +74,8 @@ namespace DORTATIX.Modelo
             {
                 // The log level is set before each write so these informative messages get
                 // recorded.
-                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                MDN_GlobalVars.EscreveLogGeral("Iniciará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                MDN_GlobalVars.EscreveLogGeral("Iniciará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 // Only the minute-check task starts here; the save task is chained from the
                 // callback.
                 coordenadasAsyncTask = new AST_CoordenadasGeograficas();
@@ -97,8 +97,8 @@ namespace DORTATIX.Modelo
                 // Already paused, so no second request is logged.
                 if (!coordenadasAsyncTask.estaPausado)
                 {
-                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                    MDN_GlobalVars.EscreveLogGeral("Pausará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                    MDN_GlobalVars.EscreveLogGeral("Pausará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     // The task is not cancelled; pausar ends its loop, and RunInBackground then
                     // returns false.
                     coordenadasAsyncTask.pausar = true;
@@ -128,8 +128,8 @@ namespace DORTATIX.Modelo
             {
                 if (coordenadasAsyncTask.estaPausado)
                 {
-                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                    MDN_GlobalVars.EscreveLogGeral("Reiniciará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                    MDN_GlobalVars.EscreveLogGeral("Reiniciará o controle da coleta GPS.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                     //reinicia a tarefa de controle do minuto.
                     coordenadasAsyncTask = new AST_CoordenadasGeograficas();
@@ -167,8 +167,8 @@ namespace DORTATIX.Modelo
                     // get a fresh fix while the task polls.
                     IniciaControleGPS();
 
-                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                    MDN_GlobalVars.EscreveLogGeral("Tentará salvar as coordenadas GPS.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                    MDN_GlobalVars.EscreveLogGeral("Tentará salvar as coordenadas GPS.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     coordenadasAsyncTask = new AST_CoordenadasGeograficas();
                     coordenadasAsyncTask.ID = (int)EN_IdAsyncTask.SALVA_COORDENADA;
                     coordenadasAsyncTask.OnPosPostExecute = OnPosPostExecuteAsyncTask;
@@ -192,8 +192,8 @@ namespace DORTATIX.Modelo
                     }
                 }
 
-                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                MDN_GlobalVars.EscreveLogGeral("Tentará verificar o minuto corrente.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                MDN_GlobalVars.EscreveLogGeral("Tentará verificar o minuto corrente.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 // Back to waiting for the next chosen minute.
                 coordenadasAsyncTask = new AST_CoordenadasGeograficas();
                 coordenadasAsyncTask.ID = (int)EN_IdAsyncTask.VERIFICA_MINUTO;
@@ -495,8 +495,8 @@ namespace DORTATIX.Modelo
                                                                "  AND DTCLTA >= " + Connection.DateTimeToDateTimeUnix(DateTime.Now.AddSeconds(-60)));
                                 if (listaDeCoordenadas.IsEmpty)
                                 {
-                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                    MDN_GlobalVars.EscreveLogGeral("Chegou ao minuto configurado para a coleta das coordenadas GPS.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                    MDN_GlobalVars.EscreveLogGeral("Chegou ao minuto configurado para a coleta das coordenadas GPS.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     // True starts the GPS and the save task through the callback.
                                     return true;
                                 }
@@ -505,8 +505,8 @@ namespace DORTATIX.Modelo
                             {
                                 // After a lookup error it keeps looping, so the check is tried
                                 // again.
-                                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                MDN_GlobalVars.EscreveLogGeral("Chegou ao minuto configurado para a coleta das coordenadas GPS, porém não foi possível verificar se a coleta já foi salva neste minuto.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                MDN_GlobalVars.EscreveLogGeral("Chegou ao minuto configurado para a coleta das coordenadas GPS, porém não foi possível verificar se a coleta já foi salva neste minuto.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                             }
                         }
                     }
@@ -562,13 +562,13 @@ namespace DORTATIX.Modelo
                                     if (listaDeCoordenadas.IsEmpty)
                                     {
                                         cgAux.Insert();
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     else
                                     {
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     // True even when a duplicate was found, since the slot is
                                     // covered either way.
@@ -576,8 +576,8 @@ namespace DORTATIX.Modelo
                                 }
                                 catch
                                 {
-                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     // Any error ends this attempt; the callback still turns off
                                     // GPS and goes back to the minute check.
                                     return false;
@@ -610,20 +610,20 @@ namespace DORTATIX.Modelo
                                     if (listaDeCoordenadas.IsEmpty)
                                     {
                                         cgAux.Insert();
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     else
                                     {
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     return true;
                                 }
                                 catch
                                 {
-                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     return false;
                                 }
                             }
@@ -654,20 +654,20 @@ namespace DORTATIX.Modelo
                                     if (listaDeCoordenadas.IsEmpty)
                                     {
                                         cgAux.Insert();
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("Coordenadas coletadas com sucesso!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     else
                                     {
-                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                        MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                        MDN_GlobalVars.EscreveLogGeral("As coordenadas coletadas deste minuto já foram salvas.", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     }
                                     return true;
                                 }
                                 catch
                                 {
-                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                    MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                    MDN_GlobalVars.EscreveLogGeral("Não foi possível salvar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                     return false;
                                 }
                             }
@@ -675,8 +675,8 @@ namespace DORTATIX.Modelo
                             //Caso não conseguiu retornar a localização dentro do tempo parametrizado.
                             if ((((int)Java.Lang.JavaSystem.CurrentTimeMillis() - tempoInicialColeta) / 1000) > MDN_GlobalVars.ParametrosPerfil.TempoAguardadoPColeta)
                             {
-                                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                                MDN_GlobalVars.EscreveLogGeral("Não foi possível coletar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                                MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                                MDN_GlobalVars.EscreveLogGeral("Não foi possível coletar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                 return false;
                             }
                         }
@@ -684,8 +684,8 @@ namespace DORTATIX.Modelo
                         {
                             // GPS was turned off or never started, so nothing can be read; the
                             // attempt ends at once.
-                            MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
-                            MDN_GlobalVars.EscreveLogGeral("Não foi possível coletar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.INFORMATIVOS);
+                            MDN_GlobalVars.SetaNivelLogDesejado(Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+                            MDN_GlobalVars.EscreveLogGeral("Não foi possível coletar as coordenadas!", Landix.Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                             return false;
                         }
                     }
