@@ -62,7 +62,7 @@ namespace Modelo
             if (desejado && item.IsEmpty)
             {
                 // A new GUID is assigned only when the item has no stored row yet.
-                item.CodMW = Ldx_Object.Guid().Trim();
+                item.CodMW = Guid.NewGuid().ToString().Trim();
                 item.Insert();
             }
             else

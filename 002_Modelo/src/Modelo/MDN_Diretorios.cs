@@ -380,7 +380,7 @@ namespace Modelo
 
         public static bool RecuperaDiretorioBackup(ref String diretorio)
         {
-            return Ldx_File.Ler(DirAplicacao + "dirBackup.dat", out diretorio);
+            return Ldx_File.Ler(DirAplicacao + "dirBackup.dat", ref diretorio);
         }
 
         public static bool VerificaDirCartaoSD()

@@ -308,9 +308,9 @@ namespace Modelo
                 // PARA column in the result.
                 switch(Persistencia.Conexao.IdfBanco)
                 {
-                    #region Access
+                    #region Firebird
                 
-                    case Ldx_Enum.BANCO.ACCESS: 
+                    case Ldx_Enum.BANCO.FIREBIRD: 
                         SQL += " ( SELECT LIST ( USU.DSNOME , '; '  ) " 
                             + "    FROM TMVSASSMSGUSU MSGUSU INNER JOIN TMVSUSU USU ON (USU.CDUSU = MSGUSU.CDUSU) "
                             + "    WHERE MSGUSU.CDMSG = MSG.CDMSG ) AS PARA, ";
@@ -331,7 +331,7 @@ namespace Modelo
 
                     #region SQL Server
                 
-                    case Ldx_Enum.BANCO.SQL:
+                    case Ldx_Enum.BANCO.SQL_SERVER:
                         SQL += " (SELECT STUFF( " 
                             + "    (SELECT '; ' + USU.DSNOME " 
                             + "     FROM TMVSASSMSGUSU MSGUSU INNER JOIN TMVSUSU USU ON (USU.CDUSU = MSGUSU.CDUSU) " 

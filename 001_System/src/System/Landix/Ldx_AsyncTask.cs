@@ -74,7 +74,7 @@ namespace System.Landix
         /// <summary>
         /// Método que executa em outra thread a tarefa programada
         /// </summary>
-        public void Execute(TParams[] @params)
+        public void Execute(params TParams[] @params)
         {
             //Thread principal da aplicação
             this._uiThread = Thread.CurrentThread;

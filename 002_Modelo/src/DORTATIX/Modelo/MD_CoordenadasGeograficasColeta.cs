@@ -489,7 +489,7 @@ namespace DORTATIX.Modelo
                                 MD_CoordenadasGeograficas coordenada = new MD_CoordenadasGeograficas();
                                 // Any point from the last 60 s means this slot has been served,
                                 // which stops a second save within the same minute.
-                                MD_CoordenadasGeograficasList listaDeCoordenadas = 
+                                Landix.Ldx_DbDataTable listaDeCoordenadas = 
                                         coordenada.RetrieveALL("CDEQP", 
                                                                "WHERE CDEQP = '" + MD_CoordenadasGeograficasColeta.CodigoEquipeCarga().Replace("'", "''") + "'" +
                                                                "  AND DTCLTA >= " + Connection.DateTimeToDateTimeUnix(DateTime.Now.AddSeconds(-60)));
@@ -552,7 +552,7 @@ namespace DORTATIX.Modelo
                                     cgAux.IdfDescarregado = false;
 
                                     //verifica se já existe uma coordenada coletada neste minuto ainda (evita duplicidade de coleta)
-                                    MD_CoordenadasGeograficasList listaDeCoordenadas = 
+                                    Landix.Ldx_DbDataTable listaDeCoordenadas = 
                                         new MD_CoordenadasGeograficas().RetrieveALL(
                                             "CDEQP",
                                             "WHERE CDEQP = '" + MD_CoordenadasGeograficasColeta.CodigoEquipeCarga().Replace("'", "''") + "'" +
@@ -602,7 +602,7 @@ namespace DORTATIX.Modelo
                                     cgAux.IdfDescarregado = false;
 
                                     //verifica se já existe uma coordenada coletada neste minuto ainda (evita duplicidade de coleta)
-                                    MD_CoordenadasGeograficasList listaDeCoordenadas =
+                                    Landix.Ldx_DbDataTable listaDeCoordenadas =
                                         new MD_CoordenadasGeograficas().RetrieveALL(
                                             "CDEQP",
                                             "WHERE CDEQP = '" + MD_CoordenadasGeograficasColeta.CodigoEquipeCarga().Replace("'", "''") + "'" +
@@ -646,7 +646,7 @@ namespace DORTATIX.Modelo
                                     cgAux.IdfDescarregado = false;
 
                                     //verifica se já existe uma coordenada coletada neste minuto ainda (evita duplicidade de coleta)
-                                    MD_CoordenadasGeograficasList listaDeCoordenadas =
+                                    Landix.Ldx_DbDataTable listaDeCoordenadas =
                                         new MD_CoordenadasGeograficas().RetrieveALL(
                                             "CDEQP",
                                             "WHERE CDEQP = '" + MD_CoordenadasGeograficasColeta.CodigoEquipeCarga().Replace("'", "''") + "'" +
