@@ -204,6 +204,67 @@ namespace Modelo {
             return build.ToString();
         }
 
+        /// <summary>
+        /// Cotas de peso (TMVOCOTA) por vendedor, cliente e fornecedor, uma linha por família com o
+        /// peso planejado, o real e o percentual atingido. "-1" em um filtro considera todos.
+        /// </summary>
+        void Rel_CotaPesoFamilia(ref System.Text.StringBuilder builderResumo, ref IntPtr handle, string equipe, string cliente, string fornecedor, string familia) {
+            string sql = " SELECT VD.CDEQP AS CDEQP, EQP.DSNOME AS DSNOME, COT.CDCL AS CDCL, CLI.DSRAZ AS DSRAZ, " +
+                         "        COT.CDFORN AS CDFORN, FORN.DSFORN AS DSFORN, IFNULL(FAM.DSFAM, COT.CDFAM) AS DSFAM, " +
+                         "        IFNULL(COT.VLPSPN, 0) AS VLPSPN, IFNULL(COT.VLPSRE, 0) AS VLPSRE " +
+                         "   FROM TMVOCOTA COT " +
+                         "        INNER JOIN TMVOVDCL VD ON (VD.CDCL = COT.CDCL) " +
+                         "        INNER JOIN TMVSEQP EQP ON (EQP.CDEQP = VD.CDEQP) " +
+                         "        INNER JOIN TMVOCLI CLI ON (CLI.CDCL = COT.CDCL) " +
+                         "        INNER JOIN TMVOFORNECEDOR FORN ON (FORN.CDFORN = COT.CDFORN) " +
+                         "        LEFT JOIN TMVOFAMILIA FAM ON (FAM.CDFORN = COT.CDFORN AND FAM.CDFAM = COT.CDFAM) " +
+                         "  WHERE (:p0 = '-1' OR VD.CDEQP = :p0) AND (:p1 = '-1' OR COT.CDCL = :p1) " +
+                         "    AND (:p2 = '-1' OR COT.CDFORN = :p2) AND (:p3 = '-1' OR COT.CDFAM = :p3) " +
+                         "  ORDER BY EQP.DSNOME, VD.CDEQP, CLI.DSRAZ, COT.CDCL, FORN.DSFORN, COT.CDFORN, DSFAM ";
+
+            System.Landix.Ldx_DbDataTable dtb = MD_Cliente.SelecionaSql(sql, equipe ?? "", cliente ?? "", fornecedor ?? "", familia ?? "");
+
+            string vendedorAnterior = null, clienteAnterior = null, fornecedorAnterior = null;
+            if (!dtb.IsEmpty) {
+                do {
+                    if (dtb.FieldByName("CDEQP").AsString != vendedorAnterior) {
+                        vendedorAnterior = dtb.FieldByName("CDEQP").AsString;
+                        clienteAnterior = null;
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <br><table style=\"background-color: #0288D1; color: #FFFFFF; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr><td style=\"font-weight:bold;\">" + dtb.FieldByName("DSNOME").AsString + "</td></tr>");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " </table>");
+                    }
+                    if (dtb.FieldByName("CDCL").AsString != clienteAnterior) {
+                        clienteAnterior = dtb.FieldByName("CDCL").AsString;
+                        fornecedorAnterior = null;
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"background-color: #03A9F4; color: #FFFFFF; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr><td style=\"font-weight:bold;\">" + dtb.FieldByName("DSRAZ").AsString + "</td></tr>");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " </table>");
+                    }
+                    if (dtb.FieldByName("CDFORN").AsString != fornecedorAnterior) {
+                        fornecedorAnterior = dtb.FieldByName("CDFORN").AsString;
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"background-color: #B3E5FC; color: #000000; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr><td style=\"font-weight:bold;width:75%;\">" + dtb.FieldByName("DSFORN").AsString + "</td></tr>");
+                        MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " </table>");
+                    }
+
+                    decimal planejado = dtb.FieldByName("VLPSPN").AsDecimal;
+                    decimal real = dtb.FieldByName("VLPSRE").AsDecimal;
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"background-color: #F8F8F8; color: #000000; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "           <td align=\"left\" style=\";width:40%;\">" + dtb.FieldByName("DSFAM").AsString + "</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "           <td align=\"left\" style=\";width:20%;\">" + new Ldx_Object(planejado).DecimalFormatMilhar(2).AsString + "</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "           <td align=\"left\" style=\";width:20%;\">" + new Ldx_Object(real).DecimalFormatMilhar(2).AsString + "</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "           <td align=\"left\" style=\";width:20%;\">" + new Ldx_Object(planejado > 0 ? real / planejado * 100 : 0).DecimalFormat(2).AsString + "%</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " </table>");
+                } while (dtb.Next());
+            }
+            MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "</body></html>");
+
+            dtb.Dispose();
+        }
+
         void Rel_CotaPesoFamiliaLegenda(ref System.Text.StringBuilder builderResumo, ref IntPtr handle) {
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "<html><head><style> body { margin: 0px; padding: 0px; font-size:" + MDN_GlobalVars.SizeFonteHTML + "; } </style></head><body>");
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " <table style=\"background-color: #0288D1; color: #FFFFFF; width:100%; font-family:Tahoma; font-size:" + MDN_GlobalVars.SizeFonteHTML + ";\">");

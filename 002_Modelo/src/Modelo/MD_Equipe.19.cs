@@ -238,10 +238,10 @@ namespace Modelo
             decimal vlrVenda = 0;
             decimal vlrTabela = 0;
             codPedido = EscapaAspas(codPedido);
-            // In percentage mode, the order discount is first subtracted from the discounted sale
+            // In PERFIL_VENDEDOR mode, the order discount is first subtracted from the discounted sale
             // value, then compared with the list value. Example: list 1000, sale 900, order
             // discount 50 gives (1 - 850/1000)*100 = 15.
-            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_TipoValidacaoDescontoMaximo.PERCENTUAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfTipoValidacaoDescMaximoPedido == EN_TipoValidacaoDescontoMaximoPedido.PERFIL_VENDEDOR)
             {
                 string sql = " SELECT ROUND(SUM((VLTAB - (VLTAB * (PCDSAC / 100.0))) * QTDVND), 4) AS VLRVENDA, " +
                              "        SUM(VLTAB * QTDVND) AS VLRTABELA " +

@@ -41,6 +41,10 @@ namespace System.Landix
         /// -1 means no current record. Setting Position to -1 leaves _linhaAtual untouched.
         /// </summary>
         private int _posicaoAtual = -1;
+        /// <summary>
+        /// Um Next sem próximo registro liga; mudar a posição (First, Last, Next) desliga.
+        /// </summary>
+        private bool _fimRegistros = false;
         #endregion
 
         #region Propriedades
@@ -71,12 +75,20 @@ namespace System.Landix
             get { return _posicaoAtual; }
             set
             {
+                _fimRegistros = false;
                 // Values past the end are stored as they are, but CarregaLinhaAtual then keeps the
                 // previous row. Position and the loaded row can disagree.
                 _posicaoAtual = value;
                 if (_posicaoAtual >= 0)
                     CarregaLinhaAtual();
             }
+        }
+        /// <summary>
+        /// Sem registros, ou um Next já passou do último.
+        /// </summary>
+        public Boolean Eof
+        {
+            get { return IsEmpty || _fimRegistros; }
         }
         public string TableName
         {
@@ -144,7 +156,10 @@ namespace System.Landix
             // On an empty view, RecordCount - 1 is -1, so any Position of -1 or more returns
             // false.
             if (this.Position >= this.RecordCount - 1)
+            {
+                _fimRegistros = true;
                 return false;
+            }
             else
             {
                 this.Position++;
