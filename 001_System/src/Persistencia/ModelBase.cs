@@ -14,7 +14,7 @@ namespace Persistencia
 	/// </summary>
 	public abstract class ModelBase : IModel
 	{
-        public Ldx_DbConnection Conexao
+        private Ldx_DbConnection Conexao
         {
             get { return _conexao; }
         }

@@ -245,12 +245,12 @@ namespace Modelo
         public static bool RemoveALL()
         {
             // Log de Ocorrencia
-            MDN_GlobalVars.EscreveLogGeral("MD_HistoricoEventoCliente.RemoveAll()", Ldx_Log.EN_NiveisLog.LG_CS_DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("MD_HistoricoEventoCliente.RemoveAll()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Delete de todos os registro, somente para os status IDEIS = 1
             int totRemovidos = Conexao.Connection.Execute("DELETE FROM TMVOHERC WHERE IDEIS = '1'");
 
-            MDN_GlobalVars.EscreveLogGeral("Quantidade de históricos de eventos removidos: " + totRemovidos.ToString(), Ldx_Log.EN_NiveisLog.LG_WS_INFORM);
+            MDN_GlobalVars.EscreveLogGeral("Quantidade de históricos de eventos removidos: " + totRemovidos.ToString(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             // Any non negative count counts as success, including zero rows removed.
             return totRemovidos >= 0;

@@ -239,8 +239,8 @@ namespace Modelo
 
         /// <summary>
         /// Lists the tables to export. Before the system has been loaded, only TMVSEQP is included,
-        /// with alladdNew. After that, some tables are sent with alladdOnce and the rest with
-        /// alladdNew. Any new table that must be uploaded has to be added here.
+        /// with the package dictionary (PCK). After that, the tables that also come in the load use
+        /// the load's dictionary (MW) and the rest PCK. Any new table that must be uploaded has to be added here.
         /// </summary>
         public static bool MontaDicionarioDescarga()
         {
@@ -248,40 +248,40 @@ namespace Modelo
 
             if (!MDN_GlobalVars.SistemaCarregado())
             {
-                pckDicionario.AddTable("TMVSEQP", TPDIC.alladdNew);
+                pckDicionario.AddTable("TMVSEQP", TPDIC.PCK);
             }
             else
             {
-                pckDicionario.AddTable("TMVSEQP", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVOCLI", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVSLOG", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVOVIS", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVSDESCARGA", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSCAB", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSITE", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSMNVCL", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSLVCL", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSEQPGPS", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSMECL", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSESTATISTICA", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSCLNCP", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSCLPESQ", TPDIC.alladdNew);
-				pckDicionario.AddTable("TMVSSALDOSPOT", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSPRAZOS", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSCOMBPROMPED", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVOCONTATO", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVOENDCLI", TPDIC.alladdOnce);
+                pckDicionario.AddTable("TMVSEQP", TPDIC.MW);
+                pckDicionario.AddTable("TMVOCLI", TPDIC.MW);
+                pckDicionario.AddTable("TMVSLOG", TPDIC.MW);
+                pckDicionario.AddTable("TMVOVIS", TPDIC.MW);
+                pckDicionario.AddTable("TMVSDESCARGA", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSCAB", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSITE", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSMNVCL", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSLVCL", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSEQPGPS", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSMECL", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSESTATISTICA", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSCLNCP", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSCLPESQ", TPDIC.PCK);
+				pckDicionario.AddTable("TMVSSALDOSPOT", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSPRAZOS", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSCOMBPROMPED", TPDIC.PCK);
+                pckDicionario.AddTable("TMVOCONTATO", TPDIC.MW);
+                pckDicionario.AddTable("TMVOENDCLI", TPDIC.MW);
 
-                pckDicionario.AddTable("TPMNPPESQ", TPDIC.alladdNew);
-                pckDicionario.AddTable("TPRESPPERG", TPDIC.alladdNew);
-                pckDicionario.AddTable("TPGPSPESQ", TPDIC.alladdNew);
+                pckDicionario.AddTable("TPMNPPESQ", TPDIC.PCK);
+                pckDicionario.AddTable("TPRESPPERG", TPDIC.PCK);
+                pckDicionario.AddTable("TPGPSPESQ", TPDIC.PCK);
 
-                pckDicionario.AddTable("TMVOPROSPEC", TPDIC.alladdOnce);
-                pckDicionario.AddTable("TMVOTABPRECOATUA", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVOHERC", TPDIC.alladdOnce);
+                pckDicionario.AddTable("TMVOPROSPEC", TPDIC.MW);
+                pckDicionario.AddTable("TMVOTABPRECOATUA", TPDIC.PCK);
+                pckDicionario.AddTable("TMVOHERC", TPDIC.MW);
 
-                pckDicionario.AddTable("TMVSCABAPRPED", TPDIC.alladdNew);
-                pckDicionario.AddTable("TMVSITEAPRPED", TPDIC.alladdNew);
+                pckDicionario.AddTable("TMVSCABAPRPED", TPDIC.PCK);
+                pckDicionario.AddTable("TMVSITEAPRPED", TPDIC.PCK);
             }
 
             return pckDicionario.ProcessaDicionario();

@@ -424,11 +424,11 @@ namespace Modelo
         /// </summary>
         public static void AtualizarTabelaSaldoDebitoCredito(bool cargaCompleta)
         {
-            MDN_GlobalVars.EscreveLogGeral("Inicia atualização do saldo debito/credito", Ldx_Log.EN_NiveisLog.Flow);
+            MDN_GlobalVars.EscreveLogGeral("Inicia atualização do saldo debito/credito", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             MD_Equipe equipe = new MD_Equipe();
 
-            MDN_GlobalVars.EscreveLogGeral("Seleciona todas as equipes para atualizar o saldo debito/credito", Ldx_Log.EN_NiveisLog.Flow);
+            MDN_GlobalVars.EscreveLogGeral("Seleciona todas as equipes para atualizar o saldo debito/credito", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             Ldx_DbDataTable dataTable = equipe.RetrieveALL();
 
@@ -436,37 +436,37 @@ namespace Modelo
             // RecordCount guard to avoid running on an empty table.
             if (dataTable.RecordCount > 0)
             {
-                MDN_GlobalVars.EscreveLogGeral("Encontrou equipes para atualizar o saldo debito/credito", Ldx_Log.EN_NiveisLog.Flow);
+                MDN_GlobalVars.EscreveLogGeral("Encontrou equipes para atualizar o saldo debito/credito", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                 dataTable.First();
                 do
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Equipe para atualizar o saldo debito/credito: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                    MDN_GlobalVars.EscreveLogGeral("Equipe para atualizar o saldo debito/credito: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                     // Passing true computes temporaries on load, but the branches below overwrite
                     // only the stored balances.
                     MD_SaldoDebitoCredito mD_SaldoDebitoCredito = new MD_SaldoDebitoCredito(dataTable.FieldByName("CDEQP").AsString, true);
 
-                    MDN_GlobalVars.EscreveLogGeral("Verifica se é carga completa. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                    MDN_GlobalVars.EscreveLogGeral("Verifica se é carga completa. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                     if (cargaCompleta)
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Carga completa. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                        MDN_GlobalVars.EscreveLogGeral("Carga completa. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         if (mD_SaldoDebitoCredito.IsEmpty)
                         {
-                            MDN_GlobalVars.EscreveLogGeral("Não existe saldo debito/credito, primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("Não existe saldo debito/credito, primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         }
                         else
                         {
-                            MDN_GlobalVars.EscreveLogGeral("Existe saldo, verifica se a data da carga é maior que a data de atualização do saldo. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
-                            MDN_GlobalVars.EscreveLogGeral("Data da carga: " + MDN_GlobalVars.ParametrosGlobais.DataCarga.Date + ", data de atualização do saldo: " + mD_SaldoDebitoCredito.DataAtualizacao.Date + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("Existe saldo, verifica se a data da carga é maior que a data de atualização do saldo. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+                            MDN_GlobalVars.EscreveLogGeral("Data da carga: " + MDN_GlobalVars.ParametrosGlobais.DataCarga.Date + ", data de atualização do saldo: " + mD_SaldoDebitoCredito.DataAtualizacao.Date + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                             if (MDN_GlobalVars.ParametrosGlobais.DataCarga.Date > mD_SaldoDebitoCredito.DataAtualizacao.Date)
                             {
-                                MDN_GlobalVars.EscreveLogGeral("Data da carga é maior que a data de atualização do saldo, então é a primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("Data da carga é maior que a data de atualização do saldo, então é a primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             }
                             else
                             {
-                                MDN_GlobalVars.EscreveLogGeral("Data da carga é menor ou igual que a data de atualização do saldo, então não é a primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("Data da carga é menor ou igual que a data de atualização do saldo, então não é a primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             }
                         }
 
@@ -474,8 +474,8 @@ namespace Modelo
                         // stored date. Only dates are compared, times are ignored.
                         if (mD_SaldoDebitoCredito.IsEmpty || MDN_GlobalVars.ParametrosGlobais.DataCarga.Date > mD_SaldoDebitoCredito.DataAtualizacao.Date)
                         {
-                            MDN_GlobalVars.EscreveLogGeral("Primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
-                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("Primeira carga do dia. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                             mD_SaldoDebitoCredito.Saldo = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.SaldoOficial = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
@@ -486,53 +486,53 @@ namespace Modelo
 
                             if (mD_SaldoDebitoCredito.IsEmpty)
                             {
-                                MDN_GlobalVars.EscreveLogGeral("(INSERT) Insere os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("(INSERT) Insere os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                                 mD_SaldoDebitoCredito.Insert();
-                                MDN_GlobalVars.EscreveLogGeral("(INSERT) Sucesso ao inserir os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("(INSERT) Sucesso ao inserir os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             }
                             else
                             {
-                                MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                                 mD_SaldoDebitoCredito.Update();
-                                MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                                MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             }
                         }
                         else if (MDN_GlobalVars.ParametrosGlobais.DataCarga.Date == mD_SaldoDebitoCredito.DataAtualizacao.Date && MDN_GlobalVars.ParametrosPerfil.IdfAtualizaSaldoCarregamento)
                         {
-                            MDN_GlobalVars.EscreveLogGeral("Data da carga é igual a data de atualização do saldo e, atualiza o saldo no carregamento. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
-                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("Data da carga é igual a data de atualização do saldo e, atualiza o saldo no carregamento. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                             mD_SaldoDebitoCredito.Saldo = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.SaldoOficial = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.SaldoPrevisto = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.DataAtualizacao = MDN_GlobalVars.ParametrosGlobais.DataCarga;
-                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             mD_SaldoDebitoCredito.Update();
-                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         }
                     }
                     else
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Carga parcial. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
-                        MDN_GlobalVars.EscreveLogGeral("Verifica se atualiza o saldo no carregamento. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                        MDN_GlobalVars.EscreveLogGeral("Carga parcial. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+                        MDN_GlobalVars.EscreveLogGeral("Verifica se atualiza o saldo no carregamento. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         // Partial load calls Update without checking IsEmpty, so a team with no
                         // row is not inserted here.
                         if (MDN_GlobalVars.ParametrosPerfil.IdfAtualizaSaldoCarregamento)
                         {
-                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("Valor do saldo: " + mD_SaldoDebitoCredito.Equipe.VlrSaldo + ", data de atualização do saldo: " + MDN_GlobalVars.ParametrosGlobais.DataCarga + ". Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                             mD_SaldoDebitoCredito.Saldo = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.SaldoOficial = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.SaldoPrevisto = mD_SaldoDebitoCredito.Equipe.VlrSaldo;
                             mD_SaldoDebitoCredito.DataAtualizacao = MDN_GlobalVars.ParametrosGlobais.DataCarga;
-                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Atualiza os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                             mD_SaldoDebitoCredito.Update();
-                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
+                            MDN_GlobalVars.EscreveLogGeral("(UPDATE) Sucesso ao atualizar os valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         }
                     }
 
-                    MDN_GlobalVars.EscreveLogGeral("Finalizou atualização dos valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.Flow);
-                    MDN_GlobalVars.EscreveLogGeral("------ PROXIMA EQUIPE ------", Ldx_Log.EN_NiveisLog.Flow);
+                    MDN_GlobalVars.EscreveLogGeral("Finalizou atualização dos valores do saldo debito/credito. Equipe: " + dataTable.FieldByName("CDEQP").AsString, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+                    MDN_GlobalVars.EscreveLogGeral("------ PROXIMA EQUIPE ------", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                 } while (dataTable.Next());
 
