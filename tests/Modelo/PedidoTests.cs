@@ -11,15 +11,18 @@ namespace Tests.Modelo
     [Collection("Conexao")]
     public class PedidoTests
     {
-        // Banco novo num arquivo temporário: o schema.sql do app, quando houver, e as tabelas dos
-        // modelos dados montadas pelo seu mapeamento.
+        // Sem modelos, abre um banco novo num arquivo temporário; com eles, cria o schema.sql do
+        // app, quando houver, e as tabelas dos modelos que faltarem, pelo seu mapeamento.
         private static void CriaBanco(params ModelBase[] modelos)
         {
-            Conexao.Connection = null;
-            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedido_" + Guid.NewGuid().ToString("N") + ".db3");
-            Conexao.Connection.Open();
-
+            if (modelos.Length == 0)
+            {
+                Conexao.Connection = null;
+                Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+                Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedido_" + Guid.NewGuid().ToString("N") + ".db3");
+                Conexao.Connection.Open();
+                return;
+            }
             string schema = Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql");
             if (File.Exists(schema))
                 Conexao.Connection.Execute(File.ReadAllText(schema));
@@ -31,10 +34,13 @@ namespace Tests.Modelo
         [Fact]
         public void DescontoNoItem_ArredondaVendaETotalSoNoModoTodosCalculos()
         {
-            CriaBanco(new MD_ParametrosGlobais());
-
-            // Sem linha de parâmetros: modo "0", arredondar em todos os cálculos, a 2 casas.
+            CriaBanco();
+            // Sem a tabela, a carga de outra versão deixa os parâmetros padrão: modo "0",
+            // arredondar em todos os cálculos, a 2 casas.
+            MDN_GlobalVars.VersaoCargaDiferente = true;
             MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+            MDN_GlobalVars.VersaoCargaDiferente = false;
+            CriaBanco(MDN_GlobalVars.ParametrosGlobais);
             MD_PedidoItemMD1 item = new MD_PedidoItemMD1();
             item.VlrTabela = 3.335m;
             item.QtdVenda = 3;
@@ -54,6 +60,7 @@ namespace Tests.Modelo
         [Fact]
         public void PoliticaComercial_DescontoMaximoDoMenorElementoOuDaRestricao()
         {
+            CriaBanco();
             CriaBanco(new MD_PoliticaComercial(), new MD_PoliticaComercialElemento(), new MD_PoliticaComercialRestricao(),
                       new MD_Produto(), new MD_Fornecedor(), new MD_Familia(), new MD_GrupoProdutos());
             Conexao.Connection.Execute("INSERT INTO TMVOPROD (CDPROD, CDDRV, CDGRPR, CDFORN, CDFAM) VALUES ('P1', 'D1', 'G1', 'F1', 'FA1')");
@@ -76,6 +83,7 @@ namespace Tests.Modelo
         [Fact]
         public void CampanhaDesconto_ElementoDeMaiorPrioridadeEMenorDesconto()
         {
+            CriaBanco();
             CriaBanco(new MD_CampanhaDesconto(), new MD_CampanhaDescontoElemento(),
                       new MD_Produto(), new MD_Fornecedor(), new MD_Familia(), new MD_GrupoProdutos());
             Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVOCAMPANHADSQTD (CDDQTD, CDCAMP, CDELEM, QTDMFD, PCDESC)");
