@@ -17,8 +17,8 @@ namespace Tests.Modelo
             Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "equipe_" + Guid.NewGuid().ToString("N") + ".db3");
             Conexao.Connection = null;
             Assert.True(Conexao.Connection.Open());
-            string tabela;
-            Assert.True(MD_Equipe.CriaTabela(out tabela));
+            Conexao.Connection.Execute("CREATE TABLE TMVSEQP (CDEQP, DSNOME, CDPAI, IDSUP, IDPREP, DSIMEI, DSMAC, DSVSSM, CDTAB, CDFILI, CDTRAN, CDGRPR, CDTPPL, IDTPAP, " +
+                                       "VLSALD, VLPDMN, PCENFR, PCCOMI, PCALPP, PCALTP, NUGRBN, DSMAAP, DSMOAP, QTMEAP, DSSOAP, DSVSAP)");
             Conexao.Connection.Execute("INSERT INTO TMVSEQP (CDEQP, DSNOME, DSIMEI, DSMAC) VALUES ('E1', 'EQUIPE 1', '358240051111110', 'aa:bb:cc:dd:ee:ff')");
 
             MDN_GlobalVars.Usuario = new MDN_Usuario();

@@ -265,35 +265,14 @@ namespace Modelo
         #endregion
 
         #region Métodos
+        /// <summary>
+        /// Cria a tabela da equipe de carga (TMVSEQPCARGA), gravada na configuração inicial antes
+        /// da primeira carga; a TMVSEQP vem com a carga.
+        /// </summary>
         public static bool CriaTabela(out string nome_tabela)
         {
-            Ldx_EngineTable engineTable = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSEQP");
+            Ldx_EngineTable engineTable = new Ldx_EngineTable(Persistencia.Conexao.Connection, nome_tabela = "TMVSEQPCARGA");
             engineTable.AddField(new Ldx_Field("CDEQP", Ldx_Enum.DataTypes.String, 25, 0, false, "", true, false));
-            engineTable.AddField(new Ldx_Field("DSNOME", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDPAI", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("IDSUP", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("IDPREP", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("DSIMEI", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("DSMAC", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("DSVSSM", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDTAB", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDFILI", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDTRAN", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDGRPR", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("CDTPPL", Ldx_Enum.DataTypes.String, 5, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("IDTPAP", Ldx_Enum.DataTypes.String, 1, 0, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("VLSALD", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("VLPDMN", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("PCENFR", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("PCCOMI", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("PCALPP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("PCALTP", Ldx_Enum.DataTypes.Decimal, 15, 4, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("NUGRBN", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("DSMAAP", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("DSMOAP", Ldx_Enum.DataTypes.String, 50, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("QTMEAP", Ldx_Enum.DataTypes.Integer, 10, 0, true, "0", false, false));
-            engineTable.AddField(new Ldx_Field("DSSOAP", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
-            engineTable.AddField(new Ldx_Field("DSVSAP", Ldx_Enum.DataTypes.String, 25, 0, false, "", false, false));
 
             if (!engineTable.OpenUpgradeTable())
             { engineTable.Dispose(); return false; }
@@ -434,6 +413,185 @@ namespace Modelo
                 default:
                     return "";
             }
+        }
+
+        /// <summary>
+        /// Grava a equipe informada na configuração inicial como a equipe de carga (TMVSEQPCARGA)
+        /// </summary>
+        public static bool AtualizaEquipeInicial(string codEquipe)
+        {
+            try
+            {
+                ExecutaEscalar("DELETE FROM TMVSEQPCARGA");
+                ExecutaEscalar("INSERT INTO TMVSEQPCARGA (CDEQP) VALUES (@p0)", codEquipe ?? "");
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MDN_GlobalVars.EscreveLogGeral("Erro ao gravar a equipe inicial: " + ex.Message, Ldx_Log.EN_NiveisLog.ERRO);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Marca (ou desmarca) na equipe do usuário que a carga completa (IDSLCC) ou parcial (IDSLCP)
+        /// já foi solicitada
+        /// </summary>
+        public static void AtualizaStatusSolicitacaoCargaEquipe(EN_TipoSolicitacaoCarga tipo, bool idfSolicitou)
+        {
+            ExecutaEscalar("UPDATE TMVSEQP SET " + ColunaSolicitacaoCarga(tipo) + " = @p0 WHERE CDEQP = @p1",
+                           idfSolicitou ? "1" : "0", MDN_GlobalVars.Usuario.Equipe.Codigo);
+        }
+
+        public static bool VerificaEquipeSolicitouCarga(EN_TipoSolicitacaoCarga tipo)
+        {
+            return Convert.ToInt32(ExecutaEscalar("SELECT COUNT(*) FROM TMVSEQP WHERE CDEQP = @p0 AND " + ColunaSolicitacaoCarga(tipo) + " = '1'",
+                                                  MDN_GlobalVars.Usuario.Equipe.Codigo)) > 0;
+        }
+
+        private static string ColunaSolicitacaoCarga(EN_TipoSolicitacaoCarga tipo)
+        {
+            return tipo == EN_TipoSolicitacaoCarga.COMPLETA ? "IDSLCC" : "IDSLCP";
+        }
+
+        /// <summary>
+        /// Roteiro de pesquisa (CDROTE) da equipe
+        /// </summary>
+        public string CodRoteiroPesquisa()
+        {
+            object codigo = ExecutaEscalar("SELECT CDROTE FROM TMVSEQP WHERE CDEQP = @p0", this.Codigo);
+            return codigo == null || codigo is DBNull ? "" : codigo.ToString();
+        }
+
+        public Ldx_DbDataTable SelecionaEquipesSupervisionadas()
+        {
+            return SelecionaEquipesSupervisionadas(false);
+        }
+
+        /// <summary>
+        /// A própria equipe e, do supervisor, as equipes que supervisiona (TMVSEQPSUP); com
+        /// linhaTodos, a primeira linha é "todos" (código '-1').
+        /// </summary>
+        public Ldx_DbDataTable SelecionaEquipesSupervisionadas(bool linhaTodos)
+        {
+            return MD_Cliente.SelecionaSql((linhaTodos ? " SELECT '-1' AS CDEQP, '<Todos os Vendedores>' AS DSNOME, '0' AS ORDEM UNION " : "") +
+                                           " SELECT CDEQP, DSNOME, '1' AS ORDEM FROM TMVSEQP " +
+                                           "  WHERE CDEQP = :p0 OR (:p1 = '1' AND CDEQP IN (SELECT CDSUP FROM TMVSEQPSUP WHERE CDEQP = :p0)) " +
+                                           "  ORDER BY ORDEM, DSNOME ",
+                                           this.Codigo, this.IdfSupervisor ? "1" : "0");
+        }
+
+        /// <summary>
+        /// Pedidos ainda não transmitidos (fechados ou descarregados), fora os orçamentos
+        /// </summary>
+        public int NumaPedidosNaoTransmitidosTransmissaoAutomatica()
+        {
+            return Convert.ToInt32(ExecutaEscalar("SELECT COUNT(*) FROM TMVSCAB WHERE CDEQP = @p0 AND IDORCA = '0' AND IDSTS IN (@p1, @p2)",
+                                                  this.Codigo, ((int)ENN_StatusPedido.FECHADO).ToString(), ((int)ENN_StatusPedido.DESCARREGADO).ToString()));
+        }
+
+        /// <summary>
+        /// Pedidos que ficaram abertos (não encerrados) da equipe
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosAbertos()
+        {
+            return MD_Cliente.SelecionaSql(" SELECT CDPED FROM TMVSCAB WHERE CDEQP = :p0 AND IDSTS = :p1 ORDER BY CAST(CDPED AS INTEGER) ",
+                                           this.Codigo, ((int)ENN_StatusPedido.ABERTO).ToString());
+        }
+
+        /// <summary>
+        /// Clientes do dia de visita atendidos (com pedido ou motivo de não venda) e não atendidos,
+        /// e os clientes atendidos fora do roteiro do dia
+        /// </summary>
+        public void StatusClientesVisita(ref Int32 AComVisita, ref Int32 SemVisita, ref Int32 ForaDeRota)
+        {
+            string atendidos = "SELECT CDCL FROM TMVSCAB WHERE IDORCA = '0' UNION SELECT CDCL FROM TMVSMNVCL";
+            object[] valores = { this.Codigo, "", MDN_GlobalVars.DiaSemanaData(MD_GlobalVars.DataDiaVisita) + 1, SemanaVisita() };
+            AComVisita = Convert.ToInt32(ExecutaEscalar("SELECT COUNT(*) FROM (" + SqlClientesDiaVisita() + ") WHERE CDCL IN (" + atendidos + ")", valores));
+            SemVisita = QuantidadeClientesDiaVisita() - AComVisita;
+            ForaDeRota = Convert.ToInt32(ExecutaEscalar("SELECT COUNT(*) FROM (" + atendidos + ") WHERE CDCL NOT IN (" + SqlClientesDiaVisita() + ")", valores));
+        }
+
+        /// <summary>
+        /// Pedidos da equipe para o status de pedidos: busca por código do cliente, razão ou fantasia
+        /// e, com idfBuscaData, pelo período do pedido
+        /// </summary>
+        public Ldx_DbDataTable ListaCabPedStatus(ENN_TipoFiltroRetorno tipoBusca, string busca, bool idfBuscaData, DateTime dataInicial, DateTime dataFinal)
+        {
+            string sql = " SELECT CAB.CDPED AS CDPED, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTPED") + " AS DTPED, " +
+                         "        CAB.VLPED AS VLPED, CAB.VLFINA AS VLFINA, CLI.DSRAZ AS DSRAZ, CLI.DSFAN AS DSFAN, " +
+                         "        IFNULL(CND.DSCNPG, CAB.CDCNPG) AS DSCNPG, IFNULL(FRM.DSFRM, CAB.CDFRM) AS DSFRM, " +
+                         "        (CASE CAB.IDSTS WHEN :p4 THEN 'Fechado' WHEN :p5 THEN 'Transmitido' WHEN :p6 THEN 'Descarregado' " +
+                         "                        WHEN :p7 THEN 'Transmitido parcialmente' ELSE 'Aberto' END) AS STATUS, " +
+                         "        (SELECT COUNT(*) FROM TMVSITE ITE WHERE ITE.CDPED = CAB.CDPED AND IFNULL(ITE.CDPRBR, '') <> '') AS IT_BONIFICADOS " +
+                         "   FROM TMVSCAB CAB " +
+                         "        INNER JOIN TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL) " +
+                         "        LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = CAB.CDCNPG) " +
+                         "        LEFT JOIN TMVOFORMASPGTO FRM ON (FRM.CDFRM = CAB.CDFRM) " +
+                         "  WHERE CAB.CDEQP = :p0 AND CAB.IDORCA = '0' ";
+            if (tipoBusca == ENN_TipoFiltroRetorno.CODIGO)
+                sql += " AND CAB.CDCL = :p1 ";
+            else if (tipoBusca == ENN_TipoFiltroRetorno.RAZAO)
+                sql += " AND CLI.DSRAZ LIKE '%' || :p1 || '%' ";
+            else if (tipoBusca == ENN_TipoFiltroRetorno.FANTASIA)
+                sql += " AND CLI.DSFAN LIKE '%' || :p1 || '%' ";
+            if (idfBuscaData)
+                sql += " AND CAB.DTPED BETWEEN STRFTIME('%s', :p2) AND STRFTIME('%s', :p3) ";
+            sql += " ORDER BY CAB.DTPED DESC ";
+
+            Ldx_DbDataTable dt = MD_Cliente.SelecionaSql(sql, this.Codigo, busca ?? "",
+                                                         dataInicial.Date.ToString("yyyy-MM-dd HH:mm:ss"), dataFinal.Date.AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"),
+                                                         ((int)ENN_StatusPedido.FECHADO).ToString(), ((int)ENN_StatusPedido.TRANSMITIDO).ToString(),
+                                                         ((int)ENN_StatusPedido.DESCARREGADO).ToString(), ((int)ENN_StatusPedido.TRANSMITIDO_PARCIALMENTE).ToString());
+            dt.TableName = "TMVSCAB";
+            return dt;
+        }
+
+        /// <summary>
+        /// Itens do pedido para o status de pedidos, com o desconto do pé do pedido rateado (DESCPE)
+        /// </summary>
+        public Ldx_DbDataTable ListaItensPedStatus(string codPedido)
+        {
+            Ldx_DbDataTable dt = MD_Cliente.SelecionaSql(
+                " SELECT ITE.CDPED AS CDPED, ITE.CDPROD AS CDPROD, ITE.CDDRV AS CDDRV, IFNULL(PRO.DSITEM, ITE.DSITEM) AS DSITEM, " +
+                "        IFNULL(PRO.DSDRV, ITE.DSDRV) AS DSDRV, PRO.CDSKU AS CDSKU, ITE.DSUNID AS DSUNID, ITE.QTDVND AS QTDVND, " +
+                "        ITE.PCDSAC AS PCDSAC, ITE.VLTAB AS VLTAB, ITE.VLVEND AS VLVEND, ITE.VLTOT AS VLTOT, ITE.CDPOCO AS CDPOCO, " +
+                "        IFNULL(CND.DSCNPG, ITE.CDCNPG) AS DSCNPG, ITE.VLDPAC AS VLDPAC, " +
+                "        (CASE WHEN CAB.VLPED > 0 THEN ITE.VLTOT * IFNULL(CAB.VLDSPP, 0) / CAB.VLPED ELSE 0 END) AS DESCPE, " +
+                "        (CASE WHEN IFNULL(ITE.CDPRBR, '') <> '' THEN 1 ELSE 0 END) AS IT_BONIFICADO " +
+                "   FROM TMVSITE ITE " +
+                "        INNER JOIN TMVSCAB CAB ON (CAB.CDPED = ITE.CDPED) " +
+                "        LEFT JOIN TMVOPROD PRO ON (PRO.CDPROD = ITE.CDPROD AND PRO.CDDRV = ITE.CDDRV) " +
+                "        LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = ITE.CDCNPG) " +
+                "  WHERE ITE.CDPED = :p0 " +
+                "  ORDER BY DSITEM, DSDRV ", codPedido ?? "");
+            dt.TableName = "TMVSITE";
+            return dt;
+        }
+
+        /// <summary>
+        /// Notas fiscais (TMVOCNFS) do período, uma linha por nota, com os filtros de
+        /// SelecionaPedidosFaturados: listas SQL já montadas pela tela, "-1" considera todos
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosFaturadosCompletos(DateTime dataInicio, DateTime dataFim, string equipe, string cidade, string cliente, string operacao, bool exibePedidos, string uf, bool exibeCidade, bool completos)
+        {
+            string comando = " SELECT CAB.CDNF AS CDNF, CAB.CDNF AS CDNF_AND, EQP.DSNOME AS DSNOME, EQP.DSNOME AS DSNOME_AND, CLI.DSRAZ AS DSRAZ, CLI.DSRAZ AS DSRAZ_AND, " +
+                             "        CAB.DSSITU AS DSSITU, CAB.DSSITU AS DSSITU_AND, CAB.DSMOTO AS DSMOTO, CAB.DSMOTO AS DSMOTO_AND, CAB.VLNF AS VLNF, CAB.VLNF AS VLNF_AND, " +
+                             Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTEMIS") + " AS DATA, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTEMIS") + " AS DATA_AND " +
+                             " FROM TMVOCNFS CAB INNER JOIN TMVSEQP EQP ON (EQP.CDEQP = CAB.CDEQP) INNER JOIN TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL) ";
+            if (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaTabCidade && cidade != "-1")
+                comando += " INNER JOIN TMVOCIDADE CID ON (CID.CDCID = CLI.CDCIDP AND CID.DSUF = CLI.DSUFP AND CID.CDCID = " + cidade + " AND CID.DSUF = " + uf + ") ";
+            comando += " WHERE CAB.CDEQP IN (" + (equipe == "-1" ? " SELECT CDEQP FROM TMVSEQP " : equipe) + ") ";
+            if (!MDN_GlobalVars.ParametrosGlobais.IdfUtilizaTabCidade && cidade != "-1")
+                comando += " AND CLI.DSCIDP IN (" + cidade + ") ";
+            if (cliente != "" && cliente != "-1")
+                comando += " AND CAB.CDCL IN (" + cliente + ") ";
+            if (operacao != "")
+                comando += " AND CAB.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTO WHERE IDTPCN IN (" + operacao + ")) ";
+            comando += " AND CAB.DTEMIS >= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataInicio.Date) + " AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
+                       " ORDER BY EQP.DSNOME, CLI.DSRAZ, CAB.DTEMIS ";
+
+            return Persistencia.Conexao.Connection.SelectTable(comando, "TMVOCNFS", AfterFillData_DATA);
         }
 
         /// <summary>

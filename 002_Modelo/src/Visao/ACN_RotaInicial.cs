@@ -97,7 +97,7 @@ namespace Visao
             CarregaComponentesVisuais();
 
             // The form is prefilled from the stored team route and the saved connection settings.
-            _codRota = MD_Equipe.CodigoRotaInicial();
+            _codRota = MDN_GlobalVars.CodigoEquipeCarga();
             edt_rota.Text = _codRota;
             edt_usuario.Text = _conexao.UsuarioLMMC;
             edt_senha.Text = _conexao.SenhaLMMC;

@@ -626,7 +626,7 @@ namespace Visao
             // reset so the file is generated again.
             if (!MD_Pedido.ExisteDescarga())
             {
-                if (MDN_GlobalVars.Usuario.Equipe.NumPedidosDescarregadosNaoTransmitidos() > 0)
+                if (MDN_GlobalVars.Usuario.Equipe.QuantidadePedidoDescarga(false, true) > 0)
                 {
                     MD_Pedido.UpdateStatusPedidoDescFech();
                     Ldx_AlertDialog.Alerta("O arquivo de descarga foi apagado, será gerado novamente e descarregado!", this, (sender, e) => { ValidaDescarga(); }, false, ENN_TipoAlerta.NENHUM);

@@ -171,7 +171,7 @@ namespace Visao
 			// the screen moves on toward finishing instead of opening the sync screen.
 			if (!MD_Pedido.ExisteDescarga())
 			{
-				if (MDN_GlobalVars.Usuario.Equipe.NumPedidosDescarregadosNaoTransmitidos() > 0)
+				if (MDN_GlobalVars.Usuario.Equipe.QuantidadePedidoDescarga(false, true) > 0)
 					MD_Pedido.UpdateStatusPedidoDescFech();
 				else
 				{
