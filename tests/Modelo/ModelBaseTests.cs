@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests.Modelo
 {
+    [Collection("Conexao")]
     public class ModelBaseTests
     {
         // Banco novo num arquivo temporário: as tabelas do schema.sql do app ou, sem ele, a
