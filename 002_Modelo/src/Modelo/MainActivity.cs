@@ -8,33 +8,16 @@ using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Emdn;
 using Persistencia;
 using Android.Graphics;
-using Android.Media;
 using Android.Net;
-using Android.Telephony.Gsm;
 using System.Landix;
-using Java.Security;
 using Android.Telephony;
 using Java.Net;
 using Android.Net.Wifi;
 using Android.Text;
 using Modelo;
-using Maps;
-using Android.Support.V4.App;
-using Android.Support.V4.Content;
-using Android.Support.V4.Graphics.Drawable;
-using Android.Support.V4.View;
-using High_Availability;
-using FragmentManager = Android.Support.V4.App.FragmentManager;
-using Fragment = Android.Support.V4.App.Fragment;
 using Visao;
-using Modulos_Controladores;
-using Controlador;
-using Modelo.Treinamento;
-using Controlador.Login;
-using Visao.Pendencia.Imagem;
 namespace Modelo
 {
     /// <summary>
