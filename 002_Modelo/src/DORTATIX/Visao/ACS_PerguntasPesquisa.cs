@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Android.Media;
 
 using Modelo;
 using Persistencia;
