@@ -2,15 +2,13 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Landix;
-using Landix.PRD.Classes;
 using System.Text;
-using Modelo.Classes;
-using Modelo.Persistencia;
+using Persistencia;
 using Android.OS;
 
 namespace Modelo
 {
-	public static class MDN_GlobalVars
+	public class MDN_GlobalVars
 	{
 		//--> Eventos
 		//--> Metodos
@@ -33,7 +31,7 @@ namespace Modelo
 									" WHERE DSVSSM = (SELECT EQP.DSVSSM " +
 										"             FROM TMVSEQP EQP, TMVSUSU USU " +
 										"            WHERE EQP.CDEQP =  USU.CDEQP " +
-										"              AND USU.CDUSU = '" + (Usuario.Codigo + "").TrataAspasSimples() + "') ";
+										"              AND USU.CDUSU = '" + TrataAspasSimples(Usuario.Codigo + "") + "') ";
 
 					Ldx_DbDataReader readerDB = Conexao.Connection.SelectReader(select);
 
@@ -270,7 +268,7 @@ namespace Modelo
         /// <returns>Encapsula resultado da operação em um valor booleano do type <b>bool</b></returns>
 		public static bool RealizaBackupBancoDados(string _path)
         {
-            EscreveLogGeral("MDN_GlobalVars.RealizaBackupBancoDados(string _path)",Ldx_Log.EN_NiveisLog.ELN_DEBUG);
+            EscreveLogGeral("MDN_GlobalVars.RealizaBackupBancoDados(string _path)",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             GravaStatusBancoLog();
 
@@ -337,7 +335,7 @@ namespace Modelo
             // while it is copied.
             if (Conexao.Connection.IsOpen)
             {
-                EscreveLogGeral("Desconecta do banco de dados para fazer backup do mesmo",Ldx_Log.EN_NiveisLog.ELN_INFO);
+                EscreveLogGeral("Desconecta do banco de dados para fazer backup do mesmo",Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 Conexao.Connection.Close();
                 GravaStatusBancoLog();
             }
@@ -345,7 +343,7 @@ namespace Modelo
             // The caller has to reopen it.
             if (!Ldx_File.Copia(MDN_Diretorios.DirDados + NomeDataBase, DirBack + "pckdb.bk1", true))
             {
-                EscreveLogGeral("Falha ao realizar backup do banco de dados", Ldx_Log.EN_NiveisLog.ELN_FATAL);
+                EscreveLogGeral("Falha ao realizar backup do banco de dados", Ldx_Log.EN_NiveisLog.ERRO);
                 GravaStatusBancoLog();
                 return false;
             }
@@ -354,7 +352,7 @@ namespace Modelo
             // Open().
             if (!Conexao.Connection.IsOpen)
             {
-                EscreveLogGeral("Tentará novamente abrir uma conexão ao banco de dados", Ldx_Log.EN_NiveisLog.ELN_INFO);
+                EscreveLogGeral("Tentará novamente abrir uma conexão ao banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 bool retorno = Conexao.Connection.Open();
                 GravaStatusBancoLog();
                 return retorno;
@@ -425,7 +423,7 @@ namespace Modelo
 			{
                 // The setting comes from the logged-in user's profile. Returns false when the
                 // column is missing, no row matches or the value is anything other than "1".
-                string select = " SELECT IDDWRM FROM TMVSPARAM WHERE CDPRFL = (SELECT CDPRFL FROM TMVSUSU WHERE CDUSU = '" + (MDN_GlobalVars.Usuario.Codigo + "").TrataAspasSimples() + "') ";
+                string select = " SELECT IDDWRM FROM TMVSPARAM WHERE CDPRFL = (SELECT CDPRFL FROM TMVSUSU WHERE CDUSU = '" + TrataAspasSimples(MDN_GlobalVars.Usuario.Codigo + "") + "') ";
 				Ldx_DbDataReader readerDB = Conexao.Connection.SelectReader(select);
 				if (!readerDB.IsEmpty)
 				{
@@ -533,7 +531,7 @@ namespace Modelo
                 // Returns "" when TMVSEQPCARGA is empty, which then matches no team and leads to
                 // 3.
                 string codigoEquipeCarga = CodigoEquipeCarga();
-                string select = "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '" + (codigoEquipeCarga + "").TrataAspasSimples() + "'";
+                string select = "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '" + TrataAspasSimples(codigoEquipeCarga + "") + "'";
 
                 Ldx_DbDataTable tableDB = Conexao.Connection.SelectTable(select);
 
@@ -793,7 +791,7 @@ namespace Modelo
         }
 
         public const string NOME_ARQUIVO_LOG = "log_landix.log";
-        private static Ldx_Log.EN_NiveisLog _nivelLogSolicitado = Ldx_Log.EN_NiveisLog.ELN_TODOS; //Nível de log geral para gravar no log do arquivo (configurar aqui para atualizar em todos os locais do sistema)
+        private static Ldx_Log.EN_NiveisLog _nivelLogSolicitado = Ldx_Log.EN_NiveisLog.DETALHADO; //Nível de log geral para gravar no log do arquivo (configurar aqui para atualizar em todos os locais do sistema)
         public static Ldx_Log _logGeral = null;
         /// <summary>
         /// Escreve o log geral para identificação de erros no sistema
@@ -809,7 +807,7 @@ namespace Modelo
                 // null so the next write rebuilds it with the new level. This construction is
                 // outside the try below, so it can still throw.
                 MDN_GlobalVars._logGeral = new Ldx_Log(MDN_Diretorios.DirLog + NOME_ARQUIVO_LOG, 20, 1024, _nivelLogSolicitado, Encoding.Default);
-                MDN_GlobalVars._logGeral.EscreveLog("Instanciou o componente de log", Ldx_Log.EN_NiveisLog.ELN_INFO);
+                MDN_GlobalVars._logGeral.EscreveLog("Instanciou o componente de log", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             }
             //--> Escreve o log apenas com try / catch para garantir que nunca irá quebrar os fluxos de negócio por estar escrevendo log
             try
@@ -850,7 +848,7 @@ namespace Modelo
                             "; DataBaseType=" + Conexao.Connection.DataBaseType.ToString() +
                             "; MDN_Diretorios.DirDados" + MDN_Diretorios.DirDados;
             }
-            EscreveLogGeral("Status Banco Dados: " + conexao, Ldx_Log.EN_NiveisLog.ELN_INFO);
+            EscreveLogGeral("Status Banco Dados: " + conexao, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
         }
 
         public static MDN_GlobalVars.DEN_VoidSemParametros _GravaTotaisDadosBanco = null;
@@ -915,6 +913,11 @@ namespace Modelo
             return _nivelLogSolicitado;
         }
 
+        public static string TrataAspasSimples(string texto)
+        {
+            return Ldx_Object.TrataAspasSimples(texto);
+        }
+
         public static string RemoveCaracteresFilter(string textoBusca)
         {
             return textoBusca.Replace("%", "").Replace("*", "");
@@ -925,7 +928,7 @@ namespace Modelo
             // Quotes are escaped after the '*' removal and before the split, so the quotes added
             // by the split are not doubled.
             filtro = filtro.Replace("*", ""); //--> Asteriscos ficam por conta da busca que faz q som somente SQL
-            filtro = filtro.TrataAspasSimples(); //--> Filtro que adiciona duas aspas simples para escapar da busca
+            filtro = TrataAspasSimples(filtro); //--> Filtro que adiciona duas aspas simples para escapar da busca
             if (filtro.IndexOf("%") >= 0)
             {
                 // Each '%' splits the filter into an extra LIKE condition on the same field. For
@@ -981,7 +984,7 @@ namespace Modelo
 		{
 			// The CRC is reduced to 0..9999 and compared as an unpadded decimal string. So a CRC
 			// ending in 0042 matches "42", not "0042".
-			uint crc = (Ldx_Crc32.StrCRC32(str) % 10000);
+			uint crc = (new lmmcwrp.Ldx_LandixUtil().StrCRC32(str) % 10000);
 
 			return senha.Equals(crc.ToString());
 		}

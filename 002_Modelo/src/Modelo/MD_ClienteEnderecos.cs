@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Landix;
-using libZFX;
 using Persistencia;
 
 namespace Modelo
@@ -12,6 +11,9 @@ namespace Modelo
     /// </summary>
     public class MD_ClienteEnderecos : ModelBase
     {
+        // Campo do cadastro (CHCAMP) do endereço principal.
+        public const string DEFINE_DSENDP = "DSENDP";
+
         #region Fields
         /// <summary>
         /// A customer code of "0" marks an address not yet tied to a customer;

@@ -34,7 +34,7 @@ namespace Modelo
             string sql  = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG " +
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             // An order without items skips the loop and the Dispose call. It still reaches
             // AtualizaTotalizacoes, which then records zero totals.
@@ -205,7 +205,7 @@ namespace Modelo
                                         // The policy limit is enforced only when
                                         // BuscaPercDescontoMaxPO finds one and the profile forbids
                                         // going over the item maximum.
-                                        if (item.PoliticaComercial.BuscaPercDescontoMaxPO(item.Produto, ref percDescontoMaxPolitica) && item.PercDescAcres > percDescontoMaxPolitica && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                        if (item.PoliticaComercial.BuscaPercDescontoMaxPO(item.Produto, ref percDescontoMaxPolitica) && item.PercDescAcres > percDescontoMaxPolitica && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                             ZeraDescontos(item);
                                     }
                                     else if (!item.CampanhaDesconto.IsEmpty)
@@ -222,10 +222,10 @@ namespace Modelo
                                         if (!faixaQuantidade.IsEmpty)
                                             percDescontoMaxCampanha = faixaQuantidade.PercDescMax;
 
-                                        if (item.PercDescAcres > percDescontoMaxCampanha && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                        if (item.PercDescAcres > percDescontoMaxCampanha && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                             ZeraDescontos(item);
                                     }
-                                    else if (item.PercDescAcres > item.PercDescontoMax && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_IdfEstourarDescMaxItem.NAO)
+                                    else if (item.PercDescAcres > item.PercDescontoMax && MDN_GlobalVars.ParametrosPerfil.IdfEstourarDescMaxItem == EN_RegraEstouroDesconto.NAO)
                                     {
                                         ZeraDescontos(item);
                                     }
@@ -284,7 +284,7 @@ namespace Modelo
             string sql  = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG " +
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (itensTable.RecordCount > 0)
             {
@@ -324,7 +324,7 @@ namespace Modelo
             string sql = " SELECT CDPROD, CDDRV, CDTAB, CDCNPG "+
                            " FROM TMVSITE " +
                           " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-           Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+           Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (itensTable.RecordCount > 0)
             {
@@ -419,7 +419,7 @@ namespace Modelo
                           "        WHERE PR.CDPROD = '" + TextoSql(codProduto) + "' " +
                           "          AND PR.CDDRV  = '" + TextoSql(codDerivacao) + "' " +
                           "    ) GR ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -449,7 +449,7 @@ namespace Modelo
                          "        COUNT(IT.CDPROD)            AS ITTOTAL " +
                          " FROM TMVSITE IT " +
                          " WHERE IT.CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataTable itensTable = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable itensTable = Persistencia.Conexao.Connection.SelectTable(sql);
             
 			// Aggregate queries return one row even when there are no matching rows, so in
 			// practice the else branch does not run for an empty order.
@@ -539,7 +539,7 @@ namespace Modelo
             string sql = " SELECT SUM(VLST) AS VLST "+
                           " FROM TMVSITE "+
                          " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             // SUM over no rows yields null; how AsDecimal converts that is decided by the field
             // class.
@@ -561,7 +561,7 @@ namespace Modelo
             string sql = " SELECT SUM(VLIPI) AS VLIPI " +
                           " FROM TMVSITE " +
                          " WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -607,13 +607,13 @@ namespace Modelo
                 if (MDN_GlobalVars.ParametrosPerfil.IdfBonificacaoAmarradaVenda == "1")
                     sql = sql + " AND IT.CDPED = '" + TextoSql(CodPedidoOrigem) + "' ";
 
-                Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+                Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
                 if (!dr.IsEmpty)
                 {
                     decimal teste = 0.00m;
 
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     {
                         teste = dr.FieldByName("TOTAL").DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                     }
@@ -625,7 +625,7 @@ namespace Modelo
                     VlrMaxBonificacao = (teste) * (MDN_GlobalVars.ParametrosPerfil.PercMaxBonificacao / 100.00m);
 
 
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     {
                         VlrMaxBonificacao = new Ldx_Object(VlrMaxBonificacao)
                                             .Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais)
@@ -651,7 +651,7 @@ namespace Modelo
                           " FROM TMVSCAB "+
                          " WHERE CDPEBR = '" + TextoSql(Codigo) + "' " +
                          "   AND IDCTPE = '0' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -675,7 +675,7 @@ namespace Modelo
                           " FROM TMVSCAB "+
                          " WHERE CDPDOR = '" + TextoSql(Codigo) + "' "+
                          "   AND IDCTPE = '0' ";
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -699,11 +699,11 @@ namespace Modelo
 
             // Zero items deleted still counts as success. The header delete must remove at least
             // one row to return true.
-            if (Conexao.Connection.Execute(sql) >= 0)
+            if (Persistencia.Conexao.Connection.Execute(sql) >= 0)
             {
                 sql = " DELETE FROM TMVSCAB "+
                        " WHERE CDPDOR = '" + TextoSql(Codigo) + "' ";
-                return Conexao.Connection.Execute(sql) > 0;
+                return Persistencia.Conexao.Connection.Execute(sql) > 0;
             }
             return false;
         }
@@ -722,7 +722,7 @@ namespace Modelo
                           " INNER JOIN TMVOCNFS CNF " +
                           "   ON (CNF.CDNF = INF.CDNF AND " +
                           "       CNF.CDCL = '" + TextoSql(Cliente.Codigo) + "') ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -733,12 +733,12 @@ namespace Modelo
         {
             string sql  = "SELECT SUM(VLTAB*QTDVND) AS SOMA FROM TMVSITE WHERE CDPED = '" + TextoSql(Codigo) + "' ";
             string sql2 = "SELECT SUM(VLVEND*QTDVND) AS SOMA FROM TMVSITE WHERE CDPED = '" + TextoSql(Codigo) + "' ";
-            decimal somaVlTabela = Conexao.Connection.SelectTable(sql).FieldByName("SOMA").AsDecimal;
-            decimal somaVlVenda  = Conexao.Connection.SelectTable(sql2).FieldByName("SOMA").AsDecimal;
+            decimal somaVlTabela = Persistencia.Conexao.Connection.SelectTable(sql).FieldByName("SOMA").AsDecimal;
+            decimal somaVlVenda  = Persistencia.Conexao.Connection.SelectTable(sql2).FieldByName("SOMA").AsDecimal;
 
             if (somaVlTabela > 0.0m)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     return Math.Round((((somaVlTabela - somaVlVenda) / somaVlTabela) * 100), MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
                 else
                     return (((somaVlTabela - somaVlVenda) / somaVlTabela) * 100);
@@ -756,7 +756,7 @@ namespace Modelo
                          "    AND CDPOCO <> '0' " +
                          "    AND IDSTPC = '0' ";
             // Zero rows updated still counts as success.
-            return Conexao.Connection.Execute(sql) >= 0;
+            return Persistencia.Conexao.Connection.Execute(sql) >= 0;
         }
 
         public bool ExistePoliticaRelacionadaPedido()
@@ -765,7 +765,7 @@ namespace Modelo
                           " FROM TMVSITE ITE " +
                          " WHERE ITE.CDPED = '" + TextoSql(Codigo) + "' "+
                          "      AND ITE.CDPOCO <> '0' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace Modelo
                          "  WHERE ITE.CDPED  =  '" + TextoSql(Codigo) + "' " +
                          "    AND ITE.CDPOCO <> '0' " +
                          "    AND POC.IDTPPC =  '1' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         public bool ExistePoliticaRelacionadaCondPgto()
@@ -795,7 +795,7 @@ namespace Modelo
                          " WHERE POCOMERCIAL.IDTDCO = '0' " +
                          "    AND POCOMERCIALCOND.CDCNPG = '" + TextoSql(CondicaoPagamento.Codigo) + "' "+
                          "    AND ITE.CDPED = '" + TextoSql(Codigo) + "' ";
-            return Conexao.Connection.Select(sql);
+            return Persistencia.Conexao.Connection.Select(sql);
         }
 
         /// <summary>
@@ -819,7 +819,7 @@ namespace Modelo
             List<string>     fornecedoresPolitica = PoliticaComercial.FornecedoresPolitica;
             List<MD_Familia> familiasPolitica     = PoliticaComercial.FamiliasPolitica;
 
-            Ldx_DbDataTable dt = Conexao.Connection.SelectTable(sql);
+            Ldx_DbDataTable dt = Persistencia.Conexao.Connection.SelectTable(sql);
 
             if (!dt.IsEmpty)
             {
@@ -883,7 +883,7 @@ namespace Modelo
                          " WHERE ITE.CDPED = '" +  TextoSql(_codigo) + "' " +
                          "   AND ITE.CDPOCO = '" + TextoSql(PoliticaComercial.Codigo) + "' ";
 
-            Ldx_DbDataReader dr = Conexao.Connection.SelectReader(sql);
+            Ldx_DbDataReader dr = Persistencia.Conexao.Connection.SelectReader(sql);
 
             if (!dr.IsEmpty)
             {
@@ -907,10 +907,10 @@ namespace Modelo
 
             // The first reader is closed before it is replaced by the second query.
             dr.Close();
-            dr = Conexao.Connection.SelectReader(sql);
+            dr = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!dr.IsEmpty)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Constantes.Ctedecimais)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                     _vlrMaxPermitido = new Ldx_Object((dr.FieldByName("VALOR").AsDecimal * PoliticaComercial.PercMaxNRest / 100m)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 else
                     _vlrMaxPermitido = dr.FieldByName("VALOR").AsDecimal * PoliticaComercial.PercMaxNRest / 100m;
