@@ -35,7 +35,7 @@ namespace Modelo
         private int _numGruposBonif = 0;
         private string _desMarcaAparelho = "";
         private string _desModeloAparelho = "";
-        private long _qtdMemoriaAparelho = 0;
+        private int _qtdMemoriaAparelho = 0;
         private string _desSOAparelho = "";
         private string _versaoSOAparelho = "";
         #endregion
@@ -238,7 +238,7 @@ namespace Modelo
             get { return _qtdMemoriaAparelho; }
             set
             {
-                _qtdMemoriaAparelho = value;
+                _qtdMemoriaAparelho = (int)value;
                 this.MappingTable.Fields.Find(p => p.Atributo == "_qtdMemoriaAparelho").IncField = true;
             }
         }
