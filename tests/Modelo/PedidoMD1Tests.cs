@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Landix;
+using Modelo;
+using Persistencia;
+using Xunit;
+
+namespace Tests.Modelo
+{
+    [Collection("Conexao")]
+    public class PedidoMD1Tests
+    {
+        // Banco novo num arquivo temporário, com o schema.sql do app, quando houver, e as tabelas
+        // dos modelos que faltarem, pelo seu mapeamento.
+        private static void CriaTabelas(params ModelBase[] modelos)
+        {
+            string schema = Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql");
+            if (File.Exists(schema))
+                Conexao.Connection.Execute(File.ReadAllText(schema));
+            foreach (ModelBase modelo in modelos)
+                Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS " + modelo.MappingTable.NomeTabela + " (" +
+                                           string.Join(", ", modelo.MappingTable.Fields.Select(f => f.Field)) + ")");
+        }
+
+        [Fact]
+        public void AtualizaTotalizacoes_SomaItensDoPedidoMargemEValorFinal()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+            MDN_GlobalVars.VersaoCargaDiferente = true;
+            MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+            MDN_GlobalVars.VersaoCargaDiferente = false;
+            CriaTabelas(MDN_GlobalVars.ParametrosGlobais, new MD_PedidoMD1());
+            Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVSITE (CDPED, CDPROD, VLTOT, VLDPAC, VLST, VLIPI, VLSBMG)");
+            // 2 casas decimais; frete "1": somado ao valor final.
+            Conexao.Connection.Execute("INSERT INTO TMVSPARAMGL (CDRGST, IDARVP, NUARVP, IDPCFR, IDIPI, IDST) VALUES ('1', '0', 2, '1', '0', '0')");
+            MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+
+            Conexao.Connection.Execute("INSERT INTO TMVSCAB (CDPED) VALUES ('1')");
+            MD_PedidoMD1 pedido = new MD_PedidoMD1();
+            pedido.Codigo = "1";
+            pedido.VlrFrete = 10m;
+            // O item do pedido 2 fica de fora.
+            Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, VLTOT, VLDPAC, VLST, VLIPI, VLSBMG) VALUES " +
+                                       "('1', 'A', 100, 0, 5, 2, 30), ('1', 'B', 50, 0, NULL, NULL, 10), ('2', 'C', 999, 0, 0, 0, 0)");
+
+            Assert.True(pedido.AtualizaTotalizacoes());
+            Assert.Equal(150m, pedido.VlrPedido);
+            // Margem 40 / 150 = 26,666...% -> 26,67; final 150 + ST 5 + IPI 2 + frete 10.
+            Assert.Equal(26.67m, pedido.PerMargemPedido);
+            Assert.Equal(167m, pedido.VlrFinal);
+            Assert.Equal(167m, Conexao.Connection.SelectTable("SELECT VLFINA FROM TMVSCAB WHERE CDPED = '1'").FieldByName("VLFINA").AsDecimal);
+        }
+    }
+}
