@@ -30,7 +30,7 @@ namespace DORTATIX {
 			}
 		}
 		
-		public class Layout {
+		public partial class Layout {
 			
 			// aapt resource value: 0x7f030000
 			public const int LA_AC_AdministracaoVendas = 2130903040;
@@ -733,7 +733,7 @@ namespace DORTATIX {
 			}
 		}
 		
-		public class Menu {
+		public partial class Menu {
 			
 			// aapt resource value: 0x7f0c0000
 			public const int MN_AC_AprovacaoPedidos = 2131427328;

@@ -5,7 +5,7 @@ namespace DORTATIX
 	public partial class Resource
 	{
 		
-		public class Style
+		public partial class Style
 		{
 			
 			public const int TemaBase = 2131361810;
