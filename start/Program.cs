@@ -4,6 +4,7 @@
 // O resto é o código do próprio app, rodando sobre o stand-in do Android (stubs/Mono.Android).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
@@ -43,7 +44,13 @@ namespace Start
                 Console.WriteLine("O app (" + app.GetName().Name + ") não tem activity marcada [Activity(MainLauncher = true)]: nada a iniciar.");
                 return 1;
             }
-            Console.WriteLine("Armazenamento: " + System.IO.Path.GetFullPath(Android.OS.Environment.PastaArmazenamento));
+            // Como no Android, a pasta pessoal do app (SpecialFolder.Personal: Dados/pckdb.db3, Log/ ...) fica no
+            // armazenamento do telefone (ANDROID_STORAGE), e não na HOME desta máquina; no Linux o .NET a dá como
+            // $HOME/Documents, e só quando ela existe
+            string pastaApp = Path.Combine(Android.OS.Environment.DataDirectory.AbsolutePath, "Documents");
+            Directory.CreateDirectory(pastaApp);
+            System.Environment.SetEnvironmentVariable("HOME", Android.OS.Environment.DataDirectory.AbsolutePath);
+            Console.WriteLine("Armazenamento: " + Path.GetFullPath(Android.OS.Environment.PastaArmazenamento) + " (pasta do app: " + pastaApp + ")");
 
             Executa(delegate
             {
