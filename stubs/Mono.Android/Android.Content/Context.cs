@@ -14,6 +14,8 @@ namespace Android.Content
         public const string LocationService = "location";
         public const string TelephonyService = "phone";
         public const string WifiService = "wifi";
+        public const string InputMethodService = "input_method";
+        public const string ConnectivityService = "connectivity";
 
         private static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
 
@@ -31,6 +33,10 @@ namespace Android.Content
                     return new Android.Telephony.TelephonyManager();
                 case WifiService:
                     return new Android.Net.Wifi.WifiManager();
+                case InputMethodService:
+                    return Android.Views.InputMethods.InputMethodManager.Instancia;
+                case ConnectivityService:
+                    return new Android.Net.ConnectivityManager();
             }
             return null;
         }
@@ -40,6 +46,21 @@ namespace Android.Content
         public string PackageName { get { return PackageManager.Manifesto.Pacote; } }
 
         public PackageManager PackageManager { get { return new PackageManager(); } }
+
+        public Android.Content.Res.Resources Resources { get { return new Android.Content.Res.Resources(); } }
+
+        // The app's own folder for files, under the data folder of the storage.
+        public Java.IO.File FilesDir
+        {
+            get
+            {
+                string pasta = System.IO.Path.Combine(Android.OS.Environment.DataDirectory.Path, "data", PackageName, "files");
+                System.IO.Directory.CreateDirectory(pasta);
+                return new Java.IO.File(pasta);
+            }
+        }
+
+        public ContentResolver ContentResolver { get { return new ContentResolver(); } }
 
         public Android.Content.Res.AssetManager Assets { get { return new Android.Content.Res.AssetManager(); } }
 
@@ -67,6 +88,27 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent)
         {
             Activity.Inicia(intent, null, -1);
+        }
+
+        public void StartActivity(Type type) { StartActivity(new Intent(this, type)); }
+
+        private readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> _receptores = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+
+        // The receiver hears the broadcasts of the filter's actions until it is unregistered.
+        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (_receptores)
+                _receptores.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
+            return null;
+        }
+
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (_receptores)
+            {
+                if (_receptores.RemoveAll(r => r.Key == receiver) == 0)
+                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            }
         }
     }
 

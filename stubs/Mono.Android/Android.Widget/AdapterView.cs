@@ -48,7 +48,83 @@ namespace Android.Widget
             return true;
         }
 
+        public class ItemSelectedEventArgs : EventArgs
+        {
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; private set; }
+            public View View { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        public class ItemLongClickEventArgs : EventArgs
+        {
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            {
+                Handled = handled;
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public bool Handled { get; set; }
+            public AdapterView Parent { get; private set; }
+            public View View { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+
+        // Calls the item selected listeners, as choosing an item does.
+        internal void ItemFoiSelecionado(int position)
+        {
+            if (ItemSelected != null)
+                ItemSelected(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, position));
+        }
+
+        public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
+        {
+            public AdapterContextMenuInfo(View targetView, int position, long id)
+            {
+                TargetView = targetView;
+                Position = position;
+                Id = id;
+            }
+
+            public View TargetView { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        // Calls the long click listeners, as a long press on the item does; when none handled it, a list registered
+        // for a context menu opens it for the item. False when nothing happened.
+        public bool PerformItemLongClick(View view, int position, long id)
+        {
+            if (ItemLongClick != null)
+            {
+                var args = new ItemLongClickEventArgs(true, this, view, position, id);
+                ItemLongClick(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return AtividadeMenuContexto != null && AtividadeMenuContexto.AbreMenuContexto(this, new AdapterContextMenuInfo(view, position, id));
+        }
+
         internal abstract IAdapter AdapterAtual { get; }
+
+        // The adapter's item count.
+        public int Count { get { return AdapterAtual == null ? 0 : AdapterAtual.Count; } }
 
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
         {
@@ -59,7 +135,7 @@ namespace Android.Widget
             Desatualiza();
         }
 
-        private void Desatualiza() { _desatualizado = true; }
+        internal void Desatualiza() { _desatualizado = true; }
 
         // Builds the item views again when the adapter changed, handing the old views back to be reused.
         private void Atualiza()
@@ -96,7 +172,7 @@ namespace Android.Widget
         }
     }
 
-    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    public abstract class AdapterView<T> : AdapterView where T : IAdapter
     {
         private T _adapter;
 

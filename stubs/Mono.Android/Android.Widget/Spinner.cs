@@ -40,10 +40,18 @@ namespace Android.Widget
             }
         }
 
+        public Android.Views.View SelectedView { get { return GetChildAt(SelectedItemPosition); } }
+
+        // Choosing another item calls the item selected listeners.
         public virtual void SetSelection(int position, bool animate)
         {
+            bool mudou = position != SelectedItemPosition;
             _posicao = position;
+            if (mudou)
+                ItemFoiSelecionado(position);
         }
+
+        public void SetSelection(int position) { SetSelection(position, false); }
     }
 
     public class Spinner : AbsSpinner

@@ -39,6 +39,10 @@ namespace Android.Widget
             set { Substitui(0, _texto.Length, value ?? ""); }
         }
 
+        public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
+
+        public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
+
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
 
         public Android.Text.InputTypes InputType { get; private set; }
@@ -62,8 +66,13 @@ namespace Android.Widget
             }
             inicio = System.Math.Min(inicio, _texto.Length);
             fim = System.Math.Min(System.Math.Max(fim, inicio), _texto.Length);
+            int antes = fim - inicio;
             _texto = _texto.Substring(0, inicio) + fonte + _texto.Substring(fim);
             AposAlterar(inicio + fonte.Length);
+            if (TextChanged != null)
+                TextChanged(this, new Android.Text.TextChangedEventArgs(new Java.Lang.String(_texto), inicio, antes, fonte.Length));
+            if (AfterTextChanged != null)
+                AfterTextChanged(this, new Android.Text.AfterTextChangedEventArgs(new Android.Text.SpannableStringBuilder(_texto)));
         }
 
         internal virtual void AposAlterar(int cursor) { }
@@ -73,6 +82,49 @@ namespace Android.Widget
             Text = text;
         }
 
+        public void SetText(Java.Lang.ICharSequence text, BufferType type) { Text = text == null ? null : text.ToString(); }
+
         public void SetTextColor(Color color) { _corTexto = color; }
+
+        public Android.Content.Res.ColorStateList TextColors { get { return Android.Content.Res.ColorStateList.ValueOf(_corTexto); } }
+
+        public float TextSize { get; private set; }
+
+        // The size in pixels, as the unit gives it (the stand-in's screen has 1.5 pixels a dp).
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+            TextSize = unit == ComplexUnitType.Px ? size : size * new DisplayMetrics().Density;
+        }
+
+        public GravityFlags Gravity { get; set; }
+
+        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
+
+        public int MaxWidth { get; private set; }
+
+        public int MaxHeight { get; private set; }
+
+        public void SetMaxWidth(int maxpixels) { MaxWidth = maxpixels; }
+
+        public void SetMaxHeight(int maxHeight) { MaxHeight = maxHeight; }
+
+        public bool LinhaUnica { get; private set; }
+
+        public void SetSingleLine(bool singleLine) { LinhaUnica = singleLine; }
+
+        private Android.Graphics.Drawables.Drawable[] _desenhos = new Android.Graphics.Drawables.Drawable[4];
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
+        {
+            _desenhos = new[] { left, top, right, bottom };
+        }
+
+        // Resource ids of the drawables, 0 for none.
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
+        {
+            SetCompoundDrawablesWithIntrinsicBounds(Desenho(left), Desenho(top), Desenho(right), Desenho(bottom));
+        }
+
+        private Android.Graphics.Drawables.Drawable Desenho(int id) { return id == 0 ? null : Resources.GetDrawable(id); }
     }
 }
