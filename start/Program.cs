@@ -1,6 +1,6 @@
 // O start: faz o papel do telefone para o app. Cria a classe [Application] do app, inicia a activity
 // MainLauncher e mostra a tela; depois lê da entrada padrão um toque por linha e mostra a tela após cada um:
-//   tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog TEXTO-DO-BOTAO | back | show | quit
+//   tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog TEXTO-DO-BOTAO (ou seu ID) | back | show | quit
 // O resto é o código do próprio app, rodando sobre o stand-in do Android (stubs/Mono.Android).
 using System;
 using System.Collections.Generic;
@@ -165,7 +165,7 @@ namespace Start
                 case "dialog":
                     string texto = linha.Substring(6).Trim();
                     Button botao = dialogo == null ? null : Views(dialogo.Window.Conteudo).OfType<Button>()
-                        .FirstOrDefault(b => string.Equals(b.Text.Trim(), texto, StringComparison.OrdinalIgnoreCase));
+                        .FirstOrDefault(b => string.Equals(b.Text.Trim(), texto, StringComparison.OrdinalIgnoreCase) || NomeId(b) == texto);
                     if (botao == null)
                         Console.WriteLine("Não há diálogo aberto com o botão \"" + texto + "\".");
                     else
