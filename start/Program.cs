@@ -86,7 +86,7 @@ namespace Start
         }
 
         // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks):
-        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 300 ms sem mensagem nova.
+        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova.
         private static void Executa(Action acao)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -99,7 +99,7 @@ namespace Start
                     acao = null;
                     Looper.MainLooper.ProcessaPendentes();
                     bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
-                    if (!Looper.MainLooper.AguardaMensagem(aguardando ? 1000 : 300) && !aguardando)
+                    if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
                         return;
                 }
                 catch (Exception e)
