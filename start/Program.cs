@@ -1,6 +1,6 @@
 // O start: faz o papel do telefone para o app. Cria a classe [Application] do app, inicia a activity
 // MainLauncher e mostra a tela; depois lê da entrada padrão um toque por linha e mostra a tela após cada um:
-//   tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog TEXTO-DO-BOTAO | back | show | quit
+//   tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog TEXTO-DO-BOTAO (ou seu ID) | back | show | quit
 // O resto é o código do próprio app, rodando sobre o stand-in do Android (stubs/Mono.Android).
 using System;
 using System.Collections.Generic;
@@ -86,7 +86,7 @@ namespace Start
         }
 
         // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks):
-        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 300 ms sem mensagem nova.
+        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova.
         private static void Executa(Action acao)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -99,7 +99,7 @@ namespace Start
                     acao = null;
                     Looper.MainLooper.ProcessaPendentes();
                     bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
-                    if (!Looper.MainLooper.AguardaMensagem(aguardando ? 1000 : 300) && !aguardando)
+                    if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
                         return;
                 }
                 catch (Exception e)
@@ -165,7 +165,7 @@ namespace Start
                 case "dialog":
                     string texto = linha.Substring(6).Trim();
                     Button botao = dialogo == null ? null : Views(dialogo.Window.Conteudo).OfType<Button>()
-                        .FirstOrDefault(b => string.Equals(b.Text.Trim(), texto, StringComparison.OrdinalIgnoreCase));
+                        .FirstOrDefault(b => string.Equals(b.Text.Trim(), texto, StringComparison.OrdinalIgnoreCase) || NomeId(b) == texto);
                     if (botao == null)
                         Console.WriteLine("Não há diálogo aberto com o botão \"" + texto + "\".");
                     else
