@@ -21,7 +21,7 @@ namespace Visao
               ScreenOrientation = ScreenOrientation.Portrait,
               ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize,
               WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan)]
-    public class ACN_LocalizarClientes : AC_Base, IOnMapReadyCallback
+    public class ACN_LocalizarClientes : ACN_Base, IOnMapReadyCallback
     {
 
         #region Variaveis de Layout

@@ -16,7 +16,7 @@ using System.Threading;
 namespace Visao
 {
 	[Activity (Label = "Aprovação de Pedidos", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges=Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize) ]			
-	public class AC_AprovacaoPedidos : AC_Base
+	public class AC_AprovacaoPedidos : ACN_Base
 	{
 		ListView ltv_pedidos;
 		ImageButton btn_sincronizacao;

@@ -27,7 +27,7 @@ using Android.Support.V4.App;
 namespace Visao
 {
     [Activity(Label = "", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
-    public class AC_Base : FragmentActivity 
+    public class ACN_Base : FragmentActivity 
     {
         /* Atributos */
         #region Atributos
