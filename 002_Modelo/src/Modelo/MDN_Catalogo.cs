@@ -15,7 +15,7 @@ namespace Modelo
         public String CodPedido;
 
         public MDN_Catalogo(string codPedido)
-            : base(Conexao.Connection)
+            : base(Persistencia.Conexao.Connection)
         {
             CodPedido = codPedido;
         }
@@ -62,7 +62,7 @@ namespace Modelo
             if (desejado && item.IsEmpty)
             {
                 // A new GUID is assigned only when the item has no stored row yet.
-                item.CodMW = Ldx_Object.Guid().Trim();
+                item.CodMW = Guid.NewGuid().ToString().Trim();
                 item.Insert();
             }
             else
@@ -98,7 +98,7 @@ namespace Modelo
         {
             // A null CodPedido becomes an empty code, and quotes are doubled so the value stays
             // inside the SQL literal.
-            Conexao.Connection.Execute("DELETE FROM TMVSITEDESEJO WHERE CDPED = '" + (CodPedido ?? "").Replace("'", "''") + "'");
+            Persistencia.Conexao.Connection.Execute("DELETE FROM TMVSITEDESEJO WHERE CDPED = '" + (CodPedido ?? "").Replace("'", "''") + "'");
         }
     }
 }
