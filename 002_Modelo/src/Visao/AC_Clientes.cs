@@ -1,0 +1,223 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Modelo;
+using System.Landix;
+
+namespace Visao
+{
+    /// <summary>
+    /// Lista de clientes aberta pela Home: busca pelo texto digitado (ou por voz), filtros de
+    /// AC_BuscaClientes, painel do cliente (AC_PAC) no toque e o menu de clientes.
+    /// Escrita a partir dos chamadores: a Home espera o resultado e lê idfReiniciarAppAposBuscarCarga.
+    /// </summary>
+    [Activity(Label = "Clientes", WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
+    public class AC_Clientes : ACN_Base
+    {
+        private enum EN_RequestCode
+        {
+            BUSCA = 0,
+            PAC = 1,
+            BUSCA_POR_VOZ = 2,
+            CARGA = 3
+        };
+
+        // Clientes ativos: os excluídos e os incluídos no aparelho (prospecção) ficam fora, como em MDN_Mensagem.SelecionaClientes.
+        private const string SELECT_CLIENTES = "SELECT CDCL, DSRAZ, DSFAN, DSCGCP, DSCIDP, DSUFP, CDCIDP, CDROT, VLLAT, VLLONG FROM TMVOCLI WHERE (IDIAE <> 'E' AND IDIAE <> 'I') ORDER BY DSRAZ";
+
+        private ListView ltv_clientes;
+        private EditText edt_busca;
+        private TextView txv_listaVazia;
+        private Ldx_DbDataTable _DTCLI;
+        private ST_BuscaCliente _buscaCliente = new ST_BuscaCliente() { TipoBusca = EN_TipoBuscaCliente.RAZAO };
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+
+            SetContentView(Resource.Layout.LA_AC_Clientes);
+            ltv_clientes = GetListView(Resource.Id.ac_clientes_ltv_clientes);
+            edt_busca = GetEditText(Resource.Id.ac_clientes_edt_busca);
+            txv_listaVazia = GetTextView(Resource.Id.ac_clientes_txt_listaVazia);
+
+            GetImageButton(Resource.Id.ac_clientes_ibt_filtros).Click += delegate { AbreBusca(); };
+            GetImageButton(Resource.Id.ac_clientes_ibt_voz).Click += delegate { AbreBuscaPorVoz((int)EN_RequestCode.BUSCA_POR_VOZ); };
+            edt_busca.AfterTextChanged += delegate { FiltraClientes(); };
+            ltv_clientes.ItemClick += ltv_clientes_ItemClick;
+
+            MDN_GlobalVars.GravaLogModulo(EN_Modulos.CLIENTES, ENN_AcaoDireito.VISUALIZAR, "");
+
+            CarregaClientes();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+
+            AtualizaStatusMensagensNaoLidas(EN_Modulos.CLIENTES, null);
+        }
+
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.MN_AC_Clientes, menu);
+            return true;
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            switch (item.ItemId)
+            {
+                case Resource.Id.mn_ac_cliente_opt_relatorios: StartActivity(typeof(AC_Relatorios)); break;
+                case Resource.Id.mn_ac_cliente_opt_ClienteProspeccao: StartActivity(typeof(AC_ListaClienteProspeccao)); break;
+                case Resource.Id.mn_ac_cliente_opt_atualizarRetornos: StartActivity(typeof(ACN_AtualizarRetornos)); break;
+                case Resource.Id.mn_ac_cliente_opt_pedidosMinimizados: StartActivity(typeof(AC_PedidosMinimizados)); break;
+                case Resource.Id.mn_ac_cliente_opt_sobre: StartActivity(typeof(ACN_Sobre)); break;
+                case Resource.Id.mn_ac_cliente_opt_moduloMensagens: AbreModuloMensagens(EN_Modulos.CLIENTES, null); break;
+                case Resource.Id.mn_ac_cliente_opt_legendaCores:
+                    Intent legenda = new Intent(this, typeof(AC_LegendaCores));
+                    legenda.PutExtra(AC_LegendaCores.INTENT_E_IDF_LEGENDA, (int)EN_TipoAplicacaoCores.LISTA_CLIENTES_MD1);
+                    StartActivity(legenda);
+                    break;
+                case Resource.Id.mn_ac_cliente_opt_localizarClientes:
+                    Intent localizar = new Intent(this, typeof(ACN_LocalizarClientes));
+                    localizar.PutExtra(ACN_LocalizarClientes.INTENT_E_SQLCLIENTES, SELECT_CLIENTES);
+                    StartActivity(localizar);
+                    break;
+                case Resource.Id.mn_ac_cliente_opt_atualizarProdutos: AbreCarga(EN_Modulos.CARGA_PARCIAL); break;
+                default: return base.OnOptionsItemSelected(item);
+            }
+            return true;
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+
+            if (resultCode != Result.Ok || (data == null && requestCode != (int)EN_RequestCode.CARGA))
+            {
+                return;
+            }
+
+            switch ((EN_RequestCode)requestCode)
+            {
+                case EN_RequestCode.BUSCA:
+                    _buscaCliente.CodEquipe = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_COD_VENDEDOR);
+                    _buscaCliente.IdfCidade = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_COD_CIDADE);
+                    _buscaCliente.IdfUF = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_UF);
+                    _buscaCliente.IdfSemana = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_SEMANA);
+                    _buscaCliente.IdfDiaSemana = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_DIA);
+                    _buscaCliente.TipoBusca = (EN_TipoBuscaCliente)data.GetIntExtra(AC_BuscaClientes.INTENT_ES_TIPO_BUSCA, 0);
+                    _buscaCliente.IdfCompleta = data.GetBooleanExtra(AC_BuscaClientes.INTENT_ES_IDF_COMPLETA, false);
+                    _buscaCliente.CampoTemp = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_CAMPO_TEMP);
+                    _buscaCliente.Roteiro = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_ROTEIRO);
+                    FiltraClientes();
+                    break;
+                case EN_RequestCode.BUSCA_POR_VOZ:
+                    var resultados = data.GetStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults);
+                    if (resultados != null && resultados.Count > 0)
+                        edt_busca.Text = resultados[0];
+                    break;
+                case EN_RequestCode.PAC:
+                    // O painel pede nova leitura da lista quando alterou o cliente.
+                    if (data.GetBooleanExtra(AC_PAC.INTENT_S_IDF_LISTA, false))
+                        CarregaClientes();
+                    break;
+                case EN_RequestCode.CARGA:
+                    // A Home reinicia o aplicativo ao receber o resultado quando houve busca de carga.
+                    AC_Home.idfReiniciarAppAposBuscarCarga = true;
+                    Finish();
+                    break;
+            }
+        }
+
+        private void AbreBusca()
+        {
+            Intent intent = new Intent(this, typeof(AC_BuscaClientes));
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_COD_VENDEDOR, _buscaCliente.CodEquipe);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_COD_CIDADE, _buscaCliente.IdfCidade);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_UF, _buscaCliente.IdfUF);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_SEMANA, _buscaCliente.IdfSemana);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_DIA, _buscaCliente.IdfDiaSemana);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_TIPO_BUSCA, (int)_buscaCliente.TipoBusca);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_IDF_COMPLETA, _buscaCliente.IdfCompleta);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_CAMPO_TEMP, _buscaCliente.CampoTemp);
+            intent.PutExtra(AC_BuscaClientes.INTENT_ES_ROTEIRO, _buscaCliente.Roteiro);
+            StartActivityForResult(intent, (int)EN_RequestCode.BUSCA);
+        }
+
+        private void AbreCarga(EN_Modulos modulo)
+        {
+            if (MD_DescargaDiaria.VerificaRegistrosPendentes())
+            {
+                Ldx_AlertDialog.Alerta("Existe(m) registro(s) pendente(s) para ser(em) descarregado(s)!" + "\n\n" + "Busca de carga não permitida.", this, null, true, ENN_TipoAlerta.NENHUM);
+                return;
+            }
+
+            Intent intent = new Intent(this, typeof(ACN_Carga));
+            intent.PutExtra(ACN_Carga.INTENT_E_MODULO, (int)modulo);
+            intent.PutExtra(ACN_Carga.INTENT_E_COD_EQUIPE, (!MDN_GlobalVars.Usuario.EquipePreposto.IsEmpty) ? MDN_GlobalVars.Usuario.EquipePreposto.Codigo : MDN_GlobalVars.Usuario.Equipe.Codigo);
+            intent.PutExtra(ACN_Carga.INTENT_E_IDF_DELETA, true);
+            StartActivityForResult(intent, (int)EN_RequestCode.CARGA);
+        }
+
+        private void CarregaClientes()
+        {
+            _DTCLI = MDN_GlobalVars.ExecutaSelectDataTable(SELECT_CLIENTES);
+
+            Ldx_ListAdapter adapter = new Ldx_ListAdapter(this, Resource.Layout.LA_ltv_Clientes, _DTCLI);
+            adapter.AddCampoLista("DSRAZ", Resource.Id.ltv_clientes_txv_descricao);
+            adapter.AddCampoLista("CDCL", Resource.Id.ltv_clientes_txv_info1);
+            adapter.AddCampoLista("DSFAN", Resource.Id.ltv_clientes_txv_info2, "");
+            adapter.AddCampoLista("DSCIDP", Resource.Id.ltv_clientes_txv_info3, "");
+            adapter.AddCampoLista("DSUFP", Resource.Id.ltv_clientes_txv_info4, "");
+            ltv_clientes.Adapter = adapter;
+
+            FiltraClientes();
+        }
+
+        /// <summary>
+        /// Filtra a tabela carregada pelo texto (na coluna do tipo de busca) e pelos filtros de
+        /// AC_BuscaClientes que a tabela de clientes guarda (cidade, UF e roteiro).
+        /// </summary>
+        private void FiltraClientes()
+        {
+            string texto = (edt_busca.Text ?? "").Replace("'", "''");
+            string condicao = "1 = 1";
+
+            if (texto != "")
+            {
+                switch (_buscaCliente.TipoBusca)
+                {
+                    case EN_TipoBuscaCliente.CODIGO: condicao += " AND CDCL LIKE '" + texto + "%'"; break;
+                    case EN_TipoBuscaCliente.FANTASIA: condicao += " AND DSFAN LIKE '%" + texto + "%'"; break;
+                    case EN_TipoBuscaCliente.CNPJ: condicao += " AND DSCGCP LIKE '" + texto + "%'"; break;
+                    default: condicao += " AND DSRAZ LIKE '%" + texto + "%'"; break;
+                }
+            }
+            if (!string.IsNullOrEmpty(_buscaCliente.IdfCidade) && _buscaCliente.IdfCidade != "-1")
+                condicao += " AND CDCIDP = '" + _buscaCliente.IdfCidade.Replace("'", "''") + "'";
+            if (!string.IsNullOrEmpty(_buscaCliente.IdfUF) && _buscaCliente.IdfUF != "-1")
+                condicao += " AND DSUFP = '" + _buscaCliente.IdfUF.Replace("'", "''") + "'";
+            if (!string.IsNullOrEmpty(_buscaCliente.Roteiro) && _buscaCliente.Roteiro != "-1")
+                condicao += " AND CDROT = '" + _buscaCliente.Roteiro.Replace("'", "''") + "'";
+
+            _DTCLI.Filter(condicao);
+            ((BaseAdapter)ltv_clientes.Adapter).NotifyDataSetChanged();
+            ExibeOcultaListaVazia(ltv_clientes, txv_listaVazia, _DTCLI.RecordCount == 0);
+        }
+
+        private void ltv_clientes_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        {
+            _DTCLI.Position = e.Position;
+
+            Intent intent = new Intent(this, typeof(AC_PAC));
+            intent.PutExtra(AC_PAC.INTENT_ES_COD_CLIENTE, _DTCLI.FieldByName("CDCL").AsString);
+            intent.PutExtra(AC_PAC.INTENT_E_COD_ROTEIRO, _DTCLI.FieldByName("CDROT").AsString);
+            StartActivityForResult(intent, (int)EN_RequestCode.PAC);
+        }
+    }
+}
