@@ -8,13 +8,9 @@ using Android.Views;
 using Android.App;
 using Android.Content.PM;
 using Java.IO;
-using Android.Print;
 using System.Landix;
 
-using FayvoritOne.Infraestrutura.Controle;
 using Modelo;
-using Controle;
-using FayvoritOne;
 
 namespace Visao
 {

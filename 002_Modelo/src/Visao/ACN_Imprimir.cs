@@ -9,7 +9,6 @@ namespace Visao
     using System;
     using System.Threading;
     using System.IO;
-    using Android.Bluetooth;
     using Java.Util;
     using Android.Content.PM;
     using Android.Views;

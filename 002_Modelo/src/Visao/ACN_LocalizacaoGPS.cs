@@ -8,10 +8,8 @@ using Android.OS;
 using Android.Locations;
 using Android.Content.PM;
 using Modelo;
-using Java.Text;
 using Java.Util;
 using Android.Support.V4.App;
-using Android.Landix;
 using System.Landix;
 
 namespace Visao

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Gms.Maps.Model;
 using Android.Gms.Maps;
-using System.Landix.Componentes;
 using Android.Support.V4.App;
 
 

@@ -6,7 +6,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Landix;
 using Android.Media;
 using Android.OS;
 using Android.Provider;

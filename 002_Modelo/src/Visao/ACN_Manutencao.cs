@@ -13,8 +13,6 @@ using Android.Widget;
 using Modelo;
 using Persistencia;
 using System.Landix;
-using System.Landix.Enum;
-using Modelo.Acao;
 
 namespace Visao
 {

@@ -4,17 +4,14 @@ namespace Visao
     using Android.OS;
     using System;
     using System.Landix;
-    using System.Landix.XML;
     using Modelo;
     using Android.Content;
     using Android.Views;
     using Android.Views.Animations;
     using Android.Widget;
     using System.Text;
-    using Nucleo.Resources;
     using Android.Graphics.Drawables;
     using Android.Content.PM;
-    using Graphics;
     using Android.Content.Res;
 
     [Activity(

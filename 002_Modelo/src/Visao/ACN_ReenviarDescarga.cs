@@ -14,7 +14,6 @@ using lmmcwrp;
 using System.Threading;
 using System.Landix;
 using System.IO;
-using System.Landix.Componentes;
 
 namespace Visao {
 	/// <summary>

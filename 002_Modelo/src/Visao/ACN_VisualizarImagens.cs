@@ -12,7 +12,6 @@ using Android.Graphics;
 using System.Landix;
 using Modelo;
 using Android.Graphics.Drawables;
-using SSM.Resources.Layout;
 using DORTATIX;
 
 namespace Visao

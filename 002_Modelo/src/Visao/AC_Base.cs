@@ -4,7 +4,6 @@ using System.Text;
 
 using Android.App;
 using Android.Widget;
-using Android.Os;
 using Android.Content;
 using Android.Graphics;
 using Android.Media;

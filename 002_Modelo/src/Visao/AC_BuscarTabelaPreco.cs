@@ -17,7 +17,6 @@ using Android.Webkit;
 using Android.Widget;
 using Android.Preferences;
 
-using DORTATIX.Constantes;
   
 using Modelo;
 using Path = System.IO.Path;

@@ -14,7 +14,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Modelo;
-using Org.Json;
 using Persistencia;
 using Ldx = System.Landix;
 

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using Persistencia;
-using Persistencia.Conexao;
 
 namespace Visao
 {

@@ -9,7 +9,6 @@ using Android.Content.PM;
 using System.Landix;
 using Modelo;
 using Android.Graphics;
-using Language;
 
 namespace Visao
 {

@@ -6,7 +6,6 @@ using Modelo;
 using Android.Util;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using CardsUI;
 using Android.Content.PM;
 using System.Landix;
 

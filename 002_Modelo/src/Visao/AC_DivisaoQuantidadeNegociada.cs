@@ -3,7 +3,6 @@ using Android.App;
 using Android.OS;
 using Modelo;
 using Android.Widget;
-using CardsUI;
 using Android.Content.PM;
 using System.Landix;
 

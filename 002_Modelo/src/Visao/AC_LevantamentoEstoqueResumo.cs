@@ -3,7 +3,6 @@ using System.Landix;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Landix;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Landix;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 
 using Modelo;
-using System.Landix.Data;
 using System.Landix;
 
 namespace Visao

@@ -14,7 +14,6 @@ using Android.Runtime;
 using Modelo;
 using Persistencia;
 using System.Landix;
-using System.Landix.Fiscal;
 using System.Text.RegularExpressions;
 
 namespace Visao

@@ -1,5 +1,4 @@
 using System;
-using Persistencia.Conexao;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -13,7 +12,6 @@ using System.Landix;
 using Modelo;
 using lmmcwrp;
 using Android.Graphics;
-using MessageBox;
 
 namespace Visao
 {

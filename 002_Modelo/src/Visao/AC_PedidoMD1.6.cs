@@ -4,7 +4,6 @@ namespace Visao
 	using Android.Database;
 	using Android.Graphics;
 	using Android.Graphics.Drawables;
-	using Android.Landix;
 	using Android.Runtime;
 	using Android.Speech;
 	using Android.Text;

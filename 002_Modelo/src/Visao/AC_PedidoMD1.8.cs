@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using Modelo;
-using HTCView;
 
 namespace Visao
 {

@@ -14,7 +14,6 @@ using System.Data.Common;
 using Android.Database.Sqlite;
 
 using System.Landix;
-using Visao.Modelo;
 
 
 namespace Visao

@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Landix;
-using Visao.Modelo;
 
 namespace Visao
 {

@@ -1,10 +1,8 @@
 using System;
 using Android.Widget;
-using Android.Renderscripts;
 using Android.Views;
 using Android.OS;
 using System.Landix;
-using Visao.Modelo;
 
 namespace Visao
 {

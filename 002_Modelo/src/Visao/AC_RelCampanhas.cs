@@ -5,7 +5,6 @@ using Android.Widget;
 using System.Landix;
 using Android.Views;
 using Android.Content;
-using Android.Landix;
 using System;
 using Modelo;
 

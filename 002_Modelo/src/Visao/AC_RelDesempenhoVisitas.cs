@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System.Landix;
-using Android.Landix;
 using Modelo;
 using System.Data;
 

@@ -17,16 +17,13 @@ using Android.Widget;
 using Android.Views.Animations;
 using Android.Views.InputMethods;
 using Java.IO;
-using Java.Sql;
 using Modelo;
 using Object = System.Object;
-using Visao.Componentes;
 using Activity = Android.App.Activity;
 using Android.Locations;
 using System.Landix;
 using Android.Telephony;
 
-using Modelo.Controlador;
 
 namespace Visao {
     /// <summary>

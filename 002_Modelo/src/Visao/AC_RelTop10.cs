@@ -8,8 +8,6 @@ using Android.OS;
 using Android.Util;
 using System.Landix;
 using Modelo;
-using Controler;
-using Mensagens;
 using Android.Content.PM;
 
 namespace Visao

@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Landix;
 using Android.OS;
 using Android.Views;
 using Android.Widget;

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.InputMethodServices;
 using Android.Text;
 using Android.Views;
 using Android.Webkit;
@@ -19,7 +18,6 @@ using System.Landix;
 using Modelo;
 using Persistencia;
 using Visao;
-using Google.Android.M4BDUsoCpf;
 
 namespace Visao
 {

@@ -8,7 +8,6 @@ using System.IO;
 using System;
 using System.Landix;
 using Android.Content.PM;
-using SSM.Resources.Layout;
 using DORTATIX;
 using Android.Graphics;
 using Android.Views;

@@ -11,7 +11,6 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views.InputMethods;
 using Android.Graphics.Drawables;
-using Android.Hardware;
 using Visao;
 
 using Modelo;
