@@ -13,7 +13,6 @@ using System.Landix;
 using Modelo;
 using Android.Support.V4.App;
 using Android.Content.PM;
-using Android.Gms.Maps.Model;
 
 namespace Visao
 {

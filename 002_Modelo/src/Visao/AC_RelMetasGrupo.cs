@@ -7,10 +7,8 @@ using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 using Android.Locations;
-using Android.Gms.Maps.Model;
 using Modelo;
 using System.Landix;
-using Android.Gms.Maps;
 
 namespace Visao
 {

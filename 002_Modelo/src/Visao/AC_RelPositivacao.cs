@@ -10,8 +10,6 @@ using Android.Util;
 using Android.Views.InputMethods;
 using Modelo;
 using System.Landix;
-using Android.Gms.Maps;
-using Android.Gms.Maps.Model;
 using Android.Database;
 using Android.Webkit;
 

@@ -8,7 +8,6 @@ using Android.Content;
 using System.Landix;
 using Modelo;
 using Android.Support.V4.View;
-using Android.Gms.Maps.Model;
 using Android.Content.PM;
 
 namespace Visao
