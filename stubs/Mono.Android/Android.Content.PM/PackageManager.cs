@@ -82,7 +82,9 @@ namespace Android.Content.PM
     {
         Unspecified = -1,
         Landscape = 0,
-        Portrait = 1
+        Portrait = 1,
+        Sensor = 4,
+        SensorPortrait = 7
     }
 
     [Flags]

@@ -48,6 +48,61 @@ namespace Android.Widget
             return true;
         }
 
+        public class ItemSelectedEventArgs : EventArgs
+        {
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; private set; }
+            public View View { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        public class ItemLongClickEventArgs : EventArgs
+        {
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            {
+                Handled = handled;
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public bool Handled { get; set; }
+            public AdapterView Parent { get; private set; }
+            public View View { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+
+        // Calls the item selected listeners, as choosing an item does.
+        internal void ItemFoiSelecionado(int position)
+        {
+            if (ItemSelected != null)
+                ItemSelected(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, position));
+        }
+
+        // Calls the long click listeners, as a long press on the item does; false when none handled it.
+        public bool PerformItemLongClick(View view, int position, long id)
+        {
+            if (ItemLongClick == null)
+                return false;
+            var args = new ItemLongClickEventArgs(true, this, view, position, id);
+            ItemLongClick(this, args);
+            return args.Handled;
+        }
+
         internal abstract IAdapter AdapterAtual { get; }
 
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)

@@ -40,10 +40,16 @@ namespace Android.Widget
             }
         }
 
+        // Choosing another item calls the item selected listeners.
         public virtual void SetSelection(int position, bool animate)
         {
+            bool mudou = position != SelectedItemPosition;
             _posicao = position;
+            if (mudou)
+                ItemFoiSelecionado(position);
         }
+
+        public void SetSelection(int position) { SetSelection(position, false); }
     }
 
     public class Spinner : AbsSpinner

@@ -39,6 +39,10 @@ namespace Android.Widget
             set { Substitui(0, _texto.Length, value ?? ""); }
         }
 
+        public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
+
+        public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
+
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
 
         public Android.Text.InputTypes InputType { get; private set; }
@@ -62,8 +66,13 @@ namespace Android.Widget
             }
             inicio = System.Math.Min(inicio, _texto.Length);
             fim = System.Math.Min(System.Math.Max(fim, inicio), _texto.Length);
+            int antes = fim - inicio;
             _texto = _texto.Substring(0, inicio) + fonte + _texto.Substring(fim);
             AposAlterar(inicio + fonte.Length);
+            if (TextChanged != null)
+                TextChanged(this, new Android.Text.TextChangedEventArgs(new Java.Lang.String(_texto), inicio, antes, fonte.Length));
+            if (AfterTextChanged != null)
+                AfterTextChanged(this, new Android.Text.AfterTextChangedEventArgs(new Android.Text.SpannableStringBuilder(_texto)));
         }
 
         internal virtual void AposAlterar(int cursor) { }
