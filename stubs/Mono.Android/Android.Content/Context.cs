@@ -14,6 +14,7 @@ namespace Android.Content
         public const string LocationService = "location";
         public const string TelephonyService = "phone";
         public const string WifiService = "wifi";
+        public const string InputMethodService = "input_method";
 
         private static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
 
@@ -31,6 +32,8 @@ namespace Android.Content
                     return new Android.Telephony.TelephonyManager();
                 case WifiService:
                     return new Android.Net.Wifi.WifiManager();
+                case InputMethodService:
+                    return Android.Views.InputMethods.InputMethodManager.Instancia;
             }
             return null;
         }

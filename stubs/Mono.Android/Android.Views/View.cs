@@ -54,6 +54,9 @@ namespace Android.Views
 
         public bool DuplicateParentStateEnabled { get; set; }
 
+        // No window manager here hands out window tokens.
+        public Android.OS.IBinder WindowToken { get { return null; } }
+
         private Color _corFundo;
         private int _recursoFundo;
 
