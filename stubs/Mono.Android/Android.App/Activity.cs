@@ -25,7 +25,7 @@ namespace Android.App
         private Result _resultado = Result.Canceled;
         private Intent _dadosResultado;
         private Window _janela;
-        private Menu _menu;
+        private MenuLista _menu;
 
         public Activity() { }
 
@@ -66,9 +66,70 @@ namespace Android.App
 
         public virtual void OnBackPressed() { Finish(); }
 
+        // The back key is handled (it calls OnBackPressed when let go); other keys are not.
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) { return keyCode == Keycode.Back; }
+
         public virtual bool OnCreateOptionsMenu(IMenu menu) { return true; }
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) { return false; }
+
+        public virtual bool OnPrepareOptionsMenu(IMenu menu) { return true; }
+
+        public virtual bool OnMenuOpened(int featureId, IMenu menu) { return true; }
+
+        // No search UI here: nothing is started.
+        public virtual bool OnSearchRequested() { return false; }
+
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+
+        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+
+        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
+
+        public virtual void OnDetachedFromWindow() { }
+
+        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo) { }
+
+        public virtual bool OnContextItemSelected(IMenuItem item) { return false; }
+
+        /// <summary>
+        /// The context menu on screen, opened by a long press on a view registered for it; null when none is.
+        /// </summary>
+        public IContextMenu MenuContexto { get; private set; }
+
+        // A long press on the view (or on an item of the list) opens the context menu that OnCreateContextMenu fills.
+        public void RegisterForContextMenu(View view) { view.AtividadeMenuContexto = this; }
+
+        internal bool AbreMenuContexto(View view, IContextMenuContextMenuInfo info)
+        {
+            var menu = new MenuLista(this, info);
+            OnCreateContextMenu(menu, view, info);
+            if (menu.Size() == 0)
+                return false;
+            MenuContexto = menu;
+            return true;
+        }
+
+        /// <summary>
+        /// Chooses an item of the open context menu, which closes it and hands the item to OnContextItemSelected.
+        /// </summary>
+        public bool EscolheItemMenuContexto(IMenuItem item)
+        {
+            MenuContexto = null;
+            return OnContextItemSelected(item);
+        }
+
+        public Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
+
+        public bool RequestWindowFeature(WindowFeatures featureId) { return true; }
+
+        public bool ProgressoIndeterminadoVisivel { get; private set; }
+
+        public void SetProgressBarIndeterminateVisibility(bool visible) { ProgressoIndeterminadoVisivel = visible; }
+
+        public int Progresso { get; private set; }
+
+        public void SetProgress(int progress) { Progresso = progress; }
 
         public void SetContentView(int layoutResID) { Window.SetContentView(layoutResID); }
 
@@ -90,6 +151,8 @@ namespace Android.App
 
         public void StartActivityForResult(Intent intent, int requestCode) { Inicia(intent, this, requestCode); }
 
+        public void StartActivityForResult(Type activityType, int requestCode) { StartActivityForResult(new Intent(this, activityType), requestCode); }
+
         // On the UI thread the action runs at once; from another thread it is queued.
         public void RunOnUiThread(Action action)
         {
@@ -108,15 +171,18 @@ namespace Android.App
         }
 
         /// <summary>
-        /// The options menu: builds it with OnCreateOptionsMenu the first time and returns it.
+        /// The options menu: builds it with OnCreateOptionsMenu the first time, prepares it with OnPrepareOptionsMenu
+        /// each time, as opening it does, and returns it.
         /// </summary>
         public IMenu AbreMenu()
         {
             if (_menu == null)
             {
-                _menu = new Menu(this);
+                _menu = new MenuLista(this);
                 OnCreateOptionsMenu(_menu);
             }
+            OnPrepareOptionsMenu(_menu);
+            OnMenuOpened(0, _menu);
             return _menu;
         }
 
@@ -158,7 +224,7 @@ namespace Android.App
             }
         }
 
-        private static Type TipoDaActivity(string nome)
+        internal static Type TipoDaActivity(string nome)
         {
             foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {

@@ -15,6 +15,8 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }

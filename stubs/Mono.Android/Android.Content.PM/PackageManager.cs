@@ -43,6 +43,21 @@ namespace Android.Content.PM
             };
         }
 
+        // Only the app is installed here.
+        public System.Collections.Generic.IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags)
+        {
+            return new[] { new PackageInfo { PackageName = Manifesto.Pacote } };
+        }
+
+        // Only the app's own activities are here: an intent that names one of them resolves to it, any other to none.
+        public System.Collections.Generic.IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
+        {
+            var lista = new System.Collections.Generic.List<ResolveInfo>();
+            if (intent.Component != null && Activity.TipoDaActivity(intent.Component.ClassName) != null)
+                lista.Add(new ResolveInfo());
+            return lista;
+        }
+
         // Null when the package is not the app or it has no launcher activity.
         public Intent GetLaunchIntentForPackage(string packageName)
         {
@@ -61,6 +76,10 @@ namespace Android.Content.PM
             }
             return null;
         }
+    }
+
+    public class ResolveInfo : Java.Lang.Object
+    {
     }
 
     public class PackageInfo : Java.Lang.Object

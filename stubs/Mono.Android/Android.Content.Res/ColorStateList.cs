@@ -11,5 +11,8 @@ namespace Android.Content.Res
             _estados = states;
             _cores = colors;
         }
+
+        // One colour for every state.
+        public static ColorStateList ValueOf(int color) { return new ColorStateList(new[] { new int[0] }, new[] { color }); }
     }
 }

@@ -15,6 +15,7 @@ namespace Android.Content
         public const string TelephonyService = "phone";
         public const string WifiService = "wifi";
         public const string InputMethodService = "input_method";
+        public const string ConnectivityService = "connectivity";
 
         private static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
 
@@ -34,6 +35,8 @@ namespace Android.Content
                     return new Android.Net.Wifi.WifiManager();
                 case InputMethodService:
                     return Android.Views.InputMethods.InputMethodManager.Instancia;
+                case ConnectivityService:
+                    return new Android.Net.ConnectivityManager();
             }
             return null;
         }
@@ -43,6 +46,8 @@ namespace Android.Content
         public string PackageName { get { return PackageManager.Manifesto.Pacote; } }
 
         public PackageManager PackageManager { get { return new PackageManager(); } }
+
+        public Android.Content.Res.Resources Resources { get { return new Android.Content.Res.Resources(); } }
 
         public Android.Content.Res.AssetManager Assets { get { return new Android.Content.Res.AssetManager(); } }
 
@@ -70,6 +75,27 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent)
         {
             Activity.Inicia(intent, null, -1);
+        }
+
+        public void StartActivity(Type type) { StartActivity(new Intent(this, type)); }
+
+        private readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> _receptores = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+
+        // The receiver hears the broadcasts of the filter's actions until it is unregistered.
+        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (_receptores)
+                _receptores.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
+            return null;
+        }
+
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (_receptores)
+            {
+                if (_receptores.RemoveAll(r => r.Key == receiver) == 0)
+                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            }
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Android host (Mono.Android): Android.Graphics.Bitmap and BitmapFactory; a bitmap is the bytes of
-// its drawable file, which it writes out only in the format it already has (there is no image codec here).
+// its drawable file, which it writes out only in the format it already has (there is no image codec here), or pixels
+// held in memory (CreateBitmap).
 using System.IO;
 using Android.Content.Res;
 using Android.Runtime;
@@ -19,8 +20,35 @@ namespace Android.Graphics
             private CompressFormat(string extensao) { Extensao = extensao; }
         }
 
+        public sealed class Config : Java.Lang.Object
+        {
+            public static readonly Config Argb8888 = new Config();
+
+            private Config() { }
+        }
+
         private readonly byte[] _bytes;
         private readonly string _extensao;
+        private int[] _pixels;
+
+        public static Bitmap CreateBitmap(int width, int height, Config config)
+        {
+            return new Bitmap(null, null) { Width = width, Height = height, _pixels = new int[width * height] };
+        }
+
+        public int Width { get; private set; }
+
+        public int Height { get; private set; }
+
+        public bool IsRecycled { get; private set; }
+
+        public void EraseColor(Color c)
+        {
+            for (int i = 0; i < _pixels.Length; i++)
+                _pixels[i] = c;
+        }
+
+        public void Recycle() { IsRecycled = true; }
 
         internal Bitmap(byte[] bytes, string extensao)
         {
@@ -30,7 +58,7 @@ namespace Android.Graphics
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            if (format.Extensao != _extensao)
+            if (_bytes == null || format.Extensao != _extensao)
                 return false;
             stream.Write(_bytes, 0, _bytes.Length);
             return true;

@@ -32,6 +32,12 @@ namespace Android.Locations
         }
 
         public Location GetLastKnownLocation(string provider) { return null; }
+
+        // The providers are on; they just never get a fix.
+        public bool IsProviderEnabled(string provider)
+        {
+            return provider == GpsProvider || provider == NetworkProvider || provider == PassiveProvider;
+        }
     }
 
     public class Location : Java.Lang.Object

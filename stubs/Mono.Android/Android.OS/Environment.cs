@@ -1,5 +1,5 @@
 // Stand-in for the Android host (Mono.Android): Android.OS.Environment. The phone's storage is one folder on disk,
-// given by the setting ANDROID_STORAGE (default: android-storage under the working folder), holding sdcard/ and data/.
+// given by the setting ANDROID_STORAGE (default: android-storage under the working folder), holding sdcard/, data/ and system/.
 using System.IO;
 
 namespace Android.OS
@@ -17,6 +17,8 @@ namespace Android.OS
         public static Java.IO.File ExternalStorageDirectory { get { return Pasta("sdcard"); } }
 
         public static Java.IO.File DataDirectory { get { return Pasta("data"); } }
+
+        public static Java.IO.File RootDirectory { get { return Pasta("system"); } }
 
         public static string ExternalStorageState { get { return MediaMounted; } }
 

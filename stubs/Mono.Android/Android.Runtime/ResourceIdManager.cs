@@ -85,19 +85,31 @@ namespace Android.Runtime
             if (valor == null || !valor.StartsWith("@string/"))
                 return valor;
             string nome = valor.Substring("@string/".Length);
+            System.Xml.Linq.XElement e = Valor("string", nome);
+            if (e == null)
+                throw new Android.Content.Res.Resources.NotFoundException("String resource " + valor);
+            return e.Value;
+        }
+
+        /// <summary>
+        /// The element of a value resource (string, color, dimen, string-array ...) of values/*.xml, found by its name;
+        /// null when there is none.
+        /// </summary>
+        internal static System.Xml.Linq.XElement Valor(string elemento, string nome)
+        {
             string pasta = Path.Combine(PastaRecursos, "values");
             if (Directory.Exists(pasta))
             {
                 foreach (string arquivo in Directory.GetFiles(pasta, "*.xml"))
                 {
-                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XDocument.Load(arquivo).Root.Elements("string"))
+                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XDocument.Load(arquivo).Root.Elements(elemento))
                     {
                         if ((string)e.Attribute("name") == nome)
-                            return e.Value;
+                            return e;
                     }
                 }
             }
-            throw new Android.Content.Res.Resources.NotFoundException("String resource " + valor);
+            return null;
         }
     }
 }

@@ -29,6 +29,16 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
+            View plataforma = LayoutDaPlataforma(resource);
+            if (plataforma != null)
+            {
+                if (root != null && attachToRoot)
+                {
+                    root.AddView(plataforma);
+                    return root;
+                }
+                return plataforma;
+            }
             XElement raiz = LeLayout(resource);
             if (raiz.Name.LocalName == "merge")
             {
@@ -44,6 +54,24 @@ namespace Android.Views
                 return root;
             }
             return view;
+        }
+
+        // The platform's layouts: a text of id text1, or two texts of ids text1 and text2.
+        private View LayoutDaPlataforma(int resource)
+        {
+            switch (resource)
+            {
+                case Android.Resource.Layout.SimpleListItem1:
+                case Android.Resource.Layout.SimpleSpinnerItem:
+                case Android.Resource.Layout.SimpleSpinnerDropDownItem:
+                    return new Android.Widget.TextView(_contexto) { Id = Android.Resource.Id.Text1 };
+                case Android.Resource.Layout.SimpleListItem2:
+                    var dois = new Android.Widget.LinearLayout(_contexto) { Orientation = Android.Widget.Orientation.Vertical };
+                    dois.AddView(new Android.Widget.TextView(_contexto) { Id = Android.Resource.Id.Text1 });
+                    dois.AddView(new Android.Widget.TextView(_contexto) { Id = Android.Resource.Id.Text2 });
+                    return dois;
+            }
+            return null;
         }
 
         private static XElement LeLayout(int resource)

@@ -29,7 +29,9 @@ namespace Android.Views
             if (attrs == null)
                 return;
             string id = attrs.GetAttributeValue(LayoutInflater.NsAndroid, "id");
-            if (id != null)
+            if (id != null && id.StartsWith("@android:id/"))
+                Id = IdAndroid(id.Substring("@android:id/".Length));
+            else if (id != null)
                 Id = Android.Runtime.ResourceIdManager.IdDoNome("Id", id.Substring(id.IndexOf('/') + 1));
             switch (attrs.GetAttributeValue(LayoutInflater.NsAndroid, "visibility"))
             {
@@ -38,6 +40,31 @@ namespace Android.Views
             }
             if (attrs.GetAttributeValue(LayoutInflater.NsAndroid, "enabled") == "false")
                 Enabled = false;
+            LayoutParameters = new ViewGroup.LayoutParams(Tamanho(attrs.GetAttributeValue(LayoutInflater.NsAndroid, "layout_width")),
+                Tamanho(attrs.GetAttributeValue(LayoutInflater.NsAndroid, "layout_height")));
+        }
+
+        // The platform's id of that name (tabhost, text1 ...), 0 when there is none.
+        private static int IdAndroid(string nome)
+        {
+            foreach (System.Reflection.FieldInfo campo in typeof(Android.Resource.Id).GetFields())
+            {
+                if (string.Equals(campo.Name, nome, StringComparison.OrdinalIgnoreCase))
+                    return (int)campo.GetValue(null);
+            }
+            return 0;
+        }
+
+        // A layout size: match_parent, wrap_content or a number of px or (times the density) of dp or sp; wrap_content
+        // for what the stand-in does not measure.
+        private static int Tamanho(string valor)
+        {
+            if (valor == "match_parent" || valor == "fill_parent")
+                return ViewGroup.LayoutParams.MatchParent;
+            float numero;
+            if (valor == null || valor.Length < 3 || !float.TryParse(valor.Substring(0, valor.Length - 2), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out numero))
+                return ViewGroup.LayoutParams.WrapContent;
+            return (int)(valor.EndsWith("px") ? numero : numero * new DisplayMetrics().Density);
         }
 
         public View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { Enabled = true; }
@@ -96,5 +123,115 @@ namespace Android.Views
         public void SetPadding(int left, int top, int right, int bottom) { _margemInterna = new[] { left, top, right, bottom }; }
 
         public void SetMinimumWidth(int minWidth) { MinimumWidth = minWidth; }
+
+        public int MinimumHeight { get; private set; }
+
+        public void SetMinimumHeight(int minHeight) { MinimumHeight = minHeight; }
+
+        public Android.Content.Res.Resources Resources { get { return Context.Resources; } }
+
+        public bool Clickable { get; set; }
+
+        private bool _focavel = true;
+
+        public bool Focusable { get { return _focavel; } set { _focavel = value; } }
+
+        public bool Selected { get; set; }
+
+        public bool IsFocused { get; private set; }
+
+        public Android.Graphics.Drawables.Drawable Background { get; set; }
+
+        public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable d) { Background = d; }
+
+        public void RequestLayout() { }
+
+        public class LongClickEventArgs : EventArgs
+        {
+            public LongClickEventArgs(bool handled) { Handled = handled; }
+
+            public bool Handled { get; set; }
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; private set; }
+        }
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
+
+            public bool HasFocus { get; private set; }
+        }
+
+        public event EventHandler<LongClickEventArgs> LongClick;
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+
+        internal Android.App.Activity AtividadeMenuContexto;
+
+        // Calls the long click listeners, as a long press does; when none handled it, a view registered for a
+        // context menu opens it. False when nothing happened.
+        public bool PerformLongClick()
+        {
+            if (LongClick != null)
+            {
+                var args = new LongClickEventArgs(true);
+                LongClick(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return AtividadeMenuContexto != null && AtividadeMenuContexto.AbreMenuContexto(this, null);
+        }
+
+        // A touch goes to the touch listeners first and, when none handled it, to OnTouchEvent.
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (Touch != null)
+            {
+                var args = new TouchEventArgs(true, e);
+                Touch(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return OnTouchEvent(e);
+        }
+
+        // A plain view does nothing with a touch.
+        public virtual bool OnTouchEvent(MotionEvent e) { return false; }
+
+        private static View _focada;
+
+        // Takes the focus from the view that had it, telling the focus listeners of both.
+        public bool RequestFocus()
+        {
+            if (!Focusable || Visibility != ViewStates.Visible)
+                return false;
+            View anterior = _focada;
+            _focada = this;
+            if (anterior == this)
+                return true;
+            if (anterior != null)
+            {
+                anterior.IsFocused = false;
+                if (anterior.FocusChange != null)
+                    anterior.FocusChange(anterior, new FocusChangeEventArgs(false));
+            }
+            IsFocused = true;
+            if (FocusChange != null)
+                FocusChange(this, new FocusChangeEventArgs(true));
+            return true;
+        }
     }
 }

@@ -11,6 +11,7 @@ namespace Android.Views
     {
         public class LayoutParams : Java.Lang.Object
         {
+            public const int FillParent = -1;
             public const int MatchParent = -1;
             public const int WrapContent = -2;
 
@@ -20,6 +21,8 @@ namespace Android.Views
                 Height = height;
             }
 
+            public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
+
             public int Width { get; set; }
 
             public int Height { get; set; }
@@ -28,6 +31,8 @@ namespace Android.Views
         public class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
+
+            public MarginLayoutParams(LayoutParams source) : base(source) { }
 
             public int TopMargin { get; set; }
         }
@@ -46,12 +51,21 @@ namespace Android.Views
             return index >= 0 && index < _filhos.Count ? _filhos[index] : null;
         }
 
-        public virtual void AddView(View child)
+        public virtual void AddView(View child) { AddView(child, -1); }
+
+        // At the index given, or last for -1.
+        public virtual void AddView(View child, int index)
         {
             if (child.Pai != null)
                 throw new Java.Lang.IllegalStateException("The specified child already has a parent.");
             child.Pai = this;
-            _filhos.Add(child);
+            _filhos.Insert(index < 0 ? _filhos.Count : index, child);
+        }
+
+        public virtual void AddView(View child, LayoutParams @params)
+        {
+            child.LayoutParameters = @params;
+            AddView(child);
         }
 
         public virtual void RemoveView(View view)

@@ -23,9 +23,44 @@ namespace Android.Views
 
         public IWindowManager WindowManager { get { return new WindowManagerPadrao(); } }
 
-        public void SetContentView(int layoutResID) { Conteudo = LayoutInflater.From(_contexto).Inflate(layoutResID, null); }
+        public void SetContentView(int layoutResID) { SetContentView(LayoutInflater.From(_contexto).Inflate(layoutResID, null)); }
 
-        public void SetContentView(View view) { Conteudo = view; }
+        public void SetContentView(View view)
+        {
+            Conteudo = view;
+            if (_decor != null)
+            {
+                _decor.RemoveAllViews();
+                _decor.AddView(view);
+            }
+        }
+
+        private Android.Widget.FrameLayout _decor;
+
+        // The window's frame, whose child of id Android.Resource.Id.Content holds the content view.
+        public View DecorView
+        {
+            get
+            {
+                if (_decor == null)
+                {
+                    _decor = new Android.Widget.FrameLayout(_contexto) { Id = Android.Resource.Id.Content };
+                    if (Conteudo != null)
+                        _decor.AddView(Conteudo);
+                }
+                return _decor;
+            }
+        }
+
+        public int Largura { get; private set; }
+
+        public int Altura { get; private set; }
+
+        public void SetLayout(int width, int height)
+        {
+            Largura = width;
+            Altura = height;
+        }
 
         public View FindViewById(int id) { return Conteudo == null ? null : Conteudo.FindViewById(id); }
 
@@ -49,6 +84,15 @@ namespace Android.Views
 
     public class Display : Java.Lang.Object
     {
+        public void GetMetrics(Android.Util.DisplayMetrics outMetrics)
+        {
+            var tela = new Android.Util.DisplayMetrics();
+            outMetrics.WidthPixels = tela.WidthPixels;
+            outMetrics.HeightPixels = tela.HeightPixels;
+            outMetrics.Density = tela.Density;
+            outMetrics.Xdpi = tela.Xdpi;
+        }
+
         public int Width { get { return 480; } }
 
         public int Height { get { return 800; } }
@@ -58,10 +102,26 @@ namespace Android.Views
     {
     }
 
+    public enum Keycode
+    {
+        Home = 3,
+        Back = 4,
+        Menu = 82
+    }
+
+    public enum WindowFeatures
+    {
+        OptionsPanel = 0,
+        NoTitle = 1,
+        Progress = 2,
+        IndeterminateProgress = 5
+    }
+
     [Flags]
     public enum SoftInput
     {
         StateUnspecified = 0,
+        StateUnchanged = 1,
         StateHidden = 2,
         StateAlwaysHidden = 3,
         StateVisible = 4,

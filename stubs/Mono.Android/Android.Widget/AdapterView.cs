@@ -93,14 +93,32 @@ namespace Android.Widget
                 ItemSelected(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, position));
         }
 
-        // Calls the long click listeners, as a long press on the item does; false when none handled it.
+        public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
+        {
+            public AdapterContextMenuInfo(View targetView, int position, long id)
+            {
+                TargetView = targetView;
+                Position = position;
+                Id = id;
+            }
+
+            public View TargetView { get; private set; }
+            public int Position { get; private set; }
+            public long Id { get; private set; }
+        }
+
+        // Calls the long click listeners, as a long press on the item does; when none handled it, a list registered
+        // for a context menu opens it for the item. False when nothing happened.
         public bool PerformItemLongClick(View view, int position, long id)
         {
-            if (ItemLongClick == null)
-                return false;
-            var args = new ItemLongClickEventArgs(true, this, view, position, id);
-            ItemLongClick(this, args);
-            return args.Handled;
+            if (ItemLongClick != null)
+            {
+                var args = new ItemLongClickEventArgs(true, this, view, position, id);
+                ItemLongClick(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return AtividadeMenuContexto != null && AtividadeMenuContexto.AbreMenuContexto(this, new AdapterContextMenuInfo(view, position, id));
         }
 
         internal abstract IAdapter AdapterAtual { get; }
@@ -114,7 +132,7 @@ namespace Android.Widget
             Desatualiza();
         }
 
-        private void Desatualiza() { _desatualizado = true; }
+        internal void Desatualiza() { _desatualizado = true; }
 
         // Builds the item views again when the adapter changed, handing the old views back to be reused.
         private void Atualiza()

@@ -13,5 +13,12 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
+
+            public GravityFlags Gravity { get; set; }
+        }
     }
 }

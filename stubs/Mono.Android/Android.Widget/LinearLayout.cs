@@ -32,7 +32,11 @@ namespace Android.Widget
 
             public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
 
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+
             public float Weight { get; set; }
+
+            public GravityFlags Gravity { get; set; }
         }
     }
 }

@@ -40,6 +40,8 @@ namespace Android.Widget
             }
         }
 
+        public Android.Views.View SelectedView { get { return GetChildAt(SelectedItemPosition); } }
+
         // Choosing another item calls the item selected listeners.
         public virtual void SetSelection(int position, bool animate)
         {

@@ -83,5 +83,46 @@ namespace Android.Widget
         }
 
         public void SetTextColor(Color color) { _corTexto = color; }
+
+        public Android.Content.Res.ColorStateList TextColors { get { return Android.Content.Res.ColorStateList.ValueOf(_corTexto); } }
+
+        public float TextSize { get; private set; }
+
+        // The size in pixels, as the unit gives it (the stand-in's screen has 1.5 pixels a dp).
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+            TextSize = unit == ComplexUnitType.Px ? size : size * new DisplayMetrics().Density;
+        }
+
+        public GravityFlags Gravity { get; set; }
+
+        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
+
+        public int MaxWidth { get; private set; }
+
+        public int MaxHeight { get; private set; }
+
+        public void SetMaxWidth(int maxpixels) { MaxWidth = maxpixels; }
+
+        public void SetMaxHeight(int maxHeight) { MaxHeight = maxHeight; }
+
+        public bool LinhaUnica { get; private set; }
+
+        public void SetSingleLine(bool singleLine) { LinhaUnica = singleLine; }
+
+        private Android.Graphics.Drawables.Drawable[] _desenhos = new Android.Graphics.Drawables.Drawable[4];
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
+        {
+            _desenhos = new[] { left, top, right, bottom };
+        }
+
+        // Resource ids of the drawables, 0 for none.
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
+        {
+            SetCompoundDrawablesWithIntrinsicBounds(Desenho(left), Desenho(top), Desenho(right), Desenho(bottom));
+        }
+
+        private Android.Graphics.Drawables.Drawable Desenho(int id) { return id == 0 ? null : Resources.GetDrawable(id); }
     }
 }

@@ -20,8 +20,18 @@ namespace Android.Widget
 
         public string Text { get; private set; }
 
+
         public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast(text); }
 
+        public void SetText(string s) { Text = s; }
+
         public void Show() { Ultimo = this; }
+
+        // A toast cancelled while shown goes off the screen.
+        public void Cancel()
+        {
+            if (Ultimo == this)
+                Ultimo = null;
+        }
     }
 }

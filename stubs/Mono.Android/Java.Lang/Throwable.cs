@@ -38,6 +38,11 @@ namespace Java.Lang
         public ClassCastException(string message) : base(message) { }
     }
 
+    public class NoSuchMethodError : Throwable
+    {
+        public NoSuchMethodError(string message) : base(message) { }
+    }
+
     public class IndexOutOfBoundsException : RuntimeException
     {
         public IndexOutOfBoundsException(string message) : base(message) { }
