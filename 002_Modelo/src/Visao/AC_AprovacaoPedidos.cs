@@ -11,6 +11,7 @@ using System.IO;
 using System.Landix;
 using System.Text;
 using System.Threading;
+using DORTATIX;
 
 
 namespace Visao
@@ -350,7 +351,7 @@ namespace Visao
            		// so the screen stays usable.
            		if(retornoSinronizacao == EN_ResultAsyncTask.ALERTA_FINISH)
            		{
-           			MDN_GlobalVars.EscreveLogGeral("Não foi possível enviar aprovação/reprovação de pedidos",Ldx_Log.EN_NiveisLog.FATAL);
+           			MDN_GlobalVars.EscreveLogGeral("Não foi possível enviar aprovação/reprovação de pedidos",Ldx_Log.EN_NiveisLog.ERRO);
            			Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						ShowToast("Não foi possível enviar aprovação/reprovação de pedidos!", ToastLength.Short);
 					}),false,ENN_TipoAlerta.NENHUM); 
@@ -358,7 +359,7 @@ namespace Visao
            		}
            		else if(retornoSinronizacao == EN_ResultAsyncTask.ERRO_VERSAO_EQP_DIFERENTE_VERSAO_LDXPROC)
            		{
-           			MDN_GlobalVars.EscreveLogGeral("Não foi possível enviar aprovação/reprovação de pedidos",Ldx_Log.EN_NiveisLog.FATAL);
+           			MDN_GlobalVars.EscreveLogGeral("Não foi possível enviar aprovação/reprovação de pedidos",Ldx_Log.EN_NiveisLog.ERRO);
            			Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						ShowToast("Não foi possível enviar aprovação/reprovação de pedidos!", ToastLength.Short);
 					}),false,ENN_TipoAlerta.NENHUM);
@@ -366,14 +367,14 @@ namespace Visao
            		}
            		else if(retornoSinronizacao == EN_ResultAsyncTask.ABRE_CONEXAO_ALERTA)
                 {
-						MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuração conexão. Mensagem: " + strMensagem,Ldx_Log.EN_NiveisLog.FATAL);		
+						MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuração conexão. Mensagem: " + strMensagem,Ldx_Log.EN_NiveisLog.ERRO);		
                 		Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						 AbreConfigurarConexao(EN_RequestCode.CONFIG_CONEXAO);
 					}),false,ENN_TipoAlerta.NENHUM);				
                 }
 				else if(retornoSinronizacao == EN_ResultAsyncTask.SUCESSO)
                 {
-						MDN_GlobalVars.EscreveLogGeral("Aprovação/Reprovação de pedidos transmitida com sucesso!",Ldx_Log.EN_NiveisLog.FATAL);		
+						MDN_GlobalVars.EscreveLogGeral("Aprovação/Reprovação de pedidos transmitida com sucesso!",Ldx_Log.EN_NiveisLog.ERRO);		
                 		Ldx_AlertDialog.Informacao("Aprovação/Reprovação de pedidos transmitida com sucesso!",this,new EventHandler(delegate {
 						 BuscarPedidosAprovacao();
 					}),false);						
@@ -387,7 +388,7 @@ namespace Visao
 				
            		if(retornoSinronizacao == EN_ResultAsyncTask.ALERTA_FINISH)
            		{
-           			MDN_GlobalVars.EscreveLogGeral("Não foi possível buscar pedidos para aprovação",Ldx_Log.EN_NiveisLog.FATAL);
+           			MDN_GlobalVars.EscreveLogGeral("Não foi possível buscar pedidos para aprovação",Ldx_Log.EN_NiveisLog.ERRO);
            			Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						ShowToast("Não foi possível buscar pedidos para aprovação!", ToastLength.Short);
 					}),false,ENN_TipoAlerta.NENHUM); 
@@ -395,7 +396,7 @@ namespace Visao
            		}
            		else if(retornoSinronizacao == EN_ResultAsyncTask.ERRO_VERSAO_EQP_DIFERENTE_VERSAO_LDXPROC)
            		{
-           			MDN_GlobalVars.EscreveLogGeral("Não foi possível buscar pedidos para aprovação",Ldx_Log.EN_NiveisLog.FATAL);
+           			MDN_GlobalVars.EscreveLogGeral("Não foi possível buscar pedidos para aprovação",Ldx_Log.EN_NiveisLog.ERRO);
            			Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						ShowToast("Não foi possível buscar pedidos para aprovação!", ToastLength.Short);
 					}),false,ENN_TipoAlerta.NENHUM);
@@ -403,14 +404,14 @@ namespace Visao
            		}
            		else if(retornoSinronizacao == EN_ResultAsyncTask.ABRE_CONEXAO_ALERTA)
                 {
-						MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuração conexão. Mensagem: " + strMensagem,Ldx_Log.EN_NiveisLog.FATAL);		
+						MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuração conexão. Mensagem: " + strMensagem,Ldx_Log.EN_NiveisLog.ERRO);		
                 		Ldx_AlertDialog.Alerta(strMensagem,this,new EventHandler(delegate {
 						 AbreConfigurarConexao(EN_RequestCode.CONFIG_CONEXAO);
 					}),false,ENN_TipoAlerta.NENHUM);				
                 }
 				else if(retornoSinronizacao == EN_ResultAsyncTask.SUCESSO)
                 {
-						MDN_GlobalVars.EscreveLogGeral("Pedidos para aprovação buscados com sucesso!",Ldx_Log.EN_NiveisLog.FATAL);
+						MDN_GlobalVars.EscreveLogGeral("Pedidos para aprovação buscados com sucesso!",Ldx_Log.EN_NiveisLog.ERRO);
 						
 						if(MD_Equipe.ExistePedidoParaAprovacao())
 						{
@@ -471,7 +472,7 @@ namespace Visao
 		
 		void AbreConfigurarConexao(EN_RequestCode code)
 		{
-			MDN_GlobalVars.EscreveLogGeral("AC_Clientes.AbreConfigurarCanexao()",Ldx_Log.EN_NiveisLog.DEBUG);
+			MDN_GlobalVars.EscreveLogGeral("AC_Clientes.AbreConfigurarCanexao()",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			base.StartActivityForResult(typeof(ACN_Conexao),(int)code);		
 		}
 
@@ -902,7 +903,7 @@ namespace Visao
 														            Ldx_File.Deleta(MDN_Diretorios.DirExportacao + "87654321.zfx");
 									    						    if(Ldx_File.Existe(MDN_Diretorios.DirImportacao + "retorno.zfx"))
 									    						    {
-									    						    	MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Existe arquivo de retorno",Ldx_Log.EN_NiveisLog.DEBUG);
+									    						    	MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Existe arquivo de retorno",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 									    						        base.PublishProgress("Aguarde...\n\nO sistema está processando o arquivo de atualização");
 												
 									    						        if (this._gauge.ImportaZFX(MDN_Diretorios.DirDados + "pckdb.db3",MDN_Diretorios.DirImportacao + "retorno.zfx","",ref strMensagem) == false)
@@ -911,7 +912,7 @@ namespace Visao
 									    						        }
 									    						        else if(MDN_Retorno.IsSucesso() == false)
 														    	    	{
-								    					    		    	MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Retorno.",Ldx_Log.EN_NiveisLog.DEBUG);
+								    					    		    	MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Retorno.",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 														    	        	if(MDN_Retorno.IdentificaRetorno() == "3")
 														    	        	{
 														    	        	    strMensagem = "Não foi possível atualizar os produtos. Versão da equipe diferente da versão do LdxProc!";
@@ -929,7 +930,7 @@ namespace Visao
 									    						        else
 									    						        {
 														                    base.PublishProgress("Deletando o arquivo de atualização");
-								    						                MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Deletando o arquivo de retorno após descarga.",Ldx_Log.EN_NiveisLog.DEBUG);
+								    						                MDN_GlobalVars.EscreveLogGeral("AC_AprovacaoPedidos Enviar Pedodos Aprovações. Deletando o arquivo de retorno após descarga.",Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 														                    Ldx_File.Deleta(MDN_Diretorios.DirImportacao + "retorno.zfx");
 													
 														    	            // After a successful exchange, the approval tables

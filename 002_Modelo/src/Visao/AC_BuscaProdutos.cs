@@ -6,6 +6,7 @@ using Android.Content.PM;
 using Android.Content;
 using Android.Views;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

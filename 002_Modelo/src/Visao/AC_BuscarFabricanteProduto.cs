@@ -10,6 +10,7 @@ using Android.Content;
 using Android.Net;
 using Java.IO;
 using System.Data;
+using DORTATIX;
 
 namespace Visao
 {

@@ -19,6 +19,7 @@ using Android.Preferences;
 
   
 using Modelo;
+using DORTATIX;
 using Path = System.IO.Path;
 
 namespace Visao 

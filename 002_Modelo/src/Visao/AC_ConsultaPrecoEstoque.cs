@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -10,6 +10,7 @@ using Modelo;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Webkit;
+using DORTATIX;
 
 namespace Visao
 {

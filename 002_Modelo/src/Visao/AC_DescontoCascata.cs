@@ -6,6 +6,7 @@ using System.Landix;
 using Android.Content;
 using Android.Views;
 using Android.Text;
+using DORTATIX;
 
 namespace Visao
 {

@@ -5,6 +5,7 @@ using Modelo;
 using Android.Widget;
 using Android.Content.PM;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

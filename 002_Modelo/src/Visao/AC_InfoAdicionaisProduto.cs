@@ -7,6 +7,7 @@ using Android.Views;
 using System;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,6 +11,7 @@ using Android.Views;
 using Modelo;
 using Android.Graphics;
 using Java.Lang;
+using DORTATIX;
 
 namespace Visao
 {

@@ -6,6 +6,7 @@ using Android.Content.PM;
 using Android.Views;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

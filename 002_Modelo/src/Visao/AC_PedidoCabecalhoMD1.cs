@@ -15,6 +15,7 @@ using Modelo;
 using Persistencia;
 using System.Landix;
 using System.Text.RegularExpressions;
+using DORTATIX;
 
 namespace Visao
 {

@@ -13,6 +13,7 @@ using System.Landix;
 using Android.Text;
 using Android.Util;
 using Android.Graphics;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,6 +11,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using Android.Support.V4.Content;
+using DORTATIX;
 namespace Visao
 {
     public partial class AC_PedidoMD1 : ACN_Base

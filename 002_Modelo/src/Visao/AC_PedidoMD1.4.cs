@@ -12,6 +12,7 @@ using System.Landix;
 using Modelo;
 using lmmcwrp;
 using Android.Graphics;
+using DORTATIX;
 
 namespace Visao
 {
@@ -623,16 +624,16 @@ namespace Visao
 			// Turns logging on at the any-level setting just for the discharge-team block and
 			// switches it off again at the end. Any log call added inside this block is always
 			// written, whatever log level is configured.
-			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);	
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Inicio Equipe Descarga",Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga gravado anteriormente: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL); 
+			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.DETALHADO);	
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Inicio Equipe Descarga",Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga gravado anteriormente: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.DETALHADO); 
 			// The discharge team is always replaced with the current user's team, overwriting
 			// whatever was stored earlier. The log lines before and after record both values.
 			_pedidoControle.CodEqpDescPedido = MDN_GlobalVars.Usuario.Equipe.Codigo;
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga a ser gravado: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL); 
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.LOG_DESLIGADO);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga a ser gravado: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.DETALHADO); 
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.NENHUM);
 
 			#endregion
 

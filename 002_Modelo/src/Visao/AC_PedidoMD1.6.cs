@@ -24,6 +24,7 @@ namespace Visao
 	using Android.Support.V4.View;
 	using Android.Text.Format;
 	using Android.Preferences;
+	using DORTATIX;
 
 	/// <summary>
 	/// // Activity de Menu de Pedido
@@ -546,7 +547,7 @@ namespace Visao
 		
 		private void CarregaSpinnerPedidosMinimizados()
 		{
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.PERFORMANCE);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			// Guards the spinner's change handler while it is repopulated and preselected, so that
 			// loading does not switch orders.
 			_lockChange = true;

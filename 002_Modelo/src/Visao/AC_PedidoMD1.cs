@@ -20,6 +20,7 @@ using Android.Text.Method;
 using Android.Text.Style;
 using Android.Graphics.Drawables;
 using Android.Text.Format;
+using DORTATIX;
 
 namespace Visao
 {

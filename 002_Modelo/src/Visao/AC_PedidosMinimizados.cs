@@ -14,6 +14,7 @@ using System.Data.Common;
 using Android.Database.Sqlite;
 
 using System.Landix;
+using DORTATIX;
 
 
 namespace Visao

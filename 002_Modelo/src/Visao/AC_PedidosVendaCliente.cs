@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -13,6 +13,7 @@ using System.Landix;
 using Modelo;
 using Android.Support.V4.App;
 using Android.Content.PM;
+using DORTATIX;
 
 namespace Visao
 {

@@ -247,7 +247,22 @@ namespace System.Landix
             ALERTA_CONTINUA = 5,
             ERRO_CANCELA = 6,
             PERSONALIZADA_1 = 7,
-            PERSONALIZADA_2 = 8
+            PERSONALIZADA_2 = 8,
+            // Tipos que as telas de pedido publicam no progresso e tratam no OnProgressUpdate
+            ERRO = 9,
+            ERRO_TOAST = 10,
+            ALERTA = 11,
+            CONFIRMACAO = 12,
+            PERGUNTA = 13,
+            MENSAGEM = 14,
+            MSG_WARNING = 15,
+            MSG_ERROR = 16,
+            MSG_REQUEST_PERMISSION = 17,
+            ABERTURA_CAMPANHA_DESCONTO = 18,
+            ABERTURA_TELA_CAMPANHA_DESCONTO = 19,
+            ALTERACAO_CAMPANHA_DESCONTO = 20,
+            ALTERACAO_POLITICA_COMERCIAL = 21,
+            CONFIRMACAO_POLITICA_COMERCIAL = 22
         }
 
     }
