@@ -4,6 +4,7 @@ using System.Text;
 
 using Android.App;
 using Android.Widget;
+using Android.OS;
 using Android.Content;
 using Android.Graphics;
 using Android.Media;

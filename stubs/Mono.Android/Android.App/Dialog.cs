@@ -56,7 +56,7 @@ namespace Android.App
                 Dismiss();
         }
 
-        public void Show()
+        public virtual void Show()
         {
             if (!_criado)
             {

@@ -151,7 +151,7 @@ namespace Android.Widget
         }
     }
 
-    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    public abstract class AdapterView<T> : AdapterView where T : IAdapter
     {
         private T _adapter;
 
