@@ -18,6 +18,7 @@ using Android.Net.Wifi;
 using Android.Text;
 using Modelo;
 using Visao;
+using DORTATIX;
 namespace Modelo
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace Modelo
 
         public ASTN_RemontaBancoDados(ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ASTN_RemontaBancoDados(Visao.ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ASTN_RemontaBancoDados(Visao.ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             _atividade = atividade;
             _metodoAposExecucaoSucesso = metodoAposExecucaoSucesso;
@@ -44,19 +45,19 @@ namespace Modelo
         /// </summary>
         private bool ExecutaVacuum(ref string mensagemErro)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ExecutaVacuum(ref string mensagemErro)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ExecutaVacuum(ref string mensagemErro)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             try
             {
-                MDN_GlobalVars.EscreveLogGeral("Vai executar o comando Vacuum", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Vai executar o comando Vacuum", Ldx_Log.EN_NiveisLog.DETALHADO);
 
                 Conexao.Connection.Execute("VACUUM");
 
-                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
             }
             catch (Exception ex)
             {
-                MDN_GlobalVars.EscreveLogGeral("Erro ao executar comando vacuum: Erro: " + ex.Message, Ldx_Log.EN_NiveisLog.ERROR);
+                MDN_GlobalVars.EscreveLogGeral("Erro ao executar comando vacuum: Erro: " + ex.Message, Ldx_Log.EN_NiveisLog.ERRO);
 
                 mensagemErro = "Não foi possível recuperar a base de dados.\nEntre em contato com o suporte imediatamente.";
 
@@ -70,7 +71,7 @@ namespace Modelo
 
         protected override ResultadoAssync RunInBackground(object[] parametros)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.RunInBackground(object[] parametros)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.RunInBackground(object[] parametros)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
           
             string mensagemErro = "";
             bool resultadoAssync = ExecutaVacuum(ref mensagemErro);
@@ -83,14 +84,14 @@ namespace Modelo
 
         protected override void OnPreExecute()
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPreExecute()", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPreExecute()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             _atividade.ProgressDialogShow("Aguarde...\nRemontando a base de dados").Show();
         }
 
         protected override void OnPostExecute(ResultadoAssync resultado)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPostExecute(ResultadoAssync resultado)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPostExecute(ResultadoAssync resultado)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // The progress dialog is hidden before either branch, so it never stays on screen
             // after a failure.
@@ -108,7 +109,7 @@ namespace Modelo
             // The callback is optional; with null, success just closes the progress dialog.
             if (_metodoAposExecucaoSucesso != null)
             {
-                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso. Chamando callback de execução com sucesso", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso. Chamando callback de execução com sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
                 _metodoAposExecucaoSucesso();
             }
         }

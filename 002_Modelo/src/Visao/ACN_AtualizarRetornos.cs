@@ -289,7 +289,7 @@ namespace Visao
 								
                                 if (Ldx_File.Existe(MDN_Diretorios.DirImportacao+"retorno.zfx"))
                                 {
-                                    MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.APP_DEPURACAO);
+                                    MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.DETALHADO);
 									
                                     PublishProgress("Aguarde...\n\nO sistema está processando o arquivo de retorno");
 
@@ -299,14 +299,14 @@ namespace Visao
                                     {
                                         PublishProgress("Deletando o arquivo de retorno");
 										
-                                        MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Deletando o arquivo de retorno após descarga.", Ldx_Log.EN_NiveisLog.APP_DEPURACAO); 
+                                        MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Deletando o arquivo de retorno após descarga.", Ldx_Log.EN_NiveisLog.DETALHADO); 
                                         Ldx_File.Deleta(MDN_Diretorios.DirImportacao+"retorno.zfx");
 										
                                         PublishProgress("Validando status do retorno");
 
                                         if (MDN_Retorno.IsSucesso())
                                         {
-                                            MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Retorno é de sucesso", Ldx_Log.EN_NiveisLog.APP_DEPURACAO);
+                                            MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarRetornos. Retorno é de sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
 
                                             PublishProgress("A busca de retornos dos pedidos foi realizada com sucesso");
 

@@ -168,8 +168,8 @@ namespace Visao
             {
                 if (MDN_GlobalVars.IdfEfetuaDownloadFatia && contDownLoadFatia <= 3)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarSistema.OnPosPostExecuteAsyncTask EN_ResultAsyncTask.ALERTA_FINISH", Ldx_Log.EN_NiveisLog.APP_DEPURACAO);
-                    MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + contDownLoadFatia, Ldx_Log.EN_NiveisLog.APP_DEPURACAO);
+                    MDN_GlobalVars.EscreveLogGeral("ACN_AtualizarSistema.OnPosPostExecuteAsyncTask EN_ResultAsyncTask.ALERTA_FINISH", Ldx_Log.EN_NiveisLog.DETALHADO);
+                    MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + contDownLoadFatia, Ldx_Log.EN_NiveisLog.DETALHADO);
                     ExecutaBuscaAtualizacao();
                     return;
                 }

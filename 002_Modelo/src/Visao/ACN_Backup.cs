@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Java.IO;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -9,6 +9,7 @@ namespace Visao
 	using System.IO;
 	using System.Landix;
 	using Android.Content.PM;
+	using DORTATIX;
 			
 		[Activity(Label = "Carga", WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan, ScreenOrientation = ScreenOrientation.Portrait )]			
 		internal class ACN_Carga : ACN_Base
@@ -128,7 +129,7 @@ namespace Visao
 						Modelo.MD_GlobalVars.IdfCargaCompleta = false;
 					}
 					
-					Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.IniciaActivity");
+					Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.IniciaActivity", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 					ExecutaBuscarCarga();
 				}
 			}
@@ -216,7 +217,7 @@ namespace Visao
 			
 			private void	ExecutaBuscarCarga ()
 			{
-				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.ExecutaBuscarCarga");
+				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.ExecutaBuscarCarga", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 				ACN_Carga.AST_BuscarCarga BuscarCarga = new AST_BuscarCarga(this,_modulo);
 				BuscarCarga.ID = (int)EN_IdAsyncTask.BUSCA_CARGA;
 				BuscarCarga.OnPosPostExecute = OnPosPostExecuteAsyncTask;
@@ -235,7 +236,7 @@ namespace Visao
 				if(_lockChange)
 					return;
 				_lockChange = true;
-				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.ExecutaExtrairCarga");
+				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.ExecutaExtrairCarga", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 				ACN_Carga.AST_ExtrairCarga asyExtrairCarga = new AST_ExtrairCarga(this,_modulo);
 				asyExtrairCarga.ID = (int)EN_IdAsyncTask.EXTRAI_CARGA;
 				asyExtrairCarga.OnPosPostExecute = OnPosPostExecuteAsyncTask;
@@ -257,8 +258,8 @@ namespace Visao
 			
 			public void OnPosPostExecuteAsyncTask(int idAsyncTask,object result)
 			{	
-				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask(int idAsyncTask, object result)");
-				Modelo.MDN_GlobalVars.EscreveLogGeral("idAsyncTask: " + ((EN_ResultAsyncTask)idAsyncTask).ToString());
+				Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask(int idAsyncTask, object result)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+				Modelo.MDN_GlobalVars.EscreveLogGeral("idAsyncTask: " + ((EN_ResultAsyncTask)idAsyncTask).ToString(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
 				EN_ResultAsyncTask erat = (EN_ResultAsyncTask)((object[])result)[0];
 				string msg = ((object[])result)[1].ToString();
@@ -277,7 +278,7 @@ namespace Visao
 							
 						if (erat == EN_ResultAsyncTask.SUCESSO)
 						{
-							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA");
+							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 							ShowToast("Arquivo de carga recebido com sucesso!", ToastLength.Short);
 							
 							if(this._iniciaCargaAuto)
@@ -298,8 +299,8 @@ namespace Visao
 							// retries happen only when IdfEfetuaDownloadFatia is set; a plain
 							// download failure goes straight to the alert.
 							if( Modelo.MDN_GlobalVars.IdfEfetuaDownloadFatia && this.contDownLoadFatia <= 3){
-								Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA EN_ResultAsyncTask.ALERTA_FINISH");
-								Modelo.MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + this.contDownLoadFatia);
+								Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA EN_ResultAsyncTask.ALERTA_FINISH", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+								Modelo.MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + this.contDownLoadFatia, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 								this.ExecutaBuscarCarga();							
 							}else{
 								Modelo.Ldx_AlertDialog.Alerta(msg,this,new System.EventHandler(delegate(object b, EventArgs c){  CancelaAbertura(); }), false,Modelo.ENN_TipoAlerta.NEGATIVO);
@@ -311,8 +312,8 @@ namespace Visao
 							// only once retries are exhausted, because a new attempt writes to the
 							// same path again.
 							if( Modelo.MDN_GlobalVars.IdfEfetuaDownloadFatia && this.contDownLoadFatia <= 3){
-								Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA EN_ResultAsyncTask.ALERTA_FINISH_DELETE");
-								Modelo.MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + this.contDownLoadFatia);
+								Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask BUSCA_CARGA EN_ResultAsyncTask.ALERTA_FINISH_DELETE", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+								Modelo.MDN_GlobalVars.EscreveLogGeral("DownLoad em Fatias sem sucesso. Tentativa: " + this.contDownLoadFatia, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 								this.ExecutaBuscarCarga();								
 							}else{
 								System.Landix.Ldx_File.Deleta(_nomeArquivoCarga);
@@ -327,7 +328,7 @@ namespace Visao
 							
 						else if (erat == EN_ResultAsyncTask.SUCESSO)
 						{
-							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask EXTRAI_CARGA");
+							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.OnPosPostExecuteAsyncTask EXTRAI_CARGA", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 							ShowToast("Carga processada com sucesso!",ToastLength.Short);
 							Intent	returnIntent = new Intent();
 							// msg holds the "HH:mm:ss" elapsed time from AST_ExtrairCarga and is
@@ -439,12 +440,12 @@ namespace Visao
 					// Fechando a conexão com o banco
 					if(Persistencia.Conexao.Connection.IsOpen){
 						
-						Modelo.MDN_GlobalVars.EscreveLogGeral(" Conexão com o banco de dados ativa! A conexão com o banco de dados será encerrada e após a importação dos dados será reativada. - Extração da carga", Ldx_Log.EN_NiveisLog.ALERTA);
+						Modelo.MDN_GlobalVars.EscreveLogGeral(" Conexão com o banco de dados ativa! A conexão com o banco de dados será encerrada e após a importação dos dados será reativada. - Extração da carga", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 						
 					    AtualizaStatus("Aguarde...\n\nFechando conexão com o banco de dados!");
 					    
 						if(!Persistencia.Conexao.Connection.Close()){
-							Modelo.MDN_GlobalVars.EscreveLogGeral(" Falha ao fechar a conexão antes de importar os dados da carga. - Extração da carga", Ldx_Log.EN_NiveisLog.ALERTA);
+							Modelo.MDN_GlobalVars.EscreveLogGeral(" Falha ao fechar a conexão antes de importar os dados da carga. - Extração da carga", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 						}
 					}
 				
@@ -565,7 +566,7 @@ namespace Visao
 			
 			protected override object[] RunInBackground(object[] param)
 			{
-					Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga.RunInBackground(object[] param)");
+					Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga.RunInBackground(object[] param)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 				
 					string msgTemp = "";
 					
@@ -599,7 +600,7 @@ namespace Visao
 					
 					if( !_conexao.ConfiguradaSemRede() )
 					{
-						Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_conexao.ConfiguradaSemRede()");
+						Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_conexao.ConfiguradaSemRede()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 						msgTemp = "A configuração dos dados de conexão com o servidor LMMS não foi realizada!";
 						erat = EN_ResultAsyncTask.ABRE_CONEXAO_ALERTA;
 					}
@@ -609,7 +610,7 @@ namespace Visao
 						
 						if( !_gauge.ConectarLogarLMMS( ref msgTemp ) )
 						{
-							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ConectarLogarLMMS(ref msgTemp)");
+							Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ConectarLogarLMMS(ref msgTemp)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 							erat = EN_ResultAsyncTask.ALERTA_FINISH;
 						}	
 						else
@@ -651,7 +652,7 @@ namespace Visao
 									
 									if( !_gauge.ReceberArquivoFatiaLMMS(nomeArquivoCarga, 3, Modelo.MDN_Diretorios.DirSlice + nomeArquivoCarga, idfDeleta, Modelo.MDN_Diretorios.DirImportacao + nomeArquivoCarga, ref msgTemp))
 									{
-										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ReceberArquivoFatiaLMMS");
+										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ReceberArquivoFatiaLMMS", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 										msgTemp = "Não foi possível buscar o arquivo de carga em fatias no servidor LMMS!";
 										erat = EN_ResultAsyncTask.ALERTA_FINISH_DELETE;
 									}
@@ -659,7 +660,7 @@ namespace Visao
 								}else{
 									if( !_gauge.ReceberArquivoLMMS(nomeArquivoCarga, 3, Modelo.MDN_Diretorios.DirImportacao + nomeArquivoCarga, idfDeleta, ref msgTemp) )
 									{
-										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ReceberArquivoLMMS");
+										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ReceberArquivoLMMS", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 										msgTemp = "Não foi possível buscar o arquivo de carga no servidor LMMS!";
 										erat = EN_ResultAsyncTask.ALERTA_FINISH_DELETE;
 									}
@@ -670,7 +671,7 @@ namespace Visao
 							{
 								if ( Modelo.MD_GlobalVars.IdfSplashProprio && _modulo == Modelo.EN_Modulos.CARGA_COMPLETA && !Ldx_Diretorio.ExisteFiles(Modelo.MDN_Diretorios.DirMidia_Layout, "*.png"))
 								{
-										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga (!System.Landix.Ldx_Diretorio.ExisteFiles(MDN_Diretorios.DirMidia_Layout, *.png");
+										Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga (!System.Landix.Ldx_Diretorio.ExisteFiles(MDN_Diretorios.DirMidia_Layout, *.png", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 										
 										// msgTemp is overwritten so a splash download failure does
 										// not surface. The splash fetch result never changes erat.
@@ -690,7 +691,7 @@ namespace Visao
 									AtualizaStatus("Criando arquivo de sincronização de carga");
 								
 									if( !CriaArquivoSincronizacao(codEquipe, ref msgTemp) ){
-											Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !CriaArquivoSincronizacao");	
+											Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !CriaArquivoSincronizacao", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);	
 											erat = EN_ResultAsyncTask.ALERTA_FINISH;
 									}
 									else{
@@ -707,7 +708,7 @@ namespace Visao
 										
 										if( !_gauge.ExecutaComandoLMMS(1, comando, Modelo.MDN_Diretorios.DirExportacao + "synccarga.zfx", Modelo.MDN_Diretorios.DirExportacao + "synccarga.zfx", ref msgTemp) ){
 
-											Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ExecutaComandoLMMS");	
+											Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ExecutaComandoLMMS", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);	
 											System.Landix.Ldx_File.Deleta(Modelo.MDN_Diretorios.DirExportacao + "synccarga.zfx");
 											msgTemp = "Não foi possível enviar o arquivo de sincronização de carga ao servidor LMMS!";
 											erat = EN_ResultAsyncTask.ALERTA_FINISH;
@@ -740,7 +741,7 @@ namespace Visao
 									    {
 										    if (!CriaArquivoLdxProcQuantidadePedidoEquipe(codEquipe, ref msgTemp))
 										    {
-											    Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !CriaArquivoLdxProcQuantidadePedidoEquipe");	
+											    Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !CriaArquivoLdxProcQuantidadePedidoEquipe", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);	
 										    }
 										    else
 										    {
@@ -751,7 +752,7 @@ namespace Visao
 											    // may now hold an error text that the caller shows.
 											    if (!_gauge.ExecutaComandoLMMS(1, comando, Modelo.MDN_Diretorios.DirExportacao + "syncqtdpedido.zfx", Modelo.MDN_Diretorios.DirImportacao + "retornoqtdpedido.zfx", ref msgTemp))
 											    {
-												    Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ExecutaComandoLMMS");	
+												    Modelo.MDN_GlobalVars.EscreveLogGeral("ACN_Carga.AST_BuscarCarga !_gauge.ExecutaComandoLMMS", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);	
 												    System.Landix.Ldx_File.Deleta(Modelo.MDN_Diretorios.DirExportacao + "syncqtdpedido.zfx");
 												    msgTemp = "Não foi possível enviar o arquivo de sincronização de quantidade de pedidos por equipe ao servidor LMMS!";
 											    }
@@ -815,7 +816,7 @@ namespace Visao
                 descarga.Acao = "CR";
                 descarga.Equipe = Modelo.MDN_GlobalVars.Usuario.Equipe;
 
-				Modelo.MDN_GlobalVars.EscreveLogGeral("[MONITORA_ACAO_DESCARGA][17] Ação:" + descarga.Acao, Ldx_Log.EN_NiveisLog.ALERTA);
+				Modelo.MDN_GlobalVars.EscreveLogGeral("[MONITORA_ACAO_DESCARGA][17] Ação:" + descarga.Acao, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
 				if (!descarga.Gravar())
 				{
@@ -866,7 +867,7 @@ namespace Visao
                 descarga.Acao = "QP";
                 descarga.Equipe = Modelo.MDN_GlobalVars.Usuario.Equipe;
 
-				Modelo.MDN_GlobalVars.EscreveLogGeral("[MONITORA_ACAO_DESCARGA][18] Ação:" + descarga.Acao, Ldx_Log.EN_NiveisLog.ALERTA);
+				Modelo.MDN_GlobalVars.EscreveLogGeral("[MONITORA_ACAO_DESCARGA][18] Ação:" + descarga.Acao, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
 				if (!descarga.Gravar())
 				{

@@ -14,6 +14,7 @@ using Android.Content.PM;
 using System.Text;
 using lmmcwrp;
 using Android.Graphics;
+using DORTATIX;
 
 namespace Visao
 {

@@ -1,5 +1,6 @@
 using Android.App;
 using Android.OS;
+using DORTATIX;
 
 namespace Visao
 {

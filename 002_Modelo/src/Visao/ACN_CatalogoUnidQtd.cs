@@ -7,6 +7,7 @@ using Android.Widget;
 using System.Landix;
 using System;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -9,6 +9,7 @@ using Modelo;
 using Android.Graphics;
 using Android.Content;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -8,6 +8,7 @@ using Android.Graphics.Drawables;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,6 +11,7 @@ using Java.IO;
 using System.Landix;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -13,6 +13,7 @@ namespace Visao
     using Android.Content.PM;
     using Android.Views;
     using Modelo;
+    using DORTATIX;
 
     /// <summary>
     /// Orientation and size changes do not recreate the activity, so the running tasks, the

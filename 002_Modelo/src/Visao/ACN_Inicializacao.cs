@@ -14,6 +14,7 @@ using System.Landix;
 using Modelo;
 using Persistencia;
 using DORTATIX.Modelo;
+using DORTATIX;
 
 namespace Visao
 {
@@ -51,16 +52,16 @@ namespace Visao
         {
             // EstaIniciando stays true until the startup task reaches OnPostExecute.
             MDN_GlobalVars.EstaIniciando = true;
-            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.EscreveLogGeral(
                 "***------------------------------------------------ INÍCIO ------------------------------------------------***",
-                Ldx_Log.EN_NiveisLog.DEBUG);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             MD_GlobalVars.SetaDelegateQuantidadeDadosDescarregarLog();
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
-            MDN_GlobalVars.EscreveLogGeral("Iniciado o sistema SSM", Ldx_Log.EN_NiveisLog.INFORMATION);
+            MDN_GlobalVars.EscreveLogGeral("Iniciado o sistema SSM", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             // Finish only schedules the close. Execution falls through, so sistemaIniciado is
             // still overwritten and the startup task still starts.
@@ -69,7 +70,7 @@ namespace Visao
                 MDN_GlobalVars
                     .EscreveLogGeral(
                         "O sistema da manutenção está aberto, por isso o SSM não poderá ser aberto.",
-                        Ldx_Log.EN_NiveisLog.INFORMATION);
+                        Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 this.ShowToast(
                     "Você deve finalizar o sistema de manutenção antes de abrir o sistema de vendas!",
                     ToastLength.Long);
@@ -88,20 +89,20 @@ namespace Visao
         #region protected override void OnDestroy()
         protected override void OnDestroy()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnDestroy()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnDestroy()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnDestroy();
 
             MDN_GlobalVars.EscreveLogGeral(
                 "***------------------------------------------------ FIM ------------------------------------------------***",
-                Ldx_Log.EN_NiveisLog.DEBUG);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
         }
         #endregion
 
         #region protected override void OnPause()
         protected override void OnPause()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnPause()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnPause()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnPause();
         }
@@ -112,7 +113,7 @@ namespace Visao
         {
             MDN_GlobalVars.EscreveLogGeral(
                 "ACN_Inicializacao.OnSaveInstanceState(Bundle outState)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnSaveInstanceState(outState);
         }
@@ -123,7 +124,7 @@ namespace Visao
         {
             MDN_GlobalVars.EscreveLogGeral(
                 "ACN_Inicializacao.OnRestoreInstanceState(Bundle savedInstanceState)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnRestoreInstanceState(savedInstanceState);
         }
@@ -132,7 +133,7 @@ namespace Visao
         #region protected override void OnResume()
         protected override void OnResume()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnResume()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnResume()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnResume();
         }
@@ -141,7 +142,7 @@ namespace Visao
         #region protected override void OnStart()
         protected override void OnStart()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnStart()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnStart()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnStart();
         }
@@ -150,7 +151,7 @@ namespace Visao
         #region protected override void OnStop()
         protected override void OnStop()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnStop()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnStop()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnStop();
         }
@@ -161,7 +162,7 @@ namespace Visao
         {
             MDN_GlobalVars.EscreveLogGeral(
                 "ACN_Inicializacao.OnActivityResult(int requestCode, Result resultCode, Intent data)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
 
             ProcessaActivityResult(requestCode, resultCode, data);
@@ -175,7 +176,7 @@ namespace Visao
         /// </summary>
         public override void OnBackPressed()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnBackPressed()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnBackPressed()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
         }
         #endregion
@@ -188,7 +189,7 @@ namespace Visao
         #region private void IniciaActivity()
         private void IniciaActivity()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.IniciaActivity()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.IniciaActivity()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // The layout must be set before CarregaSplash and before any status update looks up
             // views by id.
@@ -204,7 +205,7 @@ namespace Visao
         #region private void CarregaSplash()
         private void CarregaSplash()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.CarregaSplash()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.CarregaSplash()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 
             lnl_root = this.FindViewById<LinearLayout>(Resource.Id.lnl_root);
             Display display = this.WindowManager.DefaultDisplay;
@@ -254,7 +255,7 @@ namespace Visao
         #region private void InicializaSSM()
         private void InicializaSSM()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.InicializaSSM()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.InicializaSSM()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
            
             if (!this._lockChange)
             {
@@ -264,7 +265,7 @@ namespace Visao
             }
             else
                 MDN_GlobalVars.EscreveLogGeral("A AsyncTask já está sendo executada e por isso não será executada novamente.", 
-                    Ldx_Log.EN_NiveisLog.DEBUG);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
         }
         #endregion
 
@@ -276,8 +277,8 @@ namespace Visao
         private void AtualizaStatus(int idMsg)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AtualizaStatus(int idMsg)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
-            MDN_GlobalVars.EscreveLogGeral("Mensagem=" + this.Resources.GetString(idMsg), Ldx_Log.EN_NiveisLog.DEBUG);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+            MDN_GlobalVars.EscreveLogGeral("Mensagem=" + this.Resources.GetString(idMsg), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             TextView txv = this.FindViewById<TextView>(Resource.Id.txv_inicializacao_status);
             txv.Text = this.Resources.GetString(idMsg);
         }
@@ -286,7 +287,7 @@ namespace Visao
         #region private void ExecutaPosLogon()
         private void ExecutaPosLogon()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ExecutaPosLogon()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ExecutaPosLogon()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // When the loaded data version differs from the system version, the profile
             // parameters, the product indexing and GPS collection are skipped, and only the home
@@ -311,7 +312,7 @@ namespace Visao
         #region private void AbreRotaInicial()
         private void AbreRotaInicial()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreRotaInicial()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreRotaInicial()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             StartActivityForResult(typeof(ACN_RotaInicial), (int)EN_Modulos.ROTA_INICIAL);
         }
         #endregion
@@ -319,7 +320,7 @@ namespace Visao
         #region private void AbreLogon ()
         private void AbreLogon()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreLogon()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreLogon()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             StartActivityForResult(typeof(ACN_Logon), (int)EN_Modulos.LOGON);
         }
         #endregion
@@ -327,7 +328,7 @@ namespace Visao
         #region private void AbreHome()
         private void AbreHome()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreHome()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreHome()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             StartActivityForResult(typeof(AC_Home), (int)EN_Modulos.HOME);            
         }
         #endregion
@@ -355,9 +356,9 @@ namespace Visao
         {
             MDN_GlobalVars.EscreveLogGeral(
                 "ACN_Inicializacao.ProcessaActivityResult(int requestCode, Result resultCode, Intent data)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.EscreveLogGeral("Request Code=" + ((EN_Modulos)requestCode).ToString(),
-                Ldx_Log.EN_NiveisLog.DEBUG);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             switch (requestCode)
             {
@@ -375,7 +376,7 @@ namespace Visao
                         txv.Text = "";
                         MDN_GlobalVars.EscreveLogGeral("Carga inicial realizada com sucesso. Tempo: "
                             + data.GetStringExtra(ACN_RotaInicial.INTENT_S_TEMPO_DECORRIDO),
-                            Ldx_Log.EN_NiveisLog.INFORMATION);
+                            Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         Ldx_AlertDialog.Alerta("Carga inicial realizada com sucesso!\n"
                                              + "Tempo gasto: "
                                              + data.GetStringExtra(ACN_RotaInicial.INTENT_S_TEMPO_DECORRIDO)
@@ -406,7 +407,7 @@ namespace Visao
         #region private void ProcessaRetornoTrocarRota()
         private void ProcessaRetornoTrocarRota()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ProcessaRetornoTrocarRota()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ProcessaRetornoTrocarRota()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             FechaConexaoFinaliza();
         }
         #endregion
@@ -415,7 +416,7 @@ namespace Visao
         private void ProcessaRetornoHome(Intent data)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ProcessaRetornoHome(Android.Content.Intent data)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Retorno positivo, isto é, a home foi fechada e o sistema deve ser reinicializado
             if ((data == null)
@@ -435,8 +436,8 @@ namespace Visao
         private void ProcessaRetornoLogon(Result resultCode)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ProcessaRetornoLogon(Result resultCode)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
-            MDN_GlobalVars.EscreveLogGeral("resultCode: " + resultCode.ToString(), Ldx_Log.EN_NiveisLog.INFORMATION);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+            MDN_GlobalVars.EscreveLogGeral("resultCode: " + resultCode.ToString(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if ((int)resultCode == (int)Result.Ok)
                 this.ExecutaPosLogon();
@@ -453,7 +454,7 @@ namespace Visao
         /// </summary>
         private void FechaConexaoFinaliza()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.FechaConexaoFinaliza()", Ldx_Log.EN_NiveisLog.DEBUG2);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.FechaConexaoFinaliza()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
 
             if ((Conexao.Connection != null) && (Conexao.Connection.IsOpen))
@@ -478,7 +479,7 @@ namespace Visao
         private void ExibeAlertaFinaliza(string msg)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.ExibeAlertaFinaliza(string msg)",
-                Ldx_Log.EN_NiveisLog.DEBUG2);
+                Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             Ldx_AlertDialog
                 .Erro(msg, this,
                       delegate
@@ -509,7 +510,7 @@ namespace Visao
                 : base()
             { 
                 MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AST_Inicializacao(ACN_Inicializacao ac)",
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 this._ac_inicializacao = ac;
             }
             #endregion
@@ -518,7 +519,7 @@ namespace Visao
             protected override int RunInBackground(params int[] @params)
             {
                 MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.RunInBackground(params int[] @params)",
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                 // Each PublishProgress passes a string resource id, which is shown through
                 // AtualizaStatus on the UI thread.
@@ -534,7 +535,7 @@ namespace Visao
                     if (!MDN_Diretorios.CriaDiretorios(out ErrorMessage))
                     {
                         MDN_GlobalVars.EscreveLogGeral("Não foi possível criar o diretório " + ErrorMessage + "!",
-                            Ldx_Log.EN_NiveisLog.CRITICAL);
+                            Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = "Não foi possível criar o diretório " + ErrorMessage + "!";
                         return (int)EN_Modulos.INICIALIZACAO_ERROR;
                     }
@@ -549,7 +550,7 @@ namespace Visao
                     // before this step.
                     if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, ref ErrorMessage))
                     {
-                        MDN_GlobalVars.EscreveLogGeral(ErrorMessage, Ldx_Log.EN_NiveisLog.CRITICAL);
+                        MDN_GlobalVars.EscreveLogGeral(ErrorMessage, Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = ErrorMessage;
                         return (int)EN_Modulos.INICIALIZACAO_ERROR;
                     }
@@ -558,17 +559,17 @@ namespace Visao
                     if (!ACN_Base.VerificaConectaBanco())
                     {
                         MDN_GlobalVars.EscreveLogGeral("Erro ao abrir conexão com o banco de dados",
-                            Ldx_Log.EN_NiveisLog.CRITICAL);
+                            Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = "Erro ao abrir conexão com o banco de dados!";
                         return (int)EN_Modulos.INICIALIZACAO_ERROR;
                     }
-                    MDN_GlobalVars.EscreveLogGeral("O sistema não está carregado", Ldx_Log.EN_NiveisLog.INFORMATION);
+                    MDN_GlobalVars.EscreveLogGeral("O sistema não está carregado", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                     this.PublishProgress(Resource.String.str_criar_tabelas);
                     if (!this.CriaTabelasIniciais())
                     {
                         MDN_GlobalVars.EscreveLogGeral("Falha ao criar as tabelas iniciais",
-                            Ldx_Log.EN_NiveisLog.CRITICAL);
+                            Ldx_Log.EN_NiveisLog.ERRO);
                         // CriaTabelasIniciais has already filled _msgResult before returning
                         // false.
                         return (int)EN_Modulos.INICIALIZACAO_ERROR;
@@ -584,7 +585,7 @@ namespace Visao
                         if (!MD_Inicializacao.MontaDicionarioDescarga())
                         {
                             MDN_GlobalVars.EscreveLogGeral("Falha ao montar o dicionário de descarga",
-                                Ldx_Log.EN_NiveisLog.CRITICAL);
+                                Ldx_Log.EN_NiveisLog.ERRO);
                             return (int)EN_Modulos.INICIALIZACAO_ERROR;
                         }
 
@@ -601,7 +602,7 @@ namespace Visao
                     if (!this.CriaTabelasFixas())
                     {
                         MDN_GlobalVars.EscreveLogGeral("Falha ao criar tabelas fixas",
-                            Ldx_Log.EN_NiveisLog.CRITICAL);
+                            Ldx_Log.EN_NiveisLog.ERRO);
                         return (int)EN_Modulos.INICIALIZACAO_ERROR;
                     }
 
@@ -614,7 +615,7 @@ namespace Visao
                         if (!MD_Inicializacao.MontaDicionarioDescarga())
                         {
                             MDN_GlobalVars.EscreveLogGeral("Falha ao montar dicionário de descarga",
-                                Ldx_Log.EN_NiveisLog.CRITICAL);
+                                Ldx_Log.EN_NiveisLog.ERRO);
                             return (int)EN_Modulos.INICIALIZACAO_ERROR;
                         }
                     }
@@ -643,7 +644,7 @@ namespace Visao
                     MDN_GlobalVars
                         .EscreveLogGeral("Exceção do método ACN_Inicializacao.RunInBackground(params int[] @params): "
                             + exc.Message,
-                            Ldx_Log.EN_NiveisLog.CRITICAL);
+                            Ldx_Log.EN_NiveisLog.ERRO);
                     Ldx_Object.GravaLogDebug("LDX", "ERRO: " + exc.ToString());
                     this._msgResult = "ERRO: " + exc.Message;
                     return (int)EN_Modulos.INICIALIZACAO_ERROR;
@@ -662,7 +663,7 @@ namespace Visao
             protected override void OnProgressUpdate(int values)
             {
                 MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnProgressUpdate(int values)",
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 this._ac_inicializacao.AtualizaStatus(values);
             }
             #endregion
@@ -671,9 +672,9 @@ namespace Visao
             protected override void OnPostExecute(int result)
             {
                 MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.OnPostExecute(int result)",
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 MDN_GlobalVars.EscreveLogGeral("Result: " + ((EN_Modulos)result).ToString(),
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                 // Cleared before routing, so a later InicializaSSM after a restart or a finished
                 // load can start a new run.
@@ -702,26 +703,26 @@ namespace Visao
             #region private bool CriaTabelasIniciais()
             private bool CriaTabelasIniciais()
             {
-                MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.CriaTabelasIniciais()", Ldx_Log.EN_NiveisLog.DEBUG2);
+                MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.CriaTabelasIniciais()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 try
                 {
                     string tabela = "";
                     if (MD_Inicializacao.CriaTabelasIniciais(out tabela))
                     {
                         MDN_GlobalVars.EscreveLogGeral("Tabelas iniciais criadas com sucesso",
-                            Ldx_Log.EN_NiveisLog.DEBUG);
+                            Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         return true;
                     }
                     
                     MDN_GlobalVars.EscreveLogGeral("Não foi possível criar a tabela " + tabela + ". O sistema será finalizado",
-                        Ldx_Log.EN_NiveisLog.CRITICAL);
+                        Ldx_Log.EN_NiveisLog.ERRO);
                     this._msgResult = "Não foi possível criar a tabela " + tabela + "!\n\n" +
                                       "O sistema será finalizado.";
                 }
                 catch (Exception exc)
                 {
                     MDN_GlobalVars.EscreveLogGeral("Exceção no método ACN_Inicilizacao.CriaTabelasIniciais(): "
-                        + exc.Message, Ldx_Log.EN_NiveisLog.CRITICAL);
+                        + exc.Message, Ldx_Log.EN_NiveisLog.ERRO);
                     this._msgResult = "O sistema será finalizado!\n\n" +
                                       "Erro: " + exc.Message;
                 }
@@ -733,32 +734,32 @@ namespace Visao
             private bool CriaTabelasFixas()
             {
                 MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.CriaTabelasFixas()",
-                    Ldx_Log.EN_NiveisLog.DEBUG2);
+                    Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 try
                 {
                     string tabela = "";
                     if (MD_Inicializacao.CriaTabelasFixas(out tabela))
                     {
                         MDN_GlobalVars.EscreveLogGeral("Tabelas fixas criadas com sucesso",
-                            Ldx_Log.EN_NiveisLog.DEBUG);
+                            Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         return true;
                     }                   
 
                     MDN_GlobalVars.EscreveLogGeral("Não foi possível criar a tabela " + tabela + ". O sistema será finalizado.",
-                        Ldx_Log.EN_NiveisLog.CRITICAL);
+                        Ldx_Log.EN_NiveisLog.ERRO);
                     this._msgResult = "Não foi possível criar a tabela " + tabela + "!\n\n" +
                                       "O sistema será finalizado.";
                 }
                 catch (Exception exc)
                 {
                     MDN_GlobalVars.EscreveLogGeral("Exceção no método ACN_Inicilizacao.CriaTabelasFixas():"
-                        + exc.Message, Ldx_Log.EN_NiveisLog.CRITICAL);
+                        + exc.Message, Ldx_Log.EN_NiveisLog.ERRO);
                     this._msgResult = "O sistema será finalizado!\n\n" +
                                       "Erro: " + exc.Message;
                 }
 
                 MDN_GlobalVars.EscreveLogGeral("Retorno False do método ACN_Inicilizacao.CriaTabelasFixas(). Situação indefinida",
-                    Ldx_Log.EN_NiveisLog.CRITICAL);
+                    Ldx_Log.EN_NiveisLog.ERRO);
                 return false;
             }
             #endregion

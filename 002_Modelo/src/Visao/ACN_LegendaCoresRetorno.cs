@@ -6,6 +6,7 @@ using Android.Widget;
 using Android.OS;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {    

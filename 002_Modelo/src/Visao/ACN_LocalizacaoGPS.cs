@@ -11,6 +11,7 @@ using Modelo;
 using Java.Util;
 using Android.Support.V4.App;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -12,6 +12,7 @@ using Android.Widget;
 using Android.Gms.Maps.Model;
 using Android.Gms.Maps;
 using Android.Support.V4.App;
+using DORTATIX;
 
 
 namespace Visao

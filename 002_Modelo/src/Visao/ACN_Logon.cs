@@ -9,6 +9,7 @@ using Modelo;
 using System;
 using System.Landix;
 using EN_NiveisLog = System.Landix.Ldx_Log.EN_NiveisLog;
+using DORTATIX;
 
 namespace Visao
 {
@@ -36,12 +37,12 @@ namespace Visao
 
         public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnKeyDown(Keycode keyCode, KeyEvent e)", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnKeyDown(Keycode keyCode, KeyEvent e)", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
 
             if (keyCode == Keycode.Home)
             {
-                MDN_GlobalVars.EscreveLogGeral("Tecla Home pressionada. Evento cancelado", EN_NiveisLog.nlAviso);
+                MDN_GlobalVars.EscreveLogGeral("Tecla Home pressionada. Evento cancelado", EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
@@ -50,28 +51,28 @@ namespace Visao
 
         protected override void OnPause()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnPause()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnPause()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnPause();
         }
 
         protected override void OnResume()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnResume()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnResume()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnResume();
         }
 
         protected override void OnStart()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnStart()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnStart()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnStart();
         }
 
         protected override void OnStop()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnStop()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnStop()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnStop();
         }
@@ -79,7 +80,7 @@ namespace Visao
         protected override void OnCreate(Bundle bundle)
         {
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnCreate(Bundle bundle)", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnCreate(Bundle bundle)", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
 
             base.OnCreate(bundle);
@@ -89,14 +90,14 @@ namespace Visao
 
         protected override void OnDestroy()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnDestroy()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnDestroy()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnDestroy();
         }
 
         public override void OnBackPressed()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnBackPressed()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnBackPressed()", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnBackPressed();
 
@@ -109,11 +110,11 @@ namespace Visao
         /// </summary>
         private void btn_confirmar_Click(object sender, EventArgs e)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.btn_confirmar_Click(object sender, EventArgs e)", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.btn_confirmar_Click(object sender, EventArgs e)", EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (Confirmar())
             {
-                MDN_GlobalVars.EscreveLogGeral("login confirmado. finalizando ACN_Logon.", EN_NiveisLog.nlInfo);
+                MDN_GlobalVars.EscreveLogGeral("login confirmado. finalizando ACN_Logon.", EN_NiveisLog.DINAMICA_DE_USO);
                 this.SetResult(Result.Ok);
                 this.Finish();
             }
@@ -123,7 +124,7 @@ namespace Visao
 
         private void IniciaActivity()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.IniciaActivity()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.IniciaActivity()", EN_NiveisLog.SEQUENCIA_METODOS);
             CarregaComponentesVisuais();
 
             if (MD_GlobalVars.IdfSplashProprio)
@@ -148,7 +149,7 @@ namespace Visao
         //--------------------------------------------------
         private void CarregaComponentesVisuais()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.CarregaComponentesVisuais()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.CarregaComponentesVisuais()", EN_NiveisLog.SEQUENCIA_METODOS);
 
             this.SetContentView(Resource.Layout.ACN_Logon);
 
@@ -166,7 +167,7 @@ namespace Visao
                 MostrarInfoRepresentante();
             }
 
-            MDN_GlobalVars.EscreveLogGeral("Versão do sistema: " + Modelo.MDN_AssemblyInformation.Version, EN_NiveisLog.nlInfo);
+            MDN_GlobalVars.EscreveLogGeral("Versão do sistema: " + Modelo.MDN_AssemblyInformation.Version, EN_NiveisLog.DINAMICA_DE_USO);
 
             lnl_root = GetLinearLayout(Resource.Id.ACN_Logon_LinearRoot);
             if (MDN_GlobalVars.VersaoBeta.Idf_beta.Equals("1"))
@@ -188,7 +189,7 @@ namespace Visao
         /// </summary>
         private void CarregaSplash()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.CarregaSplash()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.CarregaSplash()", EN_NiveisLog.SEQUENCIA_METODOS);
             Display display = WindowManager.DefaultDisplay;
             DisplayMetrics metricsB = new DisplayMetrics();
             display.GetMetrics(metricsB);
@@ -231,7 +232,7 @@ namespace Visao
 
         protected override void OnSaveInstanceState(Bundle outState)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnSaveInstanceState(Bundle outState)", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnSaveInstanceState(Bundle outState)", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnSaveInstanceState(outState);
         }
@@ -247,7 +248,7 @@ namespace Visao
 
         protected override void OnRestoreInstanceState(Bundle savedInstanceState)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnRestoreInstanceState(Bundle savedInstanceState)", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.OnRestoreInstanceState(Bundle savedInstanceState)", EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
             base.OnRestoreInstanceState(savedInstanceState);
         }
@@ -257,11 +258,11 @@ namespace Visao
         //----------------------------------------------------------
         private bool Confirmar()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.Confirmar()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.Confirmar()", EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (ValidaCamposObrigatorios() == false)
             {
-                MDN_GlobalVars.EscreveLogGeral("Campos obrigatório em branco. Login não validado", EN_NiveisLog.nlInfo);
+                MDN_GlobalVars.EscreveLogGeral("Campos obrigatório em branco. Login não validado", EN_NiveisLog.DINAMICA_DE_USO);
                 return false;
             }
 
@@ -276,7 +277,7 @@ namespace Visao
                 {
                     if (MDN_GlobalVars.Usuario.ValidaLoginPrePosto(new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString) == false)
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.nlInfo);
+                        MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.DINAMICA_DE_USO);
 
                         Ldx_AlertDialog.Alerta("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado!", this, null, true, ENN_TipoAlerta.NEGATIVO);
                         edt_usuario.RequestFocus();
@@ -292,7 +293,7 @@ namespace Visao
                 {
                     if (MDN_GlobalVars.Usuario.ValidaLogin(new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString) == false)
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.nlInfo);
+                        MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.DINAMICA_DE_USO);
 
                         Ldx_AlertDialog.Alerta("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado!", this, null, true, ENN_TipoAlerta.NEGATIVO);
                         edt_usuario.RequestFocus();
@@ -310,7 +311,7 @@ namespace Visao
             {
                 if (MDN_GlobalVars.Usuario.ValidaLogin(new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString) == false)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.nlInfo);
+                    MDN_GlobalVars.EscreveLogGeral("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado.", EN_NiveisLog.DINAMICA_DE_USO);
 
                     Ldx_AlertDialog.Alerta("Usuário '" + new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString + "' não cadastrado!", this, null, true, ENN_TipoAlerta.NEGATIVO);
                     edt_usuario.RequestFocus();
@@ -333,7 +334,7 @@ namespace Visao
                 if (!MDN_Application.AppSettings.IdfAutoLogin
                     || edt_usuario.Text != MDN_Application.AppSettings.LastLoginUserName)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Senha inválida", EN_NiveisLog.nlInfo);
+                    MDN_GlobalVars.EscreveLogGeral("Senha inválida", EN_NiveisLog.DINAMICA_DE_USO);
 
                     Ldx_AlertDialog.Alerta("Senha não confere!", this, null, true, ENN_TipoAlerta.NEGATIVO);
                     edt_senha.RequestFocus();
@@ -344,7 +345,7 @@ namespace Visao
 
             MDN_GlobalVars.GravaLogModulo(EN_Modulos.LOGON, ENN_AcaoDireito.EXECUTAR, "");
 
-            MDN_GlobalVars.EscreveLogGeral("Limpa diretórios temporários: MDN_Diretorios.DirMidia_Html, MDN_Diretorios.DirMidia_Temp", EN_NiveisLog.nlInfo);
+            MDN_GlobalVars.EscreveLogGeral("Limpa diretórios temporários: MDN_Diretorios.DirMidia_Html, MDN_Diretorios.DirMidia_Temp", EN_NiveisLog.DINAMICA_DE_USO);
 
             Ldx_Diretorio.DeletaFiles(MDN_Diretorios.DirMidia_Html);
             Ldx_Diretorio.DeletaFiles(MDN_Diretorios.DirMidia_Temp);
@@ -353,7 +354,7 @@ namespace Visao
 
             if (!MDN_Application.AppSettings.IdfAutoLogin)
             {
-                MDN_GlobalVars.EscreveLogGeral("Atualiza dados de conexão do usuário", EN_NiveisLog.nlInfo);
+                MDN_GlobalVars.EscreveLogGeral("Atualiza dados de conexão do usuário", EN_NiveisLog.DINAMICA_DE_USO);
 
                 MDN_Conexao conX = new MDN_Conexao();
                 conX.AtualizarUser(new Ldx_Object(edt_usuario.Text.Trim()).DelSql().AsString, edt_senha.Text.Trim());
@@ -370,7 +371,7 @@ namespace Visao
         /// </summary>
         private bool ValidaCamposObrigatorios()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.ValidaCamposObrigatorios()", EN_NiveisLog.nlDebug);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Logon.ValidaCamposObrigatorios()", EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (edt_usuario.Text.Trim() == "")
             {

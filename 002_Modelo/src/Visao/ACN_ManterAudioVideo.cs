@@ -16,6 +16,7 @@ using Android.Widget;
 using Android.Webkit;
 using Modelo;
 using Android.Net;
+using DORTATIX;
 
 namespace Visao
 {

@@ -13,6 +13,7 @@ using Android.Widget;
 using Modelo;
 using Persistencia;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -58,7 +59,7 @@ namespace Visao
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.OnCreate(Bundle savedInstanceState)", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.OnCreate(Bundle savedInstanceState)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             base.OnCreate(savedInstanceState);
 
 
@@ -85,7 +86,7 @@ namespace Visao
 
         public override void OnBackPressed()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.OnBackPressed()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.OnBackPressed()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             base.OnBackPressed();
 
@@ -98,7 +99,7 @@ namespace Visao
 
         private void IniciaActivity()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.IniciaActivity()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.IniciaActivity()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             //Cria dialogo de progresso vazio. Será exibido quando for necessário
             dialogoProgresso = new ProgressDialog(this);
 
@@ -144,19 +145,19 @@ namespace Visao
         {
             try
             {
-                MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ValidaIniciaManutencao()", Ldx_Log.EN_NiveisLog.Comum);
+                MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ValidaIniciaManutencao()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                 string dirBancoDeDados = MDN_Diretorios.DirDados + "pckdb.db3";
 
                 //Abre conexão de testes
                 if (!System.IO.File.Exists(dirBancoDeDados))
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Não existe arquivo de banco de dados.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("Não existe arquivo de banco de dados.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     return;
                 }
                 FileInfo file = new FileInfo(dirBancoDeDados);
                 if (file.Length == 0)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("O Arquivo de banco de dados tem 0 bytes.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("O Arquivo de banco de dados tem 0 bytes.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     return;
                 }
                 if (Conexao.Connection == null)
@@ -168,7 +169,7 @@ namespace Visao
                 }
                 if (Conexao.Connection == null)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Não existe conexão criada com o banco de dados.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("Não existe conexão criada com o banco de dados.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     return;
                 }
                 if (!Conexao.Connection.IsOpen)
@@ -180,20 +181,20 @@ namespace Visao
                     _codEquipeCarga = MDN_GlobalVars.CodigoEquipeCarga().ToString();
                     if (_codEquipeCarga == "")
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Não foi possível carregar a equipe da carga.", Ldx_Log.EN_NiveisLog.Automatico);
+                        MDN_GlobalVars.EscreveLogGeral("Não foi possível carregar a equipe da carga.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         return;
                     }
 
                     _tagLicenca = MDN_GlobalVars.SelecionaTagLicenca();
                     if (_tagLicenca == "")
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Não foi possível carregar a TAG da licença do cliente.", Ldx_Log.EN_NiveisLog.Automatico);
+                        MDN_GlobalVars.EscreveLogGeral("Não foi possível carregar a TAG da licença do cliente.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         return;
                     }
                 }
                 else
                 {
-                    MDN_GlobalVars.EscreveLogGeral("O sistema não está carregado.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("O sistema não está carregado.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                     return;
                 }
                 //Fecha conexão de testes
@@ -210,19 +211,19 @@ namespace Visao
 
         private void ValidaDataHoraAcessoModulo()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ValidaDataHoraAcessoModulo()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ValidaDataHoraAcessoModulo()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             string msgAux = "";
             if (Ldx_System.VerificaDataHoraAlterada( MDN_Diretorios.DirAplicacao + "/data.dat",false,ref msgAux))
             {
-                MDN_GlobalVars.EscreveLogGeral(msgAux, Ldx_Log.EN_NiveisLog.Fatal);
+                MDN_GlobalVars.EscreveLogGeral(msgAux, Ldx_Log.EN_NiveisLog.ERRO);
                 Ldx_AlertDialog.Erro(msgAux, this, new EventHandler((object _sender, EventArgs _e) => { FechaConexaoFinaliza(); }), false);
             }
         }
 
         private void FechaConexaoFinaliza()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.FechaConexaoFinaliza()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.FechaConexaoFinaliza()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             MDN_GlobalVars.GravaStatusBancoLog();
 
             if (Conexao.Connection != null && Conexao.Connection.IsOpen)
@@ -243,7 +244,7 @@ namespace Visao
 
         private void ACN_Manutencao_Click(object sender, EventArgs e)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ACN_Manutencao_Click()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ACN_Manutencao_Click()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
             int sid = ((View)sender).Id;
             string mensagem = "";
 
@@ -349,7 +350,7 @@ namespace Visao
 
                 default: break;
             }
-            MDN_GlobalVars.EscreveLogGeral(mensagem, Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral(mensagem, Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             if (_acaoSolicitada == EN_AcaoSolicitada.ENVIAR_LOGCAT)
             {
@@ -366,7 +367,7 @@ namespace Visao
 
         private void AbreSenhaConfirmaSolicitacao()
         { 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.AbreSenhaConfirmaSolicitacao()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.AbreSenhaConfirmaSolicitacao()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             string senha = "";
             //Abre alerta para usuário informar a senha para Manutenção
@@ -377,7 +378,7 @@ namespace Visao
 
         private bool ConfirmarSenha(string senha)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ConfirmarSenha()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ConfirmarSenha()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (senha == "")
             {
@@ -391,13 +392,13 @@ namespace Visao
             //Valida senha baseado na última senha gerada.
             if (!MDN_GlobalVars.ValidaSenhaCRC32(senha,codigoSenha))
             {
-                MDN_GlobalVars.EscreveLogGeral("Senha da manutenção pela ação inválida.", Ldx_Log.EN_NiveisLog.Automatico);
+                MDN_GlobalVars.EscreveLogGeral("Senha da manutenção pela ação inválida.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                 codigoSenha = "G" + DateTime.Now.ToString("yyyyMMdd");
 
                 if (!MDN_GlobalVars.ValidaSenhaCRC32(senha, codigoSenha))
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Senha da manutenção global inválida.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("Senha da manutenção global inválida.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                     //Exibe alerta de senha inválida
                     Ldx_AlertDialog.Alerta("A senha informada é inválida!\nFavor entrar em contato com o responsável pelo sistema.", this, null, true);                
@@ -405,12 +406,12 @@ namespace Visao
                 }
                 else
                 { 
-                    MDN_GlobalVars.EscreveLogGeral("Senha da manutenção global validada com sucesso.", Ldx_Log.EN_NiveisLog.Automatico);
+                    MDN_GlobalVars.EscreveLogGeral("Senha da manutenção global validada com sucesso.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                 }
             }
             else
             { 
-                MDN_GlobalVars.EscreveLogGeral("Senha da manutenção por ação validada com sucesso.", Ldx_Log.EN_NiveisLog.Automatico);
+                MDN_GlobalVars.EscreveLogGeral("Senha da manutenção por ação validada com sucesso.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             }
             ExecutaAcaoSolicitada();
             return true;
@@ -418,7 +419,7 @@ namespace Visao
 
         private void ExecutaAcaoSolicitada()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ExecutaAcaoSolicitada()", Ldx_Log.EN_NiveisLog.Comum);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao.ExecutaAcaoSolicitada()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             switch(_acaoSolicitada)
             { 
@@ -711,47 +712,47 @@ namespace Visao
         #region Eventos dos Botões
         private void _apagaBanco_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o banco de dados da aplicação!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o banco de dados da aplicação!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.ApagarBanco);
         }
 
         private void _copiaDescarga_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar o arquivo de descarga para o cartão SD!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar o arquivo de descarga para o cartão SD!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.CopiarDescarga);
         }
 
         private void _apagarDataHora_ClickListener()
         { 
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o arquivo de data e hora!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o arquivo de data e hora!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.ApagarDataHora);
         }
 
         private void _apagarDescarga_ClickListener()
         { 
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o arquivo de descarga!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar o arquivo de descarga!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
         
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.ApagarDescarga);
         }
 
         private void _copiaBanco_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá realizar a cópia do banco de dados para o cartão SD!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá realizar a cópia do banco de dados para o cartão SD!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.CopiarBanco);
         }
         
         private void _copiaBackupDescarga_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar a pasta de Backup para o cartão SD!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar a pasta de Backup para o cartão SD!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.CopiaBackupsDescargas);
         }
         
         private void _importaBanco_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar o banco de dados do cartão SD para pasta Dados da aplicação!",Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá copiar o banco de dados do cartão SD para pasta Dados da aplicação!",Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             new AST_Manutencao(this) {
                 ExibeProgressDialog = true
             }.Execute(EN_AcaoAssyncTask.ImportarBanco);
@@ -760,7 +761,7 @@ namespace Visao
 
         private void _importarBancoLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá importar o banco de dados do LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá importar o banco de dados do LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
 
             //Abre a activity que faz toda a operação de baixar o banco de dados do LMMS            
@@ -771,7 +772,7 @@ namespace Visao
 
         private void _enviarBancoLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar o banco de dados para o LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar o banco de dados para o LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             FileInfo arquivoBanco = new FileInfo(MDN_Diretorios.DirDados + "pckdb.db3");
             if (!arquivoBanco.Exists)
@@ -793,7 +794,7 @@ namespace Visao
 
         private void _enviarBackupBancoLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os backups do banco de dados para o LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os backups do banco de dados para o LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             string strDirBackup = "";
             if (!MDN_Diretorios.RecuperaDiretorioBackup(ref strDirBackup))
@@ -824,7 +825,7 @@ namespace Visao
 
         private void _enviarLogsLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os logs para o LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os logs para o LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             //Monta a lista com os logs a serem enviados.
              List<string> logs = manutencao.ListaArquivosLog();
@@ -874,7 +875,7 @@ namespace Visao
 
         private void _enviarDescargaLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar a descarga para o LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar a descarga para o LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             FileInfo arquivo = new FileInfo(MDN_Diretorios.DirExportacao + "87654321.zfx");
 
             if (!arquivo.Exists)
@@ -894,7 +895,7 @@ namespace Visao
 
         private void _enviarBackupDescargasLMMS_Click()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os backups de descargas para o LMMS!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá enviar os backups de descargas para o LMMS!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             //Monta a lista com os backups de descargas a serem enviados.
             List<string> backups = manutencao.ListaArquivosBackupDescarga();
             if (backups.Count == 0)
@@ -912,7 +913,7 @@ namespace Visao
 
         private void _apagarEnvelopes_ClickListener()
         {
-            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar os enveolopes da pasta Enviados do sistema!", Ldx_Log.EN_NiveisLog.Automatico);
+            MDN_GlobalVars.EscreveLogGeral("O sistema irá apagar os enveolopes da pasta Enviados do sistema!", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             new AST_Manutencao(this).Execute(EN_AcaoAssyncTask.ApagarEnvelopes);
         }
         #endregion

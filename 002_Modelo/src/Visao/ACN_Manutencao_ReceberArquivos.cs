@@ -11,6 +11,7 @@ using System.IO;
 using Modelo;
 using Persistencia;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -39,7 +40,7 @@ namespace Visao
 
         protected override void OnCreate(Bundle bundle)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.OnCreate(Bundle savedInstanceState)");
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.OnCreate(Bundle savedInstanceState)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // The extras are read before base.OnCreate, so _tipoArquivosEnviar is already set
             // during base initialisation. A missing extra defaults to 0, which is BANCO_DADOS.
@@ -70,7 +71,7 @@ namespace Visao
 		
 		void IniciaActivity()
 		{
-			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.IniciaActivity()");
+			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.IniciaActivity()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			
 			CarregaComponentesVisuais();
 			CarregaSpinnerTipoConexao();
@@ -80,7 +81,7 @@ namespace Visao
 		
 		void CarregaComponentesVisuais()
 		{
-			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.CarregaComponentesVisuais()");
+			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.CarregaComponentesVisuais()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			
 
 			SetContentView(Visao.Resource.Layout.AYN_Manutencao_ReceberArquivos);
@@ -117,7 +118,7 @@ namespace Visao
 		
 		void CarregaSpinnerTipoConexao()
 		{
-			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.CarregaSpinnerTipoConexao()");
+			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.CarregaSpinnerTipoConexao()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			
             Ldx_DbDataTable dt = manutencao.BuscaDadosConexaoLMMS();
             
@@ -150,7 +151,7 @@ namespace Visao
 		
 		void ExibeConexaoTela()
 		{
-			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.ExibeConexaoTela()");
+			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.ExibeConexaoTela()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			
 			if (spn_tipoConexao.Adapter != null)
 			{
@@ -171,7 +172,7 @@ namespace Visao
 		
 		void Confirmar()
 		{
-			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.Confirmar()");
+			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.Confirmar()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (!ValidaCamposObrigatorios()) return;
 
@@ -203,7 +204,7 @@ namespace Visao
 
         Boolean ValidaCamposObrigatorios()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.ValidaCamposObrigatorios()");
+            MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.ValidaCamposObrigatorios()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
         
             #region campos
 			// The spinner must have a selection only while it is visible. The text fields are

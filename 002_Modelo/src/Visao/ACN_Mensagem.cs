@@ -13,6 +13,7 @@ namespace Visao
     using Android.Graphics.Drawables;
     using Android.Content.PM;
     using Android.Content.Res;
+    using DORTATIX;
 
     [Activity(
     Label = "Mensagens",

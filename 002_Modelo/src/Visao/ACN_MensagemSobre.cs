@@ -11,6 +11,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Views.InputMethods;
 using Android.Util;
+using DORTATIX;
 
 
 namespace Visao

@@ -16,6 +16,7 @@ using Modelo;
 using Visao;
 using System.IO;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -5,6 +5,7 @@ using Android.Gms.Maps.Model;
 using Android.OS;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

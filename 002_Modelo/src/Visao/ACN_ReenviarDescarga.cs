@@ -14,6 +14,7 @@ using lmmcwrp;
 using System.Threading;
 using System.Landix;
 using System.IO;
+using DORTATIX;
 
 namespace Visao {
 	/// <summary>
@@ -64,10 +65,10 @@ namespace Visao {
 				rdb.Dispose();
 			}
 
-			MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.OnDestroy DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.DEBUG);
+			MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.OnDestroy DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			// Every time this screen is destroyed, the working copy in the export folder is
 			// deleted, whether or not a resend ran. The backups themselves are never touched here.
-			MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][95] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.ARQUIVO_DELETADO);
+			MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][95] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.DETALHADO);
 			Ldx_File.Deleta(MDN_Diretorios.DirExportacao + "87654321.zfx");
 			base.OnDestroy();
 		}
@@ -290,14 +291,14 @@ namespace Visao {
 				}
 
 				PublishProgress("Validando descarga vazia");
-				MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][69] Verifica se existe o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.ARQUIVO_DELETADO);
+				MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][69] Verifica se existe o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.DETALHADO);
 				if(Ldx_File.Existe(MDN_Diretorios.DirExportacao + "87654321.zfx")) {
 					FileInfo fileZfx = new FileInfo(MDN_Diretorios.DirExportacao + "87654321.zfx");
 					// An export copy that is not a recognised ZFX file, or is empty, is deleted
 					// and the resend stops.
 					if (!lmmcwrp.LandixZFX.Identify(MDN_Diretorios.DirExportacao + "87654321.zfx") || fileZfx.Length == 0) {
-						MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga 2 DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.DEBUG);
-						MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][96] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.ARQUIVO_DELETADO);
+						MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga 2 DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+						MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][96] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.DETALHADO);
 						Ldx_File.Deleta(MDN_Diretorios.DirExportacao + "87654321.zfx");
 						strMsg = "Não existem informações na descarga para reenvio!\n\nO arquivo foi removido!";
 						return EN_ResultAsyncTask.ALERTA_FINISH;
@@ -340,8 +341,8 @@ namespace Visao {
 				// trying again means choosing a backup again.
 				if(!_gauge.ExecutaComandoLMMS(tabela, comando, MDN_Diretorios.DirExportacao + "87654321.zfx", MDN_Diretorios.DirImportacao + "retorno.zfx", ref strMsg)) {  
 					_gauge.DesconectarDeslogarLMMS();
-					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga 1 DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.DEBUG);
-					MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][97] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.ARQUIVO_DELETADO);
+					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga 1 DELETANDO DESCARGA ", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
+					MDN_GlobalVars.EscreveLogGeral("[MONITORA_ARQ_DESCARGA][97] Deletou o arquivo:" + MDN_Diretorios.DirExportacao + "87654321.zfx", Ldx_Log.EN_NiveisLog.DETALHADO);
 					Ldx_File.Deleta(MDN_Diretorios.DirExportacao + "87654321.zfx");
 					strMsg = "Erro ao enviar ou processar descarga na retaguarda.\n\nEnvie o arquivo novamente!";
 					return EN_ResultAsyncTask.ALERTA_FINISH;
@@ -358,7 +359,7 @@ namespace Visao {
 				MDN_Envelope.CarregarCabecalhosParaBanco(MDN_Diretorios.DirEnviados);
 				
 				if (Ldx_File.Existe(MDN_Diretorios.DirImportacao + "retorno.zfx")) {
-					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.DEBUG);
+					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 					PublishProgress("Aguarde...\n\nO sistema está processando o arquivo de retorno");
 					// If the import fails, the flow stops and the reply file in the import folder
 					// is not deleted.
@@ -367,7 +368,7 @@ namespace Visao {
 					}
 					
 					PublishProgress("Deletando o arquivo de retorno");
-					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga DELETANDO RETORNO ", Ldx_Log.EN_NiveisLog.DEBUG);
+					MDN_GlobalVars.EscreveLogGeral("ACN_ReenviarDescarga.AST_ReenviarDescarga DELETANDO RETORNO ", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 					Ldx_File.Deleta(MDN_Diretorios.DirImportacao + "retorno.zfx");
 				}
 			

@@ -4,6 +4,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

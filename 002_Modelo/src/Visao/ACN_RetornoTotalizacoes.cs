@@ -9,6 +9,7 @@ using Android.Widget;
 using Android.Database;
 using Modelo;
 using System.Data;
+using DORTATIX;
 
 namespace Visao
 {

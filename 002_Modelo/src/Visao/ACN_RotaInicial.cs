@@ -8,6 +8,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Android.Database;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

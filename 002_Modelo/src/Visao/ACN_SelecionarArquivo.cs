@@ -10,6 +10,7 @@ using Persistencia;
 using System.Collections.Generic;
 using System.IO;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -4,6 +4,7 @@ using Android.OS;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

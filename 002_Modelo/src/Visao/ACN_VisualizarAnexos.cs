@@ -8,6 +8,7 @@ using Android.Widget;
 using Modelo;
 using System;
 using System.IO;
+using DORTATIX;
 
 namespace Visao
 {

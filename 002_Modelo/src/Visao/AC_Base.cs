@@ -23,6 +23,7 @@ using Modelo;
 using System.Landix;
 
 using Android.Support.V4.App;
+using DORTATIX;
 
 namespace Visao
 {
@@ -75,7 +76,7 @@ namespace Visao
             // screen is in the background. pt-BR controls how numbers and dates are formatted.
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("pt-BR");
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Subclasses that allow rotation must set IdfForcaPortrait to false before this runs,
             // for example in a field initializer.
@@ -89,7 +90,7 @@ namespace Visao
 
         protected override void OnDestroy()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnDestroy()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnDestroy()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Objects registered through AddDisposable are disposed only when the screen is
             // destroyed. The list is then cleared so nothing is disposed twice.
@@ -112,7 +113,7 @@ namespace Visao
         {
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("pt-BR");
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnResume()", Ldx_Log.EN_NiveisLog.BAIXO);            
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnResume()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);            
 
             base.OnResume();
         }
@@ -147,7 +148,7 @@ namespace Visao
 
         protected override void OnSaveInstanceState(Bundle outState)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnSaveInstanceState(Bundle outState)", Ldx_Log.EN_NiveisLog.BAIXO);            
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnSaveInstanceState(Bundle outState)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);            
 
             // The user code is saved so IniciaActivity can restore it after recreation. When no
             // user is signed in, "-1" is stored instead, and IniciaActivity will then build an
@@ -183,21 +184,21 @@ namespace Visao
         
         protected override void OnPause()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnPause()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnPause()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnPause();
         }
 
         protected override void OnStop()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStop()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStop()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnStop();
         }
         
         protected override void OnStart()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStart()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStart()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnStart();
         }
@@ -250,7 +251,7 @@ namespace Visao
         
         protected void IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             base.OnCreate(bundle);
 
@@ -265,7 +266,7 @@ namespace Visao
                     {
                         MDN_GlobalVars.GravaStatusBancoLog();
 
-                        MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.MEDIO);
+                        MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                         MDN_GlobalVars.IdfPlataforma = ENN_IdfPlataforma.ANDROID;
                         Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
@@ -278,14 +279,14 @@ namespace Visao
                         // afterwards must allow for that.
                         if (!Persistencia.Conexao.Connection.Open())
                         {
-                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity não conseguiu abrir a conexão", Ldx_Log.EN_NiveisLog.MEDIO);
+                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity não conseguiu abrir a conexão", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                             Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", this);
                             return;
                         }
                         else
                         {
-                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity Conexão aberta com sucesso", Ldx_Log.EN_NiveisLog.MEDIO);
+                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity Conexão aberta com sucesso", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         }
                     }
                 }
@@ -312,7 +313,7 @@ namespace Visao
 
         protected void CancelaAbertura()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.CancelaAbertura()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.CancelaAbertura()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                        
             SetResult(Result.Canceled);
             Finish();
@@ -324,7 +325,7 @@ namespace Visao
 
         protected void ShowTeclado()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowTeclado()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowTeclado()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             InputMethodManager x = (InputMethodManager)this.GetSystemService(Context.InputMethodService);
             x.ToggleSoftInput(ShowFlags.Forced, HideSoftInputFlags.None);
@@ -332,7 +333,7 @@ namespace Visao
 
         protected void ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (listaVazia)
             {
@@ -349,7 +350,7 @@ namespace Visao
 
         protected void ShowToast(string msg, ToastLength lenght)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Any toast still on screen is cancelled first, so quick repeated calls replace it
             // instead of stacking up.
@@ -365,7 +366,7 @@ namespace Visao
 
         public Dialog ProgressDialogShow(string mensagem)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogShow(string mensagem)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogShow(string mensagem)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Any earlier dialog is dismissed before a new one replaces it. The returned dialog is
             // not shown here; the caller has to call Show.
@@ -382,7 +383,7 @@ namespace Visao
 
         public void ProgressDialogHide()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogHide()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogHide()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (_progressDialog != null)
             {
@@ -439,7 +440,7 @@ namespace Visao
 
         protected bool ValidaDataHoraAlteradaValidadeCarga()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ValidaDataHoraAlteradaValidadeCarga()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ValidaDataHoraAlteradaValidadeCarga()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             string msg = "";
 

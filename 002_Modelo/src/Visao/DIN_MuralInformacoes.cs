@@ -8,6 +8,7 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

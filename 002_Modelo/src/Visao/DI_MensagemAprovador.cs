@@ -15,6 +15,7 @@ using Visao;
 
 using Modelo;
 using System.Resources;
+using DORTATIX;
 
 namespace Visao
 {
