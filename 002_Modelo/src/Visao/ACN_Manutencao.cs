@@ -162,7 +162,7 @@ namespace Visao
                 }
                 if (Conexao.Connection == null)
                 {
-                    Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                    Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
                     Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                     Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";
                     Conexao.Connection.RegistraSQLiteFunction(typeof(MDN_FunctionsSQLite.GROUP_CONCAT_SEP));

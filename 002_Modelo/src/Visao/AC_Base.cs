@@ -232,7 +232,7 @@ namespace Visao
                 if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
                 {
                     MDN_GlobalVars.GravaStatusBancoLog();
-                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
 
                     Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                     Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
@@ -269,7 +269,7 @@ namespace Visao
                         MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                         MDN_GlobalVars.IdfPlataforma = ENN_IdfPlataforma.ANDROID;
-                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
 
                         Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                         Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";
@@ -348,7 +348,7 @@ namespace Visao
             }
         }
 
-        protected void ShowToast(string msg, ToastLength lenght)
+        protected void ShowToast(string msg, ToastLength lenght = ToastLength.Short)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
@@ -632,7 +632,7 @@ namespace Visao
         /** Notificações */
         #region Notificações
 
-        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente)
+        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente = null)
         {
             // The unread count is refreshed only when the message frame exists and is visible.
             // When the message module is off, the frame is hidden instead.
@@ -695,7 +695,7 @@ namespace Visao
             { }
         }
 
-        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente)
+        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente = null)
         {
             ACN_Mensagem.ExibeMensagens(modulo, codCliente, this);
         }
