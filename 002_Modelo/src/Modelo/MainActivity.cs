@@ -341,7 +341,7 @@ namespace Modelo
         /// Yes/no confirmation. Either handler may be null. Both buttons dismiss after running
         /// their handler.
         /// </summary>
-        public static void Confirmar(string msgConfirmar, Context context, EventHandler eSim, EventHandler eNao, bool cancelable)
+        public static void Confirmar(string msgConfirmar, Context context, EventHandler eSim, EventHandler eNao = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -364,7 +364,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void Alerta(string msgAlerta, Context context, EventHandler eOk, bool cancelable, ENN_TipoAlerta tipoAlerta = ENN_TipoAlerta.NENHUM)
+        public static void Alerta(string msgAlerta, Context context, EventHandler eOk = null, bool cancelable = true, ENN_TipoAlerta tipoAlerta = ENN_TipoAlerta.NENHUM)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -403,7 +403,7 @@ namespace Modelo
         /// <summary>
         /// The error icon is shown and the body text is red; there is only an OK button.
         /// </summary>
-        public static void Erro(string msgErro, Context context, EventHandler eOk, bool cancelable)
+        public static void Erro(string msgErro, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -425,7 +425,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void Informacao(string msgInfo, Context context, EventHandler eOk, bool cancelable)
+        public static void Informacao(string msgInfo, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -447,7 +447,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void CampoBranco(string desCampo, Context context, EventHandler eOk, bool cancelable)
+        public static void CampoBranco(string desCampo, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 

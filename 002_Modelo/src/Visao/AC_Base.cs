@@ -346,7 +346,7 @@ namespace Visao
             }
         }
 
-        protected void ShowToast(string msg, ToastLength lenght)
+        protected void ShowToast(string msg, ToastLength lenght = ToastLength.Short)
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.BAIXO);
 
@@ -630,7 +630,7 @@ namespace Visao
         /** Notificações */
         #region Notificações
 
-        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente)
+        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente = null)
         {
             // The unread count is refreshed only when the message frame exists and is visible.
             // When the message module is off, the frame is hidden instead.
@@ -693,7 +693,7 @@ namespace Visao
             { }
         }
 
-        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente)
+        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente = null)
         {
             ACN_Mensagem.ExibeMensagens(modulo, codCliente, this);
         }

@@ -118,18 +118,18 @@ namespace Visao
                 return;
             }
 
-            GetTextView(R.id.txv_titulo).Text = _itemEstoque.Produto.Descricao;
-            GetTextView(R.id.txv_titulo).SetSingleLine(false);
+            GetTextView(Resource.Id.txv_titulo).Text = _itemEstoque.Produto.Descricao;
+            GetTextView(Resource.Id.txv_titulo).SetSingleLine(false);
             // long.Parse assumes a numeric product code; "000123" is shown as "123". The IsEmpty
             // branch cannot be taken here, since an empty product already returned above.
             if (MDN_GlobalVars.ParametrosGlobais.IdfRetiraZerosEsquerda)
-                GetTextView(R.id.txv_codigo_produto).Text = _itemEstoque.Produto.IsEmpty ? " - " : long.Parse(_itemEstoque.Produto.Codigo).ToString();
+                GetTextView(Resource.Id.txv_codigo_produto).Text = _itemEstoque.Produto.IsEmpty ? " - " : long.Parse(_itemEstoque.Produto.Codigo).ToString();
             else
-                GetTextView(R.id.txv_codigo_produto).Text = _itemEstoque.Produto.Codigo;
+                GetTextView(Resource.Id.txv_codigo_produto).Text = _itemEstoque.Produto.Codigo;
 
             MDN_GlobalVars.GravaLogModulo(EN_Modulos.LEVANTAR_ESTOQUE, ENN_AcaoDireito.VISUALIZAR, "CLIENTE: " + _itemEstoque.Cliente.Codigo + " - PRODUTO: " + _itemEstoque.Produto.Codigo);
 
-            GetImageButton(R.id.btn_cabecalho).Click += delegate
+            GetImageButton(Resource.Id.btn_cabecalho).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.LEVANTAR_ESTOQUE, _itemEstoque.Cliente.Codigo);
             };
@@ -142,14 +142,14 @@ namespace Visao
         private void CarregaComponentesVisuais()
         {
             SetContentView(Resource.Layout.visao_levantamento_item);
-            GetFrameLayout(R.id.cabecalho).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.cabecalho).Visibility = ViewStates.Visible;
 
-            spn_derivacao = GetCobSpinner(R.id.spn_derivacao);
+            spn_derivacao = GetCobSpinner(Resource.Id.spn_derivacao);
 
-            edt_estoque = GetEditText(R.id.edt_estoque);
+            edt_estoque = GetEditText(Resource.Id.edt_estoque);
 
-            ibt_gravar = GetImageButton(R.id.ibt_ok);
-            ibt_remover = GetImageButton(R.id.ibt_remover);
+            ibt_gravar = GetImageButton(Resource.Id.ibt_ok);
+            ibt_remover = GetImageButton(Resource.Id.ibt_remover);
 
             ibt_gravar.LongClick += delegate
             {
@@ -172,11 +172,11 @@ namespace Visao
                 });
             };
 
-            GetImageButton(R.id.ibt_incrementar).Click += delegate
+            GetImageButton(Resource.Id.ibt_incrementar).Click += delegate
             {
                 IncrementaQuantidade(1);
             };
-            GetImageButton(R.id.ibt_decrementar).Click += delegate
+            GetImageButton(Resource.Id.ibt_decrementar).Click += delegate
             {
                 IncrementaQuantidade(-1);
             };
@@ -220,7 +220,7 @@ namespace Visao
                     _itemEstoque = new MD_LevantamentoEstoque();
             }
             else
-                GetTableRow(R.id.tbr_derivacao).Visibility = ViewStates.Gone;
+                GetTableRow(Resource.Id.tbr_derivacao).Visibility = ViewStates.Gone;
 
             // Raises TextChanged; the lock does not block that handler, which writes the same
             // value back.

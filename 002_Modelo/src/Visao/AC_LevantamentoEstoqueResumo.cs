@@ -65,12 +65,12 @@ namespace Visao
                 return;
             }
 
-            GetTextView(R.id.txv_titulo).Text = "Resumo do Levantamento";
-            GetTextView(R.id.txv_subtitulo).Text = _clienteControle.RazaoSocial;
+            GetTextView(Resource.Id.txv_titulo).Text = "Resumo do Levantamento";
+            GetTextView(Resource.Id.txv_subtitulo).Text = _clienteControle.RazaoSocial;
 
             MDN_GlobalVars.GravaLogModulo(EN_Modulos.LEVANTAR_ESTOQUE, ENN_AcaoDireito.VISUALIZAR, "RESUMO CLIENTE: " + _clienteControle.Codigo);
 
-            GetImageButton(R.id.btn_cabecalho).Click += delegate
+            GetImageButton(Resource.Id.btn_cabecalho).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.LEVANTAR_ESTOQUE, _clienteControle.Codigo);
             };
@@ -81,9 +81,9 @@ namespace Visao
         private void CarregaComponentesVisuais()
         {
             SetContentView(Resource.Layout.visao_levantamento_resumo);
-            GetFrameLayout(R.id.cabecalho).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.cabecalho).Visibility = ViewStates.Visible;
 
-            ltv_produtos = FindViewById<ListView>(R.id.lsv_geral);
+            ltv_produtos = FindViewById<ListView>(Resource.Id.lsv_geral);
             ltv_produtos.Visibility = ViewStates.Visible;
 
             AddDisposable(ltv_produtos);

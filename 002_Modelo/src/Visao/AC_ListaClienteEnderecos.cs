@@ -44,7 +44,7 @@ namespace Visao
         {
             base.OnCreate(bundle);
 
-            SetContentView(R.layout.AC_ListaClienteEnderecos);
+            SetContentView(Resource.Layout.AC_ListaClienteEnderecos);
             IniciaActivity();
         }
 
@@ -140,9 +140,9 @@ namespace Visao
             // When the extras are invalid, an alert closes the screen and nothing else is loaded.
             if (CarregaExtras())
             {
-                GetTextView(R.id.txv_toptitulo1).Text = "Endereços do Cliente";
-                GetTextView(R.id.txv_toptitulo2).Text = _cliente.RazaoSocial;
-                GetImageButton(R.id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.CADASTRO_ENDERECO, _cliente.Codigo); };
+                GetTextView(Resource.Id.txv_toptitulo1).Text = "Endereços do Cliente";
+                GetTextView(Resource.Id.txv_toptitulo2).Text = _cliente.RazaoSocial;
+                GetImageButton(Resource.Id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.CADASTRO_ENDERECO, _cliente.Codigo); };
 
                 CarregaListaEnderecos();
             }
@@ -150,21 +150,21 @@ namespace Visao
 
         private void CarregaComponentesVisuais()
         {
-            _lsv_enderecos = FindViewById<ListView>(R.id.lsv_listaclienteenderecos_enderecos);
+            _lsv_enderecos = FindViewById<ListView>(Resource.Id.lsv_listaclienteenderecos_enderecos);
             _lsv_enderecos.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(_lsv_enderecos_ItemClick);
-            _txv_lista_vazia = FindViewById<TextView>(R.id.txv_listaclienteenderecos_listavazia);
-            GetFrameLayout(R.id.flm_topbtnmsg).Visibility = ViewStates.Visible;
+            _txv_lista_vazia = FindViewById<TextView>(Resource.Id.txv_listaclienteenderecos_listavazia);
+            GetFrameLayout(Resource.Id.flm_topbtnmsg).Visibility = ViewStates.Visible;
 
             // The new-address button is wired only for users allowed to create addresses, and
             // hidden otherwise.
             if (new MDN_Direitos(MDN_GlobalVars.Usuario.Perfil, new MDN_Modulo(EN_Modulos.CADASTRO_ENDERECO)).New)
             {
-                GetImageButton(R.id.ibt_listaclienteenderecos_novoendereco).Click += delegate { AbreNovoEndereco(); };
+                GetImageButton(Resource.Id.ibt_listaclienteenderecos_novoendereco).Click += delegate { AbreNovoEndereco(); };
             }
 
             else
             {
-                GetImageButton(R.id.ibt_listaclienteenderecos_novoendereco).Visibility = ViewStates.Gone;
+                GetImageButton(Resource.Id.ibt_listaclienteenderecos_novoendereco).Visibility = ViewStates.Gone;
             }
 
             AddDisposable(_lsv_enderecos);
@@ -209,9 +209,9 @@ namespace Visao
             {
                 _dtEnderecos = MD_ClienteEnderecos.BuscarEnderecos(_cliente.Codigo);
 
-                Ldx_ListAdapter lsaEnderecos = new Ldx_ListAdapter(this, R.layout.lila_listaclienteenderecos, _dtEnderecos);
-                lsaEnderecos.AddCampoLista("CDEND", R.id.txv_listaclienteenderecos_codigo, false);
-                lsaEnderecos.AddCampoLista("DSEND", R.id.txv_listaclienteenderecos_endereco, false);
+                Ldx_ListAdapter lsaEnderecos = new Ldx_ListAdapter(this, Resource.Layout.lila_listaclienteenderecos, _dtEnderecos);
+                lsaEnderecos.AddCampoLista("CDEND", Resource.Id.txv_listaclienteenderecos_codigo, false);
+                lsaEnderecos.AddCampoLista("DSEND", Resource.Id.txv_listaclienteenderecos_endereco, false);
                 _lsv_enderecos.Adapter = lsaEnderecos;
 
                 // The empty-list message and the list are shown exclusively of each other.

@@ -68,7 +68,7 @@ namespace Visao
         {
             CarregaComponentesVisuais();
 
-            GetTextView(R.id.txv_titulo).Text = "Lista de Clientes em Prospecção";
+            GetTextView(Resource.Id.txv_titulo).Text = "Lista de Clientes em Prospecção";
 
             CarregaListaClientes();
 
@@ -86,15 +86,15 @@ namespace Visao
             // Users without the "new" right do not see the add button, and its click is never
             // wired.
             if (!new MDN_Direitos(MDN_GlobalVars.Usuario.Perfil, new MDN_Modulo(EN_Modulos.CLIENTE_PROSPECCAO)).New)
-                GetLinearLayout(R.id.llt_cliente_prospec_novo).Visibility = ViewStates.Gone;
+                GetLinearLayout(Resource.Id.llt_cliente_prospec_novo).Visibility = ViewStates.Gone;
             else
-                GetImageButton(R.id.ibt_direita).Click += delegate
+                GetImageButton(Resource.Id.ibt_direita).Click += delegate
                 {
                     NovoClienteProspeccao();
                 };
 
-            GetFrameLayout(R.id.cabecalho).Visibility = ViewStates.Visible;
-            GetImageButton(R.id.btn_cabecalho).Click += delegate
+            GetFrameLayout(Resource.Id.cabecalho).Visibility = ViewStates.Visible;
+            GetImageButton(Resource.Id.btn_cabecalho).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.CLIENTE_PROSPECCAO, "");
             };

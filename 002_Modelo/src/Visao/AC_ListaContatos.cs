@@ -70,10 +70,10 @@ namespace Visao
             // When the extras are invalid, the alert closes the screen and nothing else is set up.
             if (CarregaExtras())
             {
-                GetTextView(R.id.txv_titulo).Text = "Lista de Contatos";
-                GetTextView(R.id.txv_subtitulo).Text = _cliente.RazaoSocial;
+                GetTextView(Resource.Id.txv_titulo).Text = "Lista de Contatos";
+                GetTextView(Resource.Id.txv_subtitulo).Text = _cliente.RazaoSocial;
 
-                GetImageButton(R.id.btn_cabecalho).Click += delegate
+                GetImageButton(Resource.Id.btn_cabecalho).Click += delegate
                 {
                     AbreModuloMensagens(EN_Modulos.CADASTRO_CONTATOS, _cliente.Codigo);
                 };
@@ -90,14 +90,14 @@ namespace Visao
             txv_lista_vazia = FindViewById<TextView>(Resource.Id.txv_contatos_lista_vazia);
 
             if (!new MDN_Direitos(MDN_GlobalVars.Usuario.Perfil, new MDN_Modulo(EN_Modulos.CADASTRO_CONTATOS)).New)
-                GetLinearLayout(R.id.llt_contatos_novo).Visibility = ViewStates.Gone;
+                GetLinearLayout(Resource.Id.llt_contatos_novo).Visibility = ViewStates.Gone;
             else
-                GetImageButton(R.id.ibt_direita).Click += delegate
+                GetImageButton(Resource.Id.ibt_direita).Click += delegate
                 {
                     NovoContato();
                 };
 
-            GetFrameLayout(R.id.cabecalho).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.cabecalho).Visibility = ViewStates.Visible;
 
             AddDisposable(lsv_contatos);
             AddDisposable(txv_lista_vazia);
