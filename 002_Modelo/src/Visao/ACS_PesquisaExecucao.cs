@@ -10,6 +10,7 @@ using Android.Widget;
 using Modelo;
 using Android.Text;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -18,6 +18,7 @@ using Android.Content.PM;
 using Java.Util.Zip;
 using Color = Android.Graphics.Color;
 using Java.Util;
+using DORTATIX;
 
 namespace Visao
 {

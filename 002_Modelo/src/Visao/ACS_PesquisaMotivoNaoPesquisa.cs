@@ -11,6 +11,7 @@ using Modelo;
 using System;
 using System.Collections.Generic;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -10,6 +10,7 @@ using System;
 using Android.Graphics;
 using Android.Content.PM;
 using DORTATIX.Visao;
+using DORTATIX;
 
 namespace Visao
 {

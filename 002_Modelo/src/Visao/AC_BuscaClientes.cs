@@ -11,6 +11,7 @@ using Android.Widget;
 using Java.Lang;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -17,6 +17,7 @@ using Android.Widget;
 using Android.Preferences;
 
 using Modelo;
+using DORTATIX;
 
 using Path = System.IO.Path;
 

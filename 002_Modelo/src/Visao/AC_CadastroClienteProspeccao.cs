@@ -9,6 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -13,6 +13,7 @@ using System.Data;
 using System.Landix;
 using System.Linq;
 using System.Threading.Tasks;
+using DORTATIX;
 
 
 namespace Visao

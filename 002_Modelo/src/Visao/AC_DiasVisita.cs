@@ -8,6 +8,7 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Content.PM;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

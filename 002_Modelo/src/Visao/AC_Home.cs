@@ -14,6 +14,7 @@ using Android.Content.PM;
 using Persistencia;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -198,7 +199,7 @@ namespace Visao
 
         private void btn_solicitarCargaCompelta_Click(object sender, EventArgs e) 
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaCompelta_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaCompelta_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             Ldx_AlertDialog.Confirmar("Deseja realmente solicitar a geração de carga completa?", this, (b, d) =>
             {
@@ -208,7 +209,7 @@ namespace Visao
 
         private void btn_solicitarCargaParcial_Click(object sender, EventArgs e)
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaParcial_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaParcial_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             Ldx_AlertDialog.Confirmar("Deseja realmente solicitar a geração de carga parcial?", this, (b, d) =>
             {
@@ -302,7 +303,7 @@ namespace Visao
                 ValidaAbrePedidosAbertos();
                 if (MDN_GlobalVars.VersaoBeta.Idf_beta.Equals("1"))
                 {
-                    MDN_GlobalVars.EscreveLogGeral("[[[[[ Aplicativo VERSÃO BETA! ]]]]]", Ldx_Log.EN_NiveisLog.ERROR);
+                    MDN_GlobalVars.EscreveLogGeral("[[[[[ Aplicativo VERSÃO BETA! ]]]]]", Ldx_Log.EN_NiveisLog.ERRO);
                     Ldx_AlertDialog.Alerta("ATENÇÃO!\nA aplicação instalada encontra-se em fase de desenvolvimento e testes (Versão Beta).", this, null, false, ENN_TipoAlerta.NEGATIVO);
                 }
             }
@@ -1145,7 +1146,7 @@ namespace Visao
 
         private void TrocarRota_ValidaSenha()
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.TrocarRota_ValidaSenha()"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.TrocarRota_ValidaSenha()"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // When the profile asks for a password, the route change is stored as the pending
             // action. It runs only after ConfirmarSenha accepts the password.
@@ -1450,7 +1451,7 @@ namespace Visao
         /// </summary>
         private void AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga) 
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if(tipoSolicitacaoCarga == EN_TipoSolicitacaoCarga.COMPLETA)
             {

@@ -7,6 +7,7 @@ using Android.Widget;
 using Modelo;
 using System.Landix;
 using Android.Views;
+using DORTATIX;
 
 namespace Visao
 {

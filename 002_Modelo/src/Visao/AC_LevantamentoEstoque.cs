@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -8,6 +8,7 @@ using Android.Widget;
 using System.Landix;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

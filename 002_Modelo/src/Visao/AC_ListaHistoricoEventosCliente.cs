@@ -11,6 +11,7 @@ using System;
 
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

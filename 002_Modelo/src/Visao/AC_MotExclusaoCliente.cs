@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

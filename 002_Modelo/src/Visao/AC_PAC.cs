@@ -11,6 +11,7 @@ using Android.Views;
 using Modelo;
 using Android.Content;
 using Android.Locations;
+using DORTATIX;
 
 using JavaSystem = Java.Lang.JavaSystem;
 

@@ -9,6 +9,7 @@ using Android.Views;
 using Android.Widget;
 using System.Landix;
 using Modelo;
+using DORTATIX;
 
 
 namespace Visao

@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Content;
 using System;
 using Modelo;
+using DORTATIX;
 
 
 namespace Visao

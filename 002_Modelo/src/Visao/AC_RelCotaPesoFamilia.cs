@@ -9,6 +9,7 @@ using Android.Widget;
 using Modelo;
 using Android.Graphics;
 using Java.Lang;
+using DORTATIX;
 
 namespace Visao
 {

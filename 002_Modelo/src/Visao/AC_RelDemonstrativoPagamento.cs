@@ -7,6 +7,7 @@ using Android.Content;
 using Android.Content.PM;
 using System.Landix;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,6 +11,7 @@ using Android.Util;
 using System.Landix;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

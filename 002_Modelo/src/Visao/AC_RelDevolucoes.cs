@@ -9,6 +9,7 @@ using Android.Content.PM;
 
 using System.Landix;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

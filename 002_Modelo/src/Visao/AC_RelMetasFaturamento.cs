@@ -12,6 +12,7 @@ using Android.Widget;
 using Modelo;
 using Visao;
 using Android.Content.Res;
+using DORTATIX;
 
 
 namespace Visao

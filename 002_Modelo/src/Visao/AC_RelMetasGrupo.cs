@@ -9,6 +9,7 @@ using Android.Content.PM;
 using Android.Locations;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

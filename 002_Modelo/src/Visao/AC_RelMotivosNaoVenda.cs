@@ -15,6 +15,7 @@ using Android.Widget;
 using System.Landix;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -15,6 +15,7 @@ using Android.Database;
 using Android.Webkit;
 using Android.Provider;
 using Android.Database.Sqlite;
+using DORTATIX;
 
 namespace Visao
 {

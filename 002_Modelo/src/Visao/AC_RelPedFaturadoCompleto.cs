@@ -23,6 +23,7 @@ using Activity = Android.App.Activity;
 using Android.Locations;
 using System.Landix;
 using Android.Telephony;
+using DORTATIX;
 
 
 namespace Visao {

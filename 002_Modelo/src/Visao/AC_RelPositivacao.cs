@@ -12,6 +12,7 @@ using Modelo;
 using System.Landix;
 using Android.Database;
 using Android.Webkit;
+using DORTATIX;
 
 namespace Visao
 {

@@ -7,6 +7,7 @@ using Android.Widget;
 using Android.Views;
 using Modelo;
 using Android.Graphics;
+using DORTATIX;
 
 namespace Visao
 {

@@ -7,6 +7,7 @@ using Android.Widget;
 using Modelo;
 using System;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

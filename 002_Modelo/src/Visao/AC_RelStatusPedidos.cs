@@ -7,6 +7,7 @@ using Android.Widget;
 using System.Landix;
 using Modelo;
 using System;
+using DORTATIX;
 
 namespace Visao
 {

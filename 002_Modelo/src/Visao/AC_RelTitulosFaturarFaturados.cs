@@ -13,6 +13,7 @@ using System.Landix;
 using Android.Media;
 using Android.Text;
 using Android.Graphics;
+using DORTATIX;
 
 
 namespace Visao

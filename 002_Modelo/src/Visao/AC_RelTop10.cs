@@ -9,6 +9,7 @@ using Android.Util;
 using System.Landix;
 using Modelo;
 using Android.Content.PM;
+using DORTATIX;
 
 namespace Visao
 {

@@ -7,6 +7,7 @@ using Modelo;
 using System.Landix;
 using Android.Views;
 using Android.Content.PM;
+using DORTATIX;
 
 namespace Visao
 {

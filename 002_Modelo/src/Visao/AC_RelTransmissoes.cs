@@ -7,6 +7,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

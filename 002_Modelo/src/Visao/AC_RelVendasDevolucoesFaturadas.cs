@@ -12,6 +12,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using Modelo;
+using DORTATIX;
 
 
 namespace Visao

@@ -8,6 +8,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using System.Linq;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

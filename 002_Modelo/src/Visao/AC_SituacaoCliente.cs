@@ -9,6 +9,7 @@ using Android.Graphics;
 using Android.Database;
 using Android.Database.Sqlite;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

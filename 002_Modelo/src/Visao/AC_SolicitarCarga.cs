@@ -54,7 +54,7 @@ namespace Visao
         /// </summary>
         protected override void OnCreate(Bundle bundle)
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             base.OnCreate(bundle);
             IniciaActivity();
         }
@@ -66,7 +66,7 @@ namespace Visao
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnActivityResult(int requestCode, Result resultCode, Intent data)", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnActivityResult(int requestCode, Result resultCode, Intent data)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             ProcessaActivityResult(requestCode, resultCode, data);
         }
 
@@ -77,7 +77,7 @@ namespace Visao
         /// </summary>
         protected override void OnPause()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnPause()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnPause()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             base.OnPause();
         }
 
@@ -88,7 +88,7 @@ namespace Visao
         /// </summary>
         protected override void OnResume()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnResume()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnResume()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             base.OnResume();
         }
 
@@ -99,7 +99,7 @@ namespace Visao
         /// </summary>
         protected override void OnStart()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnStart()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnStart()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             base.OnStart();
         }
 
@@ -110,7 +110,7 @@ namespace Visao
         /// </summary>
         protected override void OnStop()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnStop()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnStop()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             base.OnStop();
         }
         /// <summary>
@@ -120,7 +120,7 @@ namespace Visao
         /// </summary>
         private void IniciaActivity()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.IniciaActivity()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.IniciaActivity()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             // The extra holds the enum value stored as an int. A missing extra falls back to
             // COMPLETA.
@@ -136,9 +136,9 @@ namespace Visao
 
         private void SolicitarCarga()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.SolicitarCarga()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.SolicitarCarga()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
-            MDN_GlobalVars.EscreveLogGeral("Será solicitado a geração de carga", Ldx_Log.EN_NiveisLog.METODOS);
+            MDN_GlobalVars.EscreveLogGeral("Será solicitado a geração de carga", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (_tipoSolicitacaoCarga == EN_TipoSolicitacaoCarga.COMPLETA)
                 MDN_GlobalVars.GravaLogModulo(EN_Modulos.SOLICITA_CARGA_COMPLETA, ENN_AcaoDireito.EXECUTAR, "SOLICITAÇÃO CARGA COMPLETA - INÍCIO");
@@ -156,8 +156,8 @@ namespace Visao
         /// </summary>
         private void ProcessaActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.ProcessaActivityResult(int requestCode, Result resultCode, Intent data)", Ldx_Log.EN_NiveisLog.INFORMACOES);
-            MDN_GlobalVars.EscreveLogGeral("requestCode: " + ((EN_RequestCode)requestCode).ToString(), Ldx_Log.EN_NiveisLog.METODOS);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.ProcessaActivityResult(int requestCode, Result resultCode, Intent data)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+            MDN_GlobalVars.EscreveLogGeral("requestCode: " + ((EN_RequestCode)requestCode).ToString(), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             switch (requestCode)
             {
@@ -169,7 +169,7 @@ namespace Visao
                         SolicitarCarga();
                     else
                     {
-                        MDN_GlobalVars.EscreveLogGeral("Solicitação de carga cancelada.", Ldx_Log.EN_NiveisLog.METODOS);
+                        MDN_GlobalVars.EscreveLogGeral("Solicitação de carga cancelada.", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         ShowToast("Solicitação de carga cancelada!", ToastLength.Short);
                         CancelaAbertura();
                     }
@@ -182,8 +182,8 @@ namespace Visao
 
         public void OnPosPostExecuteAsyncTask(int idAsyncTask, object result)
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnPosPostExecuteAsyncTask(int idAsyncTask, object result)", Ldx_Log.EN_NiveisLog.INFORMACOES);
-            MDN_GlobalVars.EscreveLogGeral("idAsyncTask: " + ((EN_ResultAsyncTask)idAsyncTask).ToString(), Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.OnPosPostExecuteAsyncTask(int idAsyncTask, object result)", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
+            MDN_GlobalVars.EscreveLogGeral("idAsyncTask: " + ((EN_ResultAsyncTask)idAsyncTask).ToString(), Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
             // The result is the two-item array built in RunInBackground. Item 0 is the
             // EN_ResultAsyncTask value and item 1 is the message.
@@ -202,13 +202,13 @@ namespace Visao
                 // FINISH
                 if (resultado == EN_ResultAsyncTask.ALERTA_FINISH)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Não foi possível solicitar a geração da carga", Ldx_Log.EN_NiveisLog.METODOS);
+                    MDN_GlobalVars.EscreveLogGeral("Não foi possível solicitar a geração da carga", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                     Ldx_AlertDialog.Alerta(mensagem, this, (a, b) => { ShowToast("Não foi possível solicitar a geração da carga!", ToastLength.Short); CancelaAbertura(); });
                 }
                 // Alerta Versão do Equipamento diferente da Versão do LdxProc 
                 if (resultado == EN_ResultAsyncTask.ERRO_VERSAO_EQP_DIFERENTE_VERSAO_LDXPROC)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Não foi possível solicitar a geração da carga", Ldx_Log.EN_NiveisLog.METODOS);
+                    MDN_GlobalVars.EscreveLogGeral("Não foi possível solicitar a geração da carga", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                     // The ERRO_VERSAO result allows one automatic retry for each activity
                     // instance. After the first attempt, primeiraTentativa stays false, so a
                     // second failure cancels the request.
@@ -227,7 +227,7 @@ namespace Visao
                 // Alerta
                 else if (resultado == EN_ResultAsyncTask.ABRE_CONEXAO_ALERTA)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuracao conexão. Mensagem: " + mensagem, Ldx_Log.EN_NiveisLog.METODOS);
+                    MDN_GlobalVars.EscreveLogGeral("Mostra mensagem e exibe configuracao conexão. Mensagem: " + mensagem, Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                     Ldx_AlertDialog.Alerta(mensagem, this, (a, b) =>
                     {
                         // Opens the connection settings screen. Its result comes back in
@@ -238,7 +238,7 @@ namespace Visao
                 // Sucesso ao solicitar a carga
                 else if (resultado == EN_ResultAsyncTask.SUCESSO)
                 {
-                    MDN_GlobalVars.EscreveLogGeral("A geração da carga foi solicitada com sucesso!!", Ldx_Log.EN_NiveisLog.METODOS);
+                    MDN_GlobalVars.EscreveLogGeral("A geração da carga foi solicitada com sucesso!!", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                     // On success the activity returns Result.Ok to the caller and closes.
                     Ldx_AlertDialog.Alerta("A geração da carga foi solicitada com sucesso!\n\n" + MDN_Retorno.ObterMensagemRetorno(), this, (a, b) => { SetResult(Result.Ok); Finish(); });
                 }
@@ -255,7 +255,7 @@ namespace Visao
         /// </summary>
         private void AbreConfigurarConexao()
         {
-            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.AbreConfigurarCanexao()", Ldx_Log.EN_NiveisLog.INFORMACOES);
+            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga.AbreConfigurarCanexao()", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
             StartActivityForResult(typeof(ACN_Conexao), (int)EN_RequestCode.CONFIG_CONEXAO);
         }
 
@@ -380,7 +380,7 @@ namespace Visao
                                 }
                                 else
                                 {
-                                    MDN_GlobalVars.EscreveLogGeral("Tentará adicionar os dados de descarga no zfx", Ldx_Log.EN_NiveisLog.METODOS);
+                                    MDN_GlobalVars.EscreveLogGeral("Tentará adicionar os dados de descarga no zfx", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                                     if (!MDN_Descarga.Descarregar(ref LdxZFX))
                                     {
@@ -391,7 +391,7 @@ namespace Visao
                                     }
                                     else
                                     {
-                                        MDN_GlobalVars.EscreveLogGeral("Dados de descarga adicionados com sucesso", Ldx_Log.EN_NiveisLog.METODOS);
+                                        MDN_GlobalVars.EscreveLogGeral("Dados de descarga adicionados com sucesso", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
                                         PublishProgress("Finalizando a geração do arquivo com os dados para solicitação da carga.");
                                         // The file must be closed before the size and format
@@ -483,7 +483,7 @@ namespace Visao
 
                                                         if (Ldx_File.Existe(MDN_Diretorios.DirImportacao + "retorno.zfx"))
                                                         {
-                                                            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.INFORMACOES);
+                                                            MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Existe arquivo de retorno", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                                                             PublishProgress("Aguarde...\n\nO sistema está processando o arquivo de retorno da solicitação de geração da carga...");
 
@@ -499,7 +499,7 @@ namespace Visao
                                                             else
                                                             {
                                                                 PublishProgress("Deletando o arquivo de solicitação de geração da carga...");//arquivorecebe
-                                                                MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Deletando o arquivo de retorno após descarga.", Ldx_Log.EN_NiveisLog.INFORMACOES);
+                                                                MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Deletando o arquivo de retorno após descarga.", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                                                                 // The reply file is deleted only after a successful
                                                                 // import. If the import fails, it is kept on disk.
                                                                 Ldx_File.Deleta(MDN_Diretorios.DirImportacao + "retorno.zfx");
@@ -508,7 +508,7 @@ namespace Visao
 
                                                                 if (!MDN_Retorno.IsSucessoSolicitacaoCarga())
                                                                 {
-                                                                    MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Retorno é de sucesso", Ldx_Log.EN_NiveisLog.INFORMACOES);
+                                                                    MDN_GlobalVars.EscreveLogGeral("AC_SolicitarCarga. Retorno é de sucesso", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                                                                     message = MDN_Retorno.ObterMensagemRetorno() + "\n\nA geração da carga não foi solicitada.";
 

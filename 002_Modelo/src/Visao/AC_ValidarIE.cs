@@ -18,6 +18,7 @@ using System.Landix;
 using Modelo;
 using Persistencia;
 using Visao;
+using DORTATIX;
 
 namespace Visao
 {

@@ -12,6 +12,7 @@ using Android.Graphics;
 using Modelo;
 using Persistencia;
 using Android.Database;
+using DORTATIX;
 
 namespace DORTATIX.Visao
 {
