@@ -232,7 +232,7 @@ namespace Visao
                 if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
                 {
                     MDN_GlobalVars.GravaStatusBancoLog();
-                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
 
                     Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                     Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
@@ -269,7 +269,7 @@ namespace Visao
                         MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                         MDN_GlobalVars.IdfPlataforma = ENN_IdfPlataforma.ANDROID;
-                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
 
                         Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                         Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";
