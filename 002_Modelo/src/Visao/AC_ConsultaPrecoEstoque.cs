@@ -260,7 +260,7 @@ namespace Visao
 			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("CDPROD", Resource.Id.txv_cdprod, false);
 			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("DSITEM", Resource.Id.txv_dsitem, false);
 			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("CDDRV", Resource.Id.txv_corivarianteProduto, false);
-			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("PRECO", Resource.Id.txv_valunitario, "R$ 0,00", Ldx_ListAdapterField.ENB_Format.NumericoMoeda, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("PRECO", Resource.Id.txv_valunitario, "R$ 0,00", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
 			((Ldx_ListAdapter) ltv_produtos.Adapter).AddCampoLista("QTESTM", Resource.Id.txv_lbestoqueProduto, false);
 
 			if (((Ldx_ListAdapter) ltv_produtos.Adapter).DataTable.RecordCount > 0)

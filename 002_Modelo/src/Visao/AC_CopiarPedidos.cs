@@ -186,8 +186,8 @@ namespace Visao
       else
       {
         ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("CDNF", Resource.Id.labelInd, false);
-        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.labelPsqRef, "0", Ldx_ListAdapterField.ENB_Format.FORMAT_DATE);
-        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("VLNF", Resource.Id.labelPsqCodDer, "0", Ldx_ListAdapterField.ENB_Format.FORMAT_CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
+        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.labelPsqRef, "0", Ldx_ListAdapterField.ENB_Format.DATE);
+        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("VLNF", Resource.Id.labelPsqCodDer, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
         if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
         {
           ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DSMOTO", Resource.Id.tv_AC_DadosPedidosFaturados_desc_desembarque, false);
@@ -304,7 +304,7 @@ namespace Visao
       ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).Customize = Customize;
       ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("DSPRDR", Resource.Id.tv_item_faturado_descricao, false);
       ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("QTPED", Resource.Id.tv_item_faturado_quantidade, false);
-      ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("VLTOT", Resource.Id.tv_item_faturado_valor, "0", Ldx_ListAdapterField.ENB_Format.FORMAT_CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
+      ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("VLTOT", Resource.Id.tv_item_faturado_valor, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
 
       GetTextView(Resource.Id.tv_AC_PedidosFaturados_items_total).Text = ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).DataTable.RecordCount.ToString();
       GetTextView(Resource.Id.tv_AC_PedidosFaturados_items_valor).Text = _DTFATURADOS.FieldByName("VLNF").DecimalFormatCurrency().AsString;

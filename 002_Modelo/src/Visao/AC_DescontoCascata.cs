@@ -293,7 +293,7 @@ namespace Visao
 
             // In NORMAL rounding mode the maximum is cut to the configured decimals so that it
             // compares on the same scale as the rounded percentage typed or computed later.
-            if (Modelo.MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Modelo.EN_EquaoModoArrend.NORMAL)
+            if (Modelo.MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Modelo.EN_ModoArredondamento.TODOS_CALCULOS)
                 _descontoMaximo = new Ldx_Object(_pedidoControle.Equipe.PercComissaoVendedorPedido).DecimalFormat(Modelo.MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             else
                 _descontoMaximo = _pedidoControle.Equipe.PercComissaoVendedorPedido;
@@ -348,7 +348,7 @@ namespace Visao
             // Empty text counts as zero.
             _pedidoControle.VlrDescontoComissaoVendedor = edt_vlrDesconto.Text.Trim().Length > 0 ? decimal.Parse(edt_vlrDesconto.Text.Trim()) : 0.0000M;
 
-            if (Modelo.MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Modelo.EN_EquaoModoArrend.NORMAL)
+            if (Modelo.MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == Modelo.EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 // Percentage of the order given up, e.g. 25.00 discount on a 1000.00 order gives
                 // 2.50%. A zero order value makes this division throw.

@@ -76,7 +76,7 @@ namespace Visao
             //Atualiza valores do pedido
             _pedidoControle.AplicaPercentualDescontoGlobalItensPedido(ref _msgErro, decimal.Zero);
             //Carrega os dados
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == ENN_IdfModoArredondamento.COMERCIAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 _valorPedido = new Ldx_Object(_pedidoControle.VlrPedido).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 _percDescontoMaximo = new Ldx_Object(MDN_GlobalVars.ParametrosPerfil.PercMaximoDescontoGlobalItensPedido).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;

@@ -130,7 +130,7 @@ namespace Visao
             if (zeraDescontosCascata) ZeraDescontoCascata();
             
             _pedidoControle.VlrDescontoPePedido = (edt_vlrDesconto.Text.Trim().Length <= 0) ? 0.0000M : decimal.Parse(edt_vlrDesconto.Text.Trim());
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == ENN_IdfModoArredondamento.COMERCIAL)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
             {
                 // Only commercial rounding rounds the percentage; otherwise the full quotient is
                 // kept for the limit check. A zero order value makes the division throw.
@@ -216,7 +216,7 @@ namespace Visao
             it.PutExtra(AC_DescontoCascata.INTENT_E_DESCRICAO, _pedidoControle.Cliente.RazaoSocial);
             // Values travel as float extras, so decimal precision beyond float is lost on the way
             // out and back.
-            it.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)ENN_IdfTipoCascata.PE_PEDIDO);
+            it.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)EN_TipoDescCascata.PE_PEDIDO);
             it.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO1, (float)_pedidoControle.PercCascataPePedido1);
             it.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO2, (float)_pedidoControle.PercCascataPePedido2);
             it.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO3, (float)_pedidoControle.PercCascataPePedido3);

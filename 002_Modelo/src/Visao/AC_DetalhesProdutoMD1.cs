@@ -385,11 +385,11 @@ namespace Visao
 			}
 			else
 			{
-				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("DTEMIS", Resource.Id.tv_PediVendAnt, "", Ldx_ListAdapterField.ENB_Format.Date, 0, false);
-				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("VLUNIT", Resource.Id.tv_ValorUnit_VendAnt, "0", Ldx_ListAdapterField.ENB_Format.Currency, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("DTEMIS", Resource.Id.tv_PediVendAnt, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
+				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("VLUNIT", Resource.Id.tv_ValorUnit_VendAnt, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
 				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("QTENTR", Resource.Id.tv_QuantVendAnt, false);
-				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("PCDSAC", Resource.Id.tv_valor_vend_ant, "", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
-				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("VLDSAC", Resource.Id.tv_Desconto_VendAnt, "", Ldx_ListAdapterField.ENB_Format.Currency, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("PCDSAC", Resource.Id.tv_valor_vend_ant, "", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("VLDSAC", Resource.Id.tv_Desconto_VendAnt, "", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
 				((Ldx_ListAdapter)ltv_vendasAnt.Adapter).AddCampoLista("DSCNPG", Resource.Id.tv_CondPgto_VendAnt, false);
 			}
 		}
@@ -479,7 +479,7 @@ namespace Visao
 				else
 				{
 					((Ldx_ListAdapter)ltv_estoqueFili.Adapter).AddCampoLista("DSFILI", Resource.Id.tv_fili_est, false);
-					((Ldx_ListAdapter)ltv_estoqueFili.Adapter).AddCampoLista("QTEST", Resource.Id.tv_qtde_est, "", Ldx_ListAdapterField.ENB_Format.Number, 2, false);
+					((Ldx_ListAdapter)ltv_estoqueFili.Adapter).AddCampoLista("QTEST", Resource.Id.tv_qtde_est, "", Ldx_ListAdapterField.ENB_Format.DECIMAL, 2, false);
 				}
 			}
 			

@@ -109,9 +109,9 @@ namespace Visao
 
         private void CarregaSpinnerMotivosTroca()
         {
-            spn_motivoTroca.ConfiguraSpinner(this, Resource.Layout.LO_GenericSpinnerItem, Resource.Layout.LO_GenericSpinnerDropDownItem, new MD_CadMotivoTroca().RetrieveALL(MD_CadMotivoTroca.Campos.CDMTTR.ToString() + ", " + MD_CadMotivoTroca.Campos.DSMTTR.ToString(), "", "ORDER BY UPPER(DSMTTR)")); 
-            spn_motivoTroca.SetDisplayColumn(MD_CadMotivoTroca.Campos.DSMTTR.ToString());
-            spn_motivoTroca.SetValueColumn(MD_CadMotivoTroca.Campos.CDMTTR.ToString());
+            spn_motivoTroca.ConfiguraSpinner(this, Resource.Layout.LO_GenericSpinnerItem, Resource.Layout.LO_GenericSpinnerDropDownItem, new MD_CadMotivoTroca().RetrieveALL("CDMTTR" + ", " + "DSMTTR", "", "ORDER BY UPPER(DSMTTR)")); 
+            spn_motivoTroca.SetDisplayColumn("DSMTTR");
+            spn_motivoTroca.SetValueColumn("CDMTTR");
             // Preselects the reason the caller passed, so reopening the screen shows the earlier
             // choice.
             spn_motivoTroca.SetSelectedValue(Intent.GetStringExtra(INTENT_ES_MOTIVO_TROCA)); 

@@ -98,9 +98,9 @@ namespace Visao
             ltv_empresas.Adapter = new Ldx_ListAdapter(this, Resource.Layout.COM_InfoPedidoEmpresaItem, dataTable);
 
             ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("DSEMPR", Resource.Id.tv_empresa, false);
-            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("VLTOT", Resource.Id.tv_valor_total, "0", Ldx_ListAdapterField.ENB_Format.PARAM_NUMERO, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
-            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("QTD", Resource.Id.tv_qtd, "", Ldx_ListAdapterField.ENB_Format.PARAM_INTEIRO, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
-            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("VLDBCD", Resource.Id.tv_valor_db_cd, "0", Ldx_ListAdapterField.ENB_Format.PARAM_NUMERO, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("VLTOT", Resource.Id.tv_valor_total, "0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("QTD", Resource.Id.tv_qtd, "", Ldx_ListAdapterField.ENB_Format.NO_ZEROS_LEFT, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_empresas.Adapter).AddCampoLista("VLDBCD", Resource.Id.tv_valor_db_cd, "0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
         }
 
         /// <summary>

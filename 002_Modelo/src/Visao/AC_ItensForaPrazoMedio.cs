@@ -54,8 +54,8 @@ namespace Visao
             // The extra holds a whole SELECT statement, which is run as given; its result must
             // expose the CDPROD, NUPRZM and DSITEM columns bound below.
             ltv_itens.Adapter = new Ldx_ListAdapter(this, Resource.Layout.LO_GenericLista, MDN_GlobalVars.ExecutaSelectDataTable(Intent.GetStringExtra(INTENT_E_SELECT_ITENS)));
-            ((Ldx_ListAdapter) ltv_itens.Adapter).AddCampoLista(MD_FinItemTabPreco.Campos.CDPROD.ToString(), Resource.Id.tv_celulaLinhaLista1, false);
-            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista(MD_FinItemTabPreco.Campos.NUPRZM.ToString(), Resource.Id.tv_celulaLinhaLista2, false);
+            ((Ldx_ListAdapter) ltv_itens.Adapter).AddCampoLista("CDPROD", Resource.Id.tv_celulaLinhaLista1, false);
+            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("NUPRZM", Resource.Id.tv_celulaLinhaLista2, false);
             ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("DSITEM", Resource.Id.tv_celulaLinhaLista3, false);
             // DSDRV is bound only when derivation is enabled, so the query needs that column only
             // in that case.

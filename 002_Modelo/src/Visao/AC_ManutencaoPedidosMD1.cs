@@ -227,7 +227,7 @@ namespace Visao
             // e.g. 12.3456%.
             if (MDN_GlobalVars.ParametrosPerfil.IdfExibeCMV && !MDN_GlobalVars.ParametrosPerfil.IdfPedBonifSemVenda)
             {
-                ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLCMVPED", Resource.Id.txv_TotalCMV, "0.0000%", Ldx_ListAdapterField.ENB_Format.DOUBLE, 4, false);
+                ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLCMVPED", Resource.Id.txv_TotalCMV, "0.0000%", Ldx_ListAdapterField.ENB_Format.DECIMAL, 4, false);
             }
 
             AtualizaResumoPedidos();

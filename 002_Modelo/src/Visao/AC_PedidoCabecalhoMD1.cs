@@ -191,7 +191,7 @@ namespace Visao
                 //tabela de preços obrigatório.
                 if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
                 {
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                     {
                         if (!this._acCabecalho.spn_tabelaPrecos.IsSelected())
                         {
@@ -1313,7 +1313,7 @@ namespace Visao
             {
                 if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
                 {
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                     {
                         CarregaSpinnerTabelaPrecos(false);
                     }
@@ -1329,7 +1329,7 @@ namespace Visao
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeTipoPedido)
             {
-                if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoPedido == EN_IdfFiltroTipoPedido.VENDEDOR_SELECIONADO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoPedido == EN_FiltroTipoPed.FILTRAR_CLI_VEND)
                 {
                     CarregaSpinnerTipoPedido(true);
                 }
@@ -1354,7 +1354,7 @@ namespace Visao
             CarregaSpinnerPrioridade();
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -1436,7 +1436,7 @@ namespace Visao
         private void spn_formaPag_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs itemSelectedEventArgs)
         {
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -2799,7 +2799,7 @@ namespace Visao
             }
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -2942,7 +2942,7 @@ namespace Visao
             }
             else if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
             {
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     this._pedidoControle.CodTabelaPreco = this.spn_tabelaPrecos.GetSelectedValue();
                 }

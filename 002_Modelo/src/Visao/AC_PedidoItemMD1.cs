@@ -541,7 +541,7 @@ namespace Visao
 
         private void ControlaExibicaoST()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 if (_itemControle.Pedido.CondicaoPagamento.IdfTipo != "C" && !MDN_GlobalVars.ParametrosPerfil.IdfOcultaImpostoTelaItensPedido) GetTableRow(Resource.Id.lin_vlrST).Visibility = ViewStates.Visible;
                 else GetTableRow(Resource.Id.lin_vlrST).Visibility = ViewStates.Gone;
@@ -619,7 +619,7 @@ namespace Visao
                 ibt_menos.Visibility = ViewStates.Visible;
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 // The multiple-taxation warning applies when branches are not used, or the
                 // branch's state field is "0".
@@ -911,7 +911,7 @@ namespace Visao
             else _qtdeIncremento = 1;
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI) txv_vlrIPI.Text = new Ldx_Object(_itemControle.VlrIPI).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA) txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO) txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
 
             // Items inserted as gifts are read-only: every negotiating control is disabled and
             // save and remove buttons are hidden.
@@ -1147,7 +1147,7 @@ namespace Visao
                 _itemControle.AtualizaValorIPI();
                 txv_vlrIPI.Text = new Ldx_Object(_itemControle.VlrIPI).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
             }
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 _itemControle.AtualizaValorST();
                 txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
@@ -1647,7 +1647,7 @@ namespace Visao
         {
             var intent = new Intent(this, typeof(AC_DescontoCascata));
             intent.PutExtra(AC_DescontoCascata.INTENT_E_DESCRICAO, _itemControle.Produto.Descricao);
-            intent.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)EN_TipoGrupoDescontoCascata.PRODUTO);
+            intent.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)EN_TipoDescCascata.ITEM_PEDIDO);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO1, (float)_itemControle.PercCascata1);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO2, (float)_itemControle.PercCascata2);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO3, (float)_itemControle.PercCascata3);

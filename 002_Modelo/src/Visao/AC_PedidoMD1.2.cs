@@ -340,7 +340,7 @@ namespace Visao
                 // evaluated, so the evaluation uses the new prices.
                 _pedidoControle.AtualizaTabelaPreco(_buscaProdutos.TabPreco);
 
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == Modelo.EN_SelecaoTabPrecoUF.PRINCIPAL_IGUAL_EQUIPE)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == Modelo.EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     Ldx_DbDataTable motivosExclusao = new Ldx_DbDataTable(new DataTable());
                     motivosExclusao.AddCollumn("DSITEM", Ldx_Enum.DataTypes.STRING, "");

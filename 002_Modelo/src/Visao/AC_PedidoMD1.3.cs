@@ -387,7 +387,7 @@ namespace Visao
 
                 // Taxes are worked out for a quantity of one. For example, a table value of 10.00
                 // with IPI 1.00 and ST 0.50 shows 11.50.
-                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI || MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_IdfCalculoST.NENHUM)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI || MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
                 {
                     itemNovoProduto.QtdVenda = 1;
                     itemNovoProduto.AtualizaValorIPI();
@@ -398,7 +398,7 @@ namespace Visao
                 // This is the opposite of the test above, so the tax line is either filled in or
                 // hidden. Hiding it is never undone on a later open, because the same view is
                 // reused.
-                if (!MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI && MDN_GlobalVars.ParametrosGlobais.IdfCalculaST == EN_IdfCalculoST.NENHUM)
+                if (!MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI && MDN_GlobalVars.ParametrosGlobais.IdfCalculaST == EN_Calculo_Sub_Tribu.NAO)
                 {
                     llDetalhes.FindViewById(Resource.Id.ldx_IdmVlrTabelaPIItem).Visibility = ViewStates.Gone;
                 }
@@ -518,7 +518,7 @@ namespace Visao
             }
             vIntent.PutExtra(AC_BuscaProdutos.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
             
-            StartActivityForResult(vIntent, (int)Ldx_RequestCode.RC_SEARCH_MODULE);
+            StartActivityForResult(vIntent, (int)EN_RequestCode.BUSCA_PRODUTOS);
         }
 
         /// <summary>
@@ -581,66 +581,65 @@ namespace Visao
                       )))
                    )
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.PROMOCAO_COMBO);
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.POLITICA_COMERCIAL);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_TEM_POLITICA_COMERCIAL);
                 }
                 else if (!_pedidoControle.IsPoliticaComercial)
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.POLITICA_COMERCIAL);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_TEM_POLITICA_COMERCIAL);
                 }
 
                 // An entry may be added more than once, such as DESCONTO and BRINDE here and again
                 // below. The list is only a set of exclusions, so duplicates do no harm.
                 if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo == "2")
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.DESCONTO);
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.BRINDE);
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.PROMOCAO);
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.PROMOCAO_DO_CLIENTE);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_DESC_QUANTIDADE_MD1);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_GERA_BRINDE);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_PROMOCAO_MD1);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_PROMOCAO_CLIENTE_MD1);
                 }
 
                 if (_direitoModuloBrinde == false || MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo == "1" || _pedidoControle.CondicaoPagamento.IdfTipo == "T" || _pedidoControle.CondicaoPagamento.IdfTipo == "B")
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.BRINDE);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_GERA_BRINDE);
                 }
 
                 if (_direitoDescontoPorQuantidade == false || MDN_GlobalVars.ParametrosGlobais.IdfRegraDescontoQuantidade == "0")
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.DESCONTO);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_DESC_QUANTIDADE_MD1);
                 }
 
                 if (MDN_GlobalVars.ParametrosGlobais.IdfExibeBLProdEmOferta == false)
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.OFERTA);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_EM_OFERTA);
                 }
 
                 if (!MDN_GlobalVars.ParametrosGlobais.IdfExibeLegendaCorProdutoSemEstoque || MDN_GlobalVars.ParametrosGlobais.IdfProdutosSemEstoque == "2")
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.SEM_ESTOQUE);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_SEMESTOQUE);
                 }
 
                 if (MDN_GlobalVars.ParametrosPerfil.IdfAplicaPromocao == "0")
                 {
                     if (!(MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.ITEM))
                     {
-                        idfNaoExibir.Add((int)EN_MDN_Legenda.PROMOCAO);
-                        idfNaoExibir.Add((int)EN_MDN_Legenda.PROMOCAO_DO_CLIENTE);
+                        idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_PROMOCAO_MD1);
+                        idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_PROMOCAO_CLIENTE_MD1);
                     }
                 }
 
                 if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo != "3")
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.CAMPANHA_DESCONTO);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_CAMPANHA_DESCONTO);
                 }
 
                 if (MDN_GlobalVars.ParametrosGlobais.IdfExibeLegendaEstoqueBaixo == false)
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.ESTOQUE_BAIXO);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_ESTOQUE_BAIXO);
                 }
 
                 if (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoComSimilar == false)
                 {
-                    idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_COM_SIMILAR);
+                    idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_COM_SIMILAR);
                 }
 
             }
@@ -649,40 +648,40 @@ namespace Visao
             // paint these colors too.
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeProdPositivadoCli == false)
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.CLIENTE_POSITIVADO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_POSITIVADO_CLIENTE);
             }
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeProdPositivadoMesCorrente == false)
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_POSITIVADO);
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_NAO_POSITIVADO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_POSITIVADO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_NAOPOSITIVADO);
             }
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo != "3")
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_CAMPANHA_DESCONTO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_CAMPANHA_DESCONTO);
             }
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeLegendaEstoqueBaixo == false)
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_ESTOQUE_BAIXO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_ESTOQUE_BAIXO);
             }
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfFiltraProdutoComSimilar == false)
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_COM_SIMILAR_MD1);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_COM_SIMILAR_MD1);
             }
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeLegendaProdFix == false)
             {
-                idfNaoExibir.Add((int)EN_MDN_Legenda.PRODUTO_PRECO_FIXO);
+                idfNaoExibir.Add((int)EN_EstadoAplicacao.PRODUTO_PRECO_FIXO);
             }
 
             Intent intent = new Intent(this, typeof(AC_LegendaCores));
             // The origin tells the legend which set of colors to show, one for derivations and one
             // without.
-            intent.PutExtra(AC_LegendaCores.INTENT_E_IDF_LEGENDA, !MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao ? (int)EN_MDN_Origem.MDN_ORIGEM_PEDIDOITEMMDN_ALTERDERIV: (int)EN_MDN_Origem.MDN_ORIGEM_PEDIDOITEMMDN_ALTERDERIVCONGELADA);
+            intent.PutExtra(AC_LegendaCores.INTENT_E_IDF_LEGENDA, !MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao ? (int)EN_TipoAplicacaoCores.LISTA_PRODUTOS_MD1: (int)EN_TipoAplicacaoCores.LISTA_PRODUTOS_DRV_MD1);
             intent.PutExtra(AC_LegendaCores.INTENT_E_IDF_NAO_EXIBIR, idfNaoExibir.ToArray());
-            StartActivityForResult(intent, (int)Ldx_RequestCode.RC_LEGEND_COLORS);
+            StartActivityForResult(intent, (int)EN_RequestCode.LEGENDA_CORES);
         }
 
         /// <summary>
@@ -696,7 +695,7 @@ namespace Visao
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO, false);
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO, _pedidoControle.Roteiro.Codigo); 
-            StartActivityForResult(vCabecalhoView, (int)Ldx_RequestCode.RC_PEDIDO_CAB);
+            StartActivityForResult(vCabecalhoView, (int)EN_RequestCode.CABECALHO);
         }
 
 		#endregion

@@ -123,7 +123,7 @@ namespace Visao
 
         private void AbreIncentivoDC()
         {
-            AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.GERA_INCENTIVO_DC, OnPosPostExecute = OnPosPostExecuteAsyncTask, MetodoExecucao = GeraIncentivoDC, Context = this, ExibeProgressDialog = true };
+            AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.INCENTIVO_DC, OnPosPostExecute = OnPosPostExecuteAsyncTask, MetodoExecucao = GeraIncentivoDC, Context = this, ExibeProgressDialog = true };
             asynctask.Execute();
         }
 
@@ -249,7 +249,7 @@ namespace Visao
 
 		private void AbreConsultaCombos()
 		{
-			AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.CONSULTA_COMBO, Context = this, ExibeProgressDialog = true, MetodoExecucao = GeraConsultaCombo, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.CONSULTA_COMBOS, Context = this, ExibeProgressDialog = true, MetodoExecucao = GeraConsultaCombo, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 
@@ -321,7 +321,7 @@ namespace Visao
 				TELA.PutExtra(AC_PedidoItemMD1.INTENT_ES_COD_COND_PGTO, _condPgtoItemAnterior);
 			}
 
-			StartActivityForResult(TELA, (int)EN_RequestCode.PRODUTO);
+			StartActivityForResult(TELA, (int)EN_RequestCode.ITEM_PEDIDO);
 		}
 
         private void AtualizaValoresGrid(Decimal qtde, String codProduto)
@@ -418,13 +418,13 @@ namespace Visao
 				return;
 			}
 
-			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.VALIDA_PEDIDO_FECHAMENTO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.FECHAR_PEDIDO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 
 		private void ExcluirPedido()
 		{
-			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.VALIDA_PEDIDO_EXCLUIR, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.EXCLUIR_PEDIDO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 

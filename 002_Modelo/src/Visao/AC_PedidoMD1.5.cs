@@ -51,7 +51,7 @@ namespace Visao
 				// When rounding is applied at the end of calculations, the limit is rounded to the
 				// same number of decimals before comparing, so a limit stored with extra places
 				// cannot differ from the computed average by a rounding step.
-				if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArr2.FIM_CALCULOS)
+				if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
 					descontoLimite = new Ldx_Object(descontoLimite).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
 				tipoEstouro = EN_TipoDescontoEstourado.DESCONTO_TOTAL_PEDIDO;
@@ -69,7 +69,7 @@ namespace Visao
 					descontoPedido = new Ldx_Object((_pedidoControle.VlrDescontoPePedido / _pedidoControle.VlrPedido) * 100.00M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
 					descontoLimite = MDN_GlobalVars.ParametrosPerfil.PercMaxDescontoPePedido;
-					if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArr2.FIM_CALCULOS)
+					if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
 						descontoLimite = new Ldx_Object(descontoLimite).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 
 					// If the footer discount is also over its own limit, the order is flagged as
@@ -97,7 +97,7 @@ namespace Visao
 			{
 				descontoPedido = new Ldx_Object((_pedidoControle.VlrDescontoPePedido / _pedidoControle.VlrPedido) * 100.00M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 				descontoLimite = MDN_GlobalVars.ParametrosPerfil.PercMaxDescontoPePedido;
-				if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArr2.FIM_CALCULOS)
+				if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
 					descontoLimite = new Ldx_Object(descontoLimite).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 				
 				// When the footer discount is within the limit, the close is started here;
@@ -362,7 +362,7 @@ namespace Visao
 			Intent intent = new Intent(this, typeof(AC_EmailPedido));
 			intent.PutExtra(AC_EmailPedido.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
 			intent.PutExtra(AC_EmailPedido.INTENT_E_TIPO_EMAIL, MDN_Constant.C_PEDIDO);
-			StartActivityForResult(intent, (int)RESULT_EMAIL_PEDIDO);
+			StartActivityForResult(intent, (int)EN_RequestCode.EMAIL_PEDIDO);
 		}
 
 		private void ImprimirResumoPedido()
@@ -391,7 +391,7 @@ namespace Visao
 		{
 			Intent intent = new Intent(this, typeof(ACN_Catalogo));
 			intent.PutExtra(ACN_Catalogo.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
-			StartActivityForResult(intent, (int)EN_RequestCode.ABRE_CATALOGO);
+			StartActivityForResult(intent, (int)EN_RequestCode.CATALOGO);
 		}
 
 		/// <summary>
@@ -419,7 +419,7 @@ namespace Visao
 				}
 				else if (_idfRecarregarGridItens)
 					_idfRecarregarGridItens = false;
-				else if (_DTITENS.IsEmpty && _buscaProdutos.Estado == EN_FiltroPesquisa.INDEFINIDO)
+				else if (_DTITENS.IsEmpty && _buscaProdutos.Estado == EN_EstadoAplicacao.NONE)
 				{
 					AbreBuscaProdutos();
 				}
@@ -448,8 +448,8 @@ namespace Visao
 				f.Close();
 				i.PutExtra(ACN_Html.INTENT_E_TITULO, "Resumo do Pedido");
 				i.PutExtra(ACN_Html.INTENT_E_ARQUIVO, MDN_Diretorios.DirTemp + "resumo.html");	
-				i.PutExtra(ACN_Html.INTENT_E_EN_MODULO, (int)EN_EntidadeModulos.PEDIDO_POSPEDIDO);
-				StartActivityForResult(i, (idAsyncTask == 2) ? (int)EN_RequestCode.ENVIAR_VIA_EMAIL : (int)EN_RequestCode.ENVIAR_EMAIL_POR_CHAMADA);
+				i.PutExtra(ACN_Html.INTENT_E_EN_MODULO, (int)EN_Modulos.RESUMO_PEDIDO);
+				StartActivityForResult(i, (idAsyncTask == 2) ? (int)EN_RequestCode.RESUMO_PEDIDO_VISUALIZACAO : (int)EN_RequestCode.RESUMO_PEDIDO_FECHAMENTO);
 			}
 			// RESUMO DE PARTICIPAÇÃO DA CAMPANHA DE DESCONTO
 			else if (idAsyncTask == 8)
@@ -461,7 +461,7 @@ namespace Visao
 				f.Close();
 				i.PutExtra(ACN_Html.INTENT_E_TITULO, "Resumo da Participação");
 				i.PutExtra(ACN_Html.INTENT_E_ARQUIVO, MDN_Diretorios.DirTemp + "resumoParticipacaoCA.html");
-				i.PutExtra(ACN_Html.INTENT_E_EN_MODULO, (int)EN_EntidadeModulos.PEDIDO_POSPEDIDO);
+				i.PutExtra(ACN_Html.INTENT_E_EN_MODULO, (int)EN_Modulos.RESUMO_PEDIDO);
 				StartActivity(i);
 			}
 			// APAGOU DIRETO OU DESCONTINUOU

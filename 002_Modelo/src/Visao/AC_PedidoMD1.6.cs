@@ -296,7 +296,7 @@ namespace Visao
 					// With team price tables reselected on team change, the grid is forced to
 					// reload. If the order now uses the team's table, all products are listed
 					// instead of only sold ones.
-					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_CondicoesParaSelecaoTabelaPrecoEquipe.ON_CHANGE_EQUIPE)
+					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
 					{
 						_idfRecarregarGridItens = true;
 						if (_pedidoControle.CodTabelaPreco.Equals(MDN_GlobalVars.Usuario.Equipe.CodTabPreco))

@@ -87,7 +87,7 @@ namespace Visao
                 // again. It ignores the filter value worked out above and returns before the
                 // team's product-state condition is applied.
                 if (st_BuscaProd.TipoSelecao == EN_TipoSelecaoProduto.BUSCA_COMPLETA
-                    && st_BuscaProd.Estado == EN_EstadoBuscaProduto.BUSCA_PEDIDO)
+                    && st_BuscaProd.Estado == EN_EstadoAplicacao.NONE)
                 {
                     resultado = MD_GlobalVars._DTITENSGLOBAL;
                     Ldx_DbDataReader dr_ItensBusca_Util;
@@ -195,10 +195,10 @@ namespace Visao
 
         partial class AST_ValidaFechamentoExclusaoPedido : Ldx_AsyncTask<object, object[], bool>
         {
-            private const int TIPO_MSG_CONFIRMACAO = 0;
-            private const int TIPO_MSG_ERRO = 4;
-            private const int TIPO_MSG_ALERTA = 5;
-            private const int TIPO_MSG_ERRO_GRAVE = 6;
+            private const ENB_TipoMsgAsyncTask TIPO_MSG_CONFIRMACAO = ENB_TipoMsgAsyncTask.CONFIRMAR_SIM;
+            private const ENB_TipoMsgAsyncTask TIPO_MSG_ERRO = ENB_TipoMsgAsyncTask.ALERTA_CANCELA;
+            private const ENB_TipoMsgAsyncTask TIPO_MSG_ALERTA = ENB_TipoMsgAsyncTask.ALERTA_CONTINUA;
+            private const ENB_TipoMsgAsyncTask TIPO_MSG_ERRO_GRAVE = ENB_TipoMsgAsyncTask.ERRO_CANCELA;
 
             private AC_PedidoMD1 _acPedido;
             private Dialog _progressDialog;
@@ -214,7 +214,7 @@ namespace Visao
             /// </summary>
             protected override bool RunInBackground(object[] @params)
             {
-                if (ID == (int)EN_IdfChamadaAsyncTask.EXCLUIR_PEDIDO)
+                if (ID == (int)EN_IdAsyncTask.EXCLUIR_PEDIDO)
                 {
                     if (_acPedido._pedidoControle.IsPoliticaComercial)
                         ExcluirPolitica(exibeConfirmacao: true);

@@ -488,7 +488,7 @@ namespace Visao
 			
 			// The no-tax total and tax total rows are relevant only when IPI or ST is calculated;
 			// otherwise both are hidden whatever the profile says.
-			if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI || (int)MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != (int)EN_PassoTributario.NENHUM_PASSO)
+			if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI || (int)MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != (int)EN_Calculo_Sub_Tribu.NAO)
 			{
 				if (MDN_GlobalVars.ParametrosPerfil.IdfExibeVlrPedidoSemImpostoTelaItensPedido)
 				{

@@ -14,6 +14,7 @@ using System.Data.Common;
 using Android.Database.Sqlite;
 
 using System.Landix;
+using Modelo;
 using DORTATIX;
 
 
@@ -131,8 +132,8 @@ namespace Visao
             ((Ldx_ListAdapter)ltv_pedidos.Adapter).Customize = this.Customize;
             ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("CDPED", Resource.Id.txv_codigo, false);
             ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("DSRAZ", Resource.Id.txv_nomeCliente, false);
-            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLFINA", Resource.Id.txv_valorPedido, "0", Ldx_ListAdapterField.ENB_Format.MONEY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
-            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("DTPED", Resource.Id.txv_dataPedido, "", Ldx_ListAdapterField.ENB_Format.DATE_FORMAT, 0, false);
+            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLFINA", Resource.Id.txv_valorPedido, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("DTPED", Resource.Id.txv_dataPedido, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
 
             // Runs after the adapter is set and before the empty check, so count and total always
             // match the table just loaded, including after a deletion.

@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Landix;
+using Modelo;
 using DORTATIX;
 
 namespace Visao
@@ -90,7 +91,7 @@ namespace Visao
             // and value (VLPED) for the orders it returns.
             ltv_pedidos.Adapter = new Ldx_ListAdapter(this, Resource.Layout.LI_PedidosVendaCliente, _clienteControle.SelecionaPedidos(true, true, true));
             ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("CDPED", Resource.Id.txv_codigo, false);
-            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLPED", Resource.Id.txv_valorPedido, "0", Ldx_ListAdapterField.ENB_Format.MONEY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLPED", Resource.Id.txv_valorPedido, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
         }
 
         /// <summary>

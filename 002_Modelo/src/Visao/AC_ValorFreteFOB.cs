@@ -182,7 +182,7 @@ namespace Visao
 			}
 
 			this._percFrete = (this.edt_percFrete.Text.Trim().Length > 0) ? decimal.Parse(this.edt_percFrete.Text.Trim()) : 0.0000M;
-			if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == MDN_GlobalVars.ENN_IdfModoArredondamento.CALCULO)
+			if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
 			{
 				this._pedidoControle.VlrFrete = (new Ldx_Object(this._pedidoControle.VlrPedido*(this._percFrete/100))).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 			}

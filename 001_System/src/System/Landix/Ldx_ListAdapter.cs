@@ -187,6 +187,17 @@ namespace System.Landix {
            _idfComposedResource = true;
         }
 
+        // Formas que as telas chamam, com um último bool que passam sempre false e que não muda o campo
+        public void AddCampoLista(string columnName, int textViewid, bool idfFalso)
+        {
+            AddCampoLista(columnName, textViewid);
+        }
+
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais, bool idfFalso)
+        {
+            AddCampoLista(columnName, textViewid, nullValue, format, qtdCasasDecimais);
+        }
+
         public void ClearFieldsView()
         {
             _fieldsView.Clear();
