@@ -196,8 +196,8 @@ namespace Visao
             ltv_pesquisas.Adapter = new Ldx_ListAdapter(this, Resource.Layout.ACS_ItemPesquisa, _DTPESQ);
             ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DSPESQ", Resource.Id.txv_principal, false);
             ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DSOBJ", Resource.Id.txv_descricao, false);
-            ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DTINIC", Resource.Id.txv_inicio, "", Ldx_ListAdapterField.ENB_Format.Date, 0, false);
-            ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DTFIM", Resource.Id.txv_fim, "", Ldx_ListAdapterField.ENB_Format.Date, 0, false);
+            ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DTINIC", Resource.Id.txv_inicio, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
+            ((Ldx_ListAdapter)ltv_pesquisas.Adapter).AddCampoLista("DTFIM", Resource.Id.txv_fim, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
             ((Ldx_ListAdapter)ltv_pesquisas.Adapter).Customize = Customize;
             // Shows the empty-list message when the load or filter returns no rows.
             ExibeOcultaListaVazia(ltv_pesquisas, txv_listaVazia, _DTPESQ.RecordCount <= 0);

@@ -209,7 +209,7 @@ namespace Visao
             ((Ldx_ListAdapter)ltv_eventos.Adapter).Customize = CustomizeEventos;
 
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DTEHRC", Resource.Id.lblHistoricoData, "01/01/1970",
-                Ldx_ListAdapterField.ENB_Format.ENB_DateTime);
+                Ldx_ListAdapterField.ENB_Format.DATE_TIME);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSCHRC", Resource.Id.lblHistoricoCategoria, false);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSEHRC_AND", Resource.Id.lblHistoricoAssunto, false);
 

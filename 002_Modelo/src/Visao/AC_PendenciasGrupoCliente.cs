@@ -101,7 +101,7 @@ namespace Visao
                                                          _cliente.SelecionaTitulosVencidosGrupo());
             ((Ldx_ListAdapter)ltv_pendencias.Adapter).AddCampoLista("NUTIT", Resource.Id.txv_codigo, false);
             ((Ldx_ListAdapter)ltv_pendencias.Adapter).AddCampoLista("DSRAZ", Resource.Id.txv_descricao, false);
-            ((Ldx_ListAdapter)ltv_pendencias.Adapter).AddCampoLista("VLTIT", Resource.Id.txv_valor, "", Ldx_ListAdapterField.ENB_Format.MONEY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+            ((Ldx_ListAdapter)ltv_pendencias.Adapter).AddCampoLista("VLTIT", Resource.Id.txv_valor, "", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
 
             // Totals VALOR only for rows with VENCTO = 1, so the footer can differ from the sum of
             // the VLTIT values shown in the rows.

@@ -186,8 +186,8 @@ namespace Visao
                 (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("DSRAZ", Resource.Id.txv_razaoConsultaVoc, false);
                 (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("NRNF", Resource.Id.txv_docConsultaVoc, false);
                 (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("DATA", Resource.Id.txv_dataConsultaVoc, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
-                (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("VLNF", Resource.Id.txv_valorConsultaVoc, "0", Ldx_ListAdapterField.ENB_Format.MONEY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
-                (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("VLUNIT", Resource.Id.txv_valorCorteVoc, "0", Ldx_ListAdapterField.ENB_Format.MONEY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+                (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("VLNF", Resource.Id.txv_valorConsultaVoc, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
+                (ltv_cabecalhos.Adapter as Ldx_ListAdapter).AddCampoLista("VLUNIT", Resource.Id.txv_valorCorteVoc, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais, false);
             }
             else
             {

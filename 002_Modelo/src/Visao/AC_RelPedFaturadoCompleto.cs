@@ -211,7 +211,7 @@ namespace Visao {
                 txv_listaVaziaCab.Visibility = ViewStates.Gone;
                 ltv_cabecalhos.Visibility = ViewStates.Visible;
                 //campos
-                ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DATA_AND", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATA, 0, false);
+                ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DATA_AND", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("CDNF_AND", Resource.Id.txv_pedido, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DSNOME_AND", Resource.Id.txv_representante, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DSRAZ_AND", Resource.Id.txv_cliente, false);

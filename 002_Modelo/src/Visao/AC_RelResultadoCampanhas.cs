@@ -144,8 +144,8 @@ namespace Visao
 
                 listAdapter.AddCampoLista("DSCAMP", Resource.Id.tvw_LRRC_DSCAMP, false);
                 listAdapter.AddCampoLista("DSTPMT", Resource.Id.tvw_LRRC_DSTPMT, false);
-                listAdapter.AddCampoLista("DTINIC", Resource.Id.tvw_LRRC_DTINIC, "", Ldx_ListAdapterField.ENB_Format.Data, 0, false);
-                listAdapter.AddCampoLista("DTFIM", Resource.Id.tvw_LRRC_DTFIM, "", Ldx_ListAdapterField.ENB_Format.Data, 0, false);
+                listAdapter.AddCampoLista("DTINIC", Resource.Id.tvw_LRRC_DTINIC, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
+                listAdapter.AddCampoLista("DTFIM", Resource.Id.tvw_LRRC_DTFIM, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
                 listAdapter.AddCampoLista("IDCUMP", Resource.Id.tvw_LRRC_IDCUMP, false);
                 listAdapter.Customize = Customize;
 

@@ -524,8 +524,8 @@ namespace Visao
 			{
 				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("NUTIT",  	Resource.Id.lbl_VencNf,		false);
 				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("DSCOMP",	Resource.Id.lbl_Parcela,	false);
-				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("DTVENC",  Resource.Id.lbl_DtVenc,		"0", Ldx_ListAdapterField.ENB_Format.Date);						
-				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("VLTIT",	Resource.Id.lbl_ValorFatura,"R$0,00", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
+				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("DTVENC",  Resource.Id.lbl_DtVenc,		"0", Ldx_ListAdapterField.ENB_Format.DATE);						
+				((Ldx_ListAdapter)ltv_titulos.Adapter).AddCampoLista("VLTIT",	Resource.Id.lbl_ValorFatura,"R$0,00", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
 			}		
 
 			// Compute returns DBNull when no row matches the filter, and DBNull turns into "". The
@@ -594,8 +594,8 @@ namespace Visao
 			else
 			{
 				((Ldx_ListAdapter)ltv_pedidosFaturar.Adapter).AddCampoLista("NUPED",  Resource.Id.lbl_NrPedido, false);
-				((Ldx_ListAdapter)ltv_pedidosFaturar.Adapter).AddCampoLista("DTEMIS", Resource.Id.lbl_DtWPedido, "0", Ldx_ListAdapterField.ENB_Format.Date);						
-				((Ldx_ListAdapter)ltv_pedidosFaturar.Adapter).AddCampoLista("VLPED",  Resource.Id.lbl_VlrW, "0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
+				((Ldx_ListAdapter)ltv_pedidosFaturar.Adapter).AddCampoLista("DTEMIS", Resource.Id.lbl_DtWPedido, "0", Ldx_ListAdapterField.ENB_Format.DATE);						
+				((Ldx_ListAdapter)ltv_pedidosFaturar.Adapter).AddCampoLista("VLPED",  Resource.Id.lbl_VlrW, "0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
 			}		
 
 			// The empty-filter SUM gives DBNull when there are no rows. After Trim it compares
@@ -704,7 +704,7 @@ namespace Visao
 
 			((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).AddCampoLista("DSPRDR",  Resource.Id.lbl_desProdItensWF ,	false);
 			((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).AddCampoLista("QTPED",  Resource.Id.lbl_qtdProdItensWF ,		false);
-			((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).AddCampoLista("VLTOT",  Resource.Id.lbl_totalProdItensWF,	"0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
+			((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).AddCampoLista("VLTOT",  Resource.Id.lbl_totalProdItensWF,	"0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
 
 			GetTextView(Resource.Id.lbl_QtdProdItensWF).Text	= ((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).DataTable.RecordCount.ToString();
 			GetTextView(Resource.Id.lbl_ValorItensWF).Text		= _DTFATURAR.FieldByName("VLPED").DecimalFormatCurrency().AsString;
@@ -759,8 +759,8 @@ namespace Visao
 			else
 			{
 				((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("CDNF",  Resource.Id.lbl_NrPedido ,		false);
-				((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.lbl_DtWPedido, 		"0", Ldx_ListAdapterField.ENB_Format.Date);						
-				((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("VLNF",  Resource.Id.lbl_VlrW,		"0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);		
+				((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.lbl_DtWPedido, 		"0", Ldx_ListAdapterField.ENB_Format.DATE);						
+				((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("VLNF",  Resource.Id.lbl_VlrW,		"0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);		
 
 				if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
 				{
@@ -882,7 +882,7 @@ namespace Visao
 
 			((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("DSPRDR",  	Resource.Id.lbl_desProdItensWF ,		false);
 			((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("QTPED",  	Resource.Id.lbl_qtdProdItensWF ,		false);
-			((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("VLTOT",  	Resource.Id.lbl_totalProdItensWF,		"0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
+			((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).AddCampoLista("VLTOT",  	Resource.Id.lbl_totalProdItensWF,		"0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
 
 			GetTextView(Resource.Id.lbl_QtdProdItensFaturados).Text		= ((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).DataTable.RecordCount.ToString();
 			GetTextView(Resource.Id.lbl_ValorProdItensFaturados).Text	= _DTFATURADOS.FieldByName("VLNF").DecimalFormatCurrency().AsString;
@@ -943,8 +943,8 @@ namespace Visao
 			{
 				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("CDNF",  Resource.Id.lbl_NrPedDev ,		false);
 				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("DSMTDV",  Resource.Id.lbl_MotivoDev, false);
-				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("DTDEV", Resource.Id.lbl_DtPedDev, 		"0", Ldx_ListAdapterField.ENB_Format.Date);						
-				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("VLDEV", Resource.Id.lbl_ValorDev,		"0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
+				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("DTDEV", Resource.Id.lbl_DtPedDev, 		"0", Ldx_ListAdapterField.ENB_Format.DATE);						
+				((Ldx_ListAdapter)ltv_pedidosDevolucoes.Adapter).AddCampoLista("VLDEV", Resource.Id.lbl_ValorDev,		"0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);						
 			}		
 		
 			object resultSomaValorNotas  = _DTDEVOLUCOES.Compute("SUM(VLDEV)", "");
@@ -969,7 +969,7 @@ namespace Visao
 			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).AddCampoLista("DSPRDR",  	 Resource.Id.lbl_ProdItensDev 		,		false);
 			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).AddCampoLista("QTUN",   	 Resource.Id.lbl_QtdItensDev ,			false);
 			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).AddCampoLista("DSEMBFORMAT",Resource.Id.lbl_EmbItensDev ,			false);
-			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).AddCampoLista("VLUNIT", 	 Resource.Id.lbl_ValorDevItensDev,		"0", Ldx_ListAdapterField.ENB_Format.Decimal, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
+			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).AddCampoLista("VLUNIT", 	 Resource.Id.lbl_ValorDevItensDev,		"0", Ldx_ListAdapterField.ENB_Format.DECIMAL, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
 
 			GetTextView(Resource.Id.lbl_QtdProdItensDev).Text		= ((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).DataTable.RecordCount.ToString();
 			GetTextView(Resource.Id.lbl_TotalValorItensDev).Text	= _DTDEVOLUCOES.FieldByName("VLDEV").DecimalFormatCurrency().AsString;

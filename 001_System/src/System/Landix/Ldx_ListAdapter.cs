@@ -187,6 +187,19 @@ namespace System.Landix {
            _idfComposedResource = true;
         }
 
+        /// <summary>
+        /// As telas passam um bool depois do campo, sempre false; o campo é ligado como nas demais sobrecargas.
+        /// </summary>
+        public void AddCampoLista(string columnName, int textViewid, bool idf)
+        {
+            AddCampoLista(columnName, textViewid);
+        }
+
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais, bool idf)
+        {
+            AddCampoLista(columnName, textViewid, nullValue, format, qtdCasasDecimais);
+        }
+
         public void ClearFieldsView()
         {
             _fieldsView.Clear();
