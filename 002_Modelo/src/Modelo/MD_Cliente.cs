@@ -856,6 +856,150 @@ namespace Modelo
             return ExecutaSql(" UPDATE TMVOENDCLI SET CDCL = :p1 WHERE CDCL = :p0 ", codAnterior, codNovo) >= 0;
         }
 
+        #region Situação do cliente
+
+        private static string Data(string campo)
+        {
+            return Persistencia.Conexao.Connection.DateTimeUnixToDateTime(campo);
+        }
+
+        private static Ldx_DbDataTable Tabela(Ldx_DbDataTable tabela, string nome)
+        {
+            // A tela distingue as listas pelo nome da tabela
+            tabela.TableName = nome;
+            return tabela;
+        }
+
+        /// <summary>
+        /// Pedidos do cliente ainda não faturados (histórico de pedidos enviados).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosFaturar()
+        {
+            return Tabela(SelecionaSql(" SELECT CAB.NUPED AS NUPED, " + Data("CAB.DTEMIS") + " AS DTEMIS, CAB.VLPED AS VLPED, " +
+                                       "        IFNULL(CND.DSCNPG, '') AS DSCNPG, IFNULL(CAB.DSAPDO, '') AS DSAPDO, " + Data("CAB.DTREME") + " AS DTREME, " +
+                                       "        IFNULL(CLI.DSRAZ, '') AS DSRAZ, IFNULL(CAB.IDSTS, '') AS IDSTS, IFNULL(FRM.DSFRM, '') AS DSFRM, " +
+                                       "        IFNULL(CAB.DSTPPD, '') AS DSTPPD, IFNULL(CAB.DSSTPD, '') AS DSSTPD, IFNULL(CAB.DSTPVN, '') AS DSTPVN, " +
+                                       "        IFNULL(CAB.DSSITU, '') AS DSSITU, IFNULL(CAB.VLPRMD, 0) AS VLPRMD " +
+                                       " FROM TMVOCBHISTPED CAB " +
+                                       "      LEFT JOIN TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL) " +
+                                       "      LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = CAB.CDCNPG) " +
+                                       "      LEFT JOIN TMVOFORMASPGTO FRM ON (FRM.CDFRM = CAB.CDFRM) " +
+                                       " WHERE CAB.CDCL = :p0 ORDER BY CAB.DTEMIS DESC, CAB.NUPED DESC ", _codigo), "TMVOCBHISTPED");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoFaturar(string numPedido)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, IFNULL(PRD.DSEEMB, '') AS DSEEMB, " +
+                                       "        IFNULL(PRD.CDSKU, '') AS CDSKU, IFNULL(ITE.NUSEQ, '') AS NUSEQ, IFNULL(ITE.IDSTS, '') AS IDSTS, ITE.QTPED AS QTPED, " +
+                                       "        ITE.VLUNIT AS VLUNIT, (ITE.QTPED * ITE.VLUNIT) AS VLTOT, IFNULL(ITE.PCDSAC, 0) AS PCDSAC, IFNULL(ITE.DSOBIT, '') AS DSOBIT " +
+                                       " FROM TMVOITHISTPED ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.NUPED = :p0 ORDER BY ITE.NUSEQ, DSITEM ", numPedido), "TMVOITHISTPED");
+        }
+
+        /// <summary>
+        /// Notas fiscais do cliente.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosFaturados()
+        {
+            return Tabela(SelecionaSql(" SELECT NF.CDNF AS CDNF, NF.NRNF AS NRNF, NF.NRSRIE AS NRSRIE, " + Data("NF.DTEMIS") + " AS DTEMIS, " + Data("NF.DTNEG") + " AS DTNEG, " +
+                                       "        NF.VLNF AS VLNF, IFNULL(NF.VLDSAC, 0) AS VLDSAC, IFNULL(NF.CDPED, '') AS CDPED, IFNULL(CND.DSCNPG, '') AS DSCNPG, " +
+                                       "        IFNULL(CLI.DSRAZ, '') AS DSRAZ, IFNULL(FRM.DSFRM, '') AS DSFRM, IFNULL(NF.DSOBS, '') AS DSOBS, " +
+                                       "        IFNULL(NF.DSSITU, '') AS DSSITU, IFNULL(NF.VLPRMD, 0) AS VLPRMD, IFNULL(NF.DSMOTO, '') AS DSMOTO, IFNULL(NF.DSTLMT, '') AS DSTLMT " +
+                                       " FROM TMVOCNFS NF " +
+                                       "      LEFT JOIN TMVOCLI CLI ON (CLI.CDCL = NF.CDCL) " +
+                                       "      LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = NF.CDCNPG) " +
+                                       "      LEFT JOIN TMVOFORMASPGTO FRM ON (FRM.CDFRM = NF.CDFRM) " +
+                                       " WHERE NF.CDCL = :p0 ORDER BY NF.DTEMIS DESC, NF.CDNF DESC ", _codigo), "TMVOCNFS");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoFaturado(string codNota)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, IFNULL(PRD.DSEEMB, '') AS DSEEMB, " +
+                                       "        IFNULL(PRD.CDSKU, '') AS CDSKU, IFNULL(ITE.NRSQIT, '') AS NRSQIT, ITE.QTPED AS QTPED, IFNULL(ITE.QTENTR, 0) AS QTENTR, " +
+                                       "        ITE.VLUNIT AS VLUNIT, (ITE.QTPED * ITE.VLUNIT) AS VLTOT, IFNULL(ITE.PCDSAC, 0) AS PCDSAC, IFNULL(ITE.VLDSAC, 0) AS VLDSAC, " +
+                                       "        IFNULL(ITE.DSOBIT, '') AS DSOBIT " +
+                                       " FROM TMVOITNFS ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.CDNF = :p0 ORDER BY ITE.NRSQIT, DSITEM ", codNota), "TMVOITNFS");
+        }
+
+        /// <summary>
+        /// Devoluções do cliente.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosDevolucao()
+        {
+            return Tabela(SelecionaSql(" SELECT DEV.CDNF AS CDNF, IFNULL(DEV.DSMTDV, '') AS DSMTDV, " + Data("DEV.DTDEV") + " AS DTDEV, DEV.VLDEV AS VLDEV " +
+                                       " FROM TMVODEV DEV WHERE DEV.CDCL = :p0 ORDER BY DEV.DTDEV DESC ", _codigo), "TMVODEV");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoDevolucao(string codNota)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, ITE.QTDEV AS QTDEV, ITE.QTDEV AS QTUN, " +
+                                       "        IFNULL(PRD.DSEMB, '') AS DSEMBFORMAT, ITE.VLUNIT AS VLUNIT " +
+                                       " FROM TMVOITDEV ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.CDNF = :p0 ORDER BY DSITEM ", codNota), "TMVOITDEV");
+        }
+
+        #endregion
+
+        #region Consultas das telas
+
+        /// <summary>
+        /// Clientes com visita na rota da equipe ("-1" ou vazio: todas as equipes).
+        /// </summary>
+        public static Ldx_DbDataTable SelecionaClientes(bool linhaVazia, bool linhaTodos, string codEquipe)
+        {
+            return SelecionaSql((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+                                (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
+                                " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE IDIAE <> 'E' " +
+                                "    AND (IFNULL(:p0, '') IN ('', '-1') OR CDCL IN (SELECT CDCL FROM TMVOVIS WHERE CDEQP = :p0)) " +
+                                " ORDER BY ORDEM, DSRAZ ", codEquipe);
+        }
+
+        /// <summary>
+        /// Se há nota fiscal de onde copiar um pedido.
+        /// </summary>
+        public static bool ExistePedidosParaCopiar()
+        {
+            return ValorSql(" SELECT 1 FROM TMVOCNFS LIMIT 1 ") != null;
+        }
+
+        /// <summary>
+        /// Amostra de pesquisa ativa cujo código externo é o cliente; vazio quando não há.
+        /// </summary>
+        public string CodAmostraPesquisa()
+        {
+            object valor = ValorSql(" SELECT CDAMOS FROM TPAMOSTRA WHERE CDEXT = :p0 AND IDATIV = '1' ", _codigo);
+            return valor == null ? "" : valor.ToString();
+        }
+
+        public Ldx_DbDataTable ListaCategoriaHistoricoEventoCliente()
+        {
+            return SelecionaSql(" SELECT '-1' AS CDCHRC, '<Todas>' AS DSCHRC, 0 AS ORDEM UNION " +
+                                " SELECT CDCHRC, DSCHRC, 1 AS ORDEM FROM TMVOCTEHRC " +
+                                "  WHERE CDCHRC IN (SELECT CDCHRC FROM TMVOHERC WHERE CDCL = :p0) ORDER BY ORDEM, DSCHRC ", _codigo);
+        }
+
+        /// <summary>
+        /// Eventos do cliente da categoria ("-1": todas) entre as duas datas, os mais novos primeiro.
+        /// </summary>
+        public Ldx_DbDataTable ListaHistoricoEventosCliente(string codCategoria, DateTime dataInicial, DateTime dataFinal)
+        {
+            return SelecionaSql(" SELECT EVE.CDEHRC AS CDEHRC, " + Data("EVE.DTEHRC") + " AS DTEHRC, IFNULL(CAT.DSCHRC, '') AS DSCHRC, " +
+                                "        EVE.DSEHRC AS DSEHRC, EVE.DSEHRC AS DSEHRC_AND, EVE.IDEIS AS IDEIS " +
+                                " FROM TMVOHERC EVE LEFT JOIN TMVOCTEHRC CAT ON (CAT.CDCHRC = EVE.CDCHRC) " +
+                                " WHERE EVE.CDCL = :p0 AND (:p1 = '-1' OR EVE.CDCHRC = :p1) " +
+                                "   AND EVE.DTEHRC >= :p2 AND EVE.DTEHRC < :p3 ORDER BY EVE.DTEHRC DESC ",
+                                _codigo, codCategoria ?? "-1", DataUnix(dataInicial.Date), DataUnix(dataFinal.Date.AddDays(1)));
+        }
+
+        #endregion
+
         private static long DataUnix(DateTime data)
         {
             return Convert.ToInt64(Math.Floor((data - new DateTime(1970, 1, 1)).TotalSeconds));

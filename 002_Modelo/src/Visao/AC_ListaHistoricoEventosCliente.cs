@@ -160,9 +160,9 @@ namespace Visao
             }
 
             // This loading overlay is made visible here and is not hidden anywhere in this class.
-            GetFrameLayout(Visao.Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
 
-            GetImageButton(Visao.Resource.Id.imgbtn_mensagem).Click += delegate
+            GetImageButton(Resource.Id.imgbtn_mensagem).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_E_COD_CLIENTE));
             };

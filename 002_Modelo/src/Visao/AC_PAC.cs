@@ -169,7 +169,7 @@ namespace Visao
             else
             {
                 MDN_GlobalVars.GravaLogModulo(EN_Modulos.CLIENTES, ENN_AcaoDireito.EXECUTAR, "PAC CLIENTE: " + _cliente.Codigo);
-                this.GetTextView(Visao.Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
+                this.GetTextView(Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
                 this.GetTextView(Resource.Id.tv_titulo).Text = _cliente.RazaoSocial;
             }
             // Runs even when the client failed to load.
@@ -180,12 +180,12 @@ namespace Visao
         {
             SetContentView(Resource.Layout.layout_pac);
 
-            gdv_botoes = FindViewById<GridView>(Visao.Resource.Id.gdv_botoes);
+            gdv_botoes = FindViewById<GridView>(Resource.Id.gdv_botoes);
 
-            GetLinearLayout(Visao.Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
+            GetLinearLayout(Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
 
-            GetFrameLayout(Visao.Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
-            GetImageButton(Visao.Resource.Id.imgBtnMensagem).Click += (s, e) => 
+            GetFrameLayout(Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
+            GetImageButton(Resource.Id.imgBtnMensagem).Click += (s, e) => 
             { 
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_ES_COD_CLIENTE)); 
             };
@@ -237,7 +237,7 @@ namespace Visao
 
         private void AtualizaQtdePedido()
         {
-            this.GetTextView(Visao.Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
+            this.GetTextView(Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
         }
         #endregion
 

@@ -3,6 +3,7 @@ using Android.Widget;
 using Android.Views;
 using Android.OS;
 using System.Landix;
+using Modelo;
 using DORTATIX;
 
 namespace Visao
