@@ -244,7 +244,7 @@ namespace Visao
                 {
                     PublishProgress("Aguarde...\nGerando arquivo para atualização dos retornos");
 
-                    if (! MDN_RetornoAtualizacao.Gerar(out msg)) 
+                    if (! MDN_RetornoAtualizacao.Gerar(ref msg)) 
                     {
                         MDN_GlobalVars.GravaLogModulo(EN_Modulos.ATUALIZAR_RETORNOS, ENN_AcaoDireito.EXECUTAR, msg);
 					
@@ -254,7 +254,7 @@ namespace Visao
                     {
                         PublishProgress("Conectando ao servidor: " + _conexao.Servidor + " - Porta: " + _conexao.Porta + "\nUsuário: " + _conexao.UsuarioLMMC);
                         
-                        if (!_gauge.ConectarLogarLMMS(out msg))
+                        if (!_gauge.ConectarLogarLMMS(ref msg))
                             enResult = EN_ResultAsyncTask.ALERTA_FINISH;
                         else
                         {
@@ -266,7 +266,7 @@ namespace Visao
                             if((Persistencia.Conexao.Connection.ExisteField("TMVSEQP", "DSVSSM")) && (MD_GlobalVars.IdfUtilizaComandosPadraoLdxProc))
                                 msgComando = MDN_Versao.NomeComandoLdxProc();
 
-                            if (!_gauge.ExecutaComandoLMMS(nIdFuncLdxProc, msgComando, MDN_Diretorios.DirExportacao+"87654321.zfx" , MDN_Diretorios.DirImportacao+"retorno.zfx", out msg))
+                            if (!_gauge.ExecutaComandoLMMS(nIdFuncLdxProc, msgComando, MDN_Diretorios.DirExportacao+"87654321.zfx" , MDN_Diretorios.DirImportacao+"retorno.zfx", ref msg))
                             {
                                 _gauge.DesconectarDeslogarLMMS();
 
@@ -279,7 +279,7 @@ namespace Visao
                                 PublishProgress("Baixando envelopes do LMMS");
 
                                 Int32 contEnvBaixado = 0;
-                                _gauge.BaixarEnvelopesLMMS(out msg, out contEnvBaixado);
+                                _gauge.BaixarEnvelopesLMMS(ref msg, ref contEnvBaixado);
 
                                 PublishProgress("Desconectando do servidor LMMS");
 								
@@ -293,7 +293,7 @@ namespace Visao
 									
                                     PublishProgress("Aguarde...\n\nO sistema está processando o arquivo de retorno");
 
-                                    if (!_gauge.ImportaZFX(MDN_Diretorios.DirDados+"pckdb.db3", MDN_Diretorios.DirImportacao+"retorno.zfx", "", out msg))
+                                    if (!_gauge.ImportaZFX(MDN_Diretorios.DirDados+"pckdb.db3", MDN_Diretorios.DirImportacao+"retorno.zfx", "", ref msg))
                                         enResult = EN_ResultAsyncTask.ALERTA_FINISH;
                                     else
                                     {

@@ -266,13 +266,13 @@ namespace Visao
                 {
                     AtualizaStatus("Conectando ao servidor: " + _conexao.Servidor + " - Porta: " + _conexao.Porta + "\nUsuário: " + _conexao.UsuarioLMMC);
 
-                    if (!_gauge.ConectarLogarLMMS(out msg))
+                    if (!_gauge.ConectarLogarLMMS(ref msg))
                         enResult = EN_ResultAsyncTask.ALERTA_FINISH;
                     else
                     {
                         AtualizaStatus("Verificando se o arquivo de atualização existe no servidor LMMS");
 
-                        if (!_gauge.VerificarArquivoExisteLMMS(nomeArq, 3, out msg))
+                        if (!_gauge.VerificarArquivoExisteLMMS(nomeArq, 3, ref msg))
                         {
                             msg = "O arquivo de atualização não foi encontrado no servidor LMMS!";
                             enResult = EN_ResultAsyncTask.ALERTA_FINISH;
@@ -285,7 +285,7 @@ namespace Visao
                                     Ldx_Diretorio.DeletaFiles(MDN_Diretorios.DirMidia_Layout, "*.png");
 
                                 msg = " ";
-                                if (_gauge.ReceberArquivoLMMS(MDN_GlobalVars.NomeEnvelopeSplash, 3, MDN_Diretorios.DirMidia_Layout + MDN_GlobalVars.NomeEnvelopeSplash, false, out msg))
+                                if (_gauge.ReceberArquivoLMMS(MDN_GlobalVars.NomeEnvelopeSplash, 3, MDN_Diretorios.DirMidia_Layout + MDN_GlobalVars.NomeEnvelopeSplash, false, ref msg))
                                     MDN_Envelope.ExtraiSplashesEnvelope(MDN_Diretorios.DirMidia_Layout + MDN_GlobalVars.NomeEnvelopeSplash);
                             }
 
@@ -298,7 +298,7 @@ namespace Visao
 
                             if (MDN_GlobalVars.IdfEfetuaDownloadFatia)
                             {
-                                if (!_gauge.ReceberArquivoFatiaLMMS(nomeArq, 3, MDN_Diretorios.DirSlice+nomeArq, false, MDN_Diretorios.DirLandixSD + nomeArq , out msg))
+                                if (!_gauge.ReceberArquivoFatiaLMMS(nomeArq, 3, MDN_Diretorios.DirSlice+nomeArq, false, MDN_Diretorios.DirLandixSD + nomeArq , ref msg))
                                 {
                                     msg = "Não foi possível buscar o arquivo de atualização em fatias no servidor LMMS!";
                                     enResult = EN_ResultAsyncTask.ALERTA_FINISH;
@@ -306,7 +306,7 @@ namespace Visao
                             }
                             else
                             {
-                                if (!_gauge.ReceberArquivoLMMS(nomeArq, 3, MDN_Diretorios.DirLandixSD + nomeArq, false, out msg))
+                                if (!_gauge.ReceberArquivoLMMS(nomeArq, 3, MDN_Diretorios.DirLandixSD + nomeArq, false, ref msg))
                                 {
                                     msg = "Não foi possível buscar o arquivo de atualização no servidor LMMS!";
                                     enResult = EN_ResultAsyncTask.ALERTA_FINISH;

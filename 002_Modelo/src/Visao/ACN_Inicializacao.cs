@@ -313,7 +313,7 @@ namespace Visao
         private void AbreRotaInicial()
         {
             MDN_GlobalVars.EscreveLogGeral("ACN_Inicializacao.AbreRotaInicial()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
-            StartActivityForResult(typeof(ACN_RotaInicial), (int)EN_Modulos.ROTA_INICIAL);
+            StartActivityForResult(typeof(ACN_RotaInicial), (int)EN_Modulos.TROCAR_ROTA);
         }
         #endregion
 
@@ -366,7 +366,7 @@ namespace Visao
                     ProcessaRetornoHome(data);
                     break;
 
-                case (int)EN_Modulos.ROTA_INICIAL:
+                case (int)EN_Modulos.TROCAR_ROTA:
                     // The branch depends on how the initial load screen ended. Ok means the load
                     // succeeded and startup is run again from the start. Any other result closes
                     // the app.
@@ -537,7 +537,7 @@ namespace Visao
                         MDN_GlobalVars.EscreveLogGeral("Não foi possível criar o diretório " + ErrorMessage + "!",
                             Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = "Não foi possível criar o diretório " + ErrorMessage + "!";
-                        return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                        return (int)EN_Modulos.INDEFINIDO;
                     }
                     MDN_Diretorios.CriaDirLandixSD();
 
@@ -552,7 +552,7 @@ namespace Visao
                     {
                         MDN_GlobalVars.EscreveLogGeral(ErrorMessage, Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = ErrorMessage;
-                        return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                        return (int)EN_Modulos.INDEFINIDO;
                     }
 
                     this.PublishProgress(Resource.String.str_conectando_banco);
@@ -561,7 +561,7 @@ namespace Visao
                         MDN_GlobalVars.EscreveLogGeral("Erro ao abrir conexão com o banco de dados",
                             Ldx_Log.EN_NiveisLog.ERRO);
                         this._msgResult = "Erro ao abrir conexão com o banco de dados!";
-                        return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                        return (int)EN_Modulos.INDEFINIDO;
                     }
                     MDN_GlobalVars.EscreveLogGeral("O sistema não está carregado", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
@@ -572,7 +572,7 @@ namespace Visao
                             Ldx_Log.EN_NiveisLog.ERRO);
                         // CriaTabelasIniciais has already filled _msgResult before returning
                         // false.
-                        return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                        return (int)EN_Modulos.INDEFINIDO;
                     }
 
                     // With no data loaded yet, startup stops here and goes to the initial load
@@ -586,24 +586,24 @@ namespace Visao
                         {
                             MDN_GlobalVars.EscreveLogGeral("Falha ao montar o dicionário de descarga",
                                 Ldx_Log.EN_NiveisLog.ERRO);
-                            return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                            return (int)EN_Modulos.INDEFINIDO;
                         }
 
                         this.PublishProgress(Resource.String.str_iniciando_rota);
-                        return (int)EN_Modulos.ROTA_INICIAL;
+                        return (int)EN_Modulos.TROCAR_ROTA;
                     }
 
                     // Any value other than Igual counts as a version mismatch. This includes
                     // newer, older or error results.
                     MDN_GlobalVars.VersaoCargaDiferente =
-                        !(MDN_GlobalVars.ValidaVersaoSistema(false) == (int)Modelo.ENN_VersaoSistema.Igual);
+                        !(MDN_GlobalVars.ValidaVersaoSistema(false) == 2);
 
                     this.PublishProgress(Resource.String.str_criar_metadado);
                     if (!this.CriaTabelasFixas())
                     {
                         MDN_GlobalVars.EscreveLogGeral("Falha ao criar tabelas fixas",
                             Ldx_Log.EN_NiveisLog.ERRO);
-                        return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                        return (int)EN_Modulos.INDEFINIDO;
                     }
 
                     // On a version mismatch, the unload dictionary and the global parameters are
@@ -616,7 +616,7 @@ namespace Visao
                         {
                             MDN_GlobalVars.EscreveLogGeral("Falha ao montar dicionário de descarga",
                                 Ldx_Log.EN_NiveisLog.ERRO);
-                            return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                            return (int)EN_Modulos.INDEFINIDO;
                         }
                     }
 
@@ -647,7 +647,7 @@ namespace Visao
                             Ldx_Log.EN_NiveisLog.ERRO);
                     Ldx_Object.GravaLogDebug("LDX", "ERRO: " + exc.ToString());
                     this._msgResult = "ERRO: " + exc.Message;
-                    return (int)EN_Modulos.INICIALIZACAO_ERROR;
+                    return (int)EN_Modulos.INDEFINIDO;
                 }
 
                 // Reaching this point means every step succeeded, so any earlier message is
@@ -683,10 +683,10 @@ namespace Visao
 
                 switch (result)
                 {
-                    case (int)EN_Modulos.INICIALIZACAO_ERROR:
+                    case (int)EN_Modulos.INDEFINIDO:
                         this._ac_inicializacao.ExibeAlertaFinaliza(this._msgResult);
                         break;
-                    case (int)EN_Modulos.ROTA_INICIAL:
+                    case (int)EN_Modulos.TROCAR_ROTA:
                         _ac_inicializacao.AbreRotaInicial();
                         break;
                     case (int)EN_Modulos.LOGON:

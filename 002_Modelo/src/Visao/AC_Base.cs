@@ -229,20 +229,30 @@ namespace Visao
         {
             if (!MDN_GlobalVars.EstaIniciando)
             {
-                if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
+                if (!VerificaConectaBanco())
                 {
-                    MDN_GlobalVars.GravaStatusBancoLog();
-                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-
-                    Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
-                    Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
-
-                    if (!Persistencia.Conexao.Connection.Open())
-                    {
-                        Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", contexto);
-                    }
+                    Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", contexto);
                 }
             }
+        }
+
+        /// <summary>
+        /// Abre a conexão com a base de dados se não estiver aberta (a inicialização a abre por aqui).
+        /// Retorna se a conexão ficou aberta.
+        /// </summary>
+        public static bool VerificaConectaBanco()
+        {
+            if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
+            {
+                MDN_GlobalVars.GravaStatusBancoLog();
+                Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+
+                Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
+                Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
+
+                return Persistencia.Conexao.Connection.Open();
+            }
+            return true;
         }
         #endregion
 
@@ -446,7 +456,7 @@ namespace Visao
 
             // The date and time check comes before the load validity check, so a changed device
             // clock is reported first.
-            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, out msg))
+            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, ref msg))
             {
                 Ldx_AlertDialog.Alerta(msg, this, null, true, ENN_TipoAlerta.NEGATIVO);
                 return false;
@@ -467,7 +477,7 @@ namespace Visao
         {
             string msg = "";
 
-            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, out msg))
+            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, ref msg))
             {
                 Ldx_AlertDialog.Alerta(msg, this, null, true, ENN_TipoAlerta.NEGATIVO);
                 return false;

@@ -122,6 +122,14 @@ namespace System.Landix
         }
 
         /// <summary>
+        /// Para tarefas cujo progresso é um object[]: os valores, um a um, como no AsyncTask do Android
+        /// </summary>
+        protected void PublishProgress(params object[] progress)
+        {
+            PublishProgress((TProgress)(object)progress);
+        }
+
+        /// <summary>
         /// Retorna o objeto que foi setado na mensagem
         /// </summary>
         /// <returns>Valor de passagem de progresso</returns>
