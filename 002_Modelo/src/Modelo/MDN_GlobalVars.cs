@@ -662,7 +662,7 @@ namespace Modelo
         /// <param name="modulo">Parametriza o módulo que esta sendo utilizado no momento</param>
         /// <param name="acao">Descreve a ação que esta sendo realizada no sistema no momento</param>
         /// <param name="mensagem">Efetua a descrição da ação que é realizada no momento</param>
-        public static void GravaLogModulo(EN_Modulos modulo, ENN_AcaoDireito acao, string mensagem)
+        public static void GravaLogModulo(EN_Modulos modulo, ENN_AcaoDireito acao, string mensagem = "")
         {
             var log = new MDN_Log(new MDN_Modulo(modulo), MDN_GlobalVars.Usuario);
 

@@ -245,7 +245,7 @@ namespace Modelo
         /// Prepares the dialog for a list of property/value rows with a single OK button. A null
         /// title hides the title view.
         /// </summary>
-        public void PreparaLayoutPropriedadeValor(string title, EventHandler ok)
+        public void PreparaLayoutPropriedadeValor(string title, EventHandler ok = null)
         {
             // Remove todas as visões do corpo da notificação
             lnl_corpo.RemoveAllViews();
@@ -554,29 +554,29 @@ namespace Modelo
         {
             switch (tipoInput)
             {
-                case Ldx_InputFilter.EN_TipoInput.DECIMAL_COM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.DECIMAL_SIGNAL:
                     edt_input.SetFilters(Ldx_InputFilter.DecinalComSinal(edt_input, numCasasInteiras, numCasasDecimais, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.INTEIRO_COM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.INTEGER_SIGNAL:
                     edt_input.SetFilters(Ldx_InputFilter.InteiroComSinal(edt_input, numCasasInteiras, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.INTEIRO_SEM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.INTEGER:
                     edt_input.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_input, numCasasInteiras, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.DECIMAL_SEM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.DECIMAL:
                     edt_input.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_input, numCasasInteiras, numCasasDecimais, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.CUSTOMIZADO:
+                case Ldx_InputFilter.EN_TipoInput.CUSTOM:
                     edt_input.SetFilters(Ldx_InputFilter.Customizado(erCustomizada, vlrDefault));
                     break;
-                case Ldx_InputFilter.EN_TipoInput.MAIUSCULO:
+                case Ldx_InputFilter.EN_TipoInput.UPPER_CASE:
                     edt_input.SetFilters(Ldx_InputFilter.UpperCase(maxLength));
                     break;
-                case Ldx_InputFilter.EN_TipoInput.MINUSCULO:
+                case Ldx_InputFilter.EN_TipoInput.LOWER_CASE:
                     edt_input.SetFilters(Ldx_InputFilter.LowerCase(maxLength));
                     break;
             }

@@ -96,7 +96,7 @@ namespace Visao
         void DescompactaAtualizacao()
         {
             String msg = "";	
-            if (!Ldx_File.DescompactaArquivoZip(MDN_Diretorios.DirLandixSD + _nomeAtualizacao, MDN_Diretorios.DirLandixSD, out msg, _nomeAtualizacao.Replace(".zip", "")))
+            if (!Ldx_File.DescompactaArquivoZip(MDN_Diretorios.DirLandixSD + _nomeAtualizacao, MDN_Diretorios.DirLandixSD))
             {
                 ShowToast("Erro ao descompactar o arquivo de atualização.", ToastLength.Long);
                 SetResult(Result.Canceled);

@@ -77,7 +77,7 @@ namespace Visao
             };
 
             // Definindo filtros
-            edt_porta.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_porta, 5));
+            edt_porta.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_porta, 5, ""));
 
             // Wired before CarregaSpinnerTipoConexao, so selecting the default profile already
             // copies its data into the fields.
@@ -168,7 +168,7 @@ namespace Visao
 
             // The send runs in AST_EnviarBancoLMMS with this activity as its context; Confirmar
             // returns right after starting it.
-            AST_EnviarBancoLMMS EnviarBanco = new AST_EnviarBancoLMMS(this, conexaoexterna);
+            AST_EnviarBancoLMMS EnviarBanco = new AST_EnviarBancoLMMS(this, conexaoexterna, ACN_Manutencao_EnviarArquivos.EN_TipoArquivo.BANCO_DADOS);
             EnviarBanco.Execute(null);
         }
 

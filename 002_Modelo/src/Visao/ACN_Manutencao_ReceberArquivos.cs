@@ -97,7 +97,7 @@ namespace Visao
 			// Limits the port to at most 5 unsigned digits. Because of this limit, and because
 			// ValidaCamposObrigatorios rejects a blank port, Int32.Parse in Confirmar gets digits
 			// only.
-			edt_porta.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_porta,5));
+			edt_porta.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_porta,5, ""));
 			#endregion
 
 			#region Eventos de controle

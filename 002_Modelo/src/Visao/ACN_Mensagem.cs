@@ -334,13 +334,13 @@ namespace Visao
             {
                 adapter.AddCampoLista("DE", Resource.Id.AtividadeMensagemListItem_Usuario, false);
                 adapter.AddCampoLista("DTMSG", Resource.Id.AtividadeMensagemListItem_Data,
-                    "", Ldx_ListAdapterField.ENB_Format.DATE_TIME_PENDENTE, 0, false);
+                    "", Ldx_ListAdapterField.ENB_Format.DATE_TIME, 0, false);
             }
             else
             {
                 adapter.AddCampoLista("PARA", Resource.Id.AtividadeMensagemListItem_Usuario, false);
                 adapter.AddCampoLista("DTMSG", Resource.Id.AtividadeMensagemListItem_Data,
-                    "", Ldx_ListAdapterField.ENB_Format.DATE_TIME_ENVIADAS, 0, false);
+                    "", Ldx_ListAdapterField.ENB_Format.DATE_TIME, 0, false);
             }
 
             adapter.AddCampoLista("DSASST", Resource.Id.AtividadeMensagemListItem_Assunto, false);

@@ -278,7 +278,7 @@ namespace Visao
                 txv_listaVazia.Visibility = ViewStates.Gone;
                 ltv_retornos.Visibility = ViewStates.Visible;
 
-                ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("DTPROC", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DataDiaMesAnoHoraMinSeg);
+                ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("DTPROC", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATE_TIME, 0);
                 ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("STATUS", Resource.Id.txv_status);
             }
             else

@@ -16,12 +16,12 @@ namespace Visao
     /// </summary>
     public class AST_EnviarBancoLMMS : Ldx_AsyncTask<Object, Object[], Object[]>
     {
-        private ACN_Manutencao_EnviarArquivos _context;
+        private ACN_Base _context;
         private MDN_Conexao _conexao;
         private DIN_GaugeTransmissao _gauge;
         private ACN_Manutencao_EnviarArquivos.EN_TipoArquivo _tipoArquivoEnviar;
 
-        public AST_EnviarBancoLMMS(ACN_Manutencao_EnviarArquivos context, MDN_Conexao conexaoAtualizada, ACN_Manutencao_EnviarArquivos.EN_TipoArquivo tipoArquivoEnviar)
+        public AST_EnviarBancoLMMS(ACN_Base context, MDN_Conexao conexaoAtualizada, ACN_Manutencao_EnviarArquivos.EN_TipoArquivo tipoArquivoEnviar)
         {
             this._context = context;
             this._conexao = conexaoAtualizada;
@@ -143,7 +143,7 @@ namespace Visao
 
             // O caminho com nome do arquivo a ser enviado para o LMMS. Ex: /storage/Download/log_32501.zip
             String caminhoArquivoEnviarLMMS = System.IO.Path.ChangeExtension(System.IO.Path.
-                GetFileNameWithoutExtension(MDN_Diretorios.ArquivoLog) + "_" + this._conexao.UsuarioLMMC,"zip");
+                GetFileNameWithoutExtension(MDN_Diretorios.DirLog + MDN_GlobalVars.NOME_ARQUIVO_LOG) + "_" + this._conexao.UsuarioLMMC,"zip");
             // Ex: a log file named app.log and user 32501 give log name app_32501.zip inside
             // DirTemp; ChangeExtension swaps only the final extension, so a user value containing
             // a dot would lose its tail.

@@ -496,7 +496,7 @@ namespace Visao
             {
                 foreach (MDN_Mensagem msg in listaMensagens)//Percorre cada mensagem
                 {
-                    List<string> _listaCaminhoDestinoEnvelopes = MDN_Mensagem.ObtemListaTodosEnvelopes(msg.Codigo);
+                    string[] _listaCaminhoDestinoEnvelopes = MDN_Mensagem.ObtemListaTodosEnvelopes(msg.Codigo);
                     
                     foreach (string str in _listaCaminhoDestinoEnvelopes) //Percorre as fatias  
                     {

@@ -206,6 +206,22 @@ namespace System.Landix
             return null;
         }
 
+        /// <summary>
+        /// Só as subpastas do diretório.
+        /// </summary>
+        public static string[] GetPastas(string pathDiretorio)
+        {
+            return Directory.GetDirectories(pathDiretorio);
+        }
+
+        /// <summary>
+        /// Move o arquivo, substituindo o destino se existir.
+        /// </summary>
+        public static void Move(string origem, string destino)
+        {
+            File.Move(origem, destino, true);
+        }
+
         public static bool Compacta(string caminhoArquivoCompactado, List<string> listaArquivos, ref string mensagemErro)
         {
             //Caso o arquivo já exista realiza a deleção do mesmo
