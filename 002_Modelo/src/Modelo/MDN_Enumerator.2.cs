@@ -1085,4 +1085,12 @@ namespace Modelo
         ENTREGA,
         PRINCIPAL
     }
+
+    /// <summary>
+    /// Funções do processador de comandos do servidor LMMS (ExecutaComandoLMMS)
+    /// </summary>
+    public enum EN_ComandoLMMS
+    {
+        DESCARGA = 21
+    }
 }
