@@ -160,9 +160,9 @@ namespace Visao
             }
 
             // This loading overlay is made visible here and is not hidden anywhere in this class.
-            GetFrameLayout(Visao.Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
 
-            GetImageButton(Visao.Resource.Id.imgbtn_mensagem).Click += delegate
+            GetImageButton(Resource.Id.imgbtn_mensagem).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_E_COD_CLIENTE));
             };
@@ -209,7 +209,7 @@ namespace Visao
             ((Ldx_ListAdapter)ltv_eventos.Adapter).Customize = CustomizeEventos;
 
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DTEHRC", Resource.Id.lblHistoricoData, "01/01/1970",
-                Ldx_ListAdapterField.ENB_Format.ENB_DateTime);
+                Ldx_ListAdapterField.ENB_Format.DATE_TIME);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSCHRC", Resource.Id.lblHistoricoCategoria, false);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSEHRC_AND", Resource.Id.lblHistoricoAssunto, false);
 

@@ -187,13 +187,15 @@ namespace System.Landix {
            _idfComposedResource = true;
         }
 
-        // Formas que as telas chamam, com um último bool que passam sempre false e que não muda o campo
-        public void AddCampoLista(string columnName, int textViewid, bool idfFalso)
+        /// <summary>
+        /// As telas passam um bool depois do campo, sempre false; o campo é ligado como nas demais sobrecargas.
+        /// </summary>
+        public void AddCampoLista(string columnName, int textViewid, bool idf)
         {
             AddCampoLista(columnName, textViewid);
         }
 
-        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais, bool idfFalso)
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais, bool idf)
         {
             AddCampoLista(columnName, textViewid, nullValue, format, qtdCasasDecimais);
         }
