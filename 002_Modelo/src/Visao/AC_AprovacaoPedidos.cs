@@ -137,7 +137,7 @@ namespace Visao
 		/// </summary>
 		void CarregaPedidos()
 		{
-			new AST_Generica(){Context = this, ExibeProgressDialog = true, MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(SelecionaPedidos), OnPosPostExecute = new OnPosPostExecuteAsyncTask(PosCarregaPedidos)}.Execute();
+			new AST_Generica(){Context = this, ExibeProgressDialog = true, MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(SelecionaPedidos), OnPosPostExecute = PosCarregaPedidos}.Execute();
 		}
 		object SelecionaPedidos(object[] param)
 		{
@@ -321,7 +321,7 @@ namespace Visao
 			if(MD_Equipe.ExisteAprovacaoReprovacaoParaTransmissao())
 			{
 				this._lock = true;
-				new AST_SincronizaPedidosAprovacao(this){OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask), ID = 0}.Execute(null);
+				new AST_SincronizaPedidosAprovacao(this){OnPosPostExecute = OnPosPostExecuteAsyncTask, ID = 0}.Execute(null);
 			}
 			else
 			{
@@ -332,7 +332,7 @@ namespace Visao
 		void BuscarPedidosAprovacao()
 		{
 			this._lock = true;
-			new AST_SincronizaPedidosAprovacao(this){OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask), ID = 1}.Execute(null);
+			new AST_SincronizaPedidosAprovacao(this){OnPosPostExecute = OnPosPostExecuteAsyncTask, ID = 1}.Execute(null);
 		}
 
 		/// <summary>
@@ -579,7 +579,7 @@ namespace Visao
 			new AST_Generica()
 			{
 				ID = (int)tipo,
-				OnPosPostExecute = new OnPosPostExecuteAsyncTask (this.OnPosPostExecuteAsyncTask),
+				OnPosPostExecute = this.OnPosPostExecuteAsyncTask,
 				MetodoExecucao = new AST_Generica.DEN_MetodoExecucao (this.GeraResumo),
 				Context = this, 
 				ExibeProgressDialog = true
@@ -608,7 +608,7 @@ namespace Visao
 			{
 				string filtro = edt_busca.Text.Replace("\\","");
 			
-				new AST_Generica(){Context = this, ExibeProgressDialog = true, MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(FiltraPedidos), ID = (int)EN_IdAsyncTask.FILTRA_PEDIDO, OnPosPostExecute = new OnPosPostExecuteAsyncTask(this.OnPosPostExecuteAsyncTask)}.Execute(this._DTPED,filtro);
+				new AST_Generica(){Context = this, ExibeProgressDialog = true, MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(FiltraPedidos), ID = (int)EN_IdAsyncTask.FILTRA_PEDIDO, OnPosPostExecute = this.OnPosPostExecuteAsyncTask}.Execute(this._DTPED,filtro);
 			}
 			else
 				ProgressDialogHide();

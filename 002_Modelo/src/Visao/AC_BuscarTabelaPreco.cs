@@ -114,7 +114,7 @@ namespace Visao
 
 		private void CarregaListView()
 		{
-			ltv_tabela_de_precos.Adapter = new Ldx_ListAdapter(this, DORTATIX.Resource.Layout.ly_linha_buscar_tabela_de_preco, MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial));
+			ltv_tabela_de_precos.Adapter = new Ldx_ListAdapter(this, DORTATIX.Resource.Layout.ly_linha_buscar_tabela_de_preco, MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial, null));
 			
 			if (((Ldx_ListAdapter)ltv_tabela_de_precos.Adapter).DataTable.RecordCount <= 0)
 			{
@@ -148,7 +148,7 @@ namespace Visao
 				}
 				// Reloads the restricted set each time so a previous filter never narrows the next
 				// search.
-				Ldx_DbDataTable dtTabelaDePreco = MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial);
+				Ldx_DbDataTable dtTabelaDePreco = MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial, null);
 				// Exact match on the code; single quotes are doubled so the typed text cannot
 				// break the filter expression.
 				dtTabelaDePreco.Filter(" CDTAB = '" + edt_busca.Text.Replace("'", "''") + "' ");
@@ -156,7 +156,7 @@ namespace Visao
 			}	
 			else
 			{
-				Ldx_DbDataTable dtTabelaDePreco = MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial);
+				Ldx_DbDataTable dtTabelaDePreco = MD_CadTabelaPrecos.SelecionaTabelasPorRestricao(_pedidoControle, _codEquipe, _codCondPgto, _codFrmPgto, _codFilial, null);
 				if(edt_busca.Text.Trim() != "")
 				{
 					// Partial match anywhere in the description, with the term escaped for LIKE by

@@ -32,7 +32,7 @@ namespace Visao
 		private MD_Cliente _clienteControle = null;
 		private MD_Equipe _teamControl;
 		private bool _lockChange = false;
-		private EN_TypeConsultPriceStock _idfTypePriceStock = EN_TypeConsultPriceStock.CUSTOMER;
+		private EN_TypeConsultPriceStock _idfTypePriceStock = EN_TypeConsultPriceStock.COSTUMER;
 		#endregion
 
 		#region Eventos Activity
@@ -100,7 +100,7 @@ namespace Visao
 				MDN_GlobalVars.GravaLogModulo(EN_Modulos.CONSULTAR_PRECO_ESTOQUE, ENN_AcaoDireito.VISUALIZAR, "VENDEDOR: " + _teamControl.Codigo);
 				_lockChange = false;
 			}
-			else if(_idfTypePriceStock == EN_TypeConsultPriceStock.CUSTOMER)
+			else if(_idfTypePriceStock == EN_TypeConsultPriceStock.COSTUMER)
 			{
 				// The customer must be loaded before CarregaComponentesVisuais, which reads its
 				// price table and payment condition.
@@ -163,7 +163,7 @@ namespace Visao
 
 				this.AddDisposable(spn_priceTable);
 			}
-			else if (_idfTypePriceStock == EN_TypeConsultPriceStock.CUSTOMER)
+			else if (_idfTypePriceStock == EN_TypeConsultPriceStock.COSTUMER)
 			{
 				// An empty price table code or payment description is shown as "-".
 				GetTextView(Resource.Id.txv_tabelaPreco).Text = _clienteControle.CodTabelaPreco != "" ? _clienteControle.CodTabelaPreco : "-";
@@ -238,7 +238,7 @@ namespace Visao
 			// passes the customer itself.
 			if (_idfTypePriceStock == EN_TypeConsultPriceStock.SELLER)
 				return MD_Produto.SelecionaItensConsultaPrecoEstoque(tipoBusca, textoBusca, spn_priceTable.GetSelectedValue());
-			else if (_idfTypePriceStock == EN_TypeConsultPriceStock.CUSTOMER)
+			else if (_idfTypePriceStock == EN_TypeConsultPriceStock.COSTUMER)
 				return MD_Produto.SelecionaItensConsultaPrecoEstoque(_clienteControle, tipoBusca, textoBusca);
 
 			// Returned when the opening type is neither SELLER nor CUSTOMER.

@@ -186,9 +186,9 @@ namespace Visao
       else
       {
         ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("CDNF", Resource.Id.labelInd, false);
-        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.labelPsqRef, "0", Ldx_ListAdapterField.ENB_Format.DATE);
+        ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DTEMIS", Resource.Id.labelPsqRef, "0", Ldx_ListAdapterField.ENB_Format.DATE, 0);
         ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("VLNF", Resource.Id.labelPsqCodDer, "0", Ldx_ListAdapterField.ENB_Format.CURRENCY, MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais);
-        if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+        if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
         {
           ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DSMOTO", Resource.Id.tv_AC_DadosPedidosFaturados_desc_desembarque, false);
           ((Ldx_ListAdapter)ltv_pedidosFaturados.Adapter).AddCampoLista("DSTLMT", Resource.Id.tv_AC_DadosPedidosFaturados_tab_limpa, false);
@@ -218,13 +218,13 @@ namespace Visao
       alert.AddPropriedadeValor("Número", _DTFATURADOS.FieldByName("NRNF").AsString);
       alert.AddPropriedadeValor("Série", MDN_GlobalVars.SubstituiVazio(_DTFATURADOS.FieldByName("NRSRIE").AsString, "-"));
       alert.AddPropriedadeValor("Data de Emissão", _DTFATURADOS.FieldByName("DTEMIS").AsDateTime.ToString("dd/MM/yyyy"));
-      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
       {
         alert.AddPropriedadeValor("Data de Negociação", _DTFATURADOS.FieldByName("DTNEG").AsDateTime.ToString("dd/MM/yyyy"));
       }
       alert.AddPropriedadeValor("Valor da Nota", _DTFATURADOS.FieldByName("VLNF").DecimalFormatCurrency().AsString);
 
-      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
       {
         alert.AddPropriedadeValor("Valor de Desconto", _DTFATURADOS.FieldByName("VLDSAC").DecimalFormatCurrency().AsString);
       }
@@ -234,7 +234,7 @@ namespace Visao
       {
         alert.AddPropriedadeValor("Cliente Recebedor", _DTFATURADOS.FieldByName("DSRAZ").AsString);
       }
-      else if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+      else if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
       {
         alert.AddPropriedadeValor("Forma de Pagamento", MDN_GlobalVars.SubstituiVazio(_DTFATURADOS.FieldByName("DSFRM").AsString, "-"));
         alert.AddPropriedadeValor("Observação", MDN_GlobalVars.SubstituiVazio(_DTFATURADOS.FieldByName("DSOBS").AsString, "-"));
@@ -269,7 +269,7 @@ namespace Visao
         alert.AddPropriedadeValor("Código da Derivação", ((Ldx_ListAdapter)this.ltv_pedidosItensFaturados.Adapter).DataTable.FieldByName("CDDRV").AsString);
         alert.AddPropriedadeValor("Descrição da Derivação", ((Ldx_ListAdapter)this.ltv_pedidosItensFaturados.Adapter).DataTable.FieldByName("DSDRV").AsString);
       }
-      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+      if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
       {
         alert.AddPropriedadeValor("Número de Sequência", ((Ldx_ListAdapter)this.ltv_pedidosItensFaturados.Adapter).DataTable.FieldByName("NRSQIT").AsString);
       }
@@ -381,7 +381,7 @@ namespace Visao
           btn.Click -= btn_itens_Click;
           btn.Click += btn_itens_Click;
 
-          if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_0)
+          if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
             {
               view.FindViewById<TextView>(Resource.Id.tv_AC_DadosPedidosFaturados_desc_desembarque).Visibility = ViewStates.Visible;
               view.FindViewById<TextView>(Resource.Id.tv_AC_DadosPedidosFaturados_tab_limpa).Visibility = ViewStates.Visible;

@@ -94,11 +94,11 @@ namespace Visao
             edt_divQtd5 = GetEditText(Resource.Id.edt_divQtd5);
 
             // Every part takes an unsigned decimal, with arguments 4 and 2.
-            edt_divQtd1.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd1, 4, 2));
-            edt_divQtd2.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd2, 4, 2));
-            edt_divQtd3.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd3, 4, 2));
-            edt_divQtd4.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd4, 4, 2));
-            edt_divQtd5.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd5, 4, 2));
+            edt_divQtd1.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd1, 4, 2, ""));
+            edt_divQtd2.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd2, 4, 2, ""));
+            edt_divQtd3.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd3, 4, 2, ""));
+            edt_divQtd4.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd4, 4, 2, ""));
+            edt_divQtd5.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_divQtd5, 4, 2, ""));
 
             AddDisposable(edt_divQtd1);
             AddDisposable(edt_divQtd2);

@@ -383,7 +383,7 @@ namespace Visao
             AST_Generica asyncTask = new AST_Generica()
             {
                 ID = 0,
-                OnPosPostExecute = new System.Landix.OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+                OnPosPostExecute = OnPosPostExecuteAsyncTask,
                 MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(GeraResumo),
                 Context = this,
                 ExibeProgressDialog = true

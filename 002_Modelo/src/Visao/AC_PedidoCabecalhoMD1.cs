@@ -1019,8 +1019,8 @@ namespace Visao
                 // DSITEM and DSMOT are filled by AvaliaItens with each removed item and its
                 // reason.
                 Ldx_DbDataTable DTITENS = new Ldx_DbDataTable(new DataTable());
-                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.TEXT, "");
-                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.TEXT, "");
+                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
 
                 string msgErro = "";
                 bool resultado = false;
@@ -1109,8 +1109,8 @@ namespace Visao
                 string path = (string)parametros[0];
 
                 Ldx_DbDataTable DTITENS = new Ldx_DbDataTable(new DataTable());
-                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.TEXT, "");
-                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.TEXT, "");
+                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
 
                 // The alert's confirm callback closes the screen with success. The returned empty
                 // table then leads OnPosPostExecuteAsyncTask to commit and close as well.
@@ -1161,7 +1161,7 @@ namespace Visao
         { BONIF_AMARRADA_VENDA = 0, BUSCA_TRANSPORTADORA = 1, BUSCA_CONDICOES = 2, BUSCA_TABELA = 3, IMPORTAR_CSV = 111254 }
 
         public const string INTENT_E_COD_CLIENTE = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE";
-        public const string INTENT_ES_COD_PEDIDO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO";
+        public const string INTENT_ES_COD_PEDIDO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO";
         public const string INTENT_E_IDF_NOVO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO";
         public const string INTENT_E_ROTEIRO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO";
         public const string INTENT_E_NRO_FISCAL = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_NRO_FISCAL";
@@ -3151,8 +3151,8 @@ namespace Visao
         private void AtualizaTabelaPreco()
         {
             this.DTSEMTABELA = new Ldx_DbDataTable(new DataTable());
-            this.DTSEMTABELA.AddCollumn("CDPROD", Ldx_Enum.DataTypes.TEXT, "");
-            this.DTSEMTABELA.AddCollumn("CDDRV", Ldx_Enum.DataTypes.TEXT, "");
+            this.DTSEMTABELA.AddCollumn("CDPROD", Ldx_Enum.DataTypes.String, "");
+            this.DTSEMTABELA.AddCollumn("CDDRV", Ldx_Enum.DataTypes.String, "");
 
             if (!this._pedidoControle.VerificaTabelaPrecoItens(ref this.DTSEMTABELA))
             {

@@ -151,7 +151,7 @@ namespace Visao
             }
         }
         // Atualiza as totalizações do pedido, caso seja parametrizado para somar e calcular valores totais
-        private void AtualizaTotalizacoesPedido(bool recalculaTotal, bool recalculaSaldo)
+        private void AtualizaTotalizacoesPedido(bool recalculaTotal, bool recalculaSaldo = false)
         {
             // Totals are only recalculated on request. Otherwise the last computed values are
             // shown.
@@ -343,8 +343,8 @@ namespace Visao
                 if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == Modelo.EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     Ldx_DbDataTable motivosExclusao = new Ldx_DbDataTable(new DataTable());
-                    motivosExclusao.AddCollumn("DSITEM", Ldx_Enum.DataTypes.STRING, "");
-                    motivosExclusao.AddCollumn("DSMOT", Ldx_Enum.DataTypes.STRING, "");
+                    motivosExclusao.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                    motivosExclusao.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
                     string errorMessage = "";
                     // The last argument receives one row per removed item, with its description
                     // (DSITEM) and reason (DSMOT).
@@ -409,8 +409,8 @@ namespace Visao
             if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo == "2")
             {
                 Ldx_DbDataTable motivosExclusao = new Ldx_DbDataTable(new DataTable());
-                motivosExclusao.AddCollumn("DSITEM", Ldx_Enum.DataTypes.STRING, "");
-                motivosExclusao.AddCollumn("DSMOT", Ldx_Enum.DataTypes.STRING, "");
+                motivosExclusao.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                motivosExclusao.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
                 string errorMessage = "";
                 // The third argument true selects the evaluation by combo promotion rule. In
                 // AvaliaItensPedido it is false.

@@ -423,7 +423,7 @@ namespace Visao
                 // Backslashes are removed from the search text before it is used as the filter.
                 _buscaProdutos.Filtro = edt_busca.Text.Replace(@"\", "");
                 AST_FiltraProdutos astFiltraProd = new AST_FiltraProdutos();
-                astFiltraProd.OnPosPostExecute += new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask);
+                astFiltraProd.OnPosPostExecute += OnPosPostExecuteAsyncTask;
                 astFiltraProd.ID = 1;
                 // With no table there is nothing to filter, so only the progress dialog is closed.
                 astFiltraProd.Execute(_buscaProdutos.Filtro, _DTITENS);
@@ -692,7 +692,7 @@ namespace Visao
         {
             Intent vCabecalhoView = new Intent(this, typeof(AC_PedidoCabecalhoMD1));
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE, _pedidoControle.Cliente.Codigo);
-            vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
+            vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO, _pedidoControle.Codigo);
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO, false);
             vCabecalhoView.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO, _pedidoControle.Roteiro.Codigo); 
             StartActivityForResult(vCabecalhoView, (int)EN_RequestCode.CABECALHO);

@@ -252,7 +252,7 @@ namespace Visao
 			Intent intent = new Intent(this, typeof(AC_EmailPedido));
 			intent.PutExtra(AC_EmailPedido.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
 			intent.PutExtra(AC_EmailPedido.INTENT_E_TIPO_EMAIL, MDN_Constant.C_ORCAMENTO);
-			StartActivityForResult(intent, (int)RESULT_EMAIL_ORCAMENTO);
+			StartActivityForResult(intent, (int)EN_RequestCode.EMAIL_ORCAMENTO);
 		}
 
 		private void ValidaRetornoConfiguracaoConexao(Result resultadoActivity)
@@ -342,19 +342,19 @@ namespace Visao
 		{
 			Intent intent = new Intent(this, typeof(AC_DescontoPePedido));
 			intent.PutExtra(AC_DescontoPePedido.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
-			StartActivityForResult(intent, (int)EN_RequestCode.ABRE_DESC_PE_PEDIDO);
+			StartActivityForResult(intent, (int)EN_RequestCode.DESCONTO_PE_PEDIDO);
 		}
 		private void AbreDescontoComissaoVendedor()
 		{
 			Intent intent = new Intent(this, typeof(AC_DescontoComissaoVendedor));
 			intent.PutExtra(AC_DescontoComissaoVendedor.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
-			StartActivityForResult(intent, (int)RESULT_DESCONTO_COMISSAO_VENDEDOR);
+			StartActivityForResult(intent, (int)EN_RequestCode.DESCONTO_COMISSAO_VENDEDOR);
 		}
 		private void AbreValorFreteFOB()
 		{
 			Intent intent = new Intent(this, typeof(AC_ValorFreteFOB));
 			intent.PutExtra(AC_ValorFreteFOB.INTENT_E_COD_PEDIDO, _pedidoControle.Codigo);
-			StartActivityForResult(intent, (int)EN_RequestCode.VALOR_FRETEFOB);
+			StartActivityForResult(intent, (int)EN_RequestCode.VALOR_FRETE_FOB);
 		}
 
 		private void AbreEmailPedido()

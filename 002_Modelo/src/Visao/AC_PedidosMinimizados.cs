@@ -294,7 +294,7 @@ namespace Visao
                     if (MDN_GlobalVars.ParametrosPerfil.IdfBonificacaoAmarradaVenda != "0")
                     {
                         String codPedidoBonificacao = "";
-                        if (pedido.PossuiBonificacaoAmarrada(out codPedidoBonificacao))
+                        if (pedido.PossuiBonificacaoAmarrada(ref codPedidoBonificacao))
                         {
                             Ldx_AlertDialog.Confirmar("O pedido de bonificação " + codPedidoBonificacao + " amarrado a este pedido também será excluído!\n\nDeseja realmente excluir este pedido?", this, (b, c) => this.ExcluiPedidoAmarrado(pedido, codPedidoBonificacao), null, true);
                             return;

@@ -371,7 +371,7 @@ namespace Visao
         {
             Intent intent = new Intent(this, typeof(AC_PesquisaPrecosItem));
             intent.PutExtra(AC_PesquisaPrecosItem.INTENT_E_COD_CLIENTE, _clienteControle.Codigo);
-            intent.PutExtra(AC_PesquisaPrecosItem.INTENT_E_COD_PRODUTO, codProduto);
+            intent.PutExtra(AC_PesquisaPrecosItem.INTENT_ES_COD_PRODUTO, codProduto);
             intent.PutExtra(AC_PesquisaPrecosItem.INTENT_E_DESC_PROD, desProduto);
             StartActivityForResult(intent, 0);
         }
@@ -588,7 +588,7 @@ namespace Visao
             if (((int)resultCode == -1) || MDN_GlobalVars.ParametrosGlobais.IdfUtilizaDerivacao)
                 AtualizaValoresGrid(
                     (decimal)data.GetFloatExtra(AC_PesquisaPrecosItem.INTENT_S_VLR_VENDA, 0),
-                            data.GetStringExtra(AC_PesquisaPrecosItem.INTENT_E_COD_PRODUTO),
+                            data.GetStringExtra(AC_PesquisaPrecosItem.INTENT_ES_COD_PRODUTO),
                             data.GetStringExtra(AC_PesquisaPrecosItem.INTENT_S_DESC_MARCA));
         }
         #endregion

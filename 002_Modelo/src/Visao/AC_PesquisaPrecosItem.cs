@@ -28,7 +28,7 @@ namespace Visao
         /// callers must use the constant, not the literal, because this key is read on entry and
         /// also written back in the result.
         /// </summary>
-        public const String INTENT_ES_COD_PRODUTO = "com.landix.flex.AC_PesquisaPrecosItem.INTENT_E_COD_PRODUTO";
+        public const String INTENT_ES_COD_PRODUTO = "com.landix.flex.AC_PesquisaPrecosItem.INTENT_ES_COD_PRODUTO";
         public const String INTENT_S_VLR_VENDA = "com.landix.flex.AC_PesquisaPrecosItem.INTENT_S_VLR_VENDA";
         public const String INTENT_S_DESC_MARCA = "com.landix.flex.AC_PesquisaPrecosItem.INTENT_S_DESC_MARCA";
 
