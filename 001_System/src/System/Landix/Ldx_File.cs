@@ -288,6 +288,78 @@ namespace System.Landix
             return true;
         }
 
+        /// <summary>
+        /// Compacta um arquivo num zip protegido por senha, com o nome de entrada dado.
+        /// </summary>
+        public static bool CompactaComSenha(string arquivo, string caminhoArquivoCompactado, string nomeEntrada, string senha)
+        {
+            string mensagemErro = "";
+            return CompactaComSenha(caminhoArquivoCompactado, new List<string> { arquivo }, ref mensagemErro, senha, nomeEntrada);
+        }
+
+        /// <summary>
+        /// Compacta os arquivos (cada um pelo seu nome) num zip protegido por senha.
+        /// </summary>
+        public static bool CompactaComSenha(string caminhoArquivoCompactado, List<string> listaArquivos, ref string mensagemErro, string senha)
+        {
+            return CompactaComSenha(caminhoArquivoCompactado, listaArquivos, ref mensagemErro, senha, null);
+        }
+
+        private static bool CompactaComSenha(string caminhoArquivoCompactado, List<string> listaArquivos, ref string mensagemErro, string senha, string nomeEntrada)
+        {
+            Deleta(caminhoArquivoCompactado);
+            try
+            {
+                using (var zipOut = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(caminhoArquivoCompactado)))
+                {
+                    zipOut.Password = senha;
+                    foreach (string arquivo in listaArquivos)
+                    {
+                        zipOut.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(nomeEntrada ?? Path.GetFileName(arquivo)));
+                        using (FileStream origem = File.OpenRead(arquivo))
+                            origem.CopyTo(zipOut);
+                        zipOut.CloseEntry();
+                    }
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                mensagemErro = "Não foi possível compactar o arquivo " + caminhoArquivoCompactado + ". Erro: " + e.Message;
+                Deleta(caminhoArquivoCompactado);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Extrai do zip protegido por senha o arquivo nomeArquivo para dirDestino + nomeArquivo.
+        /// </summary>
+        public static bool DescompactaArquivoZipComSenha(string nomeArquivoCompactado, string dirDestino, ref string mensagemErro, string senha, string nomeArquivo)
+        {
+            try
+            {
+                using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(nomeArquivoCompactado))
+                {
+                    zip.Password = senha;
+                    var entrada = zip.GetEntry(nomeArquivo);
+                    if (entrada == null)
+                    {
+                        mensagemErro = "O arquivo " + nomeArquivo + " não está no arquivo compactado.";
+                        return false;
+                    }
+                    using (Stream origem = zip.GetInputStream(entrada))
+                    using (FileStream destino = File.Create(dirDestino + nomeArquivo))
+                        origem.CopyTo(destino);
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                mensagemErro = "Não foi possível descompactar o arquivo " + nomeArquivoCompactado + ". Erro: " + e.Message;
+                return false;
+            }
+        }
+
 
         public static bool ExtrairDrawableResource(Android.Content.Res.Resources resources, int idDrawable, string caminhoArquivoSaida, Android.Graphics.Bitmap.CompressFormat formatoSaida, ref string mensagemErro)
         {
