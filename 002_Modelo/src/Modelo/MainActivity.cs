@@ -274,7 +274,7 @@ namespace Modelo
         /// <summary>
         /// idIcone is accepted but not used. This overload only stacks the body rows vertically.
         /// </summary>
-        public void PreparaLayoutPropriedadeValor(string title, int idIcone, EventHandler ok)
+        public void PreparaLayoutPropriedadeValor(string title, int idIcone, EventHandler ok = null)
         {
             PreparaLayoutPropriedadeValor(title, ok);
             lnl_corpo.Orientation = Android.Widget.Orientation.Vertical;

@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -41,7 +42,7 @@ namespace Visao
         {
             CarregaComponentesVisuais();
 
-            GetTextView(R.id.txv_toptitulo1).Text = "Itens Sem Política Comercial";
+            GetTextView(Resource.Id.txv_toptitulo1).Text = "Itens Sem Política Comercial";
 
             // The order is loaded from the same table as on the policy screen.
             _pedidoControle = new MD_PedidoMD1(Intent.GetStringExtra(INTENT_E_COD_PEDIDO), "TMVSCAB");
@@ -67,10 +68,10 @@ namespace Visao
 
         private void CarregaComponentesVisuais()
         {
-            SetContentView(R.layout.AC_ItensSemPoliticaComercial);
-            ltv_itens = FindViewById<ListView>(R.id.ltv_itenssempoliticacomercial_lista);
-            GetFrameLayout(R.id.flm_topbtnmsg).Visibility = ViewStates.Visible;
-            GetImageButton(R.id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.NENHUM); };
+            SetContentView(Resource.Layout.AC_ItensSemPoliticaComercial);
+            ltv_itens = FindViewById<ListView>(Resource.Id.ltv_itenssempoliticacomercial_lista);
+            GetFrameLayout(Resource.Id.flm_topbtnmsg).Visibility = ViewStates.Visible;
+            GetImageButton(Resource.Id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.NENHUM); };
             AddDisposable(ltv_itens);
         }
 
@@ -78,9 +79,9 @@ namespace Visao
         {
             // Each row shows the quantity sold and the description of an item that the current
             // policy environment does not cover.
-            ltv_itens.Adapter = new Ldx_ListAdapter(this, R.layout.lila_itenssempoliticacomercial, _pedidoControle.SelecionaProdutoSemPolitica());
-            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("QTDVND", R.id.txv_lilaitenssempoliticacomercial_qtd, false);
-            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("DSITEM", R.id.txv_lilaitenssempoliticacomercial_item, false);
+            ltv_itens.Adapter = new Ldx_ListAdapter(this, Resource.Layout.lila_itenssempoliticacomercial, _pedidoControle.SelecionaProdutoSemPolitica());
+            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("QTDVND", Resource.Id.txv_lilaitenssempoliticacomercial_qtd, false);
+            ((Ldx_ListAdapter)ltv_itens.Adapter).AddCampoLista("DSITEM", Resource.Id.txv_lilaitenssempoliticacomercial_item, false);
         }
     }
 }

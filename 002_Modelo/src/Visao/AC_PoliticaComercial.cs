@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -98,18 +99,18 @@ namespace Visao
                 return;
             }
 
-            GetTextView(R.id.txv_toptitulo1).Text = "Política Comercial";
-            GetTextView(R.id.txv_toptitulo2).Text = _clienteControle.RazaoSocial;
-            GetImageButton(R.id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.NENHUM, _clienteControle.Codigo); };
+            GetTextView(Resource.Id.txv_toptitulo1).Text = "Política Comercial";
+            GetTextView(Resource.Id.txv_toptitulo2).Text = _clienteControle.RazaoSocial;
+            GetImageButton(Resource.Id.ibt_topbtnmsg).Click += delegate { AbreModuloMensagens(EN_Modulos.NENHUM, _clienteControle.Codigo); };
 
             CarregaListaPoliticas();
         }
 
         private void CarregaComponentesVisuais()
         {
-            SetContentView(R.layout.AC_PoliticaComercial);
-            GetFrameLayout(R.id.flm_topbtnmsg).Visibility = ViewStates.Visible;
-            ltv_politicas = FindViewById<ListView>(R.id.ltv_politicacomercial_lista);
+            SetContentView(Resource.Layout.AC_PoliticaComercial);
+            GetFrameLayout(Resource.Id.flm_topbtnmsg).Visibility = ViewStates.Visible;
+            ltv_politicas = FindViewById<ListView>(Resource.Id.ltv_politicacomercial_lista);
             ltv_politicas.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(ltv_politicas_ItemClick);
             ltv_politicas.ItemLongClick += new EventHandler<AdapterView.ItemLongClickEventArgs>(ltv_politicas_LongClick);
             AddDisposable(ltv_politicas);
@@ -128,10 +129,10 @@ namespace Visao
                     delegate { CancelaAbertura(); });
             }
 
-            ltv_politicas.Adapter = new Ldx_ListAdapter(this, R.layout.lila_politicacomercial, dt);
-            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("CDPOCO", R.id.txv_politicacomercial_codigo, false);
-            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("DSPOCO", R.id.txv_politicacomercial_descricao, false);
-            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("IDTPPC", R.id.txv_politicacomercial_tipo, false);
+            ltv_politicas.Adapter = new Ldx_ListAdapter(this, Resource.Layout.lila_politicacomercial, dt);
+            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("CDPOCO", Resource.Id.txv_politicacomercial_codigo, false);
+            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("DSPOCO", Resource.Id.txv_politicacomercial_descricao, false);
+            ((Ldx_ListAdapter)ltv_politicas.Adapter).AddCampoLista("IDTPPC", Resource.Id.txv_politicacomercial_tipo, false);
         }
 
         /// <summary>
