@@ -229,7 +229,7 @@ namespace Visao
             // OnPosPostExecuteAsyncTask, which rebuilds the list and releases the lock.
             new AST_Generica()
             {
-                OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+                OnPosPostExecute = OnPosPostExecuteAsyncTask,
                 MetodoExecucao = SelecionaRetornos,
                 Context = this,
                 ExibeProgressDialog = true
