@@ -1031,6 +1031,7 @@ namespace Modelo
         /// <summary>
         /// The values are explicit: LEGENDA_PESQUISA=1, LEGENDA_PERGUNTA=2.
         /// </summary>
+        NENHUM = 0,
         LEGENDA_PESQUISA = 1,
         LEGENDA_PERGUNTA = 2,
     }

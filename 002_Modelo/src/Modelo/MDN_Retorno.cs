@@ -6,6 +6,9 @@ namespace Modelo
 {
     public class MDN_Retorno : Persistencia.ModelBase
     {
+        public const string s_TABELA_RETORNO_STATUS = "TMVSSTSRETORNO";
+        public const string s_TABELA_RETORNO_FIXO_STATUS = "TMVSSTSRETORNOFIX";
+
         public MDN_Retorno()
             : base(Persistencia.Conexao.Connection)
         {

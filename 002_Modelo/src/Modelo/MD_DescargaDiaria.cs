@@ -2,6 +2,9 @@ namespace Modelo
 {
 	public class MD_DescargaDiaria
 	{
+		// Arquivo da descarga gerada e ainda não enviada, na pasta de exportação
+		public const string s_NomeArquivoDescargaPendente = "87654321.zfx";
+
 		/// <summary>
 		/// Clears the tables already uploaded and moves the remaining records to their unloaded
 		/// status, with closed orders becoming DESCARREGADO. The || chain short-circuits, so the

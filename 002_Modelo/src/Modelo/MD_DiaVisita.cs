@@ -121,6 +121,15 @@ namespace Modelo
         }
         #endregion Propriedades
 
+        // IDDIA: dia da semana + 1
+        public const int const_idfDomingo = 1;
+        public const int const_idfSegunda = 2;
+        public const int const_idfTerca = 3;
+        public const int const_idfQuarta = 4;
+        public const int const_idfQuinta = 5;
+        public const int const_idfSexta = 6;
+        public const int const_idfSabado = 7;
+
         #region Construtores
         public MD_DiaVisita()
             : base(Conexao.Connection)

@@ -640,7 +640,7 @@ namespace Visao
         /// </summary>
         private bool VerificaLiberacaoClientes()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.PEDIDO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.MODULO_1)
             {
                 return false;
             }
@@ -733,7 +733,7 @@ namespace Visao
             {
                 // Orders are only reopened for the PEDIDO module. For any other module the queue
                 // is left as it is.
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.PEDIDO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
                 {
                     var pedido = new MD_PedidoMD1(_codigosPedidosEmAberto[0], "TMVSCAB");
                     // Leftover promotion state for the active rule is removed before the order is
@@ -888,7 +888,7 @@ namespace Visao
         {
             Intent IntAux = new Intent(this, typeof(AC_CadastroCliente));
             IntAux.PutExtra(AC_CadastroCliente.INTENT_E_COD_CLIENTE, cliente.Codigo);
-            IntAux.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)AC_CadastroCliente.EN_Acao.ACAO_EDITAR);
+            IntAux.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.EDITAR);
             StartActivityForResult(IntAux, (int)EN_RequestCode.CADASTRO_CLIENTE);
         }
 
@@ -898,7 +898,7 @@ namespace Visao
         /// </summary>
         private void AbreClientes()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.PEDIDO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.MODULO_1)
             {
                 Ldx_AlertDialog.Alerta("O módulo de pedido não é válido!" + "\n\n" + "Entre em contato com a central.", this, null, true, ENN_TipoAlerta.NENHUM);
                 return;
@@ -1053,7 +1053,7 @@ namespace Visao
         /// </summary>
         private void AbreRetorno()
         {
-            if (Conexao.Connection.ExistTable(Modelo.MD_Retorno.s_TABELA_RETORNO_STATUS) && MDN_Retorno.IdentificaRetorno() == "0")
+            if (Conexao.Connection.ExistTable(MDN_Retorno.s_TABELA_RETORNO_STATUS) && MDN_Retorno.IdentificaRetorno() == "0")
             {
                 Intent IntAux = new Intent(this, typeof(ACN_RetornoErro));
                 IntAux.PutExtra(ACN_RetornoErro.INTENT_E_COD_RETORNO, MDN_Retorno.IdentificaRetorno());
@@ -1073,7 +1073,7 @@ namespace Visao
         /// </summary>
         private void AbreRetornoTotalizacoes()
         {
-            if (Conexao.Connection.ExistTable(Modelo.MD_Retorno.s_TABELA_RETORNO_FIXO_STATUS))
+            if (Conexao.Connection.ExistTable(MDN_Retorno.s_TABELA_RETORNO_FIXO_STATUS))
             {
                 StartActivity(typeof(ACN_RetornoTotalizacoes));
             }

@@ -78,7 +78,7 @@ namespace Visao
             _dtEnderecos.Position = e.Position;
 
             Intent intent = new Intent(this, typeof(AC_CadastroClienteEndereco));
-            intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_ACAO, (int)ACN_FormModoPadrao.EN_Acao.MODIFY);
+            intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_ACAO, (int)ENN_AcaoDireito.EDITAR);
             intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_ENDERECO, _dtEnderecos.FieldByName("CDEND").AsString);
             StartActivityForResult(intent, CODIGO_REQUISICAO_CAD_ENDERECO);
         }
@@ -175,7 +175,7 @@ namespace Visao
         private void AbreNovoEndereco()
         {
             Intent intent = new Intent(this, typeof(AC_CadastroClienteEndereco));
-            intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_ACAO, (int)ACN_FormModoPadrao.EN_Acao.INSERT);
+            intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_ACAO, (int)ENN_AcaoDireito.INCLUIR);
             intent.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_CLIENTE, _cliente.Codigo);
             StartActivityForResult(intent, CODIGO_REQUISICAO_CAD_ENDERECO);
         }

@@ -335,7 +335,7 @@ namespace Visao
                 Intent cadastroHistoricEvent = new Intent(this, typeof(AC_CadastroHistoricoEvento));
                 cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_CLIENTE, _clienteControle.Codigo);
                 cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_EVENTO, _DTEVENTOS.FieldByName("CDEHRC").AsString);
-                cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_Acao.ALTERAR);
+                cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.EDITAR);
 
                 StartActivityForResult(cadastroHistoricEvent, (int)EN_RequestCode.EVENTO);
             }
@@ -407,7 +407,7 @@ namespace Visao
             cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_CLIENTE, _clienteControle.Codigo);
             // "-1" is used as the event code for a new record, together with the INCLUIR action.
             cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_EVENTO, "-1");
-            cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_Acao.INCLUIR);
+            cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.INCLUIR);
 
             StartActivityForResult(cadastroHistoricEvent, (int)EN_RequestCode.EVENTO);
         }

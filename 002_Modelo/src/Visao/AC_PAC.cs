@@ -581,7 +581,7 @@ namespace Visao
             }
             Intent iAc = new Intent(this, typeof(AC_PedidoCabecalhoMD1));
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE, _cliente.Codigo);
-            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO, "-1");
+            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO, "-1");
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO, true);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO, this.codRoteiro);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_NRO_FISCAL, _numNotaFiscal);
@@ -678,7 +678,7 @@ namespace Visao
         private void AbreTelaMotivoNaoVenda()
         {
             Intent iAc = new Intent(this, typeof(AC_MotivoNaoVenda));
-            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_ES_COD_CLIENTE, _cliente.Codigo);
+            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_E_COD_CLIENTE, _cliente.Codigo);
             StartActivityForResult(iAc, (int)EN_RequestCode.MOTIVO_N_VENDA);
         }
 
@@ -1006,7 +1006,7 @@ namespace Visao
                     // The route sequence is checked only when the profile sets some blocking mode.
                     // qtdeAnterior gives the number of earlier clients not yet served and is shown
                     // in the message.
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqCliForaSeq.SEM_BLOQUEIO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqueiaAtendimentoSequencia.NAO_BLOQUEIA)
                     {
                         int qtdeAnterior = 0;
                         if (this._clienteControle.ExistemCliAnterioresNaoAtendidos(out qtdeAnterior, codRoteiro))
@@ -1532,7 +1532,7 @@ namespace Visao
                     // The header screen returns the code of the new order, which is opened right
                     // away. The copied invoice number is cleared so the next opening does not
                     // reuse it.
-                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO));
+                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO));
                 }
                 else if (requestCode == (int)EN_RequestCode.COPIAR_PEDIDO)
                 {

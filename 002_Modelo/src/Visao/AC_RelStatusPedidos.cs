@@ -436,7 +436,7 @@ namespace Visao
                 dialog.AddPropriedadeValor("Condição de Pagamento", _DTPED.FieldByName("DSCNPG").AsString);
             }
 
-            if(MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.VENDAS)
+            if(MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
             {
                 dialog.AddPropriedadeValor("Forma de Pagamento", _DTPED.FieldByName("DSFRM").AsString);
             }

@@ -441,7 +441,7 @@ namespace Visao
         {
             if (tipoRelatorio != EN_TipoRelatorio.REL_CARTEIRA_TITULOS)
             {
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_TrueFalseNone.F) // como esse campo pode estar 1 para o gestor, só exibe o campo na tela se este for igual à False
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1) // como esse campo pode estar 1 para o gestor, só exibe o campo na tela se este for igual à False
                 {
                     ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Resource.Layout.lyt_spinneritem, Resources.GetStringArray(Resource.Array.tiposoperacaonota));
                     adapter.SetDropDownViewResource(Resource.Layout.lyt_spinnerdropdownitem);

@@ -179,7 +179,7 @@ namespace System.Landix {
             AddCampoLista(columnName, textViewid, nullValue, Ldx_ListAdapterField.ENB_Format.NONE, 0);
         }
 
-        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais)
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais = 0)
         {
            _fieldsView.Add(new Ldx_ListAdapterField(textViewid, columnName, nullValue, format, qtdCasasDecimais));
            // Adding any field switches the adapter into composed mode, whatever ids the
