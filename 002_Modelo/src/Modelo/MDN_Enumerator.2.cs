@@ -1031,6 +1031,7 @@ namespace Modelo
         /// <summary>
         /// The values are explicit: LEGENDA_PESQUISA=1, LEGENDA_PERGUNTA=2.
         /// </summary>
+        NENHUM = 0,
         LEGENDA_PESQUISA = 1,
         LEGENDA_PERGUNTA = 2,
     }
@@ -1084,5 +1085,13 @@ namespace Modelo
         COBRANCA,
         ENTREGA,
         PRINCIPAL
+    }
+
+    /// <summary>
+    /// Funções do processador de comandos do servidor LMMS (ExecutaComandoLMMS)
+    /// </summary>
+    public enum EN_ComandoLMMS
+    {
+        DESCARGA = 21
     }
 }

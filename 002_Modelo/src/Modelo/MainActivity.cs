@@ -18,6 +18,7 @@ using Android.Net.Wifi;
 using Android.Text;
 using Modelo;
 using Visao;
+using DORTATIX;
 namespace Modelo
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace Modelo
 
         public ASTN_RemontaBancoDados(ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ASTN_RemontaBancoDados(Visao.ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ASTN_RemontaBancoDados(Visao.ACN_Base atividade, DEL_AposExecucao metodoAposExecucaoSucesso)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             _atividade = atividade;
             _metodoAposExecucaoSucesso = metodoAposExecucaoSucesso;
@@ -44,19 +45,19 @@ namespace Modelo
         /// </summary>
         private bool ExecutaVacuum(ref string mensagemErro)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ExecutaVacuum(ref string mensagemErro)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.ExecutaVacuum(ref string mensagemErro)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             try
             {
-                MDN_GlobalVars.EscreveLogGeral("Vai executar o comando Vacuum", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Vai executar o comando Vacuum", Ldx_Log.EN_NiveisLog.DETALHADO);
 
                 Conexao.Connection.Execute("VACUUM");
 
-                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
             }
             catch (Exception ex)
             {
-                MDN_GlobalVars.EscreveLogGeral("Erro ao executar comando vacuum: Erro: " + ex.Message, Ldx_Log.EN_NiveisLog.ERROR);
+                MDN_GlobalVars.EscreveLogGeral("Erro ao executar comando vacuum: Erro: " + ex.Message, Ldx_Log.EN_NiveisLog.ERRO);
 
                 mensagemErro = "Não foi possível recuperar a base de dados.\nEntre em contato com o suporte imediatamente.";
 
@@ -70,7 +71,7 @@ namespace Modelo
 
         protected override ResultadoAssync RunInBackground(object[] parametros)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.RunInBackground(object[] parametros)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.RunInBackground(object[] parametros)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
           
             string mensagemErro = "";
             bool resultadoAssync = ExecutaVacuum(ref mensagemErro);
@@ -83,14 +84,14 @@ namespace Modelo
 
         protected override void OnPreExecute()
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPreExecute()", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPreExecute()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             _atividade.ProgressDialogShow("Aguarde...\nRemontando a base de dados").Show();
         }
 
         protected override void OnPostExecute(ResultadoAssync resultado)
         {
-            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPostExecute(ResultadoAssync resultado)", Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral("ASTN_RemontaBancoDados.OnPostExecute(ResultadoAssync resultado)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // The progress dialog is hidden before either branch, so it never stays on screen
             // after a failure.
@@ -108,7 +109,7 @@ namespace Modelo
             // The callback is optional; with null, success just closes the progress dialog.
             if (_metodoAposExecucaoSucesso != null)
             {
-                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso. Chamando callback de execução com sucesso", Ldx_Log.EN_NiveisLog.VERBOSE);
+                MDN_GlobalVars.EscreveLogGeral("Comando Vacuum executado com sucesso. Chamando callback de execução com sucesso", Ldx_Log.EN_NiveisLog.DETALHADO);
                 _metodoAposExecucaoSucesso();
             }
         }
@@ -244,7 +245,7 @@ namespace Modelo
         /// Prepares the dialog for a list of property/value rows with a single OK button. A null
         /// title hides the title view.
         /// </summary>
-        public void PreparaLayoutPropriedadeValor(string title, EventHandler ok)
+        public void PreparaLayoutPropriedadeValor(string title, EventHandler ok = null)
         {
             // Remove todas as visões do corpo da notificação
             lnl_corpo.RemoveAllViews();
@@ -273,7 +274,7 @@ namespace Modelo
         /// <summary>
         /// idIcone is accepted but not used. This overload only stacks the body rows vertically.
         /// </summary>
-        public void PreparaLayoutPropriedadeValor(string title, int idIcone, EventHandler ok)
+        public void PreparaLayoutPropriedadeValor(string title, int idIcone, EventHandler ok = null)
         {
             PreparaLayoutPropriedadeValor(title, ok);
             lnl_corpo.Orientation = Android.Widget.Orientation.Vertical;
@@ -341,7 +342,7 @@ namespace Modelo
         /// Yes/no confirmation. Either handler may be null. Both buttons dismiss after running
         /// their handler.
         /// </summary>
-        public static void Confirmar(string msgConfirmar, Context context, EventHandler eSim, EventHandler eNao, bool cancelable)
+        public static void Confirmar(string msgConfirmar, Context context, EventHandler eSim, EventHandler eNao = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -364,7 +365,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void Alerta(string msgAlerta, Context context, EventHandler eOk, bool cancelable, ENN_TipoAlerta tipoAlerta = ENN_TipoAlerta.NENHUM)
+        public static void Alerta(string msgAlerta, Context context, EventHandler eOk = null, bool cancelable = true, ENN_TipoAlerta tipoAlerta = ENN_TipoAlerta.NENHUM)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -403,7 +404,7 @@ namespace Modelo
         /// <summary>
         /// The error icon is shown and the body text is red; there is only an OK button.
         /// </summary>
-        public static void Erro(string msgErro, Context context, EventHandler eOk, bool cancelable)
+        public static void Erro(string msgErro, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -425,7 +426,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void Informacao(string msgInfo, Context context, EventHandler eOk, bool cancelable)
+        public static void Informacao(string msgInfo, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -447,7 +448,7 @@ namespace Modelo
             dialog.Show();
         }
 
-        public static void CampoBranco(string desCampo, Context context, EventHandler eOk, bool cancelable)
+        public static void CampoBranco(string desCampo, Context context, EventHandler eOk = null, bool cancelable = true)
         {
             Ldx_AlertDialog dialog = new Ldx_AlertDialog(context);
 
@@ -553,29 +554,29 @@ namespace Modelo
         {
             switch (tipoInput)
             {
-                case Ldx_InputFilter.EN_TipoInput.DECIMAL_COM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.DECIMAL_SIGNAL:
                     edt_input.SetFilters(Ldx_InputFilter.DecinalComSinal(edt_input, numCasasInteiras, numCasasDecimais, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.INTEIRO_COM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.INTEGER_SIGNAL:
                     edt_input.SetFilters(Ldx_InputFilter.InteiroComSinal(edt_input, numCasasInteiras, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.INTEIRO_SEM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.INTEGER:
                     edt_input.SetFilters(Ldx_InputFilter.InteiroSemSinal(edt_input, numCasasInteiras, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.DECIMAL_SEM_SINAL:
+                case Ldx_InputFilter.EN_TipoInput.DECIMAL:
                     edt_input.SetFilters(Ldx_InputFilter.DecinalSemSinal(edt_input, numCasasInteiras, numCasasDecimais, vlrDefault));
                     edt_input.SetRawInputType(Android.Text.InputTypes.ClassPhone);
                     break;
-                case Ldx_InputFilter.EN_TipoInput.CUSTOMIZADO:
+                case Ldx_InputFilter.EN_TipoInput.CUSTOM:
                     edt_input.SetFilters(Ldx_InputFilter.Customizado(erCustomizada, vlrDefault));
                     break;
-                case Ldx_InputFilter.EN_TipoInput.MAIUSCULO:
+                case Ldx_InputFilter.EN_TipoInput.UPPER_CASE:
                     edt_input.SetFilters(Ldx_InputFilter.UpperCase(maxLength));
                     break;
-                case Ldx_InputFilter.EN_TipoInput.MINUSCULO:
+                case Ldx_InputFilter.EN_TipoInput.LOWER_CASE:
                     edt_input.SetFilters(Ldx_InputFilter.LowerCase(maxLength));
                     break;
             }

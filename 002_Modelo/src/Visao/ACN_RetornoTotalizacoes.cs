@@ -9,6 +9,7 @@ using Android.Widget;
 using Android.Database;
 using Modelo;
 using System.Data;
+using DORTATIX;
 
 namespace Visao
 {
@@ -228,7 +229,7 @@ namespace Visao
             // OnPosPostExecuteAsyncTask, which rebuilds the list and releases the lock.
             new AST_Generica()
             {
-                OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+                OnPosPostExecute = OnPosPostExecuteAsyncTask,
                 MetodoExecucao = SelecionaRetornos,
                 Context = this,
                 ExibeProgressDialog = true
@@ -277,7 +278,7 @@ namespace Visao
                 txv_listaVazia.Visibility = ViewStates.Gone;
                 ltv_retornos.Visibility = ViewStates.Visible;
 
-                ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("DTPROC", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DataDiaMesAnoHoraMinSeg);
+                ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("DTPROC", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATE_TIME, 0);
                 ((Ldx_ListAdapter)ltv_retornos.Adapter).AddCampoLista("STATUS", Resource.Id.txv_status);
             }
             else

@@ -14,6 +14,7 @@ using Android.Content.PM;
 using Persistencia;
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -198,7 +199,7 @@ namespace Visao
 
         private void btn_solicitarCargaCompelta_Click(object sender, EventArgs e) 
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaCompelta_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaCompelta_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             Ldx_AlertDialog.Confirmar("Deseja realmente solicitar a geração de carga completa?", this, (b, d) =>
             {
@@ -208,7 +209,7 @@ namespace Visao
 
         private void btn_solicitarCargaParcial_Click(object sender, EventArgs e)
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaParcial_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.btn_solicitarCargaParcial_Click(object sender, EventArgs e)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             Ldx_AlertDialog.Confirmar("Deseja realmente solicitar a geração de carga parcial?", this, (b, d) =>
             {
@@ -302,7 +303,7 @@ namespace Visao
                 ValidaAbrePedidosAbertos();
                 if (MDN_GlobalVars.VersaoBeta.Idf_beta.Equals("1"))
                 {
-                    MDN_GlobalVars.EscreveLogGeral("[[[[[ Aplicativo VERSÃO BETA! ]]]]]", Ldx_Log.EN_NiveisLog.ERROR);
+                    MDN_GlobalVars.EscreveLogGeral("[[[[[ Aplicativo VERSÃO BETA! ]]]]]", Ldx_Log.EN_NiveisLog.ERRO);
                     Ldx_AlertDialog.Alerta("ATENÇÃO!\nA aplicação instalada encontra-se em fase de desenvolvimento e testes (Versão Beta).", this, null, false, ENN_TipoAlerta.NEGATIVO);
                 }
             }
@@ -639,7 +640,7 @@ namespace Visao
         /// </summary>
         private bool VerificaLiberacaoClientes()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.PEDIDO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.MODULO_1)
             {
                 return false;
             }
@@ -732,7 +733,7 @@ namespace Visao
             {
                 // Orders are only reopened for the PEDIDO module. For any other module the queue
                 // is left as it is.
-                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.PEDIDO)
+                if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido == EN_ModuloPedido.MODULO_1)
                 {
                     var pedido = new MD_PedidoMD1(_codigosPedidosEmAberto[0], "TMVSCAB");
                     // Leftover promotion state for the active rule is removed before the order is
@@ -887,7 +888,7 @@ namespace Visao
         {
             Intent IntAux = new Intent(this, typeof(AC_CadastroCliente));
             IntAux.PutExtra(AC_CadastroCliente.INTENT_E_COD_CLIENTE, cliente.Codigo);
-            IntAux.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)AC_CadastroCliente.EN_Acao.ACAO_EDITAR);
+            IntAux.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.EDITAR);
             StartActivityForResult(IntAux, (int)EN_RequestCode.CADASTRO_CLIENTE);
         }
 
@@ -897,7 +898,7 @@ namespace Visao
         /// </summary>
         private void AbreClientes()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.PEDIDO)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfModuloPedido != EN_ModuloPedido.MODULO_1)
             {
                 Ldx_AlertDialog.Alerta("O módulo de pedido não é válido!" + "\n\n" + "Entre em contato com a central.", this, null, true, ENN_TipoAlerta.NENHUM);
                 return;
@@ -1052,7 +1053,7 @@ namespace Visao
         /// </summary>
         private void AbreRetorno()
         {
-            if (Conexao.Connection.ExistTable(Modelo.MD_Retorno.s_TABELA_RETORNO_STATUS) && MDN_Retorno.IdentificaRetorno() == "0")
+            if (Conexao.Connection.ExistTable(MDN_Retorno.s_TABELA_RETORNO_STATUS) && MDN_Retorno.IdentificaRetorno() == "0")
             {
                 Intent IntAux = new Intent(this, typeof(ACN_RetornoErro));
                 IntAux.PutExtra(ACN_RetornoErro.INTENT_E_COD_RETORNO, MDN_Retorno.IdentificaRetorno());
@@ -1072,7 +1073,7 @@ namespace Visao
         /// </summary>
         private void AbreRetornoTotalizacoes()
         {
-            if (Conexao.Connection.ExistTable(Modelo.MD_Retorno.s_TABELA_RETORNO_FIXO_STATUS))
+            if (Conexao.Connection.ExistTable(MDN_Retorno.s_TABELA_RETORNO_FIXO_STATUS))
             {
                 StartActivity(typeof(ACN_RetornoTotalizacoes));
             }
@@ -1145,7 +1146,7 @@ namespace Visao
 
         private void TrocarRota_ValidaSenha()
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.TrocarRota_ValidaSenha()"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.TrocarRota_ValidaSenha()"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // When the profile asks for a password, the route change is stored as the pending
             // action. It runs only after ConfirmarSenha accepts the password.
@@ -1450,7 +1451,7 @@ namespace Visao
         /// </summary>
         private void AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga) 
         {
-            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga)"), Ldx_Log.EN_NiveisLog.DEBUG);
+            MDN_GlobalVars.EscreveLogGeral(String.Format("AC_Home.AbreSolicitarCarga(EN_TipoSolicitacaoCarga tipoSolicitacaoCarga)"), Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if(tipoSolicitacaoCarga == EN_TipoSolicitacaoCarga.COMPLETA)
             {

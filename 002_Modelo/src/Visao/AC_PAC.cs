@@ -11,6 +11,7 @@ using Android.Views;
 using Modelo;
 using Android.Content;
 using Android.Locations;
+using DORTATIX;
 
 using JavaSystem = Java.Lang.JavaSystem;
 
@@ -168,7 +169,7 @@ namespace Visao
             else
             {
                 MDN_GlobalVars.GravaLogModulo(EN_Modulos.CLIENTES, ENN_AcaoDireito.EXECUTAR, "PAC CLIENTE: " + _cliente.Codigo);
-                this.GetTextView(Visao.Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
+                this.GetTextView(Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
                 this.GetTextView(Resource.Id.tv_titulo).Text = _cliente.RazaoSocial;
             }
             // Runs even when the client failed to load.
@@ -179,12 +180,12 @@ namespace Visao
         {
             SetContentView(Resource.Layout.layout_pac);
 
-            gdv_botoes = FindViewById<GridView>(Visao.Resource.Id.gdv_botoes);
+            gdv_botoes = FindViewById<GridView>(Resource.Id.gdv_botoes);
 
-            GetLinearLayout(Visao.Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
+            GetLinearLayout(Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
 
-            GetFrameLayout(Visao.Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
-            GetImageButton(Visao.Resource.Id.imgBtnMensagem).Click += (s, e) => 
+            GetFrameLayout(Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
+            GetImageButton(Resource.Id.imgBtnMensagem).Click += (s, e) => 
             { 
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_ES_COD_CLIENTE)); 
             };
@@ -236,7 +237,7 @@ namespace Visao
 
         private void AtualizaQtdePedido()
         {
-            this.GetTextView(Visao.Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
+            this.GetTextView(Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
         }
         #endregion
 
@@ -580,7 +581,7 @@ namespace Visao
             }
             Intent iAc = new Intent(this, typeof(AC_PedidoCabecalhoMD1));
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE, _cliente.Codigo);
-            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO, "-1");
+            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO, "-1");
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO, true);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO, this.codRoteiro);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_NRO_FISCAL, _numNotaFiscal);
@@ -677,7 +678,7 @@ namespace Visao
         private void AbreTelaMotivoNaoVenda()
         {
             Intent iAc = new Intent(this, typeof(AC_MotivoNaoVenda));
-            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_ES_COD_CLIENTE, _cliente.Codigo);
+            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_E_COD_CLIENTE, _cliente.Codigo);
             StartActivityForResult(iAc, (int)EN_RequestCode.MOTIVO_N_VENDA);
         }
 
@@ -1005,7 +1006,7 @@ namespace Visao
                     // The route sequence is checked only when the profile sets some blocking mode.
                     // qtdeAnterior gives the number of earlier clients not yet served and is shown
                     // in the message.
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqCliForaSeq.SEM_BLOQUEIO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqueiaAtendimentoSequencia.NAO_BLOQUEIA)
                     {
                         int qtdeAnterior = 0;
                         if (this._clienteControle.ExistemCliAnterioresNaoAtendidos(out qtdeAnterior, codRoteiro))
@@ -1531,7 +1532,7 @@ namespace Visao
                     // The header screen returns the code of the new order, which is opened right
                     // away. The copied invoice number is cleared so the next opening does not
                     // reuse it.
-                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO));
+                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO));
                 }
                 else if (requestCode == (int)EN_RequestCode.COPIAR_PEDIDO)
                 {

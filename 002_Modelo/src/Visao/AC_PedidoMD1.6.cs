@@ -24,6 +24,7 @@ namespace Visao
 	using Android.Support.V4.View;
 	using Android.Text.Format;
 	using Android.Preferences;
+	using DORTATIX;
 
 	/// <summary>
 	/// // Activity de Menu de Pedido
@@ -295,7 +296,7 @@ namespace Visao
 					// With team price tables reselected on team change, the grid is forced to
 					// reload. If the order now uses the team's table, all products are listed
 					// instead of only sold ones.
-					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_CondicoesParaSelecaoTabelaPrecoEquipe.ON_CHANGE_EQUIPE)
+					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
 					{
 						_idfRecarregarGridItens = true;
 						if (_pedidoControle.CodTabelaPreco.Equals(MDN_GlobalVars.Usuario.Equipe.CodTabPreco))
@@ -546,7 +547,7 @@ namespace Visao
 		
 		private void CarregaSpinnerPedidosMinimizados()
 		{
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.PERFORMANCE);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			// Guards the spinner's change handler while it is repopulated and preselected, so that
 			// loading does not switch orders.
 			_lockChange = true;

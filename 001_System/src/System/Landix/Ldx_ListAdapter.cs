@@ -179,12 +179,25 @@ namespace System.Landix {
             AddCampoLista(columnName, textViewid, nullValue, Ldx_ListAdapterField.ENB_Format.NONE, 0);
         }
 
-        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais)
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais = 0)
         {
            _fieldsView.Add(new Ldx_ListAdapterField(textViewid, columnName, nullValue, format, qtdCasasDecimais));
            // Adding any field switches the adapter into composed mode, whatever ids the
            // constructor received.
            _idfComposedResource = true;
+        }
+
+        /// <summary>
+        /// As telas passam um bool depois do campo, sempre false; o campo é ligado como nas demais sobrecargas.
+        /// </summary>
+        public void AddCampoLista(string columnName, int textViewid, bool idf)
+        {
+            AddCampoLista(columnName, textViewid);
+        }
+
+        public void AddCampoLista(string columnName, int textViewid, string nullValue, Ldx_ListAdapterField.ENB_Format format, int qtdCasasDecimais, bool idf)
+        {
+            AddCampoLista(columnName, textViewid, nullValue, format, qtdCasasDecimais);
         }
 
         public void ClearFieldsView()
