@@ -221,7 +221,7 @@ namespace Visao
 
             // The placeholder image is written to the temp folder first because GeraResumo builds
             // the HTML with that same fixed path; if extraction fails the summary is not started.
-            if (!Ldx_File.ExtrairDrawableResource(this.Resources, Resource.Drawable.png_sem_imagem, MDN_Diretorios.DirTemp + "png_sem_imagem.png", Bitmap.CompressFormat.Png, out PathImagemSemImagem))
+            if (!Ldx_File.ExtrairDrawableResource(this.Resources, Resource.Drawable.png_sem_imagem, MDN_Diretorios.DirTemp + "png_sem_imagem.png", Bitmap.CompressFormat.Png, ref PathImagemSemImagem))
             {
                 Ldx_AlertDialog.Alerta($"Não foi possível extrair a imagem padrão para produtos sem imagem.\nNão será possível gerar o resumo do pedido.", this, null, false, ENN_TipoAlerta.NENHUM);
                 return;
