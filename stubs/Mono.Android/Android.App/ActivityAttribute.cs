@@ -1,5 +1,5 @@
 // Stand-in for the Android host (Mono.Android): the attributes that declare the app's Application and Activity
-// classes (what the manifest would list).
+// classes and the intents an activity answers (what the manifest would list).
 using System;
 using Android.Content.PM;
 using Android.Views;
@@ -9,6 +9,15 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+
+        public string[] Actions { get; private set; }
+        public string[] Categories { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -47,6 +47,19 @@ namespace Android.App
 
         public void SetCancelable(bool flag) { _cancelavel = flag; }
 
+        // There is no touch outside a dialog here.
+        public void SetCanceledOnTouchOutside(bool cancel) { }
+
+        public string Title { get; private set; }
+
+        public void SetTitle(string title) { Title = title; }
+
+        protected virtual void OnStop() { }
+
+        public virtual Bundle OnSaveInstanceState() { return new Bundle(); }
+
+        public virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+
         public virtual bool OnSearchRequested() { return false; }
 
         // The back key closes the dialog only when it is cancelable.
@@ -71,11 +84,17 @@ namespace Android.App
             }
         }
 
+        // A dialog that goes off the screen is stopped.
         public void Dismiss()
         {
+            bool mostrava = IsShowing;
             IsShowing = false;
             lock (_abertos)
                 _abertos.Remove(this);
+            if (mostrava)
+                OnStop();
         }
+
+        public void Cancel() { Dismiss(); }
     }
 }

@@ -10,7 +10,5 @@ namespace Android.App
         public string Message { get; private set; }
 
         public void SetMessage(string message) { Message = message; }
-
-        public void SetCanceledOnTouchOutside(bool cancel) { }
     }
 }

@@ -49,6 +49,19 @@ namespace Android.Content
 
         public Android.Content.Res.Resources Resources { get { return new Android.Content.Res.Resources(); } }
 
+        // The app's own folder for files, under the data folder of the storage.
+        public Java.IO.File FilesDir
+        {
+            get
+            {
+                string pasta = System.IO.Path.Combine(Android.OS.Environment.DataDirectory.Path, "data", PackageName, "files");
+                System.IO.Directory.CreateDirectory(pasta);
+                return new Java.IO.File(pasta);
+            }
+        }
+
+        public ContentResolver ContentResolver { get { return new ContentResolver(); } }
+
         public Android.Content.Res.AssetManager Assets { get { return new Android.Content.Res.AssetManager(); } }
 
         // The text of a string resource of the app (values/*.xml).

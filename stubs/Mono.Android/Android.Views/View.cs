@@ -118,6 +118,19 @@ namespace Android.Views
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
+        // The laid out size: the size the layout gives in pixels, the parent's (or the screen's) for match_parent,
+        // and nothing for wrap_content (the stand-in measures no content).
+        public int Width { get { return Medida(LayoutParameters == null ? ViewGroup.LayoutParams.WrapContent : LayoutParameters.Width, Pai == null ? new DisplayMetrics().WidthPixels : Pai.Width); } }
+
+        public int Height { get { return Medida(LayoutParameters == null ? ViewGroup.LayoutParams.WrapContent : LayoutParameters.Height, Pai == null ? new DisplayMetrics().HeightPixels : Pai.Height); } }
+
+        private static int Medida(int tamanho, int doPai)
+        {
+            if (tamanho == ViewGroup.LayoutParams.MatchParent)
+                return doPai;
+            return tamanho == ViewGroup.LayoutParams.WrapContent ? 0 : tamanho;
+        }
+
         private int[] _margemInterna = new int[4];
 
         public void SetPadding(int left, int top, int right, int bottom) { _margemInterna = new[] { left, top, right, bottom }; }

@@ -123,6 +123,9 @@ namespace Android.Widget
 
         internal abstract IAdapter AdapterAtual { get; }
 
+        // The adapter's item count.
+        public int Count { get { return AdapterAtual == null ? 0 : AdapterAtual.Count; } }
+
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
         {
             if (antigo is BaseAdapter)

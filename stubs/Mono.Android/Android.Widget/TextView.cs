@@ -82,6 +82,8 @@ namespace Android.Widget
             Text = text;
         }
 
+        public void SetText(Java.Lang.ICharSequence text, BufferType type) { Text = text == null ? null : text.ToString(); }
+
         public void SetTextColor(Color color) { _corTexto = color; }
 
         public Android.Content.Res.ColorStateList TextColors { get { return Android.Content.Res.ColorStateList.ValueOf(_corTexto); } }
