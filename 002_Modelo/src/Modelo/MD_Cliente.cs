@@ -652,6 +652,144 @@ namespace Modelo
 
         #endregion
 
+        #region Pedido
+
+        /// <summary>
+        /// Tabela de preços do cliente: a da empresa do produto (TMVOTABEMP), a do cliente na
+        /// filial (TMVOFILICLIEQP), a do tipo de frete e, por fim, a do cadastro do cliente.
+        /// </summary>
+        public string CodigoTabelaPreco(string codFilial, string idfTipoFrete, string codEmpresa)
+        {
+            object valor = string.IsNullOrEmpty(codEmpresa) ? null :
+                           ValorSql(" SELECT CDTAB FROM TMVOTABEMP WHERE CDCL = :p0 AND CDEMPR = :p1 AND IFNULL(CDTAB, '') <> '' ", _codigo, codEmpresa);
+            if (valor == null && !string.IsNullOrEmpty(codFilial))
+                valor = ValorSql(" SELECT CDTAB FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDTAB, '') <> '' ", _codigo, codFilial);
+            string codTabela = valor == null ? TabelaPrecoFrete(idfTipoFrete) : valor.ToString();
+            return codTabela != "" ? codTabela : _codTabelaPreco;
+        }
+
+        /// <summary>
+        /// Tabela de preços do cliente para o tipo de frete do pedido ("0" CIF, "1" FOB); vazio quando não há.
+        /// </summary>
+        public string TabelaPrecoFrete(string idfTipoFrete)
+        {
+            object valor = ValorSql(" SELECT CDTAB FROM TMVOTABFRETE WHERE CDCL = :p0 AND IDFRET = :p1 ", _codigo, idfTipoFrete ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        // Condições ativas; as ligadas à tabela de preços em TMVOCNDPGTOTAB, quando a tabela tem ligação.
+        private const string SQL_CONDICOES = " SELECT CND.CDCNPG AS CDCNPG, CND.DSCNPG AS DSCNPG, CND.IDTPCN AS IDTPCN, (CND.CDCNPG || ' - ' || CND.DSCNPG) AS CDDSCNPG " +
+                                             "   FROM TMVOCNDPGTO CND WHERE IFNULL(CND.IDATIV, '1') <> '0' " +
+                                             "    AND (NOT EXISTS (SELECT 1 FROM TMVOCNDPGTOTAB WHERE CDTAB = :p0) " +
+                                             "         OR CND.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTOTAB WHERE CDTAB = :p0)) ORDER BY CND.DSCNPG ";
+
+        public Ldx_DbDataTable SelecionaCondicaoPagamento(string codFilial, string codVendedor, string codTabPreco)
+        {
+            return SelecionaSql(SQL_CONDICOES, codTabPreco ?? "");
+        }
+
+        /// <summary>
+        /// A mesma consulta, em texto, para a busca genérica (que só recebe o SELECT).
+        /// </summary>
+        public string SelecionaCondicaoPagamento_MontaSelect(string codFilial, string codVendedor, string codTabPreco)
+        {
+            return SQL_CONDICOES.Replace(":p0", "'" + (codTabPreco ?? "").Replace("'", "''") + "'");
+        }
+
+        /// <summary>
+        /// Formas de pagamento da condição (TMVOCNDPGTOFORMAS); todas, se a condição não tem nenhuma ligada.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaFormasPagamento(string codFilial, string codCondPagamento)
+        {
+            return SelecionaSql(" SELECT FRM.CDFRM AS CDFRM, FRM.DSFRM AS DSFRM FROM TMVOFORMASPGTO FRM " +
+                                "  WHERE NOT EXISTS (SELECT 1 FROM TMVOCNDPGTOFORMAS WHERE CDCNPG = :p0) " +
+                                "     OR FRM.CDFRM IN (SELECT CDFRM FROM TMVOCNDPGTOFORMAS WHERE CDCNPG = :p0) ORDER BY FRM.DSFRM ", codCondPagamento ?? "");
+        }
+
+        /// <summary>
+        /// Condição de pagamento padrão do cliente na filial; vazio quando não há.
+        /// </summary>
+        public string CondicaoPagamentoPadraoFilial(string codFilial)
+        {
+            object valor = ValorSql(" SELECT CDCNPG FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDCNPG, '') <> '' ", _codigo, codFilial ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        /// <summary>
+        /// Forma de pagamento padrão do cliente na filial; vazio quando não há.
+        /// </summary>
+        public string FormaPagamentoPadraoFilial(string codFilial)
+        {
+            object valor = ValorSql(" SELECT CDFRM FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDFRM, '') <> '' ", _codigo, codFilial ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        /// <summary>
+        /// Prioridades de entrega do tipo da condição de pagamento (IDTPCN vazio: todos os tipos).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPrioridadesEntrega(string idfTipoCondicao)
+        {
+            return SelecionaSql(" SELECT CDPRIO, DESPRI FROM TMVOPRIOENTREGA WHERE IFNULL(IDTPCN, '') IN ('', :p0) ORDER BY CDPRIO ", idfTipoCondicao ?? "");
+        }
+
+        /// <summary>
+        /// Pedidos do cliente ainda não descarregados; apenasVenda: só os de venda (categoria normal,
+        /// condição 'N' ou 'G'); semOrcamento: sem orçamentos; semBonificacao: sem os que já têm
+        /// bonificação amarrada.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidos(bool apenasVenda, bool semOrcamento, bool semBonificacao)
+        {
+            return SelecionaSql(" SELECT CAB.CDPED AS CDPED, CAB.CDPED || (CASE WHEN CAB.IDORCA = '1' THEN ' (Orçamento)' ELSE '' END) AS CDPEDORCA, " +
+                                "        IFNULL(CND.DSCNPG, '') AS DSCNPG, CAB.VLPED AS VLPED, CAB.VLFINA AS VLFINA, " + Data("CAB.DTPED") + " AS DTPED, " +
+                                "        CAB.IDORCA AS IDORCA01, CAB.IDCTPE AS IDCTPE, (CASE WHEN CAB.IDCTPE = '1' THEN 'BRINDE' ELSE 'NORMAL' END) AS CATEG, " +
+                                "        (CASE WHEN CAB.VLFINA > 0 THEN IFNULL(CAB.VLCMVP, 0) * 100 / CAB.VLFINA ELSE 0 END) AS VLCMVPED " +
+                                "   FROM TMVSCAB CAB LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = CAB.CDCNPG) " +
+                                "  WHERE CAB.CDCL = :p0 AND CAB.IDSTS <> :p1 " +
+                                (apenasVenda ? " AND CAB.IDCTPE = '0' AND CND.IDTPCN IN ('N', 'G') " : "") +
+                                (semOrcamento ? " AND CAB.IDORCA = '0' " : "") +
+                                (semBonificacao ? " AND NOT EXISTS (SELECT 1 FROM TMVSCAB BON WHERE BON.CDPDOR = CAB.CDPED) " : "") +
+                                "  ORDER BY CAB.DTPED DESC, CAB.CDPED DESC ", _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString());
+        }
+
+        /// <summary>
+        /// CMV dos pedidos de venda do cliente ainda não descarregados, em percentual do valor final (4 casas).
+        /// </summary>
+        public string CalculaCMVPedidoTotal()
+        {
+            object valor = ValorSql(" SELECT SUM(IFNULL(VLCMVP, 0)) * 100 / SUM(VLFINA) FROM TMVSCAB " +
+                                    "  WHERE CDCL = :p0 AND IDSTS <> :p1 AND IDORCA = '0' AND IDCTPE = '0' AND VLFINA > 0 ",
+                                    _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString());
+            return new Ldx_Object(valor == null ? 0M : Convert.ToDecimal(valor)).DecimalFormatMilhar(4).AsString;
+        }
+
+        /// <summary>
+        /// Valor máximo do pedido de troca: a média das vendas ('N', 'G') das últimas N datas de
+        /// negociação do cliente (N = QtdVendaCalcMediaPercTroca; 0: todas) vezes o percentual
+        /// máximo de trocas do perfil.
+        /// </summary>
+        public decimal ValorMaximoPedidoTroca()
+        {
+            int qtdVendas = MDN_GlobalVars.ParametrosPerfil.QtdVendaCalcMediaPercTroca;
+            Ldx_DbDataTable dt = SelecionaSql(" SELECT IFNULL(SUM(CAB.VLNF), 0) AS TOTAL, COUNT(DISTINCT CAB.DTNEG) AS VENDAS FROM TMVOCNFS CAB " +
+                                              "  INNER JOIN TMVOCNDPGTO CON ON (CON.CDCNPG = CAB.CDCNPG AND CON.IDTPCN IN ('N', 'G')) " +
+                                              "  WHERE CAB.CDCL = :p0 AND CAB.DTNEG IN (SELECT DTNEG FROM TMVOCNFS WHERE CDCL = :p0 GROUP BY DTNEG ORDER BY DTNEG DESC LIMIT :p1) ",
+                                              _codigo, qtdVendas > 0 ? qtdVendas : -1);
+            decimal total = dt.FieldByName("TOTAL").AsDecimal;
+            int vendas = dt.FieldByName("VENDAS").AsInteger;
+            dt.Dispose();
+            return vendas <= 0 ? 0 : total / vendas * MDN_GlobalVars.ParametrosPerfil.PercentualMaximoTrocas / 100;
+        }
+
+        /// <summary>
+        /// Exclui a pesquisa de preços do cliente (TMVSCLPESQ).
+        /// </summary>
+        public bool ExcluirPesquisaPreco()
+        {
+            return ExecutaSql(" DELETE FROM TMVSCLPESQ WHERE CDCL = :p0 ", _codigo) >= 0;
+        }
+
+        #endregion
+
         #region Consultas das telas
 
         /// <summary>

@@ -380,6 +380,68 @@ namespace Visao
 				Pause();
 			}
 
+			/// <summary>
+			/// Mostra na thread da tela o que a validação publicou; a tarefa segue parada até a
+			/// resposta, que chama ContinuaExecucao ou CancelaExecucao.
+			/// </summary>
+			protected override void OnProgressUpdate(object[] values)
+			{
+				_progressDialog.Dismiss();
+				switch ((EN_IdfProgressUpdate)values[0])
+				{
+					case EN_IdfProgressUpdate.MENSAGEM:
+						string msg = (string)values[2];
+						switch ((ENB_TipoMsgAsyncTask)values[1])
+						{
+							case ENB_TipoMsgAsyncTask.CONFIRMAR_SIM:
+							case ENB_TipoMsgAsyncTask.MSG_REQUEST_PERMISSION:
+								Ldx_AlertDialog.Confirmar(msg, _acPedido, DFM_ASKOnConfirmClick, (s, e) => CancelaExecucao(), false);
+								break;
+							case ENB_TipoMsgAsyncTask.ALERTA_CONTINUA:
+							case ENB_TipoMsgAsyncTask.MSG_WARNING:
+								Ldx_AlertDialog.Alerta(msg, _acPedido, DFM_ASKOnConfirmClick, false);
+								break;
+							case ENB_TipoMsgAsyncTask.ALERTA_CANCELA:
+								Ldx_AlertDialog.Alerta(msg, _acPedido, (s, e) => CancelaExecucao(), false);
+								break;
+							default:
+								Ldx_AlertDialog.Erro(msg, _acPedido, (s, e) => CancelaExecucao(), false);
+								break;
+						}
+						break;
+					case EN_IdfProgressUpdate.ITENS_SUGERIDOS:
+						Ldx_AlertDialog.Confirmar("Existe(m) " + ((Ldx_DbDataTable)values[1]).RecordCount + " produto(s) sugerido(s) não incluído(s) no pedido!\n\nDeseja voltar ao pedido para incluí-lo(s)?",
+							_acPedido, DFM_ABITENSSUGERIDOSSIMOnClick, DFM_ABITENSSUGERIDOSNAOOnClick, false);
+						break;
+					case EN_IdfProgressUpdate.ITENS_NAO_NEGOCIADOS:
+						Ldx_AlertDialog.Confirmar("Existem itens comprados em pedidos anteriores que não foram negociados neste pedido!\n\nDeseja visualizá-los?",
+							_acPedido, DFM_ABSELPRODUTOSINEGOCIADOSSIMOnClick, DFM_ABSELPRODUTOSINEGOCIADOSNAOOnClick, false);
+						break;
+					case EN_IdfProgressUpdate.APLICA_COMBO:
+						// Os combos são aplicados na ordem da lista (vários só quando o perfil permite);
+						// sem aplicação, o pedido fecha sem combo.
+						List<string> combos = (List<string>)values[1];
+						bool aplicado = combos.Count == 1 || MDN_GlobalVars.ParametrosPerfil.IdfPermiteVariosCombosPedido;
+						foreach (string combo in combos)
+							aplicado = aplicado && _acPedido._pedidoControle.AplicaComboPromocao(combo, combos);
+						if (aplicado)
+							Ldx_AlertDialog.Alerta("Combo promocional aplicado ao pedido: " + string.Join(", ", combos) + ".", _acPedido, DFM_ABMSGCOMBOONECONFIRMONECLICK, false);
+						else
+							Ldx_AlertDialog.Alerta("Combos promocionais disponíveis para o pedido: " + string.Join(", ", combos) + ".", _acPedido, DFM_ABMSGCOMBOSOnConfirmClick, false);
+						break;
+					case EN_IdfProgressUpdate.DESC_QUANT_RESUMO:
+						// Sim: lista os produtos do resumo e volta ao pedido; Não: segue o fechamento.
+						Ldx_AlertDialog.Confirmar((string)values[1] + "\n\nDeseja visualizar os produtos?", _acPedido, (s, e) =>
+						{
+							_acPedido._buscaProdutos.TipoSelecao = EN_TipoSelecaoProduto.DESC_QUANT_RESUMO;
+							_acPedido._buscaProdutos.FiltroBusca = (string)values[2];
+							_acPedido.ExecutaAsyncTaskSelecionaProdutos();
+							CancelaExecucao();
+						}, (s, e) => ContinuaExecucao(), false);
+						break;
+				}
+			}
+
 			protected override void OnPreExecute()
 			{
 				_progressDialog = _acPedido.ProgressDialogShow("Aguarde...");
