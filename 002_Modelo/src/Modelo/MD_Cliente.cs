@@ -1000,6 +1000,189 @@ namespace Modelo
 
         #endregion
 
+        #region Abertura de pedido e motivo de não venda
+
+        /// <summary>
+        /// Pedido fora da rota: cliente sem visita hoje, com a checagem de rota ligada no perfil
+        /// (como MD_PedidoMD1.Insert marca IDFORT '2'). Passa enquanto o limite de clientes fora
+        /// da rota no dia não foi atingido; orçamentos não contam para o limite.
+        /// </summary>
+        public bool ValidaAberturaPedidoForaRota(ref string mensagem, bool orcamento)
+        {
+            if (orcamento || (!MDN_GlobalVars.ParametrosPerfil.IdfClienteForaDia && !MDN_GlobalVars.ParametrosPerfil.IdfPermiteConsultaValidaRoteiro)
+                || PossuiVisita(DateTime.Now) || MD_PedidoMD1.ValidaQuantidadeMaxPedCliForaVisita(this))
+                return true;
+
+            mensagem = "Cliente fora da rota de visita!\n\nJá foram atendidos " + MDN_GlobalVars.ParametrosPerfil.QtdMaxCliAtenderForaRota.ToString()
+                       + " cliente(s) fora da rota hoje, o máximo permitido.";
+            return false;
+        }
+
+        /// <summary>
+        /// Motivo de não venda: não para cliente com pedido, nem fora da sequência de visita quando
+        /// o perfil a bloqueia, nem além do limite de clientes fora da rota (o motivo de um cliente
+        /// sem visita conta nesse limite).
+        /// </summary>
+        public bool ValidaAberturaMotivoNaoVenda(ref string mensagem, string codRoteiro)
+        {
+            if (PossuiPedido(false))
+            {
+                mensagem = "Cliente já possui pedido!\n\nNão é permitido informar motivo de não venda.";
+                return false;
+            }
+
+            int qtdeAnterior;
+            if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqueiaAtendimentoSequencia.NAO_BLOQUEIA
+                && ExistemCliAnterioresNaoAtendidos(out qtdeAnterior, codRoteiro))
+            {
+                mensagem = "Cliente não está na sequência de visita!\n\nExiste(m) " + qtdeAnterior.ToString()
+                           + " cliente(s) que deve(m) ser atendido(s) antes do cliente '" + _razaoSocial + "'.";
+                return false;
+            }
+
+            return ValidaAberturaPedidoForaRota(ref mensagem, false);
+        }
+
+        /// <summary>
+        /// Clientes com visita hoje antes deste na sequência (SEQDIA) da equipe, sem pedido nem
+        /// motivo de não venda hoje; no bloqueio por roteiro, só os do roteiro codRoteiro.
+        /// </summary>
+        public bool ExistemCliAnterioresNaoAtendidos(out int qtdeAnterior, string codRoteiro)
+        {
+            string roteiro = MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq == EN_BloqueiaAtendimentoSequencia.BLOQUEIA_POR_ROTEIRO ? (codRoteiro ?? "") : "";
+            object valor = ValorSql(" SELECT COUNT(DISTINCT VIS.CDCL) FROM TMVOVIS VIS " +
+                                    "  WHERE VIS.CDEQP = :p1 AND VIS.IDDIA = :p2 AND IFNULL(VIS.IDIAE, '') <> 'E' AND VIS.CDCL <> :p0 " +
+                                    "    AND (:p3 = '' OR VIS.CDROT = :p3) " +
+                                    "    AND VIS.SEQDIA < (SELECT MIN(SEQDIA) FROM TMVOVIS WHERE CDCL = :p0 AND CDEQP = :p1 AND IDDIA = :p2 AND (:p3 = '' OR CDROT = :p3)) " +
+                                    "    AND VIS.CDCL NOT IN (SELECT CDCL FROM TMVSCAB WHERE DTPED >= :p4 AND DTPED < :p5) " +
+                                    "    AND VIS.CDCL NOT IN (SELECT CDCL FROM TMVSMNVCL WHERE DTMNV >= :p4 AND DTMNV < :p5) ",
+                                    _codigo, MDN_GlobalVars.Usuario.Equipe.Codigo, ((int)MD_GlobalVars.DataDiaVisita.DayOfWeek + 1).ToString(), roteiro,
+                                    DataUnix(DateTime.Now.Date), DataUnix(DateTime.Now.Date.AddDays(1)));
+            qtdeAnterior = valor == null ? 0 : Convert.ToInt32(valor);
+            return qtdeAnterior > 0;
+        }
+
+        #endregion
+
+        #region Cadastro
+
+        /// <summary>
+        /// Envelope dos anexos do cliente (os arquivos da pasta temporária de anexos), lido de volta
+        /// pela aba de anexos; sem anexos, não fica envelope.
+        /// </summary>
+        public bool GerarEnvelope(ref string mensagemErro)
+        {
+            string caminho = MDN_Diretorios.DirMidia_Envproc + _codigoUnico + ".lme";
+            string[] arquivos = Ldx_Diretorio.GetFiles(MDN_Diretorios.DirMidia_AnexoTemp, "*.*");
+            if (arquivos == null || arquivos.Length == 0)
+            {
+                Ldx_File.Deleta(caminho);
+                return true;
+            }
+
+            MDN_Envelope envelope = new MDN_Envelope(caminho);
+            envelope.Criacao = DateTime.Now;
+            envelope.Remetente = MDN_GlobalVars.Usuario.Equipe.Codigo;
+            envelope.Para = _codigo;
+            envelope.Assunto = "Anexos do cliente";
+            envelope.AdicionarSlot(MDN_Mensagem.NomeSlotCliente, _codigo);
+            foreach (string arquivo in arquivos)
+                envelope.AdicionarObjeto(arquivo, new MDN_File(arquivo).TipoArquivo.Descricao);
+            return envelope.SalvarArquivo(ref mensagemErro);
+        }
+
+        /// <summary>
+        /// Cliente sem região fica com a região "0", a que as regras de preço e desconto tomam por
+        /// qualquer região.
+        /// </summary>
+        public bool IncluiRegiaoPadrao()
+        {
+            if ((_codRegiao ?? "").Trim() != "")
+                return false;
+            if (ExecutaSql(" UPDATE TMVOCLI SET CDREG = '0' WHERE CDCL = :p0 ", _codigo) <= 0)
+                return false;
+            _codRegiao = "0";
+            return true;
+        }
+
+        /// <summary>
+        /// A base não guarda prioridade de entrega por cliente (o pedido leva a sua, CDPRIO), então
+        /// não há prioridade padrão a incluir.
+        /// </summary>
+        public bool IncluiPrioridadePadrao()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Dados do CNPJ na Receita (serviço ReceitaWS, de onde vêm os campos que o cadastro lê:
+        /// nome, fantasia, logradouro...); ok só com status "OK".
+        /// </summary>
+        public static Org.Json.JSONObject BuscaJsonCadastro(string cnpj, ref bool ok, ref string mensagem)
+        {
+            ok = false;
+            try
+            {
+                using (System.Net.Http.HttpClient cliente = new System.Net.Http.HttpClient())
+                {
+                    Org.Json.JSONObject json = new Org.Json.JSONObject(cliente.GetStringAsync("https://www.receitaws.com.br/v1/cnpj/" + Uri.EscapeDataString(cnpj)).Result);
+                    ok = json.GetString("status") == "OK";
+                    if (!ok)
+                        mensagem = json.GetString("message");
+                    return json;
+                }
+            }
+            catch (Exception ex)
+            {
+                mensagem = "Não foi possível buscar os dados do CNPJ!\n" + (ex.InnerException ?? ex).Message;
+                return null;
+            }
+        }
+
+        #endregion
+
+        #region Relatórios
+
+        private static Ldx_DbDataTable ClientesDe(bool linhaVazia, bool linhaTodos, string selectCodigos)
+        {
+            return SelecionaSql((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+                                (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
+                                " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE CDCL IN (" + selectCodigos + ") ORDER BY ORDEM, DSRAZ ");
+        }
+
+        /// <summary>
+        /// Clientes das notas e dos pedidos do histórico (crítica de pedidos e positivação).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaClientesRelatorioCriticaPedidos(bool linhaVazia, bool linhaTodos)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, " SELECT CDCL FROM TMVOCNFS UNION SELECT CDCL FROM TMVOCBHISTPED UNION SELECT CDCL FROM TMVOHISTCAB ");
+        }
+
+        /// <summary>
+        /// Clientes dos pedidos a faturar (TMVOCBHISTPED) ou faturados (TMVOCNFS).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaClientesTipoRelatorioPedidoFaturadoFaturar(bool linhaVazia, bool linhaTodos, EN_TipoRelatorio tipoRelatorio)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, tipoRelatorio == EN_TipoRelatorio.REL_PEDIDOS_FATURADOS ? " SELECT CDCL FROM TMVOCNFS " : " SELECT CDCL FROM TMVOCBHISTPED ");
+        }
+
+        public Ldx_DbDataTable SelecionaClientesRelatorioMotivosNaoVenda(bool linhaVazia, bool linhaTodos)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, " SELECT CDCL FROM TMVOHISTMNV ");
+        }
+
+        /// <summary>
+        /// Levantamentos de estoque do cliente por item e derivação, do mais novo ao mais antigo.
+        /// </summary>
+        public Ldx_DbDataTable ResumoLevantamentoEstoque()
+        {
+            return SelecionaSql(" SELECT IFNULL(PRD.DSITEM, LEV.CDPR) AS DSITEM, IFNULL(PRD.DSDRV, LEV.CDDRV) AS DSDRV, " + Data("LEV.DTLEV") + " AS DTLEV, LEV.QTDEST AS QTDEST " +
+                                " FROM TMVSLVCL LEV LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = LEV.CDPR AND PRD.CDDRV = LEV.CDDRV) " +
+                                " WHERE LEV.CDCL = :p0 ORDER BY DSITEM, DSDRV, LEV.DTLEV DESC ", _codigo);
+        }
+
+        #endregion
+
         private static long DataUnix(DateTime data)
         {
             return Convert.ToInt64(Math.Floor((data - new DateTime(1970, 1, 1)).TotalSeconds));

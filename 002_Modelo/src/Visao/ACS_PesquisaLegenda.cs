@@ -143,57 +143,57 @@ namespace Visao
             img_mais.Visibility = ViewStates.Gone;
             if (_tipoLegenda == EN_TipoLegendaPesquisa.LEGENDA_PESQUISA)
             {
-                if (value == (int)EN_EstadoPesquisa.PESQUISADO_ENVIADO)
+                if (value == (int)EN_EstadoPesquisas.PESQUISA_FINALIZADA)
                 {
                     color = Color.Rgb(0, 113, 0);
-                    view.Tag = (int)EN_EstadoPesquisa.PESQUISADO_ENVIADO;
+                    view.Tag = (int)EN_EstadoPesquisas.PESQUISA_FINALIZADA;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoPesquisa.PESQUISADO_NAO_ENVIADO)
+                else if (value == (int)EN_EstadoPesquisas.PESQUISA_INICIADA)
                 {
                     color = Color.Rgb(223, 202, 27);
-                    view.Tag = (int)EN_EstadoPesquisa.PESQUISADO_NAO_ENVIADO;
+                    view.Tag = (int)EN_EstadoPesquisas.PESQUISA_INICIADA;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoPesquisa.PROCESSO_ENVIO)
+                else if (value == (int)EN_EstadoPesquisas.PESQUISA_MOTIVO_NAO_PESQUISA)
                 {
                     color = Color.Rgb(0, 114, 168);
-                    view.Tag = (int)EN_EstadoPesquisa.PROCESSO_ENVIO;
+                    view.Tag = (int)EN_EstadoPesquisas.PESQUISA_MOTIVO_NAO_PESQUISA;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoPesquisa.NAO_PESQUISADO)
+                else if (value == (int)EN_EstadoPesquisas.PESQUISA_PENDENTE)
                 {
                     color = Color.Rgb(193, 0, 0);
-                    view.Tag = (int)EN_EstadoPesquisa.NAO_PESQUISADO;
+                    view.Tag = (int)EN_EstadoPesquisas.PESQUISA_PENDENTE;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoPesquisa.CONTEM_NOVAS)
+                else if (value == (int)EN_EstadoPesquisas.PESQUISA_OBRIGATORIA)
                 {
                     // This state shows the plus icon instead of a colour block, so img_cor keeps
                     // whatever background the layout or a reused row gave it.
-                    view.Tag = (int)EN_EstadoPesquisa.CONTEM_NOVAS;
+                    view.Tag = (int)EN_EstadoPesquisas.PESQUISA_OBRIGATORIA;
                     img_mais.Visibility = ViewStates.Visible;
                 }
             }
             if (_tipoLegenda == EN_TipoLegendaPesquisa.LEGENDA_PERGUNTA)
             {
-                if (value == (int)EN_EstadoLegendaResposta.RESPONDIDA)
+                if (value == (int)EN_EstadoPerguntas.PERGUNTA_RESPONDIDA)
                 {
                     color = Color.Rgb(0, 113, 0);
-                    view.Tag = (int)EN_EstadoLegendaResposta.RESPONDIDA;
+                    view.Tag = (int)EN_EstadoPerguntas.PERGUNTA_RESPONDIDA;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoLegendaResposta.NAO_RESPONDIDA)
+                else if (value == (int)EN_EstadoPerguntas.PERGUNTA_NAO_RESPONDIDA)
                 {
                     color = Color.Rgb(193, 0, 0);
-                    view.Tag = (int)EN_EstadoLegendaResposta.NAO_RESPONDIDA;
+                    view.Tag = (int)EN_EstadoPerguntas.PERGUNTA_NAO_RESPONDIDA;
                     img_cor.SetBackgroundColor(color);
                 }
-                else if (value == (int)EN_EstadoLegendaResposta.CONTEM_NOVAS)
+                else if (value == (int)EN_EstadoPerguntas.PERGUNTA_OBRIGATORIA)
                 {
                     // For questions, picking the "contains new" row returns NAO_RESPONDIDA as the
                     // filter, not CONTEM_NOVAS.
-                    view.Tag = (int)EN_EstadoLegendaResposta.NAO_RESPONDIDA;
+                    view.Tag = (int)EN_EstadoPerguntas.PERGUNTA_NAO_RESPONDIDA;
                     img_mais.Visibility = ViewStates.Visible;
                 }
             }

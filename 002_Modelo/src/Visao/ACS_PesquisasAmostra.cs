@@ -128,7 +128,7 @@ namespace Visao
         private void AbreLegenda()
         {
             Intent i = new Intent(this, typeof(ACS_PesquisaLegenda));
-            i.PutExtra(ACS_PesquisaLegenda.INTENT_S_IDF_ESTADO, (int)ACS_PesquisaLegenda.EN_IdfEstado.PESQUISA);
+            i.PutExtra(ACS_PesquisaLegenda.INTENT_E_IDF_LEGENDA, (int)EN_TipoLegendaPesquisa.LEGENDA_PESQUISA);
             StartActivityForResult(i, (int)EN_RequestCode.LEGENDA_CORES);
         }
 
@@ -169,15 +169,15 @@ namespace Visao
             // returns the table, and OnPosPostExecuteAsyncTask stores it.
             Ldx_DbDataTable _DTPESQ = ((MDS_PesquisaAmostra)param[0]).SelecionaPesquisas(param[1].ToString());
 
-            if (idfEstado == (int)ACS_PesquisaLegenda.EN_IdfOpcao.PENDENTE)
+            if (idfEstado == (int)EN_EstadoPesquisas.PESQUISA_FINALIZADA)
                 _DTPESQ.Filter("IDFRESP = 1");
-            else if (idfEstado == (int)ACS_PesquisaLegenda.EN_IdfOpcao.FINALIZADA)
+            else if (idfEstado == (int)EN_EstadoPesquisas.PESQUISA_INICIADA)
                 _DTPESQ.Filter("IDFRESP = 2");
-            else if (idfEstado == (int)ACS_PesquisaLegenda.EN_IdfOpcao.NAO_PESQUISADA)
+            else if (idfEstado == (int)EN_EstadoPesquisas.PESQUISA_MOTIVO_NAO_PESQUISA)
                 _DTPESQ.Filter("IDFRESP = 3");
-            else if (idfEstado == (int)ACS_PesquisaLegenda.EN_IdfOpcao.NAO_REALIZADA)
+            else if (idfEstado == (int)EN_EstadoPesquisas.PESQUISA_PENDENTE)
                 _DTPESQ.Filter("IDFRESP = 0");
-            else if (idfEstado == (int)ACS_PesquisaLegenda.EN_IdfOpcao.OBRIGATORIA)
+            else if (idfEstado == (int)EN_EstadoPesquisas.PESQUISA_OBRIGATORIA)
                 _DTPESQ.Filter("IDOBR = 1");
 
             return _DTPESQ;
@@ -300,7 +300,7 @@ namespace Visao
             }
 
             MDS_Pesquisa modelo = new MDS_Pesquisa(codPesquisa);
-            if (modelo.IdfTipoModeloPesquisa == EN_TipoPesquisa.PADRAO)
+            if (modelo.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL)
             {
                 AbrePesquisa(codPesquisa);
             }
@@ -345,7 +345,7 @@ namespace Visao
             }
 
             MDS_Pesquisa modelo = new MDS_Pesquisa(codPesquisa);
-            if (modelo.IdfTipoModeloPesquisa == EN_TipoPesquisa.PADRAO)
+            if (modelo.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL)
             {
                 AbrePesquisa(codPesquisa);
             }
@@ -449,7 +449,7 @@ namespace Visao
 
             // The two model types delete answers differently. If the type is neither of them,
             // nothing is deleted, yet the status still resets and the success toast is shown.
-            if (pesquisa.IdfTipoModeloPesquisa == EN_TipoPesquisa.PADRAO &&
+            if (pesquisa.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL &&
                 !pesquisa.ExcluirRespostasSequentes(0, _roteiroControle.Codigo, _amostraControle.Codigo))
             {
                 Ldx_AlertDialog.Erro("Não foi possível excluir as respostas da pesquisa!", this, null, true);

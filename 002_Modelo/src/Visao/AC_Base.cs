@@ -574,6 +574,21 @@ namespace Visao
             return (TabHost)FindViewById(xmlId);
         }
 
+        /// <summary>
+        /// Aba do TabHost da tela (Android.Resource.Id.TabHost): o título é também a tag da aba.
+        /// A aba que não deve aparecer tem o conteúdo escondido.
+        /// </summary>
+        protected void AdicionaAba(string titulo, int idConteudo, bool exibe)
+        {
+            if (!exibe)
+            {
+                FindViewById(idConteudo).Visibility = ViewStates.Gone;
+                return;
+            }
+            TabHost tabHost = GetTabHost(Android.Resource.Id.TabHost);
+            tabHost.AddTab(tabHost.NewTabSpec(titulo).SetIndicator(titulo).SetContent(idConteudo));
+        }
+
         protected FrameLayout GetFrameLayout(int xmlId)
         {
             return (FrameLayout)FindViewById(xmlId);

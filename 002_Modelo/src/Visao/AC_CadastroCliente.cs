@@ -15,6 +15,7 @@ using Android.Views;
 using Android.Widget;
 using Modelo;
 using Persistencia;
+using Org.Json;
 using DORTATIX;
 using Ldx = System.Landix;
 

@@ -264,8 +264,8 @@ namespace Visao
         }
         private void AdicionaAbas()
         {
-            AdicionarAba(TITULO_ABA_GERAL, Resource.Id.FRA_GERAL, _abaDados);
-            AdicionarAba(TITULO_ABA_ENDERECO, Resource.Id.LNL_END, _abaEndereco);
+            AdicionaAba(TITULO_ABA_GERAL, Resource.Id.FRA_GERAL, _abaDados);
+            AdicionaAba(TITULO_ABA_ENDERECO, Resource.Id.LNL_END, _abaEndereco);
         }
 
         /// <summary>

@@ -305,8 +305,8 @@ namespace Visao
         }
         private void AdicionaAbas()
         {
-            AdicionarAba(TITULO_ABA_GERAL, Resource.Id.AC_CadastroContatos_CategoriaGeral, _abaDados);
-            AdicionarAba(TITULO_ABA_ENDERECO, Resource.Id.AC_CadastroContatos_CategoriaEndereco, _abaEndereco);
+            AdicionaAba(TITULO_ABA_GERAL, Resource.Id.AC_CadastroContatos_CategoriaGeral, _abaDados);
+            AdicionaAba(TITULO_ABA_ENDERECO, Resource.Id.AC_CadastroContatos_CategoriaEndereco, _abaEndereco);
         }
         private void Exibe_OcultaCamposTela()
         {

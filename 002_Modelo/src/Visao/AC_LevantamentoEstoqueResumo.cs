@@ -149,7 +149,7 @@ namespace Visao
                 gpItem.GrupoFilho = gpLocal;
             }
 
-            gpLocal.AddCampo("DTLEV", Resource.Id.txv_data_levantamento, ENB_Format.DD_MM_YY_hh_mm, 0);
+            gpLocal.AddCampo("DTLEV", Resource.Id.txv_data_levantamento, Ldx_ListAdapterField.ENB_Format.DATE_TIME, 0);
             gpLocal.AddCampo("QTDEST", Resource.Id.txv_quantidade);
 
             reportAdapter.Corpo = gpItem;

@@ -995,7 +995,7 @@ namespace Visao
                     }
                     ExibeMensagem((int)EN_TipoMensagemProgress.MSG_SUCESSO, "Aguarde, gerando backup do banco...");
                     string msgTemp = "";
-                    // A failed backup is reported, but the remaining checks still run.
+                    // A failed backup is reported as an error, which stops the opening.
                     if (!GeraBackup(ref msgTemp))
                     {
                         ExibeMensagem((int)EN_TipoMensagemProgress.MSG_ERRO, msgTemp);
@@ -1233,6 +1233,51 @@ namespace Visao
                     return false;
                 }
                 return true;
+            }
+
+            private enum EN_TipoMensagemProgress { MSG_SUCESSO, MSG_ERRO, MSG_SUCESSO_MSG_OPCAO, MSG_OBSERVACAO }
+
+            /// <summary>
+            /// MSG_SUCESSO só troca o texto do progresso; as demais mostram a mensagem na thread da
+            /// tela e param a tarefa até a resposta do usuário.
+            /// </summary>
+            private void ExibeMensagem(int tipo, string msg)
+            {
+                PublishProgress(new object[] { tipo, msg });
+                if (tipo != (int)EN_TipoMensagemProgress.MSG_SUCESSO)
+                {
+                    Pause();
+                }
+            }
+
+            protected override void OnProgressUpdate(object[] values)
+            {
+                EN_TipoMensagemProgress tipo = (EN_TipoMensagemProgress)(int)values[0];
+                string msg = values[1].ToString();
+
+                if (tipo == EN_TipoMensagemProgress.MSG_SUCESSO)
+                {
+                    ((ProgressDialog)_progressDialog).SetMessage(msg);
+                    return;
+                }
+
+                _progressDialog.Dismiss();
+                if (tipo == EN_TipoMensagemProgress.MSG_ERRO)
+                {
+                    Ldx_AlertDialog.Erro(msg, _context, (sender, e) => { CancelaExecucao(); }, false);
+                }
+                else if (tipo == EN_TipoMensagemProgress.MSG_OBSERVACAO)
+                {
+                    Ldx_AlertDialog.Informacao(msg, _context, (sender, e) => { ContinuaExecucao(); }, false);
+                }
+                else if (result == EN_ResultAsyncTask.ABRE_PENDENCIA_TITULOS || result == EN_ResultAsyncTask.ABRE_PENDENCIA_BLOQUEIO)
+                {
+                    Ldx_AlertDialog.Confirmar(msg, _context, (sender, e) => { ValidaTipoPendendcia(true); }, (sender, e) => { ValidaTipoPendendcia(false); }, false);
+                }
+                else
+                {
+                    Ldx_AlertDialog.Confirmar(msg, _context, (sender, e) => { ContinuaExecucao(); }, (sender, e) => { CancelaExecucao(); }, false);
+                }
             }
 
             private void ValidaTipoPendendcia(bool exibe)
