@@ -9,6 +9,7 @@ namespace Visao
     using System;
     using System.Threading;
     using System.IO;
+    using Android.Bluetooth;
     using Java.Util;
     using Android.Content.PM;
     using Android.Views;
@@ -128,14 +129,14 @@ namespace Visao
         private Dispositivo _dispositivoSelecionado;
         void lsv_dispositivosNaoPareados_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var item = (Dispositivo)ltv_dispositivosNaoPareados.Adapter.GetItem(e.Position);
+            var item = ((ArrayAdapter<Dispositivo>)ltv_dispositivosNaoPareados.Adapter).GetItem(e.Position);
             _dispositivoSelecionado = item;
             Ldx_AlertDialog.Confirmar("Deseja realmente parear com a impressora " + item.Nome + "?", this, Parear);
         }
 
         void lsv_dispositivosPareados_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var item = (Dispositivo)ltv_dispositivosPareados.Adapter.GetItem(e.Position);
+            var item = ((ArrayAdapter<Dispositivo>)ltv_dispositivosPareados.Adapter).GetItem(e.Position);
             _dispositivoSelecionado = item;
             Ldx_AlertDialog.Confirmar("Deseja realmente realizar a impressão na impressora " + item.Nome + "?", this, Imprimir);
         }

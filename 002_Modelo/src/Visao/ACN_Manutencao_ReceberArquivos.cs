@@ -84,9 +84,9 @@ namespace Visao
 			MDN_GlobalVars.EscreveLogGeral("ACN_Manutencao_ReceberArquivos.CarregaComponentesVisuais()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			
 
-			SetContentView(Visao.Resource.Layout.AYN_Manutencao_ReceberArquivos);
+			SetContentView(Resource.Layout.AYN_Manutencao_ReceberArquivos);
 			
-			spn_tipoConexao = GetCobSpinner(Visao.Resource.Id.spn_tipoConexao_ManutLMMS_ReceberArquivos);
+			spn_tipoConexao = GetCobSpinner(Resource.Id.spn_tipoConexao_ManutLMMS_ReceberArquivos);
 			edt_endConexao = GetEditText(Resource.Id.edt_enderecoConexao_ManutLMMS_ReceberArquivos);
 			edt_porta = GetEditText(Resource.Id.edt_porta_ManutLMMS_ReceberArquivos);
 			edt_secret = GetEditText(Resource.Id.edt_secret_ManutLMMS_ReceberArquivos);

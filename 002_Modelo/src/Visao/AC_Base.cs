@@ -136,7 +136,7 @@ namespace Visao
             {
                 base.OnConfigurationChanged(newConfig);
 
-                newConfig.Orientation = Orientation.Portrait;
+                newConfig.Orientation = Android.Content.Res.Orientation.Portrait;
 
                 RequestedOrientation = ScreenOrientation.Portrait;
             }

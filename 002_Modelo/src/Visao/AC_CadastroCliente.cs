@@ -14,6 +14,7 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Modelo;
+using Org.Json;
 using Persistencia;
 using DORTATIX;
 using Ldx = System.Landix;

@@ -20,7 +20,7 @@ namespace Visao
 	#region Activity principal
 	//Atributos da activity principal	
 	[Activity (Label = "Metas de Faturamento",
-            WindowSoftInput = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan,
+            WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan,
             ScreenOrientation = ScreenOrientation.Portrait,
             ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden)]
 	

@@ -100,6 +100,8 @@ namespace Android.App
         // A long press on the view (or on an item of the list) opens the context menu that OnCreateContextMenu fills.
         public void RegisterForContextMenu(View view) { view.AtividadeMenuContexto = this; }
 
+        public void OpenContextMenu(View view) { AbreMenuContexto(view, null); }
+
         internal bool AbreMenuContexto(View view, IContextMenuContextMenuInfo info)
         {
             var menu = new MenuLista(this, info);

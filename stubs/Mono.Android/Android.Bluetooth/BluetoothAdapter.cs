@@ -21,6 +21,8 @@ namespace Android.Bluetooth
 
         public bool StartDiscovery() { return false; }
 
+        public bool CancelDiscovery() { IsDiscovering = false; return true; }
+
         public BluetoothDevice GetRemoteDevice(string address) { return new BluetoothDevice(address); }
     }
 

@@ -51,6 +51,19 @@ namespace Android.Content
 
         public Android.Content.Res.AssetManager Assets { get { return new Android.Content.Res.AssetManager(); } }
 
+        // The app's own files: files/ of the data folder.
+        public Java.IO.File FilesDir
+        {
+            get
+            {
+                string pasta = System.IO.Path.Combine(Android.OS.Environment.DataDirectory.AbsolutePath, "files");
+                System.IO.Directory.CreateDirectory(pasta);
+                return new Java.IO.File(pasta);
+            }
+        }
+
+        public ContentResolver ContentResolver { get { return new ContentResolver(); } }
+
         // The text of a string resource of the app (values/*.xml).
         public string GetString(int resId)
         {

@@ -123,6 +123,9 @@ namespace Android.Widget
 
         internal abstract IAdapter AdapterAtual { get; }
 
+        // The number of items: its adapter's.
+        public int Count { get { IAdapter adapter = AdapterAtual; return adapter == null ? 0 : adapter.Count; } }
+
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
         {
             if (antigo is BaseAdapter)
