@@ -1,5 +1,5 @@
-// Stand-in for the Android host (Mono.Android): Android.Content.ContentResolver. There are no content providers
-// here: the only content it opens is a file:// Uri, read from the disk.
+// Stand-in for the Android host (Mono.Android): Android.Content.ContentResolver and Android.Content.Res.AssetFileDescriptor;
+// no other app shares content here, so only file addresses (file://...) can be opened: the file itself.
 using System.IO;
 
 namespace Android.Content
@@ -8,10 +8,22 @@ namespace Android.Content
     {
         public Android.Content.Res.AssetFileDescriptor OpenAssetFileDescriptor(Android.Net.Uri uri, string mode)
         {
-            string texto = uri.ToString();
-            if (!texto.StartsWith("file://"))
-                throw new Java.IO.FileNotFoundException("No content provider: " + texto);
-            return new Android.Content.Res.AssetFileDescriptor(texto.Substring("file://".Length));
+            string endereco = uri.ToString();
+            if (!endereco.StartsWith("file://") || !File.Exists(endereco.Substring("file://".Length)))
+                throw new Java.IO.FileNotFoundException("No content provider: " + endereco);
+            return new Android.Content.Res.AssetFileDescriptor(endereco.Substring("file://".Length));
         }
+    }
+}
+
+namespace Android.Content.Res
+{
+    public class AssetFileDescriptor : Java.Lang.Object
+    {
+        private readonly string _arquivo;
+
+        internal AssetFileDescriptor(string arquivo) { _arquivo = arquivo; }
+
+        public Stream CreateInputStream() { return File.OpenRead(_arquivo); }
     }
 }

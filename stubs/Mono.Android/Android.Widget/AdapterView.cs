@@ -123,8 +123,8 @@ namespace Android.Widget
 
         internal abstract IAdapter AdapterAtual { get; }
 
-        // The number of items: its adapter's.
-        public int Count { get { IAdapter adapter = AdapterAtual; return adapter == null ? 0 : adapter.Count; } }
+        // The adapter's item count.
+        public int Count { get { return AdapterAtual == null ? 0 : AdapterAtual.Count; } }
 
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
         {
