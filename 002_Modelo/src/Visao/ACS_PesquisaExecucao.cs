@@ -684,7 +684,7 @@ namespace Visao
             tarefa.ExibeProgressDialog = true;
             tarefa.Context = this;
             tarefa.MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(GeraResumoPesquisa);
-            tarefa.OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTaskResumo);
+            tarefa.OnPosPostExecute = OnPosPostExecuteAsyncTaskResumo;
             // The summary is built in a background task with a progress dialog. The route and
             // sample codes are passed as parameters 1 and 2, in that order, for
             // GeraResumoPesquisa.

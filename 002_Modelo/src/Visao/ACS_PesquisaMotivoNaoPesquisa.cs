@@ -154,7 +154,7 @@ namespace Visao
             if (_motivoControle.IsEmpty)
             {
                 _motivoControle.Codigo = System.Guid.NewGuid().ToString();
-                _motivoControle.CodMW = Ldx_Object.Guid().Trim();
+                _motivoControle.CodMW = System.Guid.NewGuid().ToString().Trim();
                 // A result of zero or less counts as failure; the error shows and the screen stays
                 // open with no result set.
                 if (_motivoControle.Insert() <= 0)

@@ -1498,8 +1498,8 @@ namespace Visao
         public void CarregaListaAnexos()
         {
             _DTANEXOS = new Ldx.Ldx_DbDataTable(new DataTable("ANEXOS"));
-            _DTANEXOS.AddCollumn("PATH", Ldx.Ldx_Enum.DataTypes.VARCHAR, "");
-            _DTANEXOS.AddCollumn("NOME", Ldx.Ldx_Enum.DataTypes.VARCHAR, "");
+            _DTANEXOS.AddCollumn("PATH", Ldx.Ldx_Enum.DataTypes.String, "");
+            _DTANEXOS.AddCollumn("NOME", Ldx.Ldx_Enum.DataTypes.String, "");
 
             string[] files = Ldx.Ldx_Diretorio.GetFiles(MDN_Diretorios.DirMidia_AnexoTemp, "*.*");
             foreach (string f in files)

@@ -96,7 +96,7 @@ namespace Visao
         }
         private void btn_cadCliente_click(object sender, EventArgs e)
         {
-            Ldx_AlertDialog.Confirmar("Deseja tornar o cliente em prospecção em cliente da empresa?" + "\n" + "O mesmo será excluído do cadastro de clientes em prospecção.", this, EventHandlerSim: (b, c) => AbreAddCliente());
+            Ldx_AlertDialog.Confirmar("Deseja tornar o cliente em prospecção em cliente da empresa?" + "\n" + "O mesmo será excluído do cadastro de clientes em prospecção.", this, eSim: (b, c) => AbreAddCliente());
         }
         /// <summary>
         /// The district list depends on the city, so it is rebuilt only when the district table is
@@ -129,7 +129,7 @@ namespace Visao
         {
             if (_acao == ENN_AcaoDireito.EDITAR || _acao == ENN_AcaoDireito.INCLUIR)
             {
-                Ldx_AlertDialog.Confirmar("Tem certeza de que deseja cancelar a " + (_acao == ENN_AcaoDireito.INCLUIR ? "inclusão" : "alteração") + " do cliente em prospecção?", this, EventHandlerSim: (b, c) => base.OnBackPressed());
+                Ldx_AlertDialog.Confirmar("Tem certeza de que deseja cancelar a " + (_acao == ENN_AcaoDireito.INCLUIR ? "inclusão" : "alteração") + " do cliente em prospecção?", this, eSim: (b, c) => base.OnBackPressed());
             }
             else
             {
@@ -374,7 +374,7 @@ namespace Visao
             }
             else
             {
-                _dtCidades = MD_Cidade.SelecionaCidades(codigoEstado: "");
+                _dtCidades = MD_Cidade.SelecionaCidades(descricaoUF: "");
             }
             _spn_cidades.ConfiguraSpinner(this, Resource.Layout.spinner_item_dropdown, Resource.Layout.spinner_item, _dtCidades);
             _spn_cidades.SetDisplayColumn("DSCID");
@@ -459,7 +459,7 @@ namespace Visao
         }
         private void RealizaExclusao()
         {
-            Ldx_AlertDialog.Confirmar("Deseja realmente excluir o cliente em prospecção?", this, EventHandlerSim: (b, c) => Excluir());
+            Ldx_AlertDialog.Confirmar("Deseja realmente excluir o cliente em prospecção?", this, eSim: (b, c) => Excluir());
         }
         /// <summary>
         /// Delete counts as successful only when at least one row is affected; the screen then
@@ -469,9 +469,9 @@ namespace Visao
         {
             if (_cliProspec.Delete() > 0)
             {
-                Ldx_AlertDialog.Informacao(msg: "Cliente em prospecção excluído com sucesso",
+                Ldx_AlertDialog.Informacao(msgInfo: "Cliente em prospecção excluído com sucesso",
                                            context: this,
-                                           EventHandlerOk: (b, c) => FechaActivity(Result.Ok));
+                                           eOk: (b, c) => FechaActivity(Result.Ok));
             }
             else
             {

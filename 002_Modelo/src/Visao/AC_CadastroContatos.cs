@@ -498,7 +498,7 @@ namespace Visao
         private void RealizaInclusaoAtualizacao()
         {
             AST_ValidaGravaCamposCadastro ast = new AST_ValidaGravaCamposCadastro(this);
-            ast.OnPosPostExecute = new OnPosPostExecuteAsyncTask(PostPostInclusaoAtualizacao);
+            ast.OnPosPostExecute = PostPostInclusaoAtualizacao;
             ast.Execute(null);
         }
         /// <summary>

@@ -251,7 +251,7 @@ namespace Visao
         {
             // The event date is reset to the current time on every save, editing included, so an
             // edit moves the event to the moment it was saved.
-            _histEventoCliente.DataHistoricoEvento = Connection.GetDateTimeNow();
+            _histEventoCliente.DataHistoricoEvento = Conexao.Connection.GetDateTimeNow();
             _histEventoCliente.Categoria = new MD_CategoriaHistoricoEvento(spn_categoria.GetSelectedValue());
             // The contact is optional, so whatever value the spinner holds is stored without
             // checking it.

@@ -776,7 +776,7 @@ namespace Visao
         private void AbreConsultaPrecoEstoque()
         {
             Intent iAc = new Intent(this, typeof(AC_ConsultaPrecoEstoque));
-            iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_TYPE_CONSULT, (int)AC_ConsultaPrecoEstoque.EN_TYPE_CONSULT.CLIENT_CONSULT);
+            iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_TYPE_CONSULT, (int)EN_TypeConsultPriceStock.COSTUMER);
             iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_COD_COSTUMER, _cliente.Codigo);
             this.StartActivity(iAc);
         }

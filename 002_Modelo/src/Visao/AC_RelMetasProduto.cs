@@ -155,7 +155,7 @@ namespace Visao
 			// OnPosPostExecuteAsyncTask.
 			new AST_Generica()
 				{
-					OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+					OnPosPostExecute = OnPosPostExecuteAsyncTask,
 					MetodoExecucao = GeraResumo,
 					Context = this,
 					ExibeProgressDialog = true

@@ -226,7 +226,7 @@ namespace Visao
 			}
 			
 			AST_Generica ast = new AST_Generica();
-			ast.OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask);
+			ast.OnPosPostExecute = OnPosPostExecuteAsyncTask;
 			if (asyncID == (int)EN_IdAsyncTask.RELATORIO)
 			{
 				ast.MetodoExecucao =  GeraResumo;

@@ -329,8 +329,8 @@ namespace Visao
                     // A single term is matched against company name, trade name and order number.
                     // TrataFilterLike prepares the text for each column before it goes into the
                     // LIKE pattern.
-                    _DTPED.Filter("DSRAZ LIKE '%" + edt_busca.Text.Trim().TrataFilterLike("DSRAZ") + "%' OR DSFAN LIKE '%" + edt_busca.Text.Trim().TrataFilterLike("DSFAN") + "%' OR "
-                                         + "CDPED LIKE '%" + edt_busca.Text.Trim().TrataFilterLike("CDPED") + "%' "
+                    _DTPED.Filter("DSRAZ LIKE '%" + MD_GlobalVars.TrataFilterLike(edt_busca.Text.Trim(), "DSRAZ") + "%' OR DSFAN LIKE '%" + MD_GlobalVars.TrataFilterLike(edt_busca.Text.Trim(), "DSFAN") + "%' OR "
+                                         + "CDPED LIKE '%" + MD_GlobalVars.TrataFilterLike(edt_busca.Text.Trim(), "CDPED") + "%' "
                                  );
                 }
                 else

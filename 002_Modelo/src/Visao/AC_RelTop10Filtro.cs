@@ -158,7 +158,7 @@ namespace Visao
         {
             Ldx_DbDataTable dtb_tit = MDN_GlobalVars.Usuario.Equipe.SelecionaTopicosRelatorios();
 
-            spn_top10.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit: dtb_tit);
+            spn_top10.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit);
             spn_top10.SetDisplayColumn("TITULO");
             spn_top10.SetValueColumn("CDTIPREL");
             // Preselects the ranking type whose value is "0".
@@ -171,7 +171,7 @@ namespace Visao
         {
             Ldx_DbDataTable dtb_tit = MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true);
 
-            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit: dtb_tit);
+            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit);
             spn_vendedores.SetDisplayColumn("DSNOME");
             spn_vendedores.SetValueColumn("CDEQP");
             // Starts on the logged-in user's own team code.

@@ -117,7 +117,7 @@ namespace Visao
         /// </summary>
         private void PopulaSpinnerVendedores()
         {
-            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit: MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true));
+            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true));
             spn_vendedores.SetDisplayColumn("DSNOME");
             spn_vendedores.SetValueColumn("CDEQP");
             spn_vendedores.SetSelectedValue(MDN_GlobalVars.Usuario.Equipe.Codigo);

@@ -145,7 +145,7 @@ namespace Visao
         {
             Ldx_DbDataTable dtb_tit = MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true);
 
-            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit: dtb_tit);
+            spn_vendedores.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit);
             spn_vendedores.SetDisplayColumn("DSNOME");
             spn_vendedores.SetValueColumn("CDEQP");
             spn_vendedores.SetSelectedValue(MDN_GlobalVars.Usuario.Equipe.Codigo);
@@ -177,7 +177,7 @@ namespace Visao
         {
             Ldx_DbDataTable dtb_tit = new MD_Cliente().SelecionaTodosClientes(true, true);
 
-            spn_clientes.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit: dtb_tit);
+            spn_clientes.ConfiguraSpinner(this, Resource.Layout.COB_SpinnerItemSelected, Resource.Layout.COB_SpinnerItem, dtb_tit);
             spn_clientes.SetDisplayColumn("DSRAZ");
             // No customer is preselected, so the spinner starts at position 0.
             spn_clientes.SetValueColumn("CDCL");

@@ -210,7 +210,7 @@ namespace System.Landix
 			return this;
 		}
 
-		public Ldx_Object RemoveChars(char[] _chars)
+		public Ldx_Object RemoveChars(params char[] _chars)
 		{
 			String fld = AsString;
 			int ix = fld.IndexOfAny(_chars);

@@ -19,6 +19,12 @@ namespace System.Landix
         int _idImageView;
 
         /// <summary>
+        /// Chamado para cada botão montado, com a view (cujo Id é o idView dado em AddButton) e a posição
+        /// </summary>
+        public delegate void DEB_Customize(View view, int position);
+        public DEB_Customize Customize;
+
+        /// <summary>
         /// This overload leaves the layout and view ids at 0, so buttons added with the short
         /// AddButton cannot be inflated.
         /// </summary>
@@ -40,6 +46,16 @@ namespace System.Landix
         public void AddButton(int icone, string descricao, EventHandler click)
         {
             var addView = new Ldx_ButtonAdapter(icone, descricao, click, _idLayout, _idTextView, _idImageView);
+            base.Add(addView);
+        }
+
+        /// <summary>
+        /// Botão cuja view leva o Id idView (na tela, o módulo do botão), para o Customize reconhecê-lo
+        /// </summary>
+        public void AddButton(int icone, string descricao, EventHandler click, int idView)
+        {
+            var addView = new Ldx_ButtonAdapter(icone, descricao, click, _idLayout, _idTextView, _idImageView);
+            addView.IdView = idView;
             base.Add(addView);
         }
 
@@ -68,6 +84,10 @@ namespace System.Landix
             // Lets the icon show the pressed and focused state of the whole button.
             vImageView.DuplicateParentStateEnabled = true;
             convertView.Click += item.Click;
+            if (item.IdView != 0)
+                convertView.Id = item.IdView;
+            if (Customize != null)
+                Customize(convertView, position);
 
             return convertView;
         }
@@ -84,6 +104,7 @@ namespace System.Landix
         public int IdLayout;
         public int IdTextView;
         public int IdImageView;
+        public int IdView;
 
         public Ldx_ButtonAdapter(int icone, string descricao, EventHandler click, int idLayout, int idTextView, int idImageView)
         {
