@@ -7,7 +7,6 @@ namespace Visao
     using Modelo;
     using Android.Content;
     using Android.Views;
-    using Android.Views.Animations;
     using Android.Widget;
     using System.Text;
     using Android.Graphics.Drawables;

@@ -15,7 +15,6 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Android.Preferences;
 
   
 using Modelo;

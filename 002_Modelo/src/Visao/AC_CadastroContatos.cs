@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.View;
 using Android.Text;
 using Android.Views;
 using Android.Widget;

@@ -10,7 +10,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Modelo;
-using Android.Support.V4.Content;
 using DORTATIX;
 namespace Visao
 {

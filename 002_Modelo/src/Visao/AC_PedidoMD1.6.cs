@@ -21,9 +21,6 @@ namespace Visao
 	using Android.OS;
 	using Android.Locations;
 	using Android.Support.V4.App;
-	using Android.Support.V4.View;
-	using Android.Text.Format;
-	using Android.Preferences;
 	using DORTATIX;
 
 	/// <summary>

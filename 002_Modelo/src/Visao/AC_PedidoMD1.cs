@@ -17,9 +17,7 @@ using Android.Text;
 using System.Landix;
 using System.Text;
 using Android.Text.Method;
-using Android.Text.Style;
 using Android.Graphics.Drawables;
-using Android.Text.Format;
 using DORTATIX;
 
 namespace Visao

@@ -14,7 +14,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
-using Android.Views.Animations;
 using Android.Views.InputMethods;
 using Java.IO;
 using Modelo;

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Provider;
-using Android.Text.Style;
 using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;

@@ -7,7 +7,6 @@ using Android.Content;
 
 using System.Landix;
 using Modelo;
-using Android.Support.V4.View;
 using Android.Content.PM;
 
 namespace Visao
