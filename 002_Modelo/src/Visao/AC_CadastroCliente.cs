@@ -16,6 +16,7 @@ using Android.Widget;
 using Modelo;
 using Org.Json;
 using Persistencia;
+using Org.Json;
 using DORTATIX;
 using Ldx = System.Landix;
 
