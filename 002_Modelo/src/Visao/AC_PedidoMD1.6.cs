@@ -21,7 +21,6 @@ namespace Visao
 	using Android.OS;
 	using Android.Locations;
 	using Android.Support.V4.App;
-	using Android.Support.V4.View;
 	using DORTATIX;
 
 	/// <summary>
