@@ -136,7 +136,7 @@ namespace Visao
             {
                 base.OnConfigurationChanged(newConfig);
 
-                newConfig.Orientation = Orientation.Portrait;
+                newConfig.Orientation = Android.Content.Res.Orientation.Portrait;
 
                 RequestedOrientation = ScreenOrientation.Portrait;
             }
@@ -572,6 +572,21 @@ namespace Visao
         protected TabHost GetTabHost(int xmlId)
         {
             return (TabHost)FindViewById(xmlId);
+        }
+
+        /// <summary>
+        /// Aba do TabHost da tela (Android.Resource.Id.TabHost): o título é também a tag da aba.
+        /// A aba que não deve aparecer tem o conteúdo escondido.
+        /// </summary>
+        protected void AdicionaAba(string titulo, int idConteudo, bool exibe)
+        {
+            if (!exibe)
+            {
+                FindViewById(idConteudo).Visibility = ViewStates.Gone;
+                return;
+            }
+            TabHost tabHost = GetTabHost(Android.Resource.Id.TabHost);
+            tabHost.AddTab(tabHost.NewTabSpec(titulo).SetIndicator(titulo).SetContent(idConteudo));
         }
 
         protected FrameLayout GetFrameLayout(int xmlId)

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.View;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
@@ -305,8 +304,8 @@ namespace Visao
         }
         private void AdicionaAbas()
         {
-            AdicionarAba(TITULO_ABA_GERAL, Resource.Id.AC_CadastroContatos_CategoriaGeral, _abaDados);
-            AdicionarAba(TITULO_ABA_ENDERECO, Resource.Id.AC_CadastroContatos_CategoriaEndereco, _abaEndereco);
+            AdicionaAba(TITULO_ABA_GERAL, Resource.Id.AC_CadastroContatos_CategoriaGeral, _abaDados);
+            AdicionaAba(TITULO_ABA_ENDERECO, Resource.Id.AC_CadastroContatos_CategoriaEndereco, _abaEndereco);
         }
         private void Exibe_OcultaCamposTela()
         {
@@ -498,7 +497,7 @@ namespace Visao
         private void RealizaInclusaoAtualizacao()
         {
             AST_ValidaGravaCamposCadastro ast = new AST_ValidaGravaCamposCadastro(this);
-            ast.OnPosPostExecute = new OnPosPostExecuteAsyncTask(PostPostInclusaoAtualizacao);
+            ast.OnPosPostExecute = PostPostInclusaoAtualizacao;
             ast.Execute(null);
         }
         /// <summary>
