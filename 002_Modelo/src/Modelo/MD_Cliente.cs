@@ -781,6 +781,14 @@ namespace Modelo
         }
 
         /// <summary>
+        /// Orçamento que passa a pedido segue a regra de fora da rota da abertura de pedido.
+        /// </summary>
+        public bool ValidaAlterarPedidoOrcamentoForaRota(ref string mensagem)
+        {
+            return ValidaAberturaPedidoForaRota(ref mensagem, false);
+        }
+
+        /// <summary>
         /// Exclui a pesquisa de preços do cliente (TMVSCLPESQ).
         /// </summary>
         public bool ExcluirPesquisaPreco()
