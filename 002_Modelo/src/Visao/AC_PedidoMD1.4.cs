@@ -36,8 +36,8 @@ namespace Visao
                     if (MDN_GlobalVars.ParametrosGlobais.IdfCadEndEntrega)
                     {
                         Intent TELA = new Intent(this, typeof(AC_CadastroClienteEndereco));
-                        TELA.PutExtra(AC_CadastroClienteEndereco.INTENT_E_COD_CLIENTE, _pedidoControle.Cliente.Codigo);
-                        TELA.PutExtra(AC_CadastroClienteEndereco.INTENT_E_COD_ENDER_ENTREGA, _pedidoControle.CodEnd);
+                        TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_CLIENTE, _pedidoControle.Cliente.Codigo);
+                        TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_ENDERECO_ENTREGA, _pedidoControle.CodEnd);
                         StartActivityForResult(TELA, 12);
                     }
                     else
