@@ -24,6 +24,22 @@ namespace Mono.Data.Sqlite
             return tipo == typeof(byte[]) ? typeof(object) : tipo;
         }
 
+        /// <summary>
+        /// Para DataTable.Load: nome, posição e o tipo de GetFieldType de cada coluna, sem chaves
+        /// nem colunas somente leitura, como o Mono dá para um SELECT.
+        /// </summary>
+        public override System.Data.DataTable GetSchemaTable()
+        {
+            System.Data.DataTable esquema = _leitor.GetSchemaTable();
+            foreach (System.Data.DataRow coluna in esquema.Rows)
+            {
+                coluna["DataType"] = GetFieldType((int)coluna["ColumnOrdinal"]);
+                coluna["AllowDBNull"] = true;
+                coluna["IsKey"] = coluna["IsUnique"] = coluna["IsAutoIncrement"] = false;
+            }
+            return esquema;
+        }
+
         public override int Depth => _leitor.Depth;
         public override int FieldCount => _leitor.FieldCount;
         public override bool HasRows => _leitor.HasRows;

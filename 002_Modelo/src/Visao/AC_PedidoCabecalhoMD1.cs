@@ -951,6 +951,36 @@ namespace Visao
             }
 
             /// <summary>
+            /// Na thread da tela: erro leva à aba e ao campo e cancela; confirmação pergunta;
+            /// pergunta só informa e segue; mensagem traz o select dos itens fora do prazo médio.
+            /// </summary>
+            protected override void OnProgressUpdate(object[] values)
+            {
+                this._progressDialog.Dismiss();
+                string msg = (string)values[1];
+                switch ((ENB_TipoMsgAsyncTask)values[0])
+                {
+                    case ENB_TipoMsgAsyncTask.CONFIRMACAO:
+                        Ldx_AlertDialog.Confirmar(msg, this._acCabecalho, (s, e) => ContinuaExecucao(), (s, e) => CancelaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.PERGUNTA:
+                        Ldx_AlertDialog.Alerta(msg, this._acCabecalho, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.MENSAGEM:
+                        AbreItensForaPrazoMedio(msg);
+                        break;
+                    default:
+                        Ldx_AlertDialog.Erro(msg, this._acCabecalho, (s, e) =>
+                        {
+                            if (values[2] != null) this._acCabecalho.tbh_principal.SetCurrentTabByTag((string)values[2]);
+                            if (values[3] != null) ((View)values[3]).RequestFocus();
+                            CancelaExecucao();
+                        }, false);
+                        break;
+                }
+            }
+
+            /// <summary>
             /// The four values are unpacked on the UI thread by the base task. Pause blocks this
             /// background thread until Continue or Cancel is called.
             /// </summary>

@@ -1933,6 +1933,49 @@ namespace Visao
             }
 
             /// <summary>
+            /// Na thread da tela: o Sim das perguntas de política e campanha muda o resultado
+            /// (o Não segue com CONTINUA); confirmação negada cancela a negociação.
+            /// </summary>
+            protected override void OnProgressUpdate(object[] values)
+            {
+                _progressDialog.Dismiss();
+                string msg = (string)values[1];
+                string codCampanha = (string)values[2];
+                switch ((ENB_TipoMsgAsyncTask)values[0])
+                {
+                    case ENB_TipoMsgAsyncTask.ERRO_TOAST:
+                        Toast.MakeText(_context, msg, ToastLength.Long).Show();
+                        ContinuaExecucao();
+                        break;
+                    case ENB_TipoMsgAsyncTask.ALERTA:
+                        Ldx_AlertDialog.Alerta(msg, _context, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.CONFIRMACAO_POLITICA_COMERCIAL:
+                    case ENB_TipoMsgAsyncTask.ALTERACAO_POLITICA_COMERCIAL:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => { _result.Result = EN_ResultAsyncTaskValidacaoItem.ABRE_POLITICA_COMERCIAL; ContinuaExecucao(); }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.ABERTURA_TELA_CAMPANHA_DESCONTO:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => { _result.Result = EN_ResultAsyncTaskValidacaoItem.ABRE_TELA_CAMPANHA_DESCONTO; ContinuaExecucao(); }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.ABERTURA_CAMPANHA_DESCONTO:
+                    case ENB_TipoMsgAsyncTask.ALTERACAO_CAMPANHA_DESCONTO:
+                        // Como na remoção do item: entra no ambiente da campanha; o item novo abre a
+                        // campanha, o já negociado é carregado de novo nela.
+                        EN_ResultAsyncTaskValidacaoItem resultado = (ENB_TipoMsgAsyncTask)values[0] == ENB_TipoMsgAsyncTask.ABERTURA_CAMPANHA_DESCONTO ? EN_ResultAsyncTaskValidacaoItem.ABRE_CAMPANHA_DESCONTO : EN_ResultAsyncTaskValidacaoItem.INICIA_ITEM_NA_CAMPANHA;
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) =>
+                        {
+                            _itemControle.Pedido.SetaAmbienteCampanhaDesconto(codCampanha);
+                            _result.Result = resultado;
+                            ContinuaExecucao();
+                        }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    default:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => ContinuaExecucao(), (s, e) => { _progressDialog.Dispose(); Cancel(); }, false);
+                        break;
+                }
+            }
+
+            /// <summary>
             /// Reshows the progress dialog, presumably hidden while a message was up, before
             /// resuming.
             /// </summary>
