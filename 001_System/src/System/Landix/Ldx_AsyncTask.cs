@@ -86,9 +86,17 @@ namespace System.Landix
                     TResult asyncResult;
                     // RunInBackground holds the monitor of the thread object, which Pause waits on
                     // and Continue pulses.
-                    lock (_threadExecucao)
+                    try
                     {
-                        asyncResult = RunInBackground(@params);
+                        lock (_threadExecucao)
+                        {
+                            asyncResult = RunInBackground(@params);
+                        }
+                    }
+                    catch (ThreadInterruptedException)
+                    {
+                        // Tarefa cancelada num Pause: termina sem resultado
+                        return;
                     }
 
                     lock (_thisLock)
@@ -177,10 +185,11 @@ namespace System.Landix
             // Call only from inside RunInBackground, where the monitor is held; it blocks until
             // Continue or Cancel pulses.
             Monitor.Wait(this._threadExecucao);
-            // After a Cancel the waiting thread aborts itself on wake-up.
+            // After a Cancel the waiting thread ends itself on wake-up (Thread.Abort does not exist
+            // on .NET: it throws PlatformNotSupportedException).
             if (_cancelada)
             {
-                this._threadExecucao.Abort();
+                throw new ThreadInterruptedException();
             }
         }
 

@@ -1,0 +1,43 @@
+using System.Landix;
+using System.Threading;
+using Xunit;
+
+namespace Tests.System
+{
+    public class S5bAsyncTaskTests
+    {
+        private class Tarefa : Ldx_AsyncTask<object, object, object>
+        {
+            public readonly ManualResetEventSlim Pausada = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Terminou = new ManualResetEventSlim();
+            public bool Continuou;
+
+            protected override object RunInBackground(object[] @params)
+            {
+                try
+                {
+                    Pausada.Set();
+                    Pause();
+                    Continuou = true;
+                    return null;
+                }
+                finally
+                {
+                    Terminou.Set();
+                }
+            }
+        }
+
+        [Fact]
+        public void Cancel_EncerraATarefaPausadaSemSeguirAdiante()
+        {
+            Tarefa tarefa = new Tarefa();
+            tarefa.Execute(null);
+            Assert.True(tarefa.Pausada.Wait(5000));
+            tarefa.Cancel();
+            Assert.True(tarefa.Terminou.Wait(5000));
+            Assert.False(tarefa.Continuou);
+            Assert.True(tarefa.Cancelada);
+        }
+    }
+}
