@@ -575,6 +575,11 @@ namespace Visao
         }
 
         /// <summary>
+        /// Abas adicionadas por AdicionaAba, que o TabHostGestureListener percorre
+        /// </summary>
+        protected int QuantidadesAbas;
+
+        /// <summary>
         /// Aba do TabHost da tela (Android.Resource.Id.TabHost): o título é também a tag da aba.
         /// A aba que não deve aparecer tem o conteúdo escondido.
         /// </summary>
@@ -587,6 +592,7 @@ namespace Visao
             }
             TabHost tabHost = GetTabHost(Android.Resource.Id.TabHost);
             tabHost.AddTab(tabHost.NewTabSpec(titulo).SetIndicator(titulo).SetContent(idConteudo));
+            QuantidadesAbas++;
         }
 
         protected FrameLayout GetFrameLayout(int xmlId)

@@ -114,7 +114,6 @@ namespace Visao
 	    /// <summary>
 	    /// Tab count handed to the swipe gesture listener so it knows how far it can move.
 	    /// </summary>
-	    private int QuantidadesAbas;
 
 		/// <summary>
 		/// Request codes for StartActivityForResult; ProcessaActivityResult switches on the same

@@ -48,7 +48,6 @@ namespace Visao
 		private MD_Cliente 		_clienteControle;
 		private MDN_Direitos	_direitoTemp;
 
-		private int 			QuantidadesAbas;
 		private GestureDetector _gestureDetector;
 		
 		#endregion
