@@ -656,7 +656,8 @@ namespace Modelo
 
         /// <summary>
         /// Tabela de preços do cliente: a da empresa do produto (TMVOTABEMP), a do cliente na
-        /// filial (TMVOFILICLIEQP), a do tipo de frete e, por fim, a do cadastro do cliente.
+        /// filial (TMVOFILICLIEQP), a do tipo de frete, a do cadastro do cliente e, para o cliente
+        /// sem tabela, a padrão de cliente novo, quando o parâmetro global a inclui.
         /// </summary>
         public string CodigoTabelaPreco(string codFilial, string idfTipoFrete, string codEmpresa)
         {
@@ -665,7 +666,9 @@ namespace Modelo
             if (valor == null && !string.IsNullOrEmpty(codFilial))
                 valor = ValorSql(" SELECT CDTAB FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDTAB, '') <> '' ", _codigo, codFilial);
             string codTabela = valor == null ? TabelaPrecoFrete(idfTipoFrete) : valor.ToString();
-            return codTabela != "" ? codTabela : _codTabelaPreco;
+            if (codTabela == "")
+                codTabela = _codTabelaPreco.Trim() == "" && MDN_GlobalVars.ParametrosGlobais.IdfIncluiTabPrecosPadraoCliNovo ? MDN_GlobalVars.ParametrosGlobais.CodigoTabPrecosPadraoCliNovo : _codTabelaPreco;
+            return codTabela;
         }
 
         /// <summary>
