@@ -652,6 +652,155 @@ namespace Modelo
 
         #endregion
 
+        #region Pedido
+
+        /// <summary>
+        /// Tabela de preços do cliente: a da empresa do produto (TMVOTABEMP), a do cliente na
+        /// filial (TMVOFILICLIEQP), a do tipo de frete, a do cadastro do cliente e, para o cliente
+        /// sem tabela, a padrão de cliente novo, quando o parâmetro global a inclui.
+        /// </summary>
+        public string CodigoTabelaPreco(string codFilial, string idfTipoFrete, string codEmpresa)
+        {
+            object valor = string.IsNullOrEmpty(codEmpresa) ? null :
+                           ValorSql(" SELECT CDTAB FROM TMVOTABEMP WHERE CDCL = :p0 AND CDEMPR = :p1 AND IFNULL(CDTAB, '') <> '' ", _codigo, codEmpresa);
+            if (valor == null && !string.IsNullOrEmpty(codFilial))
+                valor = ValorSql(" SELECT CDTAB FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDTAB, '') <> '' ", _codigo, codFilial);
+            string codTabela = valor == null ? TabelaPrecoFrete(idfTipoFrete) : valor.ToString();
+            if (codTabela == "")
+                codTabela = _codTabelaPreco.Trim() == "" && MDN_GlobalVars.ParametrosGlobais.IdfIncluiTabPrecosPadraoCliNovo ? MDN_GlobalVars.ParametrosGlobais.CodigoTabPrecosPadraoCliNovo : _codTabelaPreco;
+            return codTabela;
+        }
+
+        /// <summary>
+        /// Tabela de preços do cliente para o tipo de frete do pedido ("0" CIF, "1" FOB); vazio quando não há.
+        /// </summary>
+        public string TabelaPrecoFrete(string idfTipoFrete)
+        {
+            object valor = ValorSql(" SELECT CDTAB FROM TMVOTABFRETE WHERE CDCL = :p0 AND IDFRET = :p1 ", _codigo, idfTipoFrete ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        // Condições ativas; as ligadas à tabela de preços em TMVOCNDPGTOTAB, quando a tabela tem ligação.
+        private const string SQL_CONDICOES = " SELECT CND.CDCNPG AS CDCNPG, CND.DSCNPG AS DSCNPG, CND.IDTPCN AS IDTPCN, (CND.CDCNPG || ' - ' || CND.DSCNPG) AS CDDSCNPG " +
+                                             "   FROM TMVOCNDPGTO CND WHERE IFNULL(CND.IDATIV, '1') <> '0' " +
+                                             "    AND (NOT EXISTS (SELECT 1 FROM TMVOCNDPGTOTAB WHERE CDTAB = :p0) " +
+                                             "         OR CND.CDCNPG IN (SELECT CDCNPG FROM TMVOCNDPGTOTAB WHERE CDTAB = :p0)) ORDER BY CND.DSCNPG ";
+
+        public Ldx_DbDataTable SelecionaCondicaoPagamento(string codFilial, string codVendedor, string codTabPreco)
+        {
+            return SelecionaSql(SQL_CONDICOES, codTabPreco ?? "");
+        }
+
+        /// <summary>
+        /// A mesma consulta, em texto, para a busca genérica (que só recebe o SELECT).
+        /// </summary>
+        public string SelecionaCondicaoPagamento_MontaSelect(string codFilial, string codVendedor, string codTabPreco)
+        {
+            return SQL_CONDICOES.Replace(":p0", "'" + (codTabPreco ?? "").Replace("'", "''") + "'");
+        }
+
+        /// <summary>
+        /// Formas de pagamento da condição (TMVOCNDPGTOFORMAS); todas, se a condição não tem nenhuma ligada.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaFormasPagamento(string codFilial, string codCondPagamento)
+        {
+            return SelecionaSql(" SELECT FRM.CDFRM AS CDFRM, FRM.DSFRM AS DSFRM FROM TMVOFORMASPGTO FRM " +
+                                "  WHERE NOT EXISTS (SELECT 1 FROM TMVOCNDPGTOFORMAS WHERE CDCNPG = :p0) " +
+                                "     OR FRM.CDFRM IN (SELECT CDFRM FROM TMVOCNDPGTOFORMAS WHERE CDCNPG = :p0) ORDER BY FRM.DSFRM ", codCondPagamento ?? "");
+        }
+
+        /// <summary>
+        /// Condição de pagamento padrão do cliente na filial; vazio quando não há.
+        /// </summary>
+        public string CondicaoPagamentoPadraoFilial(string codFilial)
+        {
+            object valor = ValorSql(" SELECT CDCNPG FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDCNPG, '') <> '' ", _codigo, codFilial ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        /// <summary>
+        /// Forma de pagamento padrão do cliente na filial; vazio quando não há.
+        /// </summary>
+        public string FormaPagamentoPadraoFilial(string codFilial)
+        {
+            object valor = ValorSql(" SELECT CDFRM FROM TMVOFILICLIEQP WHERE CDCL = :p0 AND CDFILI = :p1 AND IFNULL(CDFRM, '') <> '' ", _codigo, codFilial ?? "");
+            return valor == null ? "" : valor.ToString();
+        }
+
+        /// <summary>
+        /// Prioridades de entrega do tipo da condição de pagamento (IDTPCN vazio: todos os tipos).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPrioridadesEntrega(string idfTipoCondicao)
+        {
+            return SelecionaSql(" SELECT CDPRIO, DESPRI FROM TMVOPRIOENTREGA WHERE IFNULL(IDTPCN, '') IN ('', :p0) ORDER BY CDPRIO ", idfTipoCondicao ?? "");
+        }
+
+        /// <summary>
+        /// Pedidos do cliente ainda não descarregados; apenasVenda: só os de venda (categoria normal,
+        /// condição 'N' ou 'G'); semOrcamento: sem orçamentos; semBonificacao: sem os que já têm
+        /// bonificação amarrada.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidos(bool apenasVenda, bool semOrcamento, bool semBonificacao)
+        {
+            return SelecionaSql(" SELECT CAB.CDPED AS CDPED, CAB.CDPED || (CASE WHEN CAB.IDORCA = '1' THEN ' (Orçamento)' ELSE '' END) AS CDPEDORCA, " +
+                                "        IFNULL(CND.DSCNPG, '') AS DSCNPG, CAB.VLPED AS VLPED, CAB.VLFINA AS VLFINA, " + Data("CAB.DTPED") + " AS DTPED, " +
+                                "        CAB.IDORCA AS IDORCA01, CAB.IDCTPE AS IDCTPE, (CASE WHEN CAB.IDCTPE = '1' THEN 'BRINDE' ELSE 'NORMAL' END) AS CATEG, " +
+                                "        (CASE WHEN CAB.VLFINA > 0 THEN IFNULL(CAB.VLCMVP, 0) * 100 / CAB.VLFINA ELSE 0 END) AS VLCMVPED " +
+                                "   FROM TMVSCAB CAB LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = CAB.CDCNPG) " +
+                                "  WHERE CAB.CDCL = :p0 AND CAB.IDSTS <> :p1 " +
+                                (apenasVenda ? " AND CAB.IDCTPE = '0' AND CND.IDTPCN IN ('N', 'G') " : "") +
+                                (semOrcamento ? " AND CAB.IDORCA = '0' " : "") +
+                                (semBonificacao ? " AND NOT EXISTS (SELECT 1 FROM TMVSCAB BON WHERE BON.CDPDOR = CAB.CDPED) " : "") +
+                                "  ORDER BY CAB.DTPED DESC, CAB.CDPED DESC ", _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString());
+        }
+
+        /// <summary>
+        /// CMV dos pedidos de venda do cliente ainda não descarregados, em percentual do valor final (4 casas).
+        /// </summary>
+        public string CalculaCMVPedidoTotal()
+        {
+            object valor = ValorSql(" SELECT SUM(IFNULL(VLCMVP, 0)) * 100 / SUM(VLFINA) FROM TMVSCAB " +
+                                    "  WHERE CDCL = :p0 AND IDSTS <> :p1 AND IDORCA = '0' AND IDCTPE = '0' AND VLFINA > 0 ",
+                                    _codigo, ((int)ENN_StatusPedido.DESCARREGADO).ToString());
+            return new Ldx_Object(valor == null ? 0M : Convert.ToDecimal(valor)).DecimalFormatMilhar(4).AsString;
+        }
+
+        /// <summary>
+        /// Valor máximo do pedido de troca: a média das vendas ('N', 'G') das últimas N datas de
+        /// negociação do cliente (N = QtdVendaCalcMediaPercTroca; 0: todas) vezes o percentual
+        /// máximo de trocas do perfil.
+        /// </summary>
+        public decimal ValorMaximoPedidoTroca()
+        {
+            int qtdVendas = MDN_GlobalVars.ParametrosPerfil.QtdVendaCalcMediaPercTroca;
+            Ldx_DbDataTable dt = SelecionaSql(" SELECT IFNULL(SUM(CAB.VLNF), 0) AS TOTAL, COUNT(DISTINCT CAB.DTNEG) AS VENDAS FROM TMVOCNFS CAB " +
+                                              "  INNER JOIN TMVOCNDPGTO CON ON (CON.CDCNPG = CAB.CDCNPG AND CON.IDTPCN IN ('N', 'G')) " +
+                                              "  WHERE CAB.CDCL = :p0 AND CAB.DTNEG IN (SELECT DTNEG FROM TMVOCNFS WHERE CDCL = :p0 GROUP BY DTNEG ORDER BY DTNEG DESC LIMIT :p1) ",
+                                              _codigo, qtdVendas > 0 ? qtdVendas : -1);
+            decimal total = dt.FieldByName("TOTAL").AsDecimal;
+            int vendas = dt.FieldByName("VENDAS").AsInteger;
+            dt.Dispose();
+            return vendas <= 0 ? 0 : total / vendas * MDN_GlobalVars.ParametrosPerfil.PercentualMaximoTrocas / 100;
+        }
+
+        /// <summary>
+        /// Orçamento que passa a pedido segue a regra de fora da rota da abertura de pedido.
+        /// </summary>
+        public bool ValidaAlterarPedidoOrcamentoForaRota(ref string mensagem)
+        {
+            return ValidaAberturaPedidoForaRota(ref mensagem, false);
+        }
+
+        /// <summary>
+        /// Exclui a pesquisa de preços do cliente (TMVSCLPESQ).
+        /// </summary>
+        public bool ExcluirPesquisaPreco()
+        {
+            return ExecutaSql(" DELETE FROM TMVSCLPESQ WHERE CDCL = :p0 ", _codigo) >= 0;
+        }
+
+        #endregion
+
         #region Consultas das telas
 
         /// <summary>
@@ -855,6 +1004,333 @@ namespace Modelo
         {
             return ExecutaSql(" UPDATE TMVOENDCLI SET CDCL = :p1 WHERE CDCL = :p0 ", codAnterior, codNovo) >= 0;
         }
+
+        #region Situação do cliente
+
+        private static string Data(string campo)
+        {
+            return Persistencia.Conexao.Connection.DateTimeUnixToDateTime(campo);
+        }
+
+        private static Ldx_DbDataTable Tabela(Ldx_DbDataTable tabela, string nome)
+        {
+            // A tela distingue as listas pelo nome da tabela
+            tabela.TableName = nome;
+            return tabela;
+        }
+
+        /// <summary>
+        /// Pedidos do cliente ainda não faturados (histórico de pedidos enviados).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosFaturar()
+        {
+            return Tabela(SelecionaSql(" SELECT CAB.NUPED AS NUPED, " + Data("CAB.DTEMIS") + " AS DTEMIS, CAB.VLPED AS VLPED, " +
+                                       "        IFNULL(CND.DSCNPG, '') AS DSCNPG, IFNULL(CAB.DSAPDO, '') AS DSAPDO, " + Data("CAB.DTREME") + " AS DTREME, " +
+                                       "        IFNULL(CLI.DSRAZ, '') AS DSRAZ, IFNULL(CAB.IDSTS, '') AS IDSTS, IFNULL(FRM.DSFRM, '') AS DSFRM, " +
+                                       "        IFNULL(CAB.DSTPPD, '') AS DSTPPD, IFNULL(CAB.DSSTPD, '') AS DSSTPD, IFNULL(CAB.DSTPVN, '') AS DSTPVN, " +
+                                       "        IFNULL(CAB.DSSITU, '') AS DSSITU, IFNULL(CAB.VLPRMD, 0) AS VLPRMD " +
+                                       " FROM TMVOCBHISTPED CAB " +
+                                       "      LEFT JOIN TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL) " +
+                                       "      LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = CAB.CDCNPG) " +
+                                       "      LEFT JOIN TMVOFORMASPGTO FRM ON (FRM.CDFRM = CAB.CDFRM) " +
+                                       " WHERE CAB.CDCL = :p0 ORDER BY CAB.DTEMIS DESC, CAB.NUPED DESC ", _codigo), "TMVOCBHISTPED");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoFaturar(string numPedido)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, IFNULL(PRD.DSEEMB, '') AS DSEEMB, " +
+                                       "        IFNULL(PRD.CDSKU, '') AS CDSKU, IFNULL(ITE.NUSEQ, '') AS NUSEQ, IFNULL(ITE.IDSTS, '') AS IDSTS, ITE.QTPED AS QTPED, " +
+                                       "        ITE.VLUNIT AS VLUNIT, (ITE.QTPED * ITE.VLUNIT) AS VLTOT, IFNULL(ITE.PCDSAC, 0) AS PCDSAC, IFNULL(ITE.DSOBIT, '') AS DSOBIT " +
+                                       " FROM TMVOITHISTPED ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.NUPED = :p0 ORDER BY ITE.NUSEQ, DSITEM ", numPedido), "TMVOITHISTPED");
+        }
+
+        /// <summary>
+        /// Notas fiscais do cliente.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosFaturados()
+        {
+            return Tabela(SelecionaSql(" SELECT NF.CDNF AS CDNF, NF.NRNF AS NRNF, NF.NRSRIE AS NRSRIE, " + Data("NF.DTEMIS") + " AS DTEMIS, " + Data("NF.DTNEG") + " AS DTNEG, " +
+                                       "        NF.VLNF AS VLNF, IFNULL(NF.VLDSAC, 0) AS VLDSAC, IFNULL(NF.CDPED, '') AS CDPED, IFNULL(CND.DSCNPG, '') AS DSCNPG, " +
+                                       "        IFNULL(CLI.DSRAZ, '') AS DSRAZ, IFNULL(FRM.DSFRM, '') AS DSFRM, IFNULL(NF.DSOBS, '') AS DSOBS, " +
+                                       "        IFNULL(NF.DSSITU, '') AS DSSITU, IFNULL(NF.VLPRMD, 0) AS VLPRMD, IFNULL(NF.DSMOTO, '') AS DSMOTO, IFNULL(NF.DSTLMT, '') AS DSTLMT " +
+                                       " FROM TMVOCNFS NF " +
+                                       "      LEFT JOIN TMVOCLI CLI ON (CLI.CDCL = NF.CDCL) " +
+                                       "      LEFT JOIN TMVOCNDPGTO CND ON (CND.CDCNPG = NF.CDCNPG) " +
+                                       "      LEFT JOIN TMVOFORMASPGTO FRM ON (FRM.CDFRM = NF.CDFRM) " +
+                                       " WHERE NF.CDCL = :p0 ORDER BY NF.DTEMIS DESC, NF.CDNF DESC ", _codigo), "TMVOCNFS");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoFaturado(string codNota)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, IFNULL(PRD.DSEEMB, '') AS DSEEMB, " +
+                                       "        IFNULL(PRD.CDSKU, '') AS CDSKU, IFNULL(ITE.NRSQIT, '') AS NRSQIT, ITE.QTPED AS QTPED, IFNULL(ITE.QTENTR, 0) AS QTENTR, " +
+                                       "        ITE.VLUNIT AS VLUNIT, (ITE.QTPED * ITE.VLUNIT) AS VLTOT, IFNULL(ITE.PCDSAC, 0) AS PCDSAC, IFNULL(ITE.VLDSAC, 0) AS VLDSAC, " +
+                                       "        IFNULL(ITE.DSOBIT, '') AS DSOBIT " +
+                                       " FROM TMVOITNFS ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.CDNF = :p0 ORDER BY ITE.NRSQIT, DSITEM ", codNota), "TMVOITNFS");
+        }
+
+        /// <summary>
+        /// Devoluções do cliente.
+        /// </summary>
+        public Ldx_DbDataTable SelecionaPedidosDevolucao()
+        {
+            return Tabela(SelecionaSql(" SELECT DEV.CDNF AS CDNF, IFNULL(DEV.DSMTDV, '') AS DSMTDV, " + Data("DEV.DTDEV") + " AS DTDEV, DEV.VLDEV AS VLDEV " +
+                                       " FROM TMVODEV DEV WHERE DEV.CDCL = :p0 ORDER BY DEV.DTDEV DESC ", _codigo), "TMVODEV");
+        }
+
+        public Ldx_DbDataTable SelecionaItensPedidoDevolucao(string codNota)
+        {
+            return Tabela(SelecionaSql(" SELECT ITE.CDPROD AS CDPROD, ITE.CDPROD AS CDPRODINT, ITE.CDDRV AS CDDRV, IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSITEM, " +
+                                       "        IFNULL(PRD.DSITEM, ITE.CDPROD) AS DSPRDR, IFNULL(PRD.DSDRV, '') AS DSDRV, ITE.QTDEV AS QTDEV, ITE.QTDEV AS QTUN, " +
+                                       "        IFNULL(PRD.DSEMB, '') AS DSEMBFORMAT, ITE.VLUNIT AS VLUNIT " +
+                                       " FROM TMVOITDEV ITE " +
+                                       "      LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = ITE.CDPROD AND PRD.CDDRV = ITE.CDDRV) " +
+                                       " WHERE ITE.CDNF = :p0 ORDER BY DSITEM ", codNota), "TMVOITDEV");
+        }
+
+        #endregion
+
+        #region Consultas das telas
+
+        /// <summary>
+        /// Clientes com visita na rota da equipe ("-1" ou vazio: todas as equipes).
+        /// </summary>
+        public static Ldx_DbDataTable SelecionaClientes(bool linhaVazia, bool linhaTodos, string codEquipe)
+        {
+            return SelecionaSql((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+                                (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
+                                " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE IDIAE <> 'E' " +
+                                "    AND (IFNULL(:p0, '') IN ('', '-1') OR CDCL IN (SELECT CDCL FROM TMVOVIS WHERE CDEQP = :p0)) " +
+                                " ORDER BY ORDEM, DSRAZ ", codEquipe);
+        }
+
+        /// <summary>
+        /// Se há nota fiscal de onde copiar um pedido.
+        /// </summary>
+        public static bool ExistePedidosParaCopiar()
+        {
+            return ValorSql(" SELECT 1 FROM TMVOCNFS LIMIT 1 ") != null;
+        }
+
+        /// <summary>
+        /// Amostra de pesquisa ativa cujo código externo é o cliente; vazio quando não há.
+        /// </summary>
+        public string CodAmostraPesquisa()
+        {
+            object valor = ValorSql(" SELECT CDAMOS FROM TPAMOSTRA WHERE CDEXT = :p0 AND IDATIV = '1' ", _codigo);
+            return valor == null ? "" : valor.ToString();
+        }
+
+        public Ldx_DbDataTable ListaCategoriaHistoricoEventoCliente()
+        {
+            return SelecionaSql(" SELECT '-1' AS CDCHRC, '<Todas>' AS DSCHRC, 0 AS ORDEM UNION " +
+                                " SELECT CDCHRC, DSCHRC, 1 AS ORDEM FROM TMVOCTEHRC " +
+                                "  WHERE CDCHRC IN (SELECT CDCHRC FROM TMVOHERC WHERE CDCL = :p0) ORDER BY ORDEM, DSCHRC ", _codigo);
+        }
+
+        /// <summary>
+        /// Eventos do cliente da categoria ("-1": todas) entre as duas datas, os mais novos primeiro.
+        /// </summary>
+        public Ldx_DbDataTable ListaHistoricoEventosCliente(string codCategoria, DateTime dataInicial, DateTime dataFinal)
+        {
+            return SelecionaSql(" SELECT EVE.CDEHRC AS CDEHRC, " + Data("EVE.DTEHRC") + " AS DTEHRC, IFNULL(CAT.DSCHRC, '') AS DSCHRC, " +
+                                "        EVE.DSEHRC AS DSEHRC, EVE.DSEHRC AS DSEHRC_AND, EVE.IDEIS AS IDEIS " +
+                                " FROM TMVOHERC EVE LEFT JOIN TMVOCTEHRC CAT ON (CAT.CDCHRC = EVE.CDCHRC) " +
+                                " WHERE EVE.CDCL = :p0 AND (:p1 = '-1' OR EVE.CDCHRC = :p1) " +
+                                "   AND EVE.DTEHRC >= :p2 AND EVE.DTEHRC < :p3 ORDER BY EVE.DTEHRC DESC ",
+                                _codigo, codCategoria ?? "-1", DataUnix(dataInicial.Date), DataUnix(dataFinal.Date.AddDays(1)));
+        }
+
+        #endregion
+
+        #region Abertura de pedido e motivo de não venda
+
+        /// <summary>
+        /// Pedido fora da rota: cliente sem visita hoje, com a checagem de rota ligada no perfil
+        /// (como MD_PedidoMD1.Insert marca IDFORT '2'). Passa enquanto o limite de clientes fora
+        /// da rota no dia não foi atingido; orçamentos não contam para o limite.
+        /// </summary>
+        public bool ValidaAberturaPedidoForaRota(ref string mensagem, bool orcamento)
+        {
+            if (orcamento || (!MDN_GlobalVars.ParametrosPerfil.IdfClienteForaDia && !MDN_GlobalVars.ParametrosPerfil.IdfPermiteConsultaValidaRoteiro)
+                || PossuiVisita(DateTime.Now) || MD_PedidoMD1.ValidaQuantidadeMaxPedCliForaVisita(this))
+                return true;
+
+            mensagem = "Cliente fora da rota de visita!\n\nJá foram atendidos " + MDN_GlobalVars.ParametrosPerfil.QtdMaxCliAtenderForaRota.ToString()
+                       + " cliente(s) fora da rota hoje, o máximo permitido.";
+            return false;
+        }
+
+        /// <summary>
+        /// Motivo de não venda: não para cliente com pedido, nem fora da sequência de visita quando
+        /// o perfil a bloqueia, nem além do limite de clientes fora da rota (o motivo de um cliente
+        /// sem visita conta nesse limite).
+        /// </summary>
+        public bool ValidaAberturaMotivoNaoVenda(ref string mensagem, string codRoteiro)
+        {
+            if (PossuiPedido(false))
+            {
+                mensagem = "Cliente já possui pedido!\n\nNão é permitido informar motivo de não venda.";
+                return false;
+            }
+
+            int qtdeAnterior;
+            if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqueiaAtendimentoSequencia.NAO_BLOQUEIA
+                && ExistemCliAnterioresNaoAtendidos(out qtdeAnterior, codRoteiro))
+            {
+                mensagem = "Cliente não está na sequência de visita!\n\nExiste(m) " + qtdeAnterior.ToString()
+                           + " cliente(s) que deve(m) ser atendido(s) antes do cliente '" + _razaoSocial + "'.";
+                return false;
+            }
+
+            return ValidaAberturaPedidoForaRota(ref mensagem, false);
+        }
+
+        /// <summary>
+        /// Clientes com visita hoje antes deste na sequência (SEQDIA) da equipe, sem pedido nem
+        /// motivo de não venda hoje; no bloqueio por roteiro, só os do roteiro codRoteiro.
+        /// </summary>
+        public bool ExistemCliAnterioresNaoAtendidos(out int qtdeAnterior, string codRoteiro)
+        {
+            string roteiro = MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq == EN_BloqueiaAtendimentoSequencia.BLOQUEIA_POR_ROTEIRO ? (codRoteiro ?? "") : "";
+            object valor = ValorSql(" SELECT COUNT(DISTINCT VIS.CDCL) FROM TMVOVIS VIS " +
+                                    "  WHERE VIS.CDEQP = :p1 AND VIS.IDDIA = :p2 AND IFNULL(VIS.IDIAE, '') <> 'E' AND VIS.CDCL <> :p0 " +
+                                    "    AND (:p3 = '' OR VIS.CDROT = :p3) " +
+                                    "    AND VIS.SEQDIA < (SELECT MIN(SEQDIA) FROM TMVOVIS WHERE CDCL = :p0 AND CDEQP = :p1 AND IDDIA = :p2 AND (:p3 = '' OR CDROT = :p3)) " +
+                                    "    AND VIS.CDCL NOT IN (SELECT CDCL FROM TMVSCAB WHERE DTPED >= :p4 AND DTPED < :p5) " +
+                                    "    AND VIS.CDCL NOT IN (SELECT CDCL FROM TMVSMNVCL WHERE DTMNV >= :p4 AND DTMNV < :p5) ",
+                                    _codigo, MDN_GlobalVars.Usuario.Equipe.Codigo, ((int)MD_GlobalVars.DataDiaVisita.DayOfWeek + 1).ToString(), roteiro,
+                                    DataUnix(DateTime.Now.Date), DataUnix(DateTime.Now.Date.AddDays(1)));
+            qtdeAnterior = valor == null ? 0 : Convert.ToInt32(valor);
+            return qtdeAnterior > 0;
+        }
+
+        #endregion
+
+        #region Cadastro
+
+        /// <summary>
+        /// Envelope dos anexos do cliente (os arquivos da pasta temporária de anexos), lido de volta
+        /// pela aba de anexos; sem anexos, não fica envelope.
+        /// </summary>
+        public bool GerarEnvelope(ref string mensagemErro)
+        {
+            string caminho = MDN_Diretorios.DirMidia_Envproc + _codigoUnico + ".lme";
+            string[] arquivos = Ldx_Diretorio.GetFiles(MDN_Diretorios.DirMidia_AnexoTemp, "*.*");
+            if (arquivos == null || arquivos.Length == 0)
+            {
+                Ldx_File.Deleta(caminho);
+                return true;
+            }
+
+            MDN_Envelope envelope = new MDN_Envelope(caminho);
+            envelope.Criacao = DateTime.Now;
+            envelope.Remetente = MDN_GlobalVars.Usuario.Equipe.Codigo;
+            envelope.Para = _codigo;
+            envelope.Assunto = "Anexos do cliente";
+            envelope.AdicionarSlot(MDN_Mensagem.NomeSlotCliente, _codigo);
+            foreach (string arquivo in arquivos)
+                envelope.AdicionarObjeto(arquivo, new MDN_File(arquivo).TipoArquivo.Descricao);
+            return envelope.SalvarArquivo(ref mensagemErro);
+        }
+
+        /// <summary>
+        /// Cliente sem região fica com a região "0", a que as regras de preço e desconto tomam por
+        /// qualquer região.
+        /// </summary>
+        public bool IncluiRegiaoPadrao()
+        {
+            if ((_codRegiao ?? "").Trim() != "")
+                return false;
+            if (ExecutaSql(" UPDATE TMVOCLI SET CDREG = '0' WHERE CDCL = :p0 ", _codigo) <= 0)
+                return false;
+            _codRegiao = "0";
+            return true;
+        }
+
+        /// <summary>
+        /// A base não guarda prioridade de entrega por cliente (o pedido leva a sua, CDPRIO), então
+        /// não há prioridade padrão a incluir.
+        /// </summary>
+        public bool IncluiPrioridadePadrao()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Dados do CNPJ na Receita (serviço ReceitaWS, de onde vêm os campos que o cadastro lê:
+        /// nome, fantasia, logradouro...); ok só com status "OK".
+        /// </summary>
+        public static Org.Json.JSONObject BuscaJsonCadastro(string cnpj, ref bool ok, ref string mensagem)
+        {
+            ok = false;
+            try
+            {
+                using (System.Net.Http.HttpClient cliente = new System.Net.Http.HttpClient())
+                {
+                    Org.Json.JSONObject json = new Org.Json.JSONObject(cliente.GetStringAsync("https://www.receitaws.com.br/v1/cnpj/" + Uri.EscapeDataString(cnpj)).Result);
+                    ok = json.GetString("status") == "OK";
+                    if (!ok)
+                        mensagem = json.GetString("message");
+                    return json;
+                }
+            }
+            catch (Exception ex)
+            {
+                mensagem = "Não foi possível buscar os dados do CNPJ!\n" + (ex.InnerException ?? ex).Message;
+                return null;
+            }
+        }
+
+        #endregion
+
+        #region Relatórios
+
+        private static Ldx_DbDataTable ClientesDe(bool linhaVazia, bool linhaTodos, string selectCodigos)
+        {
+            return SelecionaSql((linhaVazia ? " SELECT '' AS CDCL, '' AS DSRAZ, 0 AS ORDEM UNION " : "") +
+                                (linhaTodos ? " SELECT '-1' AS CDCL, '<Todos os Clientes>' AS DSRAZ, 1 AS ORDEM UNION " : "") +
+                                " SELECT CDCL, DSRAZ, 2 AS ORDEM FROM TMVOCLI WHERE CDCL IN (" + selectCodigos + ") ORDER BY ORDEM, DSRAZ ");
+        }
+
+        /// <summary>
+        /// Clientes das notas e dos pedidos do histórico (crítica de pedidos e positivação).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaClientesRelatorioCriticaPedidos(bool linhaVazia, bool linhaTodos)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, " SELECT CDCL FROM TMVOCNFS UNION SELECT CDCL FROM TMVOCBHISTPED UNION SELECT CDCL FROM TMVOHISTCAB ");
+        }
+
+        /// <summary>
+        /// Clientes dos pedidos a faturar (TMVOCBHISTPED) ou faturados (TMVOCNFS).
+        /// </summary>
+        public Ldx_DbDataTable SelecionaClientesTipoRelatorioPedidoFaturadoFaturar(bool linhaVazia, bool linhaTodos, EN_TipoRelatorio tipoRelatorio)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, tipoRelatorio == EN_TipoRelatorio.REL_PEDIDOS_FATURADOS ? " SELECT CDCL FROM TMVOCNFS " : " SELECT CDCL FROM TMVOCBHISTPED ");
+        }
+
+        public Ldx_DbDataTable SelecionaClientesRelatorioMotivosNaoVenda(bool linhaVazia, bool linhaTodos)
+        {
+            return ClientesDe(linhaVazia, linhaTodos, " SELECT CDCL FROM TMVOHISTMNV ");
+        }
+
+        /// <summary>
+        /// Levantamentos de estoque do cliente por item e derivação, do mais novo ao mais antigo.
+        /// </summary>
+        public Ldx_DbDataTable ResumoLevantamentoEstoque()
+        {
+            return SelecionaSql(" SELECT IFNULL(PRD.DSITEM, LEV.CDPR) AS DSITEM, IFNULL(PRD.DSDRV, LEV.CDDRV) AS DSDRV, " + Data("LEV.DTLEV") + " AS DTLEV, LEV.QTDEST AS QTDEST " +
+                                " FROM TMVSLVCL LEV LEFT JOIN TMVOPROD PRD ON (PRD.CDPROD = LEV.CDPR AND PRD.CDDRV = LEV.CDDRV) " +
+                                " WHERE LEV.CDCL = :p0 ORDER BY DSITEM, DSDRV, LEV.DTLEV DESC ", _codigo);
+        }
+
+        #endregion
 
         private static long DataUnix(DateTime data)
         {

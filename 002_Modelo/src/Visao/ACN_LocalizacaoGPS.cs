@@ -8,11 +8,10 @@ using Android.OS;
 using Android.Locations;
 using Android.Content.PM;
 using Modelo;
-using Java.Text;
 using Java.Util;
 using Android.Support.V4.App;
-using Android.Landix;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

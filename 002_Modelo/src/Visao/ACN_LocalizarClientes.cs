@@ -11,8 +11,8 @@ using Android.Views;
 using Android.Widget;
 using Android.Gms.Maps.Model;
 using Android.Gms.Maps;
-using System.Landix.Componentes;
 using Android.Support.V4.App;
+using DORTATIX;
 
 
 namespace Visao
@@ -21,7 +21,7 @@ namespace Visao
               ScreenOrientation = ScreenOrientation.Portrait,
               ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize,
               WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan)]
-    public class ACN_LocalizarClientes : AC_Base, IOnMapReadyCallback
+    public class ACN_LocalizarClientes : ACN_Base, IOnMapReadyCallback
     {
 
         #region Variaveis de Layout

@@ -4,7 +4,7 @@ using System.Text;
 
 using Android.App;
 using Android.Widget;
-using Android.Os;
+using Android.OS;
 using Android.Content;
 using Android.Graphics;
 using Android.Media;
@@ -23,11 +23,12 @@ using Modelo;
 using System.Landix;
 
 using Android.Support.V4.App;
+using DORTATIX;
 
 namespace Visao
 {
     [Activity(Label = "", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
-    public class AC_Base : FragmentActivity 
+    public class ACN_Base : FragmentActivity 
     {
         /* Atributos */
         #region Atributos
@@ -75,7 +76,7 @@ namespace Visao
             // screen is in the background. pt-BR controls how numbers and dates are formatted.
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("pt-BR");
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnCreate(Bundle bundle)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Subclasses that allow rotation must set IdfForcaPortrait to false before this runs,
             // for example in a field initializer.
@@ -89,7 +90,7 @@ namespace Visao
 
         protected override void OnDestroy()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnDestroy()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnDestroy()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Objects registered through AddDisposable are disposed only when the screen is
             // destroyed. The list is then cleared so nothing is disposed twice.
@@ -112,7 +113,7 @@ namespace Visao
         {
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("pt-BR");
 
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnResume()", Ldx_Log.EN_NiveisLog.BAIXO);            
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnResume()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);            
 
             base.OnResume();
         }
@@ -135,7 +136,7 @@ namespace Visao
             {
                 base.OnConfigurationChanged(newConfig);
 
-                newConfig.Orientation = Orientation.Portrait;
+                newConfig.Orientation = Android.Content.Res.Orientation.Portrait;
 
                 RequestedOrientation = ScreenOrientation.Portrait;
             }
@@ -147,7 +148,7 @@ namespace Visao
 
         protected override void OnSaveInstanceState(Bundle outState)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnSaveInstanceState(Bundle outState)", Ldx_Log.EN_NiveisLog.BAIXO);            
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnSaveInstanceState(Bundle outState)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);            
 
             // The user code is saved so IniciaActivity can restore it after recreation. When no
             // user is signed in, "-1" is stored instead, and IniciaActivity will then build an
@@ -183,21 +184,21 @@ namespace Visao
         
         protected override void OnPause()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnPause()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnPause()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnPause();
         }
 
         protected override void OnStop()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStop()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStop()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnStop();
         }
         
         protected override void OnStart()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStart()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.OnStart()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                         
             base.OnStart();
         }
@@ -228,20 +229,30 @@ namespace Visao
         {
             if (!MDN_GlobalVars.EstaIniciando)
             {
-                if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
+                if (!VerificaConectaBanco())
                 {
-                    MDN_GlobalVars.GravaStatusBancoLog();
-                    Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
-
-                    Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
-                    Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
-
-                    if (!Persistencia.Conexao.Connection.Open())
-                    {
-                        Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", contexto);
-                    }
+                    Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", contexto);
                 }
             }
+        }
+
+        /// <summary>
+        /// Abre a conexão com a base de dados se não estiver aberta (a inicialização a abre por aqui).
+        /// Retorna se a conexão ficou aberta.
+        /// </summary>
+        public static bool VerificaConectaBanco()
+        {
+            if (Persistencia.Conexao.Connection == null || !Persistencia.Conexao.Connection.IsOpen)
+            {
+                MDN_GlobalVars.GravaStatusBancoLog();
+                Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+
+                Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
+                Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";                    
+
+                return Persistencia.Conexao.Connection.Open();
+            }
+            return true;
         }
         #endregion
 
@@ -250,7 +261,7 @@ namespace Visao
         
         protected void IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity(Bundle bundle, bool gerenciaConexao, bool gerenciaEstaticas)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             base.OnCreate(bundle);
 
@@ -265,10 +276,10 @@ namespace Visao
                     {
                         MDN_GlobalVars.GravaStatusBancoLog();
 
-                        MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.MEDIO);
+                        MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity tentará abrir nova conexão com o banco de dados", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                         MDN_GlobalVars.IdfPlataforma = ENN_IdfPlataforma.ANDROID;
-                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLite;
+                        Persistencia.Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
 
                         Persistencia.Conexao.SQLiteStringConnection.DataSource = MDN_Diretorios.DirDados + "pckdb.db3";
                         Persistencia.Conexao.DiretorioBanco = MDN_Diretorios.DirDados + "pckdb.db3";
@@ -278,14 +289,14 @@ namespace Visao
                         // afterwards must allow for that.
                         if (!Persistencia.Conexao.Connection.Open())
                         {
-                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity não conseguiu abrir a conexão", Ldx_Log.EN_NiveisLog.MEDIO);
+                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity não conseguiu abrir a conexão", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
                             Ldx_AlertDialog.Erro("Não foi possível abrir a conexão com a base de dados!", this);
                             return;
                         }
                         else
                         {
-                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity Conexão aberta com sucesso", Ldx_Log.EN_NiveisLog.MEDIO);
+                            MDN_GlobalVars.EscreveLogGeral("ACN_Base.IniciaActivity Conexão aberta com sucesso", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
                         }
                     }
                 }
@@ -312,7 +323,7 @@ namespace Visao
 
         protected void CancelaAbertura()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.CancelaAbertura()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.CancelaAbertura()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
                        
             SetResult(Result.Canceled);
             Finish();
@@ -324,7 +335,7 @@ namespace Visao
 
         protected void ShowTeclado()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowTeclado()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowTeclado()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             InputMethodManager x = (InputMethodManager)this.GetSystemService(Context.InputMethodService);
             x.ToggleSoftInput(ShowFlags.Forced, HideSoftInputFlags.None);
@@ -332,7 +343,7 @@ namespace Visao
 
         protected void ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ExibeOcultaListaVazia(ListView listView, TextView textView, bool listaVazia)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (listaVazia)
             {
@@ -347,9 +358,9 @@ namespace Visao
             }
         }
 
-        protected void ShowToast(string msg, ToastLength lenght)
+        protected void ShowToast(string msg, ToastLength lenght = ToastLength.Short)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ShowToast(string msg, ToastLength lenght)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Any toast still on screen is cancelled first, so quick repeated calls replace it
             // instead of stacking up.
@@ -365,7 +376,7 @@ namespace Visao
 
         public Dialog ProgressDialogShow(string mensagem)
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogShow(string mensagem)", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogShow(string mensagem)", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             // Any earlier dialog is dismissed before a new one replaces it. The returned dialog is
             // not shown here; the caller has to call Show.
@@ -382,7 +393,7 @@ namespace Visao
 
         public void ProgressDialogHide()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogHide()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ProgressDialogHide()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             if (_progressDialog != null)
             {
@@ -439,13 +450,13 @@ namespace Visao
 
         protected bool ValidaDataHoraAlteradaValidadeCarga()
         {
-            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ValidaDataHoraAlteradaValidadeCarga()", Ldx_Log.EN_NiveisLog.BAIXO);
+            MDN_GlobalVars.EscreveLogGeral("ACN_Base.ValidaDataHoraAlteradaValidadeCarga()", Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 
             string msg = "";
 
             // The date and time check comes before the load validity check, so a changed device
             // clock is reported first.
-            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, out msg))
+            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, ref msg))
             {
                 Ldx_AlertDialog.Alerta(msg, this, null, true, ENN_TipoAlerta.NEGATIVO);
                 return false;
@@ -466,7 +477,7 @@ namespace Visao
         {
             string msg = "";
 
-            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, out msg))
+            if (Ldx_System.VerificaDataHoraAlterada(MDN_Diretorios.DirAplicacao + "/data.dat", false, ref msg))
             {
                 Ldx_AlertDialog.Alerta(msg, this, null, true, ENN_TipoAlerta.NEGATIVO);
                 return false;
@@ -563,6 +574,27 @@ namespace Visao
             return (TabHost)FindViewById(xmlId);
         }
 
+        /// <summary>
+        /// Abas adicionadas por AdicionaAba, que o TabHostGestureListener percorre
+        /// </summary>
+        protected int QuantidadesAbas;
+
+        /// <summary>
+        /// Aba do TabHost da tela (Android.Resource.Id.TabHost): o título é também a tag da aba.
+        /// A aba que não deve aparecer tem o conteúdo escondido.
+        /// </summary>
+        protected void AdicionaAba(string titulo, int idConteudo, bool exibe)
+        {
+            if (!exibe)
+            {
+                FindViewById(idConteudo).Visibility = ViewStates.Gone;
+                return;
+            }
+            TabHost tabHost = GetTabHost(Android.Resource.Id.TabHost);
+            tabHost.AddTab(tabHost.NewTabSpec(titulo).SetIndicator(titulo).SetContent(idConteudo));
+            QuantidadesAbas++;
+        }
+
         protected FrameLayout GetFrameLayout(int xmlId)
         {
             return (FrameLayout)FindViewById(xmlId);
@@ -631,7 +663,7 @@ namespace Visao
         /** Notificações */
         #region Notificações
 
-        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente)
+        protected void AtualizaStatusMensagensNaoLidas(EN_Modulos modulo, string codCliente = null)
         {
             // The unread count is refreshed only when the message frame exists and is visible.
             // When the message module is off, the frame is hidden instead.
@@ -694,7 +726,7 @@ namespace Visao
             { }
         }
 
-        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente)
+        protected void AbreModuloMensagens(EN_Modulos modulo, string codCliente = null)
         {
             ACN_Mensagem.ExibeMensagens(modulo, codCliente, this);
         }

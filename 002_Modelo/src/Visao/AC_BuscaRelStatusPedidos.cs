@@ -14,9 +14,9 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Android.Preferences;
 
 using Modelo;
+using DORTATIX;
 
 using Path = System.IO.Path;
 

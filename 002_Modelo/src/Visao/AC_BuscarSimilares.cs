@@ -15,11 +15,10 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Android.Preferences;
 
-using DORTATIX.Constantes;
 
 using Modelo;
+using DORTATIX;
 using Path = System.IO.Path;
  
 namespace Visao 

@@ -16,6 +16,8 @@ using Android.Widget;
 using Modelo;
 using Org.Json;
 using Persistencia;
+using Org.Json;
+using DORTATIX;
 using Ldx = System.Landix;
 
 namespace Visao
@@ -112,7 +114,6 @@ namespace Visao
 	    /// <summary>
 	    /// Tab count handed to the swipe gesture listener so it knows how far it can move.
 	    /// </summary>
-	    private int QuantidadesAbas;
 
 		/// <summary>
 		/// Request codes for StartActivityForResult; ProcessaActivityResult switches on the same
@@ -1496,8 +1497,8 @@ namespace Visao
         public void CarregaListaAnexos()
         {
             _DTANEXOS = new Ldx.Ldx_DbDataTable(new DataTable("ANEXOS"));
-            _DTANEXOS.AddCollumn("PATH", Ldx.Ldx_Enum.DataTypes.VARCHAR, "");
-            _DTANEXOS.AddCollumn("NOME", Ldx.Ldx_Enum.DataTypes.VARCHAR, "");
+            _DTANEXOS.AddCollumn("PATH", Ldx.Ldx_Enum.DataTypes.String, "");
+            _DTANEXOS.AddCollumn("NOME", Ldx.Ldx_Enum.DataTypes.String, "");
 
             string[] files = Ldx.Ldx_Diretorio.GetFiles(MDN_Diretorios.DirMidia_AnexoTemp, "*.*");
             foreach (string f in files)

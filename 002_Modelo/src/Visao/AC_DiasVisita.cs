@@ -6,9 +6,9 @@ using Modelo;
 using Android.Util;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using CardsUI;
 using Android.Content.PM;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

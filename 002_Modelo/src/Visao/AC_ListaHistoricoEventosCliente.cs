@@ -11,6 +11,7 @@ using System;
 
 using Modelo;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {
@@ -159,9 +160,9 @@ namespace Visao
             }
 
             // This loading overlay is made visible here and is not hidden anywhere in this class.
-            GetFrameLayout(Visao.Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
+            GetFrameLayout(Resource.Id.frm_mensagemCarregando).Visibility = ViewStates.Visible;
 
-            GetImageButton(Visao.Resource.Id.imgbtn_mensagem).Click += delegate
+            GetImageButton(Resource.Id.imgbtn_mensagem).Click += delegate
             {
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_E_COD_CLIENTE));
             };
@@ -208,7 +209,7 @@ namespace Visao
             ((Ldx_ListAdapter)ltv_eventos.Adapter).Customize = CustomizeEventos;
 
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DTEHRC", Resource.Id.lblHistoricoData, "01/01/1970",
-                Ldx_ListAdapterField.ENB_Format.ENB_DateTime);
+                Ldx_ListAdapterField.ENB_Format.DATE_TIME);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSCHRC", Resource.Id.lblHistoricoCategoria, false);
             ((Ldx_ListAdapter)ltv_eventos.Adapter).AddCampoLista("DSEHRC_AND", Resource.Id.lblHistoricoAssunto, false);
 
@@ -334,7 +335,7 @@ namespace Visao
                 Intent cadastroHistoricEvent = new Intent(this, typeof(AC_CadastroHistoricoEvento));
                 cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_CLIENTE, _clienteControle.Codigo);
                 cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_EVENTO, _DTEVENTOS.FieldByName("CDEHRC").AsString);
-                cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_Acao.ALTERAR);
+                cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.EDITAR);
 
                 StartActivityForResult(cadastroHistoricEvent, (int)EN_RequestCode.EVENTO);
             }
@@ -406,7 +407,7 @@ namespace Visao
             cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_CLIENTE, _clienteControle.Codigo);
             // "-1" is used as the event code for a new record, together with the INCLUIR action.
             cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_COD_EVENTO, "-1");
-            cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_Acao.INCLUIR);
+            cadastroHistoricEvent.PutExtra(AC_CadastroHistoricoEvento.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.INCLUIR);
 
             StartActivityForResult(cadastroHistoricEvent, (int)EN_RequestCode.EVENTO);
         }

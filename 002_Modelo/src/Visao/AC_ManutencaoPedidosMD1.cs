@@ -8,6 +8,7 @@ using Android.Widget;
 using Modelo;
 using System.Text;
 using System.IO;
+using DORTATIX;
 
 namespace Visao
 {
@@ -226,7 +227,7 @@ namespace Visao
             // e.g. 12.3456%.
             if (MDN_GlobalVars.ParametrosPerfil.IdfExibeCMV && !MDN_GlobalVars.ParametrosPerfil.IdfPedBonifSemVenda)
             {
-                ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLCMVPED", Resource.Id.txv_TotalCMV, "0.0000%", Ldx_ListAdapterField.ENB_Format.DOUBLE, 4, false);
+                ((Ldx_ListAdapter)ltv_pedidos.Adapter).AddCampoLista("VLCMVPED", Resource.Id.txv_TotalCMV, "0.0000%", Ldx_ListAdapterField.ENB_Format.DECIMAL, 4, false);
             }
 
             AtualizaResumoPedidos();
@@ -382,7 +383,7 @@ namespace Visao
             AST_Generica asyncTask = new AST_Generica()
             {
                 ID = 0,
-                OnPosPostExecute = new System.Landix.OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+                OnPosPostExecute = OnPosPostExecuteAsyncTask,
                 MetodoExecucao = new AST_Generica.DEN_MetodoExecucao(GeraResumo),
                 Context = this,
                 ExibeProgressDialog = true

@@ -9,8 +9,8 @@ using Android.Views;
 using Android.Widget;
 
 using Modelo;
-using System.Landix.Data;
 using System.Landix;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,6 +11,7 @@ using Android.Views;
 using Modelo;
 using Android.Content;
 using Android.Locations;
+using DORTATIX;
 
 using JavaSystem = Java.Lang.JavaSystem;
 
@@ -168,7 +169,7 @@ namespace Visao
             else
             {
                 MDN_GlobalVars.GravaLogModulo(EN_Modulos.CLIENTES, ENN_AcaoDireito.EXECUTAR, "PAC CLIENTE: " + _cliente.Codigo);
-                this.GetTextView(Visao.Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
+                this.GetTextView(Resource.Id.tv_subTitulo).Text = "Painel de Atendimento ao Cliente";
                 this.GetTextView(Resource.Id.tv_titulo).Text = _cliente.RazaoSocial;
             }
             // Runs even when the client failed to load.
@@ -179,12 +180,12 @@ namespace Visao
         {
             SetContentView(Resource.Layout.layout_pac);
 
-            gdv_botoes = FindViewById<GridView>(Visao.Resource.Id.gdv_botoes);
+            gdv_botoes = FindViewById<GridView>(Resource.Id.gdv_botoes);
 
-            GetLinearLayout(Visao.Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
+            GetLinearLayout(Resource.Id.ln_btnPedido).Click += new EventHandler(btn_pedido_Click);
 
-            GetFrameLayout(Visao.Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
-            GetImageButton(Visao.Resource.Id.imgBtnMensagem).Click += (s, e) => 
+            GetFrameLayout(Resource.Id.fl_btnMensagem).Visibility = ViewStates.Visible;
+            GetImageButton(Resource.Id.imgBtnMensagem).Click += (s, e) => 
             { 
                 AbreModuloMensagens(EN_Modulos.NENHUM, Intent.GetStringExtra(INTENT_ES_COD_CLIENTE)); 
             };
@@ -236,7 +237,7 @@ namespace Visao
 
         private void AtualizaQtdePedido()
         {
-            this.GetTextView(Visao.Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
+            this.GetTextView(Resource.Id.tv_qtdePedido).Text = _cliente.QtdePedidosManutencao().ToString();
         }
         #endregion
 
@@ -580,7 +581,7 @@ namespace Visao
             }
             Intent iAc = new Intent(this, typeof(AC_PedidoCabecalhoMD1));
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE, _cliente.Codigo);
-            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO, "-1");
+            iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO, "-1");
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO, true);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO, this.codRoteiro);
             iAc.PutExtra(AC_PedidoCabecalhoMD1.INTENT_E_NRO_FISCAL, _numNotaFiscal);
@@ -677,7 +678,7 @@ namespace Visao
         private void AbreTelaMotivoNaoVenda()
         {
             Intent iAc = new Intent(this, typeof(AC_MotivoNaoVenda));
-            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_ES_COD_CLIENTE, _cliente.Codigo);
+            iAc.PutExtra(AC_MotivoNaoVenda.INTENT_E_COD_CLIENTE, _cliente.Codigo);
             StartActivityForResult(iAc, (int)EN_RequestCode.MOTIVO_N_VENDA);
         }
 
@@ -775,7 +776,7 @@ namespace Visao
         private void AbreConsultaPrecoEstoque()
         {
             Intent iAc = new Intent(this, typeof(AC_ConsultaPrecoEstoque));
-            iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_TYPE_CONSULT, (int)AC_ConsultaPrecoEstoque.EN_TYPE_CONSULT.CLIENT_CONSULT);
+            iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_TYPE_CONSULT, (int)EN_TypeConsultPriceStock.COSTUMER);
             iAc.PutExtra(AC_ConsultaPrecoEstoque.INTENT_I_COD_COSTUMER, _cliente.Codigo);
             this.StartActivity(iAc);
         }
@@ -994,7 +995,7 @@ namespace Visao
                     }
                     ExibeMensagem((int)EN_TipoMensagemProgress.MSG_SUCESSO, "Aguarde, gerando backup do banco...");
                     string msgTemp = "";
-                    // A failed backup is reported, but the remaining checks still run.
+                    // A failed backup is reported as an error, which stops the opening.
                     if (!GeraBackup(ref msgTemp))
                     {
                         ExibeMensagem((int)EN_TipoMensagemProgress.MSG_ERRO, msgTemp);
@@ -1005,7 +1006,7 @@ namespace Visao
                     // The route sequence is checked only when the profile sets some blocking mode.
                     // qtdeAnterior gives the number of earlier clients not yet served and is shown
                     // in the message.
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqCliForaSeq.SEM_BLOQUEIO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfBloqCliForaSeq != EN_BloqueiaAtendimentoSequencia.NAO_BLOQUEIA)
                     {
                         int qtdeAnterior = 0;
                         if (this._clienteControle.ExistemCliAnterioresNaoAtendidos(out qtdeAnterior, codRoteiro))
@@ -1232,6 +1233,51 @@ namespace Visao
                     return false;
                 }
                 return true;
+            }
+
+            private enum EN_TipoMensagemProgress { MSG_SUCESSO, MSG_ERRO, MSG_SUCESSO_MSG_OPCAO, MSG_OBSERVACAO }
+
+            /// <summary>
+            /// MSG_SUCESSO só troca o texto do progresso; as demais mostram a mensagem na thread da
+            /// tela e param a tarefa até a resposta do usuário.
+            /// </summary>
+            private void ExibeMensagem(int tipo, string msg)
+            {
+                PublishProgress(new object[] { tipo, msg });
+                if (tipo != (int)EN_TipoMensagemProgress.MSG_SUCESSO)
+                {
+                    Pause();
+                }
+            }
+
+            protected override void OnProgressUpdate(object[] values)
+            {
+                EN_TipoMensagemProgress tipo = (EN_TipoMensagemProgress)(int)values[0];
+                string msg = values[1].ToString();
+
+                if (tipo == EN_TipoMensagemProgress.MSG_SUCESSO)
+                {
+                    ((ProgressDialog)_progressDialog).SetMessage(msg);
+                    return;
+                }
+
+                _progressDialog.Dismiss();
+                if (tipo == EN_TipoMensagemProgress.MSG_ERRO)
+                {
+                    Ldx_AlertDialog.Erro(msg, _context, (sender, e) => { CancelaExecucao(); }, false);
+                }
+                else if (tipo == EN_TipoMensagemProgress.MSG_OBSERVACAO)
+                {
+                    Ldx_AlertDialog.Informacao(msg, _context, (sender, e) => { ContinuaExecucao(); }, false);
+                }
+                else if (result == EN_ResultAsyncTask.ABRE_PENDENCIA_TITULOS || result == EN_ResultAsyncTask.ABRE_PENDENCIA_BLOQUEIO)
+                {
+                    Ldx_AlertDialog.Confirmar(msg, _context, (sender, e) => { ValidaTipoPendendcia(true); }, (sender, e) => { ValidaTipoPendendcia(false); }, false);
+                }
+                else
+                {
+                    Ldx_AlertDialog.Confirmar(msg, _context, (sender, e) => { ContinuaExecucao(); }, (sender, e) => { CancelaExecucao(); }, false);
+                }
             }
 
             private void ValidaTipoPendendcia(bool exibe)
@@ -1531,7 +1577,7 @@ namespace Visao
                     // The header screen returns the code of the new order, which is opened right
                     // away. The copied invoice number is cleared so the next opening does not
                     // reuse it.
-                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO));
+                    AbrePedido(data.GetStringExtra(AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO));
                 }
                 else if (requestCode == (int)EN_RequestCode.COPIAR_PEDIDO)
                 {

@@ -14,8 +14,8 @@ using Android.Runtime;
 using Modelo;
 using Persistencia;
 using System.Landix;
-using System.Landix.Fiscal;
 using System.Text.RegularExpressions;
+using DORTATIX;
 
 namespace Visao
 {
@@ -191,7 +191,7 @@ namespace Visao
                 //tabela de preços obrigatório.
                 if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
                 {
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                     {
                         if (!this._acCabecalho.spn_tabelaPrecos.IsSelected())
                         {
@@ -951,6 +951,36 @@ namespace Visao
             }
 
             /// <summary>
+            /// Na thread da tela: erro leva à aba e ao campo e cancela; confirmação pergunta;
+            /// pergunta só informa e segue; mensagem traz o select dos itens fora do prazo médio.
+            /// </summary>
+            protected override void OnProgressUpdate(object[] values)
+            {
+                this._progressDialog.Dismiss();
+                string msg = (string)values[1];
+                switch ((ENB_TipoMsgAsyncTask)values[0])
+                {
+                    case ENB_TipoMsgAsyncTask.CONFIRMACAO:
+                        Ldx_AlertDialog.Confirmar(msg, this._acCabecalho, (s, e) => ContinuaExecucao(), (s, e) => CancelaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.PERGUNTA:
+                        Ldx_AlertDialog.Alerta(msg, this._acCabecalho, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.MENSAGEM:
+                        AbreItensForaPrazoMedio(msg);
+                        break;
+                    default:
+                        Ldx_AlertDialog.Erro(msg, this._acCabecalho, (s, e) =>
+                        {
+                            if (values[2] != null) this._acCabecalho.tbh_principal.SetCurrentTabByTag((string)values[2]);
+                            if (values[3] != null) ((View)values[3]).RequestFocus();
+                            CancelaExecucao();
+                        }, false);
+                        break;
+                }
+            }
+
+            /// <summary>
             /// The four values are unpacked on the UI thread by the base task. Pause blocks this
             /// background thread until Continue or Cancel is called.
             /// </summary>
@@ -1019,8 +1049,8 @@ namespace Visao
                 // DSITEM and DSMOT are filled by AvaliaItens with each removed item and its
                 // reason.
                 Ldx_DbDataTable DTITENS = new Ldx_DbDataTable(new DataTable());
-                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.TEXT, "");
-                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.TEXT, "");
+                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
 
                 string msgErro = "";
                 bool resultado = false;
@@ -1109,8 +1139,8 @@ namespace Visao
                 string path = (string)parametros[0];
 
                 Ldx_DbDataTable DTITENS = new Ldx_DbDataTable(new DataTable());
-                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.TEXT, "");
-                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.TEXT, "");
+                DTITENS.AddCollumn("DSITEM", Ldx_Enum.DataTypes.String, "");
+                DTITENS.AddCollumn("DSMOT", Ldx_Enum.DataTypes.String, "");
 
                 // The alert's confirm callback closes the screen with success. The returned empty
                 // table then leads OnPosPostExecuteAsyncTask to commit and close as well.
@@ -1161,7 +1191,7 @@ namespace Visao
         { BONIF_AMARRADA_VENDA = 0, BUSCA_TRANSPORTADORA = 1, BUSCA_CONDICOES = 2, BUSCA_TABELA = 3, IMPORTAR_CSV = 111254 }
 
         public const string INTENT_E_COD_CLIENTE = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_COD_CLIENTE";
-        public const string INTENT_ES_COD_PEDIDO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_COD_PEDIDO";
+        public const string INTENT_ES_COD_PEDIDO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_ES_COD_PEDIDO";
         public const string INTENT_E_IDF_NOVO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_IDF_NOVO";
         public const string INTENT_E_ROTEIRO = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_ROTEIRO";
         public const string INTENT_E_NRO_FISCAL = "com.landix.flex.AC_PedidoCabecalhoMD1.INTENT_E_NRO_FISCAL";
@@ -1313,7 +1343,7 @@ namespace Visao
             {
                 if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
                 {
-                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                    if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                     {
                         CarregaSpinnerTabelaPrecos(false);
                     }
@@ -1329,7 +1359,7 @@ namespace Visao
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfExibeTipoPedido)
             {
-                if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoPedido == EN_IdfFiltroTipoPedido.VENDEDOR_SELECIONADO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoPedido == EN_FiltroTipoPed.FILTRAR_CLI_VEND)
                 {
                     CarregaSpinnerTipoPedido(true);
                 }
@@ -1354,7 +1384,7 @@ namespace Visao
             CarregaSpinnerPrioridade();
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -1436,7 +1466,7 @@ namespace Visao
         private void spn_formaPag_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs itemSelectedEventArgs)
         {
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -2799,7 +2829,7 @@ namespace Visao
             }
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     CarregaSpinnerTabelaPrecos(true);
                 }
@@ -2942,7 +2972,7 @@ namespace Visao
             }
             else if (MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" || MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "6")
             {
-                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.CABECALHO)
+                if (MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
                 {
                     this._pedidoControle.CodTabelaPreco = this.spn_tabelaPrecos.GetSelectedValue();
                 }
@@ -3151,8 +3181,8 @@ namespace Visao
         private void AtualizaTabelaPreco()
         {
             this.DTSEMTABELA = new Ldx_DbDataTable(new DataTable());
-            this.DTSEMTABELA.AddCollumn("CDPROD", Ldx_Enum.DataTypes.TEXT, "");
-            this.DTSEMTABELA.AddCollumn("CDDRV", Ldx_Enum.DataTypes.TEXT, "");
+            this.DTSEMTABELA.AddCollumn("CDPROD", Ldx_Enum.DataTypes.String, "");
+            this.DTSEMTABELA.AddCollumn("CDDRV", Ldx_Enum.DataTypes.String, "");
 
             if (!this._pedidoControle.VerificaTabelaPrecoItens(ref this.DTSEMTABELA))
             {

@@ -13,6 +13,7 @@ using System.Landix;
 using Android.Text;
 using Android.Util;
 using Android.Graphics;
+using DORTATIX;
 
 namespace Visao
 {
@@ -540,7 +541,7 @@ namespace Visao
 
         private void ControlaExibicaoST()
         {
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 if (_itemControle.Pedido.CondicaoPagamento.IdfTipo != "C" && !MDN_GlobalVars.ParametrosPerfil.IdfOcultaImpostoTelaItensPedido) GetTableRow(Resource.Id.lin_vlrST).Visibility = ViewStates.Visible;
                 else GetTableRow(Resource.Id.lin_vlrST).Visibility = ViewStates.Gone;
@@ -618,7 +619,7 @@ namespace Visao
                 ibt_menos.Visibility = ViewStates.Visible;
             }
 
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 // The multiple-taxation warning applies when branches are not used, or the
                 // branch's state field is "0".
@@ -910,7 +911,7 @@ namespace Visao
             else _qtdeIncremento = 1;
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaIPI) txv_vlrIPI.Text = new Ldx_Object(_itemControle.VlrIPI).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA) txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO) txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
 
             // Items inserted as gifts are read-only: every negotiating control is disabled and
             // save and remove buttons are hidden.
@@ -1146,7 +1147,7 @@ namespace Visao
                 _itemControle.AtualizaValorIPI();
                 txv_vlrIPI.Text = new Ldx_Object(_itemControle.VlrIPI).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
             }
-            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_TipoCalculoST.NAO_CALCULA)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfCalculaST != EN_Calculo_Sub_Tribu.NAO)
             {
                 _itemControle.AtualizaValorST();
                 txv_vlrST.Text = new Ldx_Object(_itemControle.VlrST).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
@@ -1646,7 +1647,7 @@ namespace Visao
         {
             var intent = new Intent(this, typeof(AC_DescontoCascata));
             intent.PutExtra(AC_DescontoCascata.INTENT_E_DESCRICAO, _itemControle.Produto.Descricao);
-            intent.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)EN_TipoGrupoDescontoCascata.PRODUTO);
+            intent.PutExtra(AC_DescontoCascata.INTENT_E_IDF_TIPO, (int)EN_TipoDescCascata.ITEM_PEDIDO);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO1, (float)_itemControle.PercCascata1);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO2, (float)_itemControle.PercCascata2);
             intent.PutExtra(AC_DescontoCascata.INTENT_ES_DESCONTO3, (float)_itemControle.PercCascata3);
@@ -1929,6 +1930,49 @@ namespace Visao
             {
                 PublishProgress(new object[] { tipo, msg, codCampanha });
                 Pause();
+            }
+
+            /// <summary>
+            /// Na thread da tela: o Sim das perguntas de política e campanha muda o resultado
+            /// (o Não segue com CONTINUA); confirmação negada cancela a negociação.
+            /// </summary>
+            protected override void OnProgressUpdate(object[] values)
+            {
+                _progressDialog.Dismiss();
+                string msg = (string)values[1];
+                string codCampanha = (string)values[2];
+                switch ((ENB_TipoMsgAsyncTask)values[0])
+                {
+                    case ENB_TipoMsgAsyncTask.ERRO_TOAST:
+                        Toast.MakeText(_context, msg, ToastLength.Long).Show();
+                        ContinuaExecucao();
+                        break;
+                    case ENB_TipoMsgAsyncTask.ALERTA:
+                        Ldx_AlertDialog.Alerta(msg, _context, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.CONFIRMACAO_POLITICA_COMERCIAL:
+                    case ENB_TipoMsgAsyncTask.ALTERACAO_POLITICA_COMERCIAL:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => { _result.Result = EN_ResultAsyncTaskValidacaoItem.ABRE_POLITICA_COMERCIAL; ContinuaExecucao(); }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.ABERTURA_TELA_CAMPANHA_DESCONTO:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => { _result.Result = EN_ResultAsyncTaskValidacaoItem.ABRE_TELA_CAMPANHA_DESCONTO; ContinuaExecucao(); }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    case ENB_TipoMsgAsyncTask.ABERTURA_CAMPANHA_DESCONTO:
+                    case ENB_TipoMsgAsyncTask.ALTERACAO_CAMPANHA_DESCONTO:
+                        // Como na remoção do item: entra no ambiente da campanha; o item novo abre a
+                        // campanha, o já negociado é carregado de novo nela.
+                        EN_ResultAsyncTaskValidacaoItem resultado = (ENB_TipoMsgAsyncTask)values[0] == ENB_TipoMsgAsyncTask.ABERTURA_CAMPANHA_DESCONTO ? EN_ResultAsyncTaskValidacaoItem.ABRE_CAMPANHA_DESCONTO : EN_ResultAsyncTaskValidacaoItem.INICIA_ITEM_NA_CAMPANHA;
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) =>
+                        {
+                            _itemControle.Pedido.SetaAmbienteCampanhaDesconto(codCampanha);
+                            _result.Result = resultado;
+                            ContinuaExecucao();
+                        }, (s, e) => ContinuaExecucao(), false);
+                        break;
+                    default:
+                        Ldx_AlertDialog.Confirmar(msg, _context, (s, e) => ContinuaExecucao(), (s, e) => { _progressDialog.Dispose(); Cancel(); }, false);
+                        break;
+                }
             }
 
             /// <summary>

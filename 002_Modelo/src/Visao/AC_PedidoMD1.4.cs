@@ -1,5 +1,4 @@
 using System;
-using Persistencia.Conexao;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -13,7 +12,7 @@ using System.Landix;
 using Modelo;
 using lmmcwrp;
 using Android.Graphics;
-using MessageBox;
+using DORTATIX;
 
 namespace Visao
 {
@@ -37,8 +36,8 @@ namespace Visao
                     if (MDN_GlobalVars.ParametrosGlobais.IdfCadEndEntrega)
                     {
                         Intent TELA = new Intent(this, typeof(AC_CadastroClienteEndereco));
-                        TELA.PutExtra(AC_CadastroClienteEndereco.INTENT_E_COD_CLIENTE, _pedidoControle.Cliente.Codigo);
-                        TELA.PutExtra(AC_CadastroClienteEndereco.INTENT_E_COD_ENDER_ENTREGA, _pedidoControle.CodEnd);
+                        TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_CLIENTE, _pedidoControle.Cliente.Codigo);
+                        TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_ENDERECO_ENTREGA, _pedidoControle.CodEnd);
                         StartActivityForResult(TELA, 12);
                     }
                     else
@@ -124,7 +123,7 @@ namespace Visao
 
         private void AbreIncentivoDC()
         {
-            AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.GERA_INCENTIVO_DC, OnPosPostExecute = OnPosPostExecuteAsyncTask, MetodoExecucao = GeraIncentivoDC, Context = this, ExibeProgressDialog = true };
+            AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.INCENTIVO_DC, OnPosPostExecute = OnPosPostExecuteAsyncTask, MetodoExecucao = GeraIncentivoDC, Context = this, ExibeProgressDialog = true };
             asynctask.Execute();
         }
 
@@ -250,7 +249,7 @@ namespace Visao
 
 		private void AbreConsultaCombos()
 		{
-			AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.CONSULTA_COMBO, Context = this, ExibeProgressDialog = true, MetodoExecucao = GeraConsultaCombo, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_Generica asynctask = new AST_Generica() { ID = (int)EN_IdAsyncTask.CONSULTA_COMBOS, Context = this, ExibeProgressDialog = true, MetodoExecucao = GeraConsultaCombo, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 
@@ -322,7 +321,7 @@ namespace Visao
 				TELA.PutExtra(AC_PedidoItemMD1.INTENT_ES_COD_COND_PGTO, _condPgtoItemAnterior);
 			}
 
-			StartActivityForResult(TELA, (int)EN_RequestCode.PRODUTO);
+			StartActivityForResult(TELA, (int)EN_RequestCode.ITEM_PEDIDO);
 		}
 
         private void AtualizaValoresGrid(Decimal qtde, String codProduto)
@@ -419,13 +418,13 @@ namespace Visao
 				return;
 			}
 
-			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.VALIDA_PEDIDO_FECHAMENTO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.FECHAR_PEDIDO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 
 		private void ExcluirPedido()
 		{
-			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.VALIDA_PEDIDO_EXCLUIR, OnPosPostExecute = OnPosPostExecuteAsyncTask };
+			AST_ValidaFechamentoExclusaoPedido asynctask = new AST_ValidaFechamentoExclusaoPedido(this) { ID = (int)EN_IdAsyncTask.EXCLUIR_PEDIDO, OnPosPostExecute = OnPosPostExecuteAsyncTask };
 			asynctask.Execute();
 		}
 
@@ -625,16 +624,16 @@ namespace Visao
 			// Turns logging on at the any-level setting just for the discharge-team block and
 			// switches it off again at the end. Any log call added inside this block is always
 			// written, whatever log level is configured.
-			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);	
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Inicio Equipe Descarga",Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga gravado anteriormente: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL); 
+			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.EscreveLogGeral("/////////// ------------- ///////////", Ldx_Log.EN_NiveisLog.DETALHADO);	
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Inicio Equipe Descarga",Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga gravado anteriormente: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.DETALHADO); 
 			// The discharge team is always replaced with the current user's team, overwriting
 			// whatever was stored earlier. The log lines before and after record both values.
 			_pedidoControle.CodEqpDescPedido = MDN_GlobalVars.Usuario.Equipe.Codigo;
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga a ser gravado: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL); 
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.LOG_PARA_QUALQUER_NIVEL);
-			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.LOG_DESLIGADO);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Código da equipe de descarga a ser gravado: " + _pedidoControle.CodEqpDescPedido, Ldx_Log.EN_NiveisLog.DETALHADO); 
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.FinalizaFechamento() - Fim Equipe Descarga", Ldx_Log.EN_NiveisLog.DETALHADO);
+			MDN_GlobalVars.SetaNivelLogDesejado(Ldx_Log.EN_NiveisLog.NENHUM);
 
 			#endregion
 

@@ -4,7 +4,6 @@ namespace Visao
 	using Android.Database;
 	using Android.Graphics;
 	using Android.Graphics.Drawables;
-	using Android.Landix;
 	using Android.Runtime;
 	using Android.Speech;
 	using Android.Text;
@@ -22,11 +21,7 @@ namespace Visao
 	using Android.OS;
 	using Android.Locations;
 	using Android.Support.V4.App;
-	using Android.Support.V4.View;
-	using Android.Gms.Maps;
-	using Android.Gms.Maps.Model;
-	using Android.Text.Format;
-	using Android.Preferences;
+	using DORTATIX;
 
 	/// <summary>
 	/// // Activity de Menu de Pedido
@@ -298,7 +293,7 @@ namespace Visao
 					// With team price tables reselected on team change, the grid is forced to
 					// reload. If the order now uses the team's table, all products are listed
 					// instead of only sold ones.
-					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_CondicoesParaSelecaoTabelaPrecoEquipe.ON_CHANGE_EQUIPE)
+					if (Modelo.MDN_GlobalVars.ParametrosPerfil.IdfTipoTabelaPrecos == "3" && Modelo.MDN_GlobalVars.ParametrosPerfil.idfUtiTabPrecoEquipe && Modelo.MDN_GlobalVars.ParametrosPerfil.IdfSelecaoTabelaPrecos == EN_IdfSelecaoTabelaPreco.PEDIDO)
 					{
 						_idfRecarregarGridItens = true;
 						if (_pedidoControle.CodTabelaPreco.Equals(MDN_GlobalVars.Usuario.Equipe.CodTabPreco))
@@ -549,7 +544,7 @@ namespace Visao
 		
 		private void CarregaSpinnerPedidosMinimizados()
 		{
-			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.PERFORMANCE);
+			MDN_GlobalVars.EscreveLogGeral("AC_Pedido.CarregaSpinnerPedidosMinimizados()", System.Landix.Ldx_Log.EN_NiveisLog.SEQUENCIA_METODOS);
 			// Guards the spinner's change handler while it is repopulated and preselected, so that
 			// loading does not switch orders.
 			_lockChange = true;

@@ -5,9 +5,9 @@ using Android.Widget;
 using System.Landix;
 using Android.Views;
 using Android.Content;
-using Android.Landix;
 using System;
 using Modelo;
+using DORTATIX;
 
 
 namespace Visao

@@ -6,9 +6,9 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System.Landix;
-using Android.Landix;
 using Modelo;
 using System.Data;
+using DORTATIX;
 
 namespace Visao
 {

@@ -12,6 +12,7 @@ using Android.Widget;
 using Modelo;
 using Visao;
 using Android.Content.Res;
+using DORTATIX;
 
 
 namespace Visao
@@ -19,7 +20,7 @@ namespace Visao
 	#region Activity principal
 	//Atributos da activity principal	
 	[Activity (Label = "Metas de Faturamento",
-            WindowSoftInput = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan,
+            WindowSoftInputMode = SoftInput.StateAlwaysHidden | SoftInput.AdjustPan,
             ScreenOrientation = ScreenOrientation.Portrait,
             ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden)]
 	

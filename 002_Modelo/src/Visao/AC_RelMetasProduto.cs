@@ -14,6 +14,7 @@ using Android.Widget;
 using System.Landix;
 
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {
@@ -154,7 +155,7 @@ namespace Visao
 			// OnPosPostExecuteAsyncTask.
 			new AST_Generica()
 				{
-					OnPosPostExecute = new OnPosPostExecuteAsyncTask(OnPosPostExecuteAsyncTask),
+					OnPosPostExecute = OnPosPostExecuteAsyncTask,
 					MetodoExecucao = GeraResumo,
 					Context = this,
 					ExibeProgressDialog = true

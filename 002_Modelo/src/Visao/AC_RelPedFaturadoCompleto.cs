@@ -14,19 +14,16 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
-using Android.Views.Animations;
 using Android.Views.InputMethods;
 using Java.IO;
-using Java.Sql;
 using Modelo;
 using Object = System.Object;
-using Visao.Componentes;
 using Activity = Android.App.Activity;
 using Android.Locations;
 using System.Landix;
 using Android.Telephony;
+using DORTATIX;
 
-using Modelo.Controlador;
 
 namespace Visao {
     /// <summary>
@@ -213,7 +210,7 @@ namespace Visao {
                 txv_listaVaziaCab.Visibility = ViewStates.Gone;
                 ltv_cabecalhos.Visibility = ViewStates.Visible;
                 //campos
-                ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DATA_AND", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATA, 0, false);
+                ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DATA_AND", Resource.Id.txv_data, "", Ldx_ListAdapterField.ENB_Format.DATE, 0, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("CDNF_AND", Resource.Id.txv_pedido, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DSNOME_AND", Resource.Id.txv_representante, false);
                 ((Ldx_ListAdapter)ltv_cabecalhos.Adapter).AddCampoLista("DSRAZ_AND", Resource.Id.txv_cliente, false);

@@ -8,9 +8,8 @@ using Android.OS;
 using Android.Util;
 using System.Landix;
 using Modelo;
-using Controler;
-using Mensagens;
 using Android.Content.PM;
+using DORTATIX;
 
 namespace Visao
 {

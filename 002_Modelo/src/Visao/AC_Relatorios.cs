@@ -2,13 +2,13 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Landix;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System.Collections.Generic;
 using System.Linq;
 using Modelo;
+using DORTATIX;
 
 namespace Visao
 {

@@ -11,11 +11,11 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views.InputMethods;
 using Android.Graphics.Drawables;
-using Android.Hardware;
 using Visao;
 
 using Modelo;
 using System.Resources;
+using DORTATIX;
 
 namespace Visao
 {

@@ -86,9 +86,17 @@ namespace System.Landix
                     TResult asyncResult;
                     // RunInBackground holds the monitor of the thread object, which Pause waits on
                     // and Continue pulses.
-                    lock (_threadExecucao)
+                    try
                     {
-                        asyncResult = RunInBackground(@params);
+                        lock (_threadExecucao)
+                        {
+                            asyncResult = RunInBackground(@params);
+                        }
+                    }
+                    catch (ThreadInterruptedException)
+                    {
+                        // Tarefa cancelada num Pause: termina sem resultado
+                        return;
                     }
 
                     lock (_thisLock)
@@ -119,6 +127,14 @@ namespace System.Landix
             Message msg = new Message();
             msg.What = (int)ENB_AcaoAsyncTask.ProgressUpdate;
             _handler.SendMessage(msg);
+        }
+
+        /// <summary>
+        /// Para tarefas cujo progresso é um object[]: os valores, um a um, como no AsyncTask do Android
+        /// </summary>
+        protected void PublishProgress(params object[] progress)
+        {
+            PublishProgress((TProgress)(object)progress);
         }
 
         /// <summary>
@@ -169,10 +185,11 @@ namespace System.Landix
             // Call only from inside RunInBackground, where the monitor is held; it blocks until
             // Continue or Cancel pulses.
             Monitor.Wait(this._threadExecucao);
-            // After a Cancel the waiting thread aborts itself on wake-up.
+            // After a Cancel the waiting thread ends itself on wake-up (Thread.Abort does not exist
+            // on .NET: it throws PlatformNotSupportedException).
             if (_cancelada)
             {
-                this._threadExecucao.Abort();
+                throw new ThreadInterruptedException();
             }
         }
 
@@ -247,7 +264,22 @@ namespace System.Landix
             ALERTA_CONTINUA = 5,
             ERRO_CANCELA = 6,
             PERSONALIZADA_1 = 7,
-            PERSONALIZADA_2 = 8
+            PERSONALIZADA_2 = 8,
+            // Tipos que as telas de pedido publicam no progresso e tratam no OnProgressUpdate
+            ERRO = 9,
+            ERRO_TOAST = 10,
+            ALERTA = 11,
+            CONFIRMACAO = 12,
+            PERGUNTA = 13,
+            MENSAGEM = 14,
+            MSG_WARNING = 15,
+            MSG_ERROR = 16,
+            MSG_REQUEST_PERMISSION = 17,
+            ABERTURA_CAMPANHA_DESCONTO = 18,
+            ABERTURA_TELA_CAMPANHA_DESCONTO = 19,
+            ALTERACAO_CAMPANHA_DESCONTO = 20,
+            ALTERACAO_POLITICA_COMERCIAL = 21,
+            CONFIRMACAO_POLITICA_COMERCIAL = 22
         }
 
     }
