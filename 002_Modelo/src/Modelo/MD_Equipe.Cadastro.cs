@@ -576,7 +576,7 @@ namespace Modelo
         public Ldx_DbDataTable SelecionaPedidosFaturadosCompletos(DateTime dataInicio, DateTime dataFim, string equipe, string cidade, string cliente, string operacao, bool exibePedidos, string uf, bool exibeCidade, bool completos)
         {
             string comando = " SELECT CAB.CDNF AS CDNF, CAB.CDNF AS CDNF_AND, EQP.DSNOME AS DSNOME, EQP.DSNOME AS DSNOME_AND, CLI.DSRAZ AS DSRAZ, CLI.DSRAZ AS DSRAZ_AND, " +
-                             "        CAB.DSSITU AS DSSITU, CAB.DSSITU AS DSSITU_AND, CAB.DSMOTO AS DSMOTO, CAB.DSMOTO AS DSMOTO_AND, CAB.VLNF AS VLNF, CAB.VLNF AS VLNF_AND, " +
+                             "        CAB.DSSITU AS DSSITU, CAB.DSSITU AS DSSITU_AND, CAB.DSMOTO AS DSMOTO, CAB.DSMOTO AS DSMOTO_AND, CAB.VLNF AS VLNF, CAB.VLNF AS VLNF_AND, CAB.VLNF AS VALOR, " +
                              Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTEMIS") + " AS DATA, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("CAB.DTEMIS") + " AS DATA_AND " +
                              " FROM TMVOCNFS CAB INNER JOIN TMVSEQP EQP ON (EQP.CDEQP = CAB.CDEQP) INNER JOIN TMVOCLI CLI ON (CLI.CDCL = CAB.CDCL) ";
             if (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaTabCidade && cidade != "-1")

@@ -47,11 +47,11 @@ namespace Visao
             todos["CDGRPR"] = "";
             todos["DSGRPR"] = "<Todos os Grupos>";
             grupos.DataSource.Rows.InsertAt(todos, 0);
-            spn_grupos.ConfiguraSpinner(this, -1, grupos);
+            spn_grupos.ConfiguraSpinner(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Layout.SimpleSpinnerDropDownItem, grupos);
             spn_grupos.SetDisplayColumn("DSGRPR");
             spn_grupos.SetValueColumn("CDGRPR");
 
-            spn_fornecedores.ConfiguraSpinner(this, -1, MD_Fornecedor.SelecionaFornecedores(_codCliente, true));
+            spn_fornecedores.ConfiguraSpinner(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Layout.SimpleSpinnerDropDownItem, MD_Fornecedor.SelecionaFornecedores(_codCliente, true));
             spn_fornecedores.SetDisplayColumn("DSFORN");
             spn_fornecedores.SetValueColumn("CDFORN");
 

@@ -45,7 +45,7 @@ namespace Visao
             }
             else
             {
-                spn_vendedor.ConfiguraSpinner(this, -1, MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true));
+                spn_vendedor.ConfiguraSpinner(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Layout.SimpleSpinnerDropDownItem, MDN_GlobalVars.Usuario.Equipe.SelecionaEquipesSupervisionadas(true));
                 spn_vendedor.SetDisplayColumn("DSNOME");
                 spn_vendedor.SetValueColumn("CDEQP");
                 spn_vendedor.SetSelectedValue(MDN_GlobalVars.Usuario.Equipe.Codigo);

@@ -92,7 +92,7 @@ namespace Android.Content.Res
             string nome = Nome("Drawable", id);
             XElement cor = ResourceIdManager.Valor("drawable", nome);
             if (cor != null)
-                return new Android.Graphics.Drawables.ColorDrawable(Cor(cor.Value.Trim()));
+                return cor.Value.Trim() == "@null" ? null : new Android.Graphics.Drawables.ColorDrawable(Cor(cor.Value.Trim()));
             if (System.IO.Directory.Exists(ResourceIdManager.PastaRecursos))
             {
                 foreach (string pasta in System.IO.Directory.GetDirectories(ResourceIdManager.PastaRecursos, "drawable*"))

@@ -102,9 +102,10 @@ namespace Android.Runtime
             {
                 foreach (string arquivo in Directory.GetFiles(pasta, "*.xml"))
                 {
-                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XDocument.Load(arquivo).Root.Elements(elemento))
+                    foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XDocument.Load(arquivo).Root.Elements())
                     {
-                        if ((string)e.Attribute("name") == nome)
+                        // <color name=...> or <item type="color" name=...>
+                        if ((e.Name.LocalName == elemento || e.Name.LocalName == "item" && (string)e.Attribute("type") == elemento) && (string)e.Attribute("name") == nome)
                             return e;
                     }
                 }

@@ -112,13 +112,14 @@ namespace Android.Views
             }
         }
 
-        // A plain name is a widget of Android.Widget or Android.Views; a dotted name is a class
+        // A plain name is a widget of Android.Widget, Android.Webkit or Android.Views; a dotted name is a class
         // of the app, whose namespace layouts write in lower case.
         private static Type TipoDaView(string nome)
         {
             if (nome.IndexOf('.') < 0)
             {
-                Type tipo = typeof(View).Assembly.GetType("Android.Widget." + nome) ?? typeof(View).Assembly.GetType("Android.Views." + nome);
+                Type tipo = typeof(View).Assembly.GetType("Android.Widget." + nome) ?? typeof(View).Assembly.GetType("Android.Webkit." + nome)
+                    ?? typeof(View).Assembly.GetType("Android.Views." + nome);
                 if (tipo != null)
                     return tipo;
             }
