@@ -155,13 +155,14 @@ namespace Modelo
         }
 
         /// <summary>
-        /// Depois da carga, relê os parâmetros globais que vieram nela
+        /// Depois da carga, relê os parâmetros globais que vieram nela e atualiza o saldo débito/crédito das equipes
         /// </summary>
         public static void ExecutaRotinasPosCarga()
         {
             if (SistemaCarregado())
             {
                 ParametrosGlobais = new MD_ParametrosGlobais();
+                MD_SaldoDebitoCredito.AtualizarTabelaSaldoDebitoCredito(IdfCargaCompleta);
             }
         }
 

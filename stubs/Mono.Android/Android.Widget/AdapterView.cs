@@ -39,11 +39,12 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
-        // Calls the item click listeners, as a tap on the item does; false when there is none.
+        // Calls the item click listeners, as a tap on the item does; with none, the tap goes to the item
+        // view's own click listener, if it has one (false when neither).
         public bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick == null)
-                return false;
+                return view != null && view.PerformClick();
             ItemClick(this, new ItemClickEventArgs(this, view, position, id));
             return true;
         }
