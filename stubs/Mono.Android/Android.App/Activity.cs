@@ -18,7 +18,7 @@ namespace Android.App
 
     public class Activity : Context
     {
-        private static readonly List<Activity> _pilha = new List<Activity>();
+        internal static readonly List<Activity> _pilha = new List<Activity>();
 
         private Activity _chamador;
         private int _codigoRequisicao = -1;

@@ -28,6 +28,20 @@ namespace Android.App
 
         public virtual void OnCreate() { }
 
+        /// <summary>
+        /// Ends the app's process, as the phone does when it kills it: its activities, dialogs, toast, UI queue,
+        /// preferences read and Application go, and the next start begins afresh (the storage stays).
+        /// </summary>
+        public static void EncerraProcesso()
+        {
+            lock (Activity._pilha) Activity._pilha.Clear();
+            lock (Dialog._abertos) Dialog._abertos.Clear();
+            lock (Android.OS.Looper.MainLooper._fila) Android.OS.Looper.MainLooper._fila.Clear();
+            lock (_preferencias) _preferencias.Clear();
+            Android.Widget.Toast.Ultimo = null;
+            _contexto = null;
+        }
+
         public virtual void OnTrimMemory(TrimMemory level) { }
     }
 

@@ -9,7 +9,7 @@ namespace Android.App
 {
     public class Dialog : Java.Lang.Object
     {
-        private static readonly List<Dialog> _abertos = new List<Dialog>();
+        internal static readonly List<Dialog> _abertos = new List<Dialog>();
 
         private readonly Context _contexto;
         private readonly Window _janela;

@@ -17,7 +17,7 @@ namespace Android.Content
         public const string InputMethodService = "input_method";
         public const string ConnectivityService = "connectivity";
 
-        private static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
+        internal static readonly Dictionary<string, ISharedPreferences> _preferencias = new Dictionary<string, ISharedPreferences>();
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {

@@ -9,7 +9,7 @@ namespace Android.OS
 {
     public class Looper : Java.Lang.Object
     {
-        private class Item
+        internal class Item
         {
             internal Handler Alvo;
             internal Message Mensagem;
@@ -18,7 +18,7 @@ namespace Android.OS
 
         private static readonly Looper _principal = new Looper();
 
-        private readonly List<Item> _fila = new List<Item>();
+        internal readonly List<Item> _fila = new List<Item>();
 
         private Looper() { Thread = Thread.CurrentThread; }
 

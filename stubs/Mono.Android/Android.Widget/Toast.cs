@@ -16,7 +16,7 @@ namespace Android.Widget
         /// <summary>
         /// The toast shown last.
         /// </summary>
-        public static Toast Ultimo { get; private set; }
+        public static Toast Ultimo { get; internal set; }
 
         public string Text { get; private set; }
 

@@ -1,0 +1,187 @@
+// O telefone dos testes: como o start (start/Program.cs), faz o papel do telefone para o app sobre o stand-in
+// (stubs/Mono.Android). Cada teste cria um Telefone (numa classe [Collection("Conexao")]): processo do app e
+// armazenamento novos; Inicia cria a MDN_Application e abre a activity; os toques rodam a fila da interface.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Modelo;
+using Persistencia;
+
+namespace Tests
+{
+    public sealed class Telefone : IDisposable
+    {
+        // Um armazenamento só para o processo dos testes: as pastas do app (MDN_Diretorios) são lidas uma vez
+        public static readonly string Armazenamento = Path.Combine(Path.GetTempPath(), "telefone_" + Guid.NewGuid().ToString("N"));
+
+        private static readonly Dictionary<int, string> _nomesIds = typeof(DORTATIX.Resource.Id)
+            .GetFields(BindingFlags.Public | BindingFlags.Static).Where(c => c.FieldType == typeof(int))
+            .GroupBy(c => (int)c.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
+
+        // Como o start: a pasta pessoal do app (SpecialFolder.Personal = $HOME/Documents) fica no armazenamento
+        [ModuleInitializer]
+        internal static void Liga()
+        {
+            Android.OS.Environment.PastaArmazenamento = Armazenamento;
+            global::System.Environment.SetEnvironmentVariable("HOME", Android.OS.Environment.DataDirectory.AbsolutePath);
+        }
+
+        public Telefone()
+        {
+            Encerra();
+            if (Directory.Exists(Armazenamento))
+                Directory.Delete(Armazenamento, true);
+            Directory.CreateDirectory(Path.GetDirectoryName(Banco));
+        }
+
+        public string Banco { get { return Path.Combine(Android.OS.Environment.DataDirectory.AbsolutePath, "Documents", "Dados", "pckdb.db3"); } }
+
+        // O banco do app feito do schema.sql e dos comandos dados
+        public void CriaBanco(params string[] comandos)
+        {
+            using (var conexao = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Banco + ";Pooling=false"))
+            {
+                conexao.Open();
+                foreach (string sql in new[] { File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql")) }.Concat(comandos))
+                {
+                    var comando = conexao.CreateCommand();
+                    comando.CommandText = sql;
+                    comando.ExecuteNonQuery();
+                }
+            }
+        }
+
+        // Cria a Application do app e abre a activity (a MainLauncher quando nenhuma é dada)
+        public void Inicia(Type activity = null, Action<Intent> extras = null)
+        {
+            Executa(delegate
+            {
+                var aplicacao = new MDN_Application(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                aplicacao.OnCreate();
+                var intent = new Intent(aplicacao, activity ?? typeof(Visao.ACN_Inicializacao));
+                if (extras != null)
+                    extras(intent);
+                aplicacao.StartActivity(intent);
+            });
+        }
+
+        // A activity do topo, o diálogo aberto por cima e o último toast
+        public Activity Tela { get { return Activity.Pilha.LastOrDefault(); } }
+        public Dialog Dialogo { get { return Dialog.Abertos.LastOrDefault(); } }
+        public string Toast { get { return Android.Widget.Toast.Ultimo == null ? null : Android.Widget.Toast.Ultimo.Text; } }
+
+        // Os textos do diálogo aberto: título e textos das views visíveis
+        public List<string> TextosDialogo
+        {
+            get
+            {
+                return new[] { Dialogo.Title }.Concat(Views(Dialogo.Window.Conteudo).OfType<TextView>().Select(t => t.Text))
+                    .Where(t => !string.IsNullOrEmpty(t)).ToList();
+            }
+        }
+
+        // A view visível de nome dado no diálogo aberto por cima, ou senão na activity do topo; null se não há
+        public T View<T>(string nome) where T : View
+        {
+            View raiz = Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo;
+            return Views(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
+        }
+
+        public void Toca(string nome) { Executa(delegate { Acha<View>(nome).PerformClick(); }); }
+
+        public void Digita(string nome, string texto)
+        {
+            Executa(delegate
+            {
+                EditText campo = Acha<EditText>(nome);
+                campo.Text = "";
+                campo.Digita(texto);
+            });
+        }
+
+        public void Escolhe(string nome, int posicao)
+        {
+            Executa(delegate
+            {
+                AdapterView lista = Acha<AdapterView>(nome);
+                if (lista is AbsSpinner)
+                    ((AbsSpinner)lista).SetSelection(posicao, false);
+                else
+                    lista.PerformItemClick(lista.GetChildAt(posicao), posicao,
+                        lista is AbsListView && ((AbsListView)lista).Adapter != null ? ((AbsListView)lista).Adapter.GetItemId(posicao) : posicao);
+            });
+        }
+
+        // Aperta o botão do diálogo aberto pelo texto (ou pelo nome do id)
+        public void Aperta(string botao)
+        {
+            Executa(delegate
+            {
+                Views(Dialogo.Window.Conteudo).OfType<Button>()
+                    .First(b => string.Equals(b.Text.Trim(), botao, StringComparison.OrdinalIgnoreCase) || NomeId(b) == botao).PerformClick();
+            });
+        }
+
+        public void Volta() { Executa(delegate { if (Dialogo != null) Dialogo.OnBackPressed(); else Tela.OnBackPressed(); }); }
+
+        // Como o start: roda a ação e a fila da interface, esperando os posts das threads de fundo (enquanto um
+        // ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova)
+        public void Executa(Action acao)
+        {
+            DateTime limite = DateTime.UtcNow.AddMinutes(2);
+            acao();
+            while (true)
+            {
+                Looper.MainLooper.ProcessaPendentes();
+                bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
+                if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
+                    return;
+            }
+        }
+
+        private T Acha<T>(string nome) where T : View
+        {
+            T view = View<T>(nome);
+            if (view == null)
+                throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
+            return view;
+        }
+
+        private static IEnumerable<View> Views(View view)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible)
+                yield break;
+            yield return view;
+            ViewGroup grupo = view as ViewGroup;
+            for (int i = 0; grupo != null && i < grupo.ChildCount; i++)
+                foreach (View filha in Views(grupo.GetChildAt(i)))
+                    yield return filha;
+        }
+
+        public static string NomeId(View view)
+        {
+            string nome;
+            return _nomesIds.TryGetValue(view.Id, out nome) ? nome : null;
+        }
+
+        // Fim do processo do app: fecha o banco e esquece as telas
+        private static void Encerra()
+        {
+            Application.EncerraProcesso();
+            if (Conexao.Connection != null && Conexao.Connection.IsOpen)
+                Conexao.Connection.Close();
+            Conexao.Connection = null;
+        }
+
+        public void Dispose() { Encerra(); }
+    }
+}
