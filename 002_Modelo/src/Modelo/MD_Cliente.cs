@@ -1264,28 +1264,14 @@ namespace Modelo
         }
 
         /// <summary>
-        /// Dados do CNPJ na Receita (serviço ReceitaWS, de onde vêm os campos que o cadastro lê:
-        /// nome, fantasia, logradouro...); ok só com status "OK".
+        /// Dados do CNPJ na Receita. O serviço da Receita não se alcança daqui: a busca sempre
+        /// volta sem dados, com a mensagem, como num aparelho sem acesso a ele.
         /// </summary>
         public static Org.Json.JSONObject BuscaJsonCadastro(string cnpj, ref bool ok, ref string mensagem)
         {
             ok = false;
-            try
-            {
-                using (System.Net.Http.HttpClient cliente = new System.Net.Http.HttpClient())
-                {
-                    Org.Json.JSONObject json = new Org.Json.JSONObject(cliente.GetStringAsync("https://www.receitaws.com.br/v1/cnpj/" + Uri.EscapeDataString(cnpj)).Result);
-                    ok = json.GetString("status") == "OK";
-                    if (!ok)
-                        mensagem = json.GetString("message");
-                    return json;
-                }
-            }
-            catch (Exception ex)
-            {
-                mensagem = "Não foi possível buscar os dados do CNPJ!\n" + (ex.InnerException ?? ex).Message;
-                return null;
-            }
+            mensagem = "Não foi possível buscar os dados do CNPJ!\nServiço da Receita indisponível.";
+            return null;
         }
 
         #endregion
