@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.System
 {
-    public class S5bAsyncTaskTests
+    public class AsyncTaskTests
     {
         private class Tarefa : Ldx_AsyncTask<object, object, object>
         {

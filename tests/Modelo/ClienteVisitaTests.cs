@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Modelo
 {
     [Collection("Conexao")]
-    public class S5bClienteTests
+    public class ClienteVisitaTests
     {
         // Banco com as tabelas do app e do schema.sql, a equipe E1 e o perfil P1 com as colunas dadas.
         private static void CriaBanco(string colunasPerfil, string valoresPerfil)

@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Tests.Modelo
 {
-    // Regras do cliente que as telas de pedido chamam (S4b).
+    // Regras do cliente que as telas de pedido chamam.
     [Collection("Conexao")]
-    public class S4bClienteTests
+    public class ClientePedidoTests
     {
         private static MD_Cliente NovoBanco()
         {

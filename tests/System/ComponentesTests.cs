@@ -6,9 +6,9 @@ using Android.OS;
 using Android.Widget;
 using Xunit;
 
-namespace Tests
+namespace Tests.System
 {
-    public class StubATests
+    public class ComponentesTests
     {
         private class SomaTask : Ldx_AsyncTask<int, int, int>
         {
