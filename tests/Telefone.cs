@@ -33,17 +33,22 @@ namespace Tests
         {
             Android.OS.Environment.PastaArmazenamento = Armazenamento;
             global::System.Environment.SetEnvironmentVariable("HOME", Android.OS.Environment.DataDirectory.AbsolutePath);
+            Directory.CreateDirectory(Documentos);
         }
+
+        private static string Documentos { get { return Path.Combine(Armazenamento, "data", "Documents"); } }
 
         public Telefone()
         {
             Encerra();
-            if (Directory.Exists(Armazenamento))
-                Directory.Delete(Armazenamento, true);
+            // Armazenamento vazio, mas a pasta pessoal fica (sem ela, SpecialFolder.Personal é "")
+            foreach (string item in Directory.GetFileSystemEntries(Armazenamento, "*", SearchOption.AllDirectories).Reverse())
+                if (!Documentos.StartsWith(item))
+                    if (Directory.Exists(item)) Directory.Delete(item, true); else if (File.Exists(item)) File.Delete(item);
             Directory.CreateDirectory(Path.GetDirectoryName(Banco));
         }
 
-        public string Banco { get { return Path.Combine(Android.OS.Environment.DataDirectory.AbsolutePath, "Documents", "Dados", "pckdb.db3"); } }
+        public string Banco { get { return Path.Combine(Documentos, "Dados", "pckdb.db3"); } }
 
         // O banco do app feito do schema.sql e dos comandos dados
         public void CriaBanco(params string[] comandos)
@@ -180,6 +185,8 @@ namespace Tests
             if (Conexao.Connection != null && Conexao.Connection.IsOpen)
                 Conexao.Connection.Close();
             Conexao.Connection = null;
+            Conexao.IdfBanco = null;
+            Conexao.SQLiteStringConnection.DataSource = Conexao.DiretorioBanco = "";
         }
 
         public void Dispose() { Encerra(); }
