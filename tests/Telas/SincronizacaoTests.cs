@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using Microsoft.Data.Sqlite;
+using Modelo;
+using Persistencia;
+using Visao;
+using Xunit;
+
+namespace Tests.Telas
+{
+    // Carga, descarga, retornos e mensagens com o servidor LMMS, que o stand-in de lmmcwrp.so faz numa pasta
+    // (LMMCWRP_SERVER_DIR, lida pelo código nativo: daí o setenv da libc) e só em endereço local
+    [Collection("Conexao")]
+    public class SincronizacaoTests
+    {
+        [DllImport("libc")]
+        private static extern int setenv(string nome, string valor, int sobrescreve);
+
+        // O que o servidor tem da equipe 123: usuário e senha cifrada do aparelho, versão do app (a do manifesto)
+        // com o comando ldxproc que processa a descarga, perfil com os botões de enviar e de atualizar retornos
+        private static readonly string[] Carga =
+        {
+            "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('123', 'Equipe 123', '01.00.00')",
+            "INSERT INTO TMVSVERSOES (DSTPVD, DSVSSM, DSCDSG) VALUES ('A', '01.00.00', 'ldxproc')",
+            "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN) VALUES ('1', 'Mercado Um Ltda', 'Mercado Um')",
+            "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH, CDPRFL) VALUES ('1', '123', 'Vendedor', 'VEND', '"
+                + new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1") + "', '1')",
+            "INSERT INTO TMVSPARAMGL (CDRGST, CDUSU, DSEMP, QTCOTA, IDAPF, IDST, IDDBCB, IDBQCD, IDFPCA, IDARVP, IDMOPE, IDDSPD) VALUES ('1', '1', 'Empresa', 10, '0', '0', '0', '0', '0', '0', '0', '0')",
+            "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'Vendedor')",
+            "INSERT INTO TMVSBOTOES (DSCHVE, CDMODL) VALUES (1003, '1000'), (1078, '1000')",
+            "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1003, '1', 1), ('1000', 1078, '1', 2)",
+            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1003', '1', 'X', 'X'), ('1078', '1', 'X', 'X')",
+        };
+
+        private static string Servidor()
+        {
+            string pasta = Path.Combine(Path.GetTempPath(), "lmms_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(pasta, "DOWNLOAD"));
+            File.WriteAllText(Path.Combine(pasta, "users"), "VEND:1\n");
+            File.WriteAllText(Path.Combine(pasta, "commands"), "ldxproc\n");
+            setenv("LMMCWRP_SERVER_DIR", pasta, 1);
+            return pasta;
+        }
+
+        // Pacote das tabelas dadas (todas, sem nenhuma) de um banco, pela exportação do app
+        private static void Exporta(string banco, string pacote, params string[] tabelas)
+        {
+            if (tabelas.Length == 0)
+                using (var conexao = new SqliteConnection("Data Source=" + banco + ";Pooling=false"))
+                {
+                    conexao.Open();
+                    var comando = conexao.CreateCommand();
+                    comando.CommandText = "SELECT group_concat(name) FROM sqlite_master WHERE type = 'table'";
+                    tabelas = ((string)comando.ExecuteScalar()).Split(',');
+                }
+            MDN_LdxZFX zfx = new MDN_LdxZFX();
+            Assert.True(zfx.Export_Open(pacote, banco));
+            foreach (string tabela in tabelas)
+                Assert.True(zfx.Export_Attach_Table(tabela, "", ""), tabela);
+            zfx.Export_Close();
+        }
+
+        private static object Consulta(string banco, string sql)
+        {
+            using (var conexao = new SqliteConnection("Data Source=" + banco + ";Pooling=false"))
+            {
+                conexao.Open();
+                var comando = conexao.CreateCommand();
+                comando.CommandText = sql;
+                return comando.ExecuteScalar();
+            }
+        }
+
+        // Configuração inicial da rota 123 no servidor local
+        private static void ConfiguraRota(Telefone telefone, string senha)
+        {
+            telefone.Digita("edt_rota", "123");
+            telefone.Digita("edt_usuario", "VEND");
+            telefone.Digita("edt_senha", senha);
+            telefone.Digita("edt_servidor", "127.0.0.1");
+            telefone.Digita("edt_porta", "5000");
+            telefone.Digita("edt_secret", "chave");
+            telefone.Toca("btn_confirmar");
+        }
+
+        // O pacote de carga da equipe no servidor (p123.zfx em DOWNLOAD), feito de um banco do schema.sql
+        private static void PoeCarga(Telefone telefone, string servidor)
+        {
+            telefone.CriaBanco(Carga);
+            Exporta(telefone.Banco, Path.Combine(servidor, "DOWNLOAD", "p123.zfx"));
+            File.Delete(telefone.Banco);
+        }
+
+        // Carga inicial e login: o app na Home
+        private static void CarregaEEntra(Telefone telefone, string servidor)
+        {
+            PoeCarga(telefone, servidor);
+            telefone.Inicia();
+            ConfiguraRota(telefone, "1");
+            telefone.Toca("ACN_Carga_ButtonExtrair");
+            telefone.Aperta("OK");
+            telefone.Digita("edt_Usuario", "VEND");
+            telefone.Digita("edt_Senha", "1");
+            telefone.Toca("btn_Confirmar");
+            Assert.IsType<AC_Home>(telefone.Tela);
+        }
+
+        [Fact]
+        public void CargaInicialDoServidorEntraNoBancoDoApp()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                PoeCarga(telefone, servidor);
+                telefone.Inicia();
+                Assert.IsType<ACN_RotaInicial>(telefone.Tela);
+
+                ConfiguraRota(telefone, "errada");
+                Assert.Contains("Usuário 'VEND' negado!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+                Assert.IsType<ACN_RotaInicial>(telefone.Tela);
+
+                ConfiguraRota(telefone, "1");
+                Assert.Equal("ACN_Carga", telefone.Tela.GetType().Name);
+                Assert.False(File.Exists(Path.Combine(servidor, "DOWNLOAD", "p123.zfx")));
+                telefone.Toca("ACN_Carga_ButtonExtrair");
+
+                Assert.IsType<ACN_Inicializacao>(telefone.Tela);
+                Assert.Contains(telefone.TextosDialogo, t => t.StartsWith("Carga inicial realizada com sucesso!"));
+                Assert.Equal("Mercado Um Ltda", Consulta(telefone.Banco, "SELECT DSRAZ FROM TMVOCLI WHERE CDCL = '1'"));
+                Assert.Equal("01.00.00", Consulta(telefone.Banco, "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '123'"));
+            }
+        }
+
+        [Fact]
+        public void DescargaLevaOPedidoAoServidor()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                CarregaEEntra(telefone, servidor);
+                Conexao.Connection.Execute("INSERT INTO TMVSCAB (CDPED, CDCL, CDEQP, IDSTS, IDORCA, VLPED) VALUES ('900001', '1', '123', '4', '0', 150.5)");
+                Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, QTDVND, VLVEND, VLTOT) VALUES ('900001', 'P1', 3, 50.1, 150.3)");
+                string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
+                Directory.CreateDirectory(backup);
+                MDN_Diretorios.DirBackupBD = backup;
+                // O retorno de sucesso que o servidor dá ao processar a descarga
+                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
+                File.Copy(telefone.Banco, bancoRetorno);
+                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 1)");
+                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO");
+
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Aperta("btn_sim");
+
+                Assert.IsType<ACN_Descarregar>(telefone.Tela);
+                Assert.Contains("A transmissão e o processamento da descarga foram realizados com sucesso!", telefone.TextosDialogo);
+                string enviado = Path.Combine(servidor, "enviado.db3");
+                MDN_LdxZFX zfx = new MDN_LdxZFX();
+                Assert.True(zfx.Import_Open(enviado, ""));
+                Assert.True(zfx.Import(Path.Combine(servidor, "UPLOAD", "VEND_ldxproc_1_87654321.zfx")));
+                zfx.Import_Close();
+                Assert.Equal(150.5, Consulta(enviado, "SELECT VLPED FROM TMVSCAB WHERE CDPED = '900001'"));
+                Assert.Equal("P1", Consulta(enviado, "SELECT CDPROD FROM TMVSITE WHERE CDPED = '900001'"));
+                Assert.Equal("2", Consulta(telefone.Banco, "SELECT IDSTS FROM TMVSCAB WHERE CDPED = '900001'"));
+            }
+        }
+
+        [Fact]
+        public void RetornoEMensagemDoServidorChegamAoApp()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                CarregaEEntra(telefone, servidor);
+                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
+                File.Copy(telefone.Banco, bancoRetorno);
+                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('78', '1', 'Atualizado', 'h78', 1);"
+                    + "INSERT INTO TMVSCBPEDRETORNO (CDRET, CDPED, CDCL, DSRAZ, CDMW, DTPED, VLPED, DTPROC, DSMSG, NUNOTA) VALUES ('78', '900001', '1', 'Mercado Um Ltda', 'MW1', 1765000000, 150.5, 1765100000, 'Faturado', '5544');"
+                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 3, 3, 0, '0')");
+                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
+                // Uma mensagem da central para o vendedor, na caixa postal dele
+                string corpo = Path.Combine(servidor, "$2$corpo.txt");
+                File.WriteAllText(corpo, "Reunião amanhã", global::System.Text.Encoding.GetEncoding(1252));
+                Directory.CreateDirectory(Path.Combine(servidor, "VEND", "POBOX"));
+                MDN_Envelope envelope = new MDN_Envelope(Path.Combine(servidor, "VEND", "POBOX", "00001.LME"));
+                envelope.Remetente = "central";
+                envelope.Para = "VEND";
+                envelope.Assunto = "Aviso";
+                envelope.AdicionarSlot("TYPE", ((int)ENN_TipoEnvelope.MENSAGEM).ToString());
+                envelope.AdicionarSlot("FROM", "2");
+                envelope.AdicionarSlot("TO", "1");
+                envelope.AdicionarObjeto(corpo, "txt/plain");
+                string erro = "";
+                Assert.True(envelope.SalvarArquivo(ref erro), erro);
+
+                telefone.Escolhe("gdv_botoes", 1);
+                telefone.Aperta("btn_sim");
+
+                Assert.IsType<ACN_Retorno>(telefone.Tela);
+                Assert.Equal("Faturado", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSCBPEDRETORNOFIX WHERE CDPED = '900001'"));
+                Assert.Equal("Reunião amanhã", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSMSG WHERE DSASST = 'Aviso'"));
+                Assert.Empty(Directory.GetFiles(Path.Combine(servidor, "VEND", "POBOX")));
+            }
+        }
+    }
+}
