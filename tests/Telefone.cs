@@ -50,18 +50,19 @@ namespace Tests
 
         public string Banco { get { return Path.Combine(Documentos, "Dados", "pckdb.db3"); } }
 
-        // O banco do app feito do schema.sql e dos comandos dados
-        public void CriaBanco(params string[] comandos)
+        // O banco do app feito do schema.sql e dos comandos dados, com os valores @p0, @p1...
+        public void CriaBanco(string comandos, params object[] valores)
         {
             using (var conexao = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Banco + ";Pooling=false"))
             {
                 conexao.Open();
-                foreach (string sql in new[] { File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql")) }.Concat(comandos))
-                {
-                    var comando = conexao.CreateCommand();
-                    comando.CommandText = sql;
-                    comando.ExecuteNonQuery();
-                }
+                var comando = conexao.CreateCommand();
+                comando.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql"));
+                comando.ExecuteNonQuery();
+                comando.CommandText = comandos;
+                for (int i = 0; i < valores.Length; i++)
+                    comando.Parameters.AddWithValue("@p" + i, valores[i]);
+                comando.ExecuteNonQuery();
             }
         }
 
@@ -94,10 +95,11 @@ namespace Tests
             }
         }
 
-        // A view visível de nome dado no diálogo aberto por cima, ou senão na activity do topo; null se não há
-        public T View<T>(string nome) where T : View
+        // A view visível de nome dado na raiz dada, ou no diálogo aberto por cima, ou senão na activity do topo;
+        // null se não há
+        public T View<T>(string nome, View raiz = null) where T : View
         {
-            View raiz = Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo;
+            raiz = raiz ?? (Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo);
             return Views(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
         }
 

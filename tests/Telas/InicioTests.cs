@@ -1,4 +1,5 @@
 using System.IO;
+using Android.Widget;
 using Persistencia;
 using Visao;
 using Xunit;
@@ -19,7 +20,7 @@ namespace Tests.Telas
                 Assert.True(File.Exists(telefone.Banco));
                 Assert.True(Conexao.Connection.ExistTable("TMVSEQPCARGA") && Conexao.Connection.ExistTable("TMVSLMMC"));
                 foreach (string campo in new[] { "edt_rota", "edt_usuario", "edt_senha", "edt_servidor", "edt_porta" })
-                    Assert.NotNull(telefone.View<Android.Widget.EditText>(campo));
+                    Assert.NotNull(telefone.View<EditText>(campo));
             }
         }
     }
