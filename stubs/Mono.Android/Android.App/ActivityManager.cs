@@ -1,5 +1,5 @@
 // Stand-in for the Android host (Mono.Android): Android.App.ActivityManager; the app's one task holds the running
-// activities.
+// activities; before the first is created, it is the task that the launcher starts, with the MainLauncher activity.
 using System.Collections.Generic;
 using Android.Content;
 
@@ -23,6 +23,8 @@ namespace Android.App
                 Activity topo = pilha[pilha.Count - 1];
                 tarefas.Add(new RunningTaskInfo { TopActivity = new ComponentName(topo.PackageName, topo.GetType().FullName), NumActivities = pilha.Count });
             }
+            else if (maxNum > 0)
+                tarefas.Add(new RunningTaskInfo { TopActivity = new Android.Content.PM.PackageManager().GetLaunchIntentForPackage(Application.Context.PackageName).Component, NumActivities = 1 });
             return tarefas;
         }
     }
