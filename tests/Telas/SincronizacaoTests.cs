@@ -19,19 +19,16 @@ namespace Tests.Telas
 
         // O que o servidor tem da equipe 123: usuário e senha cifrada do aparelho, versão do app (a do manifesto)
         // com o comando ldxproc que processa a descarga, perfil com os botões de enviar e de atualizar retornos
-        private static readonly string[] Carga =
-        {
-            "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('123', 'Equipe 123', '01.00.00')",
-            "INSERT INTO TMVSVERSOES (DSTPVD, DSVSSM, DSCDSG) VALUES ('A', '01.00.00', 'ldxproc')",
-            "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN) VALUES ('1', 'Mercado Um Ltda', 'Mercado Um')",
-            "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH, CDPRFL) VALUES ('1', '123', 'Vendedor', 'VEND', '"
-                + new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1") + "', '1')",
-            "INSERT INTO TMVSPARAMGL (CDRGST, CDUSU, DSEMP, QTCOTA, IDAPF, IDST, IDDBCB, IDBQCD, IDFPCA, IDARVP, IDMOPE, IDDSPD) VALUES ('1', '1', 'Empresa', 10, '0', '0', '0', '0', '0', '0', '0', '0')",
-            "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'Vendedor')",
-            "INSERT INTO TMVSBOTOES (DSCHVE, CDMODL) VALUES (1003, '1000'), (1078, '1000')",
-            "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1003, '1', 1), ('1000', 1078, '1', 2)",
-            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1003', '1', 'X', 'X'), ('1078', '1', 'X', 'X')",
-        };
+        private const string Carga =
+            "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('123', 'Equipe 123', @p0);" +
+            "INSERT INTO TMVSVERSOES (DSTPVD, DSVSSM, DSCDSG) VALUES ('A', @p0, 'ldxproc');" +
+            "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN) VALUES ('1', 'Mercado Um Ltda', 'Mercado Um');" +
+            "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH, CDPRFL) VALUES ('1', '123', 'Vendedor', 'VEND', @p1, '1');" +
+            "INSERT INTO TMVSPARAMGL (CDRGST, CDUSU, DSEMP, QTCOTA, IDAPF, IDST, IDDBCB, IDBQCD, IDFPCA, IDARVP, IDMOPE, IDDSPD) VALUES ('1', '1', 'Empresa', 10, '0', '0', '0', '0', '0', '0', '0', '0');" +
+            "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'Vendedor');" +
+            "INSERT INTO TMVSBOTOES (DSCHVE, CDMODL) VALUES (1003, '1000'), (1078, '1000');" +
+            "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1003, '1', 1), ('1000', 1078, '1', 2);" +
+            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1003', '1', 'X', 'X'), ('1078', '1', 'X', 'X');";
 
         private static string Servidor()
         {
@@ -87,7 +84,7 @@ namespace Tests.Telas
         // O pacote de carga da equipe no servidor (p123.zfx em DOWNLOAD), feito de um banco do schema.sql
         private static void PoeCarga(Telefone telefone, string servidor)
         {
-            telefone.CriaBanco(Carga);
+            telefone.CriaBanco(Carga, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1"));
             Exporta(telefone.Banco, Path.Combine(servidor, "DOWNLOAD", "p123.zfx"));
             File.Delete(telefone.Banco);
         }
@@ -129,7 +126,7 @@ namespace Tests.Telas
                 Assert.IsType<ACN_Inicializacao>(telefone.Tela);
                 Assert.Contains(telefone.TextosDialogo, t => t.StartsWith("Carga inicial realizada com sucesso!"));
                 Assert.Equal("Mercado Um Ltda", Consulta(telefone.Banco, "SELECT DSRAZ FROM TMVOCLI WHERE CDCL = '1'"));
-                Assert.Equal("01.00.00", Consulta(telefone.Banco, "SELECT DSVSSM FROM TMVSEQP WHERE CDEQP = '123'"));
+                Assert.Equal("Equipe 123", Consulta(telefone.Banco, "SELECT DSNOME FROM TMVSEQP WHERE CDEQP = '123'"));
             }
         }
 
