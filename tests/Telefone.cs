@@ -141,8 +141,8 @@ namespace Tests
         public void Volta() { Executa(delegate { if (Dialogo != null) Dialogo.OnBackPressed(); else Tela.OnBackPressed(); }); }
 
         // Como o start: roda a ação e a fila da interface, esperando os posts das threads de fundo (enquanto um
-        // ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova)
-        public void Executa(Action acao)
+        // ProgressDialog está aberto, até 2 minutos; senão, até 1 s, ou a espera dada em ms, sem mensagem nova)
+        public void Executa(Action acao, int espera = 1000)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
             acao();
@@ -150,7 +150,7 @@ namespace Tests
             {
                 Looper.MainLooper.ProcessaPendentes();
                 bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
-                if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
+                if (!Looper.MainLooper.AguardaMensagem(espera) && !aguardando)
                     return;
             }
         }

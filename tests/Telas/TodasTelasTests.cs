@@ -136,7 +136,7 @@ namespace Tests.Telas
                     {
                         foreach (Dialog d in Dialog.Abertos) d.Dismiss();
                         foreach (Activity a in Activity.Pilha.Reverse().TakeWhile(a => a != home)) a.Finish();
-                    });
+                    }, 100);
                     if (erro != null)
                         falhas.Add(tipo.Name + ": " + erro);
                 }
@@ -145,12 +145,12 @@ namespace Tests.Telas
         }
 
         // Roda a ação e a fila da interface; a primeira exceção, com onde foi lançada
-        private static string Roda(Telefone telefone, Action acao)
+        private static string Roda(Telefone telefone, Action acao, int espera = 1000)
         {
             string erro = null;
             for (int i = 0; i < 20; i++)
             {
-                try { telefone.Executa(acao); return erro; }
+                try { telefone.Executa(acao, espera); return erro; }
                 catch (Exception e) { erro = erro ?? e.GetType().Name + ": " + e.Message + " em " + e.StackTrace.Split('\n').FirstOrDefault(l => l.Contains(" Visao.") || l.Contains(" Modelo."))?.Trim(); acao = delegate { }; }
             }
             return erro;
