@@ -164,7 +164,7 @@ namespace Start
                     return;
                 case "dialog":
                     string texto = linha.Substring(6).Trim();
-                    Button botao = dialogo == null ? null : Views(dialogo.Window.Conteudo).OfType<Button>()
+                    Button botao = dialogo == null ? null : View.Visiveis(dialogo.Window.Conteudo).OfType<Button>()
                         .FirstOrDefault(b => string.Equals(b.Text.Trim(), texto, StringComparison.OrdinalIgnoreCase) || NomeId(b) == texto);
                     if (botao == null)
                         Console.WriteLine("Não há diálogo aberto com o botão \"" + texto + "\".");
@@ -181,23 +181,12 @@ namespace Start
             Dialog dialogo = Dialog.Abertos.LastOrDefault();
             Activity topo = Activity.Pilha.LastOrDefault();
             View raiz = dialogo != null ? dialogo.Window.Conteudo : topo == null ? null : topo.Window.Conteudo;
-            T view = Views(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
+            T view = View.Visiveis(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
             if (view == null)
                 throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
             return view;
         }
 
-        // As views visíveis da árvore, em ordem
-        private static IEnumerable<View> Views(View view)
-        {
-            if (view == null || view.Visibility != ViewStates.Visible)
-                yield break;
-            yield return view;
-            ViewGroup grupo = view as ViewGroup;
-            for (int i = 0; grupo != null && i < grupo.ChildCount; i++)
-                foreach (View filha in Views(grupo.GetChildAt(i)))
-                    yield return filha;
-        }
 
         private static string NomeId(View view)
         {

@@ -90,7 +90,7 @@ namespace Tests
         {
             get
             {
-                return new[] { Dialogo.Title }.Concat(Views(Dialogo.Window.Conteudo).OfType<TextView>().Select(t => t.Text))
+                return new[] { Dialogo.Title }.Concat(Android.Views.View.Visiveis(Dialogo.Window.Conteudo).OfType<TextView>().Select(t => t.Text))
                     .Where(t => !string.IsNullOrEmpty(t)).ToList();
             }
         }
@@ -100,7 +100,7 @@ namespace Tests
         public T View<T>(string nome, View raiz = null) where T : View
         {
             raiz = raiz ?? (Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo);
-            return Views(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
+            return Android.Views.View.Visiveis(raiz).OfType<T>().FirstOrDefault(v => NomeId(v) == nome);
         }
 
         public void Toca(string nome) { Executa(delegate { Acha<View>(nome).PerformClick(); }); }
@@ -133,7 +133,7 @@ namespace Tests
         {
             Executa(delegate
             {
-                Views(Dialogo.Window.Conteudo).OfType<Button>()
+                Android.Views.View.Visiveis(Dialogo.Window.Conteudo).OfType<Button>()
                     .First(b => string.Equals(b.Text.Trim(), botao, StringComparison.OrdinalIgnoreCase) || NomeId(b) == botao).PerformClick();
             });
         }
@@ -163,16 +163,6 @@ namespace Tests
             return view;
         }
 
-        private static IEnumerable<View> Views(View view)
-        {
-            if (view == null || view.Visibility != ViewStates.Visible)
-                yield break;
-            yield return view;
-            ViewGroup grupo = view as ViewGroup;
-            for (int i = 0; grupo != null && i < grupo.ChildCount; i++)
-                foreach (View filha in Views(grupo.GetChildAt(i)))
-                    yield return filha;
-        }
 
         public static string NomeId(View view)
         {

@@ -17,6 +17,20 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
+        /// <summary>
+        /// For the start and the tests: the visible views of the tree, in order.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<View> Visiveis(View view)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible)
+                yield break;
+            yield return view;
+            ViewGroup grupo = view as ViewGroup;
+            for (int i = 0; grupo != null && i < grupo.ChildCount; i++)
+                foreach (View filha in Visiveis(grupo.GetChildAt(i)))
+                    yield return filha;
+        }
+
         internal ViewGroup Pai;
 
         public View(Context context) { Context = context; Enabled = true; }
