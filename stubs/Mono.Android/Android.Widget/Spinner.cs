@@ -57,8 +57,15 @@ namespace Android.Widget
     public class Spinner : AbsSpinner
     {
         public Spinner(Context context) : base(context) { }
-        public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Spinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        // As on Android, android:entries="@array/name" of the layout gives the spinner an adapter of that array's texts.
+        public Spinner(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public Spinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+            string itens = attrs == null ? null : attrs.GetAttributeValue(Android.Views.LayoutInflater.NsAndroid, "entries");
+            if (itens != null && itens.StartsWith("@array/"))
+                Adapter = new ArrayAdapter<string>(context, Android.Resource.Layout.SimpleSpinnerItem,
+                    context.Resources.GetStringArray(ResourceIdManager.IdDoNome("Array", itens.Substring("@array/".Length))));
+        }
         public Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 }
