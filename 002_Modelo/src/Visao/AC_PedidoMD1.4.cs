@@ -154,69 +154,69 @@ namespace Visao
 					}
 					break;
 
-				case Resource.Id.itCancelarPedido:
+				case Resource.Id.Menu_PedidoExcluir:
 					{
                         ExcluirPedido();
 					}
 					break;
 
-				case Resource.Id.itFecharPedido:
+				case Resource.Id.Menu_PedidoFechar:
 					{
 						IniciaFechamentoPedido();
 					}
 					break;
 
-				case Resource.Id.itMinimizar:
+				case Resource.Id.Menu_PedidoMinimizar:
 					{
 						MinimizarPedido();
 					}
 					break;
 
-				case Resource.Id.itSituacaoCliente:
+				case Resource.Id.Menu_PedidoInformacoesCredito:
 					{
 						AbreSituacaoCliente();
 					}
 					break;
 
-				case Resource.Id.itImprimirResumo:
+				case Resource.Id.Menu_Imprimir:
 					{
 						ImprimirResumoPedido();
 					}
 					break;
 
-				case Resource.Id.itConsultaCombo:
+				case Resource.Id.Menu_PedidoForcarPromocao:
 					{
 						AbreConsultaCombos();
 					}
 					break;
 
-                case Resource.Id.itIncentivoDC:
+                case Resource.Id.Menu_PedidoIncentivoDC:
                     {
                         AbreIncentivoDC();
                     } break;
 
-                case Resource.Id.itPoliticaComercial:
+                case Resource.Id.Menu_PedidoPromocaoInteligente:
                     {
                         AbrePoliticaComercial();
                     } break;
 
-                case Resource.Id.itCampanhaDesconto:
+                case Resource.Id.Menu_Progressão:
                     {
                         AbreTelaCampanhaDesconto();
                     } break;
 
-				case Resource.Id.itParticipaCampanhaDesconto:
+				case Resource.Id.Menu_Progressão_Fidelidade:
 					{
 						AbreResumoParticipacaoCA();
 					}break;
 
-                case Resource.Id.itInformacaoEmpresa:
+                case Resource.Id.Menu_InformacaoEmpresa:
                     {
                         AbreInformacaoEmpresa();
                     }
                     break;
 
-                case Resource.Id.itDescontoGlobal:
+                case Resource.Id.Menu_DescGlobalItens:
                     {
                         AbreDescontoGlobal();
                     } break;
