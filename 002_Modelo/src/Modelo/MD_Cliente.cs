@@ -871,7 +871,8 @@ namespace Modelo
 
         public Ldx_DbDataTable SelecionaTitulosVencidosGrupo()
         {
-            return SelecionaSql(" SELECT TIT.NUTIT AS NUTIT, CLI.DSRAZ AS DSRAZ, TIT.VLTIT AS VLTIT " +
+            return SelecionaSql(" SELECT TIT.NUTIT AS NUTIT, CLI.DSRAZ AS DSRAZ, TIT.VLTIT AS VLTIT, TIT.VLTIT AS VALOR, 1 AS VENCTO, TIT.DSCOMP AS DSCOMP, TIT.DSTPDC AS DSTPDC, TIT.DSOBS AS DSOBS, " +
+                                Persistencia.Conexao.Connection.DateTimeUnixToDateTime("TIT.DTVENC") + " AS DTVENC, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("TIT.DTEMIS") + " AS DTEMIS " +
                                 " FROM TMVOTIT TIT INNER JOIN TMVOCLI CLI ON (CLI.CDCL = TIT.CDCL) " +
                                 " WHERE CLI.CDGRCL = :p0 AND TIT.DTVENC < :p1 ORDER BY CLI.DSRAZ, TIT.NUTIT ",
                                 _codGrupo, DataUnix(DateTime.Now.Date));
@@ -989,7 +990,7 @@ namespace Modelo
         /// </summary>
         public static Ldx_DbDataTable SelecionaClientesComCadastroNaoFinalizado()
         {
-            return Persistencia.Conexao.Connection.SelectTable(" SELECT CDCL, DSRAZ FROM TMVOCLI WHERE IDIAE = 'I' AND IFNULL(IDCADF, '0') <> '1' ");
+            return Persistencia.Conexao.Connection.SelectTable(" SELECT CDCL, DSRAZ FROM TMVOCLI WHERE IDIAE = 'I' AND IFNULL(IDCADF, 0) <> 1 ");
         }
 
         public static bool ApagaEnderecosCliente(string codCliente)
