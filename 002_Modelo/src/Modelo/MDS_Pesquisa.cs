@@ -542,7 +542,7 @@ namespace Modelo
 
             string strSql = string.Empty;
             // For any other survey type strSql stays empty and is still passed to SelectTable.
-            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS)    
+            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL)    
             {
                 // A form goes back through the answer sequence rather than the question order,
                 // because conditional flows can skip questions. The highest NUSQRS below seqAtual
@@ -582,7 +582,7 @@ namespace Modelo
             // survey and also when no question follows the current one in order.
             string codPergunta = "-1";
 
-            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS)
+            if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL)
             {
                 Ldx_DbDataTable tbFluxo = respAtual.Pergunta.SelecionaFluxosCondicionais();
 
@@ -822,7 +822,7 @@ namespace Modelo
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
                     // A form numbers each answer by the sequence in which it was given. A question
                     // list numbers by question order plus one, so order 0 is shown as 1.
-                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td style=\"font-weight:bold; width:100%;\">" + (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS ? resposta.NumSequencia : resposta.Pergunta.NumOrdem + 1) + " - " + resposta.Pergunta.Descricao + "</td>");
+                    MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td style=\"font-weight:bold; width:100%;\">" + (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.FLUXO_CONDICIONAL ? resposta.NumSequencia : resposta.Pergunta.NumOrdem + 1) + " - " + resposta.Pergunta.Descricao + "</td>");
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
                     if (resposta.Pergunta.TipoDado == EN_TipoDadoPergunta.LISTA)
                     {
