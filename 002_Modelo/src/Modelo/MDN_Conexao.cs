@@ -148,9 +148,9 @@ namespace Modelo
                 " SELECT" +
                 "      CONEX.CDCNX AS CDCNX," +
                 "      CONEX.DSCNX AS DSCNX," +
-                "      IFNULL(LMMS.SERVER, CONEX.SERVER) AS SERVIDOR," +
-                "      IFNULL(LMMS.PORTA,  CONEX.PORTA)  AS PORTA," +
-                "      IFNULL(LMMS.SECRET, CONEX.SECRET) AS SECRET," +
+                "      IFNULL(NULLIF(LMMS.SERVER, ''), CONEX.SERVER) AS SERVIDOR," +
+                "      IFNULL(NULLIF(LMMS.PORTA, ''),  CONEX.PORTA)  AS PORTA," +
+                "      IFNULL(NULLIF(LMMS.SECRET, ''), CONEX.SECRET) AS SECRET," +
                 "      LMMS.USER  AS LOGIN," +
                 "      LMMS.PASS  AS SENHA," +
                 "      LMMS.IDPADRAO AS IDPADRAO" +
