@@ -38,7 +38,17 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
-        public string Title { get; set; }
+        // As on Android, the title is the activity's label (an "@string/name" label read from the values) until set.
+        private string _titulo;
+        public string Title
+        {
+            get
+            {
+                ActivityAttribute atributo = (ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute));
+                return _titulo ?? (atributo == null ? null : Android.Runtime.ResourceIdManager.Texto(atributo.Label));
+            }
+            set { _titulo = value; }
+        }
 
         public Window Window
         {
