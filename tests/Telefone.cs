@@ -133,6 +133,7 @@ namespace Tests
         {
             Executa(delegate
             {
+                AguardaTela(() => Dialogo != null);
                 Android.Views.View.Visiveis(Dialogo.Window.Conteudo).OfType<Button>()
                     .First(b => string.Equals(b.Text.Trim(), botao, StringComparison.OrdinalIgnoreCase) || NomeId(b) == botao).PerformClick();
             });
@@ -155,9 +156,19 @@ namespace Tests
             }
         }
 
+        // Numa máquina carregada a tela seguinte pode demorar mais que a espera sem mensagem nova (uma
+        // AsyncTask sem ProgressDialog): a fila segue sendo drenada até a tela estar pronta, por até 30 s
+        private static void AguardaTela(Func<bool> pronta)
+        {
+            DateTime limite = DateTime.UtcNow.AddSeconds(30);
+            while (!pronta() && DateTime.UtcNow < limite)
+                Looper.MainLooper.AguardaMensagem(100);
+        }
+
         private T Acha<T>(string nome) where T : View
         {
-            T view = View<T>(nome);
+            T view = null;
+            AguardaTela(() => (view = View<T>(nome)) != null);
             if (view == null)
                 throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
             return view;
