@@ -86,7 +86,7 @@ namespace Start
         }
 
         // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks):
-        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova.
+        // enquanto um ProgressDialog está por cima (não sob uma pergunta), até 2 minutos; senão, até 1 s sem mensagem nova.
         private static void Executa(Action acao)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -98,7 +98,7 @@ namespace Start
                         acao();
                     acao = null;
                     Looper.MainLooper.ProcessaPendentes();
-                    bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
+                    bool aguardando = Dialog.Abertos.LastOrDefault() is ProgressDialog && DateTime.UtcNow < limite;
                     if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
                         return;
                 }

@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Android.Widget;
+using Modelo;
+using Persistencia;
+using Visao;
+using Xunit;
+
+namespace Tests.Telas
+{
+    // Pedido com frete FOB, títulos vencidos do grupo, cliente incluído no aparelho e pesquisa de fluxo
+    // condicional, pelas telas do app, num banco como a carga o traz
+    [Collection("Conexao")]
+    public class PedidoClientePesquisaTests
+    {
+        // Equipe, vendedor com perfil que vê clientes e envio de dados e abre pedidos, frete no pedido ligado
+        // (IDSEFR do perfil, IDPCFR global: FOB pede o valor), prioridade de entrega desligada, cliente de frete
+        // FOB (IDFRET 1), condição e forma de pagamento, produto com preço
+        private const string Carga =
+            "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
+            "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH, CDPRFL) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1, '1');" +
+            "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'Vendedor');" +
+            "UPDATE TMVSPARAMGL SET CDRGST = '1', CDUSU = '1', DSEMP = 'Empresa', QTCOTA = 10, DTCRG = @p2, NUARVP = 2, IDPCFR = '1', IDPENT = '1', IDEND = '1', PCMXFF = 20;" +
+            "UPDATE TMVSPARAM SET CDPRFL = '1', IDSEFR = '1', NRDVCR = 30;" +
+            "INSERT INTO TMVSBOTOES (DSCHVE, CDMODL) VALUES (1001, '1000'), (1003, '1000');" +
+            "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1001, '1', 1), ('1000', 1003, '1', 2);" +
+            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC, IDNEW, IDEDIT, IDDEL) VALUES ('1001', '1', 'X', 'X', 'X', 'X', 'X'), ('1003', '1', 'X', 'X', 'X', 'X', 'X'), ('1010', '1', 'X', 'X', 'X', 'X', 'X');" +
+            "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN, IDFRET, IDIAE, CDCNPG, CDTAB, CDGRCL) VALUES ('1', 'MERCADO UM LTDA', 'MERCADO UM', '1', '', 'N1', '0', 'G1');" +
+            "INSERT INTO TMVOCNDPGTO (CDCNPG, DSCNPG, IDTPCN) VALUES ('N1', 'A VISTA', 'N');" +
+            "INSERT INTO TMVOFORMASPGTO (CDFRM, DSFRM) VALUES ('D', 'DINHEIRO');" +
+            "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID, IDINTV, QTESTM, QTAGRM) VALUES ('1', '0', 'PRODUTO 1', 'UN', '0', 100, 1);" +
+            "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);" +
+            "INSERT INTO TMVSESTAPL (CDEST, CDAPL, IDPRIO, DSEST) VALUES ('100', '1', 1, 'CLIENTE');";
+
+        // Os parâmetros como a carga os traz, com todo indicador preenchido ('0', desligado)
+        private static string Zerados(string tabela)
+        {
+            string schema = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql"));
+            string colunas = Regex.Match(schema, "CREATE TABLE " + tabela + @" \((.*?), PRIMARY KEY").Groups[1].Value;
+            string[] nomes = colunas.Split(',').Select(c => c.Trim().Split(' ')[0]).ToArray();
+            return "INSERT INTO " + tabela + " (" + string.Join(", ", nomes) + ") VALUES (" + string.Join(", ", nomes.Select(n => "'0'")) + ");";
+        }
+
+        // O banco da carga mais os comandos dados, a equipe de carga como a configuração inicial a grava, o logon;
+        // o diretório de backup já escolhido
+        private static Telefone Entra(string comandos = "")
+        {
+            var telefone = new Telefone();
+            telefone.CriaBanco(Zerados("TMVSPARAMGL") + Zerados("TMVSPARAM") + Carga + comandos, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"),
+                DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            string tabela;
+            Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
+            string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
+            Directory.CreateDirectory(backup);
+            File.WriteAllText(Path.Combine(Telefone.Armazenamento, "data", "Documents", "dirBackup.dat"), backup);
+            telefone.Inicia();
+            telefone.Digita("edt_Usuario", "vend");
+            telefone.Digita("edt_Senha", "123");
+            telefone.Toca("btn_Confirmar");
+            Assert.IsType<AC_Home>(telefone.Tela);
+            return telefone;
+        }
+
+        // Da Home ao pedido do cliente 1: clientes, o cliente, o botão de pedido do painel
+        private static void AbrePedido(Telefone telefone)
+        {
+            telefone.Escolhe("gdv_botoes", 0);
+            Assert.True(telefone.Tela is AC_Clientes, telefone.Tela + " " + (telefone.Dialogo == null ? "" : string.Join("|", telefone.TextosDialogo)) + telefone.Toast);
+            telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+            telefone.Toca("ln_btnPedido");
+        }
+
+        [Fact]
+        public void TitulosVencidosDoGrupoAbremComSeuTotal()
+        {
+            long ontem = DateTimeOffset.UtcNow.AddDays(-3).ToUnixTimeSeconds();
+            using (Telefone telefone = Entra(
+                "UPDATE TMVSPARAM SET IDBQGR = '1';" +
+                "INSERT INTO TMVOCLI (CDCL, DSRAZ, IDIAE, CDGRCL) VALUES ('2', 'FILIAL DOIS', '', 'G1');" +
+                "INSERT INTO TMVOTIT (CDCL, NUTIT, VLTIT, DTVENC, DTEMIS, DSCOMP, DSTPDC) VALUES ('2', 77, 150.5, " + ontem + ", " + ontem + ", 'A', 'BOLETO'), ('2', 78, 49.5, " + ontem + ", " + ontem + ", 'B', 'BOLETO');"))
+            {
+                AbrePedido(telefone);
+                Assert.Contains(telefone.TextosDialogo, t => t.Contains("título(s) vencido(s)"));
+                telefone.Aperta("btn_sim");
+
+                Assert.IsType<AC_PendenciasGrupoCliente>(telefone.Tela);
+                Assert.Equal("R$ 200,00", telefone.View<TextView>("txv_valorTotal").Text);
+            }
+        }
+        [Fact]
+        public void PedidoComFreteFOBComecaNoCabecalhoEFechaComResumo()
+        {
+            using (Telefone telefone = Entra())
+            {
+                AbrePedido(telefone);
+                // O tipo de frete tem CIF e FOB, e o do cliente (1, FOB) vem escolhido
+                Spinner frete = telefone.View<Spinner>("cbo_tipoFrete");
+                Assert.Equal(new[] { "CIF", "FOB" }, Enumerable.Range(0, frete.Adapter.Count).Select(i => frete.Adapter.GetItem(i).ToString()));
+                Assert.Equal(1, frete.SelectedItemPosition);
+                telefone.Escolhe("cbo_formaPagamento", 0);
+                telefone.Toca("imb_saveChanges");
+                Assert.IsType<AC_PedidoMD1>(telefone.Tela);
+                telefone.Escolhe("ltv_itens_AC_PedidoMD1", 0);
+                telefone.Digita("edt_quantidade", "3");
+                telefone.Toca("ibt_incluir");
+
+                // O item "Fechar Pedido" do menu do pedido (o título que AC_PedidoMD1 dá ao Menu_PedidoFechar)
+                telefone.Executa(delegate
+                {
+                    Android.Views.IMenu menu = telefone.Tela.AbreMenu();
+                    telefone.Tela.OnOptionsItemSelected(Enumerable.Range(0, menu.Size()).Select(i => menu.GetItem(i)).Single(m => m.IsVisible && m.Title == "Fechar Pedido"));
+                });
+                Assert.IsType<AC_ValorFreteFOB>(telefone.Tela);
+                telefone.Digita("edt_vlrFrete", "5,00");
+                telefone.Toca("imb_botao_confirmar");
+                Assert.IsType<ACN_Html>(telefone.Tela);
+                Assert.Equal("Resumo do Pedido", telefone.View<TextView>("txvTituloActionBar").Text);
+                telefone.Volta();
+                Assert.Contains("Deseja realmente fechar o pedido?", telefone.TextosDialogo);
+                telefone.Aperta("btn_sim");
+
+                Assert.Equal("Pedido fechado com sucesso!", telefone.Toast);
+                var pedido = Conexao.Connection.SelectTable("SELECT IDFRET, VLFRPD, IDSTS FROM TMVSCAB");
+                Assert.Equal("1", pedido.FieldByName("IDFRET").AsString);
+                Assert.Equal(5m, pedido.FieldByName("VLFRPD").AsDecimal);
+            }
+        }
+    }
+}
