@@ -127,5 +127,54 @@ namespace Tests.Telas
                 Assert.Equal(5m, pedido.FieldByName("VLFRPD").AsDecimal);
             }
         }
+        // Pesquisa de fluxo condicional (IDTPMP 0) da amostra do cliente no roteiro da equipe, cinco perguntas
+        // inteiras; o fluxo "pergunta 3 = 1" pula para a 5
+        private const string Pesquisa =
+            "UPDATE TMVSPARAMGL SET IDCHPQ = '1';" +
+            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC, IDNEW, IDEDIT, IDDEL) VALUES ('1091', '1', 'X', 'X', 'X', 'X', 'X');" +
+            "UPDATE TMVSEQP SET CDROTE = 'R1';" +
+            "INSERT INTO TSROTEIRO (CDROTE, DSROTE, IDATIV) VALUES ('R1', 'ROTEIRO 1', '1');" +
+            "INSERT INTO TPAMOSTRA (CDAMOS, DSAMOS, IDATIV, CDEXT) VALUES ('A1', 'MERCADO UM', '1', '1');" +
+            "INSERT INTO TPPESQUISA (CDPESQ, DSPESQ, DSOBJ, DTINIC, DTFIM, IDATIV, IDOBR, IDTPMP, IDCGPS) VALUES ('P1', 'SATISFACAO', 'ATENDIMENTO', @p2 - 864000, @p2 + 864000, '1', '0', 0, '0');" +
+            "INSERT INTO TPASSPESQROTAMOS (CDROTE, CDPESQ, CDAMOS) VALUES ('R1', 'P1', 'A1');" +
+            "INSERT INTO TPPERGPESQ (CDPER, CDPESQ, CDTPDD, DSPER, NUORD, NUMAXR, NUTAM, NUPREC, IDOBG) VALUES " +
+            "('Q1', 'P1', 1, 'Visitas no mes', 1, 1, 5, 0, '1'), ('Q2', 'P1', 1, 'Compras no mes', 2, 1, 5, 0, '1'), ('Q3', 'P1', 1, 'Tem reclamacao', 3, 1, 5, 0, '1'), " +
+            "('Q4', 'P1', 1, 'Nota do atendimento', 4, 1, 5, 0, '1'), ('Q5', 'P1', 1, 'Numero da reclamacao', 5, 1, 5, 0, '1');" +
+            "INSERT INTO TPFLUXOCOND (CDFLUX, CDPER, CDPERS, DSOPER, VLCNDD, IDFIPQ) VALUES ('F1', 'Q3', 'Q5', '=', 1, '0');";
+
+        [Fact]
+        public void PesquisaDeFluxoCondicionalPulaComoOFluxoDiz()
+        {
+            using (Telefone telefone = Entra(Pesquisa))
+            {
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Toca("btn_responderPesquisa");
+                Assert.IsType<ACS_PesquisaExecucao>(telefone.Tela);
+                foreach (string resposta in new[] { "2", "1", "1" })
+                {
+                    telefone.Digita("edt_pesquisaCampoDecimal", resposta);
+                    telefone.Toca("ibt_pesquisaAvancar");
+                }
+                Assert.Equal("4 - Numero da reclamacao", telefone.View<TextView>("txv_campoPergunta").Text);
+                // Voltar leva à pergunta respondida antes, com sua resposta
+                telefone.Toca("ibt_pesquisaVoltar");
+                Assert.Equal("3 - Tem reclamacao", telefone.View<TextView>("txv_campoPergunta").Text);
+                Assert.Equal("1", telefone.View<EditText>("edt_pesquisaCampoDecimal").Text);
+                telefone.Toca("ibt_pesquisaAvancar");
+                telefone.Digita("edt_pesquisaCampoDecimal", "42");
+                telefone.Toca("ibt_pesquisaAvancar");
+                Assert.Contains("Pesquisa realizada com sucesso!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+
+                // O resumo numera as respostas na ordem em que foram dadas
+                telefone.Toca("btn_resumo");
+                string resumo = File.ReadAllText(telefone.View<Android.Webkit.WebView>("wbv_ACN_Html").Url.Substring("file://".Length));
+                Assert.Contains("3 - Tem reclamacao", resumo);
+                Assert.Contains("4 - Numero da reclamacao", resumo);
+                Assert.DoesNotContain("Nota do atendimento", resumo);
+            }
+        }
     }
 }

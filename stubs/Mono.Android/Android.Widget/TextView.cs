@@ -32,11 +32,12 @@ namespace Android.Widget
         public TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         private Android.Text.IInputFilter[] _filtros = new Android.Text.IInputFilter[0];
+        private int _versao;
 
         public virtual string Text
         {
             get { return _texto; }
-            set { Substitui(0, _texto.Length, value ?? ""); }
+            set { Substitui(0, _texto.Length, value ?? "", true); }
         }
 
         public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
@@ -54,15 +55,25 @@ namespace Android.Widget
         /// <summary>
         /// Replaces the text from inicio to fim with fonte after each input filter has had its say,
         /// as an edit or SetText does on Android. A filter may change the text meanwhile; the edit
-        /// then applies to the text as it stands.
+        /// then applies to the text as it stands. As on Android, where SetText puts a new buffer in place, a filter
+        /// that sets the text itself wins over a typed edit (its text and selection stand), and a SetText wins
+        /// over it (the whole text is replaced).
         /// </summary>
-        internal void Substitui(int inicio, int fim, string fonte)
+        internal void Substitui(int inicio, int fim, string fonte, bool textoTodo = false)
         {
+            int versao = ++_versao;
             foreach (Android.Text.IInputFilter filtro in _filtros)
             {
                 Java.Lang.ICharSequence filtrado = filtro.FilterFormatted(new Java.Lang.String(fonte), 0, fonte.Length, new Android.Text.SpannableStringBuilder(_texto), inicio, fim);
                 if (filtrado != null)
                     fonte = filtrado.ToString();
+            }
+            if (versao != _versao)
+            {
+                if (!textoTodo)
+                    return;
+                inicio = 0;
+                fim = _texto.Length;
             }
             inicio = System.Math.Min(inicio, _texto.Length);
             fim = System.Math.Min(System.Math.Max(fim, inicio), _texto.Length);
