@@ -122,9 +122,7 @@ namespace Tests.Telas
                     extras[tela.Split('.')[0]] = new object[] { doc(tela), ped };
 
                 var falhas = new List<string>();
-                foreach (Type tipo in typeof(AC_Home).Assembly.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ActivityAttribute>() != null)
-                    // ACN_Imprimir usa o adaptador Bluetooth sem checar, e o telefone daqui não tem adaptador
-                    .Where(t => t != typeof(ACN_Imprimir)).OrderBy(t => t.Name))
+                foreach (Type tipo in typeof(AC_Home).Assembly.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ActivityAttribute>() != null).OrderBy(t => t.Name))
                 {
                     // Abre a tela a partir da Home e volta a ela; conta toda exceção, também as das tarefas e ao fechar
                     string erro = Roda(telefone, delegate

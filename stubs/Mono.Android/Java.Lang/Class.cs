@@ -3,6 +3,8 @@ namespace Java.Lang
 {
     public sealed class Class : Object
     {
-        internal Class() { }
+        internal Class(System.Type tipo) { Tipo = tipo; }
+
+        internal System.Type Tipo { get; private set; }
     }
 }

@@ -1,5 +1,7 @@
-// Stand-in for the Android host (Mono.Android): Java.Lang.Object, the base of the Java-bound types.
+// Stand-in for the Android host (Mono.Android): Java.Lang.Object, the base of the Java-bound types. Its Handle is the
+// reference that JNIEnv (Android.Runtime) and GetObject take: a number given to the object when first asked for.
 using System;
+using System.Collections.Generic;
 using Android.Runtime;
 
 namespace Java.Lang
@@ -8,18 +10,51 @@ namespace Java.Lang
     {
         public Object() { }
 
-        public Object(IntPtr handle, JniHandleOwnership transfer) { Handle = handle; }
+        public Object(IntPtr handle, JniHandleOwnership transfer) { _handle = handle; }
 
-        public IntPtr Handle { get; private set; }
+        private static readonly Dictionary<IntPtr, object> _referencias = new Dictionary<IntPtr, object>();
+        private IntPtr _handle;
 
-        public Class Class { get { return new Class(); } }
+        public IntPtr Handle
+        {
+            get
+            {
+                lock (_referencias)
+                    if (_handle == IntPtr.Zero)
+                        _handle = Referencia(this);
+                return _handle;
+            }
+        }
+
+        public Class Class { get { return new Class(GetType()); } }
+
+        // A new reference to the value (an object, a method), for JNIEnv.
+        internal static IntPtr Referencia(object valor)
+        {
+            lock (_referencias)
+            {
+                IntPtr referencia = new IntPtr(_referencias.Count + 1);
+                _referencias[referencia] = valor;
+                return referencia;
+            }
+        }
+
+        // The value of a reference; null for the null reference.
+        internal static object Valor(IntPtr handle)
+        {
+            lock (_referencias)
+            {
+                object valor;
+                if (handle != IntPtr.Zero && !_referencias.TryGetValue(handle, out valor))
+                    throw new ArgumentException("not a reference: " + handle);
+                return handle == IntPtr.Zero ? null : _referencias[handle];
+            }
+        }
 
         // The managed object of a Java reference; a null reference has none.
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class
         {
-            if (handle == IntPtr.Zero)
-                return null;
-            throw new NotSupportedException("there is no Java VM to hold Java references");
+            return (T)Valor(handle);
         }
 
         public void Dispose()
