@@ -2,6 +2,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 
 namespace Mono.Data.Sqlite
 {
@@ -64,7 +65,8 @@ namespace Mono.Data.Sqlite
         /// <summary>
         /// Binds the command to the connection and to its open transaction, as Mono did without
         /// being told (Microsoft.Data.Sqlite refuses a command without it); a null parameter value
-        /// goes as NULL, which Microsoft.Data.Sqlite also refuses.
+        /// goes as NULL, which Microsoft.Data.Sqlite also refuses; a string in a Decimal, Double,
+        /// Single or Currency parameter goes as the number it reads in the current culture, as Mono binds it.
         /// </summary>
         private Microsoft.Data.Sqlite.SqliteCommand Prepara()
         {
@@ -74,6 +76,8 @@ namespace Mono.Data.Sqlite
             {
                 if (p.Value == null)
                     p.Value = DBNull.Value;
+                else if (p.Value is string && (p.DbType == DbType.Decimal || p.DbType == DbType.Double || p.DbType == DbType.Single || p.DbType == DbType.Currency))
+                    p.Value = Convert.ToDouble(p.Value, CultureInfo.CurrentCulture);
             }
             return _cmd;
         }

@@ -8,20 +8,42 @@ namespace Mono.Data.Sqlite
     public class SqliteDataReader : DbDataReader
     {
         private readonly Microsoft.Data.Sqlite.SqliteDataReader _leitor;
+        /// <summary>
+        /// The type of each column in the first row, kept for the whole result as Mono keeps it.
+        /// </summary>
+        private Type[] _tipos;
 
         internal SqliteDataReader(Microsoft.Data.Sqlite.SqliteDataReader leitor)
         {
             _leitor = leitor;
+            LeTipos();
         }
 
         /// <summary>
-        /// A column with no declared type and NULL in the first row is object in Mono, byte[] in
+        /// Before the first Read, Microsoft.Data.Sqlite gives the type of the first row. A column
+        /// with no declared type and NULL in the first row is object in Mono, byte[] in
         /// Microsoft.Data.Sqlite, which would make the DataAdapter refuse the next rows.
         /// </summary>
-        public override Type GetFieldType(int ordinal)
+        private void LeTipos()
         {
-            Type tipo = _leitor.GetFieldType(ordinal);
-            return tipo == typeof(byte[]) ? typeof(object) : tipo;
+            _tipos = new Type[_leitor.FieldCount];
+            for (int i = 0; i < _tipos.Length; i++)
+                _tipos[i] = _leitor.GetFieldType(i) == typeof(byte[]) ? typeof(object) : _leitor.GetFieldType(i);
+        }
+
+        public override Type GetFieldType(int ordinal) => _tipos[ordinal];
+
+        /// <summary>
+        /// A value of another type than the column's first row (a column with no declared type
+        /// whose rows hold different types) is read in the first row's type, as Mono reads it.
+        /// </summary>
+        public override object GetValue(int ordinal)
+        {
+            object valor = _leitor.GetValue(ordinal);
+            Type tipo = _tipos[ordinal];
+            if (valor is DBNull || tipo.IsInstanceOfType(valor))
+                return valor;
+            return tipo == typeof(long) ? _leitor.GetInt64(ordinal) : tipo == typeof(double) ? _leitor.GetDouble(ordinal) : (object)_leitor.GetString(ordinal);
         }
 
         /// <summary>
@@ -45,8 +67,8 @@ namespace Mono.Data.Sqlite
         public override bool HasRows => _leitor.HasRows;
         public override bool IsClosed => _leitor.IsClosed;
         public override int RecordsAffected => _leitor.RecordsAffected;
-        public override object this[int ordinal] => _leitor[ordinal];
-        public override object this[string name] => _leitor[name];
+        public override object this[int ordinal] => GetValue(ordinal);
+        public override object this[string name] => GetValue(GetOrdinal(name));
         public override bool GetBoolean(int ordinal) => _leitor.GetBoolean(ordinal);
         public override byte GetByte(int ordinal) => _leitor.GetByte(ordinal);
         public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => _leitor.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
@@ -65,10 +87,24 @@ namespace Mono.Data.Sqlite
         public override string GetName(int ordinal) => _leitor.GetName(ordinal);
         public override int GetOrdinal(string name) => _leitor.GetOrdinal(name);
         public override string GetString(int ordinal) => _leitor.GetString(ordinal);
-        public override object GetValue(int ordinal) => _leitor.GetValue(ordinal);
-        public override int GetValues(object[] values) => _leitor.GetValues(values);
+
+        public override int GetValues(object[] values)
+        {
+            int n = System.Math.Min(values.Length, FieldCount);
+            for (int i = 0; i < n; i++)
+                values[i] = GetValue(i);
+            return n;
+        }
+
         public override bool IsDBNull(int ordinal) => _leitor.IsDBNull(ordinal);
-        public override bool NextResult() => _leitor.NextResult();
+
+        public override bool NextResult()
+        {
+            bool ha = _leitor.NextResult();
+            LeTipos();
+            return ha;
+        }
+
         public override bool Read() => _leitor.Read();
 
         public override void Close()

@@ -2,6 +2,7 @@
 // functions are created on every Microsoft.Data.Sqlite connection as it opens.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Mono.Data.Sqlite
 {
@@ -29,6 +30,21 @@ namespace Mono.Data.Sqlite
         {
             internal int Passo;
             internal object Dados;
+        }
+
+        /// <summary>
+        /// As Mono does by itself, registers the classes marked with SqliteFunctionAttribute in the loaded assemblies.
+        /// </summary>
+        static SqliteFunction()
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] tipos;
+                try { tipos = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { tipos = e.Types; }
+                foreach (Type tipo in tipos)
+                    if (tipo != null && Attribute.IsDefined(tipo, typeof(SqliteFunctionAttribute), false))
+                        RegisterFunction(tipo);
+            }
         }
 
         public virtual void Step(object[] args, int stepNumber, ref object contextData)

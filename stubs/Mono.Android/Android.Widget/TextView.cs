@@ -32,6 +32,7 @@ namespace Android.Widget
         public TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         private Android.Text.IInputFilter[] _filtros = new Android.Text.IInputFilter[0];
+        private int _edicoes;
 
         public virtual string Text
         {
@@ -53,17 +54,20 @@ namespace Android.Widget
 
         /// <summary>
         /// Replaces the text from inicio to fim with fonte after each input filter has had its say,
-        /// as an edit or SetText does on Android. A filter may change the text meanwhile; the edit
-        /// then applies to the text as it stands.
+        /// as an edit or SetText does on Android. A filter that sets the text meanwhile leaves the
+        /// edit on the text it replaced, as on Android: the filter's text and selection stand.
         /// </summary>
         internal void Substitui(int inicio, int fim, string fonte)
         {
+            int edicao = ++_edicoes;
             foreach (Android.Text.IInputFilter filtro in _filtros)
             {
                 Java.Lang.ICharSequence filtrado = filtro.FilterFormatted(new Java.Lang.String(fonte), 0, fonte.Length, new Android.Text.SpannableStringBuilder(_texto), inicio, fim);
                 if (filtrado != null)
                     fonte = filtrado.ToString();
             }
+            if (edicao != _edicoes)
+                return;
             inicio = System.Math.Min(inicio, _texto.Length);
             fim = System.Math.Min(System.Math.Max(fim, inicio), _texto.Length);
             int antes = fim - inicio;

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using Android.Widget;
+using Modelo;
+using Visao;
+using Xunit;
+
+namespace Tests.Telas
+{
+    // Os valores como o telefone os guarda: decimais em pt-BR, o diretório de backup escolhido na lista, as mensagens
+    // da caixa de saída com os destinatários (GROUP_CONCAT_SEP)
+    [Collection("Conexao")]
+    public class ValoresTests
+    {
+        // O que a carga traria (equipe, usuário, cliente, produto e seu preço) e o usuário entra pelo logon
+        private static Telefone Entra()
+        {
+            var telefone = new Telefone();
+            telefone.CriaBanco(
+                "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
+                "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1);" +
+                "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
+                "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID) VALUES ('1', '0', 'PRODUTO 1', 'UN'), ('2', '0', 'PRODUTO 2', 'UN');" +
+                "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 120), ('0', '2', '0', 1249.5);",
+                MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"));
+            string tabela;
+            Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
+            telefone.Inicia();
+            telefone.Digita("edt_Usuario", "vend");
+            telefone.Digita("edt_Senha", "123");
+            telefone.Toca("btn_Confirmar");
+            Assert.IsType<AC_Home>(telefone.Tela);
+            return telefone;
+        }
+
+        [Fact]
+        public void PedidoComItensDeCentavosSomaOsCentavos()
+        {
+            using (Telefone telefone = Entra())
+            {
+                // Como AC_PedidoCabecalhoMD1 e AC_PedidoItemMD1 os gravam, na cultura pt-BR das telas
+                MD_PedidoMD1 pedido = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO };
+                pedido.Insert();
+                new MD_PedidoItemMD1(pedido, "1", "0", false, "0") { QtdVenda = 1, VlrVenda = 120.00m, VlrTotal = 120.00m }.Insert();
+                new MD_PedidoItemMD1(pedido, "2", "0", false, "0") { QtdVenda = 1, VlrVenda = 1249.50m, VlrTotal = 1249.50m }.Insert();
+
+                Assert.True(pedido.AtualizaTotalizacoes());
+                Assert.Equal(1369.50m, new MD_PedidoMD1(pedido.Codigo).VlrPedido);
+            }
+        }
+
+        [Fact]
+        public void DiretorioDeBackupEscolhidoNaListaAbreOPedido()
+        {
+            using (Telefone telefone = Entra())
+            {
+                Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "BKP"));
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Android.Content.Intent(telefone.Tela, typeof(AC_PAC)).PutExtra(AC_PAC.INTENT_ES_COD_CLIENTE, "1").PutExtra(AC_PAC.INTENT_E_COD_ROTEIRO, "")); });
+                telefone.Toca("ln_btnPedido");
+                Assert.Contains("Não é possível abrir pedido sem diretório de backup configurado!\n\nDeseja configurar o diretório de backup agora?", telefone.TextosDialogo);
+                telefone.Aperta("btn_sim");
+                Assert.IsType<ACN_Backup>(telefone.Tela);
+                telefone.Toca("txv_LAB_nomeDiretorio");
+                telefone.Toca("btn_ACL_configBackup_confirmar");
+
+                Assert.Equal("Diretório de backup configurado!", telefone.Toast);
+                Assert.IsType<AC_PedidoCabecalhoMD1>(telefone.Tela);
+            }
+        }
+
+        [Fact]
+        public void MensagemGravadaApareceNaCaixaDeSaida()
+        {
+            using (Telefone telefone = Entra())
+            {
+                // Como ACN_MensagemVisualizar grava a nova mensagem
+                string erroMsg = "";
+                MDN_Mensagem mensagem = new MDN_Mensagem { Assunto = "ASSUNTO", Descricao = "MENSAGEM", Usuario = MDN_GlobalVars.Usuario, IdfEnviada = false, DatCriMsg = DateTime.Now, DatVigencia = DateTime.Now };
+                Assert.True(mensagem.AdicionaUsuarioDestinatario("1", ref erroMsg) && mensagem.Incluir(false), erroMsg);
+                telefone.Executa(delegate { telefone.Tela.StartActivity(typeof(AC_Home).Assembly.GetType("Visao.ACN_Mensagem")); });
+                telefone.Toca("AtividadeMensagem_btnSaida");
+
+                ListView lista = telefone.View<ListView>("AtividadeMensagem_ListView");
+                Assert.Equal(1, lista.ChildCount);
+                Assert.Equal("ASSUNTO", telefone.View<TextView>("AtividadeMensagemListItem_Assunto", lista.GetChildAt(0)).Text);
+            }
+        }
+    }
+}
