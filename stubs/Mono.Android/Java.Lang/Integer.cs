@@ -1,10 +1,8 @@
 // Stand-in for the Android host (Mono.Android): Java.Lang.Integer and Java.Lang.Boolean, boxed values.
-using System;
-
 namespace Java.Lang
 {
-    // As in Mono.Android, Convert.ToInt32 and its kin read the boxed value (IConvertible).
-    public sealed class Integer : Object, IConvertible
+    // As in Mono.Android, an Integer converts like the int it holds (Convert.ToInt32 of a view's Tag).
+    public sealed class Integer : Object, System.IConvertible
     {
         private readonly int _valor;
 
@@ -18,23 +16,25 @@ namespace Java.Lang
 
         public override int GetHashCode() { return _valor; }
 
-        TypeCode IConvertible.GetTypeCode() { return TypeCode.Int32; }
-        bool IConvertible.ToBoolean(IFormatProvider provider) { return Convert.ToBoolean(_valor, provider); }
-        byte IConvertible.ToByte(IFormatProvider provider) { return Convert.ToByte(_valor, provider); }
-        char IConvertible.ToChar(IFormatProvider provider) { return Convert.ToChar(_valor, provider); }
-        DateTime IConvertible.ToDateTime(IFormatProvider provider) { return Convert.ToDateTime(_valor, provider); }
-        decimal IConvertible.ToDecimal(IFormatProvider provider) { return Convert.ToDecimal(_valor, provider); }
-        double IConvertible.ToDouble(IFormatProvider provider) { return Convert.ToDouble(_valor, provider); }
-        short IConvertible.ToInt16(IFormatProvider provider) { return Convert.ToInt16(_valor, provider); }
-        int IConvertible.ToInt32(IFormatProvider provider) { return _valor; }
-        long IConvertible.ToInt64(IFormatProvider provider) { return _valor; }
-        sbyte IConvertible.ToSByte(IFormatProvider provider) { return Convert.ToSByte(_valor, provider); }
-        float IConvertible.ToSingle(IFormatProvider provider) { return _valor; }
-        string IConvertible.ToString(IFormatProvider provider) { return _valor.ToString(provider); }
-        object IConvertible.ToType(Type conversionType, IFormatProvider provider) { return Convert.ChangeType(_valor, conversionType, provider); }
-        ushort IConvertible.ToUInt16(IFormatProvider provider) { return Convert.ToUInt16(_valor, provider); }
-        uint IConvertible.ToUInt32(IFormatProvider provider) { return Convert.ToUInt32(_valor, provider); }
-        ulong IConvertible.ToUInt64(IFormatProvider provider) { return Convert.ToUInt64(_valor, provider); }
+        private System.IConvertible Valor { get { return _valor; } }
+        public System.TypeCode GetTypeCode() { return System.TypeCode.Int32; }
+        public bool ToBoolean(System.IFormatProvider p) { return Valor.ToBoolean(p); }
+        public byte ToByte(System.IFormatProvider p) { return Valor.ToByte(p); }
+        public char ToChar(System.IFormatProvider p) { return Valor.ToChar(p); }
+        public System.DateTime ToDateTime(System.IFormatProvider p) { return Valor.ToDateTime(p); }
+        public decimal ToDecimal(System.IFormatProvider p) { return Valor.ToDecimal(p); }
+        public double ToDouble(System.IFormatProvider p) { return Valor.ToDouble(p); }
+        public short ToInt16(System.IFormatProvider p) { return Valor.ToInt16(p); }
+        public int ToInt32(System.IFormatProvider p) { return _valor; }
+        public long ToInt64(System.IFormatProvider p) { return _valor; }
+        public sbyte ToSByte(System.IFormatProvider p) { return Valor.ToSByte(p); }
+        public float ToSingle(System.IFormatProvider p) { return _valor; }
+        public string ToString(System.IFormatProvider p) { return _valor.ToString(p); }
+        public object ToType(System.Type t, System.IFormatProvider p) { return Valor.ToType(t, p); }
+        public ushort ToUInt16(System.IFormatProvider p) { return Valor.ToUInt16(p); }
+        public uint ToUInt32(System.IFormatProvider p) { return Valor.ToUInt32(p); }
+        public ulong ToUInt64(System.IFormatProvider p) { return Valor.ToUInt64(p); }
+
     }
 
     public sealed class Boolean : Object
