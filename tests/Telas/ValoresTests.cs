@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Android.Content;
 using Android.Widget;
+using Persistencia;
 using Modelo;
 using Visao;
 using Xunit;
@@ -8,7 +10,7 @@ using Xunit;
 namespace Tests.Telas
 {
     // Os valores como o telefone os guarda: decimais em pt-BR, o diretório de backup escolhido na lista, as mensagens
-    // da caixa de saída com os destinatários (GROUP_CONCAT_SEP)
+    // da caixa de saída com os destinatários (GROUP_CONCAT_SEP), colunas de tipos misturados, o texto dos filtros
     [Collection("Conexao")]
     public class ValoresTests
     {
@@ -83,6 +85,39 @@ namespace Tests.Telas
                 ListView lista = telefone.View<ListView>("AtividadeMensagem_ListView");
                 Assert.Equal(1, lista.ChildCount);
                 Assert.Equal("ASSUNTO", telefone.View<TextView>("AtividadeMensagemListItem_Assunto", lista.GetChildAt(0)).Text);
+            }
+        }
+
+        [Fact]
+        public void MapaDaCriticaDePedidosComNotaEPedido()
+        {
+            using (Telefone telefone = Entra())
+            {
+                // Uma nota (NUTIT '1 1', texto) e um pedido (NUTIT 7, inteiro) de hoje, com posição
+                Conexao.Connection.Execute("INSERT INTO TMVOCNFS (CDNF, NRNF, NRSRIE, VLNF, CDCNPG, CDCL, CDEQP, DTEMIS, VLLAT, VLLONG) VALUES ('N1', 1, 1, 100, '1', '1', '1', CAST(STRFTIME('%s', 'now', 'start of day') AS INTEGER), '-25.4', '-49.2')");
+                Conexao.Connection.Execute("INSERT INTO TMVOCBHISTPED (NUPED, VLPED, CDCNPG, CDCL, CDEQP, DTEMIS, VLLAT, VLLONG) VALUES (7, 50, '1', '1', '1', CAST(STRFTIME('%s', 'now', 'start of day') AS INTEGER), '-25.5', '-49.3')");
+                string sql = MDN_GlobalVars.Usuario.Equipe.GeraConsultaMapaTitulosFaturarFaturados(EN_TipoRelatorio.ADMIN_VENDA_CRTCA_PED_SG, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), "'1'", "", "", "", false, "", "");
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(ACN_PosicionamentoMapa)).PutExtra(ACN_PosicionamentoMapa.INTENT_E_SQLEXECUTADO, sql)); });
+
+                Assert.IsType<ACN_PosicionamentoMapa>(telefone.Tela);
+                Assert.Null(telefone.Dialogo);
+            }
+        }
+
+        [Fact]
+        public void ContagemApagadaFicaZeroSelecionadoEGrava()
+        {
+            using (Telefone telefone = Entra())
+            {
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(AC_LevantamentoEstoqueItem)).PutExtra(AC_LevantamentoEstoqueItem.INTENT_E_COD_CLIENTE, "1").PutExtra(AC_LevantamentoEstoqueItem.INTENT_ES_COD_PRODUTO, "1")); });
+                // O filtro numérico põe "0" no campo apagado e o seleciona: o próximo dígito o substitui
+                telefone.Digita("edt_estoque", "");
+                EditText contagem = telefone.View<EditText>("edt_estoque");
+                Assert.Equal("0", contagem.Text);
+                telefone.Toca("ibt_ok");
+                Assert.Equal("Item incluído com sucesso!", telefone.Toast);
+                telefone.Executa(delegate { contagem.Text = ""; contagem.Digita("15"); });
+                Assert.Equal("15", contagem.Text);
             }
         }
     }
