@@ -82,17 +82,17 @@ namespace Tests.Telas
         }
 
         // O pacote de carga da equipe no servidor (p123.zfx em DOWNLOAD), feito de um banco do schema.sql
-        private static void PoeCarga(Telefone telefone, string servidor)
+        private static void PoeCarga(Telefone telefone, string servidor, string comandos = "")
         {
-            telefone.CriaBanco(Carga, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1"));
+            telefone.CriaBanco(Carga + comandos, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1"));
             Exporta(telefone.Banco, Path.Combine(servidor, "DOWNLOAD", "p123.zfx"));
             File.Delete(telefone.Banco);
         }
 
         // Carga inicial e login: o app na Home
-        private static void CarregaEEntra(Telefone telefone, string servidor)
+        private static void CarregaEEntra(Telefone telefone, string servidor, string comandos = "")
         {
-            PoeCarga(telefone, servidor);
+            PoeCarga(telefone, servidor, comandos);
             telefone.Inicia();
             ConfiguraRota(telefone, "1");
             telefone.Toca("ACN_Carga_ButtonExtrair");
@@ -101,6 +101,33 @@ namespace Tests.Telas
             telefone.Digita("edt_Senha", "1");
             telefone.Toca("btn_Confirmar");
             Assert.IsType<AC_Home>(telefone.Tela);
+        }
+
+        // "Enviar Dados" da Home, com o backup configurado e o retorno de sucesso que o servidor dá ao processar a
+        // descarga; o banco do pacote enviado ao servidor
+        private static string Descarrega(Telefone telefone, string servidor)
+        {
+            string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
+            Directory.CreateDirectory(backup);
+            MDN_Diretorios.DirBackupBD = backup;
+            string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+            Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+            string bancoRetorno = Path.Combine(servidor, "retorno.db3");
+            File.Copy(telefone.Banco, bancoRetorno);
+            Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 1)");
+            Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO");
+
+            telefone.Escolhe("gdv_botoes", 0);
+            telefone.Aperta("btn_sim");
+
+            Assert.IsType<ACN_Descarregar>(telefone.Tela);
+            Assert.Contains("A transmissão e o processamento da descarga foram realizados com sucesso!", telefone.TextosDialogo);
+            string enviado = Path.Combine(servidor, "enviado.db3");
+            MDN_LdxZFX zfx = new MDN_LdxZFX();
+            Assert.True(zfx.Import_Open(enviado, ""));
+            Assert.True(zfx.Import(Path.Combine(servidor, "UPLOAD", "VEND_ldxproc_1_87654321.zfx")));
+            zfx.Import_Close();
+            return enviado;
         }
 
         [Fact]
@@ -130,6 +157,55 @@ namespace Tests.Telas
             }
         }
 
+        // Endereços na tabela deles (IDEND 1), direito de incluir cliente e endereço, e a configuração dos campos
+        // do cadastro do cliente: código e razão social (obrigatória) à vista, tipo de frete oculto
+        private const string CadastroCliente =
+            "UPDATE TMVSPARAMGL SET IDEND = '1';" +
+            "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC, IDNEW, IDEDIT) VALUES ('1021', '1', 'X', 'X', 'X', 'X'), ('1060', '1', 'X', 'X', 'X', 'X');" +
+            "INSERT INTO TMVSCTCADCAMPOS (CHTAB, CHCAMP, DSCAMP, IDVIS, IDEDII, IDEDIA, IDOBRI) VALUES ('TMVOCLI', 'CDCL', 'Código', '1', '0', '0', '0'), ('TMVOCLI', 'DSRAZ', 'Razão Social', '1', '1', '1', '1'), ('TMVOCLI', 'IDFRET', 'Tipo de Frete', '0', '0', '0', '0');";
+
+        [Fact]
+        public void ClienteIncluidoNoAparelhoESalvoEEnviadoNaDescarga()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                CarregaEEntra(telefone, servidor, CadastroCliente);
+                // A inclusão do cliente, como a prospecção a abre
+                Android.App.Activity home = telefone.Tela;
+                telefone.Executa(delegate
+                {
+                    var inclusao = new Android.Content.Intent(home, typeof(AC_CadastroCliente));
+                    inclusao.PutExtra(AC_CadastroCliente.INTENT_E_COD_CLIENTE, "-1");
+                    inclusao.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.INCLUIR);
+                    home.StartActivityForResult(inclusao, 12);
+                });
+                telefone.Digita("aclg_erazs_edt_value", "PADARIA NOVA LTDA");
+                telefone.Toca("acmp_footer_ibt_confirm");
+                Assert.IsType<AC_ListaClienteEnderecos>(telefone.Tela);
+                telefone.Toca("ibt_listaclienteenderecos_novoendereco");
+                telefone.Digita("edt_descricao", "RUA DAS FLORES");
+                telefone.Digita("edt_numero", "100");
+                telefone.Escolhe("cob_spn_uf", 24);
+                telefone.Digita("edt_cep", "01001000");
+                telefone.Digita("edt_cidade", "SAO PAULO");
+                telefone.Digita("edt_bairro", "CENTRO");
+                telefone.Toca("ibt_confirmarCadClienteEndereco");
+                Assert.Contains("Endereço cadastrado com sucesso!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+                Assert.IsType<AC_ListaClienteEnderecos>(telefone.Tela);
+                telefone.Volta();
+                Assert.IsType<AC_Home>(telefone.Tela);
+                string codigo = (string)Consulta(telefone.Banco, "SELECT CDCL FROM TMVOCLI WHERE DSRAZ = 'PADARIA NOVA LTDA' AND IDIAE = 'I' AND IDCADF = 1");
+                Assert.NotNull(codigo);
+
+                // Finalizado, o cliente não reabre o cadastro: vai na descarga, com seu endereço
+                string enviado = Descarrega(telefone, servidor);
+                Assert.Equal("I", Consulta(enviado, "SELECT IDIAE FROM TMVOCLI WHERE CDCL = '" + codigo + "'"));
+                Assert.Equal("RUA DAS FLORES", Consulta(enviado, "SELECT DSEND FROM TMVOENDCLI WHERE CDCL = '" + codigo + "'"));
+            }
+        }
+
         [Fact]
         public void DescargaLevaOPedidoAoServidor()
         {
@@ -139,27 +215,7 @@ namespace Tests.Telas
                 CarregaEEntra(telefone, servidor);
                 Conexao.Connection.Execute("INSERT INTO TMVSCAB (CDPED, CDCL, CDEQP, IDSTS, IDORCA, VLPED) VALUES ('900001', '1', '123', '4', '0', 150.5)");
                 Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, QTDVND, VLVEND, VLTOT) VALUES ('900001', 'P1', 3, 50.1, 150.3)");
-                string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
-                Directory.CreateDirectory(backup);
-                MDN_Diretorios.DirBackupBD = backup;
-                // O retorno de sucesso que o servidor dá ao processar a descarga
-                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
-                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
-                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
-                File.Copy(telefone.Banco, bancoRetorno);
-                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 1)");
-                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO");
-
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Aperta("btn_sim");
-
-                Assert.IsType<ACN_Descarregar>(telefone.Tela);
-                Assert.Contains("A transmissão e o processamento da descarga foram realizados com sucesso!", telefone.TextosDialogo);
-                string enviado = Path.Combine(servidor, "enviado.db3");
-                MDN_LdxZFX zfx = new MDN_LdxZFX();
-                Assert.True(zfx.Import_Open(enviado, ""));
-                Assert.True(zfx.Import(Path.Combine(servidor, "UPLOAD", "VEND_ldxproc_1_87654321.zfx")));
-                zfx.Import_Close();
+                string enviado = Descarrega(telefone, servidor);
                 Assert.Equal(150.5, Consulta(enviado, "SELECT VLPED FROM TMVSCAB WHERE CDPED = '900001'"));
                 Assert.Equal("P1", Consulta(enviado, "SELECT CDPROD FROM TMVSITE WHERE CDPED = '900001'"));
                 Assert.Equal("2", Consulta(telefone.Banco, "SELECT IDSTS FROM TMVSCAB WHERE CDPED = '900001'"));
