@@ -1,12 +1,15 @@
 // O start: faz o papel do telefone para o app. Cria a classe [Application] do app, inicia a activity
-// MainLauncher e mostra a tela; depois lê da entrada padrão um toque por linha e mostra a tela após cada um:
-//   tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog TEXTO-DO-BOTAO (ou seu ID) | back | show | quit
+// MainLauncher (ou a outra activity de launcher que o argumento nomeia) e mostra a tela; depois lê da entrada padrão
+// um toque por linha e mostra a tela após cada um:
+//   tap ID | tap ID N | tap TEXTO | longtap (o mesmo) | type ID TEXTO | pick ID POSICAO | menu TITULO
+//   | dialog TEXTO-DO-BOTAO (ou seu ID) | back | show | quit
 // O resto é o código do próprio app, rodando sobre o stand-in do Android (stubs/Mono.Android).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -43,6 +46,19 @@ namespace Start
             {
                 Console.WriteLine("O app (" + app.GetName().Name + ") não tem activity marcada [Activity(MainLauncher = true)]: nada a iniciar.");
                 return 1;
+            }
+            // Outro ícone do app no launcher: a activity de nome dado com filtro MAIN/LAUNCHER
+            if (args.Length > 0)
+            {
+                Type[] launchers = tipos.Where(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttributes<IntentFilterAttribute>()
+                    .Any(f => f.Actions.Contains("android.intent.action.MAIN") && f.Categories != null && f.Categories.Contains("android.intent.category.LAUNCHER"))).ToArray();
+                principal = launchers.Concat(new[] { principal }).FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
+                if (principal == null)
+                {
+                    Console.WriteLine("O app não tem activity de launcher \"" + args[0] + "\"; as que tem: " + string.Join(", ", launchers.Select(t => t.Name)));
+                    return 1;
+                }
+                ActivityManager.AtividadeDoLauncher = principal.FullName;
             }
             // Como no Android, a pasta pessoal do app (SpecialFolder.Personal: Dados/pckdb.db3, Log/ ...) fica no
             // armazenamento do telefone (ANDROID_STORAGE), e não na HOME desta máquina; no Linux o .NET a dá como
@@ -123,13 +139,18 @@ namespace Start
                 case "show":
                     return;
                 case "back":
-                    if (dialogo != null)
+                    if (PopupMenu.Aberto != null)
+                        PopupMenu.Aberto.Dismiss();
+                    else if (topo != null && topo.MenuContexto != null)
+                        topo.FechaMenuContexto();
+                    else if (dialogo != null)
                         dialogo.OnBackPressed();
                     else if (topo != null)
                         topo.OnBackPressed();
                     return;
                 case "tap":
-                    AchaView<View>(arg).PerformClick();
+                case "longtap":
+                    Toque(linha.Substring(comando.Length).Trim(), comando == "longtap");
                     return;
                 case "type":
                     EditText campo = AchaView<EditText>(arg);
@@ -146,14 +167,21 @@ namespace Start
                             lista is AbsListView && ((AbsListView)lista).Adapter != null ? ((AbsListView)lista).Adapter.GetItemId(posicao) : posicao);
                     return;
                 case "menu":
+                    // O menu popup aberto, ou o menu de contexto aberto, ou senão o menu de opções
                     string titulo = linha.Substring(4).Trim();
-                    IMenu menu = topo.AbreMenu();
+                    PopupMenu popup = PopupMenu.Aberto;
+                    IMenu menu = popup != null ? popup.Menu : topo.MenuContexto ?? topo.AbreMenu();
                     for (int i = 0; i < menu.Size(); i++)
                     {
                         IMenuItem item = menu.GetItem(i);
                         if (item.IsVisible && string.Equals(item.Title, titulo, StringComparison.OrdinalIgnoreCase))
                         {
-                            topo.OnOptionsItemSelected(item);
+                            if (popup != null)
+                                popup.EscolheItem(item);
+                            else if (menu == topo.MenuContexto)
+                                topo.EscolheItemMenuContexto(item);
+                            else
+                                topo.OnOptionsItemSelected(item);
                             return;
                         }
                         if (item.IsVisible)
@@ -172,7 +200,53 @@ namespace Start
                         botao.PerformClick();
                     return;
             }
-            Console.WriteLine("Comandos: tap ID | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog BOTAO | back | show | quit");
+            Console.WriteLine("Comandos: tap ID | tap ID N | tap TEXTO | longtap ... | type ID TEXTO | pick ID POSICAO | menu TITULO | dialog BOTAO | back | show | quit");
+        }
+
+        // Toque (ou toque longo) numa view: a de nome ID; com "ID N", o item N da lista ID ou a view ID da linha N de
+        // uma lista (ou senão a N-ésima view ID da tela); senão a view que mostra esse texto. Como no Android, o toque
+        // que a view não trata vai ao item da lista em que ela está.
+        private static void Toque(string alvo, bool longo)
+        {
+            Dialog dialogo = Dialog.Abertos.LastOrDefault();
+            Activity topo = Activity.Pilha.LastOrDefault();
+            List<View> visiveis = View.Visiveis(dialogo != null ? dialogo.Window.Conteudo : topo == null ? null : topo.Window.Conteudo).ToList();
+            List<AdapterView> listas = visiveis.OfType<AdapterView>().ToList();
+            View view = visiveis.FirstOrDefault(v => NomeId(v) == alvo);
+            int espaco = alvo.LastIndexOf(' '), n;
+            if (view == null && espaco > 0 && int.TryParse(alvo.Substring(espaco + 1), out n))
+            {
+                string nome = alvo.Substring(0, espaco);
+                AdapterView lista = listas.FirstOrDefault(l => NomeId(l) == nome);
+                if (lista != null && n >= 0 && n < lista.ChildCount)
+                {
+                    ToqueItem(lista, n, longo);
+                    return;
+                }
+                view = listas.Where(l => n >= 0 && n < l.ChildCount).Select(l => View.Visiveis(l.GetChildAt(n)).FirstOrDefault(v => NomeId(v) == nome))
+                    .FirstOrDefault(v => v != null) ?? visiveis.Where(v => NomeId(v) == nome).Skip(n).FirstOrDefault();
+            }
+            if (view == null)
+                view = visiveis.FirstOrDefault(v => v is TextView && string.Equals((((TextView)v).Text ?? "").Trim(), alvo, StringComparison.OrdinalIgnoreCase));
+            if (view == null)
+                throw new ArgumentException("não há view visível \"" + alvo + "\" (id, id e linha, ou texto) na tela");
+            bool tratou = longo ? view.PerformLongClick() : view.PerformClick() || view is Button || view is ImageButton || view is EditText;
+            foreach (AdapterView lista in tratou ? new AdapterView[0] : listas.AsEnumerable().Reverse().ToArray())
+                for (int i = 0; i < lista.ChildCount; i++)
+                    if (View.Visiveis(lista.GetChildAt(i)).Contains(view))
+                    {
+                        ToqueItem(lista, i, longo);
+                        return;
+                    }
+        }
+
+        private static void ToqueItem(AdapterView lista, int posicao, bool longo)
+        {
+            long id = lista is AbsListView && ((AbsListView)lista).Adapter != null ? ((AbsListView)lista).Adapter.GetItemId(posicao) : posicao;
+            if (longo)
+                lista.PerformItemLongClick(lista.GetChildAt(posicao), posicao, id);
+            else
+                lista.PerformItemClick(lista.GetChildAt(posicao), posicao, id);
         }
 
         // A view visível de nome ID no diálogo aberto por cima, ou senão na activity do topo
@@ -206,15 +280,52 @@ namespace Start
                 string rotulo = topo.Title ?? (atributo == null ? null : atributo.Label);
                 Console.WriteLine("== " + rotulo + " (" + topo.GetType().FullName + ") ==");
                 MostraView(topo.Window.Conteudo, 1, "");
+                // Os mapas da tela: seus marcadores
+                Android.Support.V4.App.FragmentActivity comFragmentos = topo as Android.Support.V4.App.FragmentActivity;
+                foreach (Android.Gms.Maps.SupportMapFragment mapa in comFragmentos == null ? new Android.Gms.Maps.SupportMapFragment[0]
+                    : comFragmentos.SupportFragmentManager.Fragmentos.OfType<Android.Gms.Maps.SupportMapFragment>().Where(f => f.Mapa != null).ToArray())
+                {
+                    string nome;
+                    Console.WriteLine("  mapa em " + (_nomesIds.TryGetValue(mapa.ContainerId, out nome) ? nome : "-") + ": " + mapa.Mapa.Marcadores.Count + " marcador(es)");
+                    foreach (Android.Gms.Maps.Model.Marker marcador in mapa.Mapa.Marcadores)
+                        Console.WriteLine("    marcador \"" + marcador.Title + "\" " + (marcador.Snippet ?? "").Replace("\n", "\\n") + " ("
+                            + marcador.Position.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", "
+                            + marcador.Position.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
+                }
             }
             foreach (Dialog dialogo in Dialog.Abertos)
             {
                 Console.WriteLine("-- diálogo " + dialogo.GetType().Name + (dialogo is ProgressDialog ? ": " + ((ProgressDialog)dialogo).Message : "") + " --");
                 MostraView(dialogo.Window.Conteudo, 1, "");
             }
+            // O menu de contexto ou o popup aberto, com seus itens
+            IMenu aberto = PopupMenu.Aberto != null ? PopupMenu.Aberto.Menu : topo == null ? null : topo.MenuContexto;
+            if (aberto != null)
+            {
+                Console.WriteLine(PopupMenu.Aberto != null ? "-- menu popup --" : "-- menu de contexto" + (topo.TituloMenuContexto == null ? "" : ": " + topo.TituloMenuContexto) + " --");
+                for (int i = 0; i < aberto.Size(); i++)
+                    if (aberto.GetItem(i).IsVisible)
+                        Console.WriteLine("  menu: " + aberto.GetItem(i).Title);
+            }
             if (Toast.Ultimo != null && Toast.Ultimo != _ultimoToast)
                 Console.WriteLine("-- toast: " + Toast.Ultimo.Text);
             _ultimoToast = Toast.Ultimo;
+        }
+
+        // O conteúdo de uma WebView como texto: o HTML dado (ou o do arquivo do endereço file://) sem marcas, uma linha
+        // por linha de tabela, parágrafo ou quebra, as células separadas por " | "
+        private static IEnumerable<string> TextoWeb(Android.Webkit.WebView web)
+        {
+            string html = web.Dados;
+            if (html == null && web.Url != null && web.Url.StartsWith("file://") && File.Exists(new Uri(web.Url).LocalPath))
+                html = File.ReadAllText(new Uri(web.Url).LocalPath);
+            if (html == null)
+                return web.Url == null ? new string[0] : new[] { web.Url };
+            html = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, @"<br\s*/?>|</(tr|p|div|h\d|li|table|title|caption)\s*>", "\n", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, @"</t[dh]\s*>", " | ", RegexOptions.IgnoreCase);
+            html = System.Net.WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", ""));
+            return html.Split('\n').Select(l => Regex.Replace(l, @"\s+", " ").Trim().TrimEnd('|').Trim()).Where(l => l.Length > 0).ToList();
         }
 
         // Uma linha por view visível com nome ou texto: nome do id, tipo, texto e estado; os itens de listas com a posição
@@ -239,6 +350,9 @@ namespace Start
                 Console.WriteLine(linha);
                 nivel++;
             }
+            if (view is Android.Webkit.WebView)
+                foreach (string linhaWeb in TextoWeb((Android.Webkit.WebView)view))
+                    Console.WriteLine(new string(' ', nivel * 2) + "| " + linhaWeb);
             ViewGroup grupo = view as ViewGroup;
             for (int i = 0; grupo != null && i < grupo.ChildCount; i++)
                 MostraView(grupo.GetChildAt(i), nivel, view is AdapterView ? "[" + i + "] " : "");

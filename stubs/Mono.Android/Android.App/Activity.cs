@@ -95,7 +95,19 @@ namespace Android.App
         /// <summary>
         /// The context menu on screen, opened by a long press on a view registered for it; null when none is.
         /// </summary>
-        public IContextMenu MenuContexto { get; private set; }
+        public IContextMenu MenuContexto { get { return _menuContexto; } }
+
+        private MenuLista _menuContexto;
+
+        /// <summary>
+        /// The header title of the open context menu, null when it has none.
+        /// </summary>
+        public string TituloMenuContexto { get { return _menuContexto == null ? null : _menuContexto.Titulo; } }
+
+        /// <summary>
+        /// Closes the open context menu without choosing, as the back key does.
+        /// </summary>
+        public void FechaMenuContexto() { _menuContexto = null; }
 
         // A long press on the view (or on an item of the list) opens the context menu that OnCreateContextMenu fills.
         public void RegisterForContextMenu(View view) { view.AtividadeMenuContexto = this; }
@@ -108,7 +120,7 @@ namespace Android.App
             OnCreateContextMenu(menu, view, info);
             if (menu.Size() == 0)
                 return false;
-            MenuContexto = menu;
+            _menuContexto = menu;
             return true;
         }
 
@@ -117,7 +129,7 @@ namespace Android.App
         /// </summary>
         public bool EscolheItemMenuContexto(IMenuItem item)
         {
-            MenuContexto = null;
+            _menuContexto = null;
             return OnContextItemSelected(item);
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Android host (Mono.Android): Android.App.ActivityManager; the app's one task holds the running
-// activities; before the first is created, it is the task that the launcher starts, with the MainLauncher activity.
+// activities; before the first is created, it is the task that the launcher starts, with the launcher activity whose
+// icon was tapped (the MainLauncher unless told another).
 using System.Collections.Generic;
 using Android.Content;
 
@@ -14,6 +15,11 @@ namespace Android.App
             public int NumActivities { get; internal set; }
         }
 
+        /// <summary>
+        /// The launcher activity (full name) whose icon starts the app; null: the MainLauncher.
+        /// </summary>
+        public static string AtividadeDoLauncher { get; set; }
+
         public IList<RunningTaskInfo> GetRunningTasks(int maxNum)
         {
             var tarefas = new List<RunningTaskInfo>();
@@ -24,7 +30,8 @@ namespace Android.App
                 tarefas.Add(new RunningTaskInfo { TopActivity = new ComponentName(topo.PackageName, topo.GetType().FullName), NumActivities = pilha.Count });
             }
             else if (maxNum > 0)
-                tarefas.Add(new RunningTaskInfo { TopActivity = new Android.Content.PM.PackageManager().GetLaunchIntentForPackage(Application.Context.PackageName).Component, NumActivities = 1 });
+                tarefas.Add(new RunningTaskInfo { TopActivity = AtividadeDoLauncher != null ? new ComponentName(Application.Context.PackageName, AtividadeDoLauncher)
+                    : new Android.Content.PM.PackageManager().GetLaunchIntentForPackage(Application.Context.PackageName).Component, NumActivities = 1 });
             return tarefas;
         }
     }

@@ -8,6 +8,11 @@ namespace Android.Gms.Maps
     {
         private GoogleMap _mapa;
 
+        /// <summary>
+        /// The map, once it was asked for.
+        /// </summary>
+        public GoogleMap Mapa { get { return _mapa; } }
+
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
             if (_mapa == null)

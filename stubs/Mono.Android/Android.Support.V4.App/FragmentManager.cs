@@ -8,6 +8,11 @@ namespace Android.Support.V4.App
     {
         internal readonly List<Fragment> Fragments = new List<Fragment>();
 
+        /// <summary>
+        /// The fragments added, in order.
+        /// </summary>
+        public IList<Fragment> Fragmentos { get { return Fragments.AsReadOnly(); } }
+
         public FragmentTransaction BeginTransaction() { return new FragmentTransaction(this); }
     }
 }
