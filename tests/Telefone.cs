@@ -105,6 +105,27 @@ namespace Tests
 
         public void Toca(string nome) { Executa(delegate { Acha<View>(nome).PerformClick(); }); }
 
+        // Como o start: a aplicação e a activity abertas pelo ícone do launcher dessa activity
+        public void IniciaPeloLauncher(Type activity)
+        {
+            ActivityManager.AtividadeDoLauncher = activity.FullName;
+            Inicia(activity);
+        }
+
+        // Escolhe pelo título um item do menu de contexto aberto ou, sem ele, do menu de opções da tela
+        public void Menu(string titulo)
+        {
+            Executa(delegate
+            {
+                IMenu menu = Tela.MenuContexto ?? Tela.AbreMenu();
+                IMenuItem item = Enumerable.Range(0, menu.Size()).Select(menu.GetItem).First(i => i.IsVisible && i.Title == titulo);
+                if (menu == Tela.MenuContexto)
+                    Tela.EscolheItemMenuContexto(item);
+                else
+                    Tela.OnOptionsItemSelected(item);
+            });
+        }
+
         public void Digita(string nome, string texto)
         {
             Executa(delegate
@@ -155,9 +176,11 @@ namespace Tests
             }
         }
 
+        // A view visível de nome dado ou, senão, a que mostra o texto dado (as views sem id)
         private T Acha<T>(string nome) where T : View
         {
-            T view = View<T>(nome);
+            T view = View<T>(nome) ?? Android.Views.View.Visiveis(Dialogo != null ? Dialogo.Window.Conteudo : Tela.Window.Conteudo)
+                .OfType<T>().FirstOrDefault(v => v is TextView && (v as TextView).Text == nome);
             if (view == null)
                 throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
             return view;
@@ -174,6 +197,10 @@ namespace Tests
         private static void Encerra()
         {
             Application.EncerraProcesso();
+            ActivityManager.AtividadeDoLauncher = null;
+            // O que o app guarda por processo: o sistema iniciado (vendas ou manutenção) e o direito às mensagens
+            MDN_GlobalVars.sistemaIniciado = default(ENN_Sistema);
+            typeof(MDN_GlobalVars).GetField("_idfModuloMensagem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "-1");
             if (Conexao.Connection != null && Conexao.Connection.IsOpen)
                 Conexao.Connection.Close();
             Conexao.Connection = null;

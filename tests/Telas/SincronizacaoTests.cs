@@ -81,18 +81,19 @@ namespace Tests.Telas
             telefone.Toca("btn_confirmar");
         }
 
-        // O pacote de carga da equipe no servidor (p123.zfx em DOWNLOAD), feito de um banco do schema.sql
-        private static void PoeCarga(Telefone telefone, string servidor)
+        // O pacote de carga da equipe no servidor (p123.zfx em DOWNLOAD), feito de um banco do schema.sql, com o
+        // que mais a carga trouxer
+        private static void PoeCarga(Telefone telefone, string servidor, string mais = "")
         {
-            telefone.CriaBanco(Carga, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1"));
+            telefone.CriaBanco(Carga + mais, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1"));
             Exporta(telefone.Banco, Path.Combine(servidor, "DOWNLOAD", "p123.zfx"));
             File.Delete(telefone.Banco);
         }
 
         // Carga inicial e login: o app na Home
-        private static void CarregaEEntra(Telefone telefone, string servidor)
+        private static void CarregaEEntra(Telefone telefone, string servidor, string mais = "")
         {
-            PoeCarga(telefone, servidor);
+            PoeCarga(telefone, servidor, mais);
             telefone.Inicia();
             ConfiguraRota(telefone, "1");
             telefone.Toca("ACN_Carga_ButtonExtrair");
@@ -203,6 +204,50 @@ namespace Tests.Telas
                 Assert.Equal("Faturado", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSCBPEDRETORNOFIX WHERE CDPED = '900001'"));
                 Assert.Equal("Reunião amanhã", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSMSG WHERE DSASST = 'Aviso'"));
                 Assert.Empty(Directory.GetFiles(Path.Combine(servidor, "VEND", "POBOX")));
+            }
+        }
+
+        [Fact]
+        public void ReenvioLevaAoServidorADescargaEscolhida()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                // O perfil vê também o botão de reenviar descarga (o terceiro da home)
+                CarregaEEntra(telefone, servidor, "INSERT INTO TMVSBOTOES (DSCHVE, CDMODL) VALUES (1007, '1000');" +
+                    "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1007, '1', 3);" +
+                    "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1007', '1', 'X', 'X');");
+                // Duas descargas enviadas antes, guardadas no backup como o envio as guarda (AAAAMMDDHHMMSS.zfx)
+                string banco = Path.Combine(servidor, "descarga.db3");
+                File.Copy(telefone.Banco, banco);
+                Consulta(banco, "INSERT INTO TMVSCAB (CDPED, CDCL, CDEQP, IDSTS, IDORCA, VLPED) VALUES ('900001', '1', '123', '2', '0', 150.5)");
+                Exporta(banco, Path.Combine(MDN_Diretorios.DirBackup, "20261201100000.zfx"), "TMVSCAB");
+                Consulta(banco, "UPDATE TMVSCAB SET CDPED = '900002', VLPED = 80");
+                Exporta(banco, Path.Combine(MDN_Diretorios.DirBackup, "20261202110000.zfx"), "TMVSCAB");
+                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+                Consulta(banco, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('79', '1', 'Processada', 'h79', 1)");
+                Exporta(banco, retorno, "TMVSSTSRETORNO");
+
+                telefone.Escolhe("gdv_botoes", 2);
+                telefone.Aperta("btn_sim");
+                Assert.IsType<ACN_ReenviarDescarga>(telefone.Tela);
+                telefone.Toca("btn_confirmarReenvio");
+                Assert.Contains("Selecione uma descarga!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+                telefone.Toca("02/12/2026 11:00:00");
+                telefone.Toca("01/12/2026 10:00:00");
+                telefone.Toca("btn_confirmarReenvio");
+                Assert.Contains("Deseja realmente reenviar a descarga '01/12/2026 10:00:00'?", telefone.TextosDialogo);
+                telefone.Aperta("btn_sim");
+
+                Assert.Equal("A descarga foi reenviada com sucesso!", telefone.Toast);
+                string enviado = Path.Combine(servidor, "enviado.db3");
+                MDN_LdxZFX zfx = new MDN_LdxZFX();
+                Assert.True(zfx.Import_Open(enviado, ""));
+                Assert.True(zfx.Import(Path.Combine(servidor, "UPLOAD", "VEND_ldxproc_1_87654321.zfx")));
+                zfx.Import_Close();
+                Assert.Equal("900001", Consulta(enviado, "SELECT group_concat(CDPED) FROM TMVSCAB"));
             }
         }
     }
