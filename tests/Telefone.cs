@@ -154,6 +154,7 @@ namespace Tests
         {
             Executa(delegate
             {
+                AguardaTela(() => Dialogo != null);
                 Android.Views.View.Visiveis(Dialogo.Window.Conteudo).OfType<Button>()
                     .First(b => string.Equals(b.Text.Trim(), botao, StringComparison.OrdinalIgnoreCase) || NomeId(b) == botao).PerformClick();
             });
@@ -176,11 +177,21 @@ namespace Tests
             }
         }
 
+        // Numa máquina carregada a tela seguinte pode demorar mais que a espera sem mensagem nova (uma
+        // AsyncTask sem ProgressDialog): a fila segue sendo drenada até a tela estar pronta, por até 30 s
+        private static void AguardaTela(Func<bool> pronta)
+        {
+            DateTime limite = DateTime.UtcNow.AddSeconds(30);
+            while (!pronta() && DateTime.UtcNow < limite)
+                Looper.MainLooper.AguardaMensagem(100);
+        }
+
         // A view visível de nome dado ou, senão, a que mostra o texto dado (as views sem id)
         private T Acha<T>(string nome) where T : View
         {
-            T view = View<T>(nome) ?? Android.Views.View.Visiveis(Dialogo != null ? Dialogo.Window.Conteudo : Tela.Window.Conteudo)
-                .OfType<T>().FirstOrDefault(v => v is TextView && (v as TextView).Text == nome);
+            T view = null;
+            AguardaTela(() => (view = View<T>(nome) ?? Android.Views.View.Visiveis(Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo)
+                .OfType<T>().FirstOrDefault(v => v is TextView && (v as TextView).Text == nome)) != null);
             if (view == null)
                 throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
             return view;
