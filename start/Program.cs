@@ -101,8 +101,9 @@ namespace Start
             return 0;
         }
 
-        // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks):
-        // enquanto um ProgressDialog está aberto, até 2 minutos; senão, até 1 s sem mensagem nova.
+        // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks): enquanto
+        // um diálogo de progresso (ProgressDialog ou com barra de progresso) está aberto, até 2 minutos; senão, até
+        // 1 s sem mensagem nova.
         private static void Executa(Action acao)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -114,7 +115,7 @@ namespace Start
                         acao();
                     acao = null;
                     Looper.MainLooper.ProcessaPendentes();
-                    bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
+                    bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog || View.Visiveis(d.Window.Conteudo).OfType<ProgressBar>().Any()) && DateTime.UtcNow < limite;
                     if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
                         return;
                 }

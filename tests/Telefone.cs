@@ -163,7 +163,8 @@ namespace Tests
         public void Volta() { Executa(delegate { if (Dialogo != null) Dialogo.OnBackPressed(); else Tela.OnBackPressed(); }); }
 
         // Como o start: roda a ação e a fila da interface, esperando os posts das threads de fundo (enquanto um
-        // ProgressDialog está aberto, até 2 minutos; senão, até 1 s, ou a espera dada em ms, sem mensagem nova)
+        // ProgressDialog ou diálogo com barra de progresso está aberto, até 2 minutos; senão, até 1 s, ou a espera
+        // dada em ms, sem mensagem nova)
         public void Executa(Action acao, int espera = 1000)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -171,7 +172,7 @@ namespace Tests
             while (true)
             {
                 Looper.MainLooper.ProcessaPendentes();
-                bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog) && DateTime.UtcNow < limite;
+                bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog || Android.Views.View.Visiveis(d.Window.Conteudo).OfType<ProgressBar>().Any()) && DateTime.UtcNow < limite;
                 if (!Looper.MainLooper.AguardaMensagem(espera) && !aguardando)
                     return;
             }

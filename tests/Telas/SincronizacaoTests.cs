@@ -250,5 +250,45 @@ namespace Tests.Telas
                 Assert.Equal("900001", Consulta(enviado, "SELECT group_concat(CDPED) FROM TMVSCAB"));
             }
         }
+
+        [Fact]
+        public void MensagemParaDoisDestinatariosChegaAsDuasCaixasPostais()
+        {
+            string servidor = Servidor();
+            File.AppendAllText(Path.Combine(servidor, "users"), "ANA:2\nBETO:3\n");
+            using (var telefone = new Telefone())
+            {
+                // Mais dois usuários; o perfil vê as mensagens, e seus parâmetros dizem a caixa postal de cada usuário
+                CarregaEEntra(telefone, servidor, "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, CDPRFL) VALUES ('2', '123', 'Ana Souza', 'ANA', '1'), ('3', '123', 'Beto Lima', 'BETO', '1');" +
+                    "INSERT INTO TMVSPARAM (CDPRFL, IDPERF, NRDVCR) VALUES ('1', '1', 30);" +
+                    "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1012', '1', 'X', 'X');");
+                telefone.Toca("imgb_mensagem");
+                Assert.Equal("ACN_Mensagem", telefone.Tela.GetType().Name);
+                telefone.Menu("Nova Mensagem");
+                telefone.Toca("btn_para");
+                Assert.IsType<ACN_MensagemPara>(telefone.Tela);
+                telefone.Toca("Ana Souza");
+                telefone.Toca("Beto Lima");
+                telefone.Toca("btn_confirmar");
+                Assert.Equal("Ana Souza; Beto Lima", telefone.View<Android.Widget.EditText>("edt_para").Text);
+                telefone.Digita("edt_assunto", "Reunião");
+                telefone.Digita("edt_mensagem", "Sexta às 8h");
+                telefone.Toca("btn_incluirmsg");
+                Assert.Equal("ACN_Mensagem", telefone.Tela.GetType().Name);
+
+                telefone.Menu("Sincronizar");
+                telefone.Menu("Enviar mensagens");
+
+                foreach (string usuario in new[] { "ANA", "BETO" })
+                {
+                    string[] envelopes = Directory.GetFiles(Path.Combine(servidor, usuario, "POBOX"));
+                    Assert.Single(envelopes);
+                    MDN_Envelope envelope = new MDN_Envelope(envelopes[0], true);
+                    Assert.Equal("Reunião", global::System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(envelope.Assunto)));
+                    Assert.Equal(usuario.ToLower(), envelope.Para);
+                    envelope.FechaEnvelope();
+                }
+            }
+        }
     }
 }
