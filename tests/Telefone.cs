@@ -105,6 +105,27 @@ namespace Tests
 
         public void Toca(string nome) { Executa(delegate { Acha<View>(nome).PerformClick(); }); }
 
+        // Como o start: a aplicação e a activity abertas pelo ícone do launcher dessa activity
+        public void IniciaPeloLauncher(Type activity)
+        {
+            ActivityManager.AtividadeDoLauncher = activity.FullName;
+            Inicia(activity);
+        }
+
+        // Escolhe pelo título um item do menu de contexto aberto ou, sem ele, do menu de opções da tela
+        public void Menu(string titulo)
+        {
+            Executa(delegate
+            {
+                IMenu menu = Tela.MenuContexto ?? Tela.AbreMenu();
+                IMenuItem item = Enumerable.Range(0, menu.Size()).Select(menu.GetItem).First(i => i.IsVisible && i.Title == titulo);
+                if (menu == Tela.MenuContexto)
+                    Tela.EscolheItemMenuContexto(item);
+                else
+                    Tela.OnOptionsItemSelected(item);
+            });
+        }
+
         public void Digita(string nome, string texto)
         {
             Executa(delegate
@@ -142,7 +163,8 @@ namespace Tests
         public void Volta() { Executa(delegate { if (Dialogo != null) Dialogo.OnBackPressed(); else Tela.OnBackPressed(); }); }
 
         // Como o start: roda a ação e a fila da interface, esperando os posts das threads de fundo (enquanto um
-        // ProgressDialog está por cima, até 2 minutos; senão, até 1 s, ou a espera dada em ms, sem mensagem nova)
+        // ProgressDialog ou diálogo com barra de progresso está por cima (não sob uma pergunta), até 2 minutos; senão,
+        // até 1 s, ou a espera dada em ms, sem mensagem nova)
         public void Executa(Action acao, int espera = 1000)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -150,7 +172,7 @@ namespace Tests
             while (true)
             {
                 Looper.MainLooper.ProcessaPendentes();
-                bool aguardando = Dialog.Abertos.LastOrDefault() is ProgressDialog && DateTime.UtcNow < limite;
+                bool aguardando = Dialog.Abertos.Skip(Dialog.Abertos.Count - 1).Any(d => d is ProgressDialog || Android.Views.View.Visiveis(d.Window.Conteudo).OfType<ProgressBar>().Any()) && DateTime.UtcNow < limite;
                 if (!Looper.MainLooper.AguardaMensagem(espera) && !aguardando)
                     return;
             }
@@ -165,10 +187,12 @@ namespace Tests
                 Looper.MainLooper.AguardaMensagem(100);
         }
 
+        // A view visível de nome dado ou, senão, a que mostra o texto dado (as views sem id)
         private T Acha<T>(string nome) where T : View
         {
             T view = null;
-            AguardaTela(() => (view = View<T>(nome)) != null);
+            AguardaTela(() => (view = View<T>(nome) ?? Android.Views.View.Visiveis(Dialogo != null ? Dialogo.Window.Conteudo : Tela == null ? null : Tela.Window.Conteudo)
+                .OfType<T>().FirstOrDefault(v => v is TextView && (v as TextView).Text == nome)) != null);
             if (view == null)
                 throw new ArgumentException("não há " + typeof(T).Name + " visível \"" + nome + "\" na tela");
             return view;
@@ -185,6 +209,10 @@ namespace Tests
         private static void Encerra()
         {
             Application.EncerraProcesso();
+            ActivityManager.AtividadeDoLauncher = null;
+            // O que o app guarda por processo: o sistema iniciado (vendas ou manutenção) e o direito às mensagens
+            MDN_GlobalVars.sistemaIniciado = default(ENN_Sistema);
+            typeof(MDN_GlobalVars).GetField("_idfModuloMensagem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "-1");
             if (Conexao.Connection != null && Conexao.Connection.IsOpen)
                 Conexao.Connection.Close();
             Conexao.Connection = null;
