@@ -1,6 +1,10 @@
 // Stand-in for the Android host (Mono.Android): Android.Locations (LocationManager, Location, ILocationListener,
-// Criteria). This machine has no GPS: the providers exist but never get a fix, so no location is ever known or sent.
+// Criteria). The phone's position is the setting ANDROID_GPS_POSITION ("latitude,longitude" in degrees, with a dot,
+// e.g. "-23.5505,-46.6333"): the providers are on and have it as a fresh fix, given as the last known location and
+// sent once to each listener through the UI thread's queue. Without the setting they never get a fix.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Android.OS;
 
 namespace Android.Locations
@@ -23,6 +27,15 @@ namespace Android.Locations
                 throw new Java.Lang.IllegalArgumentException("provider doesn't exist: " + provider);
             lock (_ouvintes)
                 _ouvintes.Add(listener);
+            new Handler(Looper.MainLooper).Post(delegate
+            {
+                Location posicao = GetLastKnownLocation(provider);
+                bool ouvindo;
+                lock (_ouvintes)
+                    ouvindo = _ouvintes.Contains(listener);
+                if (posicao != null && ouvindo)
+                    listener.OnLocationChanged(posicao);
+            });
         }
 
         public void RemoveUpdates(ILocationListener listener)
@@ -31,9 +44,20 @@ namespace Android.Locations
                 _ouvintes.Remove(listener);
         }
 
-        public Location GetLastKnownLocation(string provider) { return null; }
+        // The position of the setting, fixed now; null without it.
+        public Location GetLastKnownLocation(string provider)
+        {
+            string[] posicao = (System.Environment.GetEnvironmentVariable("ANDROID_GPS_POSITION") ?? "").Split(',');
+            if (posicao.Length != 2)
+                return null;
+            return new Location
+            {
+                Latitude = double.Parse(posicao[0], CultureInfo.InvariantCulture),
+                Longitude = double.Parse(posicao[1], CultureInfo.InvariantCulture),
+                Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
+            };
+        }
 
-        // The providers are on; they just never get a fix.
         public bool IsProviderEnabled(string provider)
         {
             return provider == GpsProvider || provider == NetworkProvider || provider == PassiveProvider;
