@@ -215,6 +215,13 @@ namespace Start
             if (Toast.Ultimo != null && Toast.Ultimo != _ultimoToast)
                 Console.WriteLine("-- toast: " + Toast.Ultimo.Text);
             _ultimoToast = Toast.Ultimo;
+            // O que o visualizador e o instalador do telefone receberam desde a última tela
+            lock (AppsDoTelefone.Registro)
+            {
+                foreach (string aberto in AppsDoTelefone.Registro)
+                    Console.WriteLine("-- app do telefone: " + aberto);
+                AppsDoTelefone.Registro.Clear();
+            }
         }
 
         // Uma linha por view visível com nome ou texto: nome do id, tipo, texto e estado; os itens de listas com a posição

@@ -20,7 +20,8 @@ namespace Tests.Telas
             var telefone = new Telefone();
             telefone.CriaBanco(
                 "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
-                "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1);" +
+                "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('P1', 'VENDEDOR');" +
+                "INSERT INTO TMVSUSU (CDUSU, CDEQP, CDPRFL, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'P1', 'VENDEDOR', 'vend', @p1);" +
                 "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
                 "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSRESU, DSUNID) VALUES ('1', '0', 'PRODUTO 1', 'PRODUTO 1', 'UN');" +
                 "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);" + comandos,
@@ -63,6 +64,71 @@ namespace Tests.Telas
                 Assert.Contains("PRODUTO 1", impresso);
                 Assert.Contains("NUM. PEDIDO.: " + pedido.Codigo, impresso);
                 Assert.Contains("         10,00          3,00         30,00", impresso);
+            }
+        }
+
+        [Fact]
+        public void MotivoDeNaoVendaGuardaAPosicaoDoGPS()
+        {
+            global::System.Environment.SetEnvironmentVariable("ANDROID_GPS_POSITION", "-23.5505,-46.6333");
+            // Perfil que exige a coleta GPS (ColetaGPS 2) e vê o motivo de não venda no painel do cliente
+            using (Telefone telefone = Logon(
+                "INSERT INTO TMVSPARAM (CDPRFL, IDCGPS, NUTGPS, IDBCSV) VALUES ('P1', '2', 5, '0');" +
+                "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW) VALUES ('1011', 'P1', 'X');" +
+                "INSERT INTO TMVOMOTNVENDA (CDMOT, DSMOT) VALUES ('7', 'CLIENTE FECHADO');"))
+            {
+                telefone.Executa(delegate
+                {
+                    var intent = new Intent(telefone.Tela, typeof(AC_PAC));
+                    intent.PutExtra(AC_PAC.INTENT_ES_COD_CLIENTE, "1");
+                    intent.PutExtra(AC_PAC.INTENT_E_COD_ROTEIRO, "");
+                    telefone.Tela.StartActivity(intent);
+                });
+                telefone.Escolhe("gdv_botoes", 0);
+                Assert.Contains("Coordenadas coletadas com sucesso!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+                Assert.IsType<AC_MotivoNaoVenda>(telefone.Tela);
+                telefone.Executa(delegate { telefone.View<Android.Widget.RadioGroup>("rdg_motivos").GetChildAt(0).PerformClick(); });
+                telefone.Toca("f_droper_btnconfirmar");
+
+                MD_MotivoNaoVenda motivo = new MD_MotivoNaoVenda(new MD_Cliente("1"));
+                Assert.Equal("7", motivo.Motivo.Codigo);
+                Assert.Equal((-23.5505).ToString(), motivo.Latitude);
+                Assert.Equal((-46.6333).ToString(), motivo.Longitude);
+            }
+        }
+
+        [Fact]
+        public void FotoTiradaNosAnexosFicaAnexadaAMensagem()
+        {
+            using (Telefone telefone = Logon())
+            {
+                // Mensagem nova, anexos, foto pela câmera do telefone e, com um toque longo na foto da lista, "Anexar"
+                telefone.Executa(delegate
+                {
+                    var intent = new Intent(telefone.Tela, typeof(ACN_MensagemVisualizar));
+                    intent.PutExtra(ACN_MensagemVisualizar.Extras.PARAMETRO_MENSAGEM_CODIGO, "");
+                    telefone.Tela.StartActivity(intent);
+                });
+                telefone.Toca("btn_novoanexo");
+                Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
+                telefone.Toca("btn_ACN_ManterAudioVideo_Foto");
+                var lista = telefone.View<Android.Widget.ListView>("lstManterAudioVideo");
+                Assert.Equal(1, lista.ChildCount);
+                telefone.Executa(delegate { lista.PerformItemLongClick(lista.GetChildAt(0), 0, 0); });
+                telefone.Executa(delegate
+                {
+                    Android.Views.IMenu menu = telefone.Tela.MenuContexto;
+                    for (int i = 0; i < menu.Size(); i++)
+                        if (menu.GetItem(i).Title == "Anexar")
+                            telefone.Tela.EscolheItemMenuContexto(menu.GetItem(i));
+                });
+
+                Assert.IsType<ACN_MensagemVisualizar>(telefone.Tela);
+                var anexos = telefone.View<Android.Widget.LinearLayout>("linearLayoutListaAnexos");
+                Assert.Equal(1, anexos.ChildCount);
+                Assert.Matches(@"^\d{14}\.png$", ((Android.Widget.Button)anexos.GetChildAt(0)).Text);
+                Assert.True(anexos.GetChildAt(0).Enabled);
             }
         }
     }

@@ -201,6 +201,8 @@ namespace Android.App
         internal static void Inicia(Intent intent, Activity chamador, int codigoRequisicao)
         {
             Type tipo = intent.Component == null ? null : TipoDaActivity(intent.Component.ClassName);
+            if (tipo == null && intent.Component == null && AppsDoTelefone.Atende(intent, chamador, codigoRequisicao))
+                return;
             if (tipo == null)
                 throw new ActivityNotFoundException("No Activity found to handle " + (intent.Component == null ? intent.Action : intent.Component.ClassName));
             new Handler(Looper.MainLooper).Post(delegate
@@ -234,6 +236,14 @@ namespace Android.App
                     _chamador.OnActivityResult(_codigoRequisicao, _resultado, _dadosResultado);
                 _chamador.OnResume();
             }
+        }
+
+        // The result of an app of the phone (AppsDoTelefone), which paused this activity while it ran
+        internal void RecebeResultado(int codigoRequisicao, Result resultado, Intent dados)
+        {
+            OnPause();
+            OnActivityResult(codigoRequisicao, resultado, dados);
+            OnResume();
         }
 
         internal static Type TipoDaActivity(string nome)

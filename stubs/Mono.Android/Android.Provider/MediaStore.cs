@@ -1,5 +1,5 @@
 // Stand-in for the Android host (Mono.Android): Android.Provider.MediaStore, the names of the camera and sound recorder
-// intents; this machine has no camera or recorder app, so starting them finds no activity.
+// intents, which the phone's own apps answer (Android.App.AppsDoTelefone).
 namespace Android.Provider
 {
     public sealed class MediaStore : Java.Lang.Object
