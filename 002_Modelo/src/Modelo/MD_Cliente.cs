@@ -1265,14 +1265,36 @@ namespace Modelo
         }
 
         /// <summary>
-        /// Dados do CNPJ na Receita. O serviço da Receita não se alcança daqui: a busca sempre
-        /// volta sem dados, com a mensagem, como num aparelho sem acesso a ele.
+        /// Dados do CNPJ no serviço de consulta da Receita, cujo endereço é o ajuste RECEITA_CNPJ_URL
+        /// (o CNPJ vai ao fim dele), de onde vêm os campos que o cadastro lê: nome, fantasia,
+        /// logradouro...; ok só com status "OK", senão a mensagem do serviço. Sem o ajuste, o
+        /// serviço está indisponível.
         /// </summary>
         public static Org.Json.JSONObject BuscaJsonCadastro(string cnpj, ref bool ok, ref string mensagem)
         {
             ok = false;
-            mensagem = "Não foi possível buscar os dados do CNPJ!\nServiço da Receita indisponível.";
-            return null;
+            string endereco = System.Environment.GetEnvironmentVariable("RECEITA_CNPJ_URL");
+            if (string.IsNullOrEmpty(endereco))
+            {
+                mensagem = "Não foi possível buscar os dados do CNPJ!\nServiço da Receita indisponível.";
+                return null;
+            }
+            try
+            {
+                using (System.Net.Http.HttpClient cliente = new System.Net.Http.HttpClient())
+                {
+                    Org.Json.JSONObject json = new Org.Json.JSONObject(cliente.GetStringAsync(endereco + Uri.EscapeDataString(cnpj)).Result);
+                    ok = json.GetString("status") == "OK";
+                    if (!ok)
+                        mensagem = json.GetString("message");
+                    return json;
+                }
+            }
+            catch (Exception ex)
+            {
+                mensagem = "Não foi possível buscar os dados do CNPJ!\n" + (ex.InnerException ?? ex).Message;
+                return null;
+            }
         }
 
         #endregion
