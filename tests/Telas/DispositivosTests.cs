@@ -113,6 +113,9 @@ namespace Tests.Telas
                 telefone.Toca("btn_novoanexo");
                 Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
                 telefone.Toca("btn_ACN_ManterAudioVideo_Foto");
+                // A cópia da foto para os anexos roda em segundo plano; a lista aparece ao fim dela
+                for (int i = 0; i < 30 && telefone.View<Android.Widget.ListView>("lstManterAudioVideo") == null; i++)
+                    telefone.Executa(delegate { });
                 var lista = telefone.View<Android.Widget.ListView>("lstManterAudioVideo");
                 Assert.Equal(1, lista.ChildCount);
                 telefone.Executa(delegate { lista.PerformItemLongClick(lista.GetChildAt(0), 0, 0); });
