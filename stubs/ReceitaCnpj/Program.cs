@@ -7,6 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace ReceitaCnpj
@@ -32,7 +34,7 @@ namespace ReceitaCnpj
                 string cnpj = contexto.Request.Url.AbsolutePath.StartsWith("/v1/cnpj/") ? contexto.Request.Url.AbsolutePath.Substring("/v1/cnpj/".Length) : null;
                 JsonObject resposta = Consulta(pasta, cnpj);
                 Console.WriteLine(contexto.Request.HttpMethod + " " + contexto.Request.Url.AbsolutePath + " -> " + resposta["status"]);
-                byte[] corpo = Encoding.UTF8.GetBytes(resposta.ToJsonString());
+                byte[] corpo = Encoding.UTF8.GetBytes(resposta.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
                 contexto.Response.StatusCode = cnpj == null ? 404 : 200;
                 contexto.Response.ContentType = "application/json; charset=utf-8";
                 contexto.Response.OutputStream.Write(corpo, 0, corpo.Length);

@@ -110,6 +110,9 @@ namespace Tests.Telas
                     intent.PutExtra(ACN_MensagemVisualizar.Extras.PARAMETRO_MENSAGEM_CODIGO, "");
                     telefone.Tela.StartActivity(intent);
                 });
+                // A pasta das imagens é criada na primeira vez que o processo a pede (MDN_Diretorios a guarda), e o
+                // armazenamento de cada teste é novo: ela fica no telefone como ficaria depois de criada
+                Directory.CreateDirectory(MDN_Diretorios.DirArquivosImagens);
                 telefone.Toca("btn_novoanexo");
                 Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
                 telefone.Toca("btn_ACN_ManterAudioVideo_Foto");
