@@ -314,8 +314,8 @@ namespace Start
             // O que o visualizador e o instalador do telefone receberam desde a última tela
             lock (AppsDoTelefone.Registro)
             {
-                foreach (string aberto in AppsDoTelefone.Registro)
-                    Console.WriteLine("-- app do telefone: " + aberto);
+                foreach (string recebido in AppsDoTelefone.Registro)
+                    Console.WriteLine("-- app do telefone: " + recebido);
                 AppsDoTelefone.Registro.Clear();
             }
         }
