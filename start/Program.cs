@@ -318,8 +318,9 @@ namespace Start
         private static IEnumerable<string> TextoWeb(Android.Webkit.WebView web)
         {
             string html = web.Dados;
-            if (html == null && web.Url != null && web.Url.StartsWith("file://") && File.Exists(new Uri(web.Url).LocalPath))
-                html = File.ReadAllText(new Uri(web.Url).LocalPath);
+            string arquivo = web.Url != null && web.Url.StartsWith("file://") ? Uri.UnescapeDataString(web.Url.Substring(7)) : null;
+            if (html == null && arquivo != null && File.Exists(arquivo))
+                html = File.ReadAllText(arquivo);
             if (html == null)
                 return web.Url == null ? new string[0] : new[] { web.Url };
             html = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
