@@ -311,6 +311,13 @@ namespace Start
             if (Toast.Ultimo != null && Toast.Ultimo != _ultimoToast)
                 Console.WriteLine("-- toast: " + Toast.Ultimo.Text);
             _ultimoToast = Toast.Ultimo;
+            // O que o visualizador e o instalador do telefone receberam desde a última tela
+            lock (AppsDoTelefone.Registro)
+            {
+                foreach (string recebido in AppsDoTelefone.Registro)
+                    Console.WriteLine("-- app do telefone: " + recebido);
+                AppsDoTelefone.Registro.Clear();
+            }
         }
 
         // O conteúdo de uma WebView como texto: o HTML dado (ou o do arquivo do endereço file://) sem marcas, uma linha
