@@ -37,5 +37,25 @@ namespace Tests.Modelo
             Assert.Equal(ENN_StatusRegistro.INDEFINIDO, indefinido);
             Assert.Equal("", MDN_Enumerator.ConvertEnumToChar(indefinido));
         }
+        [Fact]
+        public void ConexaoVaziaGravadaNoLogonNaoEscondeOEnderecoDaCarga()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "cnx_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+            string nomeTabela;
+            Assert.True(MDN_Conexao.CriaTabelasConexao(out nomeTabela));
+            // O logon grava usuário e senha na conexão padrão, ainda sem endereço: servidor, porta e chave vazios
+            Assert.True(new MDN_Conexao().AtualizarUser("VEND", "1"));
+            // A carga traz o endereço da conexão
+            Conexao.Connection.Execute("UPDATE TMVSCONEXAO SET SERVER = '127.0.0.1', PORTA = '5000', SECRET = 'chave' WHERE CDCNX = '1'");
+
+            MDN_Conexao conexao = new MDN_Conexao();
+            Assert.Equal("127.0.0.1", conexao.Servidor);
+            Assert.Equal("5000", conexao.Porta);
+            Assert.Equal("chave", conexao.Secret);
+            Assert.Equal("VEND", conexao.UsuarioLMMC);
+        }
     }
 }
