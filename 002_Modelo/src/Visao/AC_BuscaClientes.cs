@@ -411,6 +411,9 @@ namespace Visao
                         tipoBusca = EN_TipoBuscaCliente.RAZAO;
                     }
                     break;
+                case 4:
+                    tipoBusca = EN_TipoBuscaCliente.CNPJ;
+                    break;
                 default:
                     tipoBusca = EN_TipoBuscaCliente.RAZAO;
                     break;

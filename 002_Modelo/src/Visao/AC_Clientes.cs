@@ -24,17 +24,19 @@ namespace Visao
             BUSCA = 0,
             PAC = 1,
             BUSCA_POR_VOZ = 2,
-            CARGA = 3
+            CARGA = 3,
+            CADASTRO = 4,
+            DESCARGA = 5
         };
 
-        // Clientes ativos: os excluídos e os incluídos no aparelho (prospecção) ficam fora, como em MDN_Mensagem.SelecionaClientes.
-        private const string SELECT_CLIENTES = "SELECT CDCL, DSRAZ, DSFAN, DSCGCP, DSCIDP, DSUFP, CDCIDP, CDROT, VLLAT, VLLONG FROM TMVOCLI WHERE (IDIAE <> 'E' AND IDIAE <> 'I') ORDER BY DSRAZ";
+        // Clientes ativos: só os excluídos ficam fora; os incluídos no aparelho (IDIAE 'I') são listados (os em prospecção ficam em TMVOPROSPEC).
+        private const string SELECT_CLIENTES = "SELECT CDCL, DSRAZ, DSFAN, DSCGCP, DSCIDP, DSUFP, CDCIDP, CDROT, VLLAT, VLLONG FROM TMVOCLI WHERE IDIAE <> 'E' ORDER BY DSRAZ";
 
         private ListView ltv_clientes;
         private EditText edt_busca;
         private TextView txv_listaVazia;
         private Ldx_DbDataTable _DTCLI;
-        private ST_BuscaCliente _buscaCliente = new ST_BuscaCliente() { TipoBusca = EN_TipoBuscaCliente.RAZAO };
+        private ST_BuscaCliente _buscaCliente = new ST_BuscaCliente() { TipoBusca = EN_TipoBuscaCliente.RAZAO, IdfSemana = "", IdfDiaSemana = "" };
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -65,6 +67,21 @@ namespace Visao
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
             MenuInflater.Inflate(Resource.Menu.MN_AC_Clientes, menu);
+
+            // Cada opção aparece conforme os direitos do perfil e os parâmetros, como nas telas que a abrem
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_addCliente).SetVisible(new MDN_Direitos(MDN_GlobalVars.Usuario.Perfil, new MDN_Modulo(EN_Modulos.CADASTRO_CLIENTE)).New);
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_ClienteProspeccao).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.CLIENTE_PROSPECCAO));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_muralInfo).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.MURAL_DE_INFORMACOES));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_relatorios).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.CONSULTAR_RELATORIOS));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_descarregar).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.DESCARREGAR));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_atualizarRetornos).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.ATUALIZAR_RETORNOS));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_localizarClientes).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.LOCALIZAR_CLIENTES));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_moduloMensagens).SetVisible(MDN_GlobalVars.IdfModuloMensagem);
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_atualizarImagens).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.ATUALIZAR_IMAGENS));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_atualizarPrecos).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.ATUALIZAR_PRECOS));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_atualizarProdutos).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.ATUALIZAR_PRODUTOS));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_atualizarSitFinCliente).SetVisible(MDN_Direitos.PossuiDireitoModulo(EN_Modulos.ATUALIZAR_SIT_FIN_CLIENTE));
+            menu.FindItem(Resource.Id.mn_ac_cliente_opt_pedidosMinimizados).SetVisible(MDN_GlobalVars.ParametrosGlobais.IdfMantemPedidoMinimizado);
             return true;
         }
 
@@ -72,6 +89,17 @@ namespace Visao
         {
             switch (item.ItemId)
             {
+                case Resource.Id.mn_ac_cliente_opt_addCliente:
+                    Intent cadastro = new Intent(this, typeof(AC_CadastroCliente));
+                    cadastro.PutExtra(AC_CadastroCliente.INTENT_E_COD_CLIENTE, "-1");
+                    cadastro.PutExtra(AC_CadastroCliente.INTENT_E_IDF_ACAO, (int)ENN_AcaoDireito.INCLUIR);
+                    StartActivityForResult(cadastro, (int)EN_RequestCode.CADASTRO);
+                    break;
+                case Resource.Id.mn_ac_cliente_opt_muralInfo: new DIN_MuralInformacoes(this).Show(); break;
+                case Resource.Id.mn_ac_cliente_opt_descarregar: IniciaDescarregar(); break;
+                case Resource.Id.mn_ac_cliente_opt_atualizarImagens: AbreCarga(EN_Modulos.ATUALIZAR_IMAGENS); break;
+                case Resource.Id.mn_ac_cliente_opt_atualizarPrecos: AbreCarga(EN_Modulos.ATUALIZAR_PRECOS); break;
+                case Resource.Id.mn_ac_cliente_opt_atualizarSitFinCliente: AbreCarga(EN_Modulos.ATUALIZAR_SIT_FIN_CLIENTE); break;
                 case Resource.Id.mn_ac_cliente_opt_relatorios: StartActivity(typeof(AC_Relatorios)); break;
                 case Resource.Id.mn_ac_cliente_opt_ClienteProspeccao: StartActivity(typeof(AC_ListaClienteProspeccao)); break;
                 case Resource.Id.mn_ac_cliente_opt_atualizarRetornos: StartActivity(typeof(ACN_AtualizarRetornos)); break;
@@ -98,7 +126,7 @@ namespace Visao
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (resultCode != Result.Ok || (data == null && requestCode != (int)EN_RequestCode.CARGA))
+            if (resultCode != Result.Ok || (data == null && requestCode != (int)EN_RequestCode.CARGA && requestCode != (int)EN_RequestCode.DESCARGA))
             {
                 return;
             }
@@ -115,7 +143,7 @@ namespace Visao
                     _buscaCliente.IdfCompleta = data.GetBooleanExtra(AC_BuscaClientes.INTENT_ES_IDF_COMPLETA, false);
                     _buscaCliente.CampoTemp = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_CAMPO_TEMP);
                     _buscaCliente.Roteiro = data.GetStringExtra(AC_BuscaClientes.INTENT_ES_ROTEIRO);
-                    FiltraClientes();
+                    CarregaClientes();
                     break;
                 case EN_RequestCode.BUSCA_POR_VOZ:
                     var resultados = data.GetStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults);
@@ -126,6 +154,17 @@ namespace Visao
                     // O painel pede nova leitura da lista quando alterou o cliente.
                     if (data.GetBooleanExtra(AC_PAC.INTENT_S_IDF_LISTA, false))
                         CarregaClientes();
+                    break;
+                case EN_RequestCode.CADASTRO:
+                    // O cliente incluído entra na lista.
+                    CarregaClientes();
+                    break;
+                case EN_RequestCode.DESCARGA:
+                    // Depois do envio, a busca de carga segue o parâmetro, como na Home.
+                    if (MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "1")
+                        AbreCarga(EN_Modulos.CARGA_COMPLETA);
+                    else if (MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "2")
+                        AbreCarga(EN_Modulos.CARGA_PARCIAL);
                     break;
                 case EN_RequestCode.CARGA:
                     // A Home reinicia o aplicativo ao receber o resultado quando houve busca de carga.
@@ -150,6 +189,30 @@ namespace Visao
             StartActivityForResult(intent, (int)EN_RequestCode.BUSCA);
         }
 
+        /// <summary>
+        /// Como na Home: o arquivo de descarga pendente vai primeiro; senão, gera a descarga quando há
+        /// registros pendentes e ValidaDescarga os aceita.
+        /// </summary>
+        private void IniciaDescarregar()
+        {
+            if (Ldx_File.Existe(MDN_Diretorios.DirExportacao + MD_DescargaDiaria.s_NomeArquivoDescargaPendente))
+            {
+                Ldx_AlertDialog.Confirmar("Existe um arquivo de descarga para ser processado." + "\n\n" + "Deseja enviá-lo agora?", this, (b, d) =>
+                {
+                    StartActivityForResult(typeof(ACN_Descarregar), (int)EN_RequestCode.DESCARGA);
+                }, null, false);
+                return;
+            }
+
+            string sMensagem = "";
+            if (!MD_DescargaDiaria.VerificaRegistrosPendentes())
+                Ldx_AlertDialog.Alerta("Não existem novas informações para geração de descarga!", this, null, true, ENN_TipoAlerta.NENHUM);
+            else if (!MD_DescargaDiaria.ValidaDescarga(ref sMensagem))
+                Ldx_AlertDialog.Alerta(sMensagem, this, null, true, ENN_TipoAlerta.NENHUM);
+            else
+                StartActivityForResult(typeof(ACN_Descarregar), (int)EN_RequestCode.DESCARGA);
+        }
+
         private void AbreCarga(EN_Modulos modulo)
         {
             if (MD_DescargaDiaria.VerificaRegistrosPendentes())
@@ -165,9 +228,32 @@ namespace Visao
             StartActivityForResult(intent, (int)EN_RequestCode.CARGA);
         }
 
+        /// <summary>
+        /// Lê os clientes pelos filtros de AC_BuscaClientes: equipe (TMVOVDCL), dia e semana de visita
+        /// (TMVOVIS, fora na busca completa; semana '0' vale para todas), não compradores (sem pedido
+        /// fechado, como MD_ClientesNaoCompraram), cidade, UF e roteiro; na sequência de visita, pela
+        /// sequência do dia (SEQDIA).
+        /// </summary>
         private void CarregaClientes()
         {
-            _DTCLI = MDN_GlobalVars.ExecutaSelectDataTable(SELECT_CLIENTES);
+            string equipe = ValorFiltro(_buscaCliente.CodEquipe);
+            string dia = _buscaCliente.IdfCompleta ? "" : ValorFiltro(_buscaCliente.IdfDiaSemana);
+            string semana = _buscaCliente.IdfCompleta || _buscaCliente.IdfSemana == "0" ? "" : ValorFiltro(_buscaCliente.IdfSemana);
+            string visitas = " FROM TMVOVIS VIS WHERE VIS.CDCL = CLI.CDCL AND VIS.CDEQP = :p0 AND (:p1 = '' OR VIS.IDDIA = :p1) AND (:p2 = '' OR VIS.SEMANA IN ('0', :p2))";
+
+            string sql = "SELECT CLI.CDCL AS CDCL, CLI.DSRAZ AS DSRAZ, CLI.DSFAN AS DSFAN, CLI.DSCGCP AS DSCGCP, CLI.DSCIDP AS DSCIDP, CLI.DSUFP AS DSUFP, " +
+                         "       CLI.CDCIDP AS CDCIDP, CLI.CDROT AS CDROT, CLI.VLLAT AS VLLAT, CLI.VLLONG AS VLLONG, (SELECT MIN(VIS.SEQDIA)" + visitas + ") AS SEQDIA " +
+                         "  FROM TMVOCLI CLI " +
+                         " WHERE CLI.IDIAE <> 'E' " +
+                         "   AND (:p3 = '' OR CLI.CDCL IN (SELECT CDCL FROM TMVOVDCL WHERE CDEQP = :p3)) " +
+                         "   AND ((:p1 = '' AND :p2 = '') OR EXISTS (SELECT 1" + visitas + ")) " +
+                         "   AND (:p4 = '' OR CLI.CDCIDP = :p4) AND (:p5 = '' OR CLI.DSUFP = :p5) AND (:p6 = '' OR CLI.CDROT = :p6) ";
+            if (_buscaCliente.TipoBusca == EN_TipoBuscaCliente.NAO_COMPRA)
+                sql += " AND CLI.CDCL NOT IN (SELECT CDCL FROM TMVSCAB WHERE IDSTS = '1' AND IDORCA = '0') ";
+            sql += _buscaCliente.TipoBusca == EN_TipoBuscaCliente.SEQUENCIA ? " ORDER BY SEQDIA, CLI.DSRAZ" : " ORDER BY CLI.DSRAZ";
+
+            _DTCLI = MD_Cliente.SelecionaSql(sql, equipe != "" ? equipe : MDN_GlobalVars.Usuario.Equipe.Codigo, dia, semana, equipe,
+                                             ValorFiltro(_buscaCliente.IdfCidade), ValorFiltro(_buscaCliente.IdfUF), ValorFiltro(_buscaCliente.Roteiro));
 
             Ldx_ListAdapter adapter = new Ldx_ListAdapter(this, Resource.Layout.LA_ltv_Clientes, _DTCLI);
             adapter.AddCampoLista("DSRAZ", Resource.Id.ltv_clientes_txv_descricao);
@@ -180,9 +266,14 @@ namespace Visao
             FiltraClientes();
         }
 
+        // Valor de um filtro de AC_BuscaClientes: nulo e "-1" (todos) valem como vazio
+        private static string ValorFiltro(string valor)
+        {
+            return valor == null || valor == "-1" ? "" : valor;
+        }
+
         /// <summary>
-        /// Filtra a tabela carregada pelo texto (na coluna do tipo de busca) e pelos filtros de
-        /// AC_BuscaClientes que a tabela de clientes guarda (cidade, UF e roteiro).
+        /// Filtra a tabela carregada pelo texto, na coluna do tipo de busca.
         /// </summary>
         private void FiltraClientes()
         {
@@ -199,12 +290,6 @@ namespace Visao
                     default: condicao += " AND DSRAZ LIKE '%" + texto + "%'"; break;
                 }
             }
-            if (!string.IsNullOrEmpty(_buscaCliente.IdfCidade) && _buscaCliente.IdfCidade != "-1")
-                condicao += " AND CDCIDP = '" + _buscaCliente.IdfCidade.Replace("'", "''") + "'";
-            if (!string.IsNullOrEmpty(_buscaCliente.IdfUF) && _buscaCliente.IdfUF != "-1")
-                condicao += " AND DSUFP = '" + _buscaCliente.IdfUF.Replace("'", "''") + "'";
-            if (!string.IsNullOrEmpty(_buscaCliente.Roteiro) && _buscaCliente.Roteiro != "-1")
-                condicao += " AND CDROT = '" + _buscaCliente.Roteiro.Replace("'", "''") + "'";
 
             _DTCLI.Filter(condicao);
             ((BaseAdapter)ltv_clientes.Adapter).NotifyDataSetChanged();

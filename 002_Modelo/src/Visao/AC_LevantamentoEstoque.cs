@@ -80,6 +80,9 @@ namespace Visao
                     resumo.PutExtra(AC_LevantamentoEstoqueResumo.INTENT_E_COD_CLIENTE, _codCliente);
                     StartActivity(resumo);
                     return true;
+                case Resource.Id.mn_ac_levantamentoEstoque_opt_excluirLevantamento:
+                    Ldx_AlertDialog.Confirmar("Tem certeza que deseja excluir o levantamento de estoque deste cliente?", this, delegate { ExcluiLevantamento(); });
+                    return true;
             }
             return base.OnOptionsItemSelected(item);
         }
@@ -91,6 +94,18 @@ namespace Visao
             // A quantidade gravada no item volta na lista.
             if (resultCode == Result.Ok)
                 CarregaProdutos();
+        }
+
+        /// <summary>
+        /// Remove os itens levantados no cliente (ainda não descarregados: a descarga os apaga), como
+        /// AC_LevantamentoEstoqueItem remove um item.
+        /// </summary>
+        private void ExcluiLevantamento()
+        {
+            MD_Cliente.ExecutaSql("DELETE FROM TMVSLVCL WHERE CDCL = :p0", _codCliente ?? "");
+            MDN_GlobalVars.GravaLogModulo(EN_Modulos.LEVANTAR_ESTOQUE, ENN_AcaoDireito.EXCLUIR, "CLIENTE: " + _codCliente);
+            ShowToast("Levantamento excluído com sucesso!", ToastLength.Short);
+            CarregaProdutos();
         }
 
         private void CarregaProdutos()
