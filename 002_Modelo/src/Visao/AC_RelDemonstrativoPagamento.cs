@@ -13,7 +13,8 @@ namespace Visao
 {
     /// <summary>
     /// Demonstrativo de pagamento do vendedor no período (MD_Equipe.GeraConsultaDemonstrativoPag),
-    /// aberto em ACN_Html, como a consulta de devoluções.
+    /// aberto em ACN_Html, como a consulta de devoluções. Com o parâmetro IdfFiltroDataDemonstrativoPgto
+    /// diferente de "0" a consulta é pelo mês (só o mês da data inicial conta), e não pelo período.
     /// </summary>
     [Activity(Label = "Demonstrativo de Pagamento", WindowSoftInputMode = SoftInput.AdjustPan | SoftInput.StateAlwaysHidden, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
     public class AC_RelDemonstrativoPagamento : ACN_Base
@@ -21,6 +22,7 @@ namespace Visao
         private COB_Spinner spn_vendedor;
         private Button btn_dataInicial;
         private Button btn_dataFinal;
+        private Spinner spn_mes;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -30,6 +32,7 @@ namespace Visao
             spn_vendedor = GetCobSpinner(Resource.Id.ac_relDemonstrativoPag_spn_vendedor);
             btn_dataInicial = GetButton(Resource.Id.ac_relDemonstrativoPag_btn_dataInicial);
             btn_dataFinal = GetButton(Resource.Id.ac_relDemonstrativoPag_btn_dataFinal);
+            spn_mes = GetSpinner(Resource.Id.ac_relDemonstrativoPag_spn_mes);
 
             btn_dataInicial.Click += delegate { EscolheData(btn_dataInicial); };
             btn_dataFinal.Click += delegate { EscolheData(btn_dataFinal); };
@@ -54,6 +57,20 @@ namespace Visao
             // Do primeiro dia do mês até hoje.
             btn_dataInicial.Text = DateTime.Now.Date.AddDays(1 - DateTime.Now.Date.Day).ToString("dd/MM/yyyy");
             btn_dataFinal.Text = DateTime.Now.Date.ToString("dd/MM/yyyy");
+
+            // O filtro que a consulta usa: o período ou o mês (o atual de início), como em AC_RelCampanhasMensais.
+            if (MDN_GlobalVars.ParametrosGlobais.IdfFiltroDataDemonstrativoPgto == "0")
+            {
+                GetTableLayout(Resource.Id.ac_relDemonstrativoPag_tbl_filtroMes).Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                GetTableLayout(Resource.Id.ac_relDemonstrativoPag_tbl_filtroDatas).Visibility = ViewStates.Gone;
+                ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, Resources.GetStringArray(Resource.Array.Meses));
+                adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
+                spn_mes.Adapter = adapter;
+                spn_mes.SetSelection(DateTime.Now.Month - 1);
+            }
         }
 
         protected override void OnResume()
@@ -73,6 +90,12 @@ namespace Visao
         {
             DateTime dataInicial = DateTime.ParseExact(btn_dataInicial.Text, "dd/MM/yyyy", null);
             DateTime dataFinal = DateTime.ParseExact(btn_dataFinal.Text, "dd/MM/yyyy", null);
+
+            if (MDN_GlobalVars.ParametrosGlobais.IdfFiltroDataDemonstrativoPgto != "0")
+            {
+                dataInicial = new DateTime(DateTime.Now.Year, spn_mes.SelectedItemPosition + 1, 1);
+                dataFinal = dataInicial.AddMonths(1).AddDays(-1);
+            }
 
             if (dataInicial > dataFinal)
             {
