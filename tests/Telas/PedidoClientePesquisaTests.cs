@@ -90,6 +90,27 @@ namespace Tests.Telas
             }
         }
         [Fact]
+        public void SituacaoDoClienteSomaTitulosVencidosEAVencer()
+        {
+            long vencido = DateTimeOffset.UtcNow.AddDays(-3).ToUnixTimeSeconds(), aVencer = DateTimeOffset.UtcNow.AddDays(10).ToUnixTimeSeconds();
+            using (Telefone telefone = Entra(
+                "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW) VALUES ('1020', '1', 'X'), ('1041', '1', 'X');" +
+                "INSERT INTO TMVOTIT (CDCL, NUTIT, VLTIT, DTVENC, DTEMIS, DSCOMP, DSTPDC) VALUES ('1', 77, 100.25, " + vencido + ", " + vencido + ", 'A', 'BOLETO'), ('1', 78, 50, " + aVencer + ", " + vencido + ", 'B', 'BOLETO');"))
+            {
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+                GridView botoes = telefone.View<GridView>("gdv_botoes");
+                telefone.Escolhe("gdv_botoes", Enumerable.Range(0, botoes.ChildCount).First(i => Android.Views.View.Visiveis(botoes.GetChildAt(i)).OfType<TextView>().Any(t => t.Text == "Situação do Cliente")));
+                Assert.IsType<AC_SituacaoCliente>(telefone.Tela);
+                telefone.Executa(delegate { telefone.Tela.FindViewById<TabHost>(Android.Resource.Id.TabHost).SetCurrentTabByTag(AC_SituacaoCliente.TITULO_TAB_TITULOS); });
+
+                Assert.Equal("R$ 100,25", telefone.View<TextView>("lbl_SomaValoresVencidos").Text);
+                Assert.Equal("R$ 50,00", telefone.View<TextView>("lbl_SomaValoresAVencer").Text);
+                Assert.Equal("R$ 150,25", telefone.View<TextView>("lbl_SomaValoresTotal").Text);
+            }
+        }
+
+        [Fact]
         public void PedidoComFreteFOBComecaNoCabecalhoEFechaComResumo()
         {
             using (Telefone telefone = Entra())

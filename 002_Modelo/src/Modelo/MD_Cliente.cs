@@ -855,8 +855,10 @@ namespace Modelo
 
         public Ldx_DbDataTable SelecionaTitulos()
         {
-            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC " +
-                                " FROM TMVOTIT WHERE CDCL = :p0 ORDER BY DTVENC ", _codigo);
+            // VALOR e VENCTO (1 vencido, 0 a vencer) para os totais da situação do cliente; os demais para o detalhe do título
+            return SelecionaSql(" SELECT NUTIT, DSCOMP, VLTIT, VLTIT AS VALOR, CASE WHEN DTVENC < :p1 THEN 1 ELSE 0 END AS VENCTO, DSTPDC, DSOBS, " +
+                                Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTVENC") + " AS DTVENC, " + Persistencia.Conexao.Connection.DateTimeUnixToDateTime("DTEMIS") + " AS DTEMIS " +
+                                " FROM TMVOTIT WHERE CDCL = :p0 ORDER BY DTVENC ", _codigo, DataUnix(DateTime.Now.Date));
         }
 
         /// <summary>
