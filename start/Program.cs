@@ -102,8 +102,8 @@ namespace Start
         }
 
         // Roda a ação e depois a fila da interface, esperando os posts das threads de fundo (AsyncTasks): enquanto
-        // um diálogo de progresso (ProgressDialog ou com barra de progresso) está aberto, até 2 minutos; senão, até
-        // 1 s sem mensagem nova.
+        // um diálogo de progresso (ProgressDialog ou com barra de progresso) está por cima (não sob uma pergunta),
+        // até 2 minutos; senão, até 1 s sem mensagem nova.
         private static void Executa(Action acao)
         {
             DateTime limite = DateTime.UtcNow.AddMinutes(2);
@@ -115,7 +115,7 @@ namespace Start
                         acao();
                     acao = null;
                     Looper.MainLooper.ProcessaPendentes();
-                    bool aguardando = Dialog.Abertos.Any(d => d is ProgressDialog || View.Visiveis(d.Window.Conteudo).OfType<ProgressBar>().Any()) && DateTime.UtcNow < limite;
+                    bool aguardando = Dialog.Abertos.Skip(Dialog.Abertos.Count - 1).Any(d => d is ProgressDialog || View.Visiveis(d.Window.Conteudo).OfType<ProgressBar>().Any()) && DateTime.UtcNow < limite;
                     if (!Looper.MainLooper.AguardaMensagem(1000) && !aguardando)
                         return;
                 }
