@@ -66,6 +66,19 @@ namespace Tests
             }
         }
 
+        // O banco do schema.sql com os comandos dados (@p0 a versão do app, @p1 a senha "123" cifrada, os valores
+        // dados a partir de @p2), a equipe de carga 1 gravada como a configuração inicial a grava e o logon do vend
+        public void Entra(string comandos, params object[] valores)
+        {
+            CriaBanco(comandos, new object[] { MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123") }.Concat(valores).ToArray());
+            string tabela;
+            Xunit.Assert.True(Visao.ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
+            Inicia();
+            Digita("edt_Usuario", "vend");
+            Digita("edt_Senha", "123");
+            Toca("btn_Confirmar");
+        }
+
         // Cria a Application do app e abre a activity (a MainLauncher quando nenhuma é dada)
         public void Inicia(Type activity = null, Action<Intent> extras = null)
         {

@@ -22,7 +22,7 @@ namespace Tests.Telas
         private static Telefone AbreClientes()
         {
             var telefone = new Telefone();
-            telefone.CriaBanco(
+            telefone.Entra(
                 "INSERT INTO TMVSEQP (CDEQP, DSNOME, IDPREP, DSVSSM) VALUES ('1', 'EQUIPE 1', '0', @p0);" +
                 "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'VENDEDOR');" +
                 "INSERT INTO TMVSPARAM (CDPRFL, IDCNDV, NRDVCR, IDCGPS) VALUES ('1', '1', 30, '0');" +
@@ -36,14 +36,7 @@ namespace Tests.Telas
                 "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN, IDIAE) VALUES ('1', 'MERCADO DOMINGO LTDA', 'MERCADO', ''), ('2', 'PADARIA TERCA LTDA', 'PADARIA', '');" +
                 "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID) VALUES ('1', '0', 'ARROZ 5KG', 'UN');" +
                 "INSERT INTO TMVOVDCL (CDEQP, CDCL, IDIAE) VALUES ('1', '1', ''), ('1', '2', '');" +
-                "INSERT INTO TMVOVIS (CDCL, CDEQP, IDDIA, CDROT, SEMANA, SEQDIA) VALUES ('1', '1', 1, '', '0', 1), ('2', '1', 3, '', '0', 1);",
-                MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"));
-            string tabela;
-            Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
-            telefone.Inicia();
-            telefone.Digita("edt_Usuario", "vend");
-            telefone.Digita("edt_Senha", "123");
-            telefone.Toca("btn_Confirmar");
+                "INSERT INTO TMVOVIS (CDCL, CDEQP, IDDIA, CDROT, SEMANA, SEQDIA) VALUES ('1', '1', 1, '', '0', 1), ('2', '1', 3, '', '0', 1);");
             telefone.Escolhe("gdv_botoes", 0);
             Assert.True(telefone.Tela is AC_Clientes, telefone.Dialogo == null ? "" : string.Join("|", telefone.TextosDialogo));
             return telefone;

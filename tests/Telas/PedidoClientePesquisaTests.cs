@@ -48,17 +48,10 @@ namespace Tests.Telas
         private static Telefone Entra(string comandos = "")
         {
             var telefone = new Telefone();
-            telefone.CriaBanco(Zerados("TMVSPARAMGL") + Zerados("TMVSPARAM") + Carga + comandos, MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"),
-                DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-            string tabela;
-            Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
             string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
             Directory.CreateDirectory(backup);
             File.WriteAllText(Path.Combine(Telefone.Armazenamento, "data", "Documents", "dirBackup.dat"), backup);
-            telefone.Inicia();
-            telefone.Digita("edt_Usuario", "vend");
-            telefone.Digita("edt_Senha", "123");
-            telefone.Toca("btn_Confirmar");
+            telefone.Entra(Zerados("TMVSPARAMGL") + Zerados("TMVSPARAM") + Carga + comandos, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             Assert.IsType<AC_Home>(telefone.Tela);
             return telefone;
         }

@@ -19,22 +19,14 @@ namespace Tests.Telas
             using (var telefone = new Telefone())
             {
                 // O que a carga traria: equipe, usuário, cliente, produto e seu preço, política comercial e estados da lista de clientes
-                telefone.CriaBanco(
+                telefone.Entra(
                     "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
                     "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1);" +
                     "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
                     "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID) VALUES ('1', '0', 'PRODUTO 1', 'UN');" +
                     "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);" +
                     "INSERT INTO TMVOPOCOMERCIAL (CDPOCO, DSPOCO) VALUES ('1', 'POLITICA 1');" +
-                    "INSERT INTO TMVSESTAPL (CDEST, CDAPL, IDPRIO, DSEST) VALUES ('100', '1', 1, 'CLIENTE');",
-                    MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"));
-                // A equipe de carga gravada como a configuração inicial a grava; o usuário entra pelo logon
-                string tabela;
-                Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
-                telefone.Inicia();
-                telefone.Digita("edt_Usuario", "vend");
-                telefone.Digita("edt_Senha", "123");
-                telefone.Toca("btn_Confirmar");
+                    "INSERT INTO TMVSESTAPL (CDEST, CDAPL, IDPRIO, DSEST) VALUES ('100', '1', 1, 'CLIENTE');");
                 Activity home = telefone.Tela;
                 Assert.IsType<AC_Home>(home);
 

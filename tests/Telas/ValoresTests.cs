@@ -18,19 +18,12 @@ namespace Tests.Telas
         private static Telefone Entra()
         {
             var telefone = new Telefone();
-            telefone.CriaBanco(
+            telefone.Entra(
                 "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
                 "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1);" +
                 "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
                 "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID) VALUES ('1', '0', 'PRODUTO 1', 'UN'), ('2', '0', 'PRODUTO 2', 'UN');" +
-                "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 120), ('0', '2', '0', 1249.5);",
-                MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("123"));
-            string tabela;
-            Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("1"));
-            telefone.Inicia();
-            telefone.Digita("edt_Usuario", "vend");
-            telefone.Digita("edt_Senha", "123");
-            telefone.Toca("btn_Confirmar");
+                "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 120), ('0', '2', '0', 1249.5);");
             Assert.IsType<AC_Home>(telefone.Tela);
             return telefone;
         }
