@@ -67,6 +67,8 @@ namespace Tests.System
             Assert.True(spinner.SetSelectedValue("2"));
             Assert.Equal("Dois", spinner.GetSelectedDisplay());
             Assert.False(spinner.SetSelectedValue("3"));
+            // Como no telefone, a seleção vai aos ouvintes pela fila da interface; ela fica vazia para os outros testes
+            Looper.MainLooper.ProcessaPendentes();
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Tests.Telas
             "INSERT INTO TMVSESTAPL (CDEST, CDAPL, IDPRIO, DSEST) VALUES ('100', '1', 1, 'CLIENTE');";
 
         // Os parâmetros como a carga os traz, com todo indicador preenchido ('0', desligado)
-        private static string Zerados(string tabela)
+        internal static string Zerados(string tabela)
         {
             string schema = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "schema.sql"));
             string colunas = Regex.Match(schema, "CREATE TABLE " + tabela + @" \((.*?), PRIMARY KEY").Groups[1].Value;

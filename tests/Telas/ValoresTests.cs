@@ -113,5 +113,50 @@ namespace Tests.Telas
                 Assert.Equal("15", contagem.Text);
             }
         }
+
+        [Fact]
+        public void ItemDesejadoEmCaixaNoCatalogoEntraNoPedidoComOPrecoDaCaixa()
+        {
+            using (var telefone = new Telefone())
+            {
+                // Unidades alternativas e catálogo ligados, o perfil vê o catálogo e dá unidade e quantidade ao item desejado;
+                // o produto é vendido a 10,00 a UN e tem a unidade CX de 12 UN
+                telefone.Entra(
+                    "INSERT INTO TMVSEQP (CDEQP, DSNOME, DSVSSM) VALUES ('1', 'EQUIPE 1', @p0);" +
+                    "INSERT INTO TMVSUSU (CDUSU, CDEQP, DSNOME, DSLOGN, DSSENH, CDPRFL) VALUES ('1', '1', 'VENDEDOR', 'vend', @p1, '1');" +
+                    "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('1', 'Vendedor');" +
+                    PedidoClientePesquisaTests.Zerados("TMVSPARAMGL") + PedidoClientePesquisaTests.Zerados("TMVSPARAM") +
+                    "UPDATE TMVSPARAMGL SET CDRGST = '1', CDUSU = '1', DSEMP = 'Empresa', QTCOTA = 10, DTCRG = @p2, NUARVP = 2, IDUNAL = '1', IDCATA = '1';" +
+                    "UPDATE TMVSPARAM SET CDPRFL = '1', IDQTUC = '1';" +
+                    "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW) VALUES ('1059', '1', 'X');" +
+                    "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
+                    "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID, IDINTV, QTESTM, QTAGRM) VALUES ('1', '0', 'PRODUTO 1', 'UN', '0', 100, 1);" +
+                    "INSERT INTO TMVOUNDALT (CDPROD, CDDRV, DSUNID, IDTPCV, VLFTCV, PCUNAL) VALUES ('1', '0', 'CX', '0', 12, 0);" +
+                    "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);", DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+                MD_PedidoMD1 pedido = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO };
+                pedido.Insert();
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(AC_PedidoMD1)).PutExtra(AC_PedidoMD1.INTENT_E_COD_PEDIDO, pedido.Codigo)); });
+
+                // O pedido sem itens abre a busca de produtos; de volta ao pedido, no catálogo, o produto desejado em 6 CX;
+                // de volta ao pedido com a senha, o item desejado é incluído
+                telefone.Volta();
+                telefone.Toca("ibt_carregarCatalogo_AC_PedidoMD1");
+                telefone.Aperta("btn_sim");
+                telefone.Toca("btn_catalogoBuscaTodos");
+                telefone.Toca("ibt_catalogoItemDesejado");
+                telefone.Escolhe("cob_tipocondpagto", 0);
+                telefone.Digita("edt_qtd", "6");
+                telefone.Toca("btn_confirmar");
+                telefone.Volta();
+                telefone.Digita("edt_Input", "123");
+                telefone.Toca("btn_OK");
+                telefone.Escolhe("ltv_itens_AC_PedidoMD1", 0);
+                telefone.Toca("ibt_incluir");
+
+                var item = Conexao.Connection.SelectTable("SELECT DSUNID, VLTOT FROM TMVSITE");
+                Assert.Equal("CX", item.FieldByName("DSUNID").AsString);
+                Assert.Equal(720m, item.FieldByName("VLTOT").AsDecimal);
+            }
+        }
     }
 }

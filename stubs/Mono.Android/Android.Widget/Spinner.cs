@@ -8,7 +8,7 @@ namespace Android.Widget
 {
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
     {
-        private int _posicao = InvalidPosition;
+        private int _posicao = InvalidPosition, _informada = InvalidPosition;
 
         protected AbsSpinner(Context context) : base(context) { }
         protected AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -21,7 +21,8 @@ namespace Android.Widget
             set
             {
                 base.Adapter = value;
-                _posicao = InvalidPosition;
+                _posicao = _informada = InvalidPosition;
+                InformaSelecao();
             }
         }
 
@@ -42,13 +43,25 @@ namespace Android.Widget
 
         public Android.Views.View SelectedView { get { return GetChildAt(SelectedItemPosition); } }
 
-        // Choosing another item calls the item selected listeners.
         public virtual void SetSelection(int position, bool animate)
         {
-            bool mudou = position != SelectedItemPosition;
             _posicao = position;
-            if (mudou)
-                ItemFoiSelecionado(position);
+            InformaSelecao();
+        }
+
+        // As on Android, after layout (a new adapter or a selection) the UI queue reports the selected item to the
+        // item selected listeners when it differs from the last one reported (a new adapter has none reported).
+        private void InformaSelecao()
+        {
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(delegate
+            {
+                int posicao = SelectedItemPosition;
+                if (posicao == _informada)
+                    return;
+                _informada = posicao;
+                if (posicao != InvalidPosition)
+                    ItemFoiSelecionado(posicao);
+            });
         }
 
         public void SetSelection(int position) { SetSelection(position, false); }
