@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Data.Sqlite;
 using Modelo;
@@ -260,6 +261,37 @@ namespace Tests.Telas
                 Assert.Equal("Faturado", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSCBPEDRETORNOFIX WHERE CDPED = '900001'"));
                 Assert.Equal("Reunião amanhã", Consulta(telefone.Banco, "SELECT DSMSG FROM TMVSMSG WHERE DSASST = 'Aviso'"));
                 Assert.Empty(Directory.GetFiles(Path.Combine(servidor, "VEND", "POBOX")));
+            }
+        }
+
+        [Fact]
+        public void RetornoComOPeriodoDeHojeSoListaOsPedidosDeHoje()
+        {
+            string servidor = Servidor();
+            using (var telefone = new Telefone())
+            {
+                CarregaEEntra(telefone, servidor);
+                // Um pedido de ontem e um de hoje no retorno (DTPED em segundos da hora local, como o app grava)
+                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
+                File.Copy(telefone.Banco, bancoRetorno);
+                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('80', '1', 'Atualizado', 'h80', 2);"
+                    + "INSERT INTO TMVSCBPEDRETORNO (CDRET, CDPED, CDCL, DSRAZ, CDMW, DTPED, VLPED, DTPROC, DSMSG) VALUES"
+                    + " ('80', '900001', '1', 'Mercado Ontem Ltda', 'MW1', STRFTIME('%s', 'now', 'localtime', 'start of day', '-12 hours'), 10, 0, ''),"
+                    + " ('80', '900002', '1', 'Mercado Hoje Ltda', 'MW2', STRFTIME('%s', 'now', 'localtime', 'start of day', '+12 hours'), 20, 0, '');"
+                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 1, 1, 0, '0'), ('900002', 'P1', 'P1', 'Produto 1', 2, 2, 0, '0')");
+                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
+                telefone.Escolhe("gdv_botoes", 1);
+                telefone.Aperta("btn_sim");
+                Assert.IsType<ACN_Retorno>(telefone.Tela);
+
+                // As datas (hoje a hoje) marcadas, sem nome, e a busca
+                telefone.Toca("acn_retorno_ibt_showDatas");
+                telefone.Toca("acn_retorno_ckb_filtraData");
+                telefone.Toca("acn_retorno_ibt_busca");
+                Assert.Equal(new[] { "Mercado Hoje Ltda" }, Android.Views.View.Visiveis(telefone.View<Android.Widget.ListView>("acn_retorno_ltv_cabecalhos"))
+                    .OfType<Android.Widget.TextView>().Where(t => Telefone.NomeId(t) == "ltv_retornoCab_txv_cliente").Select(t => t.Text));
             }
         }
 

@@ -119,7 +119,7 @@ namespace Visao
         {
             string texto = edt_filtro.Text ?? "";
 
-            _DTCAB = MDN_Retorno.SelecionaPedidos(texto == "" ? ENN_TipoFiltroRetorno.INICIAL : ENN_TipoFiltroRetorno.RAZAO, texto,
+            _DTCAB = MDN_Retorno.SelecionaPedidos(ENN_TipoFiltroRetorno.RAZAO, texto,
                 DateTime.ParseExact(btn_dataInicial.Text, "dd/MM/yyyy", null), DateTime.ParseExact(btn_dataFinal.Text, "dd/MM/yyyy", null), ckb_filtraData.Checked);
 
             // Pedidos com item em falta no retorno
