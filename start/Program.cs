@@ -241,12 +241,13 @@ namespace Start
                     }
         }
 
+        // O toque longo vai à view da linha quando a tela escuta nela, senão ao item da lista, como no Android
         private static void ToqueItem(AdapterView lista, int posicao, bool longo)
         {
             long id = lista is AbsListView && ((AbsListView)lista).Adapter != null ? ((AbsListView)lista).Adapter.GetItemId(posicao) : posicao;
-            if (longo)
+            if (longo && !lista.GetChildAt(posicao).PerformLongClick())
                 lista.PerformItemLongClick(lista.GetChildAt(posicao), posicao, id);
-            else
+            else if (!longo)
                 lista.PerformItemClick(lista.GetChildAt(posicao), posicao, id);
         }
 

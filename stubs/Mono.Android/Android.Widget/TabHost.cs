@@ -37,13 +37,14 @@ namespace Android.Widget
 
             public string Tag { get; private set; }
 
-            public string Rotulo { get; private set; }
+            internal View Indicador { get; private set; }
 
             internal View Conteudo { get; private set; }
 
+            // The indicator is a view showing the label.
             public TabSpec SetIndicator(string label)
             {
-                Rotulo = label;
+                Indicador = new TextView(Host.Context) { Text = label };
                 return this;
             }
 
@@ -64,12 +65,16 @@ namespace Android.Widget
 
         public TabSpec NewTabSpec(string tag) { return new TabSpec(this, tag); }
 
-        // The first tab added becomes the current one.
+        // The first tab added becomes the current one. The indicators stand in a row before the contents, and tapping
+        // one makes its tab the current one.
         public void AddTab(TabSpec tabSpec)
         {
             if (tabSpec.Conteudo == null)
                 throw new Java.Lang.IllegalArgumentException("you must specify a way to create the tab content");
             tabSpec.Conteudo.Visibility = ViewStates.Gone;
+            int aba = _abas.Count;
+            tabSpec.Indicador.Click += delegate { CurrentTab = aba; };
+            AddView(tabSpec.Indicador, aba);
             _abas.Add(tabSpec);
             if (_atual == -1)
                 CurrentTab = 0;
