@@ -327,7 +327,13 @@ namespace Start
             string html = web.Dados;
             string arquivo = web.Url != null && web.Url.StartsWith("file://") ? Uri.UnescapeDataString(web.Url.Substring(7)) : null;
             if (html == null && arquivo != null && File.Exists(arquivo))
-                html = File.ReadAllText(arquivo);
+            {
+                // Na codificação que a página declara (meta charset ou http-equiv), senão na padrão da WebView (UTF-8);
+                // como no navegador, iso-8859-1 é lida como windows-1252
+                Match charset = Regex.Match(File.ReadAllText(arquivo, System.Text.Encoding.Latin1), @"<meta[^>]*charset\s*=\s*[""']?([\w-]+)", RegexOptions.IgnoreCase);
+                string codificacao = !charset.Success ? "utf-8" : charset.Groups[1].Value.ToLowerInvariant() == "iso-8859-1" ? "windows-1252" : charset.Groups[1].Value;
+                html = File.ReadAllText(arquivo, System.Text.Encoding.GetEncoding(codificacao));
+            }
             if (html == null)
                 return web.Url == null ? new string[0] : new[] { web.Url };
             html = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);

@@ -101,14 +101,25 @@ namespace Android.Views
         private Color _corFundo;
         private int _recursoFundo;
 
-        public event EventHandler Click;
+        private EventHandler _click;
+        private bool _descartada;
+
+        // As in Mono.Android, the first Click handler of a wrapper sets a new listener on the view, which takes the
+        // place of the one set through a disposed wrapper of the same view; handlers of one wrapper add up.
+        public event EventHandler Click
+        {
+            add { _click = _descartada ? value : _click + value; _descartada = false; }
+            remove { _click -= value; }
+        }
+
+        protected override void Dispose(bool disposing) { _descartada = true; }
 
         // Calls the click listeners, as a tap does; false when there is none.
         public virtual bool PerformClick()
         {
-            if (Click == null)
+            if (_click == null)
                 return false;
-            Click(this, EventArgs.Empty);
+            _click(this, EventArgs.Empty);
             return true;
         }
 
