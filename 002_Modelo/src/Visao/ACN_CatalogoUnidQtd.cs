@@ -148,8 +148,8 @@ namespace Visao
 
             Android.Content.Intent return1 = new Android.Content.Intent();
             return1.PutExtra(INTENT_S_DSUNID, spn_unidade.GetSelectedValue());
-            // An empty quantity is returned as "1.00"; otherwise the raw text goes back unparsed.
-            return1.PutExtra(INTENT_S_QTDDES, edt_qtd.Text != "" ? edt_qtd.Text.ToString() : "1.00");
+            // An empty quantity is returned as "1"; otherwise the raw text goes back unparsed.
+            return1.PutExtra(INTENT_S_QTDDES, edt_qtd.Text != "" ? edt_qtd.Text.ToString() : "1");
 
             SetResult(Result.Ok, return1);
             Finish();

@@ -38,9 +38,9 @@ namespace Visao
 		{
 			base.OnResume();
 
-			// OnResume also runs right after OnCreate, so _motivo is already replaced by the
-			// loaded record at this point.
-			AtualizaStatusMensagensNaoLidas( EN_Modulos.MOTIVO_NAO_VENDA, _motivo.Cliente.Codigo );
+			// OnResume also runs right after OnCreate, so _cliente is already loaded at this
+			// point.
+			AtualizaStatusMensagensNaoLidas( EN_Modulos.MOTIVO_NAO_VENDA, _cliente.Codigo );
 
 		}
 		//-----------------------------------------------------------------------------------------
@@ -55,8 +55,8 @@ namespace Visao
 			
 			CarregaComponentesVisuais();
 		
-			// The message check below runs in both branches, so it reads _motivo.Cliente.Codigo
-			// even when the customer failed to load.
+			// The message check below runs in both branches, so it reads _cliente.Codigo even
+			// when the customer failed to load.
 			if( _cliente.IsEmpty )
 			{
 				Ldx_AlertDialog.Alerta ("Não foi possível carregar os dados do cliente!", this, 
@@ -71,16 +71,16 @@ namespace Visao
 			
 				GetTextView (Resource.Id.lcl_nom).Text = "Motivo de Não Venda";
 
-				GetTextView (Resource.Id.lbl_nome_cliente).Text = _motivo.Cliente.RazaoSocial;
+				GetTextView (Resource.Id.lbl_nome_cliente).Text = _cliente.RazaoSocial;
 
 				MDN_GlobalVars.GravaLogModulo( EN_Modulos.MOTIVO_NAO_VENDA, ENN_AcaoDireito.EXECUTAR, "CLIENTE: " +_motivo.Cliente.Codigo );
 				
 				GetImageButton( Resource.Id.f_sr_imgmsg ).Click += delegate {
-					AbreModuloMensagens( EN_Modulos.MOTIVO_NAO_VENDA, _motivo.Cliente.Codigo );
+					AbreModuloMensagens( EN_Modulos.MOTIVO_NAO_VENDA, _cliente.Codigo );
 				};
 			}
 
-			ACN_Mensagem.ExibeMensagensSeNecessario( EN_Modulos.MOTIVO_NAO_VENDA, _motivo.Cliente.Codigo, this );
+			ACN_Mensagem.ExibeMensagensSeNecessario( EN_Modulos.MOTIVO_NAO_VENDA, _cliente.Codigo, this );
 		}
 		//-----------------------------------------------------------------------------------------		
 		private void CarregaComponentesVisuais()
