@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Android.App;
 using Android.Views;
@@ -17,9 +18,9 @@ namespace Tests.Telas
     {
         // Banco carregado: equipe 1 (carga de hoje), perfil com o botão Clientes e os direitos de clientes, cadastro
         // de cliente (inclusão), relatórios e levantamento de estoque; filtro por dia de visita; os campos do
-        // cadastro de clientes; o Mercado visitado no domingo (IDDIA 1) e a Padaria na terça (IDDIA 3). O usuário
-        // entra pelo logon e toca Clientes
-        private static Telefone AbreClientes()
+        // cadastro de clientes; o Mercado visitado no domingo (IDDIA 1) e a Padaria na terça (IDDIA 3), com o que
+        // mais o banco tiver. O usuário entra pelo logon e toca Clientes
+        private static Telefone AbreClientes(string mais = "")
         {
             var telefone = new Telefone();
             telefone.Entra(
@@ -36,7 +37,7 @@ namespace Tests.Telas
                 "INSERT INTO TMVOCLI (CDCL, DSRAZ, DSFAN, IDIAE) VALUES ('1', 'MERCADO DOMINGO LTDA', 'MERCADO', ''), ('2', 'PADARIA TERCA LTDA', 'PADARIA', '');" +
                 "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSUNID) VALUES ('1', '0', 'ARROZ 5KG', 'UN');" +
                 "INSERT INTO TMVOVDCL (CDEQP, CDCL, IDIAE) VALUES ('1', '1', ''), ('1', '2', '');" +
-                "INSERT INTO TMVOVIS (CDCL, CDEQP, IDDIA, CDROT, SEMANA, SEQDIA) VALUES ('1', '1', 1, '', '0', 1), ('2', '1', 3, '', '0', 1);");
+                "INSERT INTO TMVOVIS (CDCL, CDEQP, IDDIA, CDROT, SEMANA, SEQDIA) VALUES ('1', '1', 1, '', '0', 1), ('2', '1', 3, '', '0', 1);" + mais);
             telefone.Escolhe("gdv_botoes", 0);
             Assert.True(telefone.Tela is AC_Clientes, telefone.Dialogo == null ? "" : string.Join("|", telefone.TextosDialogo));
             return telefone;
@@ -76,6 +77,45 @@ namespace Tests.Telas
 
                 Assert.IsType<AC_Clientes>(telefone.Tela);
                 Assert.Equal(new[] { "CLIENTE NOVO DO CAMPO", "MERCADO DOMINGO LTDA", "PADARIA TERCA LTDA" }, Clientes(telefone));
+            }
+        }
+
+        [Fact]
+        public void ClienteIncluidoEDescarregadoPeloMenuSaiDaLista()
+        {
+            // O perfil descarrega mesmo com clientes do dia não visitados e consolida o saldo no previsto; o modo de
+            // arredondamento e a versão da equipe com o comando ldxproc que processa a descarga, como a carga os traz
+            using (Telefone telefone = AbreClientes("INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1003', '1', 'X', 'X');" +
+                                                    "UPDATE TMVSPARAM SET IDGDSG = '1', IDCODC = '0';" +
+                                                    "UPDATE TMVSPARAMGL SET IDARVP = '0';" +
+                                                    "INSERT INTO TMVSVERSOES (DSTPVD, DSVSSM, DSCDSG) VALUES ('A', @p0, 'ldxproc');"))
+            {
+                Menu(telefone, "Novo Cliente");
+                telefone.Digita("aclg_erazs_edt_value", "CLIENTE NOVO DO CAMPO");
+                telefone.Toca("acmp_footer_ibt_confirm");
+                Assert.Equal(new[] { "CLIENTE NOVO DO CAMPO", "MERCADO DOMINGO LTDA", "PADARIA TERCA LTDA" }, Clientes(telefone));
+
+                // O saldo da equipe como a carga o grava; o servidor local com o retorno de sucesso da descarga, a
+                // conexão do aparelho com ele e o backup
+                MD_SaldoDebitoCredito.AtualizarTabelaSaldoDebitoCredito(true);
+                string servidor = SincronizacaoTests.Servidor();
+                Persistencia.Conexao.Connection.Execute("UPDATE TMVSLMMC SET SERVER = '127.0.0.1', PORTA = '5000', SECRET = 'chave', USER = 'VEND', PASS = '1'");
+                MDN_Diretorios.DirBackupBD = Directory.CreateDirectory(Path.Combine(Telefone.Armazenamento, "sdcard", "backup")).FullName;
+                string retorno = Path.Combine(servidor, "retorno.db3");
+                File.Copy(telefone.Banco, retorno);
+                SincronizacaoTests.Consulta(retorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 0)");
+                string run = Directory.CreateDirectory(Path.Combine(servidor, "VEND", "RUN")).FullName;
+                SincronizacaoTests.Exporta(retorno, Path.Combine(run, "ldxproc.zfx"), "TMVSSTSRETORNO");
+
+                // Enviado, o cliente incluído no aparelho sai do banco e da lista
+                Menu(telefone, "Descarregar");
+                Assert.Contains("A transmissão e o processamento da descarga foram realizados com sucesso!", telefone.TextosDialogo);
+                telefone.Aperta("OK");
+                telefone.Aperta("OK");
+                Assert.IsType<ACN_RetornoTotalizacoes>(telefone.Tela);
+                telefone.Volta();
+                Assert.IsType<AC_Clientes>(telefone.Tela);
+                Assert.Equal(new[] { "MERCADO DOMINGO LTDA", "PADARIA TERCA LTDA" }, Clientes(telefone));
             }
         }
 

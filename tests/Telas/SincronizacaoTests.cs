@@ -30,7 +30,7 @@ namespace Tests.Telas
             "INSERT INTO TMVSBOTOESEXIB (CDMODL, DSCHVE, CDPRFL, NUOREX) VALUES ('1000', 1003, '1', 1), ('1000', 1078, '1', 2);" +
             "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW, IDEXEC) VALUES ('1003', '1', 'X', 'X'), ('1078', '1', 'X', 'X');";
 
-        private static string Servidor()
+        internal static string Servidor()
         {
             string pasta = Path.Combine(Path.GetTempPath(), "lmms_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(pasta, "DOWNLOAD"));
@@ -41,7 +41,7 @@ namespace Tests.Telas
         }
 
         // Pacote das tabelas dadas (todas, sem nenhuma) de um banco, pela exportação do app
-        private static void Exporta(string banco, string pacote, params string[] tabelas)
+        internal static void Exporta(string banco, string pacote, params string[] tabelas)
         {
             if (tabelas.Length == 0)
                 using (var conexao = new SqliteConnection("Data Source=" + banco + ";Pooling=false"))
@@ -58,7 +58,7 @@ namespace Tests.Telas
             zfx.Export_Close();
         }
 
-        private static object Consulta(string banco, string sql)
+        internal static object Consulta(string banco, string sql)
         {
             using (var conexao = new SqliteConnection("Data Source=" + banco + ";Pooling=false"))
             {

@@ -126,7 +126,7 @@ namespace Visao
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (resultCode != Result.Ok || (data == null && requestCode != (int)EN_RequestCode.CARGA && requestCode != (int)EN_RequestCode.DESCARGA))
+            if ((resultCode != Result.Ok && requestCode != (int)EN_RequestCode.DESCARGA) || (data == null && requestCode != (int)EN_RequestCode.CARGA && requestCode != (int)EN_RequestCode.DESCARGA))
             {
                 return;
             }
@@ -160,10 +160,12 @@ namespace Visao
                     CarregaClientes();
                     break;
                 case EN_RequestCode.DESCARGA:
-                    // Depois do envio, a busca de carga segue o parâmetro, como na Home.
-                    if (MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "1")
+                    // Depois do envio a lista é lida de novo (os clientes incluídos no aparelho saem com a descarga) e,
+                    // com sucesso, a busca de carga segue o parâmetro, como na Home.
+                    CarregaClientes();
+                    if (resultCode == Result.Ok && MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "1")
                         AbreCarga(EN_Modulos.CARGA_COMPLETA);
-                    else if (MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "2")
+                    else if (resultCode == Result.Ok && MDN_GlobalVars.ParametrosGlobais.IdfBuscaCargaAposDescarga == "2")
                         AbreCarga(EN_Modulos.CARGA_PARCIAL);
                     break;
                 case EN_RequestCode.CARGA:
