@@ -241,12 +241,13 @@ namespace Start
                     }
         }
 
+        // O toque longo vai à view da linha quando a tela escuta nela, senão ao item da lista, como no Android
         private static void ToqueItem(AdapterView lista, int posicao, bool longo)
         {
             long id = lista is AbsListView && ((AbsListView)lista).Adapter != null ? ((AbsListView)lista).Adapter.GetItemId(posicao) : posicao;
-            if (longo)
+            if (longo && !lista.GetChildAt(posicao).PerformLongClick())
                 lista.PerformItemLongClick(lista.GetChildAt(posicao), posicao, id);
-            else
+            else if (!longo)
                 lista.PerformItemClick(lista.GetChildAt(posicao), posicao, id);
         }
 
@@ -327,7 +328,13 @@ namespace Start
             string html = web.Dados;
             string arquivo = web.Url != null && web.Url.StartsWith("file://") ? Uri.UnescapeDataString(web.Url.Substring(7)) : null;
             if (html == null && arquivo != null && File.Exists(arquivo))
-                html = File.ReadAllText(arquivo);
+            {
+                // Na codificação que a página declara (meta charset ou http-equiv), senão na padrão da WebView (UTF-8);
+                // como no navegador, iso-8859-1 é lida como windows-1252
+                Match charset = Regex.Match(File.ReadAllText(arquivo, System.Text.Encoding.Latin1), @"<meta[^>]*charset\s*=\s*[""']?([\w-]+)", RegexOptions.IgnoreCase);
+                string codificacao = !charset.Success ? "utf-8" : charset.Groups[1].Value.ToLowerInvariant() == "iso-8859-1" ? "windows-1252" : charset.Groups[1].Value;
+                html = File.ReadAllText(arquivo, System.Text.Encoding.GetEncoding(codificacao));
+            }
             if (html == null)
                 return web.Url == null ? new string[0] : new[] { web.Url };
             html = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
