@@ -4,6 +4,8 @@ using Xunit;
 
 namespace Tests.System
 {
+    // A fila da interface (Looper.MainLooper) é uma só: fora da coleção, estes testes a drenariam junto com os de telas
+    [Collection("Conexao")]
     public class AsyncTaskTests
     {
         private class Tarefa : Ldx_AsyncTask<object, object, object>

@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Tests.System
 {
+    // A fila da interface (Looper.MainLooper) é uma só: fora da coleção, estes testes a drenariam junto com os de telas
+    [Collection("Conexao")]
     public class ComponentesTests
     {
         private class SomaTask : Ldx_AsyncTask<int, int, int>
