@@ -101,11 +101,8 @@ namespace Tests.Telas
                 string servidor = SincronizacaoTests.Servidor();
                 Persistencia.Conexao.Connection.Execute("UPDATE TMVSLMMC SET SERVER = '127.0.0.1', PORTA = '5000', SECRET = 'chave', USER = 'VEND', PASS = '1'");
                 MDN_Diretorios.DirBackupBD = Directory.CreateDirectory(Path.Combine(Telefone.Armazenamento, "sdcard", "backup")).FullName;
-                string retorno = Path.Combine(servidor, "retorno.db3");
-                File.Copy(telefone.Banco, retorno);
-                SincronizacaoTests.Consulta(retorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 0)");
-                string run = Directory.CreateDirectory(Path.Combine(servidor, "VEND", "RUN")).FullName;
-                SincronizacaoTests.Exporta(retorno, Path.Combine(run, "ldxproc.zfx"), "TMVSSTSRETORNO");
+                SincronizacaoTests.PoeRetorno(telefone, servidor, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 0)",
+                    "TMVSSTSRETORNO");
 
                 // Enviado, o cliente incluído no aparelho sai do banco e da lista
                 Menu(telefone, "Descarregar");

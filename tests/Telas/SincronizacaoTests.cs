@@ -70,6 +70,18 @@ namespace Tests.Telas
             }
         }
 
+        // O retorno que o servidor dá ao processar a descarga (VEND/RUN/ldxproc.zfx): as tabelas dadas de uma cópia do
+        // banco do app, com os comandos dados
+        internal static void PoeRetorno(Telefone telefone, string servidor, string comandos, params string[] tabelas)
+        {
+            string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
+            Directory.CreateDirectory(Path.GetDirectoryName(retorno));
+            string bancoRetorno = Path.Combine(servidor, "retorno.db3");
+            File.Copy(telefone.Banco, bancoRetorno);
+            Consulta(bancoRetorno, comandos);
+            Exporta(bancoRetorno, retorno, tabelas);
+        }
+
         // Configuração inicial da rota 123 no servidor local
         private static void ConfiguraRota(Telefone telefone, string senha)
         {
@@ -112,12 +124,8 @@ namespace Tests.Telas
             string backup = Path.Combine(Telefone.Armazenamento, "sdcard", "backup");
             Directory.CreateDirectory(backup);
             MDN_Diretorios.DirBackupBD = backup;
-            string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
-            Directory.CreateDirectory(Path.GetDirectoryName(retorno));
-            string bancoRetorno = Path.Combine(servidor, "retorno.db3");
-            File.Copy(telefone.Banco, bancoRetorno);
-            Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 1)");
-            Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO");
+            PoeRetorno(telefone, servidor, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('77', '1', 'Processada', 'h77', 1)",
+                "TMVSSTSRETORNO");
 
             telefone.Escolhe("gdv_botoes", 0);
             telefone.Aperta("btn_sim");
@@ -231,14 +239,10 @@ namespace Tests.Telas
             using (var telefone = new Telefone())
             {
                 CarregaEEntra(telefone, servidor);
-                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
-                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
-                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
-                File.Copy(telefone.Banco, bancoRetorno);
-                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('78', '1', 'Atualizado', 'h78', 1);"
+                PoeRetorno(telefone, servidor, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('78', '1', 'Atualizado', 'h78', 1);"
                     + "INSERT INTO TMVSCBPEDRETORNO (CDRET, CDPED, CDCL, DSRAZ, CDMW, DTPED, VLPED, DTPROC, DSMSG, NUNOTA) VALUES ('78', '900001', '1', 'Mercado Um Ltda', 'MW1', 1765000000, 150.5, 1765100000, 'Faturado', '5544');"
-                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 3, 3, 0, '0')");
-                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
+                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 3, 3, 0, '0')",
+                    "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
                 // Uma mensagem da central para o vendedor, na caixa postal dele
                 string corpo = Path.Combine(servidor, "$2$corpo.txt");
                 File.WriteAllText(corpo, "Reunião amanhã", global::System.Text.Encoding.GetEncoding(1252));
@@ -272,16 +276,12 @@ namespace Tests.Telas
             {
                 CarregaEEntra(telefone, servidor);
                 // Um pedido de ontem e um de hoje no retorno (DTPED em segundos da hora local, como o app grava)
-                string retorno = Path.Combine(servidor, "VEND", "RUN", "ldxproc.zfx");
-                Directory.CreateDirectory(Path.GetDirectoryName(retorno));
-                string bancoRetorno = Path.Combine(servidor, "retorno.db3");
-                File.Copy(telefone.Banco, bancoRetorno);
-                Consulta(bancoRetorno, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('80', '1', 'Atualizado', 'h80', 2);"
+                PoeRetorno(telefone, servidor, "INSERT INTO TMVSSTSRETORNO (CDRET, IDSTS, DSMSG, NUHASH, QTPED) VALUES ('80', '1', 'Atualizado', 'h80', 2);"
                     + "INSERT INTO TMVSCBPEDRETORNO (CDRET, CDPED, CDCL, DSRAZ, CDMW, DTPED, VLPED, DTPROC, DSMSG) VALUES"
                     + " ('80', '900001', '1', 'Mercado Ontem Ltda', 'MW1', STRFTIME('%s', 'now', 'localtime', 'start of day', '-12 hours'), 10, 0, ''),"
                     + " ('80', '900002', '1', 'Mercado Hoje Ltda', 'MW2', STRFTIME('%s', 'now', 'localtime', 'start of day', '+12 hours'), 20, 0, '');"
-                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 1, 1, 0, '0'), ('900002', 'P1', 'P1', 'Produto 1', 2, 2, 0, '0')");
-                Exporta(bancoRetorno, retorno, "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
+                    + "INSERT INTO TMVSITPEDRETORNO (CDPED, CDPROD, CDPR, DSITEM, QTDVND, QTDATE, QTFALT, IDTPPD) VALUES ('900001', 'P1', 'P1', 'Produto 1', 1, 1, 0, '0'), ('900002', 'P1', 'P1', 'Produto 1', 2, 2, 0, '0')",
+                    "TMVSSTSRETORNO", "TMVSCBPEDRETORNO", "TMVSITPEDRETORNO");
                 telefone.Escolhe("gdv_botoes", 1);
                 telefone.Aperta("btn_sim");
                 Assert.IsType<ACN_Retorno>(telefone.Tela);
