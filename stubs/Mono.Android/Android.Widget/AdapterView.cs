@@ -87,6 +87,8 @@ namespace Android.Widget
 
         public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 
+        internal bool TemItemSelected { get { return ItemSelected != null; } }
+
         // Calls the item selected listeners, as choosing an item does.
         internal void ItemFoiSelecionado(int position)
         {

@@ -8,7 +8,7 @@ namespace Android.Widget
 {
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
     {
-        private int _posicao = InvalidPosition, _informada = InvalidPosition;
+        private int _posicao = InvalidPosition, _verificada = InvalidPosition;
 
         protected AbsSpinner(Context context) : base(context) { }
         protected AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -21,8 +21,8 @@ namespace Android.Widget
             set
             {
                 base.Adapter = value;
-                _posicao = _informada = InvalidPosition;
-                InformaSelecao();
+                _posicao = _verificada = InvalidPosition;
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(VerificaSelecao);
             }
         }
 
@@ -43,28 +43,36 @@ namespace Android.Widget
 
         public Android.Views.View SelectedView { get { return GetChildAt(SelectedItemPosition); } }
 
+        // As on Android, the two-argument SetSelection checks the selection at once, the one-argument one (like a new
+        // adapter) at the next layout, here when the UI queue is drained.
         public virtual void SetSelection(int position, bool animate)
         {
             _posicao = position;
-            InformaSelecao();
+            VerificaSelecao();
         }
 
-        // As on Android, after layout (a new adapter or a selection) the UI queue reports the selected item to the
-        // item selected listeners when it differs from the last one reported (a new adapter has none reported).
-        private void InformaSelecao()
+        public void SetSelection(int position)
         {
-            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(delegate
-            {
-                int posicao = SelectedItemPosition;
-                if (posicao == _informada)
-                    return;
-                _informada = posicao;
-                if (posicao != InvalidPosition)
-                    ItemFoiSelecionado(posicao);
-            });
+            _posicao = position;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(VerificaSelecao);
         }
 
-        public void SetSelection(int position) { SetSelection(position, false); }
+        // As on Android (checkSelectionChanged): a selected position that differs from the last one checked becomes
+        // the one checked, whether or not a listener is attached; only with a listener attached then is a report
+        // posted to the UI queue, which hands the listeners the item selected when it runs.
+        private void VerificaSelecao()
+        {
+            int posicao = SelectedItemPosition;
+            if (posicao == _verificada)
+                return;
+            _verificada = posicao;
+            if (TemItemSelected)
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(delegate
+                {
+                    if (SelectedItemPosition != InvalidPosition)
+                        ItemFoiSelecionado(SelectedItemPosition);
+                });
+        }
     }
 
     public class Spinner : AbsSpinner
