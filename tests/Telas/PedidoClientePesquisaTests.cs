@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Tests.Telas
 {
-    // Pedido com frete FOB, títulos vencidos do grupo, cliente incluído no aparelho e pesquisa de fluxo
-    // condicional, pelas telas do app, num banco como a carga o traz
+    // Pedido com frete FOB, títulos vencidos do grupo, cliente incluído no aparelho, pesquisa de fluxo
+    // condicional e pesquisa de preços, pelas telas do app, num banco como a carga o traz
     [Collection("Conexao")]
     public class PedidoClientePesquisaTests
     {
@@ -188,6 +188,29 @@ namespace Tests.Telas
                 Assert.Contains("3 - Tem reclamacao", resumo);
                 Assert.Contains("4 - Numero da reclamacao", resumo);
                 Assert.DoesNotContain("Nota do atendimento", resumo);
+            }
+        }
+
+        // A Pesquisa de Preços aberta pelo painel do cliente lista os itens da pesquisa na primeira abertura, sem
+        // exceção (o ItemSelected dos grupos, ligado depois do SetSelectedValue, não pode filtrar a lista antes do
+        // adapter dela: a exceção de um handler da fila sai do Executa do telefone e derruba o teste)
+        [Fact]
+        public void PesquisaDePrecosDoPainelListaOsItensDaPesquisa()
+        {
+            using (Telefone telefone = Entra(
+                "INSERT INTO TMVSDIR (CDMODL, CDPRFL, IDVIEW) VALUES ('1055', '1', 'X');" +
+                "INSERT INTO TMVOGRPROD (CDGRPR, DSGRPR, CDFORN, CDFAM) VALUES ('G1', 'MERCEARIA', 'F1', 'A');" +
+                "INSERT INTO TMVOPRPESQ (CDITE, CDDRIT, DSITE, CDGRPR, IDCONC, CDPROD, CDDRV, ORDEM, CDFORN, CDFAM) VALUES " +
+                "('1', '0', 'ARROZ 5KG', 'G1', '0', '1', '0', 1, 'F1', 'A'), ('2', '0', 'FEIJAO 1KG', 'G1', '0', '2', '0', 2, 'F1', 'A');"))
+            {
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+                GridView botoes = telefone.View<GridView>("gdv_botoes");
+                telefone.Escolhe("gdv_botoes", Enumerable.Range(0, botoes.ChildCount).First(i => telefone.View<TextView>("ln_linha_botao", botoes.GetChildAt(i)).Text == "Tabela de Preço"));
+                Assert.IsType<AC_PesquisaPrecos>(telefone.Tela);
+
+                ListView lista = telefone.View<ListView>("listItens");
+                Assert.Equal(new[] { "ARROZ 5KG", "FEIJAO 1KG" }, Enumerable.Range(0, lista.ChildCount).Select(i => telefone.View<TextView>("txv_despro", lista.GetChildAt(i)).Text));
             }
         }
     }
