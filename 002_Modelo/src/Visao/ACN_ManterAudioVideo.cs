@@ -422,7 +422,7 @@ namespace Visao
             /// </summary>
             /// <param name="arquivoOrigem">Arquivo que será copiado</param>
             /// <param name="arquivoDestino">Destino da cópia</param>
-            protected Boolean CopiarArquivo(FileInfo arquivoOrigem, FileInfo arquivoDestino, ref String mensagemErro)
+            protected internal static Boolean CopiarArquivo(FileInfo arquivoOrigem, FileInfo arquivoDestino, ref String mensagemErro)
             {
                 Boolean result = false;
 
@@ -609,7 +609,20 @@ namespace Visao
                 {
                     case ENN_TipoAberturaActivity.Audio:
                     case ENN_TipoAberturaActivity.Video:
-                        return GravarAudioOuVideo(arquivoDestino);
+                        if (!GravarAudioOuVideo(arquivoDestino))
+                        {
+                            return false;
+                        }
+
+                        //Copia a gravação para o diretório de imagens, de onde o anexo é lido, como na importação
+                        String mensagemErro = "";
+                        FileInfo arquivoDestinoImagens = new FileInfo(MDN_Diretorios.DirArquivosImagens + arquivoDestino.Name);
+                        if (!arquivoDestinoImagens.Exists && !AST_ProcessaRetornoAtividades.CopiarArquivo(arquivoDestino, arquivoDestinoImagens, ref mensagemErro))
+                        {
+                            PublishProgress(new ProgressoAssync.ProgressoAssync_Toast(mensagemErro, ToastLength.Long));
+                            return false;
+                        }
+                        return true;
 
                     case ENN_TipoAberturaActivity.Foto:
                         return gravaFoto(arquivoDestino);
@@ -1073,8 +1086,8 @@ namespace Visao
         {
             Intent resultIntent = new Intent();
 
-            // The attachment path is always built from the images folder, which is why imports are
-            // also copied there.
+            // The attachment path is always built from the images folder, which is why imports and
+            // recordings are also copied there.
             resultIntent.PutExtra(Extras.CaminhoAnexo, MDN_Diretorios.DirArquivosImagens + arquivoSelecionado.Nome);
 
             SetResult(Result.Ok, resultIntent);

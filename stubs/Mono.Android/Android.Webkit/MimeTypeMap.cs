@@ -12,7 +12,7 @@ namespace Android.Webkit
             { "xml", "text/xml" }, { "csv", "text/csv" }, { "jpg", "image/jpeg" }, { "jpeg", "image/jpeg" },
             { "png", "image/png" }, { "gif", "image/gif" }, { "bmp", "image/bmp" }, { "zip", "application/zip" },
             { "doc", "application/msword" }, { "xls", "application/vnd.ms-excel" }, { "mp3", "audio/mpeg" },
-            { "mp4", "video/mp4" }, { "apk", "application/vnd.android.package-archive" }
+            { "mp4", "video/mp4" }, { "3gp", "video/3gpp" }, { "apk", "application/vnd.android.package-archive" }
         };
 
         private static readonly MimeTypeMap _singleton = new MimeTypeMap();
