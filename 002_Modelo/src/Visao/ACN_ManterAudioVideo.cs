@@ -615,6 +615,7 @@ namespace Visao
                         }
 
                         //Copia a gravação para o diretório de imagens, de onde o anexo é lido, como na importação
+                        arquivoDestino.Refresh();
                         String mensagemErro = "";
                         FileInfo arquivoDestinoImagens = new FileInfo(MDN_Diretorios.DirArquivosImagens + arquivoDestino.Name);
                         if (!arquivoDestinoImagens.Exists && !AST_ProcessaRetornoAtividades.CopiarArquivo(arquivoDestino, arquivoDestinoImagens, ref mensagemErro))
