@@ -91,43 +91,69 @@ namespace Tests.Telas
             }
         }
 
+        // Uma mensagem nova e, nela, os anexos (ACN_ManterAudioVideo)
+        private static void AbreAnexosDeMensagemNova(Telefone telefone)
+        {
+            telefone.Executa(delegate
+            {
+                var intent = new Intent(telefone.Tela, typeof(ACN_MensagemVisualizar));
+                intent.PutExtra(ACN_MensagemVisualizar.Extras.PARAMETRO_MENSAGEM_CODIGO, "");
+                telefone.Tela.StartActivity(intent);
+            });
+            // A pasta das imagens é criada na primeira vez que o processo a pede (MDN_Diretorios a guarda), e o
+            // armazenamento de cada teste é novo: ela fica no telefone como ficaria depois de criada
+            Directory.CreateDirectory(MDN_Diretorios.DirArquivosImagens);
+            telefone.Toca("btn_novoanexo");
+            Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
+        }
+
+        // Com um toque longo no arquivo da lista dos anexos (o único, de nome com o padrão dado), "Anexar": de volta à
+        // mensagem, ela mostra o anexo, um botão com o nome do arquivo, habilitado
+        private static void AnexaArquivoDaLista(Telefone telefone, string padraoNome)
+        {
+            // A gravação do arquivo roda em segundo plano; a lista aparece ao fim dela
+            for (int i = 0; i < 30 && telefone.View<Android.Widget.ListView>("lstManterAudioVideo") == null; i++)
+                telefone.Executa(delegate { });
+            var lista = telefone.View<Android.Widget.ListView>("lstManterAudioVideo");
+            Assert.Equal(1, lista.ChildCount);
+            Assert.Matches(padraoNome, telefone.View<Android.Widget.TextView>("txtNome", lista.GetChildAt(0)).Text);
+            telefone.Executa(delegate { lista.PerformItemLongClick(lista.GetChildAt(0), 0, 0); });
+            telefone.Menu("Anexar");
+
+            Assert.IsType<ACN_MensagemVisualizar>(telefone.Tela);
+            // Nenhum alerta por cima (um anexo que a mensagem não acha dá "O arquivo <caminho> não foi encontrado.")
+            Assert.True(telefone.Dialogo == null, telefone.Dialogo == null ? "" : string.Join(" / ", telefone.TextosDialogo));
+            var anexos = telefone.View<Android.Widget.LinearLayout>("linearLayoutListaAnexos");
+            Assert.Equal(1, anexos.ChildCount);
+            Assert.Matches(padraoNome, ((Android.Widget.Button)anexos.GetChildAt(0)).Text);
+            Assert.True(anexos.GetChildAt(0).Enabled);
+        }
+
         [Fact]
         public void FotoTiradaNosAnexosFicaAnexadaAMensagem()
         {
             using (Telefone telefone = Logon())
             {
                 // Mensagem nova, anexos, foto pela câmera do telefone e, com um toque longo na foto da lista, "Anexar"
-                telefone.Executa(delegate
-                {
-                    var intent = new Intent(telefone.Tela, typeof(ACN_MensagemVisualizar));
-                    intent.PutExtra(ACN_MensagemVisualizar.Extras.PARAMETRO_MENSAGEM_CODIGO, "");
-                    telefone.Tela.StartActivity(intent);
-                });
-                // A pasta das imagens é criada na primeira vez que o processo a pede (MDN_Diretorios a guarda), e o
-                // armazenamento de cada teste é novo: ela fica no telefone como ficaria depois de criada
-                Directory.CreateDirectory(MDN_Diretorios.DirArquivosImagens);
-                telefone.Toca("btn_novoanexo");
-                Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
+                AbreAnexosDeMensagemNova(telefone);
                 telefone.Toca("btn_ACN_ManterAudioVideo_Foto");
-                // A cópia da foto para os anexos roda em segundo plano; a lista aparece ao fim dela
-                for (int i = 0; i < 30 && telefone.View<Android.Widget.ListView>("lstManterAudioVideo") == null; i++)
-                    telefone.Executa(delegate { });
-                var lista = telefone.View<Android.Widget.ListView>("lstManterAudioVideo");
-                Assert.Equal(1, lista.ChildCount);
-                telefone.Executa(delegate { lista.PerformItemLongClick(lista.GetChildAt(0), 0, 0); });
-                telefone.Executa(delegate
-                {
-                    Android.Views.IMenu menu = telefone.Tela.MenuContexto;
-                    for (int i = 0; i < menu.Size(); i++)
-                        if (menu.GetItem(i).Title == "Anexar")
-                            telefone.Tela.EscolheItemMenuContexto(menu.GetItem(i));
-                });
+                AnexaArquivoDaLista(telefone, @"^\d{14}\.png$");
+            }
+        }
 
-                Assert.IsType<ACN_MensagemVisualizar>(telefone.Tela);
-                var anexos = telefone.View<Android.Widget.LinearLayout>("linearLayoutListaAnexos");
-                Assert.Equal(1, anexos.ChildCount);
-                Assert.Matches(@"^\d{14}\.png$", ((Android.Widget.Button)anexos.GetChildAt(0)).Text);
-                Assert.True(anexos.GetChildAt(0).Enabled);
+        [Fact]
+        public void AudioGravadoNosAnexosFicaAnexadoAMensagem()
+        {
+            using (Telefone telefone = Logon())
+            {
+                // Mensagem nova, anexos, áudio pelo gravador do telefone, com o nome dado no diálogo e, com um toque
+                // longo na gravação da lista, "Anexar" (a gravação é copiada para a pasta das imagens, de onde o anexo
+                // é lido, como a importação)
+                AbreAnexosDeMensagemNova(telefone);
+                telefone.Toca("btn_ACN_ManterAudioVideo_Audio");
+                telefone.Digita("edt_ACN_GerarArquivoAudioVideoImagem_NomeArquivo", "recado");
+                telefone.Aperta("OK");
+                AnexaArquivoDaLista(telefone, @"^recado\.mp3$");
             }
         }
     }
