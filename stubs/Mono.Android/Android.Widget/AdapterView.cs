@@ -129,8 +129,11 @@ namespace Android.Widget
         // The adapter's item count.
         public int Count { get { return AdapterAtual == null ? 0 : AdapterAtual.Count; } }
 
+        // A new adapter builds its own item views: the ones kept for reuse are dropped, as setAdapter does.
         internal void TrocaAdapter(IAdapter antigo, IAdapter novo)
         {
+            if (!ReferenceEquals(antigo, novo))
+                _itens.Clear();
             if (antigo is BaseAdapter)
                 ((BaseAdapter)antigo).DadosMudaram -= Desatualiza;
             if (novo is BaseAdapter)
