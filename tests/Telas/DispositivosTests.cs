@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Android.App;
 using Android.Content;
@@ -13,9 +14,9 @@ namespace Tests.Telas
     [Collection("Conexao")]
     public class DispositivosTests
     {
-        // O que a carga traria (equipe, usuário, cliente, produto e seu preço) e os comandos dados; o usuário entra pelo
-        // logon e fica na Home
-        private static Telefone Logon(string comandos = "")
+        // O que a carga traria (equipe, usuário, cliente, produto e seu preço) e os comandos dados, com os valores dados
+        // a partir de @p2; o usuário entra pelo logon e fica na Home
+        private static Telefone Logon(string comandos = "", params object[] valores)
         {
             var telefone = new Telefone();
             telefone.Entra(
@@ -24,7 +25,7 @@ namespace Tests.Telas
                 "INSERT INTO TMVSUSU (CDUSU, CDEQP, CDPRFL, DSNOME, DSLOGN, DSSENH) VALUES ('1', '1', 'P1', 'VENDEDOR', 'vend', @p1);" +
                 "INSERT INTO TMVOCLI (CDCL, DSRAZ) VALUES ('1', 'CLIENTE 1');" +
                 "INSERT INTO TMVOPROD (CDPROD, CDDRV, DSITEM, DSRESU, DSUNID) VALUES ('1', '0', 'PRODUTO 1', 'PRODUTO 1', 'UN');" +
-                "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);" + comandos);
+                "INSERT INTO TMVOLIVRO (CDTAB, CDPROD, CDDRV, VLPR1) VALUES ('0', '1', '0', 10);" + comandos, valores);
             Assert.IsType<AC_Home>(telefone.Tela);
             return telefone;
         }
@@ -154,6 +155,33 @@ namespace Tests.Telas
                 telefone.Digita("edt_ACN_GerarArquivoAudioVideoImagem_NomeArquivo", "recado");
                 telefone.Aperta("OK");
                 AnexaArquivoDaLista(telefone, @"^recado\.mp3$");
+            }
+        }
+
+        [Fact]
+        public void ArquivoDeUmaPastaDoCartaoProcuradoNosAnexosFicaAnexadoAMensagem()
+        {
+            // O tipo png, como a carga o traz (sem ele, o Procurar dos anexos não lista a foto)
+            using (Telefone telefone = Logon("INSERT INTO TMVSTIPFILE (CDTIPO, DSNOME, DSEXT) VALUES (@p2, @p3, @p4);", "1", "image/png", "png"))
+            {
+                string pasta = Path.Combine(MDN_Diretorios.DirCartaoSD, "Download");
+                Directory.CreateDirectory(pasta);
+                File.WriteAllBytes(Path.Combine(pasta, "foto2.png"), new byte[] { 1, 2, 3 });
+
+                // Mensagem nova, anexos, Procurar, a pasta Download do cartão aberta, a foto tocada e confirmada
+                AbreAnexosDeMensagemNova(telefone);
+                telefone.Toca("btn_ACN_ManterAudioVideo_Procurar");
+                Assert.IsType<ACN_SelecionarArquivo>(telefone.Tela);
+                var diretorios = telefone.View<Android.Widget.ListView>("lsv_diretorios");
+                var download = Enumerable.Range(0, diretorios.ChildCount).Select(diretorios.GetChildAt)
+                    .First(l => telefone.View<Android.Widget.TextView>("ctv_diretorio", l).Text == "Download");
+                telefone.Executa(delegate { telefone.View<Android.Views.View>("ibt_abrir", download).PerformClick(); });
+                telefone.Toca("foto2.png");
+                telefone.Toca("btn_confirmar");
+
+                // A foto é copiada para a pasta das imagens e, na lista dos anexos, fica anexada com o "Anexar"
+                AnexaArquivoDaLista(telefone, @"^foto2\.png$");
+                Assert.True(File.Exists(MDN_Diretorios.DirArquivosImagens + "foto2.png"));
             }
         }
     }
