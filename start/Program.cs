@@ -154,9 +154,12 @@ namespace Start
                     Toque(linha.Substring(comando.Length).Trim(), comando == "longtap");
                     return;
                 case "type":
+                    // Como no teclado: o campo limpo e depois cada tecla num passo próprio, com a fila da interface
+                    // (e os posts das threads de fundo) rodando depois de cada um
                     EditText campo = AchaView<EditText>(arg);
-                    campo.Text = "";
-                    campo.Digita(partes.Length > 2 ? partes[2] : "");
+                    Executa(delegate { campo.Text = ""; });
+                    foreach (char tecla in partes.Length > 2 ? partes[2] : "")
+                        Executa(delegate { campo.Digita(tecla.ToString()); });
                     return;
                 case "pick":
                     AdapterView lista = AchaView<AdapterView>(arg);
