@@ -149,14 +149,14 @@ namespace Persistencia
 
             switch (_command)
             {
-                // DELETE matches only on IncField columns, not on Key; with no IncField column the
+                // DELETE matches only on Key columns; with no Key column the
                 // WHERE is dropped and every row of the table is deleted.
                 case EnCommand.DELETE:
                     // Percorre os campos da tabela apenas para preencher os parâmetro
                     // para a exclusão
                     foreach (TableField field in this.MappingTable.Fields)
                     {
-                        if (field.IncField)
+                        if (field.Key)
                         {
                             FieldInfo fld_obj = this.GetType().GetField(field.Atributo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                             Object value = GetSQLValorAtributo(field.Atributo);

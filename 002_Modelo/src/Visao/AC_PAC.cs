@@ -341,8 +341,9 @@ namespace Visao
 
         private void AberturaPedido_ExcluiMotivoNaoVenda()
         {
-            // Delete must affect at least one row; otherwise the opening stops with an error.
-            if (new MD_MotivoNaoVenda(_cliente).Delete() <= 0)
+            // Delete must affect at least one row; otherwise the opening stops with an error. The
+            // reason deleted is the one not yet uploaded that the question above was about.
+            if (new MD_MotivoNaoVenda(_cliente.MotivoNaoVendaNaoDescarregado()).Delete() <= 0)
             {
                 Ldx_AlertDialog.Erro("Não foi possível excluir o motivo de não venda!", this, null, true);
                 return;
