@@ -233,7 +233,7 @@ namespace System.Landix
 
         /// <summary>
         /// Builds the same column text as ModifyTable, but under the real table name; it returns
-        /// true whatever Execute returns.
+        /// false when Execute reports a failure.
         /// </summary>
         bool CreateTable()
         {
@@ -286,7 +286,10 @@ namespace System.Landix
             }
             sql = sql + ")";
 
-            _cn.Execute(sql);
+            if (_cn.Execute(sql) < 0)
+            {
+                return false;
+            }
             return true;
         }
 
