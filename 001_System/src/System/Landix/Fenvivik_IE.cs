@@ -13,10 +13,15 @@ namespace System.Landix
         /// The digit-only number after separators are stripped; every state routine reads its
         /// length and prefix from here.
         /// </summary>
+        [ThreadStatic]
         private static string _nuie = "";
+        [ThreadStatic]
         private static string _dsuf = "";
+        [ThreadStatic]
         private static int _primeiroDigito = 0;
+        [ThreadStatic]
         private static int _segundoDigito = 0;
+        [ThreadStatic]
         private static int _dig = 0;
 
         /// <summary>
@@ -28,6 +33,7 @@ namespace System.Landix
         /// Working base that CalculaPeso reads; routines overwrite or extend it between the first
         /// and second digit calculations.
         /// </summary>
+        [ThreadStatic]
         private static string _ie = "";
 
         // Cálculo Padrão
@@ -1103,9 +1109,8 @@ namespace System.Landix
         /// <returns>True if _IE is valid,  False if not.</returns>
         public static bool Valida(string _IE, string _UF)
         {
-            // All validation state lives in static fields shared by every call, so concurrent
-            // calls to Valida can overwrite each other's digits and base; calls must not run in
-            // parallel without outside locking.
+            // All validation state lives in thread-static fields, so each thread calling Valida
+            // works on its own digits and base.
             _nuie = new Ldx_Object(_IE).RemoveChars(CaracteresInvalidos).AsString;
             // _dsuf is stored as passed, before upper-casing; only the upper-cased copy drives the
             // switch.
