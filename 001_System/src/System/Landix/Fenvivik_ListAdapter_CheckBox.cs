@@ -149,7 +149,7 @@ namespace System.Landix
             : this(contexto, dtbDados)
         {
             // With these constructors both field names must exist. The two-argument constructor
-            // leaves them null, and GetView then returns convertView unchanged until they are set.
+            // leaves them null, and GetView then returns convertView, or an empty view, until they are set.
             if (!_dtbDados.DataSource.Columns.Contains(nomeCampoValor))
             {
                 throw new ArgumentException("O nome do campo de valor não existe na fonte de dados");
@@ -283,9 +283,8 @@ namespace System.Landix
         //Seta a lista de itens marcados, a partir de uma lista
         public void SetarMarcados(List<string> codigosParaMarcar)
         {
-            _listaCodigosMarcados.Clear();
-            // Replaces the list instance after clearing the old one. If the caller passes the
-            // current list, it ends up empty. Later ticks go into the passed list.
+            // Replaces the list instance. The old list keeps its contents. Later ticks go into the
+            // passed list.
             _listaCodigosMarcados = codigosParaMarcar;
             NotifyDataSetChanged();
             return;
@@ -373,7 +372,7 @@ namespace System.Landix
             if (_nomeCampoDescricao == null || _nomeCampoDescricao == "" ||
                 _nomeCampoValor == null || _nomeCampoValor == "")
             {
-                return convertView;
+                return convertView ?? new LinearLayout(_contexto);
             }
 
             CheckBox_Customizado checkBox = null;
