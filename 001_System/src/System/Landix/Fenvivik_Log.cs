@@ -415,6 +415,11 @@ namespace System.Landix
                     Realiza_Rotacao();
                 }
             }
+
+            if (dataUltimoLog != DateTime.Now.Date)
+            {
+                _arquivo = new FileInfo(Path.Combine(_arquivo.DirectoryName, "log_" + DateTime.Now.ToString("yyyyMMdd") + ".log"));
+            }
         }
 
         /// <summary>
