@@ -183,8 +183,9 @@ namespace System.Landix
         public void Pause()
         {
             // Call only from inside RunInBackground, where the monitor is held; it blocks until
-            // Continue or Cancel pulses.
-            Monitor.Wait(this._threadExecucao);
+            // Continue or Cancel pulses. It waits in steps, so a Cancel made while the worker still
+            // held the monitor, and so could not pulse, is seen too.
+            while (!_cancelada && !Monitor.Wait(this._threadExecucao, 100)) { }
             // After a Cancel the waiting thread ends itself on wake-up (Thread.Abort does not exist
             // on .NET: it throws PlatformNotSupportedException).
             if (_cancelada)
@@ -196,6 +197,8 @@ namespace System.Landix
         //Libera a thread de onde o método foi utilizado
         public void Continue()
         {
+            // Waits for the monitor: a screen calls this right after the progress that the worker
+            // publishes before its Pause, and the pulse must come once the worker waits.
             lock (this._threadExecucao)
             {
                 Monitor.Pulse(this._threadExecucao);
@@ -204,8 +207,7 @@ namespace System.Landix
 
         public void Sleep(int milisegundos)
         {
-            this.Pause();
-            System.Threading.Thread.Sleep(milisegundos);
+            Monitor.Wait(this._threadExecucao, milisegundos);
             this.Continue();
         }
 
@@ -219,7 +221,19 @@ namespace System.Landix
         {
             // The flag is set before the pulse so the woken Pause sees it and aborts.
             this._cancelada = true;
-            Continue();
+            // A running worker holds the monitor and is not waiting, so there is nothing to pulse;
+            // its next Pause sees the flag.
+            if (Monitor.TryEnter(this._threadExecucao))
+            {
+                try
+                {
+                    Monitor.Pulse(this._threadExecucao);
+                }
+                finally
+                {
+                    Monitor.Exit(this._threadExecucao);
+                }
+            }
         }
 
         private class Ldx_AsyncTaskHandler : Handler
