@@ -129,8 +129,8 @@ namespace Visao
                 // The loop is do/while, so it reads the first row before calling Next; an empty
                 // table would still be read once here.
                 i = dataTable.FieldByName("CDEST").AsInteger;
-                // Deleting the current row is assumed to leave the cursor where Next moves to the
-                // following row, so no row is skipped.
+                // Deleting the current row leaves the cursor where Next moves to the following
+                // row, so no row is skipped.
                 if (i.Equals((int)EN_EstadoAplicacao.CLIENTE_ATENDIDO_NA_SEQUENCIA_DE_VISITA) && !MDN_GlobalVars.ParametrosPerfil.IdfPermiteConsultaValidaRoteiro)
                 {
                     dataTable.Delete();

@@ -267,6 +267,10 @@ namespace System.Landix
         }
         public bool Post()
         {
+            // After Delete no row is being appended or edited, and the current row is the one
+            // that moved into the position, so a Post made after Delete writes nothing.
+            if (_linhaAtual == null || !(_linhaAtual.IsNew || _linhaAtual.IsEdit))
+                return false;
             int i = 0;
             foreach(Ldx_Object lo in _colunasDataTable)
             {
@@ -287,7 +291,22 @@ namespace System.Landix
                 _linhaAtual.Row.RowState == DataRowState.Unchanged ||
                 _linhaAtual.Row.RowState == DataRowState.Modified)
             {
+                bool naPosicao = _posicaoAtual >= 0 && _posicaoAtual < this.RecordCount &&
+                    _dtFonteDados.DefaultView[_posicaoAtual].Row == _linhaAtual.Row;
                 _dtFonteDados.Rows.Remove(_linhaAtual.Row);
+                _linhaAtual = null;
+                if (naPosicao)
+                {
+                    // The row that moved into this position becomes current, and the cursor steps
+                    // back so that Next lands on it.
+                    if (_posicaoAtual < this.RecordCount)
+                        _linhaAtual = _dtFonteDados.DefaultView[_posicaoAtual];
+                    _posicaoAtual--;
+                    if (_linhaAtual == null && _posicaoAtual >= 0)
+                        CarregaLinhaAtual();
+                }
+                else if (_posicaoAtual >= 0)
+                    CarregaLinhaAtual();
                 return true;
             }
             else
@@ -313,9 +332,21 @@ namespace System.Landix
             _dtFiltro = null;
             if (_linhasFilradas == null || _linhasFilradas.Length <= 0)
                 return false;
-            // Rows.IndexOf is a table index, but Position indexes the view. The two agree only
-            // when the view has no sort or filter.
-            this.Position = _dtFonteDados.Rows.IndexOf(_linhasFilradas[0]);
+            // Position indexes the view, so the first match that appears in the view is used.
+            Dictionary<DataRow, int> indicesView = new Dictionary<DataRow, int>();
+            for (int i = 0; i < _dtFonteDados.DefaultView.Count; i++)
+                indicesView[_dtFonteDados.DefaultView[i].Row] = i;
+            int indice = -1;
+            foreach (DataRow linha in _linhasFilradas)
+            {
+                int encontrado;
+                if (indicesView.TryGetValue(linha, out encontrado))
+                {
+                    indice = encontrado;
+                    break;
+                }
+            }
+            this.Position = indice;
             return (this.Position >= 0);
         }
 
@@ -373,13 +404,12 @@ namespace System.Landix
         }
         public bool SearchFirst()
         {
-            if (_linhasFilradas == null)
+            if (_linhasFilradas == null || _linhasFilradas.Length == 0)
             {
                 _posicaoAtualRegistrosFiltrados = -1;
                 return false;
             }
-            // This is set even when there were no matches, which leaves index 0 past the end of an
-            // empty array.
+            // Only reached when there is at least one match.
             _posicaoAtualRegistrosFiltrados = 0;
             return true;
         }
@@ -443,21 +473,22 @@ namespace System.Landix
             {
                 lo = (Ldx_Object)_colunasDataTable[dc.Ordinal];
                 // Type.GetType("System.Int8") resolves to null, so only Int64, Int32, Int16 and
-                // Byte match here. The ?? fallbacks apply only when DefaultValue is a C# null.
-                // DataColumn normally reports DBNull, which is then copied as it is.
+                // Byte match here. The ?? fallbacks apply when a column that disallows nulls has
+                // no default, which DataColumn reports as DBNull.
+                object padrao = (Convert.IsDBNull(dc.DefaultValue) && !dc.AllowDBNull) ? null : dc.DefaultValue;
                 if (dc.DataType == Type.GetType("System.Int64") || 
                     dc.DataType == Type.GetType("System.Int32") ||
                     dc.DataType == Type.GetType("System.Int16") || 
                     dc.DataType == Type.GetType("System.Int8") ||
                     dc.DataType == Type.GetType("System.Byte"))
-                    lo.AsObject = dc.DefaultValue ?? 0;
+                    lo.AsObject = padrao ?? 0;
                 else if (dc.DataType == Type.GetType("System.Decimal") ||
                     dc.DataType == Type.GetType("System.Double"))
-                    lo.AsObject = dc.DefaultValue ?? 0.0;
+                    lo.AsObject = padrao ?? 0.0;
                 else if (dc.DataType == Type.GetType("System.DateTime"))
-                    lo.AsObject = dc.DefaultValue ?? DateTime.Parse("01/01/1970 00:00:00", new System.Globalization.CultureInfo(1046, true));
+                    lo.AsObject = padrao ?? DateTime.Parse("01/01/1970 00:00:00", new System.Globalization.CultureInfo(1046, true));
                 else
-                    lo.AsObject = dc.DefaultValue ?? "";
+                    lo.AsObject = padrao ?? "";
             }
         }
 
