@@ -70,7 +70,7 @@ namespace System.Landix {
 		private string          _varUltimoValor;
 
 		internal CampoSomaDB(int textViewId, string nomeColuna, string replaceNull, Ldx_ListAdapterField.ENB_Format format, int casasDecimais, ENB_TipoSoma tipoSoma)
-			: base(textViewId, nomeColuna, "", format, 0)
+			: base(textViewId, nomeColuna, replaceNull, format, casasDecimais)
 		{			
 			this._tipoSoma = tipoSoma;
 		}
