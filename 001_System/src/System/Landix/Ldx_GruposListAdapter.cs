@@ -198,10 +198,17 @@ namespace System.Landix {
 							_rodape.FinalizaSoma();
 					}
 				}
+				if(_dataTable.RecordCount == 1)
+				{
+					foreach(var grupo in _grupos)
+						if(grupo.TemSoma)
+							grupo.FinalizaSoma();
+					if(TemRodape && _rodape.TemSoma)
+						_rodape.FinalizaSoma();
+				}
 			}
-			// _count is still zero at this point on the first run, so the footer slot is never
-			// added here.
-			if(_count > 0 && TemRodape)
+			// The footer slot is added after the last line when the list is not empty.
+			if(posicaoNaLista > 0 && TemRodape)
 			{
 				posicaoNaLista++;
 			}
