@@ -37,7 +37,7 @@ namespace System.Landix {
             // Replacing the table disposes the previous one, so a table passed here must not be
             // used elsewhere afterwards.
             set {
-                if (_dataTable != null)
+                if (_dataTable != null && !object.ReferenceEquals(_dataTable, value))
                 {
                     _dataTable.Dispose();
                 }
