@@ -224,8 +224,8 @@ namespace System.Landix
                     retorno.Add(_listaCampos[i].Nome);
                 }
             }
-            // The grouping column is always kept so the DISTINCT rows can still be filtered by it.
-            if (!retorno.Contains(_nomeCampoAgrupamento))
+            // The grouping column, when set, is always kept so the DISTINCT rows can still be filtered by it.
+            if (!string.IsNullOrEmpty(_nomeCampoAgrupamento) && !retorno.Contains(_nomeCampoAgrupamento))
             {
                 retorno.Add(_nomeCampoAgrupamento);
             }
@@ -249,6 +249,10 @@ namespace System.Landix
                     // DISTINCT over the plain fields and grouping column, filtered to the parent's
                     // current row; one line per distinct value.
                     _DTDADOSFILTRADOS = _DTDADOSFILTRADOS.DefaultView.ToTable(true, colunas);
+                }
+                else
+                {
+                    _DTDADOSFILTRADOS = _DTDADOSFILTRADOS.DefaultView.ToTable();
                 }
 
                 _posicaoAtualDadosFiltrados = 0;
