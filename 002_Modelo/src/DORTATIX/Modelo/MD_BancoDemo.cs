@@ -115,9 +115,9 @@ using Landix = System.Landix;
             string outDir = DB_PATH + DB_NAME;
             //Copia o arquivo do Banco de Dados dos assets para o diretório de destino
             Stream myInput = myContext.Assets.Open(DB_NAME);
-            // OpenOrCreate does not truncate, so if an older, larger file is there, its bytes past
-            // the new length stay at the end.
-            FileStream myOutput = new FileStream(outDir, FileMode.OpenOrCreate);
+            // Create truncates an existing file (one that could not be opened as a database), so
+            // no bytes of an older, longer file remain.
+            FileStream myOutput = new FileStream(outDir, FileMode.Create);
             //Escreve no Arquivo de Destino
             byte[] buffer = new byte[1024];
             // Always zero, so each pass fills and writes the buffer from its start.
@@ -145,9 +145,8 @@ using Landix = System.Landix;
 
             // Abre arquivo das imagens
             Stream stmZipOr = myContext.Assets.Open(ZIP_IMAGENS);
-            // Same OpenOrCreate behaviour as the database copy: an existing longer zip is not
-            // truncated.
-            FileStream stmZipDest = new FileStream(dirDestino, FileMode.OpenOrCreate);
+            // Create truncates an existing zip, so no bytes of an older, longer file remain.
+            FileStream stmZipDest = new FileStream(dirDestino, FileMode.Create);
             // Escreve no Arquivo de Destino
             byte[] buffer = new byte[1024];
             int posicaoOffSet = 0;
