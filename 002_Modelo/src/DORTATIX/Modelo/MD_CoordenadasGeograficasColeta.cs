@@ -369,14 +369,14 @@ namespace DORTATIX.Modelo
                         // Anything not in km is taken as metres: "350 m" adds 0.35 km.
                         if (!parteDistancia.Contains("km"))
                         {
-                            // Convert.ToDecimal uses the current culture, so "1,2" only parses as
-                            // 1.2 where the comma is the decimal separator; a parse error also
+                            // The text is parsed as pt-BR, the language asked for in the request,
+                            // so "1,2" parses as 1.2; a parse error also
                             // falls back to the formula.
-                            distanciaMetro += Convert.ToDecimal(metro) / 1000;
+                            distanciaMetro += Convert.ToDecimal(metro, System.Globalization.CultureInfo.GetCultureInfo("pt-BR")) / 1000;
                         }
                         else
                         {
-                            distanciaMetro += Convert.ToDecimal(metro);
+                            distanciaMetro += Convert.ToDecimal(metro, System.Globalization.CultureInfo.GetCultureInfo("pt-BR"));
                         }
                     }
                     // "0" marks that the distance came from the route service.
