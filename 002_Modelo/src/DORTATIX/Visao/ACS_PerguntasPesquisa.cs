@@ -209,7 +209,7 @@ namespace DORTATIX.Visao
 
         /// <summary>
         /// Replaces _DTPER with the result. With a filter active, the table holds only the filtered
-        /// rows, and ValidaFinalizarPesquisa then checks only those.
+        /// rows; ValidaFinalizarPesquisa reads the full list itself.
         /// </summary>
         public void OnPosPostExecuteAsyncTask(int idAsyncTask, object result)
         {
@@ -384,8 +384,9 @@ namespace DORTATIX.Visao
 
         private bool ValidaFinalizarPesquisa()
         {
-            // False when at least one loaded row is mandatory and has IDFRESP 0.
-            if (_DTPER.Search("IDOBG = 1 AND IDFRESP = 0"))
+            // False when at least one question of the survey is mandatory and has IDFRESP 0.
+            Ldx_DbDataTable DTPER = _pesquisa.SelecionaListaPerguntas(this.Intent.GetStringExtra(INTENT_E_COD_AMOSTRA), this.Intent.GetStringExtra(INTENT_E_COD_ROTEIRO));
+            if (DTPER.Search("IDOBG = 1 AND IDFRESP = 0"))
                 return false;
 
             return true;
