@@ -65,10 +65,10 @@ namespace Modelo
                 item.CodMW = Guid.NewGuid().ToString().Trim();
                 item.Insert();
             }
-            else
+            else if (!desejado)
             {
-                // Also reached when desejado is true but the item already exists, so marking an
-                // existing item again deletes it while the screen flag below still shows 1.
+                // Reached only when the item is unmarked; marking an existing item again keeps
+                // its stored row, matching the screen flag below.
                 item.Delete();
             }
 
