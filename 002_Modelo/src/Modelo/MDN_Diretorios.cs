@@ -35,10 +35,15 @@ namespace Modelo
                 if (_dirArquivosImagens != null)
                     return _dirArquivosImagens;
 
-                // Set to "" before probing so a second read after a failed probe still returns the
-                // cached value instead of probing again.
+                // Set to "" before probing; when the mount table cannot be read it is reset so a
+                // later read probes again.
                 _dirArquivosImagens = "";
                 String[] dirStorage = RecuperaTodosDiretoriosStorage();
+                if (dirStorage == null)
+                {
+                    _dirArquivosImagens = null;
+                    return "";
+                }
 
                 String dirConfiguracaoNaoEncontrada = "";
                 // The last storage root that already holds the images folder wins; the first root
