@@ -251,8 +251,8 @@ namespace Modelo
 
                     // On Zebra EPL every call becomes its own positioned text field. The vertical
                     // position grows by 30 dots before each field, so the first text lands at y =
-                    // 130 and the next at 160. The position is never reset, so it keeps growing
-                    // for the whole life of the instance.
+                    // 130 and the next at 160. The position is reset by Init_Zebra when each job
+                    // starts.
                     if(_Modelo == ENN_ModeloImpressora.Zebra_EPL)
                     {
                         _posicaoVertical += 30;
@@ -1199,6 +1199,7 @@ namespace Modelo
         private void Init_Zebra()
         {          
             this._Comandos.CodificacaoPadrao = ENN_Codificacao.WESTERN_1252;
+            this._posicaoVertical = 100;
             // ClearImageBuffer appears at both the start and the end so that the label buffer is
             // empty before the first text field. The settings written in between are not cleared
             // by it. Width 620 is in dots.
@@ -1403,9 +1404,8 @@ namespace Modelo
             #endregion
 
 
-                // The data is appended right after the HRI font command, so it is also printed as
-                // text before the barcode itself.
-                if (!this.EscreverASCII("^]f0" + CodigoBarras, ref mensagemErro))
+                // Selects the HRI font. The data is sent only with the barcode command below.
+                if (!this.EscreverASCII("^]f0", ref mensagemErro))
                     return false;
 
             switch (PosicaoHRI)
