@@ -1040,6 +1040,11 @@ namespace Modelo
             return stat.BlockCount * blockSize;
         }
 
+        private static string EscapaTextoJavaScript(string texto)
+        {
+            return texto.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
+        }
+
         public static void CreateJavaScript(Ldx_DbDataTable DTGEO, ref string msg)
         {
             try
@@ -1077,8 +1082,8 @@ namespace Modelo
                         SW.WriteLine("             { ");
                         // '&' is removed and line breaks in the description become <br>, so the
                         // text stays on one line inside the quoted string.
-                        SW.WriteLine("                'Title': '" + DTGEO.FieldByName("TITULO").RemoveChars(new char[] { '&' }).AsString + "', ");
-                        SW.WriteLine("                'Description': '" + DTGEO.FieldByName("DESCRICAO").RemoveChars(new char[] { '&' }).AsString.Replace("\n", "<br>") + "' "); //--> Para ?nao quebrar o xml do mapa
+                        SW.WriteLine("                'Title': '" + EscapaTextoJavaScript(DTGEO.FieldByName("TITULO").RemoveChars(new char[] { '&' }).AsString) + "', ");
+                        SW.WriteLine("                'Description': '" + EscapaTextoJavaScript(DTGEO.FieldByName("DESCRICAO").RemoveChars(new char[] { '&' }).AsString.Replace("\n", "<br>")) + "' "); //--> Para ?nao quebrar o xml do mapa
                         SW.WriteLine("             }");
                         SW.WriteLine("      },");
                     } while (DTGEO.Next());
