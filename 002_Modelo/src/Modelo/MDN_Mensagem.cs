@@ -337,6 +337,12 @@ namespace Modelo
             this._listaModulos.Clear();
         }
 
+        private static string EscapaHtml(string texto)
+        {
+            if (texto == null) return "";
+            return texto.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&#39;");
+        }
+
         /// <summary>
         /// Writes text as code page 1252. On failure it closes the stream itself, so callers just
         /// return false and do not close the stream again.
@@ -843,7 +849,7 @@ namespace Modelo
             if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#ffffff'><B>Assunto</B></FONT></TD>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          </TR>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          <TR BGCOLOR = '#ECECED'>")) return false;
-            if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#000000'>" + this._assunto + "</FONT></TD>")) return false;
+            if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#000000'>" + EscapaHtml(this._assunto) + "</FONT></TD>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          </TR>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          <TR BGCOLOR = '#D4D0C8'>")) return false;
             if (!EscreveNoArquivo(fileHtml, "    </TABLE>")) return false;
@@ -853,7 +859,7 @@ namespace Modelo
             if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#ffffff'><B>Descrição</B></FONT></TD>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          </TR>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          <TR BGCOLOR = '#ECECED'>")) return false;
-            if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#000000'>" + this._descricao + "</FONT></TD>")) return false;
+            if (!EscreveNoArquivo(fileHtml, "              <TD ALIGN='LEFT'><FONT SIZE='2' COLOR='#000000'>" + EscapaHtml(this._descricao) + "</FONT></TD>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          </TR>")) return false;
             if (!EscreveNoArquivo(fileHtml, "          <TR BGCOLOR = '#D4D0C8'>")) return false;
             if (!EscreveNoArquivo(fileHtml, "    </TABLE>")) return false;
@@ -1236,7 +1242,7 @@ namespace Modelo
                     string codigo = rs.FieldByName("CDMSG").AsString;
 
                     MDN_Mensagem mensagem = new MDN_Mensagem(codigo);
-                    mensagem.Delete();
+                    mensagem.ExcluirMensagem();
                 } while (rs.Next());
             }
 
@@ -1352,8 +1358,8 @@ namespace Modelo
             envelope.Tipo = ENN_TipoEnvelope.MENSAGEM;
             envelope.Assunto = this._assunto;
             envelope.Criacao = DateTime.Now;
-            // Expiry is set to the creation moment.
-            envelope.Vencimento = DateTime.Now;
+            // Expiry is the message validity date, or the creation moment when none is set.
+            envelope.Vencimento = this._dat_vigencia > DateTime.MinValue ? this._dat_vigencia : DateTime.Now;
             envelope.Remetente = MDN_GlobalVars.Usuario.Login.ToLower();
         }
 
