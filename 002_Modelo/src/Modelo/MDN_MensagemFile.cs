@@ -108,9 +108,9 @@ namespace Modelo
         #region Public methods
         public bool Incluir()
         {
-            // This reads the field, not the property, so it throws if no message object was
-            // assigned or loaded first.
-            this._cod_mensagem = this._mensagem.Codigo;
+            // This reads the property, which loads the message from its code if no message
+            // object was assigned first.
+            this._cod_mensagem = this.Mensagem.Codigo;
 
             return (this.Insert() > 0);
         }
