@@ -209,9 +209,10 @@ namespace Modelo
         public bool Incluir()
         {
 
-            // This throws if no message object was assigned, because it reads the field and not
-            // the property.
-            this._cod_mensagem = this._mensagem.Codigo;
+            // The code is taken from the message object only when one was assigned; otherwise
+            // the code already held is kept.
+            if (this._mensagem != null)
+                this._cod_mensagem = this._mensagem.Codigo;
 
             return (this.Insert() > 0);
         }
