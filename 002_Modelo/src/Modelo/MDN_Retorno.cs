@@ -639,10 +639,10 @@ namespace Modelo
 
             if (filtrardata)
             {
-                // The string before "AND" carries no leading space, so the unix value and the
-                // keyword meet directly in the SQL text.
+                // The string before "AND" carries a leading space, so the unix value and the
+                // keyword stay apart in the SQL text.
                 strsql = strsql + " AND PED.DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datainicial) +
-                "AND " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datafinal.AddHours(23).AddMinutes(59).AddSeconds(59));
+                " AND " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datafinal.AddHours(23).AddMinutes(59).AddSeconds(59));
             }
             
             strsql = strsql + " ORDER BY PED.DTPED DESC ";
