@@ -76,6 +76,17 @@ namespace Modelo
             return valor == null ? null : valor.Replace("'", "''");
         }
 
+        /// <summary>
+        /// Marca o campo mapeado como alterado, quando existir no mapeamento
+        /// </summary>
+        /// <param name="atributo"></param>
+        private void MarcaCampoAlterado(string atributo)
+        {
+            var campo = this.MappingTable.Fields.Find(p => p.Atributo == atributo);
+            if (campo != null)
+                campo.IncField = true;
+        }
+
         #endregion
 
         /// <summary>
@@ -230,7 +241,7 @@ namespace Modelo
                 {
                     // When both a module and a client are given, they are joined with OR, so a
                     // match on either is enough.
-                    CDMSGLIMIT += (modulo != null ? " OR " : " AND ") 
+                    CDMSGLIMIT += (modulo != null ? " OR CDUSU = '" + EscapaSql(Codigo) + "' AND " : " AND ") 
                                 + @" CDMSG IN (SELECT CDMSG
             	                FROM TMVSASSMSGCLI
             	                WHERE CDCL = '" + EscapaSql(cliente.Codigo) + "')";
@@ -286,6 +297,7 @@ namespace Modelo
                             TMVSMSG MSG , TMVSASSMSGUSU USU
                         WHERE
                             MSG.CDMSG = USU.CDMSG
+                            AND USU.CDUSU = '" + EscapaSql(Codigo) + @"'
                             AND MSG.CDMSG IN (" + CDMSGLIMIT + @")
                             AND MSG.DTVIGE >= " + Persistencia.Conexao.Connection.DateNowDataBase() + @"
                         ORDER BY 
@@ -371,7 +383,7 @@ namespace Modelo
         public bool ValidaLogin(string login)
         {
             // Sets the code only when the login matches a user whose team has a TMVSEQPCARGA row.
-            // Otherwise the code is left as it was and Load decides the result.
+            // Otherwise the result is false.
             string SQL = "";
 
             _login = login;
@@ -383,14 +395,15 @@ namespace Modelo
                      WHERE DSLOGN = '" + EscapaSql(_login) + "' ";
 
             Ldx_DbDataReader _reader = Persistencia.Conexao.Connection.SelectReader(SQL);
-            if (!_reader.IsEmpty)
+            bool _encontrado = !_reader.IsEmpty;
+            if (_encontrado)
             {
                 _codigo = _reader.FieldByName("CDUSU").AsString;
             }
             _reader.Close();
             _reader.Dispose();
 
-            return this.Load();
+            return _encontrado && this.Load();
         }
 
         /// <summary>
@@ -415,7 +428,8 @@ namespace Modelo
                    WHERE USU.DSLOGN = '" + EscapaSql(_login) + "' ";
 
             Ldx_DbDataReader _reader = Persistencia.Conexao.Connection.SelectReader(SQL);
-            if (!_reader.IsEmpty)
+            bool _encontrado = !_reader.IsEmpty;
+            if (_encontrado)
             {
                 _codigo = _reader.FieldByName("CDUSUPAI").AsString;
                 _cod_equipePreposto = _reader.FieldByName("CDEQPPRE").AsString;
@@ -423,7 +437,7 @@ namespace Modelo
             _reader.Close();
             _reader.Dispose();
 
-            return this.Load();
+            return _encontrado && this.Load();
         }
 
         /// <summary>
@@ -590,7 +604,7 @@ namespace Modelo
                 _unidade = value;
                 _cod_unidade = _unidade.Codigo;
                             
-                this.MappingTable.Fields.Find(p => p.Atributo == "_cod_unidade").IncField = true;
+                MarcaCampoAlterado("_cod_unidade");
             }
         }
 
@@ -689,13 +703,13 @@ namespace Modelo
             {
                 // Apenas vendedores das plataformas principais ( sigla 'P'), ou preposto (sigla 'E') 
                 // geram a carga para vendedores portáteis, com sigla diferente de 'E' ou 'P'.
-                if ( _equipe.CodigoTipoPlataforma == "1" || _equipe.CodigoTipoPlataforma == "3" || _equipe.CodigoTipoPlataforma == "5" || _equipe.CodigoTipoPlataforma == "7" )
+                if ( this.Equipe.CodigoTipoPlataforma == "1" || this.Equipe.CodigoTipoPlataforma == "3" || this.Equipe.CodigoTipoPlataforma == "5" || this.Equipe.CodigoTipoPlataforma == "7" )
                 {
-                    // Uses the field, not the property, so the team must already be loaded.
-                    return "p" + _equipe.Codigo + ".zfx";
+                    // Uses the property, so the team is loaded when needed.
+                    return "p" + this.Equipe.Codigo + ".zfx";
                 }
 
-                return "e" + _equipe.Codigo + ".zfx";
+                return "e" + this.Equipe.Codigo + ".zfx";
             }
         }
 
@@ -726,7 +740,7 @@ namespace Modelo
         {
             get
             {
-                return "a" + _equipe.Codigo + ".zfx";
+                return "a" + this.Equipe.Codigo + ".zfx";
             }
         }
 
@@ -792,10 +806,10 @@ namespace Modelo
         {
             get
             {
-                // Builds a user from the deputy team code used as a user code. The setter stores a
-                // user code in the same field.
+                // Builds the user of the deputy team. The setter stores a
+                // user code in the deputy team field.
                 if (_usuarioPreposto == null)
-                    _usuarioPreposto = new MDN_Usuario(_cod_equipePreposto);
+                    _usuarioPreposto = new MDN_Usuario(this.EquipePreposto);
                 return _usuarioPreposto;
             }
             set
@@ -814,7 +828,7 @@ namespace Modelo
         public string IdfRecMsgPDA
         {
             get { return _idf_rec_msg_pda; }
-            set { _idf_rec_msg_pda = value; MappingTable.Fields.Find(p => p.Atributo == "_idf_rec_msg_pda").IncField = true; }
+            set { _idf_rec_msg_pda = value; MarcaCampoAlterado("_idf_rec_msg_pda"); }
         }
 
         private string _idfDesativado = "0";
@@ -825,7 +839,7 @@ namespace Modelo
             set
             {
                 _idfDesativado = value ? "1" : "0";
-                MappingTable.Fields.Find(p => p.Atributo == "_idfDesativado").IncField = true;
+                MarcaCampoAlterado("_idfDesativado");
             }
         }
 
