@@ -557,12 +557,12 @@ namespace Modelo
             else if (this.IdfTipoModeloPesquisa == EN_TipoPesquisa.LISTA_PERGUNTAS)
             {
                 // A question list moves strictly by order number, so the previous question is the
-                // one at seqAtual - 1. With seqAtual 0 this looks for order -1, finds nothing and
-                // returns an empty string.
+                // one with the highest order number below seqAtual. With seqAtual 0 this finds
+                // nothing and returns an empty string.
                 strSql = " SELECT CDPER " +
                             " FROM TPPERGPESQ " +
                             " WHERE CDPESQ = '" + EscapaSql(this.Codigo) + "' " +
-                            " AND NUORD = " + (seqAtual - 1) + " " +
+                            " AND NUORD < " + seqAtual + " " +
                             " ORDER BY NUORD DESC ";
             }
 
