@@ -486,8 +486,10 @@ namespace Modelo
                     whereStr += " 1 = 2 ";
                 }
 
-                // The query filters on no code, so with type "6" the result is true whenever any
-                // list is available, not only codTabelaPreco.
+                whereStr = " WHERE TAB.CDTAB = '" + EscapaTexto(codTabelaPreco) + "' AND (" + whereStr.Substring(7) + ") ";
+
+                // Both branches filter on codTabelaPreco, so with type "6" the result is true only
+                // when that list is available.
                 sql = "   SELECT TAB.CDTAB  AS CDTAB, " +
                       "          TAB.DSTAB  AS DSTAB, " +
                       "          TAB.IDPROM AS IDPROM " +
@@ -512,6 +514,7 @@ namespace Modelo
                         "              LIV.CDDRV = '" + EscapaTexto(_itemControle.Produto.CodDerivacao) + "' AND " +
                         "              LIV." + MD_PedidoItemMD1.BuscaDesColunaPrecos(_itemControle.CondicaoPagamento.CodColunaPreco) + " > 0 ) ") +
                       "   WHERE TAB.CDTAB NOT IN(SELECT CDTAB FROM TMVOTABREST)" +
+                      "     AND TAB.CDTAB = '" + EscapaTexto(codTabelaPreco) + "'" +
                         " ORDER BY DSTAB";
 
                 
