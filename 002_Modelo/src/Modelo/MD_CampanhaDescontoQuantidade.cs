@@ -62,9 +62,9 @@ namespace Modelo
             {
                 if (this._campanhaDescontoElemento == null)
                 {
-                    // Uses the campaign field as it stands, not the CampanhaDesconto property, so
-                    // if that field was never set the element is built with a null campaign.
-                    this._campanhaDescontoElemento = new MD_CampanhaDescontoElemento(this._campanhaDesconto, this._elementoCampanha);
+                    // Uses the CampanhaDesconto property, so a campaign not yet accessed is built
+                    // from the stored campaign code first.
+                    this._campanhaDescontoElemento = new MD_CampanhaDescontoElemento(this.CampanhaDesconto, this._elementoCampanha);
 
                 }
                 return this._campanhaDescontoElemento;
