@@ -88,9 +88,8 @@ public string Codigo {
             // Filtra por roteiro se parametro estiver set -> bem como a variavel codRoteiro contém um código de roteiro especificado
             if (MDN_GlobalVars.ParametrosPerfil.IdfPermiteConsultaValidaRoteiro && codRoteiro != "-1")
             {
-                // The roteiro join refers to the CLI alias. In the city-table branch that alias
-                // exists only when apenasComClientes is true, so a roteiro filter with
-                // apenasComClientes false yields a query naming an unknown alias.
+                // The roteiro join refers to the CLI alias. In the city-table branch the client
+                // join is added whenever this filter is set, so the alias is always declared.
                 consultaRoteiro = " INNER JOIN TMVOVIS VIS    ON (VIS.CDCL = CLI.CDCL AND VIS.CDROT = '" + (codRoteiro ?? "").Replace("'", "''") + "') ";
             }
 		    
@@ -100,7 +99,7 @@ public string Codigo {
                 // CDCIDUF joins code and state into one picker key, so the same city code in two
                 // states gives two rows. Example: code "10" in "SP" gives "10SP".
                 sql += " SELECT CID.DSCID AS DSCID,         CID.CDCID AS CDCID,         CID.DSUF  AS DSUF,          (CID.CDCID || CID.DSUF) AS CDCIDUF  FROM TMVOCIDADE CID " +
-                       (apenasComClientes ? "      INNER JOIN TMVOCLI CLI          ON (CLI.CDCIDP = CID.CDCID AND " +
+                       (apenasComClientes || consultaRoteiro != "" ? "      INNER JOIN TMVOCLI CLI          ON (CLI.CDCIDP = CID.CDCID AND " +
                        "                                      CLI.DSUFP  = CID.DSUF) " : "")
                        + consultaRoteiro;
             }
@@ -112,7 +111,7 @@ public string Codigo {
                     " SELECT DSCIDP AS DSCID,          DSCIDP AS CDCID,          DSUFP  AS DSUF,           (DSCIDP || DSUFP) AS CDCIDUF"
                     + " FROM TMVOCLI CLI"
                     + consultaRoteiro
-                    + " GROUP BY DSCIDP ";
+                    + " GROUP BY DSCIDP, DSUFP ";
             }
 		    // TMVSPARAMGL is used only as a source table for the literal row. If it holds more
 		    // than one row, UNION still collapses the copies to one. If it is empty, no blank row
@@ -259,7 +258,7 @@ public string Codigo {
 
                 // This GROUP BY must be appended after the module joins, because it closes the
                 // FROM clause.
-                sql += " GROUP BY CLI.DSCIDP ";
+                sql += " GROUP BY CLI.DSCIDP, CLI.DSUFP ";
             }
             
 			if (addRegistroBranco)
