@@ -127,9 +127,9 @@ namespace Modelo
                 this._cidade = value;
                 this._codigoCidade = this._cidade.Codigo;
                 this._uf = this._cidade.UF;
-                // Only the city code is flagged as changed here; _uf is assigned directly and will
-                // not be marked unless UF is also set.
+                // City code and state come together from the city, so both are flagged.
                 this.MappingTable.Fields.Find(p => p.Atributo == "_codigoCidade").IncField = true;
+                this.MappingTable.Fields.Find(p => p.Atributo == "_uf").IncField = true;
             }
         }
         public MD_Bairro Bairro

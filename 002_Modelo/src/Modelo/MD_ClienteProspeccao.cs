@@ -214,7 +214,7 @@ namespace Modelo
 			set 
 			{ 
 				_cidade = value; 
-				// City and state are copied together, yet only the city field is marked through
+				// City and state are copied together, and both fields are marked through
 				// IncField here.
 				_codigoCidade = _cidade.Codigo; 
 				_uf = _cidade.UF;
@@ -222,6 +222,11 @@ namespace Modelo
 				MappingTable.
 					Fields.
 					Find( delegate( TableField p ){ return p.Atributo == "_codigoCidade"; } ).
+					IncField = true;
+
+				MappingTable.
+					Fields.
+					Find( delegate( TableField p ){ return p.Atributo == "_uf"; } ).
 					IncField = true;
 			} 
 		}
@@ -255,6 +260,11 @@ namespace Modelo
                 {
                     _cidade = new MD_Cidade(_codigoCidade, _uf);
                     _codigoCidade = _cidade.Codigo; 
+
+                    MappingTable.
+                        Fields.
+                        Find( delegate( TableField p ){ return p.Atributo == "_codigoCidade"; } ).
+                        IncField = true;
                 }
 
 				MappingTable.
