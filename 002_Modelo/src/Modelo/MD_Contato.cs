@@ -212,17 +212,17 @@ namespace Modelo
                 }
                 return _cidade;
             }
-            // Copies code and state, but only _codigoCidade is flagged, so UF is written only when
-            // it was also flagged elsewhere.
+            // Copies code and state, and flags both columns.
             set {   _cidade = value;
                     _codigoCidade =  _cidade.Codigo;
                     _uf =  _cidade.UF;
                     this.MappingTable.Fields.Find(p => p.Atributo == "_codigoCidade").IncField = true;
+                    this.MappingTable.Fields.Find(p => p.Atributo == "_uf").IncField = true;
                 }
         }
         /// <summary>
         /// When the city table is in use, changing the state reloads the city with the old city
-        /// code and adopts the code that lookup returns; the new city code is not flagged here.
+        /// code and adopts the code that lookup returns; the new city code is flagged here.
         /// </summary>
         public string UF
         {
@@ -234,6 +234,7 @@ namespace Modelo
                 {
                     _cidade = new MD_Cidade(_codigoCidade, _uf);
                     _codigoCidade = _cidade.Codigo;
+                    this.MappingTable.Fields.Find(p => p.Atributo == "_codigoCidade").IncField = true;
                 }
                 this.MappingTable.Fields.Find(p => p.Atributo == "_uf").IncField = true;
             }
