@@ -9,7 +9,7 @@ namespace Modelo
 		/// Clears the tables already uploaded and moves the remaining records to their unloaded
 		/// status, with closed orders becoming DESCARREGADO. The || chain short-circuits, so the
 		/// first step that returns false skips all later steps. Steps that ran before it are not
-		/// reversed.
+		/// reversed here; Gerar runs this inside a transaction and rolls it back on false.
 		/// </summary>
 		public static bool RemoveFechamentoDia()
 		{
@@ -234,14 +234,20 @@ namespace Modelo
 						{
 							msgErro = "Não existem informações na descarga!\n\nO arquivo foi removido!";
 						}
-						else if (!RemoveFechamentoDia())
-						{
-							msgErro = "Erro ao atualizar os dados descarregados!";
-						}
 						else
 						{
-							MDN_Backup.Gerar();
-							return true;
+							Persistencia.Conexao.Connection.StartInicaTransaction();
+							if (!RemoveFechamentoDia())
+							{
+								Persistencia.Conexao.Connection.Rollback();
+								msgErro = "Erro ao atualizar os dados descarregados!";
+							}
+							else
+							{
+								Persistencia.Conexao.Connection.Commit();
+								MDN_Backup.Gerar();
+								return true;
+							}
 						}
 					}
 				}
