@@ -162,7 +162,7 @@ namespace Modelo
         "  WHERE CDPROD  = '0' " +
         "    AND CDDRV   = '0' " +
         "    AND CDGRPR  = '" + Aspas(item.Produto.Grupo.Codigo) + "' " +
-        "    AND QTAGRM  = " + item.Produto.AgrupMinimo + " " +
+        "    AND QTAGRM  = " + new Ldx_Object(item.Produto.AgrupMinimo).Coma2Point().AsString + " " +
         "    AND (CDREG  = '" + Aspas(item.Pedido.Cliente.CodRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
         "    AND (CDPRAC = '" + Aspas(item.Pedido.Cliente.Praca.Codigo) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
         "    AND NRININ <= " + new Ldx_Object(item.SomaQuantidadeSubgrupo()).Coma2Point().AsString + " " +
@@ -271,7 +271,7 @@ namespace Modelo
         "  WHERE CDPROD  = '0' " +
         "    AND CDDRV   = '0' " +
         "    AND CDGRPR  = '" + Aspas(codGrupo) + "' " +
-        "    AND QTAGRM  = " + agrupamento + " " +
+        "    AND QTAGRM  = " + new Ldx_Object(agrupamento).Coma2Point().AsString + " " +
         "    AND (CDREG  = '" + Aspas(codRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
         "    AND (CDPRAC = '" + Aspas(codPraca) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
         "    AND NRININ  =  " + new Ldx_Object(qtdeInicial).Coma2Point().AsString + " " +

@@ -2802,7 +2802,7 @@ namespace Modelo
                          "           (SELECT CDPROD " +
                          "            FROM TMVOPROD " +
                          "            WHERE CDGRPR = '" + Produto.Grupo.Codigo + "'" +
-                         "              AND QTAGRM = '" + Produto.AgrupMinimo + "') ";
+                         "              AND QTAGRM = '" + new Ldx_Object(Produto.AgrupMinimo).Coma2Point().AsString + "') ";
 
             return
                 Persistencia.Conexao.Connection.SelectTable(sql).FieldByName("QTD_SUBGRUPO").AsDecimal +

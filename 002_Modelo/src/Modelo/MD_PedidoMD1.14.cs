@@ -167,7 +167,7 @@ namespace Modelo
                                  " WHERE CDPROD  = '0' " +
                                  "   AND CDDRV   = '0' " +
                                  "   AND CDGRPR   = '" + EscaparSql(pedItem.Produto.Grupo.Codigo) + "' " +
-                                 "   AND QTAGRM   = '" + pedItem.Produto.AgrupMinimo + "' " +
+                                 "   AND QTAGRM   = '" + new Ldx_Object(pedItem.Produto.AgrupMinimo).Coma2Point().AsString + "' " +
                                  "   AND (CDREG  = '" + EscaparSql(pedItem.Pedido.Cliente.CodRegiao) + "' OR CDREG  = '' OR CDREG  IS NULL) " +
                                  "   AND (CDPRAC = '" + EscaparSql(pedItem.Pedido.Cliente.Praca.Codigo) + "' OR CDPRAC = '' OR CDPRAC IS NULL) " +
                                  "   AND DTININ <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Now.Date) +
@@ -187,7 +187,7 @@ namespace Modelo
                         // not this item's quantity.
                         qtde = pedItem.SomaQuantidadeSubgrupo();
 
-                        itensFiltro += " (PRO.CDGRPR = '" + EscaparSql(pedItem.Produto.Grupo.Codigo) + "' AND PRO.QTAGRM = " + pedItem.Produto.AgrupMinimo + ") OR ";
+                        itensFiltro += " (PRO.CDGRPR = '" + EscaparSql(pedItem.Produto.Grupo.Codigo) + "' AND PRO.QTAGRM = " + new Ldx_Object(pedItem.Produto.AgrupMinimo).Coma2Point().AsString + ") OR ";
 
                         // Reset again because the product block may have set it; each level
                         // decides independently.
