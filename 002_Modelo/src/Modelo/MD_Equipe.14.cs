@@ -334,7 +334,7 @@ namespace Modelo
                     {
                         if (cidade == "" && cliente == "")
                         {
-                            Rel_TitulosFaturarFaturadosMontaTitulos(ref builderResumo, ref handle, ref nContadorPedidos, ref nContadorClientes, tipoRelatorio, equipe, cidade, uf, dataInicio, dataFim, "", exibeTitulos, tipoOperacao);
+                            Rel_TitulosFaturarFaturadosMontaTitulos(ref builderResumo, ref handle, ref nContadorPedidos, ref nContadorClientes, tipoRelatorio, sqlAux.FieldByName("CDEQP").AsString, cidade, uf, dataInicio, dataFim, "", exibeTitulos, tipoOperacao);
                             cTotalClientes = nContadorClientes.ToString();
                         }
                     }
