@@ -190,7 +190,7 @@ namespace Modelo
                              "   AND CAB.DTEMIS <= " + Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                            " GROUP BY EQP.CDEQP ";
 
-                    sSql += " UNION ";
+                    sSql += " UNION ALL ";
 
                     sSql += " SELECT EQP.DSNOME AS DSNOME, " +
                            "        EQP.CDEQP  AS CDEQP, " +

@@ -217,7 +217,7 @@ namespace Modelo
                               "   AND CAB.DTEMIS <= " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(dataFim.Date) +
                               " GROUP BY 2";
                     sqlText = sqlText +
-                              " UNION ";
+                              " UNION ALL ";
                     //Pedidos
                     sqlText = sqlText +
                               " SELECT " +
