@@ -228,7 +228,7 @@ namespace Modelo
                                       "   AND CAB.DTEMIS <= " + Connection.DateTimeToDateTimeUnix(dataFim.Date) + " " +
                                       " GROUP BY CLI.CDCL ";
                     //Parte 2 do select
-                    strSql += " UNION ";
+                    strSql += " UNION ALL ";
                     strSql += " SELECT " +
                              "        CLI.CDCL   AS CDCL, " +
                              "        CLI.DSRAZ  AS DSRAZ, " +
@@ -276,7 +276,7 @@ namespace Modelo
                     // The inner halves each group by client. The outer SUM then adds a client's
                     // invoiced total and pending-order total into one value, for example 100.00
                     // invoiced plus 40.00 pending gives 140.00. If the two halves return exactly
-                    // the same row, UNION keeps only one copy.
+                    // the same row, UNION ALL keeps both copies.
                     strSql += ") AS TMP " +
                              " GROUP BY TMP.CDCL " +
                              " ORDER BY TMP.DSRAZ ";
@@ -366,12 +366,13 @@ namespace Modelo
                     }
                     else
                     {
+                        int qtdCli = 0;
                         if (exibeTitulos)
                         {
-                            // Here the detail call also adds its distinct-client count to
-                            // qtdClientes, so a client shown with details is counted both here and
-                            // by the RecordCount added above.
-                            Rel_TitulosFaturarFaturadosMontaTitulos(ref builderResumo, ref handle, ref qtdPedidos, ref qtdClientes, tipoRelatorio, equipe, cidade, uf, dataInicio, dataFim, cliRelatorio.FieldByName("CDCL").AsString, exibeTitulos, tipoOperacao);
+                            // The detail call adds its distinct-client count to a local counter,
+                            // so a client shown with details is counted only by the RecordCount
+                            // added above.
+                            Rel_TitulosFaturarFaturadosMontaTitulos(ref builderResumo, ref handle, ref qtdPedidos, ref qtdCli, tipoRelatorio, equipe, cidade, uf, dataInicio, dataFim, cliRelatorio.FieldByName("CDCL").AsString, exibeTitulos, tipoOperacao);
                         }
                     }
                 } while (cliRelatorio.Next());
