@@ -30,7 +30,7 @@ namespace Modelo
                 // Only teams that have order headers are listed, so teams with no orders never get
                 // a block in the union.
                 Ldx_DbDataTable vTDirEq = Persistencia.Conexao.Connection.SelectTable(
-                    @"SELECT DISTINCT E.CDEQP AS CDEQP 
+                    @"SELECT DISTINCT E.CDEQP AS CDEQP, E.DSNOME AS DSNOME 
                     FROM TMVSEQP E 
                         INNER JOIN TMVOCNFS C 
                             ON (E.CDEQP = C.CDEQP)");
@@ -49,7 +49,7 @@ namespace Modelo
                     // The per-team method returns SQL text and does not run it. Each block is a
                     // complete SELECT with no ORDER BY, because an ORDER BY inside a UNION member
                     // is rejected.
-                    vSql += MDN_GlobalVars.Usuario.Equipe.SelecionaPositivacaoProdutosPorEquipe(tipo, vEquipe, dataInicio, dataFim, nomeVendedor);
+                    vSql += MDN_GlobalVars.Usuario.Equipe.SelecionaPositivacaoProdutosPorEquipe(tipo, vEquipe, dataInicio, dataFim, vTDirEq.FieldByName("DSNOME").AsString);
                     // The separator is appended after every block, including the last one. That
                     // trailing separator is removed after the loop.
                     vSql += " UNION ";
