@@ -477,7 +477,7 @@ namespace Modelo
                     Rel_DebitoCreditoMontaCorpo(ref builderResumo, ref handle, ref TVLTBL, ref TVLVND, ref TVLDFR, dtini, dtfim, TBEQP.FieldByName("CDEQP").AsString);
 
                     // Soma Pra saber o % Total
-                    TPRDFR = ((TVLVND - TVLTBL) / TVLTBL) * 100;
+                    TPRDFR = TVLTBL != 0 ? ((TVLVND - TVLTBL) / TVLTBL) * 100 : 0;
 
                     MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <br>");
                 } while (TBEQP.Next());
