@@ -1,6 +1,7 @@
 using System;
 using System.Landix;
 using System.Text;
+using System.Globalization;
 using Persistencia;
 
 namespace Modelo
@@ -160,7 +161,7 @@ namespace Modelo
                                 "  FROM TMVOINCENTIVO " +
                                 " WHERE CDCNCO = '" + (condComercial ?? "").Replace("'", "''") + "'" +
                                 "        AND CDEQP = '" + (equipe ?? "").Replace("'", "''") + "'" +
-                                "        AND  " + nroReg.ToString() + " BETWEEN NUFXIN AND  NUFXFI ";
+                                "        AND  " + nroReg.ToString(CultureInfo.InvariantCulture) + " BETWEEN NUFXIN AND  NUFXFI ";
 
             Ldx_DbDataReader dadosIncentivo = Conexao.Connection.SelectReader(sqlComando);
 
@@ -186,11 +187,11 @@ namespace Modelo
             proxIncentivo = 0;
 
             string sqlComando = " SELECT PCINCE, " +
-                                "        NUFXIN  - " + nroReg.ToString() + " AS NROPROXFAIXA " +
+                                "        NUFXIN  - " + nroReg.ToString(CultureInfo.InvariantCulture) + " AS NROPROXFAIXA " +
                                 "  FROM TMVOINCENTIVO " +
                                 " WHERE CDCNCO = '" + (condComercial ?? "").Replace("'", "''") + "'" +
                                 "        AND CDEQP = '" + (equipe ?? "").Replace("'", "''") + "'" +
-                                "        AND NUFXIN  - " + nroReg.ToString() + " > 0 " +
+                                "        AND NUFXIN  - " + nroReg.ToString(CultureInfo.InvariantCulture) + " > 0 " +
                                 " ORDER BY NROPROXFAIXA ";
 
             Ldx_DbDataReader dadosIncentivo = Conexao.Connection.SelectReader(sqlComando);
