@@ -266,7 +266,7 @@ namespace Modelo
 
                     sql += " WHERE PRO.DSITEM LIKE '%" + MD_GlobalVars.TrataAspasSimples(txtBusca) + "%' ";
 
-                    if (codGrupo != "")
+                    if ((codGrupo != "") && (!MDN_GlobalVars.ParametrosGlobais.IdfProdPertenceVariosGr))
                     {
                         sql += " AND PRO.CDGRPR = '" + MD_GlobalVars.TrataAspasSimples(codGrupo) + "' ";
                     }
@@ -352,7 +352,7 @@ namespace Modelo
 
                     //verifica se o select possui algum levantamento, utilizado na seleção de produto, para
                     //ignorar a coluna vazia da consulta
-                    possuiLevantamento = Conexao.Connection.Select("SELECT CDPR FROM TMVSLVCL WHERE CDPR = '" + MD_GlobalVars.TrataAspasSimples(Produto.Codigo) + "'");
+                    possuiLevantamento = Conexao.Connection.Select("SELECT CDPR FROM TMVSLVCL WHERE CDCL = '" + MD_GlobalVars.TrataAspasSimples(Cliente.Codigo) + "' AND CDPR = '" + MD_GlobalVars.TrataAspasSimples(Produto.Codigo) + "'");
                 }
 
                 // The reader is closed and disposed on every path that opens it.
