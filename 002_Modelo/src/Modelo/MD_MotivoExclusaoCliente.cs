@@ -28,9 +28,9 @@ namespace Modelo
             set
             {
                 _codIncremental = value;
-                // Flags the customer field, not the CDINC key field. Any change here changes what
+                // Flags the CDINC key field. Any change here changes what
                 // Load and save receive.
-                MappingTable.Fields.Find(p => p.Atributo == "_codCliente").IncField = true;
+                MappingTable.Fields.Find(p => p.Atributo == "_codIncremental").IncField = true;
             }
         }
         public string CodCliente
