@@ -899,8 +899,8 @@ namespace Modelo
         /// <summary>
         /// Accumulates cost per item. Each item's net price first has the order discount spread
         /// proportionally, using VlrDescontoPePedido / VlrPedido. The result is shown as a
-        /// percentage of VlrFinal with 4 decimals. The do/while processes the first row even when
-        /// the selection is empty.
+        /// percentage of VlrFinal with 4 decimals. The do/while runs only when the selection has a
+        /// first row, and a zero VlrPedido or VlrFinal gives a zero ratio.
         /// </summary>
         private void Rel_MontaCMVPedido(ref StringBuilder builderResumo, ref nint handle)
         {
@@ -914,7 +914,7 @@ namespace Modelo
             VlrCMV = 0;
             VlrPercCMV = 0;
 
-            DT_RESUMO.First();
+            if (DT_RESUMO.First())
             do
             {
                 decimal VlrPedProd = DT_RESUMO.FieldByName("VLVEND").AsDecimal;
@@ -923,13 +923,13 @@ namespace Modelo
                 decimal PercReduc = DT_RESUMO.FieldByName("PCREDU").AsDecimal;
                 decimal VlrPercTrib = DT_RESUMO.FieldByName("PCTRIB").AsDecimal;
 
-                VlrProduto = (VlrProdCust + (VlrPedProd - (VlrPedProd * (this.VlrDescontoPePedido / this.VlrPedido))) *
+                VlrProduto = (VlrProdCust + (VlrPedProd - (VlrPedProd * (this.VlrPedido != 0 ? this.VlrDescontoPePedido / this.VlrPedido : 0))) *
                                           (100 - PercReduc) / 100 * (VlrPercTrib / 100)) * QtdPedProd;
                 
                 VlrCMV += VlrProduto;
             } while (DT_RESUMO.Next());
 
-            VlrPercCMV = (VlrCMV / this.VlrFinal) * 100;
+            VlrPercCMV = this.VlrFinal != 0 ? (VlrCMV / this.VlrFinal) * 100 : 0;
             DT_RESUMO.Dispose();
 
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr><td style=\"font-weight:bold;\">CMV (Custo da Mercadoria Vendida)</td></tr>");

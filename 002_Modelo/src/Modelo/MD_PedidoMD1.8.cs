@@ -166,14 +166,15 @@ namespace Modelo
                 // changes.
                 tDados.Sort("CDCNPG");
             }
-            // do/while writes the first row before calling Next, so the loop assumes at least one
-            // sold product.
-            tDados.First();
+            // do/while writes the first row before calling Next, so it runs only when there is at
+            // least one sold product.
+            bool possuiItens = tDados.First();
             string corTable = "";
             int nroCasasDecimais = 0;
             string codigoCondPagto = "";
             decimal vrDescPePedido = 0.00M, valBruto = 0.00M, vlrTotDescPe = 0.00M; //variaveis para o cálculo do desconto do  pé do pedido
 
+            if (possuiItens)
             do
             {
                 // These totals are reset for each item so that no prorated value carries over from
