@@ -2008,7 +2008,7 @@ namespace Modelo
                          " WHERE CDPED = '" + EscapaSql(this.Codigo) + "' " +
                          "       AND ( NOT EXISTS ( SELECT 1 " +
                          "                            FROM TMVOPRODCNDPGTO PRODCNDPGTO " +
-                         "                           WHERE PRODCNDPGTO.CDCNPG = '" + EscapaSql(this.CondicaoPagamento.Codigo) + "' " +
+                         "                           WHERE PRODCNDPGTO.CDCNPG = '" + EscapaSql(codCondicaoTemp) + "' " +
                          "                          ) " +
                          "               OR " +
                          "             EXISTS ( SELECT 1 " +
@@ -2221,7 +2221,7 @@ namespace Modelo
         /// <returns></returns>
         public Boolean UpdateStatusPedido(ENN_StatusPedido newStatus)
         {
-            this.IdfStatus = ENN_StatusPedido.ABERTO;
+            this.IdfStatus = newStatus;
             string sqlAtualiza;
 
             sqlAtualiza = " UPDATE TMVSCAB" +
@@ -2264,6 +2264,7 @@ namespace Modelo
                                  "   AND UND.DSUNID  = ITE.DSUNID " +
                                  "  WHERE CAB.CDPED  = ITE.CDPED " +
                                  "    AND ITE.CDPROD = PRO.CDPROD " +
+                                 "    AND ITE.CDDRV  = PRO.CDDRV " +
                                  "   AND CAB.CDCL   = TMVOCOTA.CDCL " +
                                  "   AND PRO.CDFORN = TMVOCOTA.CDFORN " +
                                  "   AND PRO.CDFAM  = TMVOCOTA.CDFAM " +
