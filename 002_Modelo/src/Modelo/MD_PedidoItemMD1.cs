@@ -379,8 +379,7 @@ namespace Modelo
                 else
                     _idfAplicaDescontoAutomatico = dr.FieldByName("IDDSAU").AsString == "1";
 
-                if (dr.FieldByName("IDTBCO").AsInteger == 1)
-                    _idfAplicaPercentualTabelaLivro = true;
+                _idfAplicaPercentualTabelaLivro = dr.FieldByName("IDTBCO").AsInteger == 1;
             }
             else
             {
@@ -1401,7 +1400,7 @@ namespace Modelo
             if (VlrTabela > 0)
             {
                 if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
-                    PercDescAcres = new Ldx_Object((1.0M - new Ldx_Object(VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal) * 100.0000M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
+                    PercDescAcres = new Ldx_Object((1.0M - (VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela))) * 100.0000M).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 else
                     PercDescAcres = (1.0M - (VlrVenda / (VlrTabela <= 0 ? 1.0000M : VlrTabela))) * 100.0000M;
             }
@@ -2334,7 +2333,7 @@ namespace Modelo
                 resultante = Produto.AgrupMinimo;
 
             if (quantidade > Produto.AgrupMinimo)
-                resultante = ((Math.Truncate((decimal)(quantidade / Produto.AgrupMinimo)) + 1) * Produto.AgrupMinimo);
+                resultante = (quantidade % Produto.AgrupMinimo == 0) ? quantidade : ((Math.Truncate((decimal)(quantidade / Produto.AgrupMinimo)) + 1) * Produto.AgrupMinimo);
             return resultante;
         }
 
@@ -2577,7 +2576,7 @@ namespace Modelo
 
             if (MDN_GlobalVars.ParametrosGlobais.IdfUtilizaUnidAlternativas)
             {
-                AtualizaQuantidadeVendidaNaUnidadePadrao(itemControle.Produto.DesUnidade);
+                itemControle.AtualizaQuantidadeVendidaNaUnidadePadrao(itemControle.DesUnidade);
                 quantidade = itemControle.QtdVendidaUnidadePadrao;
             }
             else
