@@ -184,10 +184,10 @@ namespace Modelo
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td align=\"right\" style=\"font-weight:bold; width:60%;\">Vlr Total/Peso:</td>");
                 // Guarded so an order with zero weight shows 0 instead of dividing by zero. The
-                // numerator adds ST and IPI to VLFINA, e.g. VLFINA 1000, VLST 50, VLIPI 30 over 40
+                // numerator is VLFINA, which already includes ST and IPI, e.g. VLFINA 1080 over 40
                 // kg gives 27 per kg. PesoTotalPedidoAprovacao is called twice here and once more
                 // in the weight row, so each call queries it again.
-                MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td align=\"right\">" + new Ldx_Object(decimal.Zero < MD_Equipe.PesoTotalPedidoAprovacao(Codigo) ? (Tb.FieldByName("VLFINA").AsDecimal + Tb.FieldByName("VLST").AsDecimal + Tb.FieldByName("VLIPI").AsDecimal) / MD_Equipe.PesoTotalPedidoAprovacao(Codigo) : decimal.Zero).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString + "</td>");
+                MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td align=\"right\">" + new Ldx_Object(decimal.Zero < MD_Equipe.PesoTotalPedidoAprovacao(Codigo) ? Tb.FieldByName("VLFINA").AsDecimal / MD_Equipe.PesoTotalPedidoAprovacao(Codigo) : decimal.Zero).DecimalFormatCurrency(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString + "</td>");
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
                 MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, " </table>");
             }
