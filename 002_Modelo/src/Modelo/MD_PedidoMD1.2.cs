@@ -506,7 +506,7 @@ namespace Modelo
                        "       AND (ITE.CDCAMP IS NULL OR ITE.CDCAMP = '' OR ITE.CDCAMP = '" + CampanhaDesconto.Codigo + "')";
             }
 
-            if (tipoSelecao == EN_TipoSelecaoProduto.NENHUM)
+            if (tipoSelecao == EN_TipoSelecaoProduto.NENHUM && txtBusca != "")
             {
                 if ((int)MDN_GlobalVars.ParametrosGlobais.IdfDinamicaBuscaCodProd == 0)
                 {
@@ -643,18 +643,18 @@ namespace Modelo
             {
                 if (!catalogo || (int)MDN_GlobalVars.ParametrosGlobais.IdfExibicaoProdutosCatalogo == 0)
                 {
-                    sql3 = " WHERE 1 = 2 AND ";
+                    sql3 += txtBusca != "" ? " AND " : " AND 1 = 2 AND ";
                 }
                 if (catalogo && MDN_GlobalVars.ParametrosGlobais.IdfExibicaoProdutosCatalogo == EN_ListaProdutosCatalogo.TODOS_OS_PRODUTOS)
                 {
-                    sql3 = " WHERE ";
+                    sql3 += " AND ";
                 }
                 if (catalogo && MDN_GlobalVars.ParametrosGlobais.IdfExibicaoProdutosCatalogo == EN_ListaProdutosCatalogo.GRUPO_PRODUTOS_PADRAO)
                 {
-                    sql3 = Cliente.CodigoGrupoProduto != "" && MD_GrupoProdutos.VerificaGrupoExiste(Cliente.CodigoGrupoProduto) 
-                        ? " WHERE PRO.CDGRPR = '" + Cliente.CodigoGrupoProduto + "' AND" 
+                    sql3 += Cliente.CodigoGrupoProduto != "" && MD_GrupoProdutos.VerificaGrupoExiste(Cliente.CodigoGrupoProduto) 
+                        ? " AND PRO.CDGRPR = '" + Cliente.CodigoGrupoProduto + "' AND" 
                         : Equipe.CodigoGrupoProduto != "" && MD_GrupoProdutos.VerificaGrupoExiste(Equipe.CodigoGrupoProduto) 
-                        ? " WHERE PRO.CDGRPR = '" + Equipe.CodigoGrupoProduto + "' AND" : " WHERE PRO.CDGRPR = '" + MDN_GlobalVars.ParametrosPerfil.CodigoGrupoProduto + "' AND";
+                        ? " AND PRO.CDGRPR = '" + Equipe.CodigoGrupoProduto + "' AND" : " AND PRO.CDGRPR = '" + MDN_GlobalVars.ParametrosPerfil.CodigoGrupoProduto + "' AND";
                 }
                 if (tipoSelecao == EN_TipoSelecaoProduto.PRODUTOS_SEM_ESTOQUE)
                 {
