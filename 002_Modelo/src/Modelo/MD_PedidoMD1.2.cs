@@ -227,7 +227,9 @@ namespace Modelo
             sql2 += ", TMVSPARAMGL GL ";
             if (tipoSelecao == EN_TipoSelecaoProduto.PRODUTO_CONDICAO)
             {
-                sql2 += ", TMVOCNDPGTOPROD CNDPGTOPROD ";
+                sql2 += " LEFT JOIN TMVOCNDPGTOPROD CNDPGTOPROD ON (CNDPGTOPROD.CDPROD = PRO.CDPROD " +
+                        " AND CNDPGTOPROD.CDDRV = PRO.CDDRV " +
+                        " AND CNDPGTOPROD.CDCNPG = '" + CondicaoPagamento.Codigo + "') ";
             }
             if ((MD_Produto.ExisteRegTMVOPRODCNDPGTO(CondicaoPagamento.Codigo)))
             {

@@ -145,7 +145,9 @@ namespace Modelo
 
 			if (tipoSelecao == EN_TipoSelecaoProduto.PRODUTO_CONDICAO)
 			{
-				comandoSQLFrom += ", TMVOCNDPGTOPROD CNDPGTOPROD ";
+				comandoSQLFrom += " LEFT JOIN TMVOCNDPGTOPROD CNDPGTOPROD ON (CNDPGTOPROD.CDPROD = PRO.CDPROD " +
+								  " AND CNDPGTOPROD.CDDRV = PRO.CDDRV " +
+								  " AND CNDPGTOPROD.CDCNPG = '" + CondicaoPagamento.Codigo + "') ";
 			}
 
 			if (MD_Produto.ExisteRegTMVOPRODCNDPGTO(CondicaoPagamento.Codigo))
