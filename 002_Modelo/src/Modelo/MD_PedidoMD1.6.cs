@@ -111,10 +111,9 @@ namespace Modelo
                 sql = " DELETE FROM TMVSITE " +
                         " WHERE CDPED = '" + TextoSql(CodPedidoBrinde) + "' ";
 
-                // Each statement must affect at least one row. A gift order header with no items
-                // makes the item delete return 0, which rolls back and leaves the gift order in
-                // place.
-                if (Persistencia.Conexao.Connection.Execute(sql) <= 0)
+                // The item delete may affect no rows, since a gift order header can have no items;
+                // only a negative result counts as an error.
+                if (Persistencia.Conexao.Connection.Execute(sql) < 0)
                 {
                     dt.Dispose();
                     Persistencia.Conexao.Connection.Rollback();
@@ -328,13 +327,12 @@ namespace Modelo
             {
                 do
                 {
-                    // The duplicate check is a substring search over a comma-joined list with no
-                    // separator between product and derivation, so a key such as "12"+"3" also
-                    // matches an earlier "1"+"23" or any longer key that contains it; only the
+                    // The duplicate check searches for the whole product/derivation key, delimited
+                    // by commas and with a separator between product and derivation; only the
                     // first row per product/derivation pair is turned into an item.
-                    if (itensJaBrindados.IndexOf(dt.FieldByName("CDPROD").AsString + dt.FieldByName("CDDRV").AsString) < 0)
+                    if (itensJaBrindados.IndexOf("," + dt.FieldByName("CDPROD").AsString + "|" + dt.FieldByName("CDDRV").AsString + ",") < 0)
                     {
-                        itensJaBrindados += dt.FieldByName("CDPROD").AsString + dt.FieldByName("CDDRV").AsString + ",";
+                        itensJaBrindados += "," + dt.FieldByName("CDPROD").AsString + "|" + dt.FieldByName("CDDRV").AsString + ",";
 
                         dtBrinde.Filter("CDPROD = '" + dt.FieldByName("CDPROD").AsString + "' AND CDDRV = '" + dt.FieldByName("CDDRV").AsString + "'");
                         dtBrinde.First();
@@ -633,10 +631,11 @@ namespace Modelo
 
             if (!dt.IsEmpty)
             {
-                // The delete filters only on IDSTCA, so it also removes open items with no
-                // campaign code, not just the rows the select found.
+                // The delete uses the same filter as the select, so only open items with a
+                // campaign code are removed.
                 sql = " DELETE FROM TMVSITE " +
                         " WHERE CDPED = '" + TextoSql(Codigo) + "' " +
+                        "       AND( CDCAMP <> '0' AND CDCAMP IS NOT NULL AND CDCAMP <> '' ) " +
                         "       AND IDSTCA = '0' ";
 
                 if (Persistencia.Conexao.Connection.Execute(sql) <= 0)
