@@ -48,7 +48,7 @@ namespace Modelo
                                  "        IFNULL(SUM(ITE.QTDVND), 0) AS QTDTOTNEG, " +
                                  "        CBC.VLINIC AS VLINIC, " +
                                  "        CBC.VLFINA AS VLFINA, " +
-                                 "        IFNULL(SUM(ITE.QTDVND) * ITE.VLVEND, 0) AS VLRTOTNEG, " +
+                                 "        IFNULL(SUM(ITE.QTDVND * ITE.VLVEND), 0) AS VLRTOTNEG, " +
                                  "        CBC.IDECOM AS IDECOM " +
                                  "   FROM TMVOCOMBPROM CBC " +
                                  "      INNER JOIN TMVOITCOMBPROM ITC " +
@@ -67,7 +67,7 @@ namespace Modelo
                                  "        IFNULL(SUM(ITE.QTDVND), 0) AS QTDTOTNEG, " +
                                  "        CBC.VLINIC AS VLINIC, " +
                                  "        CBC.VLFINA AS VLFINA, " +
-                                 "        IFNULL(SUM(ITE.QTDVND) * ITE.VLVEND, 0) AS VLRTOTNEG, " +
+                                 "        IFNULL(SUM(ITE.QTDVND * ITE.VLVEND), 0) AS VLRTOTNEG, " +
                                  "        CBC.IDECOM AS IDECOM " +
                                  "   FROM TMVOCOMBPROM CBC " +
                                  "      INNER JOIN TMVOGRPRCOMBPROM GRC " +
@@ -599,7 +599,7 @@ namespace Modelo
                             // An existing discount or surcharge is discarded by restarting from
                             // the table price before the bundle percentage is applied. Example:
                             // table 50 with 10% off gives 45 for both table and sale price.
-                            if (vPedidoItem.PercDescAcres > 0)
+                            if (vPedidoItem.PercDescAcres != 0)
                             {
                                 vPedidoItem.VlrVenda = vPedidoItem.VlrTabela;
                             }
