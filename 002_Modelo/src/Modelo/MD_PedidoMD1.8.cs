@@ -17,17 +17,16 @@ namespace Modelo
         {
             Ldx_DbDataTable tDados = SelecionaProdutos("", EN_TipoSelecaoProduto.VENDIDOS, true, false, EN_EstadoAplicacao.NONE);
             // Order-level discount as a percentage of the order value. It stays 0 when proration
-            // is off, and every item then shows a zero prorated discount. Example: a discount of
-            // 50 on an order of 1000 gives 5 (percent).
+            // is off or the order value is zero, and every item then shows a zero prorated
+            // discount. Example: a discount of 50 on an order of 1000 gives 5 (percent).
             decimal percDescPePed = 0;
-            if (MDN_GlobalVars.ParametrosGlobais.IdfRatearDescPePedido)
+            if (MDN_GlobalVars.ParametrosGlobais.IdfRatearDescPePedido && _vlrPedido != 0)
             {
                 if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
                 {
                     // Rounding here uses NumCasasDecimais, so with 2 places a ratio of 3.3333
                     // percent becomes 3.33, and that rounded percentage is what each item's share
-                    // is computed from. The division throws when _vlrPedido is zero and proration
-                    // is on.
+                    // is computed from. The division is only reached when _vlrPedido is non-zero.
                     percDescPePed = new Ldx_Object((_vlrDescontoPePedido / _vlrPedido) * 100).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
                 }
                 else
@@ -159,6 +158,12 @@ namespace Modelo
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      <tr>");
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td> <br> </td>");
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
+            if (MDN_GlobalVars.ParametrosGlobais.IdfExibeItensNaSequenciaInsercao)
+            {
+                // Insertion order is applied before the payment-terms sort, so the CDCNPG
+                // grouping below still takes precedence.
+                tDados.Sort("NRSQIT");
+            }
             if (MDN_GlobalVars.ParametrosPerfil.IdfLocalSelCondPgto == "1")
             {
                 // The items are sorted by payment terms so that items with the same CDCNPG are
@@ -203,12 +208,6 @@ namespace Modelo
                     // as "123". This only happens for numeric codes; a numeric code too large for
                     // Int64 would throw here.
                     cdProd = Convert.ToString(Convert.ToInt64(cdProd));
-                }
-                if (MDN_GlobalVars.ParametrosGlobais.IdfExibeItensNaSequenciaInsercao)
-                {
-                    // This sort runs inside the loop, on the row being processed, and after the
-                    // CDCNPG sort, so it replaces the payment-terms order with insertion order.
-                    tDados.Sort("NRSQIT");
                 }
 
                 if (MDN_GlobalVars.ParametrosPerfil.IdfLocalSelCondPgto == "1")
