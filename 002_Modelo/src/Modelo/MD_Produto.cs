@@ -1482,7 +1482,7 @@ namespace Modelo
                           + "               FROM TMVOFILIPROD FILP "
                           + "               WHERE PROD.CDPROD = FILP.CDPROD "
                           + "                 AND PROD.CDDRV = FILP.CDDRV "
-                          + "                 AND FILP.CDFILI = IFNULL('" + MDN_GlobalVars.Usuario.Equipe.FilialPadrao.Codigo + "','" + MDN_GlobalVars.ParametrosPerfil.FilialPadrao.Codigo + "') "
+                          + "                 AND FILP.CDFILI = IFNULL(NULLIF('" + MDN_GlobalVars.Usuario.Equipe.FilialPadrao.Codigo + "',''),'" + MDN_GlobalVars.ParametrosPerfil.FilialPadrao.Codigo + "') "
                           + "                 AND (CDEQP = '0' OR CDEQP = '" + MDN_GlobalVars.Usuario.Equipe.Codigo + "') "
                           + "                 LIMIT 1),0) || ' ' || PROD.DSUNID AS QTESTM";   
             }
@@ -1543,7 +1543,7 @@ namespace Modelo
                           + "               FROM TMVOFILIPROD FILP "
                           + "               WHERE PROD.CDPROD = FILP.CDPROD "
                           + "                 AND PROD.CDDRV = FILP.CDDRV "
-                          + "                 AND FILP.CDFILI = IFNULL('" + MDN_GlobalVars.Usuario.Equipe.FilialPadrao.Codigo + "','" + MDN_GlobalVars.ParametrosPerfil.FilialPadrao.Codigo + "') "
+                          + "                 AND FILP.CDFILI = IFNULL(NULLIF('" + MDN_GlobalVars.Usuario.Equipe.FilialPadrao.Codigo + "',''),'" + MDN_GlobalVars.ParametrosPerfil.FilialPadrao.Codigo + "') "
                           + "                 AND (CDEQP = '0' OR CDEQP = '" + MDN_GlobalVars.Usuario.Equipe.Codigo + "') "
                           + "                 LIMIT 1),0) || ' ' || PROD.DSUNID AS QTESTM";
             }
