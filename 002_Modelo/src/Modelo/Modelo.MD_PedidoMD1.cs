@@ -138,7 +138,7 @@ namespace Modelo
                                     "ITE.CDPED  = '" + TrataAspas(this.Codigo) + @"'    " +
                                     "AND GRUP.QTMIDP > 0 " +
                                 "GROUP BY    " +
-                                    "ITE.CDGRPR, DSGRPR ";
+                                    "GRUP.CDGRPR, GRUP.CDFORN, GRUP.CDFAM, GRUP.DSGRPR, GRUP.QTMIDP ";
 
             Ldx_DbDataTable dt = Connection.SelectTable(strSelect);
 
@@ -395,11 +395,13 @@ namespace Modelo
                                   FROM TMVSITE 
                                   WHERE CDPED = '" + TrataAspas(Codigo) + @"' ";
 
-            Ldx_DbDataReader dr = Connection.SelectReader(strSelect);
-            // Only the first row the reader holds is loaded here, so IPI and ST are recalculated
-            // and saved for that single item.
+            Ldx_DbDataTable dr = Connection.SelectTable(strSelect);
+            // Every item row is loaded in turn, so IPI and ST are recalculated and saved for
+            // each item of the order.
             if (!dr.IsEmpty)
             {
+                do
+                {
                 // The item is rebuilt from the stored row so that the tax recalculation works on
                 // persisted values, and Update then writes it back.
                 MD_PedidoItemMD1 itemPedido = new MD_PedidoItemMD1(this,
@@ -410,9 +412,10 @@ namespace Modelo
                 itemPedido.AtualizaValorIPI();
                 itemPedido.AtualizaValorST();
                 itemPedido.Update();
+                }
+                while (dr.Next());
             }
 
-            dr.Close();
             dr.Dispose();
         }
 
