@@ -165,6 +165,7 @@ namespace Visao
 				// Cuts the path at its last "/" to get the parent folder, e.g.
 				// "/mnt/sdcard/Backup" becomes "/mnt/sdcard". The check above stops this at the
 				// card root.
+				posicaoAtual = -1;
 				CarregaListaDiretorios(_diretorioAtual.Substring(0, _diretorioAtual.LastIndexOf("/")));
 				return true;
 			}
