@@ -458,6 +458,9 @@ namespace Visao
 					if ( !_gauge.ImportaZFX( Modelo.MDN_Diretorios.DirDados + "pckdb.db3", nomeArquivoCarga, _nomeArquivoLog, ref msgTemp ) )
 					{
 						erat = EN_ResultAsyncTask.ALERTA_FINISH;
+						
+						// Abrindo a conexão com o banco
+						Persistencia.Conexao.Connection.Open();
 					}else{
 						
 						// Abrindo a conexão com o banco
