@@ -43,6 +43,7 @@ namespace Visao
         private Ldx_DbDataTable _DTPRODUTOS;
         private Ldx_DbDataTable _DTDESEJADOS;
         private bool _lockFiltro = false;
+        private bool _filtroPendente = false;
         private bool _lockAddRemove = false;
 
         private enum EN_IdAsyncTask
@@ -260,10 +261,13 @@ namespace Visao
 
         private void FiltraProdutos()
         {
-            // Only one filter task runs at a time. Text typed while one is running starts no new
-            // task, and the lock is cleared only in the FILTRO_PRODUTOS callback.
+            // Only one filter task runs at a time. Text typed while one is running is noted, and
+            // the FILTRO_PRODUTOS callback clears the lock and filters again with the latest text.
             if (_lockFiltro)
+            {
+                _filtroPendente = true;
                 return;
+            }
 
             if (_DTPRODUTOS != null)
             {
@@ -424,10 +428,11 @@ namespace Visao
             ControlaCatalogoVazio();
 
             // Clearing the text fires TextChanged. Holding _lockFiltro keeps that from starting a
-            // filter task on a table that was just loaded.
+            // filter task on a table that was just loaded, and the filter it notes is dropped.
             _lockFiltro = true;
             edt_busca.Text = "";
             _lockFiltro = false;
+            _filtroPendente = false;
 
             ShowToast(_DTPRODUTOS.RecordCount.ToString() + " produto(s)", ToastLength.Short);
         }
@@ -808,6 +813,12 @@ namespace Visao
 
                 ControlaCatalogoVazio();
                 _lockFiltro = false;
+
+                if (_filtroPendente)
+                {
+                    _filtroPendente = false;
+                    FiltraProdutos();
+                }
             }
             else if (idAsyncTask == (int)EN_IdAsyncTask.NENHUM)
             {
