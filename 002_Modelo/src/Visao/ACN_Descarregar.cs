@@ -626,30 +626,36 @@ namespace Visao
             MDN_Conexao _conexao = new MDN_Conexao();
             DIN_GaugeTransmissao gaugeTransmicao = new DIN_GaugeTransmissao(this, _conexao, "Enviando envelopes genéricos");
             gaugeTransmicao.Show();
-            string msgTemp = "";
-            int envioTotal = 0;
-            int envioOk = 0;
-            bool result = gaugeTransmicao.EnviaEnvelopesGenericos(ref msgTemp, ref envioTotal, ref envioOk);
-            gaugeTransmicao.Dismiss();
-            gaugeTransmicao.Dispose();
-            string msgFim = "";
-            if (!result)
-                msgFim = msgTemp;
-            else if (envioOk == envioTotal)
-                msgFim = "Todos os envelopes foram enviados para o LMMS com sucesso.";
-            else if (envioOk > 0)
-                msgFim = "Não foi possível enviar todos os envelopes para o LMMS.";
-            else
-                msgFim = "Nenhum envelope foi enviado ao LMMS. Verifique os dados de conexão.";
-            // GPS is resumed before the final alert, whether or not it was paused for the .lme
-            // files.
-            if (MD_GlobalVars.coletaGPS != null)
-                MD_GlobalVars.coletaGPS.ContinuarControle();
-            // alerta simples
-            Ldx_AlertDialog.Alerta(msgFim, this, (object sender, System.EventArgs e) =>
+            new Thread(() =>
             {
-                AbreRetorno();
-            }, false, ENN_TipoAlerta.NENHUM);            
+                string msgTemp = "";
+                int envioTotal = 0;
+                int envioOk = 0;
+                bool result = gaugeTransmicao.EnviaEnvelopesGenericos(ref msgTemp, ref envioTotal, ref envioOk);
+                RunOnUiThread(() =>
+                {
+                    gaugeTransmicao.Dismiss();
+                    gaugeTransmicao.Dispose();
+                    string msgFim = "";
+                    if (!result)
+                        msgFim = msgTemp;
+                    else if (envioOk == envioTotal)
+                        msgFim = "Todos os envelopes foram enviados para o LMMS com sucesso.";
+                    else if (envioOk > 0)
+                        msgFim = "Não foi possível enviar todos os envelopes para o LMMS.";
+                    else
+                        msgFim = "Nenhum envelope foi enviado ao LMMS. Verifique os dados de conexão.";
+                    // GPS is resumed before the final alert, whether or not it was paused for the .lme
+                    // files.
+                    if (MD_GlobalVars.coletaGPS != null)
+                        MD_GlobalVars.coletaGPS.ContinuarControle();
+                    // alerta simples
+                    Ldx_AlertDialog.Alerta(msgFim, this, (object sender, System.EventArgs e) =>
+                    {
+                        AbreRetorno();
+                    }, false, ENN_TipoAlerta.NENHUM);
+                });
+            }).Start();
         }
 
         /// <summary>
