@@ -297,13 +297,11 @@ namespace Visao
             txvTexto.Text = textoParaExibir;
             txvTexto.SetTextColor(_contexto.Resources.GetColor(corDoTexto));
             txvTexto.SetPadding(10, 10, 10, 10);
-            // The size is applied in raw pixels, despite the SP name, so text does not follow the
-            // user's font scale.
-            txvTexto.SetTextSize(ComplexUnitType.Px, tamanhoTextoEmSP);
+            // The size is applied in scaled pixels, so text follows the user's font scale.
+            txvTexto.SetTextSize(ComplexUnitType.Sp, tamanhoTextoEmSP);
 
-            // The base overload replaces the whole dialog layout with this text view rather than
-            // filling the content area.
-            base.SetContentView(txvTexto);
+            // This class's overload fills the content area with this text view.
+            SetContentView(txvTexto);
         }
 
         public void LimparConteudo()
