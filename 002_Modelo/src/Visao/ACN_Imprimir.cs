@@ -553,7 +553,10 @@ namespace Visao
 
                 //enviar o arquivo de impressão para o dispositivo                
                 if (!Imprimir(modeloImpressora))
+                {
+                    try { _btSocket.Close(); } catch { }
                     return new object[] { EN_RetornoAssync.FALHA };
+                }
 
                 //desconectar do dispositivo (finaliza a stream de saída de dados)
                 if (!Desconectar())
@@ -582,9 +585,9 @@ namespace Visao
                     // wrapper, so it must not be released separately.
                     _btSocket = Java.Lang.Object.GetObject<BluetoothSocket>(tmp, Android.Runtime.JniHandleOwnership.TransferLocalRef);
                 }
-                catch (IOException)
+                catch (Exception)
                 {
-                    // Fallback when the reflective call throws IOException: a secure socket found
+                    // Fallback when the reflective call throws: a secure socket found
                     // through the SPP UUID service record.
                     _btSocket = d.CreateRfcommSocketToServiceRecord(UUID_Dispositivo);
                 }
@@ -742,6 +745,8 @@ namespace Visao
                     return new object[] { EN_RetornoAssync.FALHA, e.Message };
                 }
 
+                try { _btSocket.Close(); } catch { }
+
                 return new object[] { EN_RetornoAssync.SUCESSO };
             }
             #endregion
@@ -818,9 +823,10 @@ namespace Visao
             /// values[0] selects where the text in values[1] goes: a toast, or the message of the
             /// progress dialog.
             /// </summary>
-            protected void onProgressUpdate(object[] values)
+            protected override void OnProgressUpdate(object progresso)
             {
-                EN_TipoMensagem x = (EN_TipoMensagem)Int32.Parse(values[0].ToString());
+                object[] values = (object[])progresso;
+                EN_TipoMensagem x = (EN_TipoMensagem)Enum.Parse(typeof(EN_TipoMensagem), values[0].ToString());
 
                 switch (x)
                 {
