@@ -214,10 +214,6 @@ namespace Visao
             if (MD_GlobalVars.IdfUtilizaActionBar)
             {
                 this.GetImageButton(Resource.Id.TelaPadrao_Cabecalho_Botao).Visibility = ViewStates.Visible;
-                this.GetImageButton(Resource.Id.TelaPadrao_Cabecalho_Botao).Click += delegate
-                {
-                    this.Window.OpenPanel(0, null);
-                };
             }
 
             // The first load uses the default value of _caixaAtual, because no box has been chosen
