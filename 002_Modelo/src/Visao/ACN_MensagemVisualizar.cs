@@ -262,8 +262,8 @@ namespace Visao
         }
 
         /// <summary>
-        /// Removes single quotes from subject and body as they are typed. The cursor moves back one
-        /// place, which assumes the quote was typed just before it.
+        /// Removes single quotes from subject and body as they are typed. The cursor moves back by
+        /// the quotes removed before it. Disabled fields (view mode) keep the stored text.
         /// </summary>
         void edt_RemoveAspas_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
@@ -273,14 +273,16 @@ namespace Visao
                 return;
             }
 
-            if (((EditText)sender).Text.Contains("'"))
+            if (((EditText)sender).Enabled && ((EditText)sender).Text.Contains("'"))
             {
                 _lockText = true;
                 // The cursor position is read before Text is replaced, because the assignment
                 // resets the selection.
                 int pos = ((EditText)sender).SelectionEnd; //Pega posição atual do cursor
+                pos = Math.Max(0, Math.Min(pos, ((EditText)sender).Text.Length));
+                int aspasAntes = ((EditText)sender).Text.Substring(0, pos).Count(c => c == '\'');
                 ((EditText)sender).Text = ((EditText)sender).Text.Replace("'", "");
-                ((EditText)sender).SetSelection(pos - 1); //Reposiciona cursor removendo q caractere
+                ((EditText)sender).SetSelection(Math.Min(pos - aspasAntes, ((EditText)sender).Text.Length)); //Reposiciona cursor removendo os caracteres
                 _lockText = false;
             }
         }
