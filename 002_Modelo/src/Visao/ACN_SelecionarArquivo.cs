@@ -161,6 +161,7 @@ namespace Visao
 		{
 			if (MDN_Diretorios.DirCartaoSD != this._diretorioAtual)
 			{
+				this.posicaoAtual = -1;
 				this.CarregaListaDiretoriosArquivos(this._diretorioAtual.Substring(0, this._diretorioAtual.LastIndexOf("/")));
 				return true;
 			}
