@@ -546,7 +546,8 @@ namespace Visao
         }
         private Boolean ValidaCarregaRespostaDecimal()
         {
-            if (edt_campoNumerico.Text.Trim() == "")
+            decimal valorNumerico;
+            if (edt_campoNumerico.Text.Trim() == "" || !decimal.TryParse(edt_campoNumerico.Text.Trim(), out valorNumerico))
             {
                 if (_pesquisaControle.IdfTipoModeloPesquisa == (EN_TipoPesquisa)EN_TipoPesquisa.FLUXO_CONDICIONAL || _perguntaControle.IdfPergObrigatoria)
                     Ldx_AlertDialog.Alerta(
@@ -557,7 +558,7 @@ namespace Visao
             }
             else
             {
-                _respostaControle.VlrRespostaNumerica = decimal.Parse(edt_campoNumerico.Text.Trim());
+                _respostaControle.VlrRespostaNumerica = valorNumerico;
                 _respostaControle.VlrRespostaLista = new MDS_PesquisaListaItem("-1");
                 return true;
             }
