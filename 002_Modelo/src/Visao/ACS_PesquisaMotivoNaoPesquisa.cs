@@ -104,7 +104,7 @@ namespace Visao
                     rdl_motivo.SetText(" " + motivos.FieldByName("DSMNPE").AsString, TextView.BufferType.Spannable);
                     rdl_motivo.Tag = motivos.FieldByName("CDMNPE").AsString;
                     rdl_motivo.LayoutParameters = lpView;
-                    rdl_motivo.SetTextSize(ComplexUnitType.Dip, Resources.GetDimension(Resource.Dimension.LabelTextSize));
+                    rdl_motivo.SetTextSize(ComplexUnitType.Px, Resources.GetDimension(Resource.Dimension.LabelTextSize));
                     rdl_motivo.SetTextColor(Resources.GetColor(Resource.Color.preto));
 
                     // Index is taken before the Add, so it is the position this button will have
