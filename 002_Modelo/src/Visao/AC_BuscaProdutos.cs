@@ -91,6 +91,9 @@ namespace Visao
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
+            AC_BuscaProdutos._lockBuscaFornecedorProd = true;
+            AC_BuscaProdutos._lockBuscaFamiliaProd = true;
+            AC_BuscaProdutos._lockBuscaAplicacaoProd = true;
             this.IniciaActivity();
         }
 
@@ -519,7 +522,7 @@ namespace Visao
                 Intent.GetStringExtra(INTENT_E_COD_CAMP) == "" && new MDN_Direitos(MDN_GlobalVars.ParametrosPerfil.Perfil, new MDN_Modulo(EN_Modulos.ITENS_EM_PROMOCAO)).View,
                 new MDN_Direitos(MDN_GlobalVars.ParametrosPerfil.Perfil, new MDN_Modulo(EN_Modulos.VENDAS_ANTERIORES_CLIENTE)).View,
                 Intent.GetStringExtra(INTENT_E_COD_EQUIPE),
-                Intent.GetStringExtra(INTENT_E_COD_CAMP) == "" && new MDN_Direitos(MDN_GlobalVars.ParametrosPerfil.Perfil, new MDN_Modulo(EN_Modulos.DESCONTO_POR_QUANTIDADE)).View,
+                Intent.GetStringExtra(INTENT_E_COD_CAMP) != "" && new MDN_Direitos(MDN_GlobalVars.ParametrosPerfil.Perfil, new MDN_Modulo(EN_Modulos.DESCONTO_POR_QUANTIDADE)).View,
                 MDN_GlobalVars.ParametrosGlobais.NumDiasNovaEntrada > 0, 
                 Intent.GetStringExtra(INTENT_E_COD_POCO) != "0" ? Intent.GetStringExtra(INTENT_E_COD_POCO) : "0",
                 MDN_GlobalVars.ParametrosGlobais.IdfUtilizaVisaoCatalogo && new MDN_Direitos(MDN_GlobalVars.ParametrosPerfil.Perfil, new MDN_Modulo(EN_Modulos.VISAO_CATALOGO)).View, 
