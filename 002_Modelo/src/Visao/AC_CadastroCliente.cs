@@ -214,7 +214,7 @@ namespace Visao
 				    if(enderecos == null || enderecos.IsEmpty)
 				    {
                         Ldx_AlertDialog.Alerta("O cadastro de pelo menos um endereço para o cliente é obrigatório!", this, delegate { Confirmar(); }, true, ENN_TipoAlerta.NENHUM);
-					    enderecos.Dispose();
+					    if(enderecos != null) enderecos.Dispose();
 					    return;
 				    }
 
@@ -567,7 +567,7 @@ namespace Visao
                     if (enderecos == null || enderecos.IsEmpty)
                     {
                         Ldx_AlertDialog.Alerta("O cadastro de pelo menos um endereço para o cliente é obrigatório!", this, delegate { Confirmar(); }, true, ENN_TipoAlerta.NENHUM);
-                        enderecos.Dispose();
+                        if (enderecos != null) enderecos.Dispose();
                         return;
                     }
 
@@ -1937,10 +1937,10 @@ namespace Visao
 				((EditText)campo).Text = vlrCampo;
 			else if(campo is RadioButton)
 				((RadioButton)campo).Checked = vlrCampo == "1";
-			else if(campo is Button)
-				((Button)campo).Text = _clienteControle.IsEmpty ? "-" : vlrCampo;
 			else if(campo is CheckBox)
 			    ((CheckBox)campo).Checked = vlrCampo == "1";
+			else if(campo is Button)
+				((Button)campo).Text = _clienteControle.IsEmpty ? "-" : vlrCampo;
 			else if(campo is TextView)
 				((TextView)campo).Text = vlrCampo;
 			
@@ -2578,7 +2578,7 @@ namespace Visao
 				
 				if(MDN_GlobalVars.ParametrosGlobais.IdfUtilizaTabBairros)
 				{
-					if(spn_cidadeP != null && _cadControle.FiltraCampoAtual(MD_Cliente.DEFINE_DSBAIP))
+					if(spn_cidadeP != null && spn_cidadeP.DataTable != null && _cadControle.FiltraCampoAtual(MD_Cliente.DEFINE_DSBAIP))
 					{
 						// The neighbourhood list depends on the selected city, so it is loaded
 						// here before selecting the stored neighbourhood.
@@ -2587,7 +2587,7 @@ namespace Visao
 						_cadControle.LimpaFiltroCampo();
 					}
 					
-					if(spn_cidadeC != null && _cadControle.FiltraCampoAtual(MD_Cliente.DEFINE_DSBAIC))
+					if(spn_cidadeC != null && spn_cidadeC.DataTable != null && _cadControle.FiltraCampoAtual(MD_Cliente.DEFINE_DSBAIC))
 					{
 						CarregaSpinnerBairroCobranca(spn_cidadeC.DataTable.Position);
 						spn_BairroC.SetSelectedValue(_clienteControle.BairroCobranca.Codigo);
@@ -2857,7 +2857,7 @@ namespace Visao
 	                    if (MD_CadGenerico.VerificaCampoCadastroReceita("TMVOCLI", MD_Cliente.DEFINE_DSBAIC) && json.GetString("bairro") != "")
 	                        edt_bairroC.Text = json.GetString("bairro");
 	                }
-	                else if(json.GetString("municipio") != "")
+	                else if(_DTCIDP != null && _DTCIDC != null && json.GetString("municipio") != "")
 	                {
                         _DTCIDP.Search(MD_Cidade.DEFINE_DSCID + @" = '" + EscapaFiltro(json.GetString("municipio")) + "'");
 	                    _DTBAIP = MD_Bairro.BuscarBairros(_DTCIDP.FieldByName(MD_Cidade.DEFINE_CDCID).AsString, _DTCIDP.FieldByName(MD_Cidade.DEFINE_DSUF).AsString, true);
