@@ -202,8 +202,8 @@ namespace Visao
             this.CarregaComponentesVisuais();
             this.GetTextView(Resource.Id.mnu_tvw_titulo).Text = "Cadastro de Contato";
 
-            // Today's date is a placeholder until the field setting loads the contact's date.
-            _btn_dataNascimento.Text = DateTime.Now.ToString("dd/MM/yyyy");
+            // "-" (no date) is a placeholder until the field setting loads the contact's date.
+            _btn_dataNascimento.Text = "-";
             this.CarregaExtras();
 
             Exibe_OcultaCamposTela();
@@ -1046,9 +1046,13 @@ namespace Visao
                     Continue();
                     return;
                 }
-                // A field name with no case in ExibeCarregaCampo never calls Continue, leaving the
-                // background loop paused.
+                // A field name with no case in ExibeCarregaCampo is skipped, and Continue still
+                // resumes the background loop.
                 if (_acCadastro.ExibeCarregaCampo(values))
+                {
+                    Continue();
+                }
+                else
                 {
                     Continue();
                 }
