@@ -117,7 +117,7 @@ namespace Visao
 
             // Stored values are applied after the spinners are filled, because selecting a value
             // needs the spinner data already in place.
-            if (_acaoCadastro == ENN_AcaoDireito.EDITAR)
+            if (_acaoCadastro != ENN_AcaoDireito.INCLUIR)
             {
                 CarregaInfosHistoricoEvento();
             }
