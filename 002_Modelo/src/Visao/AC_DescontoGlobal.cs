@@ -133,8 +133,8 @@ namespace Visao
             // sees only digits and a separator.
             _pedidoControle.VlrDescontoGlobalAplicado = (edt_vlrDesconto.Text.Trim().Length <= 0) ? 0.0000M : decimal.Parse(edt_vlrDesconto.Text.Trim());
             // Percentage is value over order total times 100, rounded; e.g. 25 off 200 gives 12.5.
-            // An order total of zero makes this division throw.
-            _percDescontoAplicado = new Ldx_Object((_pedidoControle.VlrDescontoGlobalAplicado / _valorPedido) * 100).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
+            // An order total of zero gives a percentage of zero.
+            _percDescontoAplicado = (_valorPedido == 0) ? decimal.Zero : new Ldx_Object((_pedidoControle.VlrDescontoGlobalAplicado / _valorPedido) * 100).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
             _lockChange = true;
             edt_percDesconto.Text = new Ldx_Object(_percDescontoAplicado).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
             _lockChange = false;
