@@ -157,8 +157,8 @@ namespace Visao
             // rows are hidden and position 0 is used, which GravaVisita then saves.
             if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoSemana)
             {
-                // Reads the week type from the logged-in user's team, not from the team chosen in
-                // the spinner.
+                // Reads the week type from the logged-in user's team; CarregaCamposDiasVisita then
+                // shows the one of the team chosen in the spinner.
                 var diaVisita = new MD_DiaVisita(_clienteControle.Codigo, MDN_GlobalVars.Usuario.Equipe.Codigo);
                 {
                     if (!diaVisita.IsEmpty)
@@ -236,6 +236,12 @@ namespace Visao
                 diaVisita = new MD_DiaVisita(_clienteControle.Codigo, codEquipe, MD_DiaVisita.const_idfSabado);
                 ckb_sabado.Checked = !diaVisita.IsEmpty && diaVisita.IdfIAE != "E";
                 edt_sabado.Text = diaVisita.IsEmpty || diaVisita.IdfIAE == "E" ? "" : diaVisita.Sequencia.ToString();
+
+                if (MDN_GlobalVars.ParametrosPerfil.IdfFiltroTipoSemana)
+                {
+                    var semanaEquipe = new MD_DiaVisita(_clienteControle.Codigo, codEquipe);
+                    spn_semana.SetSelection(semanaEquipe.IsEmpty ? 0 : int.Parse(semanaEquipe.IdfSemana == "" ? "0" : semanaEquipe.IdfSemana));
+                }
             }
         }
 
