@@ -51,12 +51,11 @@ namespace Visao
                 // The flag stops the Text assignment below from re-entering this handler while the
                 // apostrophes are being stripped.
                 _lockChange = true;
-                // The caret index is read before the text is replaced, so the restore below steps
-                // it back by one for the removed character; with more than one apostrophe removed
-                // it can land past the new text end.
-                int pos = ((EditText)sender).SelectionEnd;
+                // The caret index is read before the text is replaced and reduced by the
+                // apostrophes that precede it, so the restore below keeps it inside the new text.
+                int pos = ((EditText)sender).Text.Substring(0, ((EditText)sender).SelectionEnd).Replace("'", "").Length;
                 ((EditText)sender).Text = ((EditText)sender).Text.Replace("'", "");
-                ((EditText)sender).SetSelection(pos - 1);
+                ((EditText)sender).SetSelection(pos);
                 _lockChange = false;
             }
         }
