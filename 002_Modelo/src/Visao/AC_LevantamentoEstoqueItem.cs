@@ -1,5 +1,6 @@
 using Modelo;
 using System;
+using System.Globalization;
 using System.Landix;
 using Android.App;
 using Android.Content;
@@ -190,7 +191,7 @@ namespace Visao
             edt_estoque.TextChanged += delegate
             {
                 // Keeps the model in step with every keystroke; an empty field counts as 0.
-                _itemEstoque.Quantidade = edt_estoque.Text.Trim().Length <= 0 ? 0 : Convert.ToInt32(edt_estoque.Text.Trim());
+                _itemEstoque.Quantidade = LeQuantidadeCampo();
             };
 
             AddDisposable(spn_derivacao);
@@ -218,7 +219,7 @@ namespace Visao
                 if (spn_derivacao.IsSelected())
                     _itemEstoque = new MD_LevantamentoEstoque(_itemEstoque.Cliente, new MD_Produto(_itemEstoque.Produto.Codigo, spn_derivacao.GetSelectedValue()));
                 else
-                    _itemEstoque = new MD_LevantamentoEstoque();
+                    _itemEstoque = new MD_LevantamentoEstoque(_itemEstoque.Cliente, new MD_Produto(_itemEstoque.Produto.Codigo));
             }
             else
                 GetTableRow(Resource.Id.tbr_derivacao).Visibility = ViewStates.Gone;
@@ -242,6 +243,12 @@ namespace Visao
             spn_derivacao.ConfiguraSpinner(this, Resource.Layout.spinner_definitivo, Resource.Layout.spinner_top, _DTDERIV);
             spn_derivacao.SetDisplayColumn("DSDRV");
             spn_derivacao.SetValueColumn("CDDRV");
+        }
+
+        private int LeQuantidadeCampo()
+        {
+            string texto = edt_estoque.Text.Trim();
+            return texto.Length <= 0 ? 0 : Convert.ToInt32(decimal.Parse(texto.Replace(',', '.'), CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -274,7 +281,7 @@ namespace Visao
 
             // Reads the field again, not the model, so the saved value is exactly what is on
             // screen.
-            _itemEstoque.Quantidade = Convert.ToInt32(edt_estoque.Text);
+            _itemEstoque.Quantidade = LeQuantidadeCampo();
             _itemEstoque.DataLevantamento = DateTime.Now;
 
             // An empty record means no row exists yet, so a new one is inserted with a generated
