@@ -302,8 +302,9 @@ namespace Visao
             
             ImageButton btn_Resumo = (ImageButton)view.FindViewById(Resource.Id.btn_Resumo);
             btn_Resumo.Tag = _DTPED.FieldByName("CDPED").AsString;
-            // Row views can be recycled by the list, so this handler can be added more than once
-            // to the same button.
+            // Row views can be recycled by the list, so any earlier handler is removed before it
+            // is added to the same button again.
+            btn_Resumo.Click -= new EventHandler(btn_resumo_Click);
             btn_Resumo.Click += new EventHandler(btn_resumo_Click);
 
             // Print needs both the profile switch and the print module; otherwise the button is
@@ -312,6 +313,7 @@ namespace Visao
             {
                 ImageButton btn_Imprimir = (ImageButton)view.FindViewById(Resource.Id.btn_Imprimir);
                 btn_Imprimir.Tag = _DTPED.FieldByName("CDPED").AsString;
+                btn_Imprimir.Click -= new EventHandler(btn_imprimir_Click);
                 btn_Imprimir.Click += new EventHandler(btn_imprimir_Click);
             }
             else
@@ -321,10 +323,12 @@ namespace Visao
 
             ImageButton btn_Alterar = (ImageButton)view.FindViewById(Resource.Id.btn_Editar);
             btn_Alterar.Tag = _DTPED.FieldByName("CDPED").AsString;
+            btn_Alterar.Click -= new EventHandler(btn_alterar_Click);
             btn_Alterar.Click += new EventHandler(btn_alterar_Click);
 
             ImageButton btn_Excluir = (ImageButton)view.FindViewById(Resource.Id.btn_Excluir);
             btn_Excluir.Tag = _DTPED.FieldByName("CDPED").AsString;
+            btn_Excluir.Click -= new EventHandler(btn_excluir_Click);
             btn_Excluir.Click += new EventHandler(btn_excluir_Click);
         }
 
@@ -514,17 +518,6 @@ namespace Visao
             }
             #endregion
 
-            #region Exclui brinde relacionado
-
-            // The linked gift is removed before the other checks, so a later refusal still leaves
-            // that gift order deleted.
-            if (!cPedido.RemovePedidoBrinde())
-            {
-                Ldx_AlertDialog.Alerta("Não foi possível excluir o pedido de brinde relacionado à este pedido!", this, null, true, ENN_TipoAlerta.NENHUM);
-                return;
-            }
-            #endregion
-
             #region Exclui pedido amarrados
 
             if (!cPedido.IdfOrcamento)
@@ -598,6 +591,16 @@ namespace Visao
         /// <param name="pedido">Pedido que será excluído.</param>
         private void ExcluiPedido(MD_PedidoMD1 pedido)
         {
+            #region Exclui brinde relacionado
+
+            // The linked gift is removed only after every check and confirmation has passed.
+            if (!pedido.RemovePedidoBrinde())
+            {
+                Ldx_AlertDialog.Alerta("Não foi possível excluir o pedido de brinde relacionado à este pedido!", this, null, true, ENN_TipoAlerta.NENHUM);
+                return;
+            }
+            #endregion
+
             // Each result is logged under the PEDIDO module; the list is reloaded only after a
             // successful deletion.
             if (!pedido.Excluir())

@@ -266,14 +266,6 @@ namespace Visao
                 return;
             }
 
-            // The gift order is removed before the checks below, so if a later rule stops the
-            // deletion, that gift order is already gone.
-            if (!pedido.RemovePedidoBrinde())
-            {
-                Ldx_AlertDialog.Alerta("Não foi possível excluir o pedido de brinde relacionado à este pedido!", this, null, true, ENN_TipoAlerta.NENHUM);
-                return;
-            }
-
             // The trade and bonus checks apply only to sales orders (not quotes) whose payment
             // condition type is "N" or "G"; every other order goes straight to deletion.
             if (!pedido.IdfOrcamento)
@@ -331,6 +323,13 @@ namespace Visao
 
         private void ExcluiPedido(MD_PedidoMD1 pedido)
         {
+            // The gift order is removed only after every check and confirmation has passed.
+            if (!pedido.RemovePedidoBrinde())
+            {
+                Ldx_AlertDialog.Alerta("Não foi possível excluir o pedido de brinde relacionado à este pedido!", this, null, true, ENN_TipoAlerta.NENHUM);
+                return;
+            }
+
             if (!pedido.Excluir())
             {
                 MDN_GlobalVars.GravaLogModulo(EN_Modulos.PEDIDO, ENN_AcaoDireito.EXCLUIR, "PEDIDOS MINIMIZADOS. ERRO PEDIDO: " + pedido.Codigo);
