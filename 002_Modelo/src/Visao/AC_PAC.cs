@@ -1824,6 +1824,7 @@ namespace Visao
                     idAsync = EN_IdAsyncTask.COLETA_GPS_CABECALHO_PAC;
                     break;
                 case EN_RequestCode.CABECALHO_MANUTENCAO:
+                case EN_RequestCode.INICIA_GPS_CABECALHO_MANUTENCAO:
                     requestCodeGPS = EN_RequestCode.INICIA_GPS_CABECALHO_MANUTENCAO;
                     idAsync = EN_IdAsyncTask.COLETA_GPS_CABECALHO_MANUTENCAO;
                     break;
