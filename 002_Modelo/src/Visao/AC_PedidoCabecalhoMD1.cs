@@ -1102,6 +1102,7 @@ namespace Visao
                     MDN_GlobalVars.GravaLogModulo(EN_Modulos.PEDIDO, ENN_AcaoDireito.INCLUIR, result);
                 }
 
+                this._progressDialog.Dismiss();
                 return new object[] { result, itensImportados, qtdeMaxExcedida };
             }
             #endregion
@@ -1146,7 +1147,8 @@ namespace Visao
                 // table then leads OnPosPostExecuteAsyncTask to commit and close as well.
                 if (msgErro != "")
                 {
-                    { Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, (object b, EventArgs c) => { _acCabecalho.ConfirmaSucessoCabecalho(false); }, false, ENN_TipoAlerta.NENHUM); }
+                    this._progressDialog.Dismiss();
+                    this._acCabecalho.RunOnUiThread(() => { Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, (object b, EventArgs c) => { _acCabecalho.ConfirmaSucessoCabecalho(false); }, false, ENN_TipoAlerta.NENHUM); });
 
                     return new object[] { path, DTITENS };
                 }
@@ -1162,13 +1164,15 @@ namespace Visao
                 {
                     DTITENS.Dispose();
                     Conexao.Connection.Rollback();
-                    Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, null, false, ENN_TipoAlerta.NENHUM);
-                    return new object[] { path, DTITENS };
+                    this._progressDialog.Dismiss();
+                    this._acCabecalho.RunOnUiThread(() => { Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, null, false, ENN_TipoAlerta.NENHUM); });
+                    return new object[] { path, new Ldx_DbDataTable(new DataTable()) };
                 }
 
+                this._progressDialog.Dismiss();
                 if (msgErro != "")
                 {
-                    Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, null, false, ENN_TipoAlerta.NENHUM);
+                    this._acCabecalho.RunOnUiThread(() => { Ldx_AlertDialog.Alerta(msgErro, this._acCabecalho, null, false, ENN_TipoAlerta.NENHUM); });
                 }
 
                 return new object[] { path, DTITENS };
@@ -2564,7 +2568,7 @@ namespace Visao
             {
                 this.spn_tipoFrete.Enabled = false;
 
-                if (this._pedidoControle.Transportadora.IsEmpty)
+                if (new MD_CadTransportadora(this.edt_transportadora.Tag.ToString()).IsEmpty)
                 {
                     this.spn_tipoFrete.SetSelection(this._pedidoControle.Cliente.IdfTipoFreteCli == "0" ? 0 : 1);
                 }
