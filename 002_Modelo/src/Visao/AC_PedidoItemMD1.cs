@@ -239,10 +239,13 @@ namespace Visao
         private void spn_tabelaPrecos_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             if (_lockChange) return;
+            _lockChange = true;
             AtualizaTabelaPrecos();
             AtualizaDesconto(false);
+            _lockChange = true;
             CarregaCamposInformacoes();
             CarregaCamposNegociacao();
+            _lockChange = false;
         }
 
         private void spn_condicaoPagamento_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -1002,16 +1005,16 @@ namespace Visao
             if (_itemControle.QtdVenda >= 999999999 && qtd > 0) return;
 
             // The modulo uses the typed text, not QtdVenda, so a quantity typed by hand is
-            // realigned to the step before moving; an empty or non-numeric field makes
-            // Convert.ToDecimal throw here.
-            if (Convert.ToDecimal(edt_quantidade.Text) % qtd != 0)
+            // realigned to the step before moving; an empty field is treated as 0.
+            decimal qtdDigitada = edt_quantidade.Text.Trim().Length > 0 ? Convert.ToDecimal(edt_quantidade.Text.Trim()) : 0;
+            if (qtdDigitada % qtd != 0)
             {
                 // Rounding up to the next multiple when the typed quantity is off-step: 7 with
                 // step 5 gives (trunc(7/5)+1)*5 = 10, so "plus" always lands on a multiple of the
                 // step instead of 12.
                 if (qtd > 0)
-                    _itemControle.QtdVenda = ((Math.Truncate(Convert.ToDecimal(edt_quantidade.Text) / qtd)) + 0x1) * qtd;
-                else _itemControle.QtdVenda = Math.Truncate(Convert.ToDecimal(edt_quantidade.Text) / qtd) * qtd;
+                    _itemControle.QtdVenda = ((Math.Truncate(qtdDigitada / qtd)) + 0x1) * qtd;
+                else _itemControle.QtdVenda = Math.Truncate(qtdDigitada / qtd) * qtd;
             }
             else
             {
@@ -1537,8 +1540,7 @@ namespace Visao
 
         private void Remover()
         {
-            // The policy prompt does not return, so removal continues after it; the campaign
-            // prompt returns and removes nothing.
+            // The policy and campaign prompts both return and remove nothing.
             if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo == "2" && !_itemControle.Pedido.IsPoliticaComercial && _itemControle.PoliticaComercial.Codigo != "0")
             {
                 Ldx_AlertDialog.Confirmar("Este produto está negociado em uma política comercial!\n\n" +
@@ -1547,6 +1549,7 @@ namespace Visao
                 {
                     AbrePoliticaComercial();
                 }, null, false);
+                return;
             }
 
             if (MDN_GlobalVars.ParametrosPerfil.IdfRegraPromocaoCombo == "3" && !_itemControle.Pedido.IsCampanhaDesconto && _itemControle.CampanhaDesconto.Codigo != "")
