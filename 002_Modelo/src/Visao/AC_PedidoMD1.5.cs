@@ -100,9 +100,8 @@ namespace Visao
 				if (MDN_GlobalVars.ParametrosGlobais.IdfModoArredondamento == EN_ModoArredondamento.TODOS_CALCULOS)
 					descontoLimite = new Ldx_Object(descontoLimite).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
 				
-				// When the footer discount is within the limit, the close is started here;
-				// descontoTotalEstourado is still false at that point, so the close is started a
-				// second time by the final check below.
+				// When the footer discount is within the limit, the close is started here and the
+				// method returns, so the final check below does not start it a second time.
 				if (descontoPedido > descontoLimite)
 				{
 					descontoTotalEstourado = true;
@@ -118,7 +117,10 @@ namespace Visao
 					}, false);
 				}
 				else
+				{
 					ValidaEnviaDescargaFechamentoPedido();
+					return;
+				}
 			}
 
 			if (!descontoTotalEstourado)
