@@ -140,7 +140,7 @@ namespace Visao
                             + MD_GlobalVars.TrataFilterLike(st_BuscaProd.Filtro, (MDN_GlobalVars.ParametrosGlobais.IdfRetiraZerosEsquerda ? " CDPRODINT " : " CDPROD ")) + "%' OR "
                             + (MDN_GlobalVars.ParametrosGlobais.IdfBuscaSKU ? " CDSKU = '" + filtro + "' OR " : " ")
                             + (MDN_GlobalVars.ParametrosGlobais.IdfSelecionaProdutoCaracteristica ? " DSCRPR = '" + filtro + "' OR " : " ") + " CDBARP = '"
-                            + st_BuscaProd.Filtro + "' OR  CDBARC = '" + st_BuscaProd.Filtro + "')";
+                            + Ldx_Object.TrataAspasSimples(st_BuscaProd.Filtro) + "' OR  CDBARC = '" + Ldx_Object.TrataAspasSimples(st_BuscaProd.Filtro) + "')";
                     }
                 }
                 if (condicao != "")
@@ -235,7 +235,10 @@ namespace Visao
                         string msg = null;
                         EN_ResultadoValidacao resultadoValidacao = _acPedido._pedidoControle.ValidaRestricoesClienteAberturaPedido(ref msg);
                         if (!ExibeResultadoValidacao(resultadoValidacao, msg))
+                        {
+                            _progressDialog.Dismiss();
                             return false;
+                        }
                     }
                     if (_acPedido._pedidoControle.IsPoliticaComercial)
                     {
@@ -296,6 +299,7 @@ namespace Visao
                             // skips the catalogue refresh below.
                             ExibeMensagem(TIPO_MSG_CONFIRMACAO, "Não existem itens neste pedido!\n\nDeseja excluir o pedido?");
                             ExcluirPedido(exibeConfirmacao: false);
+                            _progressDialog.Dismiss();
                             return true;
                         }
 
