@@ -121,7 +121,10 @@ namespace Visao
             GetImageButton(Resource.Id.btn_volta).Click +=
                 delegate
                 {
-                    AlteraExibicaoFlipperFaturar();
+                    if (vfl_principal.DisplayedChild == 0)
+                        Finish();
+                    else
+                        VoltaFilpperCabecalhos();
                 };
 
             AddDisposable(txv_listaVaziaCab);
@@ -279,8 +282,7 @@ namespace Visao
 
         /// <summary>
         /// Toggles between the two flipper pages. Child 0 is the header list and any other child is
-        /// the item list. The back button uses this too, so on the header page it moves forward
-        /// rather than closing.
+        /// the item list.
         /// </summary>
         private void AlteraExibicaoFlipperFaturar()
         {
@@ -318,12 +320,14 @@ namespace Visao
                 {
                     view.Clickable = true;
                     view.Tag = position.ToString();
-                    // Handlers are added each time a row view is customized. A reused row view may
-                    // then carry more than one handler.
+                    // Handlers are removed and added again each time a row view is customized, so a
+                    // reused row view carries only one handler.
+                    view.LongClick -= new EventHandler<View.LongClickEventArgs>(ltv_cabecalho_LongClick);
                     view.LongClick += new EventHandler<View.LongClickEventArgs>(ltv_cabecalho_LongClick);
 
                     Button btn_itens = (Button)view.FindViewById(Resource.Id.btn_itens);
                     btn_itens.Tag = position.ToString();
+                    btn_itens.Click -= btn_itens_ItemClick;
                     btn_itens.Click += btn_itens_ItemClick;
                 }
                 else
