@@ -138,6 +138,17 @@ namespace Visao
             /* Eventos */
             spn_vendedores.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(spn_vendedores_ItemSelected);
             spn_fornecedores.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(spn_fornecedores_ItemSelected);
+            spn_clientes.ItemSelected +=
+                (b, c) =>
+                {
+                    if (_lockChange)
+                        return;
+
+                    _lockChange = true;
+                    PopulaSpinnerFornecedor();
+                    PopulaSpinnerFamilia();
+                    _lockChange = false;
+                };
             GetButton(Resource.Id.btn_confirmar).Click +=
                 (b, c) =>
                 {
