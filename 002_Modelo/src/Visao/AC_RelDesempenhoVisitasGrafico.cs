@@ -169,8 +169,8 @@ namespace Visao
 			{
 				// Scales each bar to the bitmap height in proportion to the client total. For
 				// example, with height 480, 30 visited and 120 total, the bar is 120 pixels.
-				int valor1 = (_totClientesVisitados * height) / _totalClientes;
-				int valor2 = (_totClientesNaoVisitados * height) / _totalClientes;
+				int valor1 = (_totalClientes == 0) ? 0 : (_totClientesVisitados * height) / _totalClientes;
+				int valor2 = (_totalClientes == 0) ? 0 : (_totClientesNaoVisitados * height) / _totalClientes;
 
 				// A count that scales to 0 still gets a 1-pixel bar, so both bars stay visible.
 				int[] resvalores = { (valor1 == 0 ? 1 : valor1), (valor2 == 0 ? 1 : valor2) };
