@@ -584,6 +584,8 @@ namespace Visao
                     idfItemBonificado = false;
                 }                
 
+                view.FindViewById<RelativeLayout>(Resource.Id.Relativelayout1).SetBackgroundColor(Android.Graphics.Color.Transparent);
+
                 if ( idfItemBonificado )
                 {
                     // The highlight is applied only if this screen's colour set includes the
@@ -651,6 +653,8 @@ namespace Visao
                 {
                     idfItemBonificado = false;
                 }
+
+                view.FindViewById<RelativeLayout>(Resource.Id.Relativelayout2).SetBackgroundColor(Android.Graphics.Color.Transparent);
 
                 if (idfItemBonificado)
                 {
