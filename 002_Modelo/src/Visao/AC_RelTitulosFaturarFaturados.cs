@@ -285,6 +285,7 @@ namespace Visao
 
             btn_dataInicial.Text = DateTime.Now.Date.ToString("dd/MM/yyyy");
             btn_dataFinal.Text = DateTime.Now.Date.ToString("dd/MM/yyyy");
+            GetFrameLayout(Resource.Id.fl_progresso).Visibility = ViewStates.Gone;
 
             ACN_Mensagem.ExibeMensagensSeNecessario(enModulo, "", this);
         }
