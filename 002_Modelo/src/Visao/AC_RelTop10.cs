@@ -269,6 +269,7 @@ namespace Visao
             if (position != 1)
             {
                 view.FindViewById<ImageView>(Resource.Id.imv_LP05).SetImageResource(Resource.Drawable.Mais_36x36);
+                view.FindViewById<ImageView>(Resource.Id.imv_LP05).Visibility = ViewStates.Visible;
             }
             else
             {
@@ -283,8 +284,8 @@ namespace Visao
             view.FindViewById<ImageView>(Resource.Id.imv_LP05).Click -= btn_ClickExibeOcultaInfosRelatorios;
             view.FindViewById<ImageView>(Resource.Id.imv_LP05).Click += btn_ClickExibeOcultaInfosRelatorios;
 
-            // With no records, every bar and label is hidden. Views hidden here on a reused row
-            // are not made visible again by the branches below.
+            // With no records, every bar and label is hidden. On a reused row, the branches below
+            // make visible again each slot they fill.
             if (DTTOPPROCLI.RecordCount == 0)
             {
                 view.FindViewById<TextView>(Resource.Id.lbl_TituloTopico01).Text = "Nenhum resultado encontrado";
@@ -319,6 +320,7 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 0)
                 {
                     view.FindViewById<TextView>(Resource.Id.lbl_TituloTopico01).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_BarraGrafico).Visibility = ViewStates.Visible;
                     // Only row 0 of a currency ranking is shown as money. Per-customer product
                     // rows and count rankings show TOTAL as plain text.
                     if (_idfExibeValorCurrency && position == 0)
@@ -332,7 +334,7 @@ namespace Visao
                     View g = view.FindViewById<View>(Resource.Id.viw_Comprimento01);
                     // The multiplication comes before the division so the integer parts keep their
                     // precision; dividing first would truncate most ratios to 0 or 1.
-                    g.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    g.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     g.RequestLayout();
                 }
                 else
@@ -347,6 +349,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 1)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico02).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico02).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico02).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_01).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -356,7 +360,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_01).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View h = view.FindViewById<View>(Resource.Id.viw_Comprimento02);
-                    h.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    h.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     h.RequestLayout();
                 }
                 else
@@ -368,6 +372,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 2)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico03).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico03).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico03).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_02).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -377,7 +383,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_02).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View i = view.FindViewById<View>(Resource.Id.viw_Comprimento03);
-                    i.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    i.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     i.RequestLayout();
                 }
                 else
@@ -389,6 +395,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 3)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico04).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico04).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico04).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_03).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -398,7 +406,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_03).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View j = view.FindViewById<View>(Resource.Id.viw_Comprimento04);
-                    j.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    j.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     j.RequestLayout();
                 }
                 else
@@ -410,6 +418,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 4)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico05).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico05).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico05).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_04).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -419,7 +429,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_04).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View k = view.FindViewById<View>(Resource.Id.viw_Comprimento05);
-                    k.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    k.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     k.RequestLayout();
                 }
                 else
@@ -431,6 +441,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 5)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico06).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico06).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico06).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_05).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -440,7 +452,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_05).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View l = view.FindViewById<View>(Resource.Id.viw_Comprimento06);
-                    l.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    l.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     l.RequestLayout();
                 }
                 else
@@ -452,6 +464,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 6)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico07).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico07).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico07).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_06).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -461,7 +475,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_06).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View m = view.FindViewById<View>(Resource.Id.viw_Comprimento07);
-                    m.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    m.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     m.RequestLayout();
                 }
                 else
@@ -473,6 +487,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 7)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico08).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico08).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico08).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_07).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -482,7 +498,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_07).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View n = view.FindViewById<View>(Resource.Id.viw_Comprimento08);
-                    n.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    n.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     n.RequestLayout();
                 }
                 else
@@ -494,6 +510,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 8)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico09).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico09).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico09).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_08).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -503,7 +521,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_08).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View o = view.FindViewById<View>(Resource.Id.viw_Comprimento09);
-                    o.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    o.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     o.RequestLayout();
                 }
                 else
@@ -515,6 +533,8 @@ namespace Visao
                 if (DTTOPPROCLI.RecordCount > 9)
                 {
                     view.FindViewById<TextView>(Resource.Id.txv_Topico10).Text = DTTOPPROCLI.FieldByName("DESCRICAO").AsString;
+                    view.FindViewById<TextView>(Resource.Id.txv_Topico10).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.lnl_PosicaoGrafico10).Visibility = ViewStates.Visible;
                     if (_idfExibeValorCurrency && position == 0)
                     {
                         view.FindViewById<TextView>(Resource.Id.txv_09).Text = new Ldx_Object(DTTOPPROCLI.FieldByName("TOTAL").AsDecimal).DecimalFormatCurrency().AsString;
@@ -524,7 +544,7 @@ namespace Visao
                         view.FindViewById<TextView>(Resource.Id.txv_09).Text = DTTOPPROCLI.FieldByName("TOTAL").AsString;
                     }
                     View p = view.FindViewById<View>(Resource.Id.viw_Comprimento10);
-                    p.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
+                    p.LayoutParameters.Width = (int)((DTTOPPROCLI.FieldByName("TOTAL").AsInteger * (decimal)(_widthInDp - _widthTxvMaiorValor)) / menorInteiro);
                     p.RequestLayout();
                 }
                 else
