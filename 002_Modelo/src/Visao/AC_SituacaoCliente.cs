@@ -698,6 +698,7 @@ namespace Visao
 
 			// LISTO OS ITENS DO PEDIDO
 			ltv_pedidosItensFaturar.Adapter 		= new Ldx_ListAdapter (this, Resource.Layout.LayoutBodyCelulaSituacaoClienteItensFaturar, _clienteControle.SelecionaItensPedidoFaturar(_DTFATURAR.FieldByName("NUPED").AsString));
+			ltv_pedidosItensFaturar.Touch -= new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			ltv_pedidosItensFaturar.Touch += new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			((Ldx_ListAdapter)ltv_pedidosItensFaturar.Adapter).Customize = Customize;
 
@@ -876,6 +877,7 @@ namespace Visao
 			
 			// LISTO OS ITENS DO PEDIDO
 			ltv_pedidosItensFaturados.Adapter 		= new Ldx_ListAdapter (this, Resource.Layout.LayoutBodyCelulaSituacaoClienteItensFaturar, _clienteControle.SelecionaItensPedidoFaturado(_DTFATURADOS.FieldByName("CDNF").AsString));
+			ltv_pedidosItensFaturados.Touch -= new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			ltv_pedidosItensFaturados.Touch += new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			((Ldx_ListAdapter)ltv_pedidosItensFaturados.Adapter).Customize = Customize;
 
@@ -962,6 +964,7 @@ namespace Visao
 
 			// LISTO OS ITENS DO PEDIDO
 			ltv_pedidosItensDevolucoes.Adapter		= new Ldx_ListAdapter (this, Resource.Layout.LayoutBodyCelulaSituacaoClienteItensDevolucoes, _clienteControle.SelecionaItensPedidoDevolucao(_DTDEVOLUCOES.FieldByName("CDNF").AsString));
+			ltv_pedidosItensDevolucoes.Touch -= new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			ltv_pedidosItensDevolucoes.Touch += new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
 			((Ldx_ListAdapter)ltv_pedidosItensDevolucoes.Adapter).Customize = Customize;
 
@@ -1119,6 +1122,7 @@ namespace Visao
 					view.Clickable = true;
 					view.Tag = position.ToString();
 
+					view.LongClick -= new System.EventHandler<View.LongClickEventArgs>(ltv_faturar_Click);
 					view.LongClick += new System.EventHandler<View.LongClickEventArgs>(ltv_faturar_Click);
 
 					view.Touch -= new System.EventHandler<View.TouchEventArgs>(AC_SituacaoCliente_Touch);
