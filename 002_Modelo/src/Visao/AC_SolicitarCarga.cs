@@ -346,8 +346,7 @@ namespace Visao
                         Ldx_File.Deleta(MDN_Diretorios.DirExportacao  + "synccarga.zfx");
                         PublishProgress("Fechando a conexão com a base de dados");
                         // The database must be closed while pckdb.db3 is exported. Every failure
-                        // path after this point other than a failed reopen returns without
-                        // reopening it.
+                        // path after this point tries to reopen it before returning.
                         if (!Persistencia.Conexao.Connection.Close())
                         {
                             r = EN_ResultAsyncTask.ALERTA_FINISH;
@@ -365,6 +364,7 @@ namespace Visao
                             {
                                 r = EN_ResultAsyncTask.ALERTA_FINISH;
                                 message = "Não foi possível criar o arquivo com os dados para solicitação da carga!";
+                                Persistencia.Conexao.Connection.Open();
                             }
                             else
                             {
@@ -377,6 +377,7 @@ namespace Visao
                                     Ldx_File.Deleta(MDN_Diretorios.DirExportacao  + "synccarga.zfx");
                                     r = EN_ResultAsyncTask.ALERTA_FINISH;
                                     message = "Não foi possível gerar a descarga da tabela de equipe [TMVSEQP]";
+                                    Persistencia.Conexao.Connection.Open();
                                 }
                                 else
                                 {
@@ -388,6 +389,7 @@ namespace Visao
                                         Ldx_File.Deleta(MDN_Diretorios.DirExportacao + "synccarga.zfx");
                                         r = EN_ResultAsyncTask.ALERTA_FINISH;
                                         message = "Não foi possível gerar a descarga da tabela de status da descarga [TMVSDESCARGA]";
+                                        Persistencia.Conexao.Connection.Open();
                                     }
                                     else
                                     {
