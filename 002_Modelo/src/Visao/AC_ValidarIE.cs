@@ -189,6 +189,7 @@ namespace Visao
 				//Exibe mensagem de erro na tela
                 Ldx_AlertDialog.Erro("Não foi possível atualizar os dados do cliente!", this);
 				this.SetResult(Result.Canceled);
+				return;
             }
             else
             {
