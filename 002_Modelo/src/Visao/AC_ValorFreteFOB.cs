@@ -162,8 +162,8 @@ namespace Visao
 
 			// An empty field counts as zero freight.
 			this._pedidoControle.VlrFrete = ((this.edt_vlrFrete.Text.Trim().Length > 0) ? decimal.Parse(this.edt_vlrFrete.Text.Trim()) : 0.0000M);
-			// Dividing by the order value means a zero order value would throw.
-			this._percFrete = (new Ldx_Object(this._pedidoControle.VlrFrete/this._pedidoControle.VlrPedido*100)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal;
+			// A zero order value gives a zero percentage.
+			this._percFrete = (this._pedidoControle.VlrPedido != 0) ? (new Ldx_Object(this._pedidoControle.VlrFrete/this._pedidoControle.VlrPedido*100)).Round(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsDecimal : 0.0000M;
 			this._lockChange = true;
 			this.edt_percFrete.Text = (new Ldx_Object(this._percFrete)).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString;
 			this._lockChange = false;
