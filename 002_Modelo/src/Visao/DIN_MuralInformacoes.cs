@@ -76,9 +76,14 @@ namespace Visao
         {
             int cont = _mensagens.Length;
 
+            if (cont == 0)
+            {
+                return;
+            }
+
             // Wraps at both ends: stepping back from the first message goes to the last one, and
-            // stepping past the last goes to the first. With an empty array, cont is 0 and the
-            // index ends at 0, so the lookup below throws.
+            // stepping past the last goes to the first. An empty array returns above, before any
+            // lookup.
             if (_indexMensagemAtual < 0)
             {
                 _indexMensagemAtual = cont - 1;
