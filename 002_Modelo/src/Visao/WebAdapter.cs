@@ -43,7 +43,7 @@ namespace Visao
 					WebView v = new WebView(this._context);
                     // The page is loaded from its text, so relative links and images next to the
                     // file are not resolved from its folder.
-                    v.LoadData(File.ReadAllText(this._videos[position].ToString()), "text/html", "UTF-8");
+                    v.LoadDataWithBaseURL(null, File.ReadAllText(this._videos[position].ToString()), "text/html", "UTF-8", null);
                                   
                     v.LayoutParameters = new Gallery.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent);
 

@@ -25,7 +25,7 @@ namespace Android.Webkit
         public string Url { get; private set; }
 
         /// <summary>
-        /// The HTML given by LoadData, or null when an address was loaded.
+        /// The HTML given by LoadData or LoadDataWithBaseURL, or null when an address was loaded.
         /// </summary>
         public string Dados { get; private set; }
 
@@ -53,6 +53,14 @@ namespace Android.Webkit
         {
             Url = "data:" + mimeType + "," + data;
             Dados = Uri.UnescapeDataString(data);
+            Carregou();
+        }
+
+        // The data is taken as it is, with no escapes decoded; relative links resolve against baseUrl.
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
+        {
+            Url = baseUrl ?? "about:blank";
+            Dados = data;
             Carregou();
         }
 
