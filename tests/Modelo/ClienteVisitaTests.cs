@@ -60,6 +60,21 @@ namespace Tests.Modelo
         }
 
         [Fact]
+        public void EnderecosDoCliente_MostramACidadeEOBairroDoCodigoGravado()
+        {
+            CriaBanco("IDBCSV", "'1'");
+            Conexao.Connection.Execute("INSERT INTO TMVOCIDADE (CDCID, DSCID, DSUF) VALUES ('1', 'CAMPINAS', 'SP'), ('2', 'SANTOS', 'SP')");
+            Conexao.Connection.Execute("INSERT INTO TMVOBAIRRO (CDBAIR, CDCID, DSUF, DSBAIR) VALUES ('1', '1', 'SP', 'CAMBUI'), ('1', '2', 'SP', 'GONZAGA')");
+            Conexao.Connection.Execute("INSERT INTO TMVOENDCLI (CDEND, CDCL, DSEND, CDCID, CDBAIR, DSUF, IDTPEN, IDIAE) VALUES ('E1', 'C1', 'RUA A', '2', '1', 'SP', 'P', '')");
+
+            Ldx_DbDataTable enderecos = MD_ClienteEnderecos.BuscarEnderecos("C1");
+            Assert.Equal("SANTOS", enderecos.FieldByName("DSCID").AsString);
+            Assert.Equal("GONZAGA", enderecos.FieldByName("DSBAIR").AsString);
+            Conexao.Connection.Close();
+            Conexao.Connection = null;
+        }
+
+        [Fact]
         public void PedidoForaDaRota_RecusadoQuandoOLimiteDoDiaFoiAtingido()
         {
             // Atende fora do dia, no máximo 1 cliente fora da rota por dia.
@@ -70,6 +85,19 @@ namespace Tests.Modelo
             Assert.Contains("fora da rota", mensagem);
             // O próprio cliente já atendido fora da rota não conta contra ele.
             Assert.True(new MD_Cliente("C1").ValidaAberturaPedidoForaRota(ref mensagem, false));
+            Conexao.Connection.Close();
+            Conexao.Connection = null;
+        }
+
+        // Sem a tabela de cidades, a busca de clientes lista as cidades dos clientes: "SAO JOSE" de SC e de SP são duas
+        [Fact]
+        public void CidadesDosClientes_MesmoNomeEmDoisEstadosSaoDuasLinhas()
+        {
+            CriaBanco("IDBCSV", "'0'");
+            Conexao.Connection.Execute("UPDATE TMVOCLI SET DSCIDP = 'SAO JOSE', DSUFP = CASE CDCL WHEN 'C1' THEN 'SC' ELSE 'SP' END");
+            MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+            Ldx_DbDataTable cidades = MD_Cidade.SelecionaCidades(false, false, true, "-1");
+            Assert.Equal(2, cidades.RecordCount);
             Conexao.Connection.Close();
             Conexao.Connection = null;
         }

@@ -49,5 +49,20 @@ namespace Tests.Modelo
             Assert.Equal("I", lido.IdfIAE);
             Assert.True(MD_Cliente.ExisteDescarga());
         }
+
+        [Fact]
+        public void MotivoNaoVendaExcluidoPelaTelaApagaSoOProprio()
+        {
+            CriaBanco(new MD_MotivoNaoVenda());
+            Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVSMNVCL (CDINC INTEGER, CDCL TEXT, CDEQP TEXT, CDMOT TEXT, DTMNV INTEGER, IDSTS TEXT, VLLAT NUMERIC, VLLONG NUMERIC, DSOBS TEXT)");
+            Conexao.Connection.Execute("INSERT INTO TMVSMNVCL (CDINC, CDCL, CDEQP, CDMOT, DTMNV, IDSTS) VALUES (1, 'C1', 'E1', 'M', 0, '0')");
+            Conexao.Connection.Execute("INSERT INTO TMVSMNVCL (CDINC, CDCL, CDEQP, CDMOT, DTMNV, IDSTS) VALUES (2, 'C2', 'E1', 'M', 0, '0')");
+
+            // Como na tela do motivo de não venda: carregado pelo código e excluído
+            MD_MotivoNaoVenda motivo = new MD_MotivoNaoVenda(1);
+            Assert.False(motivo.IsEmpty);
+            Assert.Equal(1, motivo.Delete());
+            Assert.False(new MD_MotivoNaoVenda(2).IsEmpty);
+        }
     }
 }

@@ -54,5 +54,56 @@ namespace Tests.Modelo
             Assert.Equal(167m, pedido.VlrFinal);
             Assert.Equal(167m, Conexao.Connection.SelectTable("SELECT VLFINA FROM TMVSCAB WHERE CDPED = '1'").FieldByName("VLFINA").AsDecimal);
         }
+
+        [Fact]
+        public void DescontoQuantidade_AchaAFaixaDoSubgrupoComAgrupamentoFracionadoEmPtBR()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+            CriaTabelas();
+            Conexao.Connection.Execute("INSERT INTO TMVODESCQUANT (PCDESC, TPDESC, NRININ, NRFIIN, CDPROD, CDDRV, CDGRPR, QTAGRM, CDREG, CDPRAC, DTININ, DTFIM) VALUES " +
+                                       "(5, 'A', 1, 10, '0', '0', 'G1', 2.5, '', '', 0, " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today.AddDays(1)) + ")");
+            // As telas do app rodam em pt-BR (AC_Base): o agrupamento 2,5 do produto vai ao SQL como 2.5
+            var cultura = global::System.Threading.Thread.CurrentThread.CurrentCulture;
+            global::System.Threading.Thread.CurrentThread.CurrentCulture = global::System.Globalization.CultureInfo.GetCultureInfo("pt-BR");
+            try
+            {
+                // A classe é interna ao app (MD_PedidoItemMD1 a carrega com o agrupamento mínimo do produto)
+                Type classe = typeof(MD_PedidoMD1).Assembly.GetType("Modelo.MD_DescontoQuantidade");
+                object desconto = Activator.CreateInstance(classe, "P1", "0", 1m, 10m, "", "", "G1", 2.5m);
+                Assert.Equal(5m, classe.GetProperty("PercDesconto").GetValue(desconto));
+            }
+            finally
+            {
+                global::System.Threading.Thread.CurrentThread.CurrentCulture = cultura;
+                Conexao.Connection.Close();
+                Conexao.Connection = null;
+            }
+        }
+
+        [Fact]
+        public void RemoveCampanhaAberta_MantemItensSemCampanha()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+            MDN_GlobalVars.VersaoCargaDiferente = true;
+            MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+            MDN_GlobalVars.VersaoCargaDiferente = false;
+            CriaTabelas(MDN_GlobalVars.ParametrosGlobais, new MD_PedidoMD1());
+            Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVSITE (CDPED, CDPROD, CDCAMP, IDSTCA)");
+            // A e B na campanha aberta; C sem campanha, com o IDSTCA "0" padrão do item.
+            Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, CDCAMP, IDSTCA) VALUES ('1', 'A', 'C1', '0'), ('1', 'B', 'C1', '0'), ('1', 'C', '', '0')");
+            MD_PedidoMD1 pedido = new MD_PedidoMD1();
+            pedido.Codigo = "1";
+
+            Assert.True(pedido.RemoveCampanhaAberta());
+            Ldx_DbDataTable itens = Conexao.Connection.SelectTable("SELECT CDPROD FROM TMVSITE WHERE CDPED = '1'");
+            Assert.Equal(1, itens.RecordCount);
+            Assert.Equal("C", itens.FieldByName("CDPROD").AsString);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Landix;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests.System
@@ -40,6 +41,43 @@ namespace Tests.System
             Assert.True(tarefa.Terminou.Wait(5000));
             Assert.False(tarefa.Continuou);
             Assert.True(tarefa.Cancelada);
+        }
+
+        private class TarefaOcupada : Ldx_AsyncTask<object, object, object>
+        {
+            public readonly ManualResetEventSlim Rodando = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Libera = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Terminou = new ManualResetEventSlim();
+            public bool Continuou;
+
+            protected override object RunInBackground(object[] @params)
+            {
+                try
+                {
+                    Rodando.Set();
+                    Libera.Wait(5000);
+                    Pause();
+                    Continuou = true;
+                    return null;
+                }
+                finally
+                {
+                    Terminou.Set();
+                }
+            }
+        }
+
+        [Fact]
+        public void Cancel_NaoPrendeATelaEnquantoATarefaTrabalha()
+        {
+            TarefaOcupada tarefa = new TarefaOcupada();
+            tarefa.Execute(null);
+            Assert.True(tarefa.Rodando.Wait(5000));
+            bool voltou = Task.Run(() => tarefa.Cancel()).Wait(2000);
+            tarefa.Libera.Set();
+            Assert.True(voltou);
+            Assert.True(tarefa.Terminou.Wait(5000));
+            Assert.False(tarefa.Continuou);
         }
     }
 }

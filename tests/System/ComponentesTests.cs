@@ -72,5 +72,49 @@ namespace Tests.System
             // Como no telefone, a seleção vai aos ouvintes pela fila da interface; ela fica vazia para os outros testes
             Looper.MainLooper.ProcessaPendentes();
         }
+
+        [Fact]
+        public void ListAdapter_AMesmaTabelaDeNovoSoAtualizaALista()
+        {
+            var tabela = new DataTable();
+            tabela.Columns.Add("CODIGO");
+            tabela.Rows.Add("1");
+            tabela.Rows.Add("2");
+            var dt = new Ldx_DbDataTable(tabela);
+            var adaptador = new Ldx_ListAdapter(new Context(), 0, dt);
+            // Como no catálogo: a tabela mudada no lugar volta ao adaptador para a lista se refazer
+            adaptador.DataTable = dt;
+
+            Assert.Equal(2, adaptador.Count);
+            Looper.MainLooper.ProcessaPendentes();
+        }
+
+        [Fact]
+        public void DbDataTable_DeleteNoPercursoNaoPulaOProximoRegistro()
+        {
+            var tabela = new DataTable();
+            tabela.Columns.Add("CODIGO");
+            tabela.Rows.Add("1");
+            tabela.Rows.Add("2");
+            tabela.Rows.Add("3");
+            var dt = new Ldx_DbDataTable(tabela);
+            // Como na legenda de cores: apaga no percurso e segue com Next
+            do
+            {
+                if (dt.FieldByName("CODIGO").AsString != "3")
+                    dt.Delete();
+            } while (dt.Next());
+            // Como nos spinners: a linha em branco acrescentada sai com Delete seguido de Post
+            dt.Append();
+            dt.FieldByName("CODIGO").AsString = "-99";
+            dt.Post();
+            dt.Locate("CODIGO = '-99'");
+            dt.Delete();
+            dt.Post();
+
+            Assert.Equal(1, dt.RecordCount);
+            dt.First();
+            Assert.Equal("3", dt.FieldByName("CODIGO").AsString);
+        }
     }
 }

@@ -46,6 +46,30 @@ namespace Tests.Telas
             }
         }
 
+        // Preposto: a equipe E2 (IDPREP 1) é filha de E1; o preposto "maria" (usuário U2, código diferente do da
+        // equipe) entra com a própria senha e chega à home
+        [Fact]
+        public void PrepostoComSenhaCertaAbreHome()
+        {
+            using (var telefone = new Telefone())
+            {
+                telefone.CriaBanco(
+                    "INSERT INTO TMVSEQP (CDEQP, DSNOME, IDPREP, DSVSSM) VALUES ('E1', 'EQUIPE UM', '0', @p0);" +
+                    "INSERT INTO TMVSEQP (CDEQP, DSNOME, CDPAI, IDPREP, DSVSSM) VALUES ('E2', 'EQUIPE DOIS', 'E1', '1', @p0);" +
+                    "INSERT INTO TMVSPERFIL (CDPRFL, DSPRFL) VALUES ('P1', 'VENDEDOR');" +
+                    "INSERT INTO TMVSUSU (CDUSU, CDEQP, CDPRFL, DSNOME, DSLOGN, DSSENH) VALUES ('U1', 'E1', 'P1', 'JOAO', 'joao', @p1);" +
+                    "INSERT INTO TMVSUSU (CDUSU, CDEQP, CDPRFL, DSNOME, DSLOGN, DSSENH) VALUES ('U2', 'E2', 'P1', 'MARIA', 'maria', @p2);",
+                    MDN_AssemblyInformation.Version, new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("1234"), new lmmcwrp.Ldx_LandixUtil().PasswdCrypt("5678"));
+                string tabela;
+                Assert.True(ACN_Base.VerificaConectaBanco() && MD_Equipe.CriaTabela(out tabela) && MD_Equipe.AtualizaEquipeInicial("E2"));
+                telefone.Inicia();
+                telefone.Digita("edt_Usuario", "maria");
+                telefone.Digita("edt_Senha", "5678");
+                telefone.Toca("btn_Confirmar");
+                Assert.IsType<AC_Home>(telefone.Tela);
+            }
+        }
+
         [Fact]
         public void SenhaErradaFicaNoLogon()
         {

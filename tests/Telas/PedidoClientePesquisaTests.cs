@@ -141,6 +141,52 @@ namespace Tests.Telas
                 Assert.Equal(5m, pedido.FieldByName("VLFRPD").AsDecimal);
             }
         }
+        [Fact]
+        public void ResumoComCMVDePedidoDeValorZeroSaiComCMVZero()
+        {
+            // O perfil mostra o CMV no resumo; o único item do pedido foi negociado a 0,00
+            using (Telefone telefone = Entra("UPDATE TMVSPARAM SET IDCMV = '1';"))
+            {
+                MD_PedidoMD1 pedido = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO };
+                pedido.Insert();
+                new MD_PedidoItemMD1(pedido, "1", "0", false, "0") { QtdVenda = 1, VlrVenda = 0m, VlrTotal = 0m }.Insert();
+                Assert.True(pedido.AtualizaTotalizacoes());
+
+                string resumo = pedido.GeraResumoHTML(Path.Combine(Telefone.Armazenamento, "png_sem_imagem.png"));
+                Assert.Contains("CMV(CustodaMercadoriaVendida)</td></tr><tr><td>0,0000</td>", Regex.Replace(resumo, @"\s+", ""));
+            }
+        }
+
+        // Excluir da manutenção a venda de um cliente com pedido de troca (IDTPTR 1) é recusado, e o pedido de
+        // brinde ligado à venda (CDPEBR) fica
+        [Fact]
+        public void ExclusaoRecusadaNaManutencaoGuardaOBrinde()
+        {
+            using (Telefone telefone = Entra("UPDATE TMVSPARAM SET IDTPTR = '1';"))
+            {
+                Func<string, MD_PedidoMD1> novo = tipo =>
+                {
+                    MD_PedidoMD1 p = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO, IdfTipoPedido = tipo };
+                    p.Insert();
+                    return p;
+                };
+                MD_PedidoMD1 brinde = novo("N"), venda = novo("N");
+                novo("T");
+                venda.CodPedidoBrinde = brinde.Codigo;
+                venda.Update();
+
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Android.Content.Intent(telefone.Tela, typeof(AC_ManutencaoPedidosMD1)).PutExtra(AC_ManutencaoPedidosMD1.INTENT_E_COD_CLIENTE, "1")); });
+                Assert.IsType<AC_ManutencaoPedidosMD1>(telefone.Tela);
+                ListView lista = telefone.View<ListView>("ltv_Pedidos");
+                ImageButton excluir = Enumerable.Range(0, lista.ChildCount).Select(i => telefone.View<ImageButton>("btn_Excluir", lista.GetChildAt(i))).Single(b => venda.Codigo.Equals(b.Tag.ToString()));
+                telefone.Executa(delegate { excluir.PerformClick(); });
+                telefone.Aperta("btn_sim");
+
+                Assert.Contains("Este cliente possui um pedido de troca!\n\nNão é permitido excluir o pedido de venda.", telefone.TextosDialogo);
+                Assert.False(Conexao.Connection.SelectTable("SELECT CDPED FROM TMVSCAB WHERE CDPED = '" + brinde.Codigo + "'").IsEmpty);
+            }
+        }
+
         // Pesquisa de fluxo condicional (IDTPMP 0) da amostra do cliente no roteiro da equipe, cinco perguntas
         // inteiras; o fluxo "pergunta 3 = 1" pula para a 5
         private const string Pesquisa =
@@ -188,6 +234,32 @@ namespace Tests.Telas
                 Assert.Contains("3 - Tem reclamacao", resumo);
                 Assert.Contains("4 - Numero da reclamacao", resumo);
                 Assert.DoesNotContain("Nota do atendimento", resumo);
+            }
+        }
+
+        // A mesma amostra com uma pesquisa de lista de perguntas (IDTPMP 1), as cinco perguntas obrigatórias sem resposta;
+        // com a legenda filtrando as respondidas (nenhuma), "Executado" ainda avisa das obrigatórias e fica na tela
+        [Fact]
+        public void ListaDePerguntasFiltradaNaoFinalizaComObrigatoriaSemResposta()
+        {
+            using (Telefone telefone = Entra(Pesquisa.Replace("'1', '0', 0, '0')", "'1', '0', 1, '0')")))
+            {
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Toca("btn_responderPesquisa");
+                Assert.IsType<DORTATIX.Visao.ACS_PerguntasPesquisa>(telefone.Tela);
+                telefone.Toca("imb_legenda");
+                ListView legenda = telefone.View<ListView>("ltv_legenda");
+                telefone.Executa(delegate
+                {
+                    Enumerable.Range(0, legenda.ChildCount).Select(i => legenda.GetChildAt(i)).First(v => (int)v.Tag == (int)EN_EstadoPerguntas.PERGUNTA_RESPONDIDA).PerformClick();
+                });
+                Assert.IsType<DORTATIX.Visao.ACS_PerguntasPesquisa>(telefone.Tela);
+                telefone.Menu("Executado");
+
+                Assert.IsType<DORTATIX.Visao.ACS_PerguntasPesquisa>(telefone.Tela);
+                Assert.Contains("Existem perguntas obrigatórias não respondidas!", telefone.TextosDialogo);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.Content;
+using Android.Views;
 using Android.Widget;
 using Persistencia;
 using Modelo;
@@ -60,6 +62,69 @@ namespace Tests.Telas
 
                 Assert.Equal("Diretório de backup configurado!", telefone.Toast);
                 Assert.IsType<AC_PedidoCabecalhoMD1>(telefone.Tela);
+            }
+        }
+
+        [Fact]
+        public void DiretorioMarcadoNaSubpastaNaoValeDepoisDeVoltar()
+        {
+            using (Telefone telefone = Entra())
+            {
+                Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "BKP", "SUB"));
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(ACN_Backup))); });
+                // Abre BKP, marca SUB e volta à lista do cartão sem marcar nada nela
+                telefone.Executa(delegate
+                {
+                    ListView lista = telefone.View<ListView>("lsv_ACL_configBackup_diretorios");
+                    View linha = Enumerable.Range(0, lista.ChildCount).Select(lista.GetChildAt).First(l => telefone.View<TextView>("txv_LAB_nomeDiretorio", l).Text == "BKP");
+                    telefone.View<ImageView>("ibt_LAB_abrirDiretorio", linha).PerformClick();
+                });
+                telefone.Toca("txv_LAB_nomeDiretorio");
+                telefone.Volta();
+                telefone.Toca("btn_ACL_configBackup_confirmar");
+
+                Assert.Equal("Selecione o diretório para armazenar o backup!", telefone.Toast);
+                Assert.IsType<ACN_Backup>(telefone.Tela);
+            }
+        }
+
+        [Fact]
+        public void DescontoGlobalDePedidoSemValorAbreComZeroPorCento()
+        {
+            using (Telefone telefone = Entra())
+            {
+                MD_PedidoMD1 pedido = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO };
+                pedido.Insert();
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(AC_DescontoGlobal)).PutExtra(AC_DescontoGlobal.INTENT_E_COD_PEDIDO, pedido.Codigo)); });
+
+                Assert.IsType<AC_DescontoGlobal>(telefone.Tela);
+                Assert.Equal(new global::System.Landix.Ldx_Object(0m).DecimalFormat(MDN_GlobalVars.ParametrosGlobais.NumCasasDecimais).AsString, telefone.View<EditText>("edt_percDesconto").Text);
+            }
+        }
+
+        [Fact]
+        public void EmailColadoComDuasAspasFicaSemElas()
+        {
+            using (Telefone telefone = Entra())
+            {
+                MD_PedidoMD1 pedido = new MD_PedidoMD1(new MD_Cliente("1"), true) { DataPedido = DateTime.Now, CodMW = Guid.NewGuid().ToString(), CodEmpresa = MDN_GlobalVars.ParametrosPerfil.CodEmpresa, IdfStatus = ENN_StatusPedido.ABERTO };
+                pedido.Insert();
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(AC_EmailPedido)).PutExtra(AC_EmailPedido.INTENT_E_COD_PEDIDO, pedido.Codigo).PutExtra(AC_EmailPedido.INTENT_E_TIPO_EMAIL, MDN_Constant.C_PEDIDO)); });
+                // Colado de uma vez
+                telefone.Executa(delegate { telefone.View<EditText>("edt_emailPedido").Text = "o'brien'@cliente.com"; });
+                Assert.Equal("obrien@cliente.com", telefone.View<EditText>("edt_emailPedido").Text);
+            }
+        }
+
+        [Fact]
+        public void AssuntoColadoComDuasAspasFicaSemElas()
+        {
+            using (Telefone telefone = Entra())
+            {
+                telefone.Executa(delegate { telefone.Tela.StartActivity(new Intent(telefone.Tela, typeof(ACN_MensagemVisualizar)).PutExtra(ACN_MensagemVisualizar.Extras.PARAMETRO_MENSAGEM_CODIGO, "")); });
+                // Colado de uma vez na nova mensagem
+                telefone.Executa(delegate { telefone.View<EditText>("edt_assunto").Text = "Pedido 'urgente'"; });
+                Assert.Equal("Pedido urgente", telefone.View<EditText>("edt_assunto").Text);
             }
         }
 
