@@ -127,9 +127,9 @@ namespace Modelo
                 this._cidade = value;
                 this._codigoCidade = this._cidade.Codigo;
                 this._uf = this._cidade.UF;
-                // Only the city code is flagged as changed here; _uf is assigned directly and will
-                // not be marked unless UF is also set.
+                // City code and state come together from the city, so both are flagged.
                 this.MappingTable.Fields.Find(p => p.Atributo == "_codigoCidade").IncField = true;
+                this.MappingTable.Fields.Find(p => p.Atributo == "_uf").IncField = true;
             }
         }
         public MD_Bairro Bairro
@@ -303,8 +303,8 @@ namespace Modelo
                       "    (CASE WHEN IDTPEN = 'P' THEN 'Principal' WHEN IDTPEN = 'C' THEN 'Cobrança' ELSE 'Entrega' END) AS IDTPEN, " +
                       "    DSEND, " +
                       "    DSCEP, " +
-                      "    (CASE WHEN CDCID IS NULL THEN DSCID ELSE (SELECT CIDADE.DSCID FROM TMVOCIDADE CIDADE WHERE CIDADE.CDCID = CDCID AND CIDADE.DSUF = DSUF ) END) AS DSCID, " +
-                      "    (CASE WHEN CDBAIR IS NULL THEN DSBAI ELSE (SELECT BAIRRO.DSBAIR FROM TMVOBAIRRO BAIRRO WHERE BAIRRO.CDCID = CDCID AND BAIRRO.DSUF = DSUF AND BAIRRO.CDBAIR = CDBAIR ) END) AS DSBAIR, " +
+                      "    (CASE WHEN CDCID IS NULL THEN DSCID ELSE (SELECT CIDADE.DSCID FROM TMVOCIDADE CIDADE WHERE CIDADE.CDCID = TMVOENDCLI.CDCID AND CIDADE.DSUF = TMVOENDCLI.DSUF ) END) AS DSCID, " +
+                      "    (CASE WHEN CDBAIR IS NULL THEN DSBAI ELSE (SELECT BAIRRO.DSBAIR FROM TMVOBAIRRO BAIRRO WHERE BAIRRO.CDCID = TMVOENDCLI.CDCID AND BAIRRO.DSUF = TMVOENDCLI.DSUF AND BAIRRO.CDBAIR = TMVOENDCLI.CDBAIR ) END) AS DSBAIR, " +
                       "    NUEND, " +
                       "    DSCOMP, " +
                       "    DSREFE " +
