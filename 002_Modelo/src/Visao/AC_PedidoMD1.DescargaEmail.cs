@@ -235,7 +235,7 @@ namespace Visao
 					conexao = null;
 					// The user sees the result and then returns to the close-and-approval flow.
 					// This happens on a generation error and also after any send attempt.
-					this.StartActivityForResult(typeof(ACN_Conexao), 14);
+					this.StartActivityForResult(typeof(ACN_Conexao), (int)EN_RequestCode.EXIBE_CONFIGURACAO_CONEXAO);
 				}
 				else
 					ExecutaEnvioPedidoEmail(conexao);

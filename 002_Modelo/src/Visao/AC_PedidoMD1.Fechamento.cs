@@ -38,7 +38,7 @@ namespace Visao
                         Intent TELA = new Intent(this, typeof(AC_CadastroClienteEndereco));
                         TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_CLIENTE, _pedidoControle.Cliente.Codigo);
                         TELA.PutExtra(AC_CadastroClienteEndereco.EXTRA_CODIGO_ENDERECO_ENTREGA, _pedidoControle.CodEnd);
-                        StartActivityForResult(TELA, 12);
+                        StartActivityForResult(TELA, (int)EN_RequestCode.ENDERECO_ENTREGA);
                     }
                     else
                     {
@@ -229,7 +229,7 @@ namespace Visao
             TELA.PutExtra(AC_PoliticaComercial.INTENT_E_COD_PED, _pedidoControle.Codigo);
             TELA.PutExtra(AC_PoliticaComercial.INTENT_E_COD_CLIENTE, _pedidoControle.Cliente.Codigo);
             TELA.PutExtra(AC_PoliticaComercial.INTENT_E_COD_CND_PGTO, _pedidoControle.CondicaoPagamento.Codigo);
-            StartActivityForResult(TELA, 7);
+            StartActivityForResult(TELA, (int)EN_RequestCode.POLITICA_COMERCIAL);
         }
 
         private void AbreTelaCampanhaDesconto()
@@ -237,7 +237,7 @@ namespace Visao
             Intent TELA = new Intent(this, typeof(AC_CampanhaDesconto));
             TELA.PutExtra(AC_CampanhaDesconto.INTENT_E_COD_PED, _pedidoControle.Codigo);
             TELA.PutExtra(AC_CampanhaDesconto.INTENT_E_COD_CLIENTE, _pedidoControle.Cliente.Codigo);
-            StartActivityForResult(TELA, 16);
+            StartActivityForResult(TELA, (int)EN_RequestCode.CAMPANHA_DESCONTO);
         }
 
         private void AbreInformacaoEmpresa()

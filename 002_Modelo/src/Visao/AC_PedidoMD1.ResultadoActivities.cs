@@ -44,7 +44,7 @@ namespace Visao
 		void ProcessaActivityResult(int requestCode, Result resultCode, Intent data)
 		{
 			// produtos
-			if (requestCode == 1)
+			if (requestCode == (int)EN_RequestCode.ITEM_PEDIDO)
 			{
 				// With product derivation on, the totals and grid are refreshed even when item
 				// entry returns without Ok. In that case data is still read below, so the item
@@ -128,13 +128,13 @@ namespace Visao
                     _condPgtoItemAnterior = data.GetStringExtra("com.landix.flex.AC_PedidoItemMD1.INTENT_ES_COD_COND_PGTO");
             }
 			// visualizacao de itens desejados no catalogo
-			else if (requestCode == 8)
+			else if (requestCode == (int)EN_RequestCode.CATALOGO)
 			{
 				_buscaProdutos.TipoSelecao = Modelo.EN_TipoSelecaoProduto.DESEJADOS_CATALOGO;
                 ExecutaAsyncTaskSelecionaProdutos();
 			}
 			// cadastro de endereco - Fechar pedido
-			else if (requestCode == 3)
+			else if (requestCode == (int)EN_RequestCode.RESUMO_PEDIDO_FECHAMENTO)
 			{
 				// When delivery addresses can be registered, closing goes through the address
 				// screen first. Its result comes back as code 12, which then asks for
@@ -144,7 +144,7 @@ namespace Visao
 					Intent intent = new Intent(this, typeof(AC_CadastroClienteEndereco));
 					intent.PutExtra("AC_CadastroClienteEndereco_EXTRA_CODIGO_CLIENTE", _pedidoControle.Cliente.Codigo);
 					intent.PutExtra("AC_CadastroClienteEndereco_EXTRA_CODIGO_ENDERECO_ENTREGA", _pedidoControle.CodEnd);
-					this.StartActivityForResult(intent, 12);
+					this.StartActivityForResult(intent, (int)EN_RequestCode.ENDERECO_ENTREGA);
 				}
 				else Modelo.Ldx_AlertDialog.Confirmar("Deseja realmente fechar o pedido?", this, new EventHandler(delegate(object b, EventArgs c)
 				{
@@ -160,7 +160,7 @@ namespace Visao
 				}), true);
 			}
 			// Retorno da alteracao de endereco - Fechar pedido
-			else if (requestCode == 12)
+			else if (requestCode == (int)EN_RequestCode.ENDERECO_ENTREGA)
 			{
 				// A cancelled address screen may have left a delivery address created for this
 				// order. It is deleted and the order falls back to "0", which is the value meaning
@@ -190,14 +190,14 @@ namespace Visao
 				}), true);
 			}
 			// EmailPedido
-			else if (requestCode == 6)
+			else if (requestCode == (int)EN_RequestCode.RESUMO_PEDIDO_VISUALIZACAO)
 			{
 				// Removes the temporary summary files built for the e-mail, whatever the result.
 				Ldx_File.Deleta(Modelo.MDN_Diretorios.DirTemp + "resumo.html");
 				Ldx_File.Deleta(Modelo.MDN_Diretorios.DirTemp + "png_sem_imagem.png");
 			}
 			// Politica Comercial
-			else if (requestCode == 7)
+			else if (requestCode == (int)EN_RequestCode.POLITICA_COMERCIAL)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -210,7 +210,7 @@ namespace Visao
 				}
 			}
             // Campanha de Desconto
-            else if (requestCode == 16)
+            else if (requestCode == (int)EN_RequestCode.CAMPANHA_DESCONTO)
             {
                 if (resultCode == Result.Ok)
                 {
@@ -223,7 +223,7 @@ namespace Visao
                 }
             }
 			// selecao de produtos
-			else if (requestCode == 0)
+			else if (requestCode == (int)EN_RequestCode.BUSCA_PRODUTOS)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -265,7 +265,7 @@ namespace Visao
 				}
 			}
 			// editar cabecalho
-			else if (requestCode == 2)
+			else if (requestCode == (int)EN_RequestCode.CABECALHO)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -308,7 +308,7 @@ namespace Visao
 					}), true, ENN_TipoAlerta.NENHUM);
 			}
 			// Resumo do pedido
-			else if (requestCode == 4)
+			else if (requestCode == (int)EN_RequestCode.DESCONTO_PE_PEDIDO)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -325,7 +325,7 @@ namespace Visao
 					_pedidoControle.RemoveComboPromocional();
 			}
 			// desconto comissao
-			else if (requestCode == 10)
+			else if (requestCode == (int)EN_RequestCode.DESCONTO_COMISSAO_VENDEDOR)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -336,7 +336,7 @@ namespace Visao
 					_pedidoControle.RemoveComboPromocional();
 			}
 			// email pedido
-			else if (requestCode == 5)
+			else if (requestCode == (int)EN_RequestCode.VALOR_FRETE_FOB)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -351,7 +351,7 @@ namespace Visao
 					_pedidoControle.RemoveComboPromocional();
 			}
 			// desconto pedido
-			else if (requestCode == 9)
+			else if (requestCode == (int)EN_RequestCode.EMAIL_PEDIDO)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -362,7 +362,7 @@ namespace Visao
 					_pedidoControle.RemoveComboPromocional();
 			}
 			// Legenda
-			else if (requestCode == 11)
+			else if (requestCode == (int)EN_RequestCode.LEGENDA_CORES)
 			{
 				// Any result other than Canceled applies the chosen colour state. The state NONE
 				// also clears the text filter.
@@ -375,7 +375,7 @@ namespace Visao
 				}
 			}
 			// Onvoice
-			else if (requestCode == 13)
+			else if (requestCode == (int)EN_RequestCode.BUSCA_POR_VOZ)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -392,16 +392,16 @@ namespace Visao
 				}
 			}
 			// ConfigConexao
-			else if (requestCode == 14)
+			else if (requestCode == (int)EN_RequestCode.EXIBE_CONFIGURACAO_CONEXAO)
 				ValidaRetornoConfiguracaoConexao(resultCode);
 			// Gera Orcamento
-			else if (requestCode == 15)
+			else if (requestCode == (int)EN_RequestCode.EMAIL_ORCAMENTO)
 			{
 				_pedidoControle = _pedidoControle.RecarregaPedido();
 				GeraEnviaOrcamentoEmail();
 			}
 			// Descarga
-			else if (requestCode == 17)
+			else if (requestCode == (int)EN_RequestCode.DESCARGA_DSC_PENDENTE)
 			{
 				// A failed pending upload still lets the user try sending the current order.
 				// Declining goes back to the minimized-order check.
@@ -417,7 +417,7 @@ namespace Visao
 					}), false);
 			}
 			// Carga
-			else if (requestCode == 18)
+			else if (requestCode == (int)EN_RequestCode.DESCARGA_DSC_GERAR)
 			{
 				// The minimized-order check runs before a new load is started, whatever the
 				// result.
@@ -431,7 +431,7 @@ namespace Visao
 				}
 			}
 			// pedido minimizado
-			else if (requestCode == 19)
+			else if (requestCode == (int)EN_RequestCode.PEDIDOS_MINIMIZADOS)
 			{
 				if (resultCode == Result.Ok)
 				{
@@ -455,7 +455,7 @@ namespace Visao
 					FinalizaModuloPedido();
 			}
 			// Desconto Global
-			else if (requestCode == 21)
+			else if (requestCode == (int)EN_RequestCode.DESCONTO_GLOBAL)
 			{
 				// Global discount runs inside the transaction started in AbreDescontoGlobal. Ok
 				// commits it and anything else rolls it back. Both paths must stay, or the
@@ -472,7 +472,7 @@ namespace Visao
 					Persistencia.Conexao.Connection.Rollback();
 			}
 			// Busca Similar
-			else if (requestCode == 22)
+			else if (requestCode == (int)EN_RequestCode.SIMILAR)
 			{
 				if (resultCode != Result.Canceled)
 				{
@@ -504,7 +504,7 @@ namespace Visao
 			intent.PutExtra("com.landix.flex.ACN_Carga.INTENT_E_MODULO", (int)modulo);
 			intent.PutExtra("com.landix.flex.ACN_Carga.INTENT_E_COD_EQUIPE", Modelo.MDN_GlobalVars.Usuario.Equipe.Codigo);
 			intent.PutExtra("com.landix.flex.ACN_Carga.INTENT_E_IDF_DELETA", true);
-			StartActivityForResult(intent, 20); // ACN_Carga
+			StartActivityForResult(intent, (int)EN_RequestCode.CARGA); // ACN_Carga
 		}
 
         private void AbreCampanhaDesconto()
@@ -539,7 +539,7 @@ namespace Visao
 			Intent intent = new Intent(this, typeof(AC_BuscarSimilares));
 			intent.PutExtra("com.landix.flex.AC_BuscarSimilares.INTENT_E_COD_PEDIDO", Intent.GetStringExtra(AC_PedidoMD1.INTENT_E_COD_PEDIDO));
 			intent.PutExtra("com.landix.flex.AC_BuscarSimilares.INTENT_E_COD_PRODUTO", codProduto);
-			StartActivityForResult(intent, 22); // AC_BuscarSimilares
+			StartActivityForResult(intent, (int)EN_RequestCode.SIMILAR); // AC_BuscarSimilares
 		}
 		
 		private void CarregaSpinnerPedidosMinimizados()
@@ -657,7 +657,7 @@ namespace Visao
 		private void AbreTelaPedidoMinimizado()
 		{
 			Intent intent = new Intent(this, typeof(AC_PedidosMinimizados));
-			StartActivityForResult(intent, 19);
+			StartActivityForResult(intent, (int)EN_RequestCode.PEDIDOS_MINIMIZADOS);
 		}
 
 		private void AbreDescontoGlobal()
@@ -673,7 +673,7 @@ namespace Visao
 
 				Intent intent = new Intent(this, typeof(AC_DescontoGlobal));
 				intent.PutExtra("com.landix.flex.AC_DescontoGlobal.INTENT_E_COD_PEDIDO", _pedidoControle.Codigo);
-				StartActivityForResult(intent, 21);
+				StartActivityForResult(intent, (int)EN_RequestCode.DESCONTO_GLOBAL);
 			}
 			else
 				Modelo.Ldx_AlertDialog.Alerta("É necessário incluir pelo menos um item para aplicar desconto global.", this, null, true, ENN_TipoAlerta.NENHUM);
