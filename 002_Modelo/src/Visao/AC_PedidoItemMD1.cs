@@ -1013,7 +1013,7 @@ namespace Visao
                 // step 5 gives (trunc(7/5)+1)*5 = 10, so "plus" always lands on a multiple of the
                 // step instead of 12.
                 if (qtd > 0)
-                    _itemControle.QtdVenda = ((Math.Truncate(qtdDigitada / qtd)) + 0x1) * qtd;
+                    _itemControle.QtdVenda = ((Math.Truncate(qtdDigitada / qtd)) + 1) * qtd;
                 else _itemControle.QtdVenda = Math.Truncate(qtdDigitada / qtd) * qtd;
             }
             else
