@@ -72,6 +72,7 @@ namespace Visao
             _lnlCabecalho = (LinearLayout)FindViewById(Resource.Id.lnlCabecalho_ACN_Dialogo);
             _lnlConteudo = (LinearLayout)FindViewById(Resource.Id.lnlConteudo_ACN_Dialogo);
             _lnlRodape = (LinearLayout)FindViewById(Resource.Id.lnlRodape_ACN_Dialogo);
+            _imvIconeCabecalho = (ImageView)FindViewById(Resource.Id.imvIconeCabecalho_ACN_Dialogo);
             _txvTituloCabecalho = (TextView)FindViewById(Resource.Id.txvTituloCabecalho_ACN_Dialogo);
             _btnConfirmar = (Button)FindViewById(Resource.Id.btnConfirmar_ACN_Dialogo);
             _btnCancelar = (Button)FindViewById(Resource.Id.btnCancelar_ACN_Dialogo);
@@ -171,8 +172,6 @@ namespace Visao
 
             if (icone != null)
             {
-                // _imvIconeCabecalho is never looked up in CarregaComponentesVisuais, so this
-                // branch and the else branch only work if it was assigned elsewhere.
                 _imvIconeCabecalho.Visibility = ViewStates.Visible;
                 _imvIconeCabecalho.SetImageDrawable(icone);
             }
