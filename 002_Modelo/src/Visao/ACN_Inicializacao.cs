@@ -63,8 +63,8 @@ namespace Visao
             MDN_GlobalVars.GravaStatusBancoLog();
             MDN_GlobalVars.EscreveLogGeral("Iniciado o sistema SSM", Ldx_Log.EN_NiveisLog.DINAMICA_DE_USO);
 
-            // Finish only schedules the close. Execution falls through, so sistemaIniciado is
-            // still overwritten and the startup task still starts.
+            // Finish only schedules the close, so the method returns after it, leaving sistemaIniciado
+            // and the startup task alone; the ACN_Base setup still runs, as Android requires.
             if (MDN_GlobalVars.sistemaIniciado == ENN_Sistema.Manutencao)
             {
                 MDN_GlobalVars
@@ -74,7 +74,9 @@ namespace Visao
                 this.ShowToast(
                     "Você deve finalizar o sistema de manutenção antes de abrir o sistema de vendas!",
                     ToastLength.Long);
+                this.IniciaActivity(bundle, false, false);
                 this.Finish();
+                return;
             }
 
             MDN_GlobalVars.sistemaIniciado = ENN_Sistema.SSM;
