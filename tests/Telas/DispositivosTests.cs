@@ -184,5 +184,29 @@ namespace Tests.Telas
                 Assert.True(File.Exists(MDN_Diretorios.DirArquivosImagens + "foto2.png"));
             }
         }
+
+        // O cabeçalho do diálogo dos anexos (ACN_Dialogo) com título e ícone mostra os dois; sem ícone, só o título
+        [Fact]
+        public void CabecalhoDoDialogoMostraTituloEIcone()
+        {
+            using (var telefone = new Telefone())
+            {
+                telefone.Inicia();
+                var icone = new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Black);
+                ACN_Dialogo dialogo = null;
+                telefone.Executa(delegate
+                {
+                    dialogo = new ACN_Dialogo(telefone.Tela);
+                    dialogo.SetaCabecalho("Foto", icone);
+                    dialogo.Show();
+                });
+                Assert.Contains("Foto", telefone.TextosDialogo);
+                Assert.Same(icone, telefone.View<Android.Widget.ImageView>("imvIconeCabecalho_ACN_Dialogo").Drawable);
+
+                telefone.Executa(delegate { dialogo.SetaCabecalho("Vídeo", null); });
+                Assert.Contains("Vídeo", telefone.TextosDialogo);
+                Assert.Null(telefone.View<Android.Widget.ImageView>("imvIconeCabecalho_ACN_Dialogo"));
+            }
+        }
     }
 }
