@@ -242,12 +242,11 @@ namespace System.Landix
 
             foreach (string arquivo in listaArquivos)
             {
-                StreamReader reader = null;
+                FileStream reader = null;
                 try
                 {
-                    // Opened as text: each file is decoded and then encoded again with
-                    // Encoding.Default, so the bytes in the zip can differ from the file's bytes.
-                    reader = new StreamReader(arquivo); //Realiza leitura do arquivo
+                    // Opened as bytes, so the zip holds the file's bytes as they are, text or not.
+                    reader = File.OpenRead(arquivo); //Realiza leitura do arquivo
                 }
                 catch (Exception e)
                 {
@@ -266,12 +265,10 @@ namespace System.Landix
 
                     int count = 0;
                     FileInfo fileInf = new FileInfo(arquivo);
-                    // The buffer is sized in bytes but filled with chars. One Read call may return
-                    // fewer chars than that, and only count chars are stored.
-                    Char[] szBuf = new Char[fileInf.Length];
-                    count = reader.Read(szBuf, 0, (int)fileInf.Length);
-                    byte[] bytes = System.Text.Encoding.Default.GetBytes(szBuf, 0, count);
-                    zipOut.Write(bytes, 0, bytes.Length);
+                    // The buffer holds the whole file, and the count bytes read are stored.
+                    byte[] bytes = new byte[fileInf.Length];
+                    count = reader.Read(bytes, 0, bytes.Length);
+                    zipOut.Write(bytes, 0, count);
                     zipOut.CloseEntry();
                 }
                 catch (Exception e)
