@@ -279,6 +279,10 @@ namespace System.Landix
                     System.IO.File.Delete(caminhoArquivoCompactado);
                     return false;
                 }
+                finally
+                {
+                    reader.Dispose();
+                }
             }
             zipOut.Close();
 
