@@ -134,8 +134,8 @@ namespace System.Landix
 
             _dtbDados = dtbDados;
 
-            // Subscribes to the original table only. The filtered copy made next is a snapshot, so
-            // later changes to the source refresh the list but do not appear in it.
+            // Subscribes to the original table only. Each change to it copies it again into the
+            // filtered table, so the list shows the change.
             SetaEventosMudancaDataSet();
 
             // The filtered view works on a copy, so filtering never moves the cursor or hides rows
@@ -223,33 +223,45 @@ namespace System.Landix
 
         private void SetaEventosMudancaDataSet()
         {
-            // Any change to the source table redraws the list. These handlers are never removed.
+            // Any change to the source table copies it again and redraws the list. These handlers
+            // are never removed.
             _dtbDados.DataSource.ColumnChanged += delegate(object e, DataColumnChangeEventArgs h)
             {
-                NotifyDataSetChanged();
+                AtualizaDadosFiltrados();
                 return;
             };
             _dtbDados.DataSource.RowChanged += delegate(object e, DataRowChangeEventArgs h)
             {
-                NotifyDataSetChanged();
+                AtualizaDadosFiltrados();
                 return;
             };
             _dtbDados.DataSource.RowDeleted += delegate(object e, DataRowChangeEventArgs h)
             {
-                NotifyDataSetChanged();
+                AtualizaDadosFiltrados();
                 return;
             };
             _dtbDados.DataSource.TableCleared += delegate(object e, DataTableClearEventArgs h)
             {
-                NotifyDataSetChanged();
+                AtualizaDadosFiltrados();
                 return;
             };
             _dtbDados.DataSource.TableNewRow += delegate(object e, DataTableNewRowEventArgs h)
             {
-                NotifyDataSetChanged();
+                AtualizaDadosFiltrados();
                 return;
             };
 
+        }
+
+        //Copia de novo a tabela original, mantendo o filtro atual, e atualiza a lista
+        private void AtualizaDadosFiltrados()
+        {
+            string filtro = _dtbDadosFiltrados.Filtro;
+            _dtbDadosFiltrados.Dispose();
+            _dtbDadosFiltrados = new Ldx_DbDataTable(_dtbDados.DataSource.Copy());
+            _dtbDadosFiltrados.DataSource.DefaultView.RowFilter = filtro;
+            NotifyDataSetChanged();
+            return;
         }
 
         //Seleciona todos os itens da lista de dados
