@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Data;
+using System.IO;
+using System.IO.Compression;
 using System.Landix;
 using System.Threading;
 using Android.Content;
@@ -115,6 +118,51 @@ namespace Tests.System
             Assert.Equal(1, dt.RecordCount);
             dt.First();
             Assert.Equal("3", dt.FieldByName("CODIGO").AsString);
+        }
+
+        [Fact]
+        public void ListAdapterCheckBox_MostraAsMudancasDaTabelaComOFiltro()
+        {
+            var tabela = new DataTable();
+            tabela.Columns.Add("CDCL");
+            tabela.Columns.Add("DSRAZ");
+            tabela.Rows.Add("1", "MERCADO UM");
+            tabela.Rows.Add("2", "PADARIA DOIS");
+            var adaptador = new Ldx_ListAdapter_CheckBox(new Context(), new Ldx_DbDataTable(tabela), "CDCL", "DSRAZ");
+            adaptador.Filtrar("DSRAZ LIKE 'M%'");
+            // Depois do adaptador pronto, um cliente sai da tabela e outro entra
+            tabela.Rows[0].Delete();
+            tabela.Rows.Add("3", "MERCEARIA TRES");
+
+            Assert.Equal(1, adaptador.Count);
+            var linha = (LinearLayout)adaptador.GetView(0, null, null);
+            Assert.Equal("MERCEARIA TRES", ((CheckBox)linha.GetChildAt(0)).Text);
+            Looper.MainLooper.ProcessaPendentes();
+        }
+
+        [Fact]
+        public void CompactaLista_GuardaOsBytesDoArquivoEOFecha()
+        {
+            string pasta = Path.Combine(Path.GetTempPath(), "compacta-" + global::System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(pasta);
+            string banco = Path.Combine(pasta, "pckdb.db3");
+            // Bytes que não são texto, como os de um banco ou de uma imagem
+            byte[] conteudo = { 0x53, 0x51, 0x00, 0xFF, 0xC3, 0x28, 0x80, 0x0D, 0x0A };
+            File.WriteAllBytes(banco, conteudo);
+            string zip = Path.Combine(pasta, "BD_Backups_VEND.zip");
+            string mensagem = "";
+
+            Assert.True(Ldx_File.Compacta(zip, new List<string> { banco }, ref mensagem));
+            using (ZipArchive arquivo = ZipFile.OpenRead(zip))
+            using (var lido = new MemoryStream())
+            {
+                using (Stream entrada = arquivo.GetEntry("pckdb.db3").Open())
+                    entrada.CopyTo(lido);
+                Assert.Equal(conteudo, lido.ToArray());
+            }
+            // Fechado pela compactação, o arquivo abre sem compartilhar
+            new FileStream(banco, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            Directory.Delete(pasta, true);
         }
     }
 }
