@@ -1145,11 +1145,11 @@ namespace Visao
 
         private void atualizaPermissoes()
         {
-            //executa o comando para alterar a permissão das pastas para WX
+            //executa o comando para alterar a permissão das pastas para RX
             String resultado = "";
             // The chmod is applied before viewing, so the external viewer app can read files in
-            // the media folder.
-            Ldx_System.ExecutaChmod(new DirectoryInfo(MDN_Diretorios.DirMidia_AudioVideo), 777, ref resultado);
+            // the media folder; only the app itself may write there.
+            Ldx_System.ExecutaChmod(new DirectoryInfo(MDN_Diretorios.DirMidia_AudioVideo), 755, ref resultado);
         }
 
         #endregion
