@@ -614,7 +614,7 @@ namespace Visao
                             return false;
                         }
 
-                        //Copia a gravação para o diretório de imagens, de onde o anexo é lido, como na importação
+                        //Copia a gravação também para o diretório de imagens, como na importação
                         arquivoDestino.Refresh();
                         String mensagemErro = "";
                         FileInfo arquivoDestinoImagens = new FileInfo(MDN_Diretorios.DirArquivosImagens + arquivoDestino.Name);
@@ -1087,9 +1087,8 @@ namespace Visao
         {
             Intent resultIntent = new Intent();
 
-            // The attachment path is always built from the images folder, which is why imports and
-            // recordings are also copied there.
-            resultIntent.PutExtra(Extras.CaminhoAnexo, MDN_Diretorios.DirArquivosImagens + arquivoSelecionado.Nome);
+            // The attachment path is the listed file itself, in the media folder.
+            resultIntent.PutExtra(Extras.CaminhoAnexo, arquivoSelecionado.CaminhoCompleto);
 
             SetResult(Result.Ok, resultIntent);
 
