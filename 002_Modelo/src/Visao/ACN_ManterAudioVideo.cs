@@ -1113,10 +1113,10 @@ namespace Visao
                 String nome = "";
                 foreach (string n in aux)
                     nome = n;
-                // This value is overwritten on the next line, so only the last path segment, nome,
-                // matters.
+                // The file's folder, to which the last path segment, nome, is joined on the next
+                // line, giving the real full path.
                 String sub = arquivo.CaminhoCompleto.Substring(0, arquivo.CaminhoCompleto.Length - (nome.Length) - 1);
-                sub = MDN_Diretorios.DirArquivosImagens + nome;
+                sub = sub + "/" + nome;
                 String extensao = Java.Net.URLConnection.GuessContentTypeFromName(sub);
 
                 intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(sub)), extensao);
