@@ -426,8 +426,8 @@ namespace Visao
             {
                 Boolean result = false;
 
-                //CALCULA O ESPAÇO DISPONIVEL NA MEMORIA INTERNA
-                StatFs statFs = new StatFs(Android.OS.Environment.RootDirectory.Path);
+                //CALCULA O ESPAÇO DISPONIVEL NO VOLUME DE DESTINO
+                StatFs statFs = new StatFs(arquivoDestino.DirectoryName);
                 // Both factors are widened to long before multiplying, so large volumes don't
                 // overflow a 32-bit int. For example, 4096-byte blocks times 1,000,000 free blocks
                 // gives 4,096,000,000 bytes, which is beyond the int range.
