@@ -845,11 +845,11 @@ namespace Visao
                     ProcessaRetornoAtividades(retorno);
 
                 }
-                else
+                else if (requestCode == (Int32)ENN_TipoAberturaActivity.Foto)
                 {
-                    // With a null intent the result is treated as the photo written to _file, and
-                    // it goes through the file-browser copy using that file's path. This relies on
-                    // AbreCameraFoto having set _file.
+                    // With a null intent the photo result is the file written to _file, and it
+                    // goes through the file-browser copy using that file's path. AbreCameraFoto
+                    // set _file before starting the camera.
                     new AST_ProcessaRetornoAtividades(this, ENN_TipoAberturaActivity.NavegadorArquivos, _file.Path).Execute(new Intent[1]);
                 }
             }
