@@ -234,7 +234,8 @@ namespace Visao
 
             /// <summary>
             /// The media cases always return true even when processaRetornoAudioImagemVideo gave
-            /// up, so OnPostExecute shows the dialog anyway.
+            /// up, so OnPostExecute shows the dialog anyway. That method builds the dialog's views,
+            /// so it is queued to the UI thread, where it runs ahead of OnPostExecute.
             /// </summary>
             protected override Boolean RunInBackground(params Intent[] parametros)
             {
@@ -248,7 +249,7 @@ namespace Visao
                     case ENN_TipoAberturaActivity.Audio:
                     case ENN_TipoAberturaActivity.Video:
                     case ENN_TipoAberturaActivity.Foto:
-                        processaRetornoAudioImagemVideo();
+                        contexto.RunOnUiThread(() => processaRetornoAudioImagemVideo());
                         return true;
 
                     default:
