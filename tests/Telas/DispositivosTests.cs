@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Android.App;
 using Android.Content;
@@ -182,6 +183,44 @@ namespace Tests.Telas
                 // A foto é copiada para a pasta das imagens e, na lista dos anexos, fica anexada com o "Anexar"
                 AnexaArquivoDaLista(telefone, @"^foto2\.png$");
                 Assert.True(File.Exists(MDN_Diretorios.DirArquivosImagens + "foto2.png"));
+            }
+        }
+
+        [Fact]
+        public void ArquivoSoDaPastaDeMidiaEVisualizadoEAnexadoPeloSeuCaminho()
+        {
+            // O tipo mp3, como a carga o traz (sem ele, Visualizar dá "Tipo de arquivo desconhecido!")
+            using (Telefone telefone = Logon("INSERT INTO TMVSTIPFILE (CDTIPO, DSNOME, DSEXT) VALUES (@p2, @p3, @p4);", "1", "audio/mpeg", "mp3"))
+            {
+                // Um arquivo guardado só na pasta de mídia, como a foto nomeada no diálogo
+                File.WriteAllBytes(MDN_Diretorios.DirMidia_AudioVideo + "antigo.mp3", new byte[] { 1 });
+                AbreAnexosDeMensagemNova(telefone);
+
+                // Visualizar entrega o próprio arquivo ao visualizador, sem abrir a pasta à escrita de todos
+                var lista = telefone.View<Android.Widget.ListView>("lstManterAudioVideo");
+                telefone.Executa(delegate { lista.PerformItemLongClick(lista.GetChildAt(0), 0, 0); });
+                telefone.Menu("Visualizar");
+                Assert.Equal("visualizar file://" + MDN_Diretorios.DirMidia_AudioVideo + "antigo.mp3 (audio/mpeg)", AppsDoTelefone.Registro.Last());
+                Assert.False(File.GetUnixFileMode(MDN_Diretorios.DirMidia_AudioVideo).HasFlag(UnixFileMode.OtherWrite));
+
+                AnexaArquivoDaLista(telefone, @"^antigo\.mp3$");
+            }
+        }
+
+        [Fact]
+        public void VideoQueVoltaOkSemIntentAntesDeUmaFotoNaoDerrubaOsAnexos()
+        {
+            using (Telefone telefone = Logon())
+            {
+                // Um app de vídeo que volta Ok sem intent, sem foto tirada antes: nada a tratar, a tela segue
+                AbreAnexosDeMensagemNova(telefone);
+                telefone.Executa(delegate
+                {
+                    typeof(ACN_ManterAudioVideo).GetMethod("OnActivityResult", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(telefone.Tela, new object[] { (int)ACN_ManterAudioVideo.ENN_TipoAberturaActivity.Video, Result.Ok, null });
+                });
+                Assert.IsType<ACN_ManterAudioVideo>(telefone.Tela);
+                Assert.Null(telefone.Dialogo);
             }
         }
     }
