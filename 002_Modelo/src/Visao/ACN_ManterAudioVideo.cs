@@ -234,7 +234,8 @@ namespace Visao
 
             /// <summary>
             /// The media cases always return true even when processaRetornoAudioImagemVideo gave
-            /// up, so OnPostExecute shows the dialog anyway.
+            /// up, so OnPostExecute shows the dialog anyway. That method builds the dialog's views,
+            /// so it is queued to the UI thread, where it runs ahead of OnPostExecute.
             /// </summary>
             protected override Boolean RunInBackground(params Intent[] parametros)
             {
@@ -248,7 +249,7 @@ namespace Visao
                     case ENN_TipoAberturaActivity.Audio:
                     case ENN_TipoAberturaActivity.Video:
                     case ENN_TipoAberturaActivity.Foto:
-                        processaRetornoAudioImagemVideo();
+                        contexto.RunOnUiThread(() => processaRetornoAudioImagemVideo());
                         return true;
 
                     default:
@@ -426,8 +427,8 @@ namespace Visao
             {
                 Boolean result = false;
 
-                //CALCULA O ESPAÇO DISPONIVEL NA MEMORIA INTERNA
-                StatFs statFs = new StatFs(Android.OS.Environment.RootDirectory.Path);
+                //CALCULA O ESPAÇO DISPONIVEL NO VOLUME DE DESTINO
+                StatFs statFs = new StatFs(arquivoDestino.DirectoryName);
                 // Both factors are widened to long before multiplying, so large volumes don't
                 // overflow a 32-bit int. For example, 4096-byte blocks times 1,000,000 free blocks
                 // gives 4,096,000,000 bytes, which is beyond the int range.
@@ -614,7 +615,7 @@ namespace Visao
                             return false;
                         }
 
-                        //Copia a gravação para o diretório de imagens, de onde o anexo é lido, como na importação
+                        //Copia a gravação também para o diretório de imagens, como na importação
                         arquivoDestino.Refresh();
                         String mensagemErro = "";
                         FileInfo arquivoDestinoImagens = new FileInfo(MDN_Diretorios.DirArquivosImagens + arquivoDestino.Name);
@@ -845,11 +846,11 @@ namespace Visao
                     ProcessaRetornoAtividades(retorno);
 
                 }
-                else
+                else if (requestCode == (Int32)ENN_TipoAberturaActivity.Foto)
                 {
-                    // With a null intent the result is treated as the photo written to _file, and
-                    // it goes through the file-browser copy using that file's path. This relies on
-                    // AbreCameraFoto having set _file.
+                    // With a null intent the photo result is the file written to _file, and it
+                    // goes through the file-browser copy using that file's path. AbreCameraFoto
+                    // set _file before starting the camera.
                     new AST_ProcessaRetornoAtividades(this, ENN_TipoAberturaActivity.NavegadorArquivos, _file.Path).Execute(new Intent[1]);
                 }
             }
@@ -1087,9 +1088,8 @@ namespace Visao
         {
             Intent resultIntent = new Intent();
 
-            // The attachment path is always built from the images folder, which is why imports and
-            // recordings are also copied there.
-            resultIntent.PutExtra(Extras.CaminhoAnexo, MDN_Diretorios.DirArquivosImagens + arquivoSelecionado.Nome);
+            // The attachment path is the listed file itself, in the media folder.
+            resultIntent.PutExtra(Extras.CaminhoAnexo, arquivoSelecionado.CaminhoCompleto);
 
             SetResult(Result.Ok, resultIntent);
 
@@ -1114,10 +1114,10 @@ namespace Visao
                 String nome = "";
                 foreach (string n in aux)
                     nome = n;
-                // This value is overwritten on the next line, so only the last path segment, nome,
-                // matters.
+                // The file's folder, to which the last path segment, nome, is joined on the next
+                // line, giving the real full path.
                 String sub = arquivo.CaminhoCompleto.Substring(0, arquivo.CaminhoCompleto.Length - (nome.Length) - 1);
-                sub = MDN_Diretorios.DirArquivosImagens + nome;
+                sub = sub + "/" + nome;
                 String extensao = Java.Net.URLConnection.GuessContentTypeFromName(sub);
 
                 intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(sub)), extensao);
@@ -1145,11 +1145,11 @@ namespace Visao
 
         private void atualizaPermissoes()
         {
-            //executa o comando para alterar a permissão das pastas para WX
+            //executa o comando para alterar a permissão das pastas para RX
             String resultado = "";
             // The chmod is applied before viewing, so the external viewer app can read files in
-            // the media folder.
-            Ldx_System.ExecutaChmod(new DirectoryInfo(MDN_Diretorios.DirMidia_AudioVideo), 777, ref resultado);
+            // the media folder; only the app itself may write there.
+            Ldx_System.ExecutaChmod(new DirectoryInfo(MDN_Diretorios.DirMidia_AudioVideo), 755, ref resultado);
         }
 
         #endregion
