@@ -131,6 +131,15 @@ namespace Modelo
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "          <td> <br> </td>");
             MDN_GlobalVars.WriteLineHTML(ref builderResumo, ref handle, "      </tr>");
 
+            //IDFEXIBEITENSNASEQUENCIAINSERCAO
+            if (MDN_GlobalVars.ParametrosGlobais.IdfExibeItensNaSequenciaInsercao)
+            {
+                // Sorted once, before First(), so the row pointer does not move inside the loop.
+                // The CDCNPG sort below replaces it, because the grouping below assumes rows
+                // arrive ordered by payment condition.
+                tQuery.Sort("NRSQIT");
+            }
+
             //IDFLOCALSELCONDPGTO
             if (MDN_GlobalVars.ParametrosPerfil.IdfLocalSelCondPgto == "1")
             {
@@ -165,15 +174,6 @@ namespace Modelo
                     // "000123" becomes "123". ToInt64 throws on values past the Int64 range, so a
                     // numeric code longer than 19 digits aborts the whole summary.
                     codigoProduto = System.Convert.ToString(System.Convert.ToInt64(codigoProduto));
-                }
-
-                //IDFEXIBEITENSNASEQUENCIAINSERCAO
-                if (MDN_GlobalVars.ParametrosGlobais.IdfExibeItensNaSequenciaInsercao)
-                {
-                    // Re-sorting inside the loop runs on every item and can move the row pointer.
-                    // Keep it in step with the CDCNPG sort before First(), because the grouping
-                    // below assumes rows arrive ordered by payment condition.
-                    tQuery.Sort("NRSQIT");
                 }
 
                 //IDFLCONDPGTO
