@@ -463,9 +463,8 @@ namespace Modelo
                                     "PED.IDREAT FROM TMVSCBPEDRETORNOFIX PED " +
                                     "LEFT JOIN TMVSRET RET ON(PED.CDRET = RET.CDRET) ";
 
-            // Each filter opens its own WHERE, so setting both Codigo and Descricao yields two
-            // WHERE clauses, and the date range alone yields AND with no WHERE before it; callers
-            // are expected to set exactly one text filter together with any date range.
+            // The first filter set opens the WHERE and each later one joins it with AND, so any
+            // of Codigo, Descricao and the date range can be set alone or together.
             if (busca.Codigo != null)
             {
                 strsql = strsql + " WHERE PED.CDCL = " + "'" + EscaparTexto(busca.Codigo.ToString()) + "'";
@@ -473,7 +472,7 @@ namespace Modelo
 
             if (busca.Descricao != null)
             {
-                strsql = strsql + " WHERE PED.DSRAZ LIKE " + "'%" + EscaparTexto(busca.Descricao.ToString()) + "%'";
+                strsql = strsql + (busca.Codigo == null ? " WHERE" : " AND") + " PED.DSRAZ LIKE " + "'%" + EscaparTexto(busca.Descricao.ToString()) + "%'";
             }
 
             // The end date is pushed to 23:59:59 so the whole last day counts; for example a range
@@ -481,7 +480,7 @@ namespace Modelo
             if (busca.DataInicial != null && busca.DataFinal != null)
             {
                 strsql = strsql +
-                            " AND PED.DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(Convert.ToDateTime(busca.DataInicial)) +
+                            (busca.Codigo == null && busca.Descricao == null ? " WHERE" : " AND") + " PED.DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(Convert.ToDateTime(busca.DataInicial)) +
                             " AND " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(Convert.ToDateTime(busca.DataFinal).AddHours(23).AddMinutes(59).AddSeconds(59)) +
                             "";
             }
@@ -626,8 +625,8 @@ namespace Modelo
                                " LEFT JOIN TMVSRET RET " +
                                " ON(PED.CDRET = RET.CDRET) ";
 
-            // As in the overload above, the date condition is appended with AND and so relies on
-            // CODIGO or RAZAO having opened the WHERE clause.
+            // As in the overload above, the date condition joins the WHERE that CODIGO or RAZAO
+            // opened with AND, and opens it itself when neither did.
             if (busca == ENN_TipoFiltroRetorno.CODIGO)
             {
                 strsql = strsql + " WHERE PED.CDCL = '" + EscaparTexto(texto) + "' ";
@@ -641,7 +640,7 @@ namespace Modelo
             {
                 // The string before "AND" carries a leading space, so the unix value and the
                 // keyword stay apart in the SQL text.
-                strsql = strsql + " AND PED.DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datainicial) +
+                strsql = strsql + (busca == ENN_TipoFiltroRetorno.CODIGO || busca == ENN_TipoFiltroRetorno.RAZAO ? " AND" : " WHERE") + " PED.DTPED BETWEEN " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datainicial) +
                 " AND " + Persistencia.Conexao.Connection.DateTimeToDateTimeUnix(datafinal.AddHours(23).AddMinutes(59).AddSeconds(59));
             }
             
