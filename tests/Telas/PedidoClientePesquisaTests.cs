@@ -187,6 +187,53 @@ namespace Tests.Telas
             }
         }
 
+        // Na exclusão de um item pela avaliação, saem só os brindes que ele gerou no mesmo pedido; o brinde que
+        // o mesmo produto gerou noutro pedido fica
+        [Fact]
+        public void ExclusaoDosBrindesDoItemFicaNoPedidoDoItem()
+        {
+            using (Telefone telefone = Entra())
+            {
+                Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, CDDRV, CDPRBR, CDDRBR) VALUES ('1', '2', '0', '1', '0'), ('2', '2', '0', '1', '0')");
+                MD_PedidoItemMD1 item = new MD_PedidoItemMD1() { CodPedido = "1", Produto = new MD_Produto("1", "0") };
+
+                Assert.False(item.DeleteBrinde());
+                Assert.Equal("2", Conexao.Connection.SelectTable("SELECT GROUP_CONCAT(CDPED) AS PEDIDOS FROM TMVSITE WHERE CDPRBR = '1'").FieldByName("PEDIDOS").AsString);
+            }
+        }
+
+        // Resumo da aprovação com os itens na sequência de inclusão: o produto 2 foi incluído antes do 1, e cada
+        // item sai uma vez, nessa ordem
+        [Fact]
+        public void ResumoDaAprovacaoNaSequenciaDeInclusaoMostraCadaItemUmaVez()
+        {
+            using (Telefone telefone = Entra("UPDATE TMVSPARAMGL SET IDEXSQ = '1';"))
+            {
+                Conexao.Connection.Execute("INSERT INTO TMVSCABAPRPED (CDPED, CDCL) VALUES ('A1', '1')");
+                Conexao.Connection.Execute("INSERT INTO TMVSITEAPRPED (CDPED, CDPROD, CDDRV, NRSQIT, QTDVND) VALUES ('A1', '1', '0', 2, 1), ('A1', '2', '0', 1, 1)");
+                Conexao.Connection.Execute("INSERT INTO TMVSRESUMOITE (CDPED, CDPROD, CDDRV, DSITEM) VALUES ('A1', '1', '0', 'PRODUTO 1'), ('A1', '2', '0', 'PRODUTO 2')");
+
+                string resumo = new MD_PedidoMD1("A1", "TMVSCABAPRPED").GeraResumoHTMLPedidoAprovacao(Path.Combine(Telefone.Armazenamento, "png_sem_imagem.png"));
+                Assert.Equal(new[] { "2 - PRODUTO 2", "1 - PRODUTO 1" }, Regex.Matches(resumo, @"\d - PRODUTO \d").Select(m => m.Value));
+            }
+        }
+
+        // A busca de pedidos do retorno só pelo período (hoje) lista o pedido de hoje e não o de dez dias atrás
+        [Fact]
+        public void BuscaDoRetornoSoPeloPeriodoListaSoOsPedidosDele()
+        {
+            using (Telefone telefone = Entra())
+            {
+                Conexao.Connection.Execute("INSERT INTO TMVSCBPEDRETORNOFIX (CDPED, CDCL, DSRAZ, DTPED, DTPROC, VLPED) VALUES " +
+                    "('900001', '1', 'MERCADO UM LTDA', " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today.AddHours(12)) + ", 0, 10), " +
+                    "('900002', '1', 'MERCADO UM LTDA', " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today.AddDays(-10)) + ", 0, 20)");
+
+                var pedidos = MDN_Retorno.SelecionaPedidos(new STN_BuscaRetorno { DataInicial = DateTime.Today, DataFinal = DateTime.Today });
+                Assert.Equal(1, pedidos.RecordCount);
+                Assert.Equal("900001", pedidos.FieldByName("CDPED").AsString);
+            }
+        }
+
         // Pesquisa de fluxo condicional (IDTPMP 0) da amostra do cliente no roteiro da equipe, cinco perguntas
         // inteiras; o fluxo "pergunta 3 = 1" pula para a 5
         private const string Pesquisa =
