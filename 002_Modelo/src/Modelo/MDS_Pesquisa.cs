@@ -536,7 +536,7 @@ namespace Modelo
             return codPergunta;
         }
 
-        public string CodPerguntaAnterior(int seqAtual)
+        public string CodPerguntaAnterior(int seqAtual, string codRoteiro, string codAmostra)
         {
             string codPergunta = string.Empty;
 
@@ -546,11 +546,13 @@ namespace Modelo
             {
                 // A form goes back through the answer sequence rather than the question order,
                 // because conditional flows can skip questions. The highest NUSQRS below seqAtual
-                // is the answer given just before the current one. This query filters only by
-                // survey, not by route or sample.
+                // is the answer given just before the current one, in this route and sample,
+                // whose sequence numbers start again at 1.
                 strSql = " SELECT CDPER " +
                             " FROM TPRESPPERG " +
                             " WHERE CDPESQ = '" + EscapaSql(this.Codigo) + "' " +
+                            "   AND CDROTE = '" + EscapaSql(codRoteiro) + "' " +
+                            "   AND CDAMOS = '" + EscapaSql(codAmostra) + "' " +
                             " AND NUSQRS < " + seqAtual + " " +
                             " ORDER BY NUSQRS DESC ";
             }

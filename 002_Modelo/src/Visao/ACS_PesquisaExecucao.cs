@@ -674,7 +674,7 @@ namespace Visao
             if (_perguntaControle.Codigo == _pesquisaControle.CodPrimeiraPergunta)
                 return;
 
-            CarregaPergunta(_pesquisaControle.CodPerguntaAnterior(_respostaControle.NumSequencia));
+            CarregaPergunta(_pesquisaControle.CodPerguntaAnterior(_respostaControle.NumSequencia, _codRoteiro, _amostraControle.Codigo));
         }
         #endregion
 
