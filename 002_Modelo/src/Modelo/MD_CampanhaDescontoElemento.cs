@@ -229,14 +229,13 @@ namespace Modelo
                           "                                    ) " +
                           "                         ) " : "    AND (ITE.CDELEM = '" + TextoSql(Codigo) + "' )");
 
-            // The SUM is read with AsInteger, so fractional quantities are truncated before they
-            // become a decimal. SUM over no rows yields NULL, and its conversion depends on the
-            // reader.
+            // The SUM is read with AsDecimal, so fractional quantities are kept. SUM over no rows
+            // yields NULL, and its conversion depends on the reader.
             decimal qtd = (decimal)0.0000;
             var reader = Persistencia.Conexao.Connection.SelectReader(sql);
             if (!reader.IsEmpty)
             {
-                qtd = reader.FieldByName("QTD").AsInteger;
+                qtd = reader.FieldByName("QTD").AsDecimal;
             }
             reader.Close();
             reader.Dispose();
