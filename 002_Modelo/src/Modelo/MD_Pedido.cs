@@ -1840,9 +1840,10 @@ namespace Modelo
         {
             // Codigo is set before Load so Load reads the row with this key.
             this.Codigo = codigo;
-            // _tabela is assigned after the parameterless constructor has already built
-            // MappingTable from the field's default.
+            // The parameterless constructor has already built MappingTable from the field's
+            // default, so the given table replaces its name before Load.
             _tabela = tabela;
+            this.MappingTable.NomeTabela = _tabela;
             this.Load();
 
         }
