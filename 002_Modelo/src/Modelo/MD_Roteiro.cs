@@ -43,7 +43,7 @@ namespace Modelo
         {
             this.MappingTable = new Persistencia.MappingTable("TMVOROTEIRO");
             this.MappingTable.AddField("CDROT", "_codigo", true, true);
-            this.MappingTable.AddField("DSROT", "_descricao", true, false);
+            this.MappingTable.AddField("DSROT", "_descricao", false, false);
         }
 
         public MD_Roteiro(string codigo)
