@@ -101,5 +101,19 @@ namespace Tests.Modelo
             Conexao.Connection.Close();
             Conexao.Connection = null;
         }
+
+        // A rota do cliente é achada pelo código e traz a sua descrição
+        [Fact]
+        public void RoteiroDoCliente_CarregaPeloCodigoComADescricao()
+        {
+            CriaBanco("IDBCSV", "'1'");
+            Conexao.Connection.Execute("INSERT INTO TMVOROTEIRO (CDROT, DSROT) VALUES ('R1', 'ROTA UM')");
+            Conexao.Connection.Execute("UPDATE TMVOCLI SET CDROT = 'R1' WHERE CDCL = 'C1'");
+            MD_Roteiro roteiro = new MD_Cliente("C1").Roteiro;
+            Assert.False(roteiro.IsEmpty);
+            Assert.Equal("ROTA UM", roteiro.Descricao);
+            Conexao.Connection.Close();
+            Conexao.Connection = null;
+        }
     }
 }

@@ -105,5 +105,28 @@ namespace Tests.Modelo
             Assert.Equal(1, itens.RecordCount);
             Assert.Equal("C", itens.FieldByName("CDPROD").AsString);
         }
+
+        // O pedido da aprovação é lido da tabela dada (TMVSCABAPRPED), não da TMVSCAB
+        [Fact]
+        public void PedidoDaAprovacao_CarregaDaTabelaDadaAoConstrutor()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+            MDN_GlobalVars.VersaoCargaDiferente = true;
+            MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
+            MDN_GlobalVars.VersaoCargaDiferente = false;
+            MDN_GlobalVars.ParametrosPerfil = new MD_Parametros();
+            CriaTabelas(MDN_GlobalVars.ParametrosGlobais, new MD_PedidoMD1());
+            Assert.True(MD_Pedido.CriaTabela("TMVSCABAPRPED"));
+            Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVSITE (CDPED, VLST, VLIPI)");
+            Conexao.Connection.Execute("INSERT INTO TMVSCABAPRPED (CDPED, IDFRET, VLPED) VALUES ('A9', '1', 100)");
+
+            MD_PedidoMD1 pedido = new MD_PedidoMD1("A9", "TMVSCABAPRPED");
+            Assert.False(pedido.IsEmpty);
+            Assert.Equal("1", pedido.IdfTipoFrete);
+            Assert.Equal(100m, pedido.VlrPedido);
+        }
     }
 }

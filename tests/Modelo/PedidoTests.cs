@@ -99,6 +99,13 @@ namespace Tests.Modelo
                                        "('1', 'C1', 'E1', 1, 2), ('2', 'C1', 'E2', 1, 10), ('3', 'C1', 'E3', 1, 5)");
 
             Assert.Equal("E3", MD_CampanhaDescontoElemento.ObtemCodigoElementoPrioritarioProdutoParticipa(new MD_CampanhaDesconto("C1"), new MD_Produto("P1", "D1")));
+
+            // A quantidade vendida de E2 no pedido soma as frações: 1,5 + 1,25
+            Conexao.Connection.Execute("CREATE TABLE IF NOT EXISTS TMVSITE (CDPED, CDPROD, CDDRV, CDCAMP, CDELEM, QTDVUP)");
+            Conexao.Connection.Execute("INSERT INTO TMVSITE (CDPED, CDPROD, CDDRV, CDCAMP, CDELEM, QTDVUP) VALUES ('1', 'P1', 'D1', 'C1', 'E2', 1.5), ('1', 'P1', 'D1', 'C1', 'E2', 1.25)");
+            MD_PedidoItemMD1 item = new MD_PedidoItemMD1();
+            item.Pedido = new MD_PedidoMD1() { Codigo = "1" };
+            Assert.Equal(2.75m, new MD_CampanhaDescontoElemento(new MD_CampanhaDesconto("C1"), "E2").QtdVendidaDoElemento(item, true, null));
         }
     }
 }

@@ -237,6 +237,32 @@ namespace Tests.Telas
             }
         }
 
+        // Outra amostra do roteiro já respondeu a pesquisa (3 = 1, pulou para a 5); nesta, sem pulo, voltar da
+        // pergunta 5 leva à 4 respondida antes nesta amostra
+        [Fact]
+        public void PesquisaDeFluxoCondicionalVoltaPelasRespostasDaAmostra()
+        {
+            using (Telefone telefone = Entra(Pesquisa))
+            {
+                Conexao.Connection.Execute("INSERT INTO TPRESPPERG (CDRESP, CDPESQ, CDPER, CDROTE, CDAMOS, VLRESP, NUSQRS, IDFIN) VALUES " +
+                                           "('X1', 'P1', 'Q1', 'R1', 'A2', 3, 1, '1'), ('X2', 'P1', 'Q2', 'R1', 'A2', 1, 2, '1'), " +
+                                           "('X3', 'P1', 'Q3', 'R1', 'A2', 1, 3, '1'), ('X4', 'P1', 'Q5', 'R1', 'A2', 7, 4, '1')");
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+                telefone.Escolhe("gdv_botoes", 0);
+                telefone.Toca("btn_responderPesquisa");
+                foreach (string resposta in new[] { "2", "1", "2", "8" })
+                {
+                    telefone.Digita("edt_pesquisaCampoDecimal", resposta);
+                    telefone.Toca("ibt_pesquisaAvancar");
+                }
+                Assert.Equal("5 - Numero da reclamacao", telefone.View<TextView>("txv_campoPergunta").Text);
+                telefone.Toca("ibt_pesquisaVoltar");
+                Assert.Equal("4 - Nota do atendimento", telefone.View<TextView>("txv_campoPergunta").Text);
+                Assert.Equal("8", telefone.View<EditText>("edt_pesquisaCampoDecimal").Text);
+            }
+        }
+
         // A mesma amostra com uma pesquisa de lista de perguntas (IDTPMP 1), as cinco perguntas obrigatórias sem resposta;
         // com a legenda filtrando as respondidas (nenhuma), "Executado" ainda avisa das obrigatórias e fica na tela
         [Fact]
