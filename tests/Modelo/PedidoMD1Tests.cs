@@ -11,7 +11,16 @@ namespace Tests.Modelo
     [Collection("Conexao")]
     public class PedidoMD1Tests
     {
-        // Banco novo num arquivo temporário, com o schema.sql do app, quando houver, e as tabelas
+        // Banco novo e vazio num arquivo temporário, já aberto
+        private static void AbreBanco()
+        {
+            Conexao.Connection = null;
+            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
+            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
+            Conexao.Connection.Open();
+        }
+
+        // No banco aberto, o schema.sql do app, quando houver, e as tabelas
         // dos modelos que faltarem, pelo seu mapeamento.
         private static void CriaTabelas(params ModelBase[] modelos)
         {
@@ -26,10 +35,7 @@ namespace Tests.Modelo
         [Fact]
         public void AtualizaTotalizacoes_SomaItensDoPedidoMargemEValorFinal()
         {
-            Conexao.Connection = null;
-            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
-            Conexao.Connection.Open();
+            AbreBanco();
             MDN_GlobalVars.VersaoCargaDiferente = true;
             MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
             MDN_GlobalVars.VersaoCargaDiferente = false;
@@ -58,10 +64,7 @@ namespace Tests.Modelo
         [Fact]
         public void DescontoQuantidade_AchaAFaixaDoSubgrupoComAgrupamentoFracionadoEmPtBR()
         {
-            Conexao.Connection = null;
-            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
-            Conexao.Connection.Open();
+            AbreBanco();
             CriaTabelas();
             Conexao.Connection.Execute("INSERT INTO TMVODESCQUANT (PCDESC, TPDESC, NRININ, NRFIIN, CDPROD, CDDRV, CDGRPR, QTAGRM, CDREG, CDPRAC, DTININ, DTFIM) VALUES " +
                                        "(5, 'A', 1, 10, '0', '0', 'G1', 2.5, '', '', 0, " + Conexao.Connection.DateTimeToDateTimeUnix(DateTime.Today.AddDays(1)) + ")");
@@ -86,10 +89,7 @@ namespace Tests.Modelo
         [Fact]
         public void RemoveCampanhaAberta_MantemItensSemCampanha()
         {
-            Conexao.Connection = null;
-            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
-            Conexao.Connection.Open();
+            AbreBanco();
             MDN_GlobalVars.VersaoCargaDiferente = true;
             MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
             MDN_GlobalVars.VersaoCargaDiferente = false;
@@ -110,10 +110,7 @@ namespace Tests.Modelo
         [Fact]
         public void PedidoDaAprovacao_CarregaDaTabelaDadaAoConstrutor()
         {
-            Conexao.Connection = null;
-            Conexao.IdfBanco = Ldx_Enum.BANCO.SQLITE;
-            Conexao.SQLiteStringConnection.DataSource = Path.Combine(Path.GetTempPath(), "pedidomd1_" + Guid.NewGuid().ToString("N") + ".db3");
-            Conexao.Connection.Open();
+            AbreBanco();
             MDN_GlobalVars.VersaoCargaDiferente = true;
             MDN_GlobalVars.ParametrosGlobais = new MD_ParametrosGlobais();
             MDN_GlobalVars.VersaoCargaDiferente = false;
