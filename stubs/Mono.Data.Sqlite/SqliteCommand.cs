@@ -63,15 +63,13 @@ namespace Mono.Data.Sqlite
         }
 
         /// <summary>
-        /// Binds the command to the connection and to its open transaction, as Mono did without
-        /// being told (Microsoft.Data.Sqlite refuses a command without it); a null parameter value
+        /// Binds the command to the connection, whose open transaction it runs in; a null parameter value
         /// goes as NULL, which Microsoft.Data.Sqlite also refuses; a string in a Decimal, Double,
         /// Single or Currency parameter goes as the number it reads in the current culture, as Mono binds it.
         /// </summary>
         private Microsoft.Data.Sqlite.SqliteCommand Prepara()
         {
             _cmd.Connection = _conexao._cn;
-            _cmd.Transaction = _conexao._transacao == null ? null : _conexao._transacao._tr;
             foreach (DbParameter p in _cmd.Parameters)
             {
                 if (p.Value == null)

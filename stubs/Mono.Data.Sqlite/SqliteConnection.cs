@@ -9,7 +9,7 @@ namespace Mono.Data.Sqlite
     {
         internal readonly Microsoft.Data.Sqlite.SqliteConnection _cn;
         /// <summary>
-        /// The open transaction, which every command must carry in Microsoft.Data.Sqlite.
+        /// The open transaction, ended by its Commit or Rollback or by Close.
         /// </summary>
         internal SqliteTransaction _transacao;
         private string _stringconex;
@@ -91,7 +91,7 @@ namespace Mono.Data.Sqlite
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
-            _transacao = new SqliteTransaction(this, _cn.BeginTransaction(isolationLevel));
+            _transacao = new SqliteTransaction(this, isolationLevel);
             return _transacao;
         }
 

@@ -1,4 +1,6 @@
-// Stand-in for Mono.Data.Sqlite (Mono's SQLite provider): SqliteTransaction, handed on to Microsoft.Data.Sqlite.
+// Stand-in for Mono.Data.Sqlite (Mono's SQLite provider): SqliteTransaction, run as SQL (BEGIN IMMEDIATE, COMMIT,
+// ROLLBACK) on the Microsoft.Data.Sqlite connection, as Mono runs it: commands need not carry it, so a command that
+// another thread started on the same connection before the transaction began still runs.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -7,31 +9,43 @@ namespace Mono.Data.Sqlite
 {
     public class SqliteTransaction : DbTransaction
     {
-        internal readonly Microsoft.Data.Sqlite.SqliteTransaction _tr;
+        private readonly IsolationLevel _nivel;
         /// <summary>
         /// null after Commit or Rollback.
         /// </summary>
         private SqliteConnection _conexao;
 
-        internal SqliteTransaction(SqliteConnection conexao, Microsoft.Data.Sqlite.SqliteTransaction tr)
+        internal SqliteTransaction(SqliteConnection conexao, IsolationLevel nivel)
         {
             _conexao = conexao;
-            _tr = tr;
+            _nivel = nivel == IsolationLevel.Unspecified ? IsolationLevel.Serializable : nivel;
+            Executa("BEGIN IMMEDIATE");
         }
 
         protected override DbConnection DbConnection => _conexao;
-        public override IsolationLevel IsolationLevel => _tr.IsolationLevel;
+        public override IsolationLevel IsolationLevel => _nivel;
 
         public override void Commit()
         {
-            _tr.Commit();
+            Executa("COMMIT");
             Encerra();
         }
 
         public override void Rollback()
         {
-            _tr.Rollback();
+            Executa("ROLLBACK");
             Encerra();
+        }
+
+        private void Executa(string sql)
+        {
+            if (_conexao == null)
+                throw new InvalidOperationException("The transaction has completed.");
+            using (var comando = _conexao._cn.CreateCommand())
+            {
+                comando.CommandText = sql;
+                comando.ExecuteNonQuery();
+            }
         }
 
         private void Encerra()
@@ -43,11 +57,9 @@ namespace Mono.Data.Sqlite
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
-            {
-                _tr.Dispose();
-                Encerra();
-            }
+            // Still open at Dispose (the connection not closed): rolled back, as Mono does.
+            if (disposing && _conexao != null && _conexao._transacao == this)
+                Rollback();
             base.Dispose(disposing);
         }
     }
