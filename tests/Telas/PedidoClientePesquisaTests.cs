@@ -65,6 +65,15 @@ namespace Tests.Telas
             telefone.Toca("ln_btnPedido");
         }
 
+        // Da Home à pesquisa do cliente 1: clientes, o cliente, o primeiro botão do painel, responder
+        private static void AbrePesquisa(Telefone telefone)
+        {
+            telefone.Escolhe("gdv_botoes", 0);
+            telefone.Escolhe("ac_clientes_ltv_clientes", 0);
+            telefone.Escolhe("gdv_botoes", 0);
+            telefone.Toca("btn_responderPesquisa");
+        }
+
         [Fact]
         public void TitulosVencidosDoGrupoAbremComSeuTotal()
         {
@@ -254,10 +263,7 @@ namespace Tests.Telas
         {
             using (Telefone telefone = Entra(Pesquisa))
             {
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Toca("btn_responderPesquisa");
+                AbrePesquisa(telefone);
                 Assert.IsType<ACS_PesquisaExecucao>(telefone.Tela);
                 foreach (string resposta in new[] { "2", "1", "1" })
                 {
@@ -294,10 +300,7 @@ namespace Tests.Telas
                 Conexao.Connection.Execute("INSERT INTO TPRESPPERG (CDRESP, CDPESQ, CDPER, CDROTE, CDAMOS, VLRESP, NUSQRS, IDFIN) VALUES " +
                                            "('X1', 'P1', 'Q1', 'R1', 'A2', 3, 1, '1'), ('X2', 'P1', 'Q2', 'R1', 'A2', 1, 2, '1'), " +
                                            "('X3', 'P1', 'Q3', 'R1', 'A2', 1, 3, '1'), ('X4', 'P1', 'Q5', 'R1', 'A2', 7, 4, '1')");
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Toca("btn_responderPesquisa");
+                AbrePesquisa(telefone);
                 foreach (string resposta in new[] { "2", "1", "2", "8" })
                 {
                     telefone.Digita("edt_pesquisaCampoDecimal", resposta);
@@ -317,10 +320,7 @@ namespace Tests.Telas
         {
             using (Telefone telefone = Entra(Pesquisa.Replace("'1', '0', 0, '0')", "'1', '0', 1, '0')")))
             {
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Escolhe("ac_clientes_ltv_clientes", 0);
-                telefone.Escolhe("gdv_botoes", 0);
-                telefone.Toca("btn_responderPesquisa");
+                AbrePesquisa(telefone);
                 Assert.IsType<DORTATIX.Visao.ACS_PerguntasPesquisa>(telefone.Tela);
                 telefone.Toca("imb_legenda");
                 ListView legenda = telefone.View<ListView>("ltv_legenda");
